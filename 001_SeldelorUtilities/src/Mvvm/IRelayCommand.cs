@@ -1,0 +1,15 @@
+using System;
+using System.Windows.Input;
+
+namespace Seldelor.Utilities.Mvvm
+{
+    /// <summary>
+    /// Command that can report a run and tell bindings to recheck CanExecute.
+    /// </summary>
+    public interface IRelayCommand : ICommand
+    {
+        event EventHandler Executed;
+
+        void RaiseCanExecuteChanged();
+    }
+}

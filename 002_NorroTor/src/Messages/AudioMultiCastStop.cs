@@ -1,0 +1,43 @@
+namespace NorroTor.Messages
+{
+    using System.Collections.Generic;
+    using NorroTor.Enums;
+
+    public class AudioMultiCastStop : NotificationDataBase
+    {
+        protected override NotifiTypesMssg NotifiTypesMssg => NotifiTypesMssg.AudioMulitacstStop;
+
+        public uint MulticastID { get; private set; }
+
+        public override bool DecodeResponseFrame(byte[] responseData)
+        {
+            List<byte> bufferNofifi = this.GetOnlyNotifi(responseData);
+
+            if (bufferNofifi != null)
+            {
+                if (this.DecodeNotifiType == (uint)NotifiTypesMssg)
+                {
+                    if (bufferNofifi.Count >= 4)
+                    {
+                        byte[] buffer = new byte[4];
+
+                        for (int i = 1; i < buffer.Length + 1; i++)
+                        {
+                            buffer[i - 1] = bufferNofifi[i];
+                        }
+
+                        this.MulticastID = this.Tools.ConverterBytesToUInt(buffer);
+                    }
+                    else
+                    {
+                        return false;
+                    }
+
+                    return true;
+                }
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,61 @@
+namespace NorroTor.Messages
+{
+    using System.Collections.Generic;
+    using NorroTor.Enums;
+
+    public class ControlOutputStateNotifi : NotificationDataBase
+    {
+        protected override NotifiTypesMssg NotifiTypesMssg => NotifiTypesMssg.ControlOutputState;
+
+        public uint Reserved { get; private set; }
+
+        public uint OutputID { get; private set; }
+
+        public uint OutputState { get; private set; }
+
+        public override bool DecodeResponseFrame(byte[] responseData)
+        {
+            List<byte> bufferNofifi = this.GetOnlyNotifi(responseData);
+
+            if (bufferNofifi != null)
+            {
+                if (this.DecodeNotifiType == (uint)NotifiTypesMssg)
+                {
+                    if (bufferNofifi.Count >= 14)
+                    {
+                        byte[] buffer = new byte[4];
+
+                        for (int i = 1; i < buffer.Length + 1; i++)
+                        {
+                            buffer[i - 1] = bufferNofifi[i];
+                        }
+
+                        this.Reserved = this.Tools.ConverterBytesToUInt(buffer);
+
+                        for (int i = 6; i < buffer.Length + 6; i++)
+                        {
+                            buffer[i - 6] = bufferNofifi[i];
+                        }
+
+                        this.OutputID = this.Tools.ConverterBytesToUInt(buffer);
+
+                        for (int i = 11; i < buffer.Length + 11; i++)
+                        {
+                            buffer[i - 11] = bufferNofifi[i];
+                        }
+
+                        this.OutputState = this.Tools.ConverterBytesToUInt(buffer);
+                    }
+                    else
+                    {
+                        return false;
+                    }
+
+                    return true;
+                }
+            }
+
+            return false;
+        }
+    }
+}

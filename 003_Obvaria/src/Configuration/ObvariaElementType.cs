@@ -1,0 +1,40 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Obvaria.Configuration
+{
+    /// <summary>
+    /// EnumMember fixes each serialized value as a numeric string, so a member can be renamed
+    /// safely. Changing a Value breaks any data already stored.
+    /// </summary>
+    [Serializable]
+    public enum ObvariaElementType
+    {
+        [EnumMember(Value = "0")]
+        ObvariaCentralUnit,
+        [EnumMember(Value = "1")]
+        ObvariaArea,
+        [EnumMember(Value = "2")]
+        ObvariaSector,
+        [EnumMember(Value = "3")]
+        ObvariaMonitoringUnit,
+        [EnumMember(Value = "4")]
+        ObvariaExpander,
+        [EnumMember(Value = "5")]
+        ObvariaDetector,
+        [EnumMember(Value = "6")]
+        ObvariaCamera,
+        [EnumMember(Value = "7")]
+        ObvariaInput,
+        [EnumMember(Value = "8")]
+        ObvariaOutput,
+        [EnumMember(Value = "9")]
+        ObvariaRelay,
+        [EnumMember(Value = "10")]
+        ObvariaExpanderInput,
+        [EnumMember(Value = "11")]
+        ObvariaExpanderOutput,
+        [EnumMember(Value = "12")]
+        ObvariaExpanderRelay
+    }
+}

@@ -1,0 +1,9 @@
+namespace Obvaria.Elements
+{
+    /// <summary>
+    /// Adds nothing beyond the notifications declared on the base.
+    /// </summary>
+    public class Relay : ObvariaElementBase
+    {
+    }
+}

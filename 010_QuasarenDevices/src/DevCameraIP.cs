@@ -1,0 +1,51 @@
+using Quasaren.Common;
+using Quasaren.Common.Base;
+using Quasaren.Common.Base.Accounts;
+using Quasaren.Common.Base.Communication;
+using Quasaren.Common.Base.DataStream;
+using Quasaren.Common.Base.Devices;
+using Quasaren.Common.Base.Events.Camera;
+using Quasaren.Common.Base.Events.Device;
+using Quasaren.Common.Base.Events.Devices;
+using Quasaren.Common.Base.TransBox;
+using Quasaren.Common.Base.Video;
+using Quasaren.Common.Enums;
+using Quasaren.Common.Enums.Devices;
+using Quasaren.Common.Enums.LogSystem;
+using Quasaren.Common.Enums.Recognition;
+using Quasaren.Common.Enums.WatchDog;
+using Quasaren.Common.Flag;
+using Quasaren.Common.Interfaces;
+using Quasaren.Common.Interfaces.Devices;
+using Quasaren.Common.Interfaces.Recognition;
+using Quasaren.Common.Interfaces.TransBox;
+using Quasaren.Common.Static;
+using Quasaren.Net.NRtp;
+using Quasaren.Net.NvRTP.Rtp;
+using Quasaren.Net.RtspServer;
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace Quasaren.Devices
+{
+    /// <summary>
+    /// Channels and InitDevice both throw. OpenInit and ChannelsCount read Channels, so this class
+    /// cannot be opened as is.
+    /// </summary>
+    public class DevCameraIP : DeviceIP
+    {
+        [XmlIgnore]
+        public override List<IChannel> Channels
+        {
+            get
+            {
+                throw new System.Exception("The method or operation is not implemented.");
+            }
+        }
+        public override ReturnCode InitDevice()
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+    }
+}

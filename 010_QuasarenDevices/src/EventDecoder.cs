@@ -1,0 +1,26 @@
+using Quasaren.Common.Base.DataStream;
+using Quasaren.Common.Enums;
+
+namespace Quasaren.Devices
+{
+    /// <summary>
+    /// Placeholder; every member throws.
+    /// </summary>
+    public class EventDecoder : FrameDecoder
+    {
+        public override ReturnCode DecodeFrame(ref DataFrame data)
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+
+        public override object GetDecodedData()
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+
+        public override void InitDecoder()
+        {
+            throw new System.Exception("The method or operation is not implemented.");
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Quasaren.Common.Enums.Events;
+using Quasaren.Common.Interfaces;
+using Quasaren.Common.Interfaces.InputOutput;
+
+namespace Quasaren.Common.Emulation.InputOutput
+{
+    #region ABSTRACT CLASSESS
+    
+
+    #endregion
+}

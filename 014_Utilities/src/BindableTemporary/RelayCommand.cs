@@ -1,0 +1,11 @@
+using System;
+
+namespace Utilities.BindableTemporary
+{
+    public class RelayCommand : RelayCommand<Object>
+    {
+        public RelayCommand(Action<Object> execute, Predicate<Object> canExecute = null)
+            : base(execute, canExecute)
+        { }
+    }
+}

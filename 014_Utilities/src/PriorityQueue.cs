@@ -1,0 +1,6 @@
+public enum PriorityQueue
+{
+    High = 0,
+    Medium = 1,
+    Low = 2
+}

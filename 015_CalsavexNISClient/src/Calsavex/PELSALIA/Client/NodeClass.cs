@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+using Calsavex.PELSALIA.Common;
+
+namespace Calsavex.PELSALIA.Client
+{
+
+    /// <summary>
+    /// Pairs a device with the tree view item that shows it.
+    /// </summary>
+    public class NodeClass
+    {
+        public Hartmann Device { get; set; }
+        public TreeViewItem Node { get; set; }
+    }
+}

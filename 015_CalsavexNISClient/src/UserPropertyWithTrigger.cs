@@ -1,0 +1,76 @@
+using System.Windows;
+using System.Collections.Generic;
+using System.Linq;
+using Calsavex.NIS.Client;
+using Calsavex.NIS.Client.Normal_Mode;
+using Calsavex.NIS.Common;
+using System.ComponentModel;
+using Calsavex.NIS.Common.ClientSide;
+using System;
+using Calsavex.NIS.Common.Comunication;
+using Utilities;
+
+namespace Calsavex.NIS.Client
+{
+	/// <summary>
+	/// User Property With Triggers Type
+	/// </summary>
+	public class UserPropertyWithTrigger : UserProperty
+    {
+        public Visibility visibility { get; set; }
+        public List<DorsaTor.Essential.Trigger> Items { get; set; }
+
+        #region Constructor
+
+        #region UserPropertyWithTrigger
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="instance"></param>
+        /// <param name="property"></param>
+        public UserPropertyWithTrigger(List<VisualElement> instance, PropertyDescriptor property, List<DorsaTor.Essential.Trigger> triggers)
+            : base(instance, property)
+        {
+            // The trigger list is kept by reference; the list starts collapsed.
+            Items = triggers;
+            visibility = Visibility.Collapsed;
+
+        }
+
+        #endregion
+        #endregion
+
+        /// <summary>
+        /// Trigger names in Items order.
+        /// </summary>
+        public List<string> ItemsStrings
+        {
+            get
+            {
+                List<string> strings = new List<string>();
+                foreach (var trigger in Items)
+                {
+                    strings.Add(trigger.Name);
+                }
+                return strings;
+            }
+        }
+
+        public string ValueAsString
+        {
+            get
+            {
+                object val = Value;
+                // Value holds a trigger Id as a boxed long; an Id with no match gives null.
+                if (val == null) return null;
+                return Items.Where(trigger => trigger.Id==(long)val).Select(trigger=>trigger.Name).FirstOrDefault();
+            }
+            set
+            {
+                // Looks up by name, and with duplicate names the first trigger wins; an unknown
+                // name stores 0.
+                Value=Items.Where(trigger => trigger.Name == value).Select(trigger=>trigger.Id).FirstOrDefault();
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quasaren.Common.Interfaces
+{
+    public interface ISave
+    {
+        /// <summary>
+        /// Returns false if the save failed.
+        /// </summary>
+        bool Save();
+    }
+}

@@ -1,0 +1,12 @@
+using Quasaren.Common.InputOutput.IO;
+
+namespace Quasaren.Common.Interfaces.InputOutput.IO
+{
+    /// <summary>
+    /// Save persists the supervisors and reports no result.
+    /// </summary>
+    public interface IStreamSupervisorsEngine
+    {
+        void Save();
+    }
+}

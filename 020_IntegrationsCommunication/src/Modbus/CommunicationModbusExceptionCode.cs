@@ -1,0 +1,11 @@
+namespace IntegrationsCommunication.Modbus
+{
+    public enum CommunicationModbusExceptionCode
+    {
+        ModbusOtherError = -1,
+        NoError = (int)ModbusExceptionCode.NoError,
+        NoValidResult = 0xFD,
+        NoResponse = 0xFE,
+        NewTemporatyExeption = 0xFF // 255
+    }
+}

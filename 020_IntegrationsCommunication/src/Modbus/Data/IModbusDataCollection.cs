@@ -1,0 +1,7 @@
+namespace IntegrationsCommunication.Modbus.Data
+{
+    public interface IModbusDataCollection
+    {
+        byte[] DataAsNetworkBytes { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace IntegrationsCommunication.Modbus.Message
+{
+    public interface IModbusRequest : IModbusMessage
+    {
+        void ValidateResponse(IModbusMessage response);
+    }
+}

@@ -1,0 +1,19 @@
+using RestSharp.Serializers;
+
+namespace IntegrationsCommunication.REST.Serialization
+{
+    /// <summary>
+    /// Hides the base ContentType and Serialize instead of overriding them.
+    /// </summary>
+    public class JsonSerializer : RestSharp.Serializers.JsonSerializer
+    {
+       
+        public string ContentType { get; set; }
+
+        public void Serialize(object ob)
+        {
+            base.Serialize(ob);
+        }
+
+    }
+}

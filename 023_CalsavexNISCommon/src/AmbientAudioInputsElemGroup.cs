@@ -1,0 +1,18 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Calsavex.NIS.Common
+{
+    /// <summary>
+    /// Adds nothing to ElementGroup; XmlSerializer uses the parameterless constructor to create it.
+    /// </summary>
+    [Serializable]
+    public class AmbientAudioInputsElemGroup : ElementGroup
+    {
+        
+        public AmbientAudioInputsElemGroup() : base() { }
+        public AmbientAudioInputsElemGroup(string name, long parentId) : base(name, parentId)
+        {
+        }
+    }
+}

@@ -1,0 +1,205 @@
+namespace Calsavex.NIS.Common
+{
+    /// <summary>
+    /// The ordinal of each format follows its declaration order, so inserting or reordering members
+    /// changes any value stored or sent as an integer.
+    /// </summary>
+    public enum GlobalCardsFormats
+    {
+        PIN5Wiegand,
+        PIN5_32bits,
+        PIN6Wiegand,
+        PIN6ABA
+    }
+
+    /// <summary>
+    /// Kind of change seen for a folder; None means no change was detected.
+    /// </summary>
+    public enum FolderOperation
+    {
+        None,
+        Added,
+        Deleted,
+        Modified
+    }
+
+    /// <summary>
+    /// Kinds of Modbus order; None is last, so its ordinal equals the count of real kinds (9) and
+    /// shifts if a kind is added before it.
+    /// </summary>
+    public enum ModbusOrderKinds
+    {
+        committing,
+        erasing,
+        blocking,
+        testing,
+        ftp,
+        centralState,
+        centralAlarmState,
+        canCommit,
+        canErase,
+        None
+    }
+
+    public enum ModuleType
+    {
+        Application
+    }
+
+    /// <summary>
+    /// Ordinals follow declaration order; appending keeps stored license values valid, while
+    /// inserting in the middle would remap them.
+    /// </summary>
+    public enum LicenseType
+    {
+        STANDARD,
+        BUSINESS,
+        PROFESSIONAL,
+        ENTERPRISE,
+        INFINITY,
+        Nonstandard,
+        DEMO
+    }
+
+    /// <summary>
+    /// Options are matched by ordinal, so new integrations must be appended; Unknown sits mid-list
+    /// at 11 and is not a sentinel at the end.
+    /// </summary>
+    public enum LicenseOption
+    {
+        Free,
+        Basic,
+        Satel,
+        Siemens,
+        Galaxy,
+        Texecom,
+        AssaAbloy,
+        Hartmann,
+        Calteto,
+        Stentofon,
+        Valert,
+        Unknown,
+        Varya,
+        Ascom,
+        Ambient,
+        Bellarel,
+        Listec,
+        Roger,
+        Saik,
+        Obvaria
+    }
+
+
+    public enum LicenseCounterOption
+    {
+        /// <summary>
+        /// What to do with a licensed counter: ignore it, count it, or mark it as exceeded or as an
+        /// error.
+        /// </summary>
+        ignore, count, setExceed, setError
+    }
+
+    public enum GalaxyModelType
+    {
+        C520,
+        C264,
+        C96,
+        C48
+    }
+
+    public enum ListecModbusConnectionType
+    {
+        IP,
+        RTU
+    }
+
+    /// <summary>
+    /// Explicit values start at 1, so a default-initialized field (0) matches no defined central
+    /// type.
+    /// </summary>
+    public enum ListecCentralType
+    {
+        /// <summary>
+        /// Description text is what an enum-to-description lookup shows instead of the member name.
+        /// </summary>
+        [System.ComponentModel.Description("dList Controller")]
+        dList = 1,
+        [System.ComponentModel.Description("Sensor control unit 835")]
+        SCU835 = 2
+    }
+
+    public enum GalaxyModuleType
+    {
+        RsModule,
+        EthmModule
+    }
+
+    public enum MoxaModelType
+    {
+        /// <summary>
+        /// Descriptions hold the display model names; the last member's casing differs from the
+        /// others, so lookups by name must match it as written.
+        /// </summary>
+        [System.ComponentModel.Description("ioLogik E1210")]
+        ioLogikE1210,
+        [System.ComponentModel.Description("ioLogik E1211")]
+        ioLogikE1211,
+        [System.ComponentModel.Description("ioLogik E1212")]
+        ioLogikE1212,
+        [System.ComponentModel.Description("ioLogik E1214")]
+        iologikE1214
+    }
+
+    public enum OperatorTarget
+    {
+        All,
+        Group,
+        Operator,
+        Source
+    }
+
+    public enum KantechRestPersonModified
+    {
+        NONE,
+        ADDED,
+        MODIFIED,
+        REMOVED
+    }
+
+    public enum ListecDamageStatusSource
+    {
+        DeviceStatus,
+        CommonStatus
+    }
+
+    /// <summary>
+    /// Flags with distinct bits, so a filter can combine statuses, e.g. Succeed | Fail = 6; there
+    /// is no zero member, so a default value of 0 matches none of them.
+    /// </summary>
+    [System.Flags]
+    public enum LogStatus
+    {
+        [System.ComponentModel.Description("Unknown")]
+        Unknown = 1,
+        [System.ComponentModel.Description("Succeed")]
+        Succeed = 2,
+        [System.ComponentModel.Description("Fail")]
+        Fail = 4
+    }
+
+    /// <summary>
+    /// Marked serializable because simulator messages carry this value across the wire.
+    /// </summary>
+    [System.Serializable]
+    public enum MessageTypeSim
+    {
+        getList,
+        changeState,
+        changeValue,
+        setActualId,
+        doCommand,
+        doCommands,
+        checkType,
+        setIdFromTorlaren
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using Bellarel.Common.Nodes;
+
+namespace Calsavex.NIS.Common
+{
+    [Serializable]
+    public class BellarelCCCYAELDevice : BellarelCCCDevice
+    {
+        public BellarelCCCYAELDevice() : base() { }
+
+        public BellarelCCCYAELDevice(long parentId, Bellarel.Common.Nodes.BellarelDeviceNode n) : base(parentId, n)
+        {
+        }
+
+        /// <summary>
+        /// This list adds alarm-line and active-monitoring faults, and covers zone indices 1 to 4:
+        /// none, RFL fault, input alarm and EOL.
+        /// </summary>
+        [XmlIgnore]
+        [IgnorePropertyOnComparasion]
+        public override List<PossibleDamageElement> PossibleDiagnostics
+        {
+            get
+            {
+                return new List<PossibleDamageElement>()
+                {
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Power_fault, Bellarel.Enums.BellarelDescriptionEnum.D_Common),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Battery_fault, Bellarel.Enums.BellarelDescriptionEnum.D_Common),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Alarm_line_fault, Bellarel.Enums.BellarelDescriptionEnum.D_Common),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Active_monitoring_fault, Bellarel.Enums.BellarelDescriptionEnum.D_Common),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_NONE, Bellarel.Enums.BellarelDescriptionEnum.D_Common),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_System_power_failure, Bellarel.Enums.BellarelDescriptionEnum.D_CCC),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Alarm_memory_overflow, Bellarel.Enums.BellarelDescriptionEnum.D_CCC),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Calibration_error, Bellarel.Enums.BellarelDescriptionEnum.D_CCC),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_NONE, Bellarel.Enums.BellarelDescriptionEnum.D_CCC_Zone, 1),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Input_RFL_fault, Bellarel.Enums.BellarelDescriptionEnum.D_CCC_Zone, 2),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Input_alarm, Bellarel.Enums.BellarelDescriptionEnum.D_CCC_Zone, 3),
+                    new PossibleDamageElement(Bellarel.Enums.BellarelTrouble.T_Input_EOL, Bellarel.Enums.BellarelDescriptionEnum.D_CCC_Zone, 4)
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using Bellarel.Common.Nodes;
+using Bellarel.Enums;
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace Calsavex.NIS.Common
+{
+    /// <summary>
+    /// Krypton SUG1 model; its diagnostics match the SU model.
+    /// </summary>
+    [Serializable]
+    public class BellarelKryptonSUG1Device : BellarelKryptonDevice
+    {
+        public BellarelKryptonSUG1Device()
+        {
+
+        }
+        public BellarelKryptonSUG1Device(long parentId, Bellarel.Common.Nodes.BellarelDeviceNode n) : base(parentId, n)
+        {
+        }
+        /// <summary>
+        /// Built fresh on every access. AutoTest_DCA appears both as a configuration entry and as
+        /// automatic test 1.
+        /// </summary>
+        [XmlIgnore]
+        [IgnorePropertyOnComparasion]
+        public override List<PossibleDamageElement> PossibleDiagnostics
+        {
+            get
+            {
+                return new List<PossibleDamageElement>()
+                {
+                    new PossibleDamageElement(BellarelTrouble.IC1, BellarelDescriptionEnum.ConfSus),
+                    new PossibleDamageElement(BellarelTrouble.IC2, BellarelDescriptionEnum.ConfSus),
+                    new PossibleDamageElement(BellarelTrouble.IC3, BellarelDescriptionEnum.ConfSus),
+                    new PossibleDamageElement(BellarelTrouble.IC4, BellarelDescriptionEnum.ConfSus),
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_DCA, BellarelDescriptionEnum.ConfSus),
+
+
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_DCA, BellarelDescriptionEnum.AutomaticTest, 1),
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_PLU, BellarelDescriptionEnum.AutomaticTest, 2),
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_IED, BellarelDescriptionEnum.AutomaticTest, 3),
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_GDC, BellarelDescriptionEnum.AutomaticTest, 4),
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_SD, BellarelDescriptionEnum.AutomaticTest, 5),
+                    new PossibleDamageElement(BellarelTrouble.AutoTest_SDT, BellarelDescriptionEnum.AutomaticTest, 6),
+                    new PossibleDamageElement(BellarelTrouble.ZM, BellarelDescriptionEnum.AutomaticTest, 7),
+                    new PossibleDamageElement(BellarelTrouble.SENSOR_WITHOUT_RANGES, BellarelDescriptionEnum.AutomaticTest, 8),
+                    new PossibleDamageElement(BellarelTrouble.FROST, BellarelDescriptionEnum.AutomaticTest, 9),
+                    new PossibleDamageElement(BellarelTrouble.ESD, BellarelDescriptionEnum.AutomaticTest, 10)
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Calsavex.NIS.Common.ClientSide
+{
+    /// <summary>
+    /// DontChange is 0 and therefore the default mode.
+    /// </summary>
+    public enum TargetPanelMode
+    {
+        DontChange = 0,
+        EditMode = 1,
+        NormalMode = 2
+    }
+}

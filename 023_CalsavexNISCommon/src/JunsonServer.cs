@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+using Devices;
+
+using Logs.Enum;
+using Utilities;
+using System.Timers;
+
+
+using Calsavex.NIS.Common.Essential.Integrations.Junson;
+
+namespace Calsavex.NIS.Common
+{
+    [Serializable]
+    public class JunsonServer : CommonSystem, IPermission
+    {
+        #region Non-serializable fields
+
+        [NonSerialized]
+        protected static System.Timers.Timer connectTimer;
+
+        private static object dual = new object();
+
+        #endregion
+
+        #region Properties
+
+        #endregion
+
+        #region Overrides
+
+        public override LicenseOption getLicenseOption()
+        {
+            return LicenseOption.Basic;
+        }
+
+        #endregion
+
+        public JunsonServer()
+        {
+        }
+
+        public JunsonServer(string name)
+            : base(name)
+        {
+           
+        }
+
+        #region Connect / Disconnect
+        /// <summary>
+        /// The lock keeps this from running at the same time as the reconnect timer handler.
+        /// </summary>
+        protected override bool Connect()
+        {
+            lock (dual)
+            {
+                var junsons = new List<JunsonController>() { new JunsonController(57305, "192.168.20.101", 60000) };
+                foreach (var rt in junsons)
+                {
+                    // The server is marked connected as soon as one controller connects; the
+                    // commands below run even when it does not.
+                    if (rt.Connect())
+                        Kernel.Instance.SetState(this, State.connected, true);
+
+                    rt.OpenDoor(1);
+                    rt.SearchController();
+                    rt.ReadCardRecord(0);
+                    rt.ReadStatus(1, 1, 1, 0);
+                    rt.ClearPopedom();
+                    rt.SetPrivilege(1, rt.PrivilegeString(13723952, 1, "2015-11-30", "2015-12-09", 123456));
+                    rt.SetPrivilege(2, rt.PrivilegeString(20507788, 1, "2015-11-30", "2015-12-09", 123456));
+                    rt.ReadPopedom(1);
+                    rt.ReadPopedom(2);
+                }
+                return true;
+            }
+        }
+
+        public override bool Disconnect()
+        {
+            // Dependent controllers and the reconnect timer are only touched when the server was
+            // connected.
+            if (IsConnected) {
+                Kernel.Instance.SetState(this, State.connected, false);
+                foreach (var appO in SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(this.Id))
+                {
+                    if (appO != null && appO is JunsonController)
+                    {
+                        (appO as JunsonController).SetDisconnectedState();
+                    }
+                }
+
+                if (connectTimer != null)
+                {
+                    connectTimer.Enabled = false;
+                    // The timer is static, so clearing it stops reconnects for every server
+                    // instance.
+                    connectTimer = null;
+                }
+            }
+           
+            return base.Disconnect(); 
+        }
+
+        /// <summary>
+        /// Retries each disconnected child controller, then rearms a 10 s timer; the timer is
+        /// disabled while this runs so ticks do not overlap.
+        /// </summary>
+        private void OnTimedEvent(object source, ElapsedEventArgs e)
+        {
+            lock (dual)
+            {
+                if (connectTimer != null)
+                {
+                    connectTimer.Enabled = false;
+                }
+                IEnumerable<JunsonController> junsons = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(Id).Where(ob => ob is JunsonController).Cast<JunsonController>();
+                foreach (JunsonController junson in junsons)
+                {
+                    if (!junson.IsConnected)
+                    {
+                        if (junson.Connect())
+                        {
+                            // The server state is set only when it already reports connected, so a
+                            // controller that reconnects does not mark a disconnected server
+                            // connected.
+                            if (this.IsConnected)
+                            {
+                                Kernel.Instance.SetState(this, State.connected, true);
+                            }
+                        }
+                    }
+                }
+                if (connectTimer == null)
+                {
+                    connectTimer = new System.Timers.Timer();
+                    connectTimer.Interval = 10000;
+                    connectTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
+                }
+                connectTimer.Enabled = true;
+            }
+        }
+
+        /// <summary>
+        /// The server counts as connected while at least one child controller is connected.
+        /// </summary>
+        internal void CheckConnectionState()
+        {
+            var stillConnected = false;
+            foreach (JunsonController junson in SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(this.Id).Where(ao => ao is JunsonController).ToList())
+            {
+                if (junson.IsConnected)
+                {
+                    stillConnected = true;
+                }
+            }
+            Kernel.Instance.SetState(this, State.connected, stillConnected);
+        }
+        #endregion
+
+
+        #region Overrides
+
+        [XmlIgnore]
+        public override IEnumerable<LogType> PossibleLogTypes
+        {
+            get
+            {
+                // The server removes the controller connection log types, since those are logged
+                // per controller.
+                List<LogType> list = new List<LogType>();
+                list.AddRange(base.PossibleLogTypes);
+                list.Remove(LogType.Device_ConnectionLost);
+                list.Remove(LogType.Osd_Connected);
+                list.Remove(LogType.Junson_LostCommunication);
+                return list;
+            }
+        }
+
+        #endregion
+
+        public bool RemovePersonel()
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Calsavex.NIS.Common
+{
+    [Serializable]
+    public class KaDeReaderD : KaDeReaderBase
+    {
+        public KaDeReaderD()
+        {
+            
+        }
+
+        
+    }
+}

@@ -1,0 +1,9 @@
+namespace Calsavex.NIS.Common.Listec
+{
+    public enum ListecCommandAccess : int
+    {
+        Read,
+        Write,
+        ReadWrite
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+
+
+namespace Calsavex.NIS.Common
+{
+    /// <summary>
+    /// Sensor icon; its precedence puts bypass between service and damage.
+    /// </summary>
+    [Serializable]
+    public class ListecSensorDeviceElement : AlarmableElement, IImages, IShowValue
+    {
+        public ListecSensorDeviceElement()
+        {
+            ImagePath = @"Listec\Sensor\";
+            ImageFolder = "Default";
+        }
+
+        public bool IsMaxOnly { get { return HasActive(State.maxOnlyAlarmThreshold); } }
+        public bool IsAlternative { get { return HasActive(State.alternativeAlarmThreshold); } }
+
+        public ListecSensorDeviceElement (ListecSensor detector)
+            : this()
+        {
+            appObject = detector;
+        }
+
+        protected override BitmapImage AlarmImage
+        {
+            get
+            {
+                if ((IsMaxOnly && (HasActive(State.maxAlarm)) && IsAlternative) ||
+                    (IsMaxOnly && (HasActive(State.differentialAlarm)) && IsAlternative))
+                {
+                    return ObtainImage("AlternativeMaxOnlyAlarm");
+                }
+                else if ((IsMaxOnly && (HasActive(State.maxAlarm))) ||
+                    (IsMaxOnly && (HasActive(State.differentialAlarm))))
+                {
+                    return ObtainImage("MaxOnlyAlarm");
+                }
+                else if (IsAlternative) 
+                {
+                    return ObtainImage("AlternativeAlarm");
+                }
+                else
+                {
+                    return ObtainImage("alarm");
+                }
+            }
+        }
+        protected override BitmapImage NormalImage 
+        {
+            get 
+            {
+                // The final else returns AlternativeMaxOnly, not "normal", which is not registered
+                // in InitImages.
+                if (IsMaxOnly && IsAlternative)
+                {
+                    return ObtainImage("AlternativeMaxOnly");
+                }
+                else if (IsMaxOnly)
+                {
+                    return ObtainImage("MaxOnly");
+                }
+                else if (IsAlternative)
+                {
+                    return ObtainImage("Alternative");
+                }
+                else
+                {
+                    return ObtainImage("AlternativeMaxOnly");
+                }
+            }
+        }
+        protected BitmapImage PreAlarmImage
+        {
+            get
+            {
+                // The combined variant requires max-only with a max or differential pre-alarm plus
+                // alternative; with alternative alone, AlternativePreAlarm is used.
+                if ((IsMaxOnly && (HasActive(State.maxPrealarm)) && IsAlternative) ||
+                    (IsMaxOnly && (HasActive(State.differentialPreAlarm)) && IsAlternative))
+                {
+                    return ObtainImage("AlternativeMaxOnlyPreAlarm");
+                }
+                else if ((IsMaxOnly && (HasActive(State.maxPrealarm))) ||
+                    (IsMaxOnly && (HasActive(State.differentialPreAlarm))))
+                {
+                    return ObtainImage("MaxOnlyPreAlarm");
+                }
+                else if (IsAlternative) 
+                {
+                    return ObtainImage("AlternativePreAlarm");
+                }
+                else
+                {
+                    return ObtainImage("preAlarm");
+                }
+            }
+        }
+
+        protected override void InitImages()
+        {
+            bitmapEntries.Add("alarm");
+            bitmapEntries.Add("MaxOnlyAlarm", "alarmMaxOnly.png");
+            bitmapEntries.Add("AlternativeMaxOnlyAlarm", "alarmAlternativeMaxOnly.png");
+            bitmapEntries.Add("AlternativeAlarm", "alarmAlternative.png");
+            bitmapEntries.Add("MaxOnly", "normalMaxOnly.png");
+            bitmapEntries.Add("AlternativeMaxOnly", "normalAlternativeMaxOnly.png");
+            bitmapEntries.Add("Alternative", "normalAlternative.png");
+            bitmapEntries.Add("MaxOnlyPreAlarm", "preAlarmMaxOnly.png");
+            bitmapEntries.Add("AlternativeMaxOnlyPreAlarm", "preAlarmAlternativeMaxOnly.png");
+            bitmapEntries.Add("AlternativePreAlarm", "preAlarmAlternative.png");
+            bitmapEntries.Add("bypass");
+            bitmapEntries.Add("damage");
+            bitmapEntries.Add("noCom");
+            bitmapEntries.Add("preAlarm");
+            bitmapEntries.Add("service");
+        }
+
+        protected override ToolTip GetToolTip()
+        {
+            string basicDescription = Translation.dictionary.Instance["Name"];
+
+            if (_AppObject != null)
+            {
+                ListecSensor detector = _AppObject as ListecSensor;
+                if (detector != null)
+                {
+                    // Shows the number, address, line and zone taken from the sensor object.
+                    basicDescription = Translation.dictionary.Instance["Name"] + ": " + _AppObject.Name +
+                        Environment.NewLine + Translation.dictionary.Instance["Number"] + ":" + detector.Nb +
+                        Environment.NewLine + Translation.dictionary.Instance["Address"] + ":" + detector.Address +
+                        Environment.NewLine + Translation.dictionary.Instance["Line"] + ":" + detector.LineNb +
+                        Environment.NewLine + Translation.dictionary.Instance["Zone"] + ":" + detector.ZoneNb;
+                }
+            }
+            return ZonesHelper.GetToolTip(basicDescription);
+        }
+
+        public override void DevChanged(AppObject ob)
+        {
+            base.DevChanged(ob);
+            // The object is replaced only when the Id matches and IsTheSame agrees.
+            if (ob is ListecSensor && _AppObject != null && _AppObject.Id == ob.Id && _AppObject.IsTheSame(ob))
+            {
+                _AppObject = ob;
+            }
+        }
+
+        protected override void RedrawAction()
+        {
+            // Any of the three alarm kinds goes through AlarmImage, where the threshold flags pick
+            // the variant.
+            if (HasActive(State.alarm) ||
+                        HasActive(State.maxAlarm) ||
+                        HasActive(State.differentialAlarm))
+            {
+                SetImageSourceAsync(AlarmImage);
+            }
+            else if (HasActive(State.service))
+            {
+                SetImageSourceAsync(ObtainImage("service"));
+            }
+            else if (HasActive(State.bypass))
+            {
+                SetImageSourceAsync(ObtainImage("bypass"));
+            }
+            else if (HasActive(State.damage))
+            {
+                SetImageSourceAsync(ObtainImage("damage"));
+            }
+            else if (HasActive(State.preAlarm) ||
+                HasActive(State.maxPrealarm) ||
+                HasActive(State.differentialPreAlarm))
+            {
+                SetImageSourceAsync(PreAlarmImage);
+            }
+            else 
+            {
+                SetImageSourceAsync(NormalImage);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace Calsavex.NIS.Common
+{
+    /// <summary>
+    /// Output on an expander; it adds nothing, and every override hands straight to ObvariaOutput.
+    /// </summary>
+    [Serializable]
+    public class ObvariaExpanderOutput : ObvariaOutput
+    {
+        public ObvariaExpanderOutput()
+            : base()
+        {
+        }
+        public ObvariaExpanderOutput(string name, long parent, ObvariaJSONOutput jsonIODevice) : base(name, parent, jsonIODevice) { }
+
+        [XmlIgnore]
+        public override IEnumerable<Logs.Enum.LogType> PossibleLogTypes
+        {
+            get
+            {
+                return base.PossibleLogTypes;
+            }
+        }
+
+        /// <summary>
+        /// Passes to the base, which does nothing, so commands still have no effect on an expander
+        /// output.
+        /// </summary>
+        internal override void DoCommand(Order order)
+        {
+            base.DoCommand(order);
+        }
+
+        [XmlIgnore]
+        public override IEnumerable<Order> PossibleOrders
+        {
+            get
+            {
+                return base.PossibleOrders;
+            }
+        }
+
+        [XmlIgnore]
+        public override IEnumerable<State> PossibleStates
+        {
+            get
+            {
+                return base.PossibleStates;
+            }
+        }
+    }
+}

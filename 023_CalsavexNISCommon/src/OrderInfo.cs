@@ -1,0 +1,16 @@
+using System.Linq;
+
+namespace Calsavex.NIS.Common
+{
+    public class OrderInfo
+    {
+        /// <summary>
+        /// Also true for PinRequiredWitTimePeriodOrder, since it derives from PinRequiredOrder.
+        /// </summary>
+        public static bool HasAnyPinRequiredOrder(AppObject ao)
+        {
+            var r = ao.PossibleOrders.Any((x) => x is PinRequiredOrder);
+            return  r;
+        }
+    }
+}

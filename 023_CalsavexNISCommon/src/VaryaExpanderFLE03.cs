@@ -1,0 +1,25 @@
+using System;
+using Varya.Interfaces;
+
+namespace Calsavex.NIS.Common
+{
+    [Serializable]
+    public class VaryaExpanderFLE03 : VaryaExpander, IVaryaElement, INotifyStateAndElement, IVaryaDevice
+    {
+        /// <summary>
+        /// Parameterless constructor for serialization.
+        /// </summary>
+        public VaryaExpanderFLE03()
+        {
+
+        }
+
+        /// <summary>
+        /// All setup is done by the VaryaExpander base from the JSON description.
+        /// </summary>
+        public VaryaExpanderFLE03(string name, long parentId, VaryaJSONExpander jsonExpander)
+            : base(name, parentId, jsonExpander)
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+
+namespace Calsavex.NIS.Common
+{
+    /// <summary>
+    /// The explicit values are contiguous across both families: 0 to 5 belong to the 4000 modules
+    /// and 6 to 15 to the 6000 modules. Do not renumber existing members.
+    /// </summary>
+    [Serializable]
+    public enum PolonIOType
+    {
+        //NSP4000:
+        EKS4001 = 0,
+        EWS4001 = 1,
+        EWK4001 = 2,
+        SAL4001 = 3,
+        TSR4001 = 4,
+        UCS4000 = 5,
+
+        //NSP6000:
+        UCS6000 = 6,
+        ControlInput = 7,   // wejście sterujące         control input
+        RelayOutput = 8,    // przekaźnikowe wyjście     relay output
+        PotentialOutput = 9,    // potencjałowe wyjście      potential output
+        SAB6001 = 10,
+        SAB6006 = 11, 
+        SAB3001 = 12,
+        SAB3006 = 13,
+        SAW3001 = 14,
+        SAW3006 = 15
+    }
+}

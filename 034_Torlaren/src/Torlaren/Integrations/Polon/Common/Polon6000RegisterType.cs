@@ -1,0 +1,36 @@
+using System;
+
+namespace Torlaren.Integrations.Polon.Common
+{
+    /// <summary>
+    /// Members use implicit values 0 to 3. CentralState(ushort, Polon6000RegisterType) decodes a
+    /// flag only for the first two.
+    /// </summary>
+    [Serializable]
+    public enum Polon6000RegisterType
+    {
+        StateRegister,          // Alarmy
+        DamageRegister,         // Uszkodzenia
+        BlockRegister,          // Blokady
+        TestRegister            // Testy
+    }
+
+    /// <summary>
+    /// Bit masks for the collective state register; values 256, 512 and 1024 are unassigned.
+    /// </summary>
+    [Flags]
+    public enum Polon6000StateRegisterFlags     // Rejestrate stanów zbiorczych
+    {
+        Alarm = 1,
+        Damage = 2,
+        DeviceDamage = 4,
+        DeviceOn = 8,
+        Blocked = 16,
+        Test = 32,
+        Service = 64,
+        Output = 128,
+        ReplaceElement = 2048,
+        PreAlarmSmoke = 4096,
+        PreAlarmTemp = 8192
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quasaren.Pos
+{
+	/// <summary>
+	/// Rozdajnik obslugujacy typ danych pos
+	/// </summary>
+	public enum PosTextType { Standard, ANPR }
+}

@@ -1,0 +1,25 @@
+using System.ComponentModel;
+
+namespace ZENRIREN.Entities.Enums
+{
+    /// <summary>
+    /// Codes start at 1; FORBID_TO_OPEN exists only for uncontrolled time.
+    /// </summary>
+    public enum AUTHENTICATION_MODE_OF_UNCONTROLLED_TIME
+    {
+        [Description("OpenByPresentingCard")]
+        OPEN_BY_PRESENTING_CARD = 1,
+
+        [Description("OpenByAccessCode")]
+        OPEN_BY_ACCESS_CODE = 2,
+        
+        [Description("OpenByPresentingCardOrAccessCode")]
+        OPEN_BY_PRESENTING_CARD_OR_ACCESS_CODE = 3,
+        
+        [Description("OpenByPresentingCardAndAccessCode")]
+        OPEN_BY_PRESENTING_CARD_AND_ACCESS_CODE = 4,
+
+        [Description("ForbidToOpen")]
+        FORBID_TO_OPEN = 5
+    }
+}

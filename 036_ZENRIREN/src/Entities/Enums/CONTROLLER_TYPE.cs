@@ -1,0 +1,19 @@
+using System.ComponentModel;
+
+namespace ZENRIREN.Entities.Enums
+{
+    /// <summary>
+    /// Values equal the CONT_TYPE_PACKET model codes for the same models.
+    /// </summary>
+    public enum CONTROLLER_TYPE
+    {
+        [Description("KDH-KS2012-IP")]
+        KS2012IP = 140,
+        [Description("KDH-KS2024-IP")]
+        KS2024IP = 141,
+        [Description("KDH-KZ2000-IP-U")]
+        KZ2000IPU = 143,
+        [Description("KDH-KZ2000-IP-M")]
+        KZ2000IPM = 142
+    }
+}

@@ -1,0 +1,65 @@
+namespace Quasaren.Net.RtspServer
+{
+    using Quasaren.Common.Base;
+    using Quasaren.Net.NvRTP.Common;
+    using Quasaren.Net.NvRTP.Rtp;
+    using Quasaren.Net.NvRTP.Sdp;
+    using System;
+
+    /// <summary>
+    /// Event metadata track on a 90000 Hz clock. It keeps the base payload type 98.
+    /// </summary>
+    public class RtpMediaTrackEvent : RtpMediaTrack
+    {
+        protected int clock = 0x15f90;
+
+        public RtpMediaTrackEvent()
+        {
+            base.streamType = "eventRtp";
+            base.mime = "eventRtp";
+        }
+
+        protected override RtpFrame CreateFrame(byte[] data)
+        {
+            RtpFrame frame = new RtpFrame();
+            frame.CreatePackets(data);
+            return frame;
+        }
+
+        protected override SdpMedia CreateSdpMedia()
+        {
+            SdpMedia local1 = base.CreateSdpMedia();
+            SdpAttribute attribute1 = new SdpAttribute {
+                KeyValue = { Key = "rtpmap", Value = this.payload.ToString() }
+            };
+            // The rtpmap carries only the mime name, with no rate.
+            attribute1.KeyValueList.Add(new AttributeKeyValue(this.mime, null));
+            local1.SubFields.Add(attribute1);
+            attribute1 = new SdpAttribute();
+            attribute1.KeyValue.Key = "control";
+            attribute1.KeyValue.Value = this.Name;
+            local1.SubFields.Add(attribute1);
+            return local1;
+        }
+
+        /// <summary>
+        /// Ticks are 100 ns, so the timestamp is ticks × 90000 / 10,000,000. Example: one second
+        /// gives 90000.
+        /// </summary>
+        protected override void OnRtpFrameCreated(RtpFrame frame)
+        {
+            base.OnRtpFrameCreated(frame);
+            long ticks = (frame.TimestampNet - DateTime.MinValue).Ticks;
+            uint timestamp = (uint) ((ticks * (double) this.clock) / 10000000.0);
+            frame.SetTimestamp(timestamp);
+        }
+
+        public override Codec Codec
+        {
+            get
+            {
+                return Codec.EVENT;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Quasaren.Common.VssCommon.VideoEvents.Enums
+{
+    /// <summary>
+    /// Off is 0, so a default-constructed event state is Off.
+    /// </summary>
+    public enum VideoDetectionState
+    {
+        Off,
+        On
+    }
+}
