@@ -1,5 +1,6 @@
 using Seldelor.Utilities.Logger;
 using Utilities.Enums;
+using LogsType = Utilities.Enums.LogsType;
 using System;
 using System.Diagnostics;
 using System.IO;

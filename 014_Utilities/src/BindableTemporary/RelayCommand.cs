@@ -1,4 +1,5 @@
 using System;
+using Seldelor.Utilities.Mvvm;
 
 namespace Utilities.BindableTemporary
 {

@@ -38,7 +38,31 @@ namespace Utilities.Enums
 
         Counter = 60,
 
-        Other = 64
+        Other = 64,
+        Communications,
+        None,
+        VIDEO_SERVER,
+        Login,
+        UserLevel,
+        degub,
+        Client,
+        TroubleViewModel,
+        CommonIS,
+        PolonLog,
+        CDG_Configuration,
+        PolonParsing,
+        PolonEngine,
+        DEVICE,
+        LogSectionExternSoft,
+        SNMP,
+        polon,
+        Initialize,
+        AlarmMonitoring,
+        Dev,
+        m_strSystemShortName,
+        PolonProtocol,
+        QuasarenServer_Devices,
+        ModbusCommunication,
     }
 
     /// <summary>
@@ -54,5 +78,28 @@ namespace Utilities.Enums
         /// Kept so stored value four still maps to a member.
         /// </summary>
         [Obsolete] Temp, //For BackupReport
+        FileLog,
+        Debug,
+        FileAndConsoleLog,
+        FatalError,
+        Info,
+        Manager,
+        DiagnosticInformation,
+        diagnostic,
+        DbgPolon,
+        DiagnosticTorlaren,
+        FullInformation,
+        DIAGNOSTIC,
+        WARNING,
+        GENERIC,
+        DeviceComs,
+        ERROR,
+        InformationMessage,
+        Log,
+        Initialize,
+        Exception,
+        infoOnly,
+        All,
+        Diagnostic,
     }
 }

@@ -9,7 +9,7 @@ namespace Utilities.ExtensionMethods
     using System.Text;
 
 
-    using LogMessage = Utilities.Tools.LogsTools;
+    using LogMessage = Utilities.LogsTools;
 
     public static class StringExtensions
     {

@@ -43,7 +43,7 @@ namespace Utilities.List
             }
             catch (Exception ex)
             {
-                Tools.LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"start error"}", ex);
+                LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"start error"}", ex);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Utilities.List
             }
             catch (Exception ex)
             {
-                Tools.LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"enqueue error"}", ex);
+                LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"enqueue error"}", ex);
             }
         }
 
@@ -80,7 +80,7 @@ namespace Utilities.List
             }
             catch (Exception ex)
             {
-                Tools.LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"stop error"}", ex);
+                LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"stop error"}", ex);
             }
         }
 
@@ -119,7 +119,7 @@ namespace Utilities.List
                 {
                     // Logging and looping again means the thread survives errors in processing or
                     // in the handlers.
-                    Tools.LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"action error"}", ex);
+                    LogsTools.AddErrorToFileWithInnerExceptions($"{BufferName} {"action error"}", ex);
                 }
             }
         }

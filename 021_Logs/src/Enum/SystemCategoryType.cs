@@ -1,25 +1,25 @@
 namespace Logs.Enum
 {
     /// <summary>
-    /// Values count from zero in declaration order, so alarms is 0 and the default; add new
+    /// Values count from zero in declaration order, so AlarmsCategory is 0 and the default; add new
     /// categories at the end to keep existing values stable.
     /// </summary>
     public enum SystemCategoryType
     {
-        alarms,
-        violations,
-        sabotages,
-        damages,
-        operations,
-        errors,
-        operators,
-        virtualZones,
-        application,
-        devices,
-        service,
-        video,
-        usersAndCards,
-        zones,
-        other,
+        AlarmsCategory,
+        ViolationsCategory,
+        SabotagesCategory,
+        DamagesCategory,
+        OperationsCategory,
+        ErrorsCategory,
+        OperatorCategory,
+        VirtualZonesCategory,
+        ApplicationCategory,
+        DevicesCategory,
+        ServiceCategory,
+        VideoCategory,
+        AccessControllCategory,
+        ZonesCategory,
+        OtherCategory,
     }
 }
