@@ -174,6 +174,7 @@ namespace Seldelor.Utilities.Serializers
                     }
                     break;
                 case SerializationMethod.DotNetXml:
+                    new XmlSerializer(o.GetType()).Serialize(stream, o);
                     break;
             }
         }
