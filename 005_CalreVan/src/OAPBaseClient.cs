@@ -287,7 +287,7 @@ namespace CalreVan
 			IOAPSendingMessageBuilder sb = null;
 			// Both branches create the v4 builder, so every OAPVersion value gets the same
 			// builder.
-			if (Parameters.OAPVersion == OAPVersion.v4)
+			if (Parameters.OAPVersion == OAPProtocolVersion.V4)
 			{
 				// The builder takes the current Encryption and Subscriptions, so it must be built
 				// after them. Connect rebuilds it after it replaces Encryption.

@@ -137,10 +137,12 @@ namespace Torlaren.Tests
         public void WorkingQueueServesHighBeforeMediumBeforeLow()
         {
             var order = new BlockingCollection<string>();
+            var busy = new ManualResetEventSlim();
             var gate = new ManualResetEventSlim();
-            var queue = new ActionWorkingQueue<string>(s => { if (s == "first") gate.Wait(); order.Add(s); });
+            var queue = new ActionWorkingQueue<string>(s => { if (s == "first") { busy.Set(); gate.Wait(); } order.Add(s); });
 
             queue.Enqueue("first");
+            Assert.True(busy.Wait(5000));
             queue.Enqueue("low", PriorityQueue.Low);
             queue.Enqueue("medium", PriorityQueue.Medium);
             queue.Enqueue("high", PriorityQueue.IceAlarm);

@@ -190,8 +190,6 @@ namespace IntegrationsCommunication.FTP
 			{
 				ErrorEvent = this.ErrorEvent
 			};
-			// The local file is sent only after the server response is checked; see
-			// FTPResponse.UploadFile.
 			response.UploadFile(pathFile);
 			return response;
 		}

@@ -1,4 +1,3 @@
-using IntegrationsCommunication.Intercoms;
 using Stentofon.AlphaCom.AlphaNet.Client;
 using Stentofon.AlphaCom.AlphaNet.Messages;
 using System;

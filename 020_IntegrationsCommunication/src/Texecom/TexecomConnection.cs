@@ -102,7 +102,7 @@ namespace IntegrationsCommunication.Texecom
 
                     if (panelIdentification != null)
                     {
-                        if (panelIdentification.PanelType != PanelType.UNKNOWN)
+                        if (panelIdentification.PanelType != TexecomPanelType.NotSupported)
                         {
                             // Access has already been granted and the link stays set on this and
                             // every later failure return. Only the caller's CloseConnection
@@ -240,7 +240,7 @@ namespace IntegrationsCommunication.Texecom
         {
             get
             {
-                if ((ControlPanel != null) && (ControlPanel.PanelType != PanelType.UNKNOWN))
+                if ((ControlPanel != null) && (ControlPanel.PanelType != TexecomPanelType.NotSupported))
                 {
                     // Splits the enum name into its leading letters and the digits after them,
                     // e.g. "ABC48" gives "Premier ABC 48".

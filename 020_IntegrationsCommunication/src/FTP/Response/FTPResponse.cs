@@ -480,10 +480,6 @@ namespace IntegrationsCommunication.FTP.Response
 		{
 			try
 			{
-				// The response is obtained before the request stream is opened.
-				MakeResponse();
-				if (!HasError)
-				{                    
 					using (var reqs = Request.GetRequestStream())
 					{                        
 						var data = new FTPResultInfo(reqs, Request.RequestUri)
@@ -503,7 +499,7 @@ namespace IntegrationsCommunication.FTP.Response
 						// transfer.
 						Data = data;
 					}
-				}
+				MakeResponse();
 			}
 			catch (Exception ex)
 			{

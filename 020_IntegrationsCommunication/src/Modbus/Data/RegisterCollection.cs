@@ -15,6 +15,7 @@ namespace IntegrationsCommunication.Modbus.Data
     /// </summary>
     public RegisterCollection(byte[] bytes) : this((IList<ushort>) NetworkBytesToHostUInt16(bytes)){ }
     public RegisterCollection(params ushort[] registers) : this((IList<ushort>) registers) { }
+    public RegisterCollection(IList<ushort> registers) : base(registers) { }
 
     public byte[] NetworkBytes
     {

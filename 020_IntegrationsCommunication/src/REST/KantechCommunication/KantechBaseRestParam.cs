@@ -1,6 +1,5 @@
 using System;
 using System.Security.Policy;
-using Utilities.Checker;
 
 namespace IntegrationsCommunication.REST.KantechCommunication
 {

@@ -1,4 +1,3 @@
-using IntegrationsCommunication.REST.KantechCommunication.RequestBuilder;
 
 namespace IntegrationsCommunication.REST.KantechCommunication
 {

@@ -152,6 +152,14 @@ namespace IntegrationsCommunication.REST.Saik
 				
         }
         
+        /// <summary>
+        /// Reads the person states back from the zkeys path that SetPersonStateRequest posts to.
+        /// </summary>
+        public RestRequest GetPersonStateRequest(string token)
+        {
+            return MakeRequest("v1/tab/zkeys", Method.GET, token);
+        }
+
         public RestRequest GetEventsTypesRequest(string token)
         {
             return MakeRequest($"v1/tab/event-types", Method.GET, token);

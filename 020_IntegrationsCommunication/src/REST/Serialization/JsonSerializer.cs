@@ -5,7 +5,7 @@ namespace IntegrationsCommunication.REST.Serialization
     /// <summary>
     /// Hides the base ContentType and Serialize instead of overriding them.
     /// </summary>
-    public class JsonSerializer : RestSharp.Serializers.JsonSerializer
+    public class JsonSerializer : RestSharp.Serialization.Json.JsonSerializer
     {
        
         public string ContentType { get; set; }

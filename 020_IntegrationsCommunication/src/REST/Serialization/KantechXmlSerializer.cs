@@ -8,7 +8,7 @@ namespace IntegrationsCommunication.REST.Serialization
     /// Uses XmlSerializer on the object's runtime type; RootElement, Namespace and DateFormat are
     /// never read.
     /// </summary>
-    public class KantechXmlSerializer : RestSharp.Serializers.ISerializer, RestSharp.Serializers.IXmlSerializer
+    public class KantechXmlSerializer : RestSharp.Serializers.ISerializer, RestSharp.Serialization.Xml.IXmlSerializer
     {
         public string ContentType { get; set;}
     public string RootElement { get; set;}
