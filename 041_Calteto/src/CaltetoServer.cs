@@ -9,7 +9,6 @@ using Calteto.Peripheral;
 using Calteto.Messages;
 using Calteto.Elements;
 using Calteto.CaltetoDB;
-using Calteto.Peripheral.Data;
 using Calteto.Encoder;
 using Calteto.Encoder.CaltetoDBUser;
 using Calteto.CaltetoDB.Users;
@@ -785,13 +784,14 @@ namespace Calteto
 
         #region Encoders CaltetoDBUser
 
-        public void GetReadKey()
+        public Key GetReadKey()
         {
             var readKey = new OrderReadKey();
             readKey.EncoderID = "Encoder 1";
             readKey.ReturnROMCode = true;        
             readKey.ReturnLockerData = true;
             SendAndRead(readKey);
+            return readKey.Key;
         }
 
         public void DeleteKey()

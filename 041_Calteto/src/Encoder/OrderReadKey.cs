@@ -49,6 +49,11 @@ namespace Calteto.Encoder
         public bool ReturnLockerData { get; set; }
         public bool SkipKeyRemoval { get; set; }
 
+        /// <summary>
+        /// The key read from the encoder by the last reply.
+        /// </summary>
+        public Key Key { get; private set; }
+
         #region OVERRIDES
         public override string RequestName { get { return requestName; } }
         
@@ -89,6 +94,7 @@ namespace Calteto.Encoder
 
                 key.LockerData = dataLocker;
             }
+            Key = key;
         }
 
         public override string GetRequestXML()

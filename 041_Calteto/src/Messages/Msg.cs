@@ -97,7 +97,7 @@ namespace Calteto.Messages
         /// <param name="myOldObject">Object with the old data</param>
         /// <param name="itemName">item name for a list</param>
         /// <returns>XML with the same structure as the CaltetoDB</returns>
-        public string ObjectToXmlString<T>(T myObject, T myOldObject, string itemName)
+        public string ObjectToXmlString<T>(T myObject, T myOldObject = default(T), string itemName = null)
         {
             string result = string.Empty;
             // A null object yields an empty string, so the caller's element is simply missing.
@@ -114,6 +114,8 @@ namespace Calteto.Messages
                 {
                     bool isNull = false;
                     Type myType = item.PropertyType;
+                    // An XmlElement attribute gives the element name the server uses, e.g. "AutoKeyEdit.ROMCode".
+                    string xmlName = (item.GetCustomAttribute(typeof(XmlElementAttribute), false) as XmlElementAttribute)?.ElementName ?? item.Name;
                     string newValue = string.Empty, OldValue = string.Empty;
                     if (myType == typeof(System.Boolean))
                     {
@@ -163,7 +165,7 @@ namespace Calteto.Messages
                                 listXML += XmlElem(attrib.ElementName, l);
                             }
                             if (listXML != "")
-                                myObjectInXml += XmlElem(item.Name, listXML);
+                                myObjectInXml += XmlElem(xmlName, listXML);
                         }
                     }
                     // date is a period from the CaltetoDB
@@ -175,7 +177,7 @@ namespace Calteto.Messages
                         // left out, not written.
                         if (null != myOldObject)
                             period = item.GetValue(myOldObject) as CaltetoDB.AccessPermissions.Period;
-                        myObjectInXml += ObjectToXmlString<CaltetoDB.AccessPermissions.Period>(item.GetValue(myObject) as CaltetoDB.AccessPermissions.Period, period, null);
+                        myObjectInXml += ObjectToXmlString<CaltetoDB.AccessPermissions.Period>(item.GetValue(myObject) as CaltetoDB.AccessPermissions.Period, period, xmlName);
                     }
                     else if (myType.IsGenericType && tColl.IsAssignableFrom(myType.GetGenericTypeDefinition()) ||
                                myType.GetInterfaces().Any(x =>
@@ -214,7 +216,7 @@ namespace Calteto.Messages
                     // isNull is false for them.
                     if ((newValue != OldValue) || (null == myOldObject))
                     {
-                        myObjectInXml += XmlElem(item.Name, newValue, isNull);
+                        myObjectInXml += XmlElem(xmlName, newValue, isNull);
                     }
                 }
                 // Return the XML

@@ -9,7 +9,12 @@ namespace Bellarel.Common
         Connected,
         Disconnected,
         ConnectionLost,
-        ConnectionError
+        ConnectionError,
+        ServerDisconnectedCauseServerNotRunning,
+
+        // Names the server side uses for the same results.
+        ServerDisconnected = ConnectionLost,
+        CantConnect = ConnectionError
     }
     
 }

@@ -1658,7 +1658,9 @@ namespace Bellarel.Comunication
             bool? _result = false;
             try
             {
-                
+                // Cleared before the request goes out, so the reply to it is not wiped.
+                ActualisationDeviceTypeFrame = null;
+
                 // The outer task sends a device-type request for -1 and then polls for the stored
                 // reply. It returns an empty list on timeout and null on disconnect, so the
                 // continuation can tell the two apart.
@@ -1878,7 +1880,6 @@ namespace Bellarel.Comunication
                 });
                 nodes = new List<BellarelDeviceNode>();
                 _result = false;
-                ActualisationDeviceTypeFrame = null;
 
                 // Blocks the caller until both the poll and the tree build have finished. A fault
                 // in either ends up in the catch below and yields false with an empty list.

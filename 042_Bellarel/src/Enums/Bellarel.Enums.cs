@@ -137,7 +137,34 @@ namespace Bellarel.Enums
         /// </summary>
         NM_MT_PLOT_DATA,
         NM_MT_GPS_PATH_ALARMS,
-        NM_MT_DB_VERSION
+        NM_MT_DB_VERSION,
+
+        // Names the server side uses for the same codes.
+        None = NM_MT_NULL,
+        NULL = NM_MT_NULL,
+        DeviceType = NM_MT_DEVC_TYPE,
+        COMM = NM_MT_COMM_STAT,
+        DIAGALARM = NM_MT_DIAG_ALARM,
+        DIAGALARMS = NM_MT_DIAG_ALARMS,
+        SENSORALARM = NM_MT_SENSOR_ALARM,
+        SENSORALARMS = NM_MT_SENSOR_ALARMS,
+        CONTROLOUTPUT = NM_MT_CONTROL,
+        CONTROLOUTPUTS = NM_MT_CONTROLS,
+        StandBy = NM_MT_STANDBY,
+        Mate = NM_MT_MATE_STAT,
+        SHUNT = NM_MT_SHUNT,
+        SHUNTLIST = NM_MT_SHUNTS,
+        FILTERALARM = NM_MT_FILTER_ALARM,
+        FILTERALARMS = NM_MT_FILTER_ALARMS,
+        DESC = NM_MT_DESC,
+        SUMMARYDEVICE = NM_MT_DEVC_SMRY,
+        SENSORTROUBLE = NM_MT_SENSOR_TRBL,
+        PREALARMS = NM_MT_PRE_ALARMS,
+        SENSORINUSE = NM_MT_SENSOR_INUSE,
+        SUMMARYINUSE = NM_MT_SMRY_INUSE,
+        Version = NM_MT_VERSION,
+        CONTROLINUSE = NM_MT_CONTROL_INUSE,
+        DataBaseVersion = NM_MT_DB_VERSION
     }
     
     /// <summary>
@@ -152,6 +179,15 @@ namespace Bellarel.Enums
         [Description("Control point")] ControlPoint,
         [Description("Summary point")] SummaryPoint,
         [Description("Network")] Network,
+
+        // Kinds of trouble entries in the server's device models, not sent to the manager.
+        CHANNEL,
+        Trouble, Warning, StatusTrouble, Sensor, SensorModule, Problem, Pt, Tamper, Battery,
+        EmptyDescription, ImpactOnFunctionality, PossiblyBecause, AutomaticTest, ConfSus, IPCC,
+        D_Common, D_CCC, D_CCC_Zone, ControllerInCrossfireDescription, AnotherDevideInCrossfireDescription,
+        CLipInCrossfireDescription, ONLY_BELLAREL, STARCOP_NETWORK,
+
+        DEVICE = Device,
     }
 
     /// <summary>
@@ -171,6 +207,31 @@ namespace Bellarel.Enums
         MX,
         [Description("Starcom")] Starcom,
         Krypton,
+    }
+
+    /// <summary>
+    /// Network types under the names the server's device models use; the values are those of
+    /// BellarelNetworkTypes.
+    /// </summary>
+    public enum eBellarelNetworkType
+    {
+        VoeIpcc = (int)BellarelNetworkTypes.VoE,
+        SdmIpcc = (int)BellarelNetworkTypes.MX,
+        Starcom = (int)BellarelNetworkTypes.Starcom
+    }
+
+    public enum ConectivityType
+    {
+        silver = (int)BellarelNetworkTypes.Silver,
+        sentrax = (int)BellarelNetworkTypes.Sentrax
+    }
+
+    /// <summary>
+    /// BellarelNetworkTypes values as plain numbers, for the device models' NetworkType number.
+    /// </summary>
+    public static class BellarelNetworkType
+    {
+        public const int Crossfire = (int)BellarelNetworkTypes.Crossfire;
     }
     
     /// <summary>
@@ -349,7 +410,76 @@ namespace Bellarel.Enums
         /// Runtime only; creating a Starcom as a virtual object
         /// </summary>
         [Description("Starcom device")]
-        StarcomDEV = 0x0900
+        StarcomDEV = 0x0900,
+
+        // Names the server side uses for the same codes.
+        PLC410 = CrossfirePLC410,
+        PLC420 = CrossfirePLC420,
+        PLC430 = CrossfirePLC430,
+        MPS4100 = CrossfireMPS4100,
+        InteliFieldL2 = CrossfireIntelliFlex,
+        InteliField = CrossfireIntelliField,
+        SennetIntelligentFlexSUT = SennetIntelliFlex,
+        SilverFlexPS = SilverFLXPS,
+        SilverUltraWave = SilverUWAVE,
+        SilverUltraLink = SilverULIO,
+        SilverXFieldLT = SilverXFLD_LT,
+        SilverFlexZone20 = SilverFLXZ20,
+        SilverFlexPSSC = SilverLXPS_SC,
+        SilverFlexZone4 = SilverFLXZ4,
+        SilverAudioMUX = SilverAMUX,
+        SilverFlexZone60 = SilverFLXZN,
+        SilverCX = Silver16I16OTransponder,
+        SilverRBOX510 = SilverRBX510,
+        SilverAlarmLogicEngine = SilverALE,
+        SilverLM1000 = SilverLM100,
+        SilverFFP400 = SilverFP400,
+        VOE = VOIPCC,
+        SentraxCM = Sentrax_CM,
+        SentraxLTM = SentraxTM,
+        KryptonSUG1 = KryptonSU_G1,
+        KryptonSUG2 = KryptonSU_G2
+    }
+
+    /// <summary>
+    /// Device types whose sensor-alarm reports carry location records, by the location layout
+    /// they use.
+    /// </summary>
+    public enum DeviceTypes
+    {
+        FPSIGMA = (int)BellarelDeviceType.FiberPatrolSU,
+        FPSIGMAEXTENDED = (int)BellarelDeviceType.FiberPatrolRSU,
+        FLEXZONE = (int)BellarelDeviceType.SilverFLXZ20,
+        FLEXZONEC = (int)BellarelDeviceType.SilverFLXZ4,
+        FLEXZONE_TWO = (int)BellarelDeviceType.SilverFLXZN,
+        FLEXZONE_TWOC = (int)BellarelDeviceType.SilverFLXZN,
+        FLEXZONE_IN_FLEXZONE_TWO = (int)BellarelDeviceType.SilverFLXZN,
+        OMNITRAX = (int)BellarelDeviceType.SilverOmniTrax,
+        OMNITRAXEXTENDED = (int)BellarelDeviceType.SilverOmniTraxLT,
+        LM1000 = (int)BellarelDeviceType.SilverLM100,
+        KRYPTON = (int)BellarelDeviceType.KryptonSU,
+        KRYPTONEXTENDED = (int)BellarelDeviceType.KryptonSU_G2,
+        KRYPTON_LIGHTCURTAIN = (int)BellarelDeviceType.KryptonSU_G2
+    }
+
+    /// <summary>
+    /// Device types whose filtered-alarm reports carry location records, by the location layout
+    /// they use.
+    /// </summary>
+    public enum DevicesTypes
+    {
+        Akstern = (int)BellarelDeviceType.FiberPatrolSU,
+        AksternDiE = (int)BellarelDeviceType.FiberPatrolRSU,
+        Flex = (int)BellarelDeviceType.SilverFLXZ20,
+        FlexRetrofit = (int)BellarelDeviceType.SilverFLXZ20,
+        GEM_II = (int)BellarelDeviceType.SilverFLXZ4,
+        GEM_III = (int)BellarelDeviceType.SilverFLXZN,
+        Omnitrax = (int)BellarelDeviceType.SilverOmniTrax,
+        OmnitraxDiE = (int)BellarelDeviceType.SilverOmniTraxLT,
+        LM1000 = (int)BellarelDeviceType.SilverLM100,
+        Krypton = (int)BellarelDeviceType.KryptonSU,
+        Heracles = (int)BellarelDeviceType.KryptonSU_G2,
+        Heracles2 = (int)BellarelDeviceType.KryptonSU_G2
     }
 
     /// <summary>
@@ -465,5 +595,45 @@ namespace Bellarel.Enums
         [Description("PPD Processing disabled")] PPDProcessingDisabled = 0x60,
         [Description("Mode switch error")] ModeSwitchError = 0x61,
         [Description("Damage")] Damage = 0x62,
+
+        // Troubles named in the server's device models; they follow on from 0x63.
+        AnyCriticalDiagAlarmActive, AnySiteFault, AnyWarningDiagAlarmActive, AutoTest_DCA,
+        AutoTest_GDC, AutoTest_IED, AutoTest_PLU, AutoTest_SD, AutoTest_SDT, Aux1Error, Aux2Error,
+        BackupPower, BadAddress, BadAddress1, BadBattery, BadCharger, BatteryLow, CAMERA,
+        CAMERA_CONNECTION, CAM_CONNECTION, CAM_ERROR, CONNECTION, CannotBeAddedToArmedZone,
+        CapacitorCharge, CapacitorHigh, CapacitorLow, CardFaultedZone1, CardFaultedZone10,
+        CardFaultedZone2, CardFaultedZone3, CardFaultedZone4, CardFaultedZone5, CardFaultedZone6,
+        CardFaultedZone7, CardFaultedZone8, CardFaultedZone9, CommLinkError, CommLost,
+        CommunicationFail, CommunicationLoss, ConfigMismatch, ConfigrationMismatch,
+        ConfigurationError, ControllerBoardCommunicationFailed, CpuFailure, CpuLoad, CpuOverheat,
+        CpuOvertemperature, DETECTION_ZONE_OBSTRUCTED, DEV_INTERNAL_ERROR, DetectionZoneNumber,
+        Device1LostTelegrams, Device2LostTelegrams, Device4LostTelegrams, DeviceIsNotConnected,
+        DiagnosticActive, DiskFull, EEPROM, EPROM_NOT_CONFIGURED, ESD, EnterExitZonesOverlap,
+        FIRMWARE_DEVICE_INCOMPATIBLE, FROST, FanctionalityRestrictedDueToLEDBrightnessConfiguration,
+        FreeMemory, FromBus, GeneralDeviceAlarm, GeneralFailure, HVFTargetSpeeds,
+        HardwareBatteryFailureWarning, HardwareEnclosureHasBeenOpen, HardwareEnclosureIsOpen,
+        HardwareLowBattery2H, HardwareLowBattery8H, HardwareTemperatureTooHigh, IC1, IC2, IC3, IC4,
+        INTERNAL, INTERNAL_ERROR, IOE1, IOE2, IOE3, IOE3x1, IOE3x2, IOE3x3, IOE3x4, IOE3x5, IOE4,
+        IOE4x1, IOE4x2, IOE5, IR4, IR5, ImageSizeFeet, ImageSizePixels, IncomingHumanTarget1,
+        IncomingHumanTarget2, Input5Undercurrent, InputPair, LOCATION, LoaderTimeout, LowBattery,
+        MANDATORY, MAND_PT, MainsAC, MemoryAllocationError, MemoryLow, MeshSecurityDeviceRemoved,
+        MeshSecurityDeviceRemovedWhenArmed, NetworkCommunicationFailure, NoHumanTargetDetected,
+        OTHER, ObstrutctedViewTimer, Open, OutputNonCritical, OutputOverload, OutputOvertemperature,
+        PLC_NOT_CONFIGURED, PT_NOT_ZER, PT_VALID, PoeLostR1, PoeLostR2, PoeLostR3, PoeLostR4,
+        PoeLostR5, PowerFail, ProcFailure, RELAY2_NOT_CONFIGURED, RS485VIOL, ReferenceRegions1,
+        ReferenceRegions2, ResidentError, SABOTAGE, SECURITY_MODE_CHANGED, SENSOR_WITHOUT_RANGES,
+        SFLXBusError, SIG1, SIG2, SK1_MANIPULATION, SK2_MANIPULATION, SS21, SS22, SS23, SS31, SS32,
+        SS33, SVAValue1P, SVAValue2P, SVAValue3P, SVAValue4P, SVHValue1P, SVHValue2P, SW1,
+        SYNCHRONIZATION_ERROR, SensorCable, SensorOverDraw, SensorOverDraw5, SensorShort,
+        SensorShort5, SensorSignalBelowTolerance, SidePowerFailureElectronicsLost, SmartModuleClip,
+        SpatialDetectionRegionCurtailedToViewCoverage, SystemError, THRESHOLD_NP, THRESHOLD_P,
+        TRANS1, TRANS2, TRELLIS_CONNECTION, TRELLIS_ERROR, T_Active_monitoring_fault,
+        T_Alarm_line_fault, T_Alarm_memory_overflow, T_Battery_fault, T_Calibration_error,
+        T_Input_EOL, T_Input_RFL_fault, T_Input_alarm, T_NONE, T_Power_fault,
+        T_System_power_failure, TamperAlarm, TargetSpeedFast, TargetSpeedSlow, TemperatureShutdown,
+        UNDEFINED, Unknown, VIDEO_NO_MULTICAST_RECEIVED, ViewCoverage1, ViewCoverage2,
+        ViewCoverage3, ViewCoverage4, ViewTooCludddyDisableDays, ZM, ZoneNumber,
+
+        POWER_FAULT = PowerFault,
     }
 }

@@ -12,4 +12,12 @@ namespace Bellarel.Interfaces
     {
         string Name { get; set; }
     }
+
+    /// <summary>
+    /// Marks reply frames that a request waits for: the receiver keeps them in its collection of
+    /// answers instead of raising them as messages (a device-type reply is raised as well).
+    /// </summary>
+    public interface IActualiseFrame
+    {
+    }
 }

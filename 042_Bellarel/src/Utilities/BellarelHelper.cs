@@ -36,7 +36,7 @@ namespace Bellarel.Utilities
         /// timeout. With date at 10:00:00.000 and 500 ms, it is false up to 10:00:00.500 and true
         /// after that.
         /// </summary>
-        public static bool IsTimeout(DateTime date, int miliseconds, DateTime relativeTo)
+        public static bool IsTimeout(this DateTime date, int miliseconds, DateTime relativeTo)
         {
             var now = relativeTo;
 
@@ -52,7 +52,7 @@ namespace Bellarel.Utilities
         /// Joins the messages of the whole InnerException chain, outermost first, with no
         /// separator. A null exception gives an empty string.
         /// </summary>
-        public static string GetErrorMessage(Exception ex)
+        public static string GetErrorMessage(this Exception ex)
         {
             string message = "";
             Exception exception = ex;

@@ -17,7 +17,7 @@ namespace Bellarel.Utilities
         /// elements and a size of 4 the chunks are 4, 4 and 2. An empty source gives an empty
         /// array, and a size of zero throws DivideByZeroException.
         /// </summary>
-        public static T[][] SliceArray<T>(T[] source, int maxResultElements)
+        public static T[][] SliceArray<T>(this T[] source, int maxResultElements)
         {
             int numResults = source.Length / maxResultElements;
 

@@ -15,5 +15,11 @@ namespace ZENRIREN.Entities.Enums
         PRESENT_CARD_NORMAL_OPEN = 2,
         [Description("NormalOpenAuto")]
         NORMAL_OPEN_AUTO = 3,
+
+        // Names the protocol builder uses for the same modes.
+        None = NORMAL_MODE,
+        OutputOpenLockAndRecoverticks = LATCH_MDOE,
+        OutputOpenLockUntilOutputOff = PRESENT_CARD_NORMAL_OPEN,
+        OutputOpenLockAndIgnoreRecoverySwitch = NORMAL_OPEN_AUTO,
     }
 }

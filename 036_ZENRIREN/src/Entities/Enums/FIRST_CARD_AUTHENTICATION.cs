@@ -10,6 +10,7 @@ namespace ZENRIREN.Entities.Enums
         [Description("OFF")]
         OFF = 0,
         [Description("EveryDay")]
-        EVERT_DAY = 1
+        EVERT_DAY = 1,
+        FirstWithoutTimeout = 2
     }
 }

@@ -11,6 +11,7 @@ namespace ZENRIREN.Entities.Enums
         [Description("SynchronousWithInput")]
         SYNCHRO,
         [Description("AfterDelay")]
-        DELAY
+        DELAY,
+        NONE_ELEMENT = SYNCHRO
     }
 }

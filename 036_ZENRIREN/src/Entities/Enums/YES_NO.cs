@@ -10,6 +10,7 @@ namespace ZENRIREN.Entities.Enums
         [Description("Yes")]
         YES,
         [Description("No")]
-        NO
+        NO,
+        Yes = YES
     }
 }

@@ -322,8 +322,10 @@ namespace Calteto.CaltetoDB.Users
 		// KeyExpirationDifferfromUserExpiration 
 		public bool KeyExpirationDifferentFromUserExpiration { get; set; }
 		// KeyRevalidation.UpdatePeriod
+		[XmlElement("KeyRevalidation.UpdatePeriod")]
 		public int KeyRevalidationUpdatePeriod { get; set; }
 		// KeyRevalidation.UnitOfUpdatePeriod
+		[XmlElement("KeyRevalidation.UnitOfUpdatePeriod")]
 		public int KeyRevalidationUnitOfUpdatePeriod { get; set; }
 		// CurrentKeyExists
 		public bool CurrentKeyExists { get; set; }

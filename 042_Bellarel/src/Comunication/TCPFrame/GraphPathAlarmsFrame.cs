@@ -1,4 +1,3 @@
-using Bellarel.Comunication.TCPFrame.PointItems;
 using Bellarel.Common;
 using Bellarel.Enums;
 using Bellarel.Interfaces;

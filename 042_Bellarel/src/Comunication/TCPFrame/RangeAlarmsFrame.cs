@@ -3,7 +3,6 @@ using Bellarel.Common;
 using Bellarel.Enums;
 using Bellarel.Interfaces;
 using Bellarel.Utilities;
-using Bellarel.Structures;
 
 namespace Bellarel.Comunication.TCPFrame
 {

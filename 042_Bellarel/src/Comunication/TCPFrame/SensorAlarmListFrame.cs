@@ -3,7 +3,6 @@ using Bellarel.Common;
 using Bellarel.Enums;
 using Bellarel.Utilities;
 using Bellarel.Interfaces;
-using Bellarel.Structures;
 using System.Linq;
 
 namespace Bellarel.Comunication.TCPFrame

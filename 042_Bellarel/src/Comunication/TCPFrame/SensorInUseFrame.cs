@@ -4,7 +4,6 @@ using Bellarel.Enums;
 using System.Collections;
 using Bellarel.Utilities;
 using Bellarel.Interfaces;
-using Bellarel.Structures;
 using System.Linq;
 
 namespace Bellarel.Comunication.TCPFrame

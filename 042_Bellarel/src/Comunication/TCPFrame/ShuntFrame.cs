@@ -51,8 +51,8 @@ namespace Bellarel.Comunication.TCPFrame
         {
             DeviceAddress = (byte)Convert.ToByte(Data.GetPart(0, 2).GetFromLittleEndianToInt());
             SensorAlarmNumber = (byte)Convert.ToByte(Data.GetPart(2, 2).GetFromLittleEndianToInt());
-            ShuntMask = (byte)Convert.ToByte(Data.GetPart(3, 1).GetFromLittleEndianToInt());
-            ShuntState = (byte)Convert.ToByte(Data.GetPart(4,1).GetFromLittleEndianToInt());
+            ShuntMask = (byte)Convert.ToByte(Data.GetPart(4, 1).GetFromLittleEndianToInt());
+            ShuntState = (byte)Convert.ToByte(Data.GetPart(5, 1).GetFromLittleEndianToInt());
         }
         protected override byte[] EncodeData() {
             List<byte> arr = new List<byte>();

@@ -127,9 +127,9 @@ namespace Bellarel.Comunication.TCPFrame
                             Int64 vv = 0;
                             for (int j = 0; j < res[i].Length; j++)
                             {
-                                // Within each group of up to four, the status shifted in first
-                                // ends up in the more significant bits.
-                                vv = vv << 2 | res[i][j];
+                                // Point j of the group takes bits 2*j and 2*j+1, lowest first,
+                                // the layout DecodeData reads.
+                                vv |= (Int64)res[i][j] << (j * 2);
                             }
                             var aa = vv.ConvertToBytes();
 

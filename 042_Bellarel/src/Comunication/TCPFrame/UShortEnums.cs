@@ -40,5 +40,10 @@ namespace Bellarel.Comunication.TCPFrame
         /// Alarm and tamper
         /// </summary>
         AlarmTamper,
+
+        // Names the server side uses; the values are flags, so ALARM | VIOLATION is AlarmTamper.
+        NONE = None,
+        ALARM = Alarm,
+        VIOLATION = Tamper,
     }
 }

@@ -1,6 +1,7 @@
 using ZENRIREN.Core.Enums;
 using ZENRIREN.Core.Public.Entities;
 using ZENRIREN.Entities;
+using ZENRIREN.Entities.Enums;
 
 namespace ZENRIREN.Core.Commands.Output
 {

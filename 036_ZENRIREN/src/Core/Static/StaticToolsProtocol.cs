@@ -111,7 +111,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
         /// Event frames are summed from index 3, one byte earlier than GetChkFor, and compared with
         /// the byte three from the end.
         /// </summary>
-        internal static bool EventCheckCRC(byte[] result)
+        public static bool EventCheckCRC(byte[] result)
         {
             byte chk = 0x00;
 
@@ -270,7 +270,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
             relay = 0x08,
             disarm = 0x09,
             arm = 0x0A,
-            relayEx = 0x0B
+            relayEx = 0x0B,
+            Output = relay,
+            ExOutput = relayEx
         }
         #endregion
 
@@ -312,7 +314,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
             KS1012RS = 65570,
             KS1024RS = 65604,
             KZ2000UIP = 66117,
-            KZ2000MIP = 66118
+            KZ2000MIP = 66118,
+            KZ1018UIP = KZ2000MIP
         }
 
         public enum KaDeContTypeIP : long
