@@ -121,8 +121,8 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
                 {
                     _isRespons = false;
                     var bb = GetMssgBuilidFrame(bo);
-                    UdpClient.Send(bb, bb.Length);
                     _lastSendFrame = bo;
+                    UdpClient.Send(bb, bb.Length);
                     if (!_isRespons) WaitUntilIsRespons();
                 }
             }
@@ -192,7 +192,7 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             case 0x81:
                 var response = new ConnectionResponse(data);
                 if (response.DecodeResponseFrame(data)) SessionLayer = new SessionLayer(response.SessionID);
-                if (response.AuthenticationLevel == AuthenticationLevel.NoAuthentication)
+                if (response.AuthenticationLevel == AuthenticationType.NoAuthentication)
                 {
                     AuthenticationConnection authenticationConnection = new(new LoginData()) { SessionLayer = SessionLayer };
                     _collectionRequest.Add(authenticationConnection);

@@ -8,7 +8,16 @@ public enum PTZAdvancedOrderType
 	preset,
 	pattern,
 	tour,
-	autoscan
+	autoscan,
+
+	Autofocus = autofocus,
+	Home = home,
+	Preset = preset,
+	PreSet = preset,
+	Pattern = pattern,
+	Tour = tour,
+	Autoscan = autoscan,
+	AutoScan = autoscan
 }
 
 namespace QUASARENCommon.PTZ

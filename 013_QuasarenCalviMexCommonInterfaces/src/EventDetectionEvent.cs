@@ -1,10 +1,9 @@
-using VSS.Common.ServiceStatus.Interfaces;
-
 namespace Quasaren.CalviMex.CommonInterfaces
 
 {
     using System;
     using VSS.Common.ServiceStatus;
+    using Quasaren.Common.VssCommon.VideoEvents.Data;
 
     /// <summary>
     /// Payload raised through IEventImagesModule.EventOccurred; all properties are settable, so a
@@ -15,6 +14,7 @@ namespace Quasaren.CalviMex.CommonInterfaces
         public DateTime TimeStamp{get;set;}
         public String Message{get;set;}
         public String Image{get;set;}
+        public FaceTemperatureRanges Ranges{get;set;}
     }
 
     /// <summary>

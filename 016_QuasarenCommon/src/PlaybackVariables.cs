@@ -1,4 +1,3 @@
-using Quasaren.Common.Data.QueryParamsObjects;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;
 using System;

@@ -1,30 +1,15 @@
 using System.Windows.Forms;
 
-using Quasaren.Exceptions;
-using Quasaren.Tools;
-using Quasaren.DrawingCommon;
-using Quasaren.DashBoardComponents;
-using Quasaren.CommonInterfaces;
 
-using Garb;
-using Garb.Props;
 using System.Collections.Generic;
 
 using Quasaren.Forms.NBase_GUI;
 
 
 
-using Quasaren.Image.OverlayComponents;
 
 
-using Strings = Quasaren.Language.Text.PasswordsText;
-using Quasaren.Image;
-using Common.Repeater;
-using Common.Network.Camera;
-using Quasaren.Language;
 using Newtonsoft.Json;
-using Quasaren.Layout.CommonLayout;
-using Quasaren.CalviMex.CommonInterfaces;
 
 public class Tour
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NBase_GUI;
 using System.Windows.Forms;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Windows.Forms;
+using Quasaren.Globalizator.Controls;
 
 namespace Quasaren.Globalizator
 {
@@ -39,7 +40,7 @@ namespace Quasaren.Globalizator
         /// <summary>Selection "boring strings" by convention</summary>
         /// <remarks>For Using for registers StaticString</remarks>
         [Obsolete]
-        public static void TranslateStrings(object obj, String przedrostek)
+        public static void TranslateStrings(object obj, String przedrostek = "")
         {
             
             // Key prefix is empty or ends with a dot, so "Main" plus field text_ok gives

@@ -34,7 +34,7 @@ namespace Torlaren.Tests
             {
                 public Handling(Peer parent) : base(parent)
                 {
-                    Add(MessageType.GetSaikPersonnel, msg => handledParent.Send(msg.ObtainResponseMessage(((int[])msg.Value).Reverse().ToArray())));
+                    Add(MessageType.GetSaikPersonnel, msg => handledParent.Send(msg.ObtainResponseMessage(Enumerable.Reverse((int[])msg.Value).ToArray())));
                 }
             }
         }

@@ -9,6 +9,14 @@ namespace Seldelor.Utilities.Serializers
         DotNetBinary,
         DotNetXml,
         Json,
-        Bson
+        Bson,
+        SoapFormatter,
+        Http,
+
+        Nothing = None,
+        Binary = DotNetBinary,
+        Xml = DotNetXml,
+        NJSON = Json,
+        JsonNew = Json
     }
 }

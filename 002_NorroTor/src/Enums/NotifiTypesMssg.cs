@@ -38,5 +38,20 @@ namespace NorroTor.Enums
         /// Fallback for tags not listed above.
         /// </summary>
         UnknownTag = 1000,
+
+        Alive = Heartbeat,
+        Status = StatusReport,
+        AudioInputUnMute = AudioInputUnmute,
+        AudioMultiCastStart = AudioMulitcastStart,
+        AudioMultiCastStop = AudioMulitacstStop,
+        ControlInputStateNotifi = ControlInputState,
+        ControlOutputStateNotifi = ControlOutputState,
+
+        /// <summary>
+        /// Kinds the server code skips by name; no tag of the server is known for them, so they
+        /// sit beside UnknownTag and match no received frame.
+        /// </summary>
+        StatusLine = 1001,
+        LoginError = 1002,
     }
 }

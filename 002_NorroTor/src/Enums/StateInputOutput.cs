@@ -7,6 +7,10 @@ namespace NorroTor.Enums
     {
         Deactivate = 0,
         Activate = 1,
-        Toggle = 2
+        Toggle = 2,
+
+        on = Activate,
+        off = Deactivate,
+        switchto = Toggle
     }
 }

@@ -57,7 +57,7 @@ namespace NorroTor.Messages
 			List<byte> frameData = DecodeResponseFrameBase(responseData);
 			
 
-			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponseOk)
+			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponse)
 			{
 			
 				// Rejects any frame too short to hold the fixed fields that come after the echoed

@@ -1,7 +1,6 @@
 using NorroTor.Enums;
 using NorroTor.Interfaces;
 using System.Collections.Generic;
-using XmlParser;
 
 namespace NorroTor.Messages
 {
@@ -42,7 +41,7 @@ namespace NorroTor.Messages
 			List<byte> frameData = DecodeResponseFrameBase(responseData);
 			
 
-			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponseOk)
+			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponse)
 			{
 				if (MessageData.Length >= frameData.Count) return false;
 

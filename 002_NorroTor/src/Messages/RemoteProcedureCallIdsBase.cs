@@ -62,7 +62,7 @@ namespace NorroTor.Messages
 		public override bool DecodeResponseFrame(byte[] responseData)
 		{
 			List<byte> frameData = DecodeResponseFrameBase(responseData);
-			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponseOk)
+			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponse)
 			{
 				// Only the header part of the request is compared, so an offset argument is never
 				// checked against the reply.

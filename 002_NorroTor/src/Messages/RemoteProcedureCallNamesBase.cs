@@ -63,7 +63,7 @@ namespace NorroTor.Messages
 		public override bool DecodeResponseFrame(byte[] responseData)
 		{
 			List<byte> frameData = DecodeResponseFrameBase(responseData);
-			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponseOk)
+			if (frameData != null && frameData[1] == (byte)FuctionCode.ProcedureCallResponse)
             {
 				if (MessageData.Length >= frameData.Count) return false;
 

@@ -1,6 +1,5 @@
 using NorroTor.Enums;
 using System.Collections.Generic;
-using XmlParser;
 
 namespace NorroTor.Messages
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 
 namespace Obvaria.Configuration
 {
@@ -35,6 +36,31 @@ namespace Obvaria.Configuration
         [EnumMember(Value = "11")]
         ObvariaExpanderOutput,
         [EnumMember(Value = "12")]
-        ObvariaExpanderRelay
+        ObvariaExpanderRelay,
+
+        [XmlIgnore]
+        CentralUnit = ObvariaCentralUnit,
+        [XmlIgnore]
+        Area = ObvariaArea,
+        [XmlIgnore]
+        Sector = ObvariaSector,
+        [XmlIgnore]
+        MonitoringUnit = ObvariaMonitoringUnit,
+        [XmlIgnore]
+        Expander = ObvariaExpander,
+        [XmlIgnore]
+        Detector = ObvariaDetector,
+        [XmlIgnore]
+        CentralUnitInput = ObvariaInput,
+        [XmlIgnore]
+        CentralUnitOutput = ObvariaOutput,
+        [XmlIgnore]
+        CentralUnitRelay = ObvariaRelay,
+        [XmlIgnore]
+        ExpanderInput = ObvariaExpanderInput,
+        [XmlIgnore]
+        ExpanderOutput = ObvariaExpanderOutput,
+        [XmlIgnore]
+        ExpanderRelay = ObvariaExpanderRelay
     }
 }

@@ -29,6 +29,36 @@ namespace Ascom.Xmls
         [XmlEnum("10")]
         MedicalHigh = 10,
         [XmlEnum("11")]
-        Service = 11
+        Service = 11,
+
+        [XmlIgnore]
+        SERVICE = Service,
+        [XmlIgnore]
+        NURSES_ASSISTENCE = Assistence,
+        [XmlIgnore]
+        NURSES_TECHNOLOGY = Technical,
+        [XmlIgnore]
+        NURSES_STAFF_PRESENCE = NursePresent,
+        [XmlIgnore]
+        DAMAGE = Error,
+
+        /// <summary>
+        /// Categories the server code names with no code among 1 to 11; the category attribute
+        /// never yields them.
+        /// </summary>
+        [XmlIgnore]
+        NURSES_MEDICAL = 101,
+        [XmlIgnore]
+        NURSES_BATHROOM = 102,
+        [XmlIgnore]
+        BATHROOM = 103,
+        [XmlIgnore]
+        FORCED_OPENED = 104,
+        [XmlIgnore]
+        ALARM_AGAIN = 105,
+        [XmlIgnore]
+        ALARM_AUTO = 106,
+        [XmlIgnore]
+        GhostCall = 107
     }
 }

@@ -145,7 +145,15 @@ namespace Ascom.Xmls
         Speech = 3,
         Park = 4,
         Cancel = 5,
-        Connected = 6
+        Connected = 6,
+
+        // Responses the server code names with no code among 1 to 6; ResponseType never yields them.
+        Busy = 7,
+        NotFound = 8,
+        OK = 9,
+        ADUTimeout = 10,
+        ADUBusy = 11,
+        NotCorrect = 12
     }
 
     [Serializable]

@@ -28,7 +28,7 @@ namespace Quasaren.Common.Base
 
             // A rate is computed at most once per timeout period; values set in between only
             // update the total.
-            if (Time.IsTimeout(1, timeDiag, timeNow))
+            if (Static.Time.IsTimeout(1, timeDiag, timeNow))
             {
                 int bytesPerSec;
                 if (timeDiag < timeNow)

@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Xml.Serialization;
-using Quasaren.Common.Data;
 using Quasaren.Common.Static;
 using Quasaren.Common.Enums;
 using System.IO.Ports;

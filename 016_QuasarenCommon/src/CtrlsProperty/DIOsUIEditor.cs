@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Design;
 using Quasaren.Common.Base.DIO;
-using Quasaren.Common.Interfaces.Meter;
 using Quasaren.Common.Interfaces.Devices;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;

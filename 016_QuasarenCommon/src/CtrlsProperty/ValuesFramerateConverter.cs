@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using Globalizator;
 
 namespace Quasaren.Common.CtrlsProperty
 {

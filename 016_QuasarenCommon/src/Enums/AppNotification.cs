@@ -273,10 +273,16 @@ namespace Quasaren.Common.Enums
         #region NVIP_4000 16384
         HP4000EX = 130,
 
+        /// <summary>
+        /// DVR_HD and U_IP_DEVICE bound the block of the DVR-HD recorder family (from DVR_HD up
+        /// to, not including, U_IP_DEVICE); they are no models themselves.
+        /// </summary>
+        DVR_HD = 140,
         DvrHD = 144,
         DvrHDAnalog = 145,
         nhdr4000v2 = 146,
         nvr4000v2 = 147,
+        U_IP_DEVICE = 150,
 
         #region NVIP_5xxx
         /// <summary>
@@ -809,6 +815,8 @@ namespace Quasaren.Common.Enums
         /// </summary>
         vH265_VI,
         vH264_VI,
+        VIDEO_3P_A_KEY,
+        DT_3P_A_E,
 
         /// <summary>
         /// 128 begins the audio range, so the top bit of the byte is set for audio and higher
@@ -853,7 +861,12 @@ namespace Quasaren.Common.Enums
         /// </summary>
         Control_SetNoVideo = 225,
         Control_OverDrawString,
-        Control_ClearVideoBuffer
+        Control_ClearVideoBuffer,
+
+        AUDIO_PCM = aPCM,
+        MOTION_DETECTED = eMotionDetected,
+        EmpityFullFrame = Control_SetNoVideo,
+        FlushVideoBufferFrame = Control_ClearVideoBuffer
     }
 
     public enum GroupType

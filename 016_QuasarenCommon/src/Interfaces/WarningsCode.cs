@@ -11,5 +11,10 @@ namespace Quasaren.Common.Interfaces
         Null,
         None,
         Sign,
+        Info,
+        Debug,
+        DETAIL,
+
+        NoWarnings = OK,
     }
 }

@@ -2,7 +2,6 @@ using Quasaren.Common.Enums.Devices;
 using System;
 using Quasaren.Common.Base.Motion;
 using Quasaren.Common.Base.Fisheye;
-using Quasaren.Common.Base.XML;
 
 namespace Quasaren.Common.Net
 {

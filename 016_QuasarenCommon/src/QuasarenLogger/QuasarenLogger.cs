@@ -13,7 +13,7 @@ namespace Quasaren.Common.QuasarenLogger
         /// <summary>
         /// One file logger shared by every section; all sections write into the same logs.txt.
         /// </summary>
-        static IFileLogger logEngine = new FileLogger("logs.txt", Paths.LogDirectory, 10, 1);
+        static IFileLogger logEngine = new FileLogger(Paths.LogDirectory) { LogFileName = "logs.txt" };
 
         public static QuasarenLogger Instance { get; private set; }
 

@@ -48,7 +48,7 @@ namespace Quasaren.Common.QuasarenLogger
             var list = new List<ILoggableItem>
                 {
                     new LoggerText(text),
-                    new LoggerException(ex)
+                    new LoggerException(ex, ExType.All)
                 };
             Information(list);
         }
@@ -72,7 +72,7 @@ namespace Quasaren.Common.QuasarenLogger
             var list = new List<ILoggableItem>
                 {
                     new LoggerText(text),
-                    new LoggerException(ex)
+                    new LoggerException(ex, ExType.All)
                 };
             Warning(list);
         }
@@ -96,7 +96,7 @@ namespace Quasaren.Common.QuasarenLogger
             var list = new List<ILoggableItem>
                 {
                     new LoggerText(text),
-                    new LoggerException(ex)
+                    new LoggerException(ex, ExType.All)
                 };
             Error(list);
         }
@@ -109,7 +109,7 @@ namespace Quasaren.Common.QuasarenLogger
             var list = new List<ILoggableItem>
                 {
                     new LoggerText(Path.GetFileNameWithoutExtension(sourceFilePath), memberName),
-                    new LoggerException(ex)
+                    new LoggerException(ex, ExType.All)
                 };
             Error(list);
         }
@@ -133,7 +133,7 @@ namespace Quasaren.Common.QuasarenLogger
             var list = new List<ILoggableItem>
                 {
                     new LoggerText(text),
-                    new LoggerException(ex)
+                    new LoggerException(ex, ExType.All)
                 };
             Debug(list);
         }
@@ -162,7 +162,7 @@ namespace Quasaren.Common.QuasarenLogger
 
         private bool AddLogToFile(string text)
         {
-            return FileLogger.AddLog(text);
+            return FileLogger.AddLog(text, FileLogger.LogFileName);
         }
 
         #endregion

@@ -5,6 +5,7 @@ using Quasaren.Common.Interfaces.Devices.IP;
 using Quasaren.Forms.NBase_GUI.Forms;
 using System.Collections.Generic;
 using System.Linq;
+using CameraState = Quasaren.Common.Enums.Devices.ECameraState;
 
 namespace Quasaren.Common.Static
 {

@@ -11,5 +11,6 @@ namespace Quasaren.Common.Static
         Debug = 3,
         TestMode = 4,
         None = 5,
+        Critical = 6,
     }
 }

@@ -1,7 +1,7 @@
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Forms.NBase_GUI.Forms;
-using Quasaren.Root;
+using static Quasaren.Common.Root;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;

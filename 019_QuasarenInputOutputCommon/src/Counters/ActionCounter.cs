@@ -1,12 +1,9 @@
 using Quasaren.Common.Base;
 using Quasaren.Common.Enums;
-using Quasaren.Common.Enums.Cameras;
 using Quasaren.Common.Enums.LogSystem;
 using Quasaren.Common.Enums.InputOutput;
-using Quasaren.Common.Interfaces.DBase;
 using Quasaren.Common.Interfaces.InputOutput;
 using Quasaren.Common.Static;
-using Quasaren.Common.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

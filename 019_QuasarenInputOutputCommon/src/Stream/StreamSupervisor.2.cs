@@ -3,7 +3,6 @@ using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.InputOutput;
 using Quasaren.Common.Static;
-using Quasaren.Common.Utils;
 using Quasaren.Common.Enums.LogSystem;
 using Quasaren.Common.Enums.InputOutput;
 using Quasaren.Common.Enums.Devices;

@@ -1,5 +1,4 @@
 using System.Windows.Markup;
-using Globalizator;
 using Quasaren.Forms.CalviMex;
 
 namespace Quasaren.Forms.FileDialog

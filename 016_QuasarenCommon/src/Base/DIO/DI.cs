@@ -7,7 +7,7 @@ namespace Quasaren.Common.Base.DIO
     {
         public DI() : base()
         {
-            IOType = Quasaren.Common.Enums.InputOutput.DIOType.Input;
+            IOType = DIOType.Input;
         }
 
         /// <summary>
@@ -69,10 +69,10 @@ namespace Quasaren.Common.Base.DIO
                 string ioTypeString = "";
                 switch (IOType)
                 {
-                    case Quasaren.Common.Enums.InputOutput.DIOType.Input:
+                    case DIOType.Input:
                         ioTypeString = Quasaren.Common.Static.StaticTexts.text_alarmInput;
                         break;
-                    case Quasaren.Common.Enums.InputOutput.DIOType.Output:
+                    case DIOType.Output:
                         ioTypeString = Quasaren.Common.Static.StaticTexts.text_alarmOutput;
                         break;
                     default:

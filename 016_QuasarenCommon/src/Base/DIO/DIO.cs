@@ -83,7 +83,7 @@ namespace Quasaren.Common.Base.DIO
             // 1000 before the check, e.g. 2500 gives 2.5.
             if (Timeout > 0)
                 if (value)
-                    if (Time.IsTimeout(Timeout / 1000.0, lastOnStamp))
+                    if (Static.Time.IsTimeout(Timeout / 1000.0, lastOnStamp))
                     {
                         Value = false;
                         return true;
@@ -100,7 +100,7 @@ namespace Quasaren.Common.Base.DIO
                 // change, not on the stored field. Before any change, lastOnStamp is MinValue, so
                 // this reads false.
                 if (Timeout > 0)
-                    return !(Time.IsTimeout(Timeout / 1000.0, lastOnStamp));
+                    return !(Static.Time.IsTimeout(Timeout / 1000.0, lastOnStamp));
                 else
                     return value;
             }

@@ -7,7 +7,7 @@ namespace Quasaren.Common.Base.DIO
     {
         public DO() : base()
         {
-            IOType = Quasaren.Common.Enums.InputOutput.DIOType.Output;
+            IOType = DIOType.Output;
         }
 
         /// <summary>

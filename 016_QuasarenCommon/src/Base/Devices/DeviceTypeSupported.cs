@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Static;
+using Version = Quasaren.Common.Static.Version;
 
 namespace Quasaren.Common.Base.Devices
 {

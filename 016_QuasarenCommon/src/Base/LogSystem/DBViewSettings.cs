@@ -68,7 +68,7 @@ namespace Quasaren.Common.Base.LogSystem
             text_readingDataBaseSettingsFileError = "Error while reading data base settings file";
             text_writingDataBaseSetiingsFileError = "Can't save data base config file to a disk";
             text_dataBaseSettingsCorrupted = "Data base settings are corupted";
-            Globalizator.TranslateStaticStrings(typeof(DBViewSettings), "");
+            Globalizator.Globalizator.TranslateStaticStrings(typeof(DBViewSettings), "");
         }
 
         

@@ -65,7 +65,7 @@ namespace Quasaren.Common.Base.Motion
 			// An event with no new motion frame for 5 seconds since timestamp is stopped.
 			double duration = 5; //[s]
 			if (TimestampEventStopped != DateTime.MinValue)
-				if (Time.IsTimeout(duration, timestamp))
+				if (Static.Time.IsTimeout(duration, timestamp))
 				{
 					Stop();
 					return true;

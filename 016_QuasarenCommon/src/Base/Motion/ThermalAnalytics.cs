@@ -118,7 +118,7 @@ namespace Quasaren.Common.Base.Motion
 			get
 			{
 				double duration = 1; //[s]
-				if (!Time.IsTimeout(duration, Timestamp))
+				if (!Static.Time.IsTimeout(duration, Timestamp))
 					return true;
 				else
 					return false;
@@ -152,7 +152,7 @@ namespace Quasaren.Common.Base.Motion
 			// The 10 s timeout is only reported; the caller has to stop the event itself.
 			double stopEventTimeout = 10; //In seconds
 			if (Timestamp != DateTime.MinValue)
-				if (Time.IsTimeout(stopEventTimeout, Timestamp))
+				if (Static.Time.IsTimeout(stopEventTimeout, Timestamp))
 					return true;
 			return false;
 		}

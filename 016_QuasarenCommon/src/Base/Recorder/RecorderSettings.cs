@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
-using Globalizator;
 using System.IO.MemoryMappedFiles;
 using Quasaren.Save;
 using Quasaren.Common.Interfaces;

@@ -7,16 +7,9 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.LogMes;
-using Quasaren.Common.Settings;
-using Quasaren.Common.Settings.ConfigFiles.Module;
 using Quasaren.Common.Static;
 using Quasaren.Globalizator;
 using Quasaren.Globalizator.Controls;
-using Quasaren.Interfaces;
-using Quasaren.MyExceptions;
-using Quasaren.CalviMex.CommonInterfaces;
-using Quasaren.Tools;
 namespace Quasaren.Common.Base.Schedule
 {
     /// <summary>

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
-using Quasaren.Common.LogMes;
-using Quasaren.Interfaces;
 using Quasaren.Common.Static;
 using System.Linq;
 using Quasaren.Common.Enums;
-using Quasaren.Common.Settings;
-using Quasaren.Common.Tools;
 using Quasaren.Common.Interfaces;
 using Quasaren.Globalizator.Controls;
-using Quasaren.Common.Settings.ConfigFiles.Module;
-using Quasaren.Common.UC;
-using Quasaren.CalviMex.CommonInterfaces;
 
 namespace Quasaren.Common.Base.Schedule
 {
@@ -574,7 +567,7 @@ namespace Quasaren.Common.Base.Schedule
         /// <summary>
         /// Writes this schedule into s. When the holiday counts differ, s receives the same
         /// ScheduleDay instances rather than copies, so the two schedules then share holidays. When
-        /// the counts match, the copy runs from s.holidays into this schedule's holidays.
+        /// the counts match, each holiday is copied into the matching one of s.
         /// </summary>
         public void Copy(Schedule s)
         {

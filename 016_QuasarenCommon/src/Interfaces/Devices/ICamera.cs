@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.Motion;
 using Quasaren.Common.Base.Schedule;
-using Quasaren.Common.Base.Video;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Interfaces.Decoder;

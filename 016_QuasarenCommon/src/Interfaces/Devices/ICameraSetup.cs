@@ -1,5 +1,4 @@
 using Quasaren.Common.Base;
-using Quasaren.Common.Base.Video;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces.Decoder;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Quasaren.Common.Structs.InputOutput.ActionCounter;
-
 namespace Quasaren.Common.Interfaces.InputOutput
 {
     /// <summary>

@@ -2,11 +2,8 @@ using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Base.Time;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces.Devices;
-using Quasaren.Common.NBuffer;
 using Quasaren.Devices;
-using QuasarenLogger;
 using Quasaren.Common.Enums.InputOutput;
-using static Quasaren.Common.InputOutput.IO.StreamSupervisor;
 
 namespace Quasaren.Common.Interfaces.InputOutput
 {

@@ -1,7 +1,6 @@
 using System;
 using Quasaren.Common;
 using Quasaren.Common.Base.Net;
-using Quasaren.Common.Crypto;
 using Quasaren.Common.Base;
 using Quasaren.Common.Interfaces.Net;
 

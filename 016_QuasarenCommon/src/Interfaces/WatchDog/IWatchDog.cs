@@ -1,5 +1,4 @@
 using Quasaren.Common.Enums;
-using Quasaren.Common.Enums.QuasarenWatcher;
 using Quasaren.Common.Enums.WatchDog;
 using Quasaren.Common.Interfaces.Devices;
 

@@ -1,5 +1,3 @@
-using Quasaren.CommonInterfaces;
-using Quasaren.ExceptionHandling;
 using Quasaren.Save;
 using System;
 using System.Collections.Generic;

@@ -26,6 +26,7 @@ namespace Quasaren.Forms.CalviMex.Manager
 		public void Connect(FlowLayoutPanel panel)
 		{
 			sliderPanel = panel;
+			sliderPanel.ControlAdded += Scroll;
 		}
 
 		private void Scroll(object sender, ControlEventArgs e)

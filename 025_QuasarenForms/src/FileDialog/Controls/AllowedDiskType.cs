@@ -16,5 +16,10 @@ namespace Quasaren.Forms.FileDialog.Controls
         /// </summary>
         Any = 255,
 
+        HardDrive = SystemDrive | LocalHDD,
+        FloppyDisk = Removable,
+        CD = CDROM,
+        NetworkDrive = Network,
+
     }
 }

@@ -1,8 +1,7 @@
 #region Using directives
 
-using Libs.Translations;
+using Quasaren.Forms.CalviMex;
 using Quasaren.Forms.FileDialog.Controls.Items;
-using Quasaren.Forms.NBase.Logic.Extensions.IntExtensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

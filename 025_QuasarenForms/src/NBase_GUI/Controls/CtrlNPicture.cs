@@ -1,6 +1,5 @@
 namespace Quasaren.Forms.NBase_GUI.Controls
 {
-    using Quasaren.NBase_GUI;
     using System;
     using System.ComponentModel;
     using System.Drawing;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Net;
-using WPFPalette = CalsavexPalette;
+using WPFPalette = Quasaren.Forms.NBase_GUI.CalsavexPalette;
 
 namespace Quasaren.Forms.NBase_GUI.Controls {
     /// <summary>

@@ -1,4 +1,3 @@
-using CalsavexPalette;
 using Quasaren.Forms.NBase_GUI.Properties;
 using System;
 using System.Drawing;

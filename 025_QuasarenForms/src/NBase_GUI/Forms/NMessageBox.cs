@@ -53,13 +53,13 @@ namespace Quasaren.Forms.NBase_GUI.Forms
 
         private void InitializeControlsColors()
         {
-            this.BackColor = Base.CalsavexPalette.BasePalette.Graphite;
-            this.ForeColor = Base.CalsavexPalette.BasePalette.Gainsboro;
-            this.yesNoCancelButtons.BackColor = Base.CalsavexPalette.BasePalette.Transparent;
-            this.txtMessageRichBox.BackColor = Base.CalsavexPalette.BasePalette.Graphite;
-            this.txtMessageRichBox.ForeColor = Base.CalsavexPalette.BasePalette.Gainsboro;
-            this.txtMessage.BackColor = Base.CalsavexPalette.BasePalette.Graphite;
-            this.txtMessage.ForeColor = Base.CalsavexPalette.BasePalette.Gainsboro;
+            this.BackColor = CalsavexPalette.BasePalette.Graphite;
+            this.ForeColor = CalsavexPalette.BasePalette.Gainsboro;
+            this.yesNoCancelButtons.BackColor = CalsavexPalette.BasePalette.Transparent;
+            this.txtMessageRichBox.BackColor = CalsavexPalette.BasePalette.Graphite;
+            this.txtMessageRichBox.ForeColor = CalsavexPalette.BasePalette.Gainsboro;
+            this.txtMessage.BackColor = CalsavexPalette.BasePalette.Graphite;
+            this.txtMessage.ForeColor = CalsavexPalette.BasePalette.Gainsboro;
         }
 
         private void yesNoCancel1_YesClick(object sender, EventArgs e)

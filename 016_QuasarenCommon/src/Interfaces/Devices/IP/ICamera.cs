@@ -2,17 +2,12 @@ using System.Drawing.Design;
 using Quasaren.Common;
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Base.Config;
-using Quasaren.Common.Base.Events.Camera;
-using Quasaren.NBuffer;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Base;
 using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Playback;
-using Quasaren.Common.Playback.Live.Reader;
-using Quasaren.Common.Static.Units;
 using Quasaren.Common.Base.Time;
 using Quasaren.Common.Base.Config.Audio;
-using Quasaren.Common.Playback.Archive.Reader;
 
 
 namespace Quasaren.Common.Interfaces.Devices.IP

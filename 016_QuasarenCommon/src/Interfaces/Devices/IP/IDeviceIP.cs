@@ -1,8 +1,6 @@
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Base.Config;
 using Quasaren.Common.Base;
-using Quasaren.Common.Crypto;
-using Quasaren.NBuffer;
 using Quasaren.Common;
 using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Base.Events.Device;

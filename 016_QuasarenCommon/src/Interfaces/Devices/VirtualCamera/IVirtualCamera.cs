@@ -9,7 +9,6 @@ using Quasaren.Common.Playback;
 using Quasaren.Devices;
 using Quasaren.Common.Base;
 using Quasaren.Controller.Interfaces;
-using Quasaren.Common.Playback.Live.Reader;
 
 namespace Quasaren.Common.Interfaces.Devices.VirtualCamera
 {

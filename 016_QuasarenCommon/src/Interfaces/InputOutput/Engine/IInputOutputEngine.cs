@@ -1,6 +1,5 @@
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Enums.InputOutput;
-using Quasaren.Common.InputOutput.IO;
 
 namespace Quasaren.Common.Interfaces.InputOutput.Engine
 {

@@ -1,5 +1,3 @@
-using Quasaren.Common.InputOutput.IO;
-
 namespace Quasaren.Common.Interfaces.InputOutput.IO
 {
     /// <summary>

@@ -1,12 +1,10 @@
 using System;
-using Quasaren.Common.NBuffer;
 using Quasaren.Common.Base.Time;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.VssCommon.VideoEvents;
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Interfaces.InputOutput.Engine;
 using Quasaren.Common.Enums.InputOutput;
-using Quasaren.Common.Structs.InputOutput;
 using Quasaren.Common.Enums;
 
 namespace Quasaren.Common.Interfaces.InputOutput.Recorder

@@ -33,6 +33,7 @@ namespace Quasaren.Common.VssCommon.VideoEvents.Enums
         PedestrianDetection = 21,
         PeopleIntrusion = 22,
         FaceDetection = 23,
+        Face = FaceDetection,
         ThermalFaceDetection = 24,
 
         TemperatureWarning = 132,

@@ -6,6 +6,8 @@ namespace Quasaren.Common.VssCommon.VideoEvents.Enums
     public enum SimpleDetectionEventType
     {
         Off = 0,
-        On = 1
+        On = 1,
+
+        Start = On
     }
 }

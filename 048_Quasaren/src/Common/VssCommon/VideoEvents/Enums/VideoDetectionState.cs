@@ -6,6 +6,9 @@ namespace Quasaren.Common.VssCommon.VideoEvents.Enums
     public enum VideoDetectionState
     {
         Off,
-        On
+        On,
+
+        NotSupported = Off,
+        IsActiveData = On
     }
 }

@@ -1,0 +1,45 @@
+using System;
+using Quasaren.Common.Enums.LogSystem;
+using Quasaren.Common.Interfaces;
+using Quasaren.Common.Interfaces.Devices;
+using Quasaren.Common.Interfaces.Users;
+
+namespace Quasaren.Common.Structs
+{
+    /// <summary>
+    /// One entry of the video log, as it is written and sent to the clients.
+    /// </summary>
+    [Serializable]
+    public class CurrentLog
+    {
+        public DateTime Time { get; set; } = DateTime.Now;
+        public LogType LogType { get; set; }
+        public Priority Priority { get; set; }
+        public Confirm Confirm { get; set; }
+        public DevTypes DevType { get; set; }
+        public string Source { get; set; } = "";
+        public string UserName { get; set; } = "";
+        public string Note { get; set; } = "";
+        public string ImagePath { get; set; } = "";
+
+        public override string ToString()
+        {
+            return string.Format("{0:yyyy-MM-dd HH:mm:ss} [{1}] {2} {3}: {4}", Time, Priority, LogType, Source, Note);
+        }
+    }
+
+    /// <summary>
+    /// A device log entry as a device or camera fills it in (see ILogSystem.AddDeviceLog).
+    /// </summary>
+    public class DeviceLog
+    {
+        public LogType LogType { get; set; }
+        public Priority Priority { get; set; }
+        public DevTypes DevType { get; set; }
+        public Confirm Confirm { get; set; }
+        public ICurrentLogin CurrentLogin { get; set; }
+        public IDevice Parent { get; set; }
+        public IQuasarenObject QuasarenObj { get; set; }
+        public string Note { get; set; } = "";
+    }
+}
