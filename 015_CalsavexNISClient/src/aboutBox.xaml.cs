@@ -64,7 +64,7 @@ namespace Calsavex.NIS.Client
          // Only Polish gets the Polish tool; every other language falls back to the English one.
          switch (lang)
          {
-            case LanguageName.polski:
+            case LanguageName.pl:
                path = PathToPL + "TORLAREN_TVQS_pl.exe";
                break;
             default:

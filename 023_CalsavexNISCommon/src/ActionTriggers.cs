@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common.Essential;
 using Calsavex.NIS.Common.Essential.EF_XmlToDb;
-using Utilities.Serialization;
 
 namespace Calsavex.NIS.Common
 {
@@ -47,7 +46,7 @@ namespace Calsavex.NIS.Common
             Initialize(TriggerList);
             // Init must run once per instance only; each call adds another handler, and every fire
             // would then reach the triggers once more.
-            Manager.LoadFromManager<Calsavex.DorsaTor.Essential.Triggers>().IsTriggerFire += new EventHandler<DorsaTor.Essential.TriggerEventArgs>(OnTriggerFire);
+            Manager.LoadFromManager<DorsaTor.Essential.Triggers>().IsTriggerFire += new EventHandler<DorsaTor.Essential.TriggerEventArgs>(OnTriggerFire);
         }
 
         public bool UpdateAppObjectCommands(AppObject Elem)

@@ -1,5 +1,4 @@
 using System;
-using Calsavex.NIS.Common.Enum;
 
 namespace Calsavex.NIS.Common
 {

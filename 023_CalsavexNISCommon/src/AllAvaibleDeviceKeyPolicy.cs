@@ -1,12 +1,9 @@
 namespace Calsavex.NIS.Common
 {
     using Quasaren.Net.PlaybackServer.PlaybackCamera;
-    using PP.Integrations.Seldelor;
-    using PP.Integrations.Galaxy.GalaxyCore.Classes;
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Torlaren.Integrations.Obvaria;
     using Torlaren.Integrations.Polon;
 
 

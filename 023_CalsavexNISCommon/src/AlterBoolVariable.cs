@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.Templates;
 
 namespace Calsavex.NIS.Common
 {

@@ -8,7 +8,6 @@ using NorroTor.Enums;
 using NorroTor.Interfaces;
 using NorroTor.Messages;
 using Logs.Enum;
-using Log = Logs.Log;
 using States = Calsavex.NIS.Common.State;
 using Task = System.Threading.Tasks.Task;
 

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using Logs.Enum;
 using Calsavex.NIS.Common.Essential.EF_XmlToDb;
 using Calsavex.NIS.Common.Essential.MeasureData;
-using Calsavex.NIS.Common.Essential.MeasureData.DboMeasure;
 using Utilities.StaticClasses;
 
 

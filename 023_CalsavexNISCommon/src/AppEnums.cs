@@ -86,7 +86,8 @@ namespace Calsavex.NIS.Common
         Listec,
         Roger,
         Saik,
-        Obvaria
+        Obvaria,
+        None = Unknown
     }
 
 
@@ -110,7 +111,8 @@ namespace Calsavex.NIS.Common
     public enum ListecModbusConnectionType
     {
         IP,
-        RTU
+        RTU,
+        TCP = IP
     }
 
     /// <summary>
@@ -131,7 +133,8 @@ namespace Calsavex.NIS.Common
     public enum GalaxyModuleType
     {
         RsModule,
-        EthmModule
+        EthmModule,
+        RSModule = RsModule
     }
 
     public enum MoxaModelType
@@ -163,7 +166,8 @@ namespace Calsavex.NIS.Common
         NONE,
         ADDED,
         MODIFIED,
-        REMOVED
+        REMOVED,
+        UNMODIFIED = NONE
     }
 
     public enum ListecDamageStatusSource
@@ -184,7 +188,13 @@ namespace Calsavex.NIS.Common
         [System.ComponentModel.Description("Succeed")]
         Succeed = 2,
         [System.ComponentModel.Description("Fail")]
-        Fail = 4
+        Fail = 4,
+        successfull = Succeed,
+        failed = Fail,
+        GRANTED = Succeed,
+        DENIED = Fail,
+        Information = Succeed,
+        Error = Fail
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using Obvaria;
 using CalreVan.OAXMLMessages;
-using Devices.COMMON.Interfaces;
 using Lextm.SharpSnmpLib.Messaging;
 using Quasaren.Common.Interfaces.Devices;
 using Calsavex.NIS.Common.AccessAreas;
@@ -16,7 +15,6 @@ using Calsavex.NIS.Common.Essential;
 using Calsavex.NIS.Common.Essential.Integrations.Listec;
 using Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo;
 using Calsavex.NIS.Common.Essential.MeasureData;
-using Calsavex.NIS.Common.Essential.Scheduling;
 using Calsavex.NIS.Common.HolidaySchedules;
 using Calsavex.NIS.Common.Repositories;
 using Calsavex.NIS.Common.WeekSchedules;
@@ -203,11 +201,11 @@ namespace Calsavex.NIS.Common
         void SendToAll(MessageType msgType, object value);
 
         void SendToTarget(MessageType msgType, object value,
-            Calsavex.NIS.Common.ClientSide.CommandTargetItem target, object source);
+            CommandTargetItem target, object source);
 
         void SendLog(Log l);
 
-        void SendLogForTarget(Log l, Calsavex.NIS.Common.ClientSide.CommandTargetItem target, object source);
+        void SendLogForTarget(Log l, CommandTargetItem target, object source);
 
         void StartListener();
 
@@ -718,7 +716,7 @@ namespace Calsavex.NIS.Common
         IRepository<long, CompositeWeekSchedule> WeekSchedules { get; }
         IRepository<long, CompositeHolidaySchedule> HolidaySchedules { get; }
         IRepository<long, CompositeCardFormat> CardFormats { get; }
-        IRepository<long, User> Users { get; }
+        IRepository<long, DorsaTor.Essential.User> Users { get; }
         IDeviceCountersFactory<DeviceCounters, CountersReceiver> DeviceCounters { get; }
     }
 }

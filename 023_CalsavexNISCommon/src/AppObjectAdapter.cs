@@ -1,6 +1,7 @@
 using Seldelor.Utilities.Bindable;
 using System;
 using Calsavex.NIS.Common.Collections;
+using Seldelor.Utilities.Mvvm;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Calsavex.NIS.Common.Enum;
 
 namespace Calsavex.NIS.Common
 {

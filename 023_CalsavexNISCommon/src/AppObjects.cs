@@ -19,6 +19,7 @@ namespace Calsavex.NIS.Common
     using Utilities.Communication;
     using DorsaTor;
     using DorsaTor.Essential;
+    using Torlaren.Integrations.Polon.P6000;
     using EF_XmlToDb = Essential.EF_XmlToDb;
 
     [Serializable]

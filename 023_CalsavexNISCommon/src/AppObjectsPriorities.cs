@@ -75,7 +75,7 @@ namespace Calsavex.NIS.Common
             {
                 if (item.Voice != null)
                 {
-                    if (item.Voice.VoiceType == Voice.VoiceTypes.File)
+                    if (item.Voice.VoiceType == Voice.File)
                     {
                         // The previous file is removed first so a replaced recording does not stay
                         // on disk under its old id.
@@ -139,7 +139,7 @@ namespace Calsavex.NIS.Common
             {
                 if (priority.Voice != null)
                 {
-                    if (priority.Voice.VoiceType == Voice.VoiceTypes.File && priority.Voice.VoiceFileId != -1)
+                    if (priority.Voice.VoiceType == Voice.File && priority.Voice.VoiceFileId != -1)
                     {
                         // Without a stored file name the extension stays empty and the file is
                         // looked up by id alone.

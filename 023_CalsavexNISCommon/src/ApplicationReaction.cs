@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
+using Calsavex.NIS.Common.Reaction;
 
-using Calsavex.NIS.Common.Enum;
 
 namespace Calsavex.NIS.Common
 {

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Utilities.LogUtils.Implementation;
 using Utilities.Tools;
 
 namespace Calsavex.NIS.Common

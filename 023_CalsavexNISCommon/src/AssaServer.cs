@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Logs.Enum;
-using Calsavex.NIS.Common.Class.DAO;
 using LogsTools = Utilities.LogsTools;
 using System.IO;
 using System.Xml.Serialization;

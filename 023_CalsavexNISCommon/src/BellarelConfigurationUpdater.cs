@@ -1,4 +1,3 @@
-using Obvaria.Nis;
 using Bellarel;
 using Bellarel.Common;
 using Bellarel.Common.Nodes;

@@ -2,8 +2,6 @@ using System;
 using System.Linq.Expressions;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Analitic;
-using Calsavex.NIS.Common.Enum;
 using Bellarel.Common;
 using Bellarel.Common.Nodes;
 using Bellarel.Enums;

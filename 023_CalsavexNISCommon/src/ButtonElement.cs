@@ -14,11 +14,9 @@ using Translation;
 
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.BaseClasses;
-using Calsavex.NIS.Common.Invokers;
 
 using CustomControls;
 
-using Common.Server.Visualization.VisualElements.AlarmButton;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,13 +1,9 @@
 using IntegrationsCommunication;
 using IntegrationsCommunication.Modbus;
 using IntegrationsCommunication.Modbus.Message;
-using IntegrationsCommunication.Modbus.ModbusDevices;
 using Logs.Enum;
 using Calsavex.NIS.Common.CDG;
 using Calsavex.NIS.Common.DeviceTrouble;
-using Calsavex.NIS.Common.DoYouSpeakXml.Base;
-using Calsavex.NIS.Common.Translation;
-using Calsavex.NIS.Common.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;

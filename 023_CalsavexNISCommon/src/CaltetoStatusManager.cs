@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Logs;
 using System;
 using Calteto.Enums;
 using Translation;

@@ -1,17 +1,11 @@
-using LBSensors;
-using Calsavex.IntegrationCommunication;
-using Calsavex.IntegrationCommunication.ExternalClientWithSdk;
 using Calteto;
 using Calteto.CaltetoDB;
 using Calteto.CaltetoDB.AccessPermissions;
-using Calteto.CaltetoDB.BoardsAndLockers;
-using Calteto.CaltetoDB.DoorTypes;
 using Calteto.CaltetoDB.Membership;
 using System;
 using System.Drawing.Imaging;
 using System.Linq;
 using Logs;
-using Common;
 using UserDoor = Calteto.CaltetoDB.AccessPermissions.UserDoor;
 using ModeType = Calteto.CaltetoDB.DoorTypes.ComplexDoor.UpdateOptions.ModeType;
 using UserGroup = Calteto.CaltetoDB.Membership.UserGroup;

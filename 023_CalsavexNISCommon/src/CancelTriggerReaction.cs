@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Calsavex.NIS.Common.Enum;
 
 namespace Calsavex.NIS.Common
 {

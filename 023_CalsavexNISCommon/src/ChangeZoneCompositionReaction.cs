@@ -1,4 +1,3 @@
-using NIS_5101;
 using System;
 using System.Collections.Generic;
 using Utilities.StaticClasses;

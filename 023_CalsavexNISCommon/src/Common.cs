@@ -179,7 +179,8 @@ namespace Calsavex.NIS.Common
         [System.ComponentModel.Description("RS-485")]
         RsModule = 0,
         [System.ComponentModel.Description("IP")]
-        EthmModule = 1
+        EthmModule = 1,
+        USB
     }
 
     /// <summary>
@@ -332,7 +333,8 @@ namespace Calsavex.NIS.Common
     {
         Default,
         Any,
-        Specified
+        Specified,
+        Random
     }
 
     /// <summary>

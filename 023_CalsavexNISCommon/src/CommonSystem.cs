@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 using Utilities;
 using Utilities.Communication;
-using Utilities.Serialization;
 using Utilities.StaticClasses;
 
 using Calsavex.NIS.Common.Essential;

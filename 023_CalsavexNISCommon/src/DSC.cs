@@ -10,11 +10,9 @@ using Utilities;
 using Seldelor.Utilities;
 using Translation;
 
-using Calsavex.NIS.Common.AppObjects.DevicesBase;
 using Logs;
 using Logs.Enum;
 using System.Timers;
-using Calsavex.NIS.Common.AppObjects.Interface;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Ascom.Logic.CardCommand;
 using Logs.Enum;
 
 namespace Calsavex.NIS.Common

@@ -44,17 +44,6 @@ namespace Calsavex.NIS.Common
             return new DeviceElementBroker(deviceElement);
         }
     }
-    public interface IDeviceElementBroker
-    {
-        long DeviceElementId { get; }
-        AppObject DeviceElement { get; }
-    }
-    public interface IDeviceElementBrokerFactory<T>
-        where T : IDeviceElementBroker
-    {
-        T CreateBrokerInstance(AppObject deviceElement);
-    }
-
     public class DeviceTreeBuilder<T> : TreeBuilder<AppObject>
         where T : IDeviceElementBroker
     {

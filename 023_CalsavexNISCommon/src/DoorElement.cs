@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Media.Imaging;
-using Calsavex.UI;
 using System.Windows;
 
 namespace Calsavex.NIS.Common

@@ -7,16 +7,13 @@ using Seldelor.Utilities.Bindable;
 
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Comunication;
-using Calsavex.NIS.Common.DataTransfer;
 using Calsavex.NIS.Common.DeviceTrouble;
 using Calsavex.NIS.Common.Entities;
-using Calsavex.OAP.Common;
 
 using Translation;
 
 using Utilities;
 using Utilities.Communication;
-using Utilities.Processes;
 using Utilities.StaticClasses;
 
 namespace Calsavex.NIS.Common

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using Calsavex.NIS.Common.Constructor;
 using System.Windows;
 
 namespace Calsavex.NIS.Common

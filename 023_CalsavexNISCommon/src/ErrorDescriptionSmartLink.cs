@@ -91,5 +91,8 @@ namespace Calsavex.NIS.Common
         SMARTLINK_REPORT_EMAIL_UNDEFINED,
         SMARTLINK_IMAGE_NOT_SUPPORTED,
         SMARTLINK_CONTROLLER_IN_FAILURE,
+        noError = SMARTLINK_COMMAND_OK,
+        notServerConnected = SMARTLINK_NO_SERVER_CONNECTION,
+        seriousConnectionError = SMARTLINK_NETWORK_ERROR
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Calsavex.NIS.Common.Enum;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,13 +1,10 @@
 using System;
 using System.Xml.Serialization;
 using System.Windows.Media.Imaging;
-using ChartedInput;
 using Translation;
 using System.Windows;
 using System.Windows.Controls;
-using Quasaren.Nmsite3.Models.Tables;
 using Logs;
-using NMedia.Helpers;
 
 namespace Calsavex.NIS.Common
 {

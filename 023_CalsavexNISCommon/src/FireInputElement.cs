@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Windows.Media.Imaging;
 using Translation;
 using System.Windows;
-using Quasaren.Nmsite3.Models.Tables;
 
 namespace Calsavex.NIS.Common
 {

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Windows.Media.Imaging;
 using Translation;
 using System.Windows;
-using Quasaren.Nmsite3.Models.Tables;
 using System.Windows.Controls;
 
 namespace Calsavex.NIS.Common

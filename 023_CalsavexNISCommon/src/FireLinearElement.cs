@@ -4,7 +4,6 @@ using System.Windows.Media.Imaging;
 using Translation;
 using System.Windows;
 using System.Windows.Controls;
-using Quasaren.Nmsite3.Models.Tables;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,12 +1,9 @@
 using Calsavex.NIS.Common.Essential;
 using System.Xml.Serialization;
-using Obvaria.Nis.Standard;
-using Calsavex.NIS.Common.Essential.RunTime;
 using Utilities.Enums;
 using System;
 using System.Security.Cryptography;
 using DorsaTor.Essential;
-using Nis.Common.Essential;
 using Utilities;
 
 namespace Calsavex.NIS.Common

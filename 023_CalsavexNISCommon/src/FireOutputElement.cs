@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Translation;
 using System.Windows;
 using System.Windows.Controls;
-using Quasaren.Nmsite3.Models.Tables;
 
 namespace Calsavex.NIS.Common
 {

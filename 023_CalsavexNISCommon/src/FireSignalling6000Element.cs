@@ -1,12 +1,9 @@
 using System;
 using System.Xml.Serialization;
-using ChartedInput;
 using Translation;
 using System.Windows;
 using System.Windows.Controls;
-using Quasaren.Nmsite3.Models.Tables;
 using Logs;
-using NMedia.Helpers;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,4 +1,3 @@
-using AppResources;
 using Logs;
 using Logs.Enum;
 using System;

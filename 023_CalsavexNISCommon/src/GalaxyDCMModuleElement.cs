@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common.Essential;
-using Calsavex.NIS.Common.Essential.RunTime;
 using System;
 using System.Security.Cryptography;
 using System.Xml.Serialization;

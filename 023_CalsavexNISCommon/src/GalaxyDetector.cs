@@ -1,4 +1,3 @@
-using IntegrationCommunication;
 using Logs.Enum;
 using System;
 using System.Collections.Generic;

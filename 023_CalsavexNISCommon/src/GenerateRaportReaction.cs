@@ -1,4 +1,3 @@
-using Obvaria.Nis;
 using Seldelor.Utilities;
 using Calsavex.NIS.Common.ClientSide;
 using System;

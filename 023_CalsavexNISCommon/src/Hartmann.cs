@@ -1,4 +1,3 @@
-using Obvaria.Quasaren.Logic;
 using Logs;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Logs;
 using Logs.Enum;
-using Calsavex.NIS.Common.Integration.Class.Integra;
 using System;
 using System.Collections.Generic;
 using System.Linq;

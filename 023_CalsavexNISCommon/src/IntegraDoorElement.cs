@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Media.Imaging;
-using Calsavex.UI;
 using System.Windows;
 
 namespace Calsavex.NIS.Common

@@ -1,9 +1,7 @@
 using Seldelor.Utilities;
-using com.calsavex.calteto;
 using Logs.Enum;
 using Newtonsoft.Json;
 using Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Tool;
-using CalsavexUtilities.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,4 @@
 using Logs;
-using nsDeviceAction;
-using nsDeviceActionBrowser;
-using Calsavex.NIS.Common.Actions;
 using System;
 using System.Linq;
 

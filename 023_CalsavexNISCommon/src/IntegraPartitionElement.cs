@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using General;
-using Quasaren.Devices.Shared.Common.Analytics;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,8 +1,6 @@
 using Logs.Enum;
 using System;
 using System.Collections.Generic;
-using Calsavex.NIS.Common.Essential.Enums;
-using Calsavex.NIS.Common.Interfaces;
 using ZENRIREN.Core.Entities;
 using System.Threading;
 

@@ -10,7 +10,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml.Serialization;
 using Utilities;
-using Utilities.Cryptology;
 using Utilities.ExtensionMethods;
 using Utilities.StaticClasses;
 

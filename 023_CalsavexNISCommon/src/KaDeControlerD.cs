@@ -1,7 +1,5 @@
 using Logs.Enum;
-using Calsavex.NIS.Common.Enums;
 using Calsavex.NIS.Common.Essential.Integrations.KaDe;
-using Calsavex.NIS.Common.Interfaces;
 using ZENRIREN.Core.Entities;
 using System;
 using System.Collections.Generic;

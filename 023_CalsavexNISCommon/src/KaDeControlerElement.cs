@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using Translation;
 using System.Windows;
-using Quasaren.Nmsite3.Models.Tables;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Logs.Enum;
-using Calsavex.NIS.Orders;
 namespace Calsavex.NIS.Common
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using Calsavex.NIS.Common.Essential.Enums;
-using Calsavex.NIS.Common.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

@@ -1,7 +1,5 @@
-using Kantech.SmartLinkSDK;
 using Logs.Enum;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Enum;
 using System;
 
 namespace Calsavex.NIS.Common

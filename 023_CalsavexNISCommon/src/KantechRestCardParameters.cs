@@ -1,4 +1,3 @@
-using Kantech.Enumeration;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Devices;
 using Logs;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest.Models;
 using Utilities;

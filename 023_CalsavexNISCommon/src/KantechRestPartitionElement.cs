@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.Resources.Images;
 using Calsavex.NIS.Common.Essential.Visualization;
 
 namespace Calsavex.NIS.Common

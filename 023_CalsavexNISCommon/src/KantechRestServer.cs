@@ -8,17 +8,13 @@ using Kantech.SmartLinkSDK;
 using Kantech.SmartLinkSDK.DataComponent;
 using Logs;
 using Logs.Enum;
-using Calsavex.FileDB.Extensions.Array;
 using Calsavex.NIS.Common.Essential.AccessControl;
 using Calsavex.NIS.Common.Essential.AccessControl.Helpers;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems.Cards;
-using Calsavex.NIS.Common.Extension;
 using Calsavex.NIS.Common.Helpers;
-using Calsavex.NIS.Common.Helpers.Acs.Torlaren;
 using Calsavex.NIS.Common.Managers.KantechCommunication;
-using Calsavex.NIS.Kernel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -31,7 +27,6 @@ using System.Xml.Serialization;
 using Utilities;
 using Utilities.Enums;
 using DorsaTor.Essential;
-using Torlaren.Extensions;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,4 +1,3 @@
-using ACAutoLogout;
 using Logs.Enum;
 using System;
 using System.Collections.Concurrent;

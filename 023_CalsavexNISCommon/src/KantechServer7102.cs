@@ -3,17 +3,12 @@ namespace Calsavex.NIS.Common
     using System;
     using System.Windows;
 
-    using NisCommon.EventInvokers;
 
     using Calsavex;
-    using Calsavex.NGIS.Common;
 
-    using NisCommon;
     using Logs;
     using Logs.Enum;
-    using NisCommon.Events;
     using Utilities;
-    using Calsavex.NGIS;
     using System.Xaml;
     
     /// <summary>

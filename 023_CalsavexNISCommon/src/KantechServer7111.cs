@@ -1,5 +1,4 @@
 using System;
-using Calsavex.NIS.Common.Essential.Integrations.Kantech.SmartLink.Protocol;
 using Logs;
 using Calsavex.NIS.Common.Entities;
 

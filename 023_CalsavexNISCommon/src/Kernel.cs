@@ -9,9 +9,9 @@ namespace Calsavex.NIS.Common
     using Utilities;
     using Utilities.Communication;
     using Utilities.Enums;
+    using LogsType = Utilities.Enums.LogsType;
     using Utilities.Tools;
 	using Utilities.Multilanguage;
-    using Calsavex.NIS.Common.TorlarenSNMP;
     using System.Threading;
     using Calsavex.NIS.Common.Counters;
     using Calsavex.NIS.Common.Comunication;
@@ -68,8 +68,6 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public void Running()
         {
-            Application app = Application.Current;
-
             Languages.LoadCurrentLanguage();
             LogCategories.Instance.InitSystemCategories();
 
@@ -390,6 +388,8 @@ namespace Calsavex.NIS.Common
         {
             public KernelFactory()
             { }
+
+            public static Kernel Instance => Kernel.Instance;
             public Kernel CreateInstance(object syncRoot, bool forceDefault)
             {
                 return new Kernel();

@@ -183,7 +183,7 @@ namespace Calsavex.NIS.Common
         {
             var appObject = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetSystemElemsOfType<PWMOutput>(Id).FirstOrDefault(x => x.Nb == nb + 1);
             if (appObject != null && appObject.IsConnected)
-                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(appObject, Logs.Enum.State.on, state);
+                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(appObject, State.on, state);
         }
 
         [XmlIgnore]

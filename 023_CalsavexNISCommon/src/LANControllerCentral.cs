@@ -1,4 +1,3 @@
-using IntegrationsCommunication.Common;
 using Logs.Enum;
 using Calsavex.NIS.Common.Essential.MeasureData;
 using System;

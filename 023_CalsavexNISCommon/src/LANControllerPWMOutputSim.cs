@@ -1,4 +1,3 @@
-using Base;
 using Logs.Enum;
 using System.Collections.Generic;
 using System.Xml.Serialization;

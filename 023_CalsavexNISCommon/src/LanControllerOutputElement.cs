@@ -1,6 +1,5 @@
 using System;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.FreezerManagment;
 using Translation;
 
 namespace Calsavex.NIS.Common

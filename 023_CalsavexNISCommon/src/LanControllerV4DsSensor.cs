@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Logs.Enum;
-using Calsavex.NIS.Common.Lang;
 
 namespace Calsavex.NIS.Common
 {

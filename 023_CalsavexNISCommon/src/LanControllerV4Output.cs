@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Logs.Enum;
-using Calsavex.NIS.Common.Lang;
 
 namespace Calsavex.NIS.Common
 {

@@ -5,6 +5,15 @@ namespace Calsavex.NIS.Common
 	public class LicenseHelper
 	{
 		/// <summary>
+		/// The licence mode byte of a dongle; any other value means every device type.
+		/// </summary>
+		public enum LicenseKeyMode : byte
+		{
+			PA = 1,
+			PA_TORLAREN = 2
+		}
+
+		/// <summary>
 		/// Copies the first maxLen bytes of the buffer and decodes them as ASCII. The buffer must
 		/// hold at least maxLen bytes or indexing throws. Zero padding is not trimmed, so unused
 		/// bytes stay in the returned string as NUL characters.

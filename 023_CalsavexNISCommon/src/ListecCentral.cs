@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Logs;
 using Logs.Enum;
-using Logs.Interface;
 using System.Xml.Serialization;
 using Calteto;
 using IntegrationsCommunication.Modbus.Message;

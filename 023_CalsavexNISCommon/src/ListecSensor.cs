@@ -9,8 +9,6 @@ using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Common.Listec;
 using Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo;
 using Calsavex.NIS.Common.Essential.MeasureData;
-using Calsavex.NIS.Common.Essential.Validation;
-using NisCommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,6 @@ namespace Calsavex.NIS.Common
 	using Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo;
 	using Calsavex.NIS.Common.Essential.MeasureData;
 	using Calsavex.NIS.Common.Listec;
-	using Quasaren.Common.Log;
 	using IntegrationsCommunication.Modbus;
 	using IntegrationsCommunication.Modbus.Commonn;
 	using Logs.Enum;

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using Translation;
 using Calsavex.NIS.Common.AccessEvents;
 using Calsavex.NIS.Common.Entities;
-using Calsavex.NIS.Common.Essential.Enums;
 using Calsavex.NIS.Common.Essential.Logs.AccessLogs;
 using LogType = Logs.Enum.LogType;
 

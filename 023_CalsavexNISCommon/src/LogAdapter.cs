@@ -18,7 +18,6 @@ using Quasaren.Devices.DradeRa;
 using Quasaren.Net.PlaybackServer.PlaybackCamera;
 using Calsavex.NIS.Common.AccessEvents;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.Video.Devices;
 using DorsaTor.CachedBitmapImages;
 
 namespace Calsavex.NIS.Common

@@ -1,12 +1,7 @@
 using Kantech.SmartLinkSDK;
 using Kantech.SmartLinkSDK.PV;
 using Logs.Enum;
-using ZENRIREN.Core.Helper;
-using ZENRIREN.Core.Interface;
 using Calsavex.NIS.Common.Essential.Logs.Categories;
-using Calsavex.NIS.Logs.Writer;
-using Calsavex.NIS.Manager;
-using Polon;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Calsavex.NIS.Kernel;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;

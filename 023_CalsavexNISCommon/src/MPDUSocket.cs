@@ -3,7 +3,6 @@ using Logs.Enum;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Calsavex.NIS.Common.Essential.MeasureData;
-using NvRTP;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

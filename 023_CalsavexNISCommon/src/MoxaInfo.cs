@@ -1,6 +1,5 @@
 using Logs.Enum;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;

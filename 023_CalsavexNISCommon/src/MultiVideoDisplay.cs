@@ -3,7 +3,6 @@ using Calsavex.NIS.Common.Essential.Visualization.VisualElements;
 using Calsavex.NIS.Common.QUASARENControls;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Essential.Visualization;
-using Calsavex.NIS.Common.Essential.VisualizationWPFElements;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Reflection;
-using Obvaria.Nis.Custom;
 using System.Collections;
 using System.Collections.Generic;
 

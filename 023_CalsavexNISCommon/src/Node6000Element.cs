@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.Polon6000;
 using System;
 using System.Xml.Serialization;
 

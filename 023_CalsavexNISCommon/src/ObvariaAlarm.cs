@@ -1,9 +1,6 @@
 using System;
 using Obvaria.Configuration;
-using Obvaria.Dll;
 using Obvaria.Interfaces;
-using Obvaria.Services;
-using Obvaria.Enums;
 
 namespace Calsavex.NIS.Common
 {

@@ -2,9 +2,7 @@ using System;
 using Logs.Enum;
 using Newtonsoft.Json;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Kernel;
 using Utilities;
-using Utilities.Helpers;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,20 +143,20 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
         // without a log.
         if (HasActive(s) != val)
         {
-            if (Kernel.Kernel.Instance.SetState(ao, s, val))
+            if (Kernel.Instance.SetState(ao, s, val))
             {
                 AddLog(ao, val, begin, beginText, end, endText);
                 // A new alarm also raises alarmProgram on the area itself, whatever object was
                 // passed in.
                 if (s == State.alarm && val)
                 {
-                    Kernel.Kernel.Instance.SetState(this, State.alarmProgram, val);
+                    Kernel.Instance.SetState(this, State.alarmProgram, val);
                 }
             }
         }
         else
         {
-            Kernel.Kernel.Instance.SetState(ao, s, val);
+            Kernel.Instance.SetState(ao, s, val);
         }
     }
 
@@ -191,7 +189,7 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
         }
         if (log != null)
         {
-            Kernel.Kernel.Instance.AddLog(log);
+            Kernel.Instance.AddLog(log);
         }
     }
 
@@ -219,7 +217,7 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
                 {
                     // Any complete response counts as proof of connection, even before its payload
                     // is checked.
-                    Kernel.Kernel.Instance.SetState(this, State.connected, Tools.BoolToInt(true));
+                    Kernel.Instance.SetState(this, State.connected, Tools.BoolToInt(true));
 
                     Variable respVar = e.Response.FirstOrDefault();
                     if (respVar != null)
@@ -307,7 +305,7 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
     /// <param name="val">Значение состояния.</param>
     public void SetConnectedState(bool val)
     {
-        Kernel.Kernel.Instance.SetState(this, State.connected, Tools.BoolToInt(val));
+        Kernel.Instance.SetState(this, State.connected, Tools.BoolToInt(val));
     }
 
     /// <summary>

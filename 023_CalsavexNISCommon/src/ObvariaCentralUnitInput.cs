@@ -3,7 +3,6 @@ using Lextm.SharpSnmpLib;
 using Logs;
 using Logs.Enum;
 using Newtonsoft.Json;
-using Polon;
 using System;
 using System.Collections.Generic;
 using System.Management;

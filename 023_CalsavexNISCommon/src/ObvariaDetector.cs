@@ -7,7 +7,6 @@ using Obvaria.Events;
 using Obvaria.Interfaces;
 using Obvaria.States;
 using IntegrationsCommunication.SNMP;
-using Kernel;
 using Lextm.SharpSnmpLib;
 using Logs;
 using Logs.Enum;
@@ -147,11 +146,11 @@ namespace Calsavex.NIS.Common
         /// still told, but no log is written. The log is also skipped when the kernel rejects the
         /// change.
         /// </summary>
-        public void SetElemState(AppObject ao, Logs.Enum.State s, bool val, Logs.Enum.LogType begin, string beginText, Logs.Enum.LogType end, string endText, bool showLog = true)
+        public void SetElemState(AppObject ao, State s, bool val, Logs.Enum.LogType begin, string beginText, Logs.Enum.LogType end, string endText, bool showLog = true)
         {
             if (HasActive(s) != val)
             {
-                if (SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.SetState(ao, s, val))
+                if (SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(ao, s, val))
                 {
                     if (showLog)
                     {
@@ -159,18 +158,18 @@ namespace Calsavex.NIS.Common
                     }
                     // Raising alarm also raises alarmProgram; clearing alarm leaves alarmProgram
                     // untouched, so it must be cleared elsewhere.
-                    if (s == Logs.Enum.State.alarm)
+                    if (s == State.alarm)
                     {
                         if (val)
                         {
-                            SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.SetState(this, Logs.Enum.State.alarmProgram, val);
+                            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.alarmProgram, val);
                         }
                     }
                 }
             }
             else
             {
-                SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.SetState(ao, s, val);
+                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(ao, s, val);
             }
         }
 
@@ -198,7 +197,7 @@ namespace Calsavex.NIS.Common
             }
             if (log != null)
             {
-                SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
             }
         }
 
@@ -245,7 +244,7 @@ namespace Calsavex.NIS.Common
                     {
                         // A complete answer marks the detector connected before the value is
                         // checked; a bad value then flips it back to disconnected in the catch.
-                        SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.SetState(this, Logs.Enum.State.connected, Tools.BoolToInt(true));
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.connected, Tools.BoolToInt(true));
                         var val = e.Response.FirstOrDefault();
                         if (val != null)
                         {
@@ -293,11 +292,11 @@ namespace Calsavex.NIS.Common
                                         dictionary.Instance["Alarm"], LogType.endOfAlarm, dictionary.Instance["End of alarm"],
                                         true);
                                     
-                                    SetElemState(this, Logs.Enum.State.sabotage, false, Logs.Enum.LogType.sabotage,
+                                    SetElemState(this, State.sabotage, false, Logs.Enum.LogType.sabotage,
                                         dictionary.Instance["Sabotage"], Logs.Enum.LogType.endSabotage, dictionary.Instance["End of sabotage"],
                                         true);
 
-                                    SetElemState(this, Logs.Enum.State.violation, false, LogType.violation,
+                                    SetElemState(this, State.violation, false, LogType.violation,
                                         dictionary.Instance["Violation"], LogType.endOfViolationAlarm, dictionary.Instance["EndOfViolationInAlarm"],
                                         true);
                                 }
@@ -312,25 +311,25 @@ namespace Calsavex.NIS.Common
                                     // tamper.
                                     if (container.Sabotage || container.MagnetSabotage || container.Tamper)
                                     {
-                                        SetElemState(this, Logs.Enum.State.sabotage, true, Logs.Enum.LogType.sabotage,
+                                        SetElemState(this, State.sabotage, true, Logs.Enum.LogType.sabotage,
                                             dictionary.Instance["Sabotage"], Logs.Enum.LogType.endSabotage, dictionary.Instance["End of sabotage"],
                                             true);
                                     }
                                     else
                                     {
-                                        SetElemState(this, Logs.Enum.State.sabotage, false, Logs.Enum.LogType.sabotage,
+                                        SetElemState(this, State.sabotage, false, Logs.Enum.LogType.sabotage,
                                             dictionary.Instance["Sabotage"], Logs.Enum.LogType.endSabotage, dictionary.Instance["End of sabotage"],
                                             true);
                                     }
                                     if (container.Tamper)
                                     {
-                                        SetElemState(this, Logs.Enum.State.tamper, true, Logs.Enum.LogType.tamper,
+                                        SetElemState(this, State.tamper, true, Logs.Enum.LogType.tamper,
                                             dictionary.Instance["Sabotage"], Logs.Enum.LogType.endTamper, dictionary.Instance["End of sabotage"],
                                             true);
                                     }
                                     else
                                     {
-                                        SetElemState(this, Logs.Enum.State.tamper, false, Logs.Enum.LogType.tamper,
+                                        SetElemState(this, State.tamper, false, Logs.Enum.LogType.tamper,
                                             dictionary.Instance["Sabotage"], Logs.Enum.LogType.endTamper, dictionary.Instance["End of sabotage"],
                                             true);
                                     }
@@ -338,17 +337,17 @@ namespace Calsavex.NIS.Common
                                     // damage.
                                     if (container.Lost || container.OutOfRange)
                                     {
-                                        SetElemState(this, Logs.Enum.State.damage, true, Logs.Enum.LogType.damage,
+                                        SetElemState(this, State.damage, true, Logs.Enum.LogType.damage,
                                             dictionary.Instance["Damage"], Logs.Enum.LogType.endDamage, dictionary.Instance["End of damage"],
                                             true);
                                     }
                                     else
                                     {
-                                        SetElemState(this, Logs.Enum.State.damage, false, Logs.Enum.LogType.damage,
+                                        SetElemState(this, State.damage, false, Logs.Enum.LogType.damage,
                                             dictionary.Instance["Damage"], Logs.Enum.LogType.endDamage, dictionary.Instance["End of damage"],
                                             true);
                                     }
-                                    SetElemState(this, Logs.Enum.State.violation, container.Movement, Logs.Enum.LogType.violation,
+                                    SetElemState(this, State.violation, container.Movement, Logs.Enum.LogType.violation,
                                        dictionary.Instance["Violation"], Logs.Enum.LogType.endOfViolationAlarm, dictionary.Instance["End of violation"],
                                        true);
                                 }
@@ -358,25 +357,25 @@ namespace Calsavex.NIS.Common
                                 // detector's own value.
                                 if (IsSynchronized())
                                 {
-                                    SetElemState(this, Logs.Enum.State.synchronized, true, Logs.Enum.LogType.synchronized,
+                                    SetElemState(this, State.synchronized, true, Logs.Enum.LogType.synchronized,
                                         dictionary.Instance["synchronized"], Logs.Enum.LogType.unSynchronized, dictionary.Instance["unsynchronized"],
                                         true);
                                 }
                                 else
                                 {
-                                    SetElemState(this, Logs.Enum.State.synchronized, false, Logs.Enum.LogType.synchronized,
+                                    SetElemState(this, State.synchronized, false, Logs.Enum.LogType.synchronized,
                                         dictionary.Instance["synchronized"], Logs.Enum.LogType.unSynchronized, dictionary.Instance["unsynchronized"],
                                         true);
                                 }
                                 if (HasFlmWrongSerialNumberState())
                                 {
-                                    SetElemState(this, Logs.Enum.State.wrongSerialNumber, true, Logs.Enum.LogType.wrongSerialNumberFLM,
+                                    SetElemState(this, State.wrongSerialNumber, true, Logs.Enum.LogType.wrongSerialNumberFLM,
                                         dictionary.Instance["WrongSerialNumberFLM"], Logs.Enum.LogType.WrongSerialNumberFLMRestored, dictionary.Instance["WrongSerialNumberFLMRestored"],
                                         true);
                                 }
                                 else
                                 {
-                                    SetElemState(this, Logs.Enum.State.wrongSerialNumber, false, Logs.Enum.LogType.wrongSerialNumberFLM,
+                                    SetElemState(this, State.wrongSerialNumber, false, Logs.Enum.LogType.wrongSerialNumberFLM,
                                         dictionary.Instance["WrongSerialNumberFLM"], Logs.Enum.LogType.WrongSerialNumberFLMRestored, dictionary.Instance["WrongSerialNumberFLMRestored"],
                                         true);
                                 }
@@ -395,7 +394,7 @@ namespace Calsavex.NIS.Common
 
         public void SetConnectedState(bool val)
         {
-            SingletonBase<Kernel.Kernel, KernelFactory>.Instance.SetState(this,State.connected, Tools.BoolToInt(val));
+            SingletonBase<Kernel, KernelFactory>.Instance.SetState(this,State.connected, Tools.BoolToInt(val));
         }
         public ObvariaDetector()
         {
@@ -532,7 +531,7 @@ namespace Calsavex.NIS.Common
                                 int temp = ((Integer32)value.Data).ToInt32();
                                 string msg = dictionary.Instance["Temperature"] + ": " + temp.ToString() + "°C";
                                 DeviceLog log = new DeviceLog(LogType.temperature, this, this.Name, msg, DateTime.Now, true);
-                                SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                             }
 
                         }
@@ -541,14 +540,14 @@ namespace Calsavex.NIS.Common
                 else
                 {
                     DeviceLog log = new DeviceLog(LogType.NISErrors, this, this.Name, dictionary.Instance["No event assigned"], DateTime.Now, true);
-                    SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                    SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                     LogsTools.AddLogToFile("ObvariaDetector Temperature error " + Name + " " + dictionary.Instance["No event assigned"]);
                 }
             }
             catch (Exception ex)
             {
                 DeviceLog log = new DeviceLog(LogType.NISErrors, this, this.Name, dictionary.Instance["Error"] + " " + ObvariaHelper.GetShortExceptionMessage(ex), DateTime.Now, true);
-                SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                 LogsTools.AddErrorToFileWithInnerExceptions("Error on get temperature " + Name + " " + ObvariaHelper.GetFullExceptionMessage(ex) + " ", ex);
             }
         }
@@ -615,7 +614,7 @@ namespace Calsavex.NIS.Common
                                 int temp = ((Integer32)value.Data).ToInt32();
                                 string msg = dictionary.Instance["Voltage"] + ": " + temp.ToString() + " mV";
                                 DeviceLog log = new DeviceLog(LogType.voltage, this, this.Name, msg, DateTime.Now, true);
-                                SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                             }
 
                         }
@@ -624,14 +623,14 @@ namespace Calsavex.NIS.Common
                 else
                 {
                     DeviceLog log = new DeviceLog(LogType.NISErrors, this, this.Name, dictionary.Instance["No event assigned"], DateTime.Now, true);
-                    SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                    SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                     LogsTools.AddLogToFile("ObvariaDetector Voltage error " + Name + " " + dictionary.Instance["No event assigned"]);
                 }
             }
             catch (Exception ex)
             {
                 DeviceLog log = new DeviceLog(LogType.NISErrors, this, this.Name, dictionary.Instance["Error"] + " " + ObvariaHelper.GetShortExceptionMessage(ex), DateTime.Now, true);
-                SingletonBase<Kernel.Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
+                SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                 LogsTools.AddErrorToFileWithInnerExceptions("Error on get voltage " + Name + " " + ObvariaHelper.GetFullExceptionMessage(ex) + " ", ex);
             }
         }

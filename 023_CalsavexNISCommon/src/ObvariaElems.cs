@@ -2,7 +2,6 @@ using Obvaria.Configuration;
 using Obvaria.Events;
 using Obvaria.Interfaces;
 using Obvaria.States;
-using Obvaria.Tools;
 using IntegrationsCommunication.SNMP;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;

@@ -5,7 +5,6 @@ using Obvaria.Events;
 using Obvaria.Interfaces;
 using Obvaria.States;
 using IntegrationsCommunication.SNMP;
-using Kernel;
 using Lextm.SharpSnmpLib;
 using Logs;
 using Logs.Enum;

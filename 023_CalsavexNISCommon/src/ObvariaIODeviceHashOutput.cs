@@ -1,4 +1,3 @@
-using Obvaria.Utlities;
 using System;
 using System.Linq;
 

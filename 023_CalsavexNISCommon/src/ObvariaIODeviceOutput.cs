@@ -1,4 +1,3 @@
-using Obvaria.Utlities;
 using System;
 
 namespace Calsavex.NIS.Common

@@ -1,9 +1,7 @@
-using Obvaria.CentralUnit;
 using Obvaria.Configuration;
 using Obvaria.Events;
 using Obvaria.Interfaces;
 using Obvaria.States;
-using AppServer;
 using IntegrationsCommunication.SNMP;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Security;

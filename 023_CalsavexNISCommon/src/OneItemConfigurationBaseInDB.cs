@@ -2,7 +2,6 @@ using Calsavex.NIS.Common.Essential.EF_XmlToDb;
 using System.Linq;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Entities;
-using Calsavex.NIS.Common.Managers;
 using System.Collections.Generic;
 using System.Data.Entity.Validation;
 using System.Linq.Expressions;

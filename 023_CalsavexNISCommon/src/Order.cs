@@ -1,5 +1,4 @@
 using System;
-using Calsavex.NIS.Common.Resources.Languages;
 using System.Xml.Serialization;
 
 namespace Calsavex.NIS.Common

@@ -1,7 +1,6 @@
 using Calsavex.NIS.Common.Essential.EF_XmlToDb;
 using System.Linq;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.ToMapObjects;
 using System;
 using System.Collections.Generic;
 

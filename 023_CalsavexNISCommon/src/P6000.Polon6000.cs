@@ -9,8 +9,6 @@ namespace Calsavex.NIS.Common
 	using Calsavex.NIS.Common.Comunication;
 	using Calsavex.NIS.Common.P6000.ConfigurationXml;
 	using Calsavex.NIS.Common.P6000.Slaves;
-	using Calsavex.NIS.Common.PropertyDialog;
-	using Polon.P6000;
 	using System;
 	using System.Collections.Generic;
 	using System.IO;

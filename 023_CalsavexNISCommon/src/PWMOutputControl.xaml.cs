@@ -7,9 +7,6 @@ using Utilities.Communication;
 using Calsavex.NIS.Common.Comunication;
 using Utilities;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.UI;
-using Utilities.DeviceOrder;
-using Calsavex.NIS.Common.Simulation;
 
 
 namespace Calsavex.NIS.Common

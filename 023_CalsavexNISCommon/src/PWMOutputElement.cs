@@ -8,7 +8,6 @@ using DorsaTor.Essential;
 
 using Calsavex.NIS.Common.ClientSide;
 
-using Common.Server.Visualization.VisualElements;
 
 namespace Calsavex.NIS.Common
 {

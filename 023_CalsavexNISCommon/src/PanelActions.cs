@@ -1,8 +1,6 @@
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.ClientSide.AppObjects;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.DeviceTrouble;
-using Calsavex.NIS.Common.VisualElements;
 using System;
 using System.Collections.Generic;
 

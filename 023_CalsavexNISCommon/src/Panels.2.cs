@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.Essential;
-using Calsavex.NIS.Common.Essential.RunTime;
 using Utilities;
 using Utilities.Enums;
-using DorsaTor.DatabaseManager.Essential;
 using DorsaTor.Essential;
-using AppObjectTreeLib;
 
 namespace Calsavex.NIS.Common
 {
@@ -199,14 +196,14 @@ namespace Calsavex.NIS.Common
         }
         /// <summary>
         /// Return the list of <see cref="Panel"/> which are visible for Guard.<para/>
-        /// If <see cref="GroupWithUsers.GroupType.SuperGuard"/>, all <see cref="Panel"/> has been returned<para/>
+        /// If the group is of <see cref="UserType.Admin"/>, all <see cref="Panel"/> has been returned<para/>
         /// Otherwise, the list has been filtered by checking the ID of <see cref="Panel"/> in the group.
         /// </summary>
         /// <returns></returns>
         public List<Panel> ObtainPanelsForGroup(GroupWithUsers group)
         {
-            // SuperGuard has access for all panels.
-            if (group.Type == GroupWithUsers.GroupType.SuperGuard)
+            // Administrators have access for all panels.
+            if (group.Type == UserType.Admin)
             {
                 // Returns the live list itself, not a copy, so callers that change it change the
                 // store.

@@ -1,31 +1,10 @@
 using Seldelor.Utilities.Bindable;
-using Obvaria.Nav.ClientSide;
-using Obvaria.Nav.Comunication;
-using Calsavex.Integrations.Varya;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Comunication;
-using Calsavex.NIS.Common.Comunication.CSComunication;
 using Calsavex.NIS.Common.DeviceTrouble;
 using Calsavex.NIS.Common.Devices;
 using Calsavex.NIS.Common.Entities;
-using Calsavex.NIS.Common.Entities.Alarm_Buttons;
-using Calsavex.NIS.Common.Entities.Caller_Settings;
-using Calsavex.NIS.Common.Entities.Interfaces;
-using Calsavex.NIS.Common.Entities.Operators;
-using Calsavex.NIS.Common.Entities.VirtualZones;
-using Calsavex.NIS.Common.Entities.VirtualZones.Display;
-using Calsavex.NIS.Common.Entities.VirtualZones.Log;
 using Calsavex.NIS.Common.Events;
-using Calsavex.NIS.Common.Model.Entities.GSM;
-using Calsavex.NIS.Common.OperatorAndRole;
-using Calsavex.NIS.Common.Polon;
-using Calsavex.NIS.Common.Bellarel;
-using Calsavex.NIS.Common.Trafalgar;
-using NvRTP.Core.Entities.CustomizedStreams;
-using NvRTP.Core.Entities.VirtualZoneDisplay;
-using NvRTP.Core.Entities.VirtualZones.Display;
-using Polon.Polon6000.Ws.WsInformer;
-using ZENRIREN.Core.Entities.Alarms.Receiver;
 using Calteto;
 using System;
 using System.Collections.Generic;
@@ -36,28 +15,15 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml.Serialization;
 using Utilities;
-using Torlaren.Anpr.Common;
-using Torlaren.Integrations.Polon.General;
 using Torlaren.Integrations.Polon.P6000;
-using Torlaren.NIS.Common.Devices.CardReader;
-using Torlaren.NIS.Common.Devices.DoorAlarmPanel;
-using Torlaren.NIS.Common.Devices.ProvisionerPanel;
-using Torlaren.NIS.Common.Entities.Integrations.Ascom;
-using Torlaren.NIS.Common.GeneticAlarm;
-using Torlaren.NIS.Common.GeneticAlarm.Tools;
-using Torlaren.NIS.Common.Generic;
-using Torlaren.NIS.Common.Generic.Seldelor;
-using Torlaren.NIS.Common.GSM;
-using Torlaren.NIS.Common.P6000.ConfigurationUpdater;
-using Torlaren.NIS.Common.Varya;
 using DorsaTor.CachedBitmapImages;
 using DorsaTor.Essential;
-using static Calsavex.Calteto.CaltetoSystemParser;
+using Calsavex.NIS.Common.P6000.ConfigurationUpdater;
 
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class Panel : BindableBase, IOwner
+    public class Panel : BindableBase, IOwner, Entities.IElement
     {
         public int SortingIndex { get; set; }
 

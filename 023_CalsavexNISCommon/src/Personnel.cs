@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Obvaria.Nis;
-using Calsavex.NIS.Common.Enums;
 using Utilities;
 using Utilities.ExtensionMethods;
 using Utilities.StaticClasses;

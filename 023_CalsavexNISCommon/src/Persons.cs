@@ -5,7 +5,6 @@ using Calsavex.NIS.Common.Essential.EF_XmlToDb;
 using Utilities;
 using System.Xml.Serialization;
 using System.IO;
-using Obvaria.Nis;
 namespace Calsavex.NIS.Common
 {
     /// <summary>

@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using System.IO;
 using Logs;
 using NorroTor;
-using Calsavex.NIS.Common.ClientSide.Abstraction;
 
 namespace Calsavex.NIS.Common
 {

@@ -5,7 +5,6 @@ using Quasaren.Common.Enums.Devices;
 using Quasaren.Controller.Interfaces;
 using Quasaren.Devices.VirtualCamera;
 using Quasaren.Net.PlaybackServer.PlaybackCamera;
-using Calsavex.Video.MediaFoundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,10 +16,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Base.Time;
-using Quasaren.Common.Devices;
-using Quasaren.Common.Exceptions;
-using Common;
 
 namespace Calsavex.NIS.Common
 {

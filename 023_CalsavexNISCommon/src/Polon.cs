@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Calsavex.NIS.Common.DeviceTrouble;
 using Calsavex.NIS.Common.Essential.Integrations.Polon;
 using Torlaren.Integrations.Polon.P4000;
-using Calsavex.NIS.Common.Essential.Integrations.Assa;
 using Utilities;
 using Utilities.Tools.Logs;
 using Logs.Enum;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using Utilities;
 using Utilities.Enums;
-using Utilities.Threads	;
 using Torlaren.Integrations.Polon.P4000;
 
 namespace Calsavex.NIS.Common

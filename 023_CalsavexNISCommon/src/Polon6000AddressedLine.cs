@@ -9,6 +9,7 @@ using Calsavex.NIS.Common.Essential.Integrations.Polon6000;
 using Res = Translation.dictionary;
 using Torlaren.Integrations.Polon.Common;
 using Torlaren.Integrations.Polon.P6000;
+using Calsavex.NIS.Common.ClientSide;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,4 +1,3 @@
-using Seldelor.Utilities.HelperControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

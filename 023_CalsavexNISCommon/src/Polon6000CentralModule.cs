@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataBase.MSSQL;
 using Torlaren.Integrations.Polon.P6000;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common.Essential.Integrations.Polon6000;
 using Calsavex.NIS.Common.DeviceTrouble;
 using Torlaren.Integrations.Polon.Common;
 using System.Reflection;
-using Calsavex.Kernel;
-using Calsavex.Volts;
 using Logs.Enum;
-using Property;
 
 namespace Calsavex.NIS.Common
 {
@@ -55,7 +51,7 @@ namespace Calsavex.NIS.Common
                     if (!troubleCahe.IsActiveTrouble(e.value))
                     {
                         var log = new Damage((LogType)eventType.
-                                                            CENTRAL_MODULE_DAMAGE_SET, this, Name, Calsavex.Translation.dictionary.Instance[e.value], DateTime.Now);
+                                                            CENTRAL_MODULE_DAMAGE_SET, this, Name, Translation.dictionary.Instance[e.value], DateTime.Now);
 
                         if (log != null)
                             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
@@ -71,7 +67,7 @@ namespace Calsavex.NIS.Common
                         DeviceLog log = null;
                       
                         log = new DeviceLog((LogType)eventType.CENTRAL_MODULE_DAMAGE_RESET,
-                                                    this,   this.Name, Calsavex.Translation.dictionary.Instance[e.value], DateTime.Now, true);
+                                                    this,   this.Name, Translation.dictionary.Instance[e.value], DateTime.Now, true);
 
                         if (log != null)
                             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);

@@ -6,8 +6,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using Logs.Enum;
 using Utilities.Tools.Logs;
-using Utilities.Extensions;
-using Utilities.Descriptions;
 using Torlaren.Integrations.Polon.P6000;
 using System.Text.RegularExpressions;
 using Utilities;

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using Calsavex.NIS.Common.DeviceTrouble;
 using Calsavex.NIS.Common.Essential.Integrations.Polon6000;
-using Calsavex.NIS.Common.Services;
 using System.Windows;
 using System.Xml.Linq;
 using Logs.Enum;
@@ -81,9 +80,9 @@ namespace Calsavex.NIS.Common
                     //ставим ошибку на элементе
                     if (!troubleCahe.IsActiveTrouble(e.value))
                     {
-                        Damage damage = new Damage(LogType.DeviceComponentDamageOn, this, this.Name, Translation.Translation.dictionary.Instance[e.value], DateTime.Now);
+                        Damage damage = new Damage(LogType.DeviceComponentDamageOn, this, this.Name, Translation.dictionary.Instance[e.value], DateTime.Now);
                         if (damage != null)
-                            Kernel.Kernel.Instance.AddLog(damage);
+                            Kernel.Instance.AddLog(damage);
                         troubleCahe.setTroubleOnServer(e.value);
                     }
 
@@ -94,9 +93,9 @@ namespace Calsavex.NIS.Common
                         DeviceLog log = null;
                         // The clear log is local only (doNotSendToServer), while the server side
                         // is cleared through unsetTroubleOnServer.
-                        log = new DeviceLog(LogType.DeviceComponentDamageOff, this, this.Name, Translation.Translation.dictionary.Instance[e.value], DateTime.Now, doNotSendToServer: true);
+                        log = new DeviceLog(LogType.DeviceComponentDamageOff, this, this.Name, Translation.dictionary.Instance[e.value], DateTime.Now, doNotSendToServer: true);
                         if (log != null)
-                            Kernel.Kernel.Instance.AddLog(log);
+                            Kernel.Instance.AddLog(log);
                         //снимаем неисправость с элемента
                         troubleCahe.unsetTroubleOnServer(e.value);
                     }
@@ -125,31 +124,31 @@ namespace Calsavex.NIS.Common
             if (this.HasActive(state) == stateValue)
                 return;
 
-            if (Kernel.Kernel.Instance.SetState(this, state, stateValue))
+            if (Kernel.Instance.SetState(this, state, stateValue))
             {
                 if (stateValue)
                 {
                     // An alarm raised outside test mode also sets alarmProgram; an alarm during
                     // test does not.
                     if (state == State.alarm && !this.IsInTest)
-                        Kernel.Kernel.Instance.SetState(this, State.alarmProgram, true);
+                        Kernel.Instance.SetState(this, State.alarmProgram, true);
 
                     // The begin log type picks the log class (Alarm, Damage or plain DeviceLog).
                     // The end log is always a plain DeviceLog.
                     if (logTypeBegin == LogType.DeviceAlarmOn)
-                        Kernel.Kernel.Instance.AddLog(
+                        Kernel.Instance.AddLog(
                             new Alarm(logTypeBegin, this, this.Name, logBeginDescr, DateTime.Now,
                                 settingsValue: null));
                     else if (logTypeBegin == LogType.DeviceComponentDamageOn)
-                        Kernel.Kernel.Instance.AddLog(
+                        Kernel.Instance.AddLog(
                             new Damage(logTypeBegin, this, this.Name, logBeginDescr, DateTime.Now));
                     else
-                        Kernel.Kernel.Instance.AddLog(
+                        Kernel.Instance.AddLog(
                             new DeviceLog(logTypeBegin, this, this.Name, logBeginDescr, DateTime.Now, true));
                 }
                 else
                 {
-                    Kernel.Kernel.Instance.AddLog(
+                    Kernel.Instance.AddLog(
                         new DeviceLog(logTypeEnd, this, this.Name, logEndDescr, DateTime.Now, true));
                 }
             }
@@ -184,17 +183,17 @@ namespace Calsavex.NIS.Common
                     if (IsConnected)
                     {
                         //Тест
-                        SetElementStateAndLog(State.test, elementState.Test, LogType.OutOnIsTested, Translation.Translation.dictionary.Instance["Test"],
+                        SetElementStateAndLog(State.test, elementState.Test, LogType.OutOnIsTested, Translation.dictionary.Instance["Test"],
                             LogType.OutOnIsNotTested, Log.GetTypeDescription(LogType.OutOnIsNotTested));
                         
 
                         //Блокировка
-                        SetElementStateAndLog(State.bypass, elementState.Bypass, LogType.IsLocked, Translation.Translation.dictionary.Instance["Blocked"], LogType.IsUnLocked, Translation.Translation.dictionary.Instance["Unblocked"]);
+                        SetElementStateAndLog(State.bypass, elementState.Bypass, LogType.IsLocked, Translation.dictionary.Instance["Blocked"], LogType.IsUnLocked, Translation.dictionary.Instance["Unblocked"]);
                        
 
                         //Включен\Выключен
-                        SetElementStateAndLog(State.on,  elementState.On, LogType.OutOn, Translation.Translation.dictionary.Instance["Output on"],
-                            LogType.OutOff, Translation.Translation.dictionary.Instance["Output off"]);
+                        SetElementStateAndLog(State.on,  elementState.On, LogType.OutOn, Translation.dictionary.Instance["Output on"],
+                            LogType.OutOff, Translation.dictionary.Instance["Output off"]);
 
                     }
 
@@ -209,7 +208,7 @@ namespace Calsavex.NIS.Common
                         // Any non-zero damage word means damaged, for example 0 clears damage and
                         // 5 sets it; the word is still decoded into per-fault entries below.
                         if (this.HasActive(State.damage) != data[0] > 0)
-                            Kernel.Kernel.Instance.SetState(this, State.damage, data[0] > 0);
+                            Kernel.Instance.SetState(this, State.damage, data[0] > 0);
 
                         UpdateDamageDescription(data[0]);
                     }
@@ -681,7 +680,7 @@ namespace Calsavex.NIS.Common
                     Polon6000StatusCache?.clear();
                 }
             }
-            return Kernel.Kernel.Instance.SetState(this, State.connected, value);
+            return Kernel.Instance.SetState(this, State.connected, value);
         }
     }
 }

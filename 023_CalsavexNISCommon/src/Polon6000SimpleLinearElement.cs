@@ -1,4 +1,3 @@
-using Ascom.NIS.NorroTor;
 using Logs.Enum;
 using System;
 using System.Collections.Generic;

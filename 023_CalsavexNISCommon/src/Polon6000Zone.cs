@@ -4,13 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 
-using Ascom.FireSecurity.NisCommonUtilities.Security;
 
 using Logs.Enum;
 
-using NIS.Common.Enums;
 
-using Calsavex.NIS.Common.Enums;
 
 using Translation;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common;
 using Utilities;
-using Torlaren.HTSDK.Poll;
 using Torlaren.Integrations.Polon.Common;
 using Torlaren.Integrations.Polon.P6000;
 using Res = Translation.dictionary;

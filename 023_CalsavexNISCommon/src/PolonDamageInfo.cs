@@ -1,6 +1,4 @@
 using Calsavex.NIS.Common.DeviceTrouble;
-using Calsavex.NIS.Common.Entities.Integrations;
-using Calsavex.NIS.Common.BaseClasses.Integrations;
 
 namespace Calsavex.NIS.Common
 {

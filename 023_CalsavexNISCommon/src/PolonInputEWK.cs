@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Logs.Enum;
 using Newtonsoft.Json;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.Interfaces;
 using Utilities.Enums;
 
 namespace Calsavex.NIS.Common 

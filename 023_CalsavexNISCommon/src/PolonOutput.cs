@@ -3,15 +3,12 @@ using System.Xml.Serialization;
 
 using Logs.Enum;
 
-using Calsavex.NIS.Common.Enums;
 
-using NVRSCommon.Kernel.LogGenerators;
 
 using Utilities;
 
 using Torlaren.Integrations.Polon.Common;
 using Torlaren.Integrations.Polon.P6000;
-using Torlaren.Integrations.Polon.PolonServer.Enums;
 
 namespace Calsavex.NIS.Common {
     /// <summary>

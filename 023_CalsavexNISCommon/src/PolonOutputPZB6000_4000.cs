@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using CommonPolon.Packets;
 using Logs.Enum;
 using Utilities;
 using Utilities.Enums;

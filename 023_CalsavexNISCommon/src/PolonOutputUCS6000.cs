@@ -5,7 +5,6 @@ namespace Calsavex.NIS.Common
     using Utilities.Tools.Logs;
     using System;
     using System.Collections.Generic;
-    using System.FloorPlanObjects;
     using System.Xml.Serialization;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 
 using Logs.Enum;
 
-using NIS.Common.Enums;
 
 namespace Calsavex.NIS.Common {
     /// <summary>

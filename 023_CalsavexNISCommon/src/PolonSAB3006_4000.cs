@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Logs.Enum;
 using Calsavex.NIS.Common.ClientSide;
-using UcsExporter;
-using Utilities.Components;
 using Utilities.Enums;
 using Utilities.Tools.Logs;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Logs.Enum;
 using Calsavex.NIS.Common.ClientSide;
-using UcsExporter;
 using Utilities.Enums;
 using Utilities.Tools.Logs;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Logs.Enum;
-using Calsavex.NIS.Common.Enums;
 
 namespace Calsavex.NIS.Common
 {

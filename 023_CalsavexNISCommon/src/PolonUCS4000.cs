@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Logs.Enum;
 using Calsavex.NIS.Common.ClientSide;
-using UcsExporter;
 using Utilities.Enums;
 using Utilities.Tools.Logs;
 

@@ -1,4 +1,3 @@
-using Seldelor.Utilities.HelperControls;
 using Logs.Enum;
 using System;
 using System.Collections.Generic;

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-using Ascom.FireSecurity.NisCommonUtilities.Security;
 
-using NIS.Common.Enums;
-using NIS.Common.Interfaces;
 
-using Calsavex.NIS.Common.Enums;
 
 using Utilities;
 using Utilities.Enums;

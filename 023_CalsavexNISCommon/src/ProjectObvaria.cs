@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Net;
-using Calsavex.NIS.Common.Custom;
 
 namespace Calsavex.NIS.Common
 {

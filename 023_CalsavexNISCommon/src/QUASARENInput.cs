@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Logs.Enum;
-using Calsavex.Kernel;
 using System.Xml.Serialization;
 
 namespace Calsavex.NIS.Common

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Calsavex.Kernel;
 using System.Xml.Serialization;
 
 namespace Calsavex.NIS.Common

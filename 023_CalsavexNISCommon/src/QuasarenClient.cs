@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Calsavex.NIS.Common;
-using Calsavex.Translation;
-using Calsavex.Volts;
 using DorteZa.Command;
 using Quasaren.Common.Structs;
-using Calsavex.Kernel;
 using Logs.Enum;
 using Logs;
 using Quasaren.Common.Base;

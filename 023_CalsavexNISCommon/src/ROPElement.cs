@@ -1,5 +1,4 @@
 using System;
-using Calsavex.UI;
 
 namespace Calsavex.NIS.Common
 {

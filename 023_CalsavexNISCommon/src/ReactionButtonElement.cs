@@ -6,11 +6,8 @@ using DorsaTor.Essential;
 using Translation;
 using Utilities.Communication;
 
-using Calsavex.NIS.Common.Invokers;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.LocalizationManager;
 
-using Common.Server.Visualization.VisualElements.AlarmButton;
 using CustomControls;
 
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using r4nd_class;
 using System;
 using System.Windows;
 using System.Windows.Controls;

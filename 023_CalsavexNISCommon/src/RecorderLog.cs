@@ -1,4 +1,3 @@
-using Common.Obvaria.Enum;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,7 +1,4 @@
 using System;
-using Calsavex.NIS.Common.Lang;
-using Calsavex.NIS.Common.Model;
-using Devices;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using Newtonsoft.Json.Converters;

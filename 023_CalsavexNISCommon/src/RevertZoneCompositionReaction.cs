@@ -1,4 +1,3 @@
-using NIS_5101;
 using System;
 
 namespace Calsavex.NIS.Common

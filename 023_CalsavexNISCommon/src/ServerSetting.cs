@@ -4,7 +4,6 @@ namespace Calsavex.NIS.Common
     using System.ComponentModel.DataAnnotations;
     using System.Xml.Serialization;
     using System.ComponentModel.DataAnnotations.Schema;
-    using Seldelor.Utilities.Tools;
     using System.Xaml.Schema;
     using Calsavex.NIS.Common.Entities;
     using Seldelor.Utilities.Bindable;
@@ -40,7 +39,7 @@ namespace Calsavex.NIS.Common
         {
             // Defaults used when no settings row exists: port 630, GlobalId 1000, LogId 1, and
             // paths under the application folder.
-            return new ServerSetting() { Port = 630, Language = Translation.LanguageName.English, GlobalId = 1000, LogId = 1, ReportsPath = getDefaultReportPath(), BackupsPath = getDefaultBackupPath(), LicenseGuid = "LicenseKey", HardwareId = "HardwareKey" };
+            return new ServerSetting() { Port = 630, Language = Translation.LanguageName.en, GlobalId = 1000, LogId = 1, ReportsPath = getDefaultReportPath(), BackupsPath = getDefaultBackupPath(), LicenseGuid = "LicenseKey", HardwareId = "HardwareKey" };
         }
 
 
@@ -62,9 +61,9 @@ namespace Calsavex.NIS.Common
             {
                 // A stored Turkish value is replaced by Arabic and saved as soon as it is read, so
                 // this getter can write to storage.
-                if (item.Language == Translation.LanguageName.Turkish)
+                if (item.Language == Translation.LanguageName.tr)
                 {
-                    item.Language = Translation.LanguageName.Arabic;
+                    item.Language = Translation.LanguageName.ar;
                     Save();
                 }
                 return item.Language;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Calsavex.NIS.Common.ClientSide;
 using System.Windows.Media;
-using Calsavex.NIS.Common.VisualElements;
 using System.Linq;
 using Calsavex.NIS.Common.Controls;
 

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using Utilities;
-using Calsavex.DeviceConfigurationIntegrations;
-using Calsavex.OpcXmlDaClient;
 using Utilities.StaticClasses;
 using System.Management;
 

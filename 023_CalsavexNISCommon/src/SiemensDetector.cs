@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Translation;
 using Utilities;
-using Utilities.Common;
 using Logs.Enum;
 using Utilities.StaticClasses;
-using Utilities.StaticVariables;
 
 namespace Calsavex.NIS.Common {
     /// <summary>

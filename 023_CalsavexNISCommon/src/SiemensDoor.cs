@@ -6,7 +6,6 @@ using System.Threading;
 using System.Xml.Serialization;
 using Translation;
 using Utilities;
-using Utilities.Common;
 
 namespace Calsavex.NIS.Common {
     /// <summary>

@@ -5,7 +5,6 @@ using System.Text;
 using Utilities.StaticClasses;
 using Utilities;
 using Translation;
-using Utilities.StaticVariables;
 
 namespace Calsavex.NIS.Common
 {

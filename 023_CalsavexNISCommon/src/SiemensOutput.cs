@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Utilities;
-using Utilities.Common;
 
 namespace Calsavex.NIS.Common {
     /// <summary>

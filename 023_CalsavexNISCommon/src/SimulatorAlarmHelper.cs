@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Calsavex.NIS.Kernel;
 using Logs.Enum;
 
 namespace Calsavex.NIS.Common

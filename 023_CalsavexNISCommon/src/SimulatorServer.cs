@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using Utilities.Communication;
-using Calsavex.NIS.Kernel;
 
 namespace Calsavex.NIS.Common
 {    

@@ -2,8 +2,6 @@ using Seldelor.Utilities;
 using IntegrationsCommunication;
 using Logs.Enum;
 using Calsavex.NIS.Common.DeviceTrouble;
-using Calsavex.NIS.Common.Polon.Interfaces;
-using Polon.Lib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

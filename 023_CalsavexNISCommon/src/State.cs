@@ -110,6 +110,9 @@ namespace Calsavex.NIS.Common
         /// Keep this as the last member and add new states after it, so earlier positions keep
         /// their values.
         /// </summary>
-        notConfigured
+        notConfigured,
+        normal,
+        unknown,
+        license = noLicense
     }
 }

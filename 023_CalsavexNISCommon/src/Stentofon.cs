@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Logs.Enum;
 using Calsavex.NIS.Common;
-using Liste;
 using System.Xml.Serialization;
 
 namespace Calsavex.NIS.Common

@@ -3,7 +3,6 @@ namespace Calsavex.NIS.Common
     using IntegrationsCommunication.Stentofon;
     using Logs;
     using Logs.Enum;
-    using NVBR;
     using System;
     using System.Collections.Generic;
     using System.Linq;

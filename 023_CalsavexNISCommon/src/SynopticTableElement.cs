@@ -8,8 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common.ClientSide;
-using DorsaTor.CtrServer;
-using DorsaTor.ImportServer;
 using DorsaTor.Essential;
 
 namespace Calsavex.NIS.Common

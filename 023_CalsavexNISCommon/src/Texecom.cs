@@ -139,7 +139,7 @@ namespace Calsavex.NIS.Common
 
             stopTexacomStatesUpdater();
 
-            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, Logs.Enum.State.connected, false);
+            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.connected, false);
 
             SetAllChildren(false);
 

@@ -15,6 +15,8 @@ namespace Calsavex.NIS.Common
         Starting = 2,
         Stopping = 3,
         RestoringBackup = 4,
-        ReadOnlyMode = 5
+        ReadOnlyMode = 5,
+        Run = Running,
+        Receiving = Running
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Quasaren.Common.Base;
 using System.Xml.Serialization;
-using Utilities.FilesAndDrivers;
 using Utilities;
 
 

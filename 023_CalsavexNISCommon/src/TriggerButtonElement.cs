@@ -1,4 +1,3 @@
-using Common.Server.Visualization.VisualElements.AlarmButton;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using NorroTor.Interfaces;
 using CalreVan.OAXMLMessages;
 using Logs.Enum;
-using Calsavex.NIS.Common.Log;
 using System;
 using System.Collections.Generic;
 

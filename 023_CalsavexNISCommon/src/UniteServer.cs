@@ -385,7 +385,7 @@ namespace Calsavex.NIS.Common
         private void InitOapClient()
         {
             if (Oapclient == null)
-                Oapclient = new OAPClient(connectionParams, Tools.TorlarenLogger.Instance.API, null);
+                Oapclient = new OAPClient(connectionParams, Utilities.Tools.TorlarenLogger.Instance.API, null);
             else
             {
                 Oapclient.Parameters = connectionParams;

@@ -7,6 +7,8 @@ namespace Calsavex.NIS.Common
    {
       Admin=0,
       Manager=1,
-      User=2
+      User=2,
+      None,
+      Administrator = Admin
    }
 }

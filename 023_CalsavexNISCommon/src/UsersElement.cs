@@ -1,6 +1,5 @@
 using Calsavex.NIS.Common.BaseClasses;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.SimpleClasses;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZENRIREN.Entities;
 using ZENRIREN.Entities.Enums;
-using ZENRIREN.Entities.Tools;
 
 namespace Calsavex.NIS.Common
 {

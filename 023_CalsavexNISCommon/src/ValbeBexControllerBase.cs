@@ -10,7 +10,6 @@ using ZENRIREN.Entities;
 using ZENRIREN.Entities.Enums;
 using Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers;
 using Calsavex.NIS.Common.Devices;
-using Calsavex.NIS.Common.Essential.Conversions;
 using Calsavex.NIS.Common.CardFormats;
 using Calsavex.NIS.Common.WeekSchedules;
 using Calsavex.NIS.Common.HolidaySchedules;

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using Logs.Enum;
 using Calsavex.NIS.Common.Entities;
-using Calsavex.NIS.Common.Entities.Hardware;
 using Calsavex.NIS.Common.HolidaySchedules;
 using Calsavex.NIS.Common.Repositories;
 using Calsavex.NIS.Common.WeekSchedules;

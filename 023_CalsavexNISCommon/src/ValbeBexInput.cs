@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Logs.Enum;
 using Calsavex.NIS.Common.Entities;
-using Calsavex.NIS.Common.Entities.Hardware;
 using ZENRIREN.Core.Entities;
 using ZENRIREN.Entities;
 using ZENRIREN.Entities.Enums;
+using Calsavex.NIS.Common.HolidaySchedules;
+using Calsavex.NIS.Common.WeekSchedules;
 using Kernel = Calsavex.NIS.Common.Kernel;
 
 namespace Calsavex.NIS.Common

@@ -1,14 +1,9 @@
 using Calsavex.NIS.Common.Essential.Integrations.KaDe;
-using Calsavex.NIS.Common.NISFlags;
 using System;
 using System.Collections.Generic;
 using ZENRIREN.Entities;
 using ZENRIREN.Entities.Enums;
-using Calsavex.NIS.Common.Essential.Integrations.KaDe.OutputProtocol;
 using System.Xml.Serialization;
-using Calsavex.NIS.Common.Logs;
-using ZENRIREN.Entities.Tools;
-using ZENRIREN.Core.Public.Implementations;
 
 namespace Calsavex.NIS.Common
 {

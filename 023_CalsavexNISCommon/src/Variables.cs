@@ -1,11 +1,8 @@
-using Logs.Constant;
 using Logs.Enum;
-using Logs.New;
 using Calsavex.NIS.Common.Counters;
 using Calsavex.NIS.Common.Essential.EF_XmlToDb;
 using Newtonsoft.Json;
 using Calsavex.NIS.Common.Reaction;
-using Calsavex.NIS.Common.Trigger;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,10 +10,6 @@ using System.Xml.Serialization;
 using Translation;
 using Utilities;
 using Utilities.Communication;
-using Utilities.Helpers;
-using Utilities.Json;
-using Utilities.Serialize.Xml;
-using Calsavex.NIS.Common.EF;
 namespace Calsavex.NIS.Common
 {
     #region Variable

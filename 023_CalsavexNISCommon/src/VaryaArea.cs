@@ -3,14 +3,14 @@ using Logs.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Varya.Configuration;
-using Varya.Events;
-using Varya.Interfaces;
-using Varya.SNMP.Helpers;
-using Varya.States;
+using Obvaria.Configuration;
+using Obvaria.Events;
+using Obvaria.Interfaces;
+using Obvaria.States;
 using System.Xml.Serialization;
 using IntegrationsCommunication.SNMP;
 using System.Threading;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
@@ -18,7 +18,7 @@ namespace Calsavex.NIS.Common
     /// A class that represents area in Varepy
     /// </summary>
     [Serializable]
-    public class VaryaArea : Partition, IVaryaElement, INotifyStateAndElement, IUndeletableElement
+    public class VaryaArea : Partition, IObvariaElement, INotifyStateAndElement, IUndeletableElement
     {
         /// <summary>
         /// OID where alarm type is stored
@@ -48,12 +48,12 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Type of Varya element
         /// </summary>
-        public VaryaElementType VaryaElement { get; set; }
+        public ObvariaElementType VaryaElement { get; set; }
 
         /// <summary>
         /// SNMP data that has changed, only this data will be called for data change
         /// </summary>
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
 
         /// <summary>
         /// All OIDs for Varya element
@@ -221,9 +221,9 @@ namespace Calsavex.NIS.Common
         /// All OIDs that contain VaryaStateCode in its value
         /// </summary>
         /// <returns></returns>
-        public List<VaryaOID> VaryaOIDStates()
+        public List<ObvariaOID> VaryaOIDStates()
         {
-            List<VaryaOID> list = new List<VaryaOID>();
+            List<ObvariaOID> list = new List<ObvariaOID>();
             // Keeps only the entries whose Description matches this area's state object name. The
             // result is empty when none match.
             foreach (var v in VaryaSNMPData)
@@ -240,7 +240,7 @@ namespace Calsavex.NIS.Common
         /// Event that indicate if state changed
         /// </summary>
         [field: NonSerialized]
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
 
         [field: NonSerialized]
         public event EventHandler OnEventChanged;
@@ -248,7 +248,7 @@ namespace Calsavex.NIS.Common
         /// Method that raises event when state of device has changed
         /// </summary>
         /// <param name="e"></param>
-        public void RaiseStateChanged(VaryaStateEvent e)
+        public void RaiseStateChanged(ObvariaStateEvent e)
         {
             string desc = Name;
             try
@@ -284,7 +284,7 @@ namespace Calsavex.NIS.Common
                                     typeName = type.Name;
                                 throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeName);
                             }
-                            VaryaAreaState areaState = new VaryaAreaState((state.Data is Lextm.SharpSnmpLib.Null) ? 0 : ((Lextm.SharpSnmpLib.Integer32)state.Data).ToInt32());
+                            ObvariaAreaState areaState = new ObvariaAreaState((state.Data is Lextm.SharpSnmpLib.Null) ? 0 : ((Lextm.SharpSnmpLib.Integer32)state.Data).ToInt32());
                             if (areaState != null)
                             {
                                 // Armed is applied before alarm, so the armed state logged for
@@ -347,9 +347,9 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Gets area state information
         /// </summary>
-        public VaryaAreaState AskForAreaState()
+        public ObvariaAreaState AskForAreaState()
         {
-            VaryaAreaState returnState = null;
+            ObvariaAreaState returnState = null;
             try
             {
                 AppObject topParent = AppObjects.Instance.FindRoot(this);
@@ -417,7 +417,7 @@ namespace Calsavex.NIS.Common
                                         typeName = type.Name;
                                     throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeName);
                                 }
-                                returnState = new VaryaAreaState(((Lextm.SharpSnmpLib.Integer32)state.Data).ToInt32());
+                                returnState = new ObvariaAreaState(((Lextm.SharpSnmpLib.Integer32)state.Data).ToInt32());
                             }
                         }
                     }

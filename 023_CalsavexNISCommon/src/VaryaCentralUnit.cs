@@ -1,7 +1,5 @@
 namespace Calsavex.NIS.Common {
 
-    using Obvaria.Nivus.Application.Common;
-    using Obvaria.Nivus.Kernel;
     using IntegrationsCommunication.SNMP;
     using IntegrationsCommunication.SNMP.Varya;
     using Lextm.SharpSnmpLib;
@@ -16,13 +14,14 @@ namespace Calsavex.NIS.Common {
     using System.Threading;
     using Utilities;
     using Utilities.Enums;
-    using Varya.Configuration;
-    using Varya.Events;
-    using Varya.Interfaces;
-    using Varya.States;
+    using Obvaria.Configuration;
+    using Obvaria.Events;
+    using Obvaria.Interfaces;
+    using Obvaria.States;
+    using Obvaria.Interfaces;
 
     [Serializable]
-    public class VaryaCentralUnit : SystemIP, IVaryaElement, INotifyStateAndElement, IVaryaDevice, ISNMPTrapReceivingDevice, IVaryaNetworkDevice, IAlarmSystem {
+    public class VaryaCentralUnit : SystemIP, IObvariaElement, INotifyStateAndElement, IObvariaDevice, ISNMPTrapReceivingDevice, IObvariaNetworkDevice, IAlarmSystem {
 
         public int CentralUnitId { get; set; }
 
@@ -112,7 +111,7 @@ namespace Calsavex.NIS.Common {
                 SNMPDevices = new List<VaryaIODevice>();
 
             if (VaryaSNMPData == null)
-                VaryaSNMPData = new List<VaryaOID>();
+                VaryaSNMPData = new List<ObvariaOID>();
         }
 
         /// <summary>
@@ -124,7 +123,7 @@ namespace Calsavex.NIS.Common {
                 SNMPDevices = new List<VaryaIODevice>();
 
             if (VaryaSNMPData == null)
-                VaryaSNMPData = new List<VaryaOID>();
+                VaryaSNMPData = new List<ObvariaOID>();
 
             CentralUnitId = jsonFlu.FluId;
             SerialNumber = jsonFlu.FluSerialNumber;
@@ -175,8 +174,8 @@ namespace Calsavex.NIS.Common {
                 Kernel.Instance.AddLog(log);
         }
 
-        public List<VaryaOID> VaryaOIDStates() {
-            var result = new List<VaryaOID>();
+        public List<ObvariaOID> VaryaOIDStates() {
+            var result = new List<ObvariaOID>();
             foreach (var oid in VaryaSNMPData) {
                 // The ID is two-digit padded: CentralUnitId 3 gives "FLU03_general_state".
                 if (oid.Description == string.Format("FLU{0}_general_state", CentralUnitId.ToString("D2")))
@@ -190,7 +189,7 @@ namespace Calsavex.NIS.Common {
         /// marked connected before parsing, and any parse error marks it disconnected again. A null
         /// response is treated as an error; SNMP Null data counts as 0.
         /// </summary>
-        public void RaiseStateChanged(VaryaStateEvent e) {
+        public void RaiseStateChanged(ObvariaStateEvent e) {
             string desc = Name;
             try {
                 if (e.Response == null)
@@ -221,7 +220,7 @@ namespace Calsavex.NIS.Common {
 
                         // The Integer32 check above already rules out Null, so this branch only
                         // ever takes the cast.
-                        var flu = new VaryaFLUState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
+                        var flu = new ObvariaFLUState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
 
                         // Module error flags are pushed to the unit and to every expander or FLM.
                         // They are skipped when the unit has none of that kind.
@@ -273,7 +272,7 @@ namespace Calsavex.NIS.Common {
                                             Translation.dictionary.Instance["Received data type"] + ": " + dataType);
                             }
 
-                            var general = new VaryaFLUGeneralState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
+                            var general = new ObvariaFLUGeneralState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
 
                             // Both branches set alarm. The else branch also writes alarm=false
                             // directly, so it is cleared even when SetElemState saw no change.
@@ -550,7 +549,7 @@ namespace Calsavex.NIS.Common {
                     result = true;
                     // Parsing and state updates happen inside RaiseStateChanged. A bad payload
                     // there marks the unit disconnected but still counts as success here.
-                    RaiseStateChanged(new VaryaStateEvent(this, el, response.Data, result));
+                    RaiseStateChanged(new ObvariaStateEvent(this, el, response.Data, result));
                     // Moving the counter to the limit ends the retry loop after a good response.
                     attemp = VaryaHelper.MaxAttempts;
                 }
@@ -597,7 +596,7 @@ namespace Calsavex.NIS.Common {
                     }
 
                     result = true;
-                    RaiseStateChanged(new VaryaStateEvent(this, el, response.Data, result));
+                    RaiseStateChanged(new ObvariaStateEvent(this, el, response.Data, result));
                     attemp = VaryaHelper.MaxAttempts;
                 }
 
@@ -612,7 +611,7 @@ namespace Calsavex.NIS.Common {
         /// Same retry rules for a child element's OIDs. A child's parse is left to the child's own
         /// RaiseStateChanged.
         /// </summary>
-        private bool AskForVaryaElementState(IVaryaElement el, ref string desc, BackgroundWorker bw = null, System.ComponentModel.DoWorkEventArgs e = null) {
+        private bool AskForVaryaElementState(IObvariaElement el, ref string desc, BackgroundWorker bw = null, System.ComponentModel.DoWorkEventArgs e = null) {
             var result = false;
             var listofElements = el.VaryaOIDStates();
 
@@ -644,7 +643,7 @@ namespace Calsavex.NIS.Common {
                     }
 
                     result = true;
-                    el.RaiseStateChanged(new VaryaStateEvent(el, g, response.Data, result));
+                    el.RaiseStateChanged(new ObvariaStateEvent(el, g, response.Data, result));
                     attemp = VaryaHelper.MaxAttempts;
                 }
 
@@ -697,10 +696,10 @@ namespace Calsavex.NIS.Common {
                 foreach (AppObject eo in AllCentralChildren) {
                     if (StopAskingStates(bw, e))
                         return;
-                    if (eo is IVaryaElement) {
+                    if (eo is IObvariaElement) {
                         if (HasActive(State.wrongSerialNumber))
                             SetAllCentralChildrenState(State.connected, 0, LogType.DeviceConnectionLOST);
-                        else if (AskForVaryaElementState(eo as IVaryaElement, ref desc, bw, e) == false)
+                        else if (AskForVaryaElementState(eo as IObvariaElement, ref desc, bw, e) == false)
                             eo.SetConnectedState(false);
                     }
                 }
@@ -776,7 +775,7 @@ namespace Calsavex.NIS.Common {
             }
         }
 
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
 
         public override string DisplayName { get { return Name + " FLU"; } }
 
@@ -1063,14 +1062,14 @@ new Order(OrderKind.voltage)
         }
         #endregion
 
-        #region IVaryaDevice
+        #region IObvariaDevice
         public string OID { get; set; }
 
         public string DeviceType { get; set; }
 
         public bool IsDeviceLicenseExpired { get { return IsLicenseExpired; } }
 
-        public VaryaElementType VaryaElement { get; set; }
+        public ObvariaElementType VaryaElement { get; set; }
         #endregion
 
         public List<VaryaIODevice> SNMPDevices { get; set; }
@@ -1079,7 +1078,7 @@ new Order(OrderKind.voltage)
 
         }
 
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
 
         public event EventHandler OnEventChanged;
 
@@ -1550,8 +1549,8 @@ new Order(OrderKind.voltage)
         /// non-network SNMP error or a bad payload, and rethrows socket and timeout errors to the
         /// caller.
         /// </summary>
-        public VaryaFLUGeneralState AskForFLUGeneralState() {
-            VaryaFLUGeneralState state = new VaryaFLUGeneralState();
+        public ObvariaFLUGeneralState AskForFLUGeneralState() {
+            ObvariaFLUGeneralState state = new ObvariaFLUGeneralState();
             try {
                 string desc = "";
                 var requestVariables = GetVariableDeviceStateByPattern(string.Format("FLU{0}_state", CentralUnitId.ToString("D2")), this);
@@ -1599,7 +1598,7 @@ new Order(OrderKind.voltage)
                                     Translation.dictionary.Instance["Received data type"] + ": " + dataType);
                             }
 
-                            state = new VaryaFLUGeneralState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
+                            state = new ObvariaFLUGeneralState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
                         }
                     }
                 }
@@ -1620,11 +1619,11 @@ new Order(OrderKind.voltage)
         }
 
         /// <summary>
-        /// Same contract as AskForFLUGeneralState, returning the VaryaFLUState decoding.
+        /// Same contract as AskForFLUGeneralState, returning the ObvariaFLUState decoding.
         /// </summary>
-        public VaryaFLUState AskForFLUState() {
+        public ObvariaFLUState AskForFLUState() {
 
-            VaryaFLUState state = new VaryaFLUState();
+            ObvariaFLUState state = new ObvariaFLUState();
             try {
                 string desc = "";
                 var requestVariables = GetVariableDeviceStateByPattern(string.Format("FLU{0}_state", CentralUnitId.ToString("D2")), this);
@@ -1669,7 +1668,7 @@ new Order(OrderKind.voltage)
                                             Translation.dictionary.Instance["Received data type"] + ": " + dataType);
                             }
 
-                            state = new VaryaFLUState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
+                            state = new ObvariaFLUState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
                         }
 
                     }
@@ -2954,7 +2953,7 @@ new Order(OrderKind.voltage)
             }
         }
 
-        public List<Variable> GetVariableDeviceStateByPattern(string pattern, IVaryaElement el) {
+        public List<Variable> GetVariableDeviceStateByPattern(string pattern, IObvariaElement el) {
             var list = new List<Variable>();
             if (string.IsNullOrEmpty(pattern))
                 return list;
@@ -2966,7 +2965,7 @@ new Order(OrderKind.voltage)
             return list;
         }
 
-        public List<Variable> GetVariableDeviceStateByPatternList(List<string> patternList, IVaryaElement el) {
+        public List<Variable> GetVariableDeviceStateByPatternList(List<string> patternList, IObvariaElement el) {
             var list = new List<Variable>();
             if (patternList == null)
                 return list;

@@ -1,4 +1,3 @@
-using Varya.CentralStatusLib;
 
 namespace Calsavex.NIS.Common
 {

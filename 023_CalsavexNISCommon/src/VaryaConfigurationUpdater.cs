@@ -3,8 +3,7 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using Utilities;
-using Varya.VaryaDevices;
-using Varya.Configuration;
+using Obvaria.Configuration;
 using Lextm.SharpSnmpLib.Mib;
 using System.IO;
 using System;
@@ -203,7 +202,7 @@ namespace Calsavex.NIS.Common
 		/// </summary>
 		private bool CheckIsNotObvariaProject(VaryaJSONFile varyaJSON)
 		{
-			if(varyaJSON.project.UnitsCentral.FirstOrDefault().MonitoringUnits.FirstOrDefault().FlmMode == (int)Varya.Configuration.VaryaDeviceMode.FLM05_ARYANA_FLD)
+			if(varyaJSON.project.UnitsCentral.FirstOrDefault().MonitoringUnits.FirstOrDefault().FlmMode == (int)Obvaria.Configuration.VaryaDeviceMode.FLM05_ARYANA_FLD)
 			{
 				return false;
 			}
@@ -346,14 +345,14 @@ namespace Calsavex.NIS.Common
 		/// <param name="el"></param>
 		/// 
 
-		private void SetSNMPDataToAppObjects(Varya.Interfaces.IVaryaElement el)
+		private void SetSNMPDataToAppObjects(Obvaria.Interfaces.IObvariaElement el)
 		{
 
-			el.VaryaSNMPData = new List<Varya.Events.VaryaOID>();
+			el.VaryaSNMPData = new List<Obvaria.Events.ObvariaOID>();
 
 			foreach (string item in el.PossibleSNMPObjects)
 			{
-				Varya.Events.VaryaOID data = new Varya.Events.VaryaOID();
+				Obvaria.Events.ObvariaOID data = new Obvaria.Events.ObvariaOID();
 
 				data.Description = item;
 
@@ -399,7 +398,7 @@ namespace Calsavex.NIS.Common
 					{
 						sector = new VaryaSector(VaryaSectorGroupItem.Id, (VaryaJSONSector)item);
 
-						sector.VaryaElement = VaryaElementType.SectorManual;
+						sector.VaryaElement = ObvariaElementType.SectorManual;
 						sector.VaryaDeviceId = item.SectorId;
 						// The MIB name is "sector" plus the two-digit number, so sector 7 becomes
 						// "sector07". Numbers of 100 or more give three digits.
@@ -417,7 +416,7 @@ namespace Calsavex.NIS.Common
 						sector.AreaNb = item.AreaNb.HasValue ? item.AreaNb.Value : 0;
 						sector.MonitoringUnitFlmId = item.FlmId;
 						sector.SectorOrdinalNumber = item.SectorNb;
-						sector.VaryaElement = VaryaElementType.SectorManual;
+						sector.VaryaElement = ObvariaElementType.SectorManual;
 						sector.VaryaDeviceId = item.SectorId;
 						
 						sector.Name = item.SectorName;
@@ -445,7 +444,7 @@ namespace Calsavex.NIS.Common
 					{
 						area = new VaryaArea(VaryaSectorGroupItem.Id, item);
 
-						area.VaryaElement = VaryaElementType.AreaManual;
+						area.VaryaElement = ObvariaElementType.AreaManual;
 						area.VaryaDeviceId = item.AreaId;
 						// Area 3 becomes "area03".
 						area.OID = GetOIDForElement("area" + area.PartitionNb.ToString("D2"));
@@ -459,7 +458,7 @@ namespace Calsavex.NIS.Common
 					{
 						area.AreaType = item.Type;
 						area.Description = item.Description;
-						area.VaryaElement = VaryaElementType.AreaManual;
+						area.VaryaElement = ObvariaElementType.AreaManual;
 						area.VaryaDeviceId = item.AreaId;
 
 						area.IsEnabled = item.IsEnabled;
@@ -508,7 +507,7 @@ namespace Calsavex.NIS.Common
 						unit.Name = name;
 						unit.CentralUnitId = jsonCentral.FluId;
 						unit.VaryaDeviceId = jsonCentral.FluId;
-						unit.VaryaElement = VaryaElementType.CentralUnitManual;
+						unit.VaryaElement = ObvariaElementType.CentralUnitManual;
 
 						unit.DeviceType = VaryaHelper.GetDeviceType(unit);
 
@@ -660,7 +659,7 @@ namespace Calsavex.NIS.Common
 							jsonInput = new VaryaCentralUnitInput(inputName, inputGroup.Id, inp);
 
 							jsonInput.ParentDeviceNumber = centralUnit.CentralUnitId;
-							jsonInput.VaryaElement = VaryaElementType.ManuaCentralUnitInput;
+							jsonInput.VaryaElement = ObvariaElementType.ManuaCentralUnitInput;
 							jsonInput.VaryaDeviceId = inp.InputNumber;
 							jsonInput.ParentDeviceType = "FLU";
 							jsonInput.OID = GetOIDForElement("FLU" + centralUnit.CentralUnitId.ToString("D2") + "_inp" + jsonInput.Nb.ToString("D2"));
@@ -682,7 +681,7 @@ namespace Calsavex.NIS.Common
 							jsonInput.ParentDeviceType = "FLU";
 							jsonInput.Nb = inp.InputNumber;
 							jsonInput.Negation = inp.Negation;
-							jsonInput.VaryaElement = VaryaElementType.ManuaCentralUnitInput;
+							jsonInput.VaryaElement = ObvariaElementType.ManuaCentralUnitInput;
 							jsonInput.VaryaDeviceId = inp.InputNumber;
 							jsonInput.OID = GetOIDForElement("FLU" + centralUnit.CentralUnitId.ToString("D2") + "_inp" + jsonInput.Nb.ToString("D2"));
 
@@ -734,7 +733,7 @@ namespace Calsavex.NIS.Common
 
 							jsonOutput.ParentDeviceNumber = centralUnit.CentralUnitId;
 							jsonOutput.ParentDeviceType = "FLU";
-							jsonOutput.VaryaElement = VaryaElementType.ManualCentralUnitOutput;
+							jsonOutput.VaryaElement = ObvariaElementType.ManualCentralUnitOutput;
 							jsonOutput.VaryaDeviceId = outp.OutputNumber;
 							jsonOutput.OID = GetOIDForElement("FLU" + centralUnit.CentralUnitId.ToString("D2") + "_out" + jsonOutput.Nb.ToString("D2"));
 
@@ -754,7 +753,7 @@ namespace Calsavex.NIS.Common
 							jsonOutput.ParentDeviceNumber = centralUnit.CentralUnitId;
 							jsonOutput.ParentDeviceType = "FLU";
 							jsonOutput.Negation = outp.Negation;
-							jsonOutput.VaryaElement = VaryaElementType.ManualCentralUnitOutput;
+							jsonOutput.VaryaElement = ObvariaElementType.ManualCentralUnitOutput;
 							jsonOutput.VaryaDeviceId = outp.OutputNumber;
 							jsonOutput.OID = GetOIDForElement("FLU" + centralUnit.CentralUnitId.ToString("D2") + "_out" + jsonOutput.Nb.ToString("D2"));
 							SetSNMPDataToAppObjects(jsonOutput);
@@ -807,7 +806,7 @@ namespace Calsavex.NIS.Common
 
 							jsonRelay.ParentDeviceNumber = centralUnit.CentralUnitId;
 							jsonRelay.ParentDeviceType = "FLU";
-							jsonRelay.VaryaElement = VaryaElementType.ManualCentralUnitRelay;
+							jsonRelay.VaryaElement = ObvariaElementType.ManualCentralUnitRelay;
 							jsonRelay.VaryaDeviceId = rel.RelayNumber;
 							jsonRelay.OID = GetOIDForElement("FLU" + centralUnit.CentralUnitId.ToString("D2") + "_rel" + jsonRelay.Nb.ToString("D2"));
 
@@ -827,7 +826,7 @@ namespace Calsavex.NIS.Common
 							jsonRelay.ParentDeviceType = "FLU";
 							jsonRelay.Nb = rel.RelayNumber;
 							jsonRelay.Negation = rel.Negation;
-							jsonRelay.VaryaElement = VaryaElementType.ManualCentralUnitRelay;
+							jsonRelay.VaryaElement = ObvariaElementType.ManualCentralUnitRelay;
 							jsonRelay.VaryaDeviceId = rel.RelayNumber;
 							jsonRelay.OID = GetOIDForElement("FLU" + centralUnit.CentralUnitId.ToString("D2") + "_rel" + jsonRelay.Nb.ToString("D2"));
 
@@ -884,7 +883,7 @@ namespace Calsavex.NIS.Common
 							monitoringUnit.FluNumber = centralUnit.CentralUnitId;
 						}
 
-						monitoringUnit.VaryaElement = VaryaElementType.MonitoringUnitManual;
+						monitoringUnit.VaryaElement = ObvariaElementType.MonitoringUnitManual;
 						monitoringUnit.VaryaDeviceId = jsonMonitoringUnit.FlmId;
 
 						SetSNMPDataToAppObjects(monitoringUnit);
@@ -909,7 +908,7 @@ namespace Calsavex.NIS.Common
 						monitoringUnit.MonitoringUnitReceive = jsonMonitoringUnit.Flmreceive;
 						monitoringUnit.MonitoringUnitRS485Address = jsonMonitoringUnit.FlmRS485Address;
 						monitoringUnit.SerialNumber = jsonMonitoringUnit.FlmSerialNumber;
-						monitoringUnit.VaryaElement = VaryaElementType.MonitoringUnitManual;
+						monitoringUnit.VaryaElement = ObvariaElementType.MonitoringUnitManual;
 						monitoringUnit.VaryaDeviceId = jsonMonitoringUnit.FlmId;
 						monitoringUnit.OID = GetOIDForElement("FLM" + monitoringUnit.MonitoringUnitId.ToString("D2"));
 						SetSNMPDataToAppObjects(monitoringUnit);
@@ -952,120 +951,120 @@ namespace Calsavex.NIS.Common
 		{
 			VaryaDetector res = null;
 
-			if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA05_PERIMETER)
+			if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA05_PERIMETER)
 			{
 				res = new VaryaDetectorFLA05Perimeter(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA06_OBJECT_PROTECTION)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA06_OBJECT_PROTECTION)
 			{
 				res = new VaryaDetectorFLA06ObjectProtection(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLG06_GATE)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLG06_GATE)
 			{
 				res = new VaryaDetectorFLG06GateDetector(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLG06_OBJECT_PROTECTION)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLG06_OBJECT_PROTECTION)
 			{
 				res = new VaryaDetectorFLG06ObjectProtection(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA07_PERIMETER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA07_PERIMETER)
 			{
 				res = new VaryaDetectorFLA07Perimeter(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA07_WALL)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA07_WALL)
 			{
 				res = new VaryaDetectorFLA07Wall(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLC06_OBJECT_PROTECTION)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLC06_OBJECT_PROTECTION)
 			{
 				res = new VaryaDetectorFLC06ObjectProtection(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLG07_GATE)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLG07_GATE)
 			{
 				res = new VaryaDetectorFLG07Gate(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLG07_FLA07I_GATE_LOGICAL_INPUT)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLG07_FLA07I_GATE_LOGICAL_INPUT)
 			{
 				res = new VaryaDetectorFLA07I_LogicalInput(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA07I_GATE_EOL_INPUT)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA07I_GATE_EOL_INPUT)
 			{
 				res = new VaryaDetectorFLA07I_EOLInput(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA07I_OBJECT_PROTECTION_LOGICAL_INPUT)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA07I_OBJECT_PROTECTION_LOGICAL_INPUT)
 			{
 				res = new VaryaDetectorFLA07I_ObjectProtectionLogicalInput(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA07I_OBJECT_PROTECTION_EOL_INPUT)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA07I_OBJECT_PROTECTION_EOL_INPUT)
 			{
 				res = new VaryaDetectorFLA07I_ObjectProtectionEOLInput(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA07N_OBJECT_PROTECTION_INCLINOMETER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA07N_OBJECT_PROTECTION_INCLINOMETER)
 			{
 				res = new VaryaDetectorFLA07N_ObjectProtectionInclinometer(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.FLA06_PERIMETER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.FLA06_PERIMETER)
 			{
 				res = new VaryaDetectorFLA06_Perimeter(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLS03_RTLS)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLS03_RTLS)
 			{
 				res = new VaryaDetectorRLS03_RTLS(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLT03_RTLS_REPEATER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLT03_RTLS_REPEATER)
 			{
 				res = new VaryaDetectorRLT03_RTLS_Repeater(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLD03_RTLS_BAR)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLD03_RTLS_BAR)
 			{
 				res = new VaryaDetectorRLD03_RTLS_Bar(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLW03_RTLS_WIEGAND)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLW03_RTLS_WIEGAND)
 			{
 				res = new VaryaDetectorRLW03_RTLS_Wiegand(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLR02_RTLS_READER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLR02_RTLS_READER)
 			{
 				res = new VaryaDetectorRLR02_RTLS_Reader(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RBT01_RTLS_BEACON_BT)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RBT01_RTLS_BEACON_BT)
 			{
 				res = new VaryaDetectorRBT01_RTLS_Beacon_BT(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLS05_RTLS)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLS05_RTLS)
 			{
 				res = new VaryaDetectorRLS05_RTLS(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLS05A_RTLS_SMA)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLS05A_RTLS_SMA)
 			{
 				res = new VaryaDetectorRLS05A_RTLS_SMA(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLS05B_RTLS_BIG)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLS05B_RTLS_BIG)
 			{
 				res = new VaryaDetectorRLS05B_RTLS_Big(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLS05BA_RTLS_BIG_SMA)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLS05BA_RTLS_BIG_SMA)
 			{
 				res = new VaryaDetectorRLS05BA_RTLS_Big_SMA(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RLS05W_RTLS_WIEGAND)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RLS05W_RTLS_WIEGAND)
 			{
 				res = new VaryaDetectorRLS05W_RTLS_Wiegand(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.VIRXX_VIRTUAL)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.VIRXX_VIRTUAL)
 			{
 				res = new VaryaDetectorVIR00_Virtual(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RBT02_BEACON_BT_WIRED_POWER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RBT02_BEACON_BT_WIRED_POWER)
 			{
 				res = new VaryaDetectorRBT02_Beacon_BT_WiredPower(detectorName, parentId, jsonDetector);
 			}
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.RBT03_BEACON_BT_BATTERY_POWER)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.RBT03_BEACON_BT_BATTERY_POWER)
 			{
 				res = new VaryaDetectorRBT03_Beacon_BT_BatteryPower(detectorName, parentId, jsonDetector);
 			}
 
-			else if (jsonDetector.DetectorType == (int)VaryaDeviceDetectorType.NFC00)
+			else if (jsonDetector.DetectorType == (int)ObvariaDeviceDetectorType.NFC00)
 			{
 				res = new VaryaDetectorNFC00(detectorName, parentId, jsonDetector);
 			}
@@ -1086,20 +1085,20 @@ namespace Calsavex.NIS.Common
 		{
 			VaryaExpander res = null;
 
-			if (jsonExpander.ExpanderType == (int)VaryaExpanderType.ExpanderFLE08)
+			if (jsonExpander.ExpanderType == (int)ObvariaExpanderType.ExpanderFLE08)
 			{
 				res = new VaryaExpanderFLE08(ExpanderName, parentId, jsonExpander);
 			}
 
-			else if (jsonExpander.ExpanderType == (int)VaryaExpanderType.ExpanderFLE07)
+			else if (jsonExpander.ExpanderType == (int)ObvariaExpanderType.ExpanderFLE07)
 			{
 				res = new VaryaExpanderFLE07(ExpanderName, parentId, jsonExpander);
 			}
-			else if (jsonExpander.ExpanderType == (int)VaryaExpanderType.ExpanderFLE06)
+			else if (jsonExpander.ExpanderType == (int)ObvariaExpanderType.ExpanderFLE06)
 			{
 				res = new VaryaExpanderFLE06(ExpanderName, parentId, jsonExpander);
 			}
-			else if (jsonExpander.ExpanderType == (int)VaryaExpanderType.ExpanderFLE03)
+			else if (jsonExpander.ExpanderType == (int)ObvariaExpanderType.ExpanderFLE03)
 			{
 				res = new VaryaExpanderFLE03(ExpanderName, parentId, jsonExpander);
 			}
@@ -1155,7 +1154,7 @@ namespace Calsavex.NIS.Common
 
 				detector.ParentDeviceType = parentDeviceType;
 				detector.ParentDeviceNumber = parentDeviceNumber;
-				detector.VaryaElement = VaryaElementType.DetectorManual;
+				detector.VaryaElement = ObvariaElementType.DetectorManual;
 				detector.VaryaDeviceId = jsonDetector.DetectorId;
 				// Detector 12 maps to "FLA12". The name does not include the parent, so the number
 				// alone decides the OID.
@@ -1204,7 +1203,7 @@ namespace Calsavex.NIS.Common
 						detector.MonitoringUnitId = monitoringUnit.Id;
 					}
 				}
-				detector.VaryaElement = VaryaElementType.DetectorManual;
+				detector.VaryaElement = ObvariaElementType.DetectorManual;
 				detector.VaryaDeviceId = jsonDetector.DetectorId;
 
 				detector.OID = GetOIDForElement("FLA" + detector.DetectorNb.ToString("D2"));
@@ -1254,7 +1253,7 @@ namespace Calsavex.NIS.Common
 						{
 							expander.FluNumber = centralUnit.CentralUnitId;
 						}
-						expander.VaryaElement = VaryaElementType.ExpanderManual;
+						expander.VaryaElement = ObvariaElementType.ExpanderManual;
 						expander.VaryaDeviceId = jsonExpander.ExpanderId;
 						expander.DeviceType = VaryaHelper.GetDeviceType(expander);
 
@@ -1275,7 +1274,7 @@ namespace Calsavex.NIS.Common
 						expander.ExpanderId = jsonExpander.ExpanderId;
 						expander.ExpanderType = jsonExpander.ExpanderType;
 						expander.SerialNumber = jsonExpander.ExpanderSerialNumber;
-						expander.VaryaElement = VaryaElementType.ExpanderManual;
+						expander.VaryaElement = ObvariaElementType.ExpanderManual;
 						expander.VaryaDeviceId = jsonExpander.ExpanderId;
 
 						expander.DeviceType = VaryaHelper.GetDeviceType(expander);
@@ -1321,7 +1320,7 @@ namespace Calsavex.NIS.Common
 								jsonInput.ParentDeviceNumber = expander.ExpanderId;
 								jsonInput.ParentDeviceType = "FLE";
 
-								jsonInput.VaryaElement = VaryaElementType.ManuaExpanderInput;
+								jsonInput.VaryaElement = ObvariaElementType.ManuaExpanderInput;
 								jsonInput.VaryaDeviceId = inp.InputNumber;
 								jsonInput.OID = GetOIDForElement("FLE" + expander.ExpanderId.ToString("D2") + "_inp" + jsonInput.Nb.ToString("D2"));
 
@@ -1340,7 +1339,7 @@ namespace Calsavex.NIS.Common
 								jsonInput.ParentDeviceNumber = expander.ExpanderId;
 								jsonInput.ParentDeviceType = "FLE";
 								jsonInput.Nb = inp.InputNumber;
-								jsonInput.VaryaElement = VaryaElementType.ManuaExpanderInput;
+								jsonInput.VaryaElement = ObvariaElementType.ManuaExpanderInput;
 								jsonInput.VaryaDeviceId = inp.InputNumber;
 								jsonInput.OID = GetOIDForElement("FLE" + expander.ExpanderId.ToString("D2") + "_inp" + jsonInput.Nb.ToString("D2"));
 
@@ -1379,7 +1378,7 @@ namespace Calsavex.NIS.Common
 
 								jsonOutput.ParentDeviceNumber = expander.ExpanderId;
 								jsonOutput.ParentDeviceType = "FLE";
-								jsonOutput.VaryaElement = VaryaElementType.ManualExpanderOutput;
+								jsonOutput.VaryaElement = ObvariaElementType.ManualExpanderOutput;
 								jsonOutput.VaryaDeviceId = outp.OutputNumber;
 								jsonOutput.OID = GetOIDForElement("FLE" + expander.ExpanderId.ToString("D2") + "_out" + jsonOutput.Nb.ToString("D2"));
 
@@ -1398,7 +1397,7 @@ namespace Calsavex.NIS.Common
 								jsonOutput.Negation = outp.Negation;
 								jsonOutput.ParentDeviceNumber = expander.ExpanderId;
 								jsonOutput.ParentDeviceType = "FLE";
-								jsonOutput.VaryaElement = VaryaElementType.ManualExpanderOutput;
+								jsonOutput.VaryaElement = ObvariaElementType.ManualExpanderOutput;
 								jsonOutput.VaryaDeviceId = outp.OutputNumber;
 								jsonOutput.Nb = outp.OutputNumber;
 								jsonOutput.OID = GetOIDForElement("FLE" + expander.ExpanderId.ToString("D2") + "_out" + jsonOutput.Nb.ToString("D2"));
@@ -1438,7 +1437,7 @@ namespace Calsavex.NIS.Common
 
 								jsonRel.ParentDeviceNumber = expander.ExpanderId;
 								jsonRel.ParentDeviceType = "FLE";
-								jsonRel.VaryaElement = VaryaElementType.ManualExpanderRelay;
+								jsonRel.VaryaElement = ObvariaElementType.ManualExpanderRelay;
 								jsonRel.VaryaDeviceId = jsonRelay.RelayNumber;
 								jsonRel.OID = GetOIDForElement("FLE" + expander.ExpanderId.ToString("D2") + "_rel" + jsonRel.Nb.ToString("D2"));
 								SetSNMPDataToAppObjects(jsonRel);
@@ -1455,7 +1454,7 @@ namespace Calsavex.NIS.Common
 								jsonRel.ParentDeviceType = "FLE";
 								jsonRel.Negation = jsonRelay.Negation;
 								jsonRel.Nb = jsonRelay.RelayNumber;
-								jsonRel.VaryaElement = VaryaElementType.ManualExpanderRelay;
+								jsonRel.VaryaElement = ObvariaElementType.ManualExpanderRelay;
 								jsonRel.VaryaDeviceId = jsonRelay.RelayNumber;
 								jsonRel.OID = GetOIDForElement("FLE" + expander.ExpanderId.ToString("D2") + "_rel" + jsonRel.Nb.ToString("D2"));
 								SetSNMPDataToAppObjects(jsonRel);

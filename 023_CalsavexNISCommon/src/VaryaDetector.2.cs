@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Lextm.SharpSnmpLib;
-using Varya.Events;
-using Varya.Interfaces;
-using Varya.States;
+using Obvaria.Events;
+using Obvaria.Interfaces;
+using Obvaria.States;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
@@ -14,13 +15,13 @@ namespace Calsavex.NIS.Common
     /// logs, and it answers temperature and voltage orders.
     /// </summary>
     [Serializable]
-    public class VaryaDetector : Detector, IVaryaElement, INotifyStateAndElement, IVaryaDevice, IUndeletableElement
+    public class VaryaDetector : Detector, IObvariaElement, INotifyStateAndElement, IObvariaDevice, IUndeletableElement
     {
         #region Serializable fields
 
         public int DetectorType { get; set; }
         public long VaryaDeviceId { get; set; }
-        public Varya.Configuration.VaryaElementType VaryaElement { get; set; }
+        public Obvaria.Configuration.ObvariaElementType VaryaElement { get; set; }
         public string ParentDeviceType { get; set; }
         public string SerialNumber { get; set; }
         public int ParentDeviceNumber { get; set; }
@@ -131,16 +132,16 @@ namespace Calsavex.NIS.Common
 
         #endregion
 
-        #region IVaryaElement Members
+        #region IObvariaElement Members
 
         /// <summary>
         /// Keeps only the OIDs named after this detector's state object. Detector number 7 gives
         /// "FLA07_state", because of the two-digit D2 padding.
         /// </summary>
-        public List<VaryaOID> VaryaOIDStates()
+        public List<ObvariaOID> VaryaOIDStates()
         {
-            List<VaryaOID> lst = new List<VaryaOID>();
-            foreach (VaryaOID id in VaryaSNMPData)
+            List<ObvariaOID> lst = new List<ObvariaOID>();
+            foreach (ObvariaOID id in VaryaSNMPData)
             {
                 if (id.Description == string.Format("FLA{0}_state", DetectorNb.ToString("D2")))
                 {
@@ -154,7 +155,7 @@ namespace Calsavex.NIS.Common
         /// Handles a poll response for one OID. Responses for other OIDs are ignored. Any failure
         /// marks the detector disconnected and writes the error to the log file.
         /// </summary>
-        public void RaiseStateChanged(VaryaStateEvent e)
+        public void RaiseStateChanged(ObvariaStateEvent e)
         {
             string name = Name;
             try
@@ -191,7 +192,7 @@ namespace Calsavex.NIS.Common
 
                             // This branch is reached only when Data is Integer32, so the Null test
                             // is never true here.
-                            VaryaFLAState fla = new VaryaFLAState(entry.Data is Null ? 0 : ((Integer32)entry.Data).ToInt32());
+                            ObvariaFLAState fla = new ObvariaFLAState(entry.Data is Null ? 0 : ((Integer32)entry.Data).ToInt32());
                             if (fla != null)
                             {
                                 // Armed changes are applied without writing a log entry.
@@ -335,7 +336,7 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
 
         /// <summary>
         /// Bypass is removed from the base states, and hardware, synchronisation and error states
@@ -382,7 +383,7 @@ namespace Calsavex.NIS.Common
         {
             try
             {
-                VaryaOID vOID = VaryaSNMPData.Where(x => x.Description == $"FLA{DetectorNb.ToString("D2")}_temperature").FirstOrDefault();
+                ObvariaOID vOID = VaryaSNMPData.Where(x => x.Description == $"FLA{DetectorNb.ToString("D2")}_temperature").FirstOrDefault();
                 if (vOID != null)
                 {
                     // Walks up through ParentId until a VaryaCentralUnit is found. A missing
@@ -464,7 +465,7 @@ namespace Calsavex.NIS.Common
         {
             try
             {
-                VaryaOID vOID = VaryaSNMPData.Where(x => x.Description == $"FLA{DetectorNb.ToString("D2")}_voltage").FirstOrDefault();
+                ObvariaOID vOID = VaryaSNMPData.Where(x => x.Description == $"FLA{DetectorNb.ToString("D2")}_voltage").FirstOrDefault();
                 if (vOID != null)
                 {
                     AppObject a = AppObjects.Instance.GetAppObjectById(ParentId);
@@ -522,7 +523,7 @@ namespace Calsavex.NIS.Common
 
         #region INotifyStateAndElement Members
 
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
 
         public event EventHandler OnEventChanged;
 
@@ -633,29 +634,29 @@ namespace Calsavex.NIS.Common
         {
             get
             {
-                List<Logs.Enum.LogType> lst = new List<Logs.Enum.LogType>() {   Calsavex.Logs.Enum.LogType.AlarmEnd,
-                                                                                Calsavex.Logs.Enum.LogType.Undefined,
-                                                                                Calsavex.Logs.Enum.LogType.WrongSerialNumberFLM,
-                                                                                Calsavex.Logs.Enum.LogType.WrongSerialNumberFLMRestored,
-                                                                                Calsavex.Logs.Enum.LogType.StandByModeRestored,
-                                                                                Calsavex.Logs.Enum.LogType.StandByModeImplemented,
-                                                                                Calsavex.Logs.Enum.LogType.ReconditionOfDevice,
-                                                                                Calsavex.Logs.Enum.LogType.StartUpMsg,
-                                                                                Calsavex.Logs.Enum.LogType.GateClosed,
-                                                                                Calsavex.Logs.Enum.LogType.GateOpened,
-                                                                                Calsavex.Logs.Enum.LogType.Tamper,
-                                                                                Calsavex.Logs.Enum.LogType.TamperEnd,
-                                                                                Calsavex.Logs.Enum.LogType.Violation,
-                                                                                Calsavex.Logs.Enum.LogType.ViolationEnd,
-                                                                                Calsavex.Logs.Enum.LogType.Damage,
-                                                                                Calsavex.Logs.Enum.LogType.GetVoltage,
-                                                                                Calsavex.Logs.Enum.LogType.DamageEnd,
-                                                                                Calsavex.Logs.Enum.LogType.Unsynchronized,
-                                                                                Calsavex.Logs.Enum.LogType.Synchronized,
-                                                                                Calsavex.Logs.Enum.LogType.GetTemperature,
-                                                                                Calsavex.Logs.Enum.LogType.SabotageEnd,
-                                                                                Calsavex.Logs.Enum.LogType.Reset,
-                                                                                Calsavex.Logs.Enum.LogType.LogError
+                List<Logs.Enum.LogType> lst = new List<Logs.Enum.LogType>() {   Logs.Enum.LogType.AlarmEnd,
+                                                                                Logs.Enum.LogType.Undefined,
+                                                                                Logs.Enum.LogType.WrongSerialNumberFLM,
+                                                                                Logs.Enum.LogType.WrongSerialNumberFLMRestored,
+                                                                                Logs.Enum.LogType.StandByModeRestored,
+                                                                                Logs.Enum.LogType.StandByModeImplemented,
+                                                                                Logs.Enum.LogType.ReconditionOfDevice,
+                                                                                Logs.Enum.LogType.StartUpMsg,
+                                                                                Logs.Enum.LogType.GateClosed,
+                                                                                Logs.Enum.LogType.GateOpened,
+                                                                                Logs.Enum.LogType.Tamper,
+                                                                                Logs.Enum.LogType.TamperEnd,
+                                                                                Logs.Enum.LogType.Violation,
+                                                                                Logs.Enum.LogType.ViolationEnd,
+                                                                                Logs.Enum.LogType.Damage,
+                                                                                Logs.Enum.LogType.GetVoltage,
+                                                                                Logs.Enum.LogType.DamageEnd,
+                                                                                Logs.Enum.LogType.Unsynchronized,
+                                                                                Logs.Enum.LogType.Synchronized,
+                                                                                Logs.Enum.LogType.GetTemperature,
+                                                                                Logs.Enum.LogType.SabotageEnd,
+                                                                                Logs.Enum.LogType.Reset,
+                                                                                Logs.Enum.LogType.LogError
                                                                             };
 
                 lst.AddRange(base.PossibleLogTypes);

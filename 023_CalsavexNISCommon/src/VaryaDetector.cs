@@ -1,5 +1,6 @@
 using System;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
@@ -9,7 +10,7 @@ namespace Calsavex.NIS.Common
     /// another, so a model must never share a class with a different one.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLA05Perimeter : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA05Perimeter : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         /// <summary>
         /// The parameterless constructor lets serializers create an empty instance and then fill
@@ -29,7 +30,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLA06ObjectProtection : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA06ObjectProtection : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA06ObjectProtection() { }
 
@@ -43,7 +44,7 @@ namespace Calsavex.NIS.Common
     /// detector's role, not only by the model code.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLG06GateDetector : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLG06GateDetector : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLG06GateDetector() { }
 
@@ -56,7 +57,7 @@ namespace Calsavex.NIS.Common
     /// as a separate type so the two roles never collapse into one.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLG06ObjectProtection : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLG06ObjectProtection : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLG06ObjectProtection() { }
 
@@ -65,7 +66,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLA07Perimeter : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07Perimeter : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07Perimeter() { }
 
@@ -78,7 +79,7 @@ namespace Calsavex.NIS.Common
     /// does.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLA07Wall : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07Wall : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07Wall() { }
 
@@ -87,7 +88,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLC06ObjectProtection : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLC06ObjectProtection : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLC06ObjectProtection() { }
 
@@ -96,7 +97,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLG07Gate : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLG07Gate : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLG07Gate() { }
 
@@ -109,7 +110,7 @@ namespace Calsavex.NIS.Common
     /// Adding a fifth variant means adding a new type here with both constructors.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLA07I_LogicalInput : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07I_LogicalInput : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07I_LogicalInput() { }
 
@@ -118,7 +119,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLA07I_EOLInput : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07I_EOLInput : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07I_EOLInput() { }
 
@@ -127,7 +128,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLA07I_ObjectProtectionLogicalInput : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07I_ObjectProtectionLogicalInput : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07I_ObjectProtectionLogicalInput() { }
 
@@ -136,7 +137,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLA07I_ObjectProtectionEOLInput : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07I_ObjectProtectionEOLInput : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07I_ObjectProtectionEOLInput() { }
 
@@ -145,7 +146,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorFLA07N_ObjectProtectionInclinometer : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA07N_ObjectProtectionInclinometer : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA07N_ObjectProtectionInclinometer() { }
 
@@ -158,7 +159,7 @@ namespace Calsavex.NIS.Common
     /// type name. Keep it as written, because serialized type names must match exactly.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLA06_Perimeter : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLA06_Perimeter : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLA06_Perimeter() { }
 
@@ -171,7 +172,7 @@ namespace Calsavex.NIS.Common
     /// reader and beacon. A device description must be given to the type that matches its model.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorRLS03_RTLS : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLS03_RTLS : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLS03_RTLS() { }
 
@@ -180,7 +181,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLT03_RTLS_Repeater : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLT03_RTLS_Repeater : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLT03_RTLS_Repeater() { }
 
@@ -189,7 +190,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLD03_RTLS_Bar : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLD03_RTLS_Bar : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLD03_RTLS_Bar() { }
 
@@ -198,7 +199,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLW03_RTLS_Wiegand : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLW03_RTLS_Wiegand : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLW03_RTLS_Wiegand() { }
 
@@ -207,7 +208,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLR02_RTLS_Reader : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLR02_RTLS_Reader : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLR02_RTLS_Reader() { }
 
@@ -216,7 +217,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRBT01_RTLS_Beacon_BT : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRBT01_RTLS_Beacon_BT : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRBT01_RTLS_Beacon_BT() { }
 
@@ -225,7 +226,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLS05_RTLS : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLS05_RTLS : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLS05_RTLS() { }
 
@@ -239,7 +240,7 @@ namespace Calsavex.NIS.Common
     /// variant that is not listed here has no class.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorRLS05A_RTLS_SMA : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLS05A_RTLS_SMA : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLS05A_RTLS_SMA() { }
 
@@ -248,7 +249,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLS05B_RTLS_Big : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLS05B_RTLS_Big : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLS05B_RTLS_Big() { }
 
@@ -257,7 +258,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLS05BA_RTLS_Big_SMA : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLS05BA_RTLS_Big_SMA : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLS05BA_RTLS_Big_SMA() { }
 
@@ -267,7 +268,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRLS05W_RTLS_Wiegand : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRLS05W_RTLS_Wiegand : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRLS05W_RTLS_Wiegand() { }
 
@@ -280,7 +281,7 @@ namespace Calsavex.NIS.Common
     /// constructor and base.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorVIR00_Virtual : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorVIR00_Virtual : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorVIR00_Virtual() { }
 
@@ -289,7 +290,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRBT02_Beacon_BT_WiredPower : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRBT02_Beacon_BT_WiredPower : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRBT02_Beacon_BT_WiredPower() { }
 
@@ -298,7 +299,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorRBT03_Beacon_BT_BatteryPower : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorRBT03_Beacon_BT_BatteryPower : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorRBT03_Beacon_BT_BatteryPower() { }
 
@@ -307,7 +308,7 @@ namespace Calsavex.NIS.Common
     }
 
     [Serializable]
-    public class VaryaDetectorNFC00 : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorNFC00 : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorNFC00() { }
 
@@ -321,7 +322,7 @@ namespace Calsavex.NIS.Common
     /// same as these.
     /// </summary>
     [Serializable]
-    public class VaryaDetectorFLG : VaryaDetector, IVaryaDevice, IVaryaElement, INotifyStateAndElement
+    public class VaryaDetectorFLG : VaryaDetector, IObvariaDevice, IObvariaElement, INotifyStateAndElement
     {
         public VaryaDetectorFLG() { }
 

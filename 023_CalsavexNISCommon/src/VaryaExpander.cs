@@ -1,33 +1,34 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Varya.Configuration;
-using Varya.Events;
+using Obvaria.Configuration;
+using Obvaria.Events;
 using Lextm.SharpSnmpLib;
 using Calsavex.NIS.Common;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
 using System.Net.Sockets;
 using Translation;
 using Utilities;
 using Logs.Enum;
-using Varya.States;
+using Obvaria.States;
 using Lextm.SharpSnmpLib.Messaging;
 using IntegrationsCommunication;
 using IntegrationsCommunication.SNMP;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
 	/// <summary>
 	/// Expander module of a VARYA central unit. Its state comes either pushed through
 	/// RaiseStateChanged or pulled through AskForFLEState, and connection loss is pushed down to
-	/// every descendant that is an IVaryaElement.
+	/// every descendant that is an IObvariaElement.
 	/// </summary>
 	[Serializable]
-	public class VaryaExpander : SystemElem, IVaryaElement, INotifyStateAndElement, IVaryaDevice, IUndeletableElement
+	public class VaryaExpander : SystemElem, IObvariaElement, INotifyStateAndElement, IObvariaDevice, IUndeletableElement
 	{
 		public int ExpanderId { get; set; }
 		public long VaryaDeviceId { get; set; }
-		public VaryaElementType VaryaElement { get; set; }
+		public ObvariaElementType VaryaElement { get; set; }
 		public int ExpanderType { get; set; }
 		public string SerialNumber { get; set; }
 		public int FluNumber { get; set; }
@@ -38,7 +39,7 @@ namespace Calsavex.NIS.Common
 		/// Holds the SNMP objects assigned to this expander. VaryaOIDStates and GetVoltage search
 		/// it by description, so the names must match the ones in PossibleSNMPObjects.
 		/// </summary>
-		public List<VaryaOID> VaryaSNMPData { get; set; }
+		public List<ObvariaOID> VaryaSNMPData { get; set; }
 
 		[System.Xml.Serialization.XmlIgnore]
 		public List<string> PossibleSNMPObjects
@@ -90,7 +91,7 @@ namespace Calsavex.NIS.Common
 		/// description is ignored. A missing response, null data or a non-Integer32 value throws,
 		/// and the catch below marks this expander and all its children disconnected.
 		/// </summary>
-		public void RaiseStateChanged(VaryaStateEvent e)
+		public void RaiseStateChanged(ObvariaStateEvent e)
 		{
 			string dataName = Name;
 			try
@@ -131,7 +132,7 @@ namespace Calsavex.NIS.Common
 								// check above already rejects every other type, Null included.
 								int res = (response.Data is Null) ? 0 : ((Integer32)response.Data).ToInt32();
 
-								var state = new VaryaFLEState(res);
+								var state = new ObvariaFLEState(res);
 								if (state != null)
 								{
 									SetElemState(this, State.overvoltage, state.Overvoltage, LogType.Overvoltage, dictionary.Instance["Overvoltage"], LogType.OvervoltageEnd, dictionary.Instance["End of overvoltage"]);
@@ -162,13 +163,13 @@ namespace Calsavex.NIS.Common
 		}
 
 		/// <summary>
-		/// Polls the "FLExx_state" object synchronously. Returns a default VaryaFLEState when the
+		/// Polls the "FLExx_state" object synchronously. Returns a default ObvariaFLEState when the
 		/// root is not a VaryaCentralUnit or the reply has no variable. Returns null after a
 		/// non-network error.
 		/// </summary>
-		public VaryaFLEState AskForFLEState()
+		public ObvariaFLEState AskForFLEState()
 		{
-			VaryaFLEState result = new VaryaFLEState();
+			ObvariaFLEState result = new ObvariaFLEState();
 			try
 			{
 				AppObject ao = AppObjects.Instance.FindRoot(this);
@@ -235,7 +236,7 @@ namespace Calsavex.NIS.Common
 										}
 										throw new Exception(dictionary.Instance["UnexpectedDataType"] + ". " + dictionary.Instance["Expected data type"] + ": Integer32 " + dictionary.Instance["Received data type"] + ": " + name);
 									}
-									result = new VaryaFLEState((var.Data is Null) ? 0 : ((Integer32)var.Data).ToInt32());
+									result = new ObvariaFLEState((var.Data is Null) ? 0 : ((Integer32)var.Data).ToInt32());
 								}
 							}
 						}
@@ -303,14 +304,14 @@ namespace Calsavex.NIS.Common
 			Kernel.Instance.SetState(this, State.connected, Tools.BoolToInt(val));
 			foreach (AppObject child in AllExpanderChildren)
 			{
-				if (child is IVaryaElement)
+				if (child is IObvariaElement)
 				{
-					(child as IVaryaElement).SetConnectedState(val);
+					(child as IObvariaElement).SetConnectedState(val);
 				}
 			}
 		}
 
-		public event EventHandler<VaryaStateEvent> OnStateChanged;
+		public event EventHandler<ObvariaStateEvent> OnStateChanged;
 
 		public event EventHandler OnEventChanged;
 
@@ -381,7 +382,7 @@ namespace Calsavex.NIS.Common
 		{
 			try
 			{
-				VaryaOID o = VaryaSNMPData.Where(x => x.Description == string.Format("FLE{0}_voltage", ExpanderId.ToString("D2"))).FirstOrDefault();
+				ObvariaOID o = VaryaSNMPData.Where(x => x.Description == string.Format("FLE{0}_voltage", ExpanderId.ToString("D2"))).FirstOrDefault();
 				if (o != null)
 				{
 					AppObject parent = AppObjects.Instance.GetAppObjectById(ParentId);
@@ -467,10 +468,10 @@ namespace Calsavex.NIS.Common
 			}
 		}
 
-		public List<VaryaOID> VaryaOIDStates()
+		public List<ObvariaOID> VaryaOIDStates()
 		{
-			List<VaryaOID> res = new List<VaryaOID>();
-			foreach (VaryaOID oid in VaryaSNMPData)
+			List<ObvariaOID> res = new List<ObvariaOID>();
+			foreach (ObvariaOID oid in VaryaSNMPData)
 			{
 				if (oid.Description == string.Format("FLE{0}_state", ExpanderId.ToString("D2")))
 				{

@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common.Essential.Visualization;
-using Calsavex.NIS.Common.Resources.Images;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,10 +1,11 @@
 using System;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class VaryaExpanderFLE06 : VaryaExpander, IVaryaElement, INotifyStateAndElement, IVaryaDevice
+    public class VaryaExpanderFLE06 : VaryaExpander, IObvariaElement, INotifyStateAndElement, IObvariaDevice
     {
         /// <summary>
         /// Parameterless constructor for serialization.

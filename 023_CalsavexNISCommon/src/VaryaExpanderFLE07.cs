@@ -1,11 +1,12 @@
 using System;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
+using Obvaria.Interfaces;
 
 
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class VaryaExpanderFLE07 : VaryaExpander, IVaryaElement, INotifyStateAndElement, IVaryaDevice
+    public class VaryaExpanderFLE07 : VaryaExpander, IObvariaElement, INotifyStateAndElement, IObvariaDevice
     {
         /// <summary>
         /// Parameterless constructor for serialization.

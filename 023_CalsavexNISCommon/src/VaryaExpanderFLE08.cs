@@ -1,10 +1,11 @@
 using System;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class VaryaExpanderFLE08 : VaryaExpander, IVaryaElement, INotifyStateAndElement, IVaryaDevice
+    public class VaryaExpanderFLE08 : VaryaExpander, IObvariaElement, INotifyStateAndElement, IObvariaDevice
     {
 		/// <summary>
 		/// Parameterless constructor for serialization.

@@ -1,7 +1,7 @@
 using System;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
@@ -10,7 +10,7 @@ namespace Calsavex.NIS.Common
     /// </summary>
     public class VaryaHelper
     {
-        public static string GetDeviceType(IVaryaDevice el)
+        public static string GetDeviceType(IObvariaDevice el)
         {
             string deviceType = "";
 

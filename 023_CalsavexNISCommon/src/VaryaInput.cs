@@ -1,18 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Varya.Configuration;
-using Varya.Events;
+using Obvaria.Configuration;
+using Obvaria.Events;
 using Lextm.SharpSnmpLib;
 using Logs.Enum;
 using Calsavex.NIS.Common;
-using Varya.Interfaces;
+using Obvaria.Interfaces;
 using System.Net.Sockets;
 using Translation;
 using Utilities;
 using Lextm.SharpSnmpLib.Messaging;
 using IntegrationsCommunication;
 using IntegrationsCommunication.SNMP;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
@@ -21,12 +22,12 @@ namespace Calsavex.NIS.Common
 	/// decides which extra state, if any, follows the raw value.
 	/// </summary>
 	[Serializable]
-	public class VaryaInput : Input, IVaryaIOR, IVaryaElement, INotifyStateAndElement, IUndeletableElement
+	public class VaryaInput : Input, IObvariaIOR, IObvariaElement, INotifyStateAndElement, IUndeletableElement
 	{
 		public string ParentDeviceType { get; set; }
 
 		public long VaryaDeviceId { get; set; }
-		public VaryaElementType VaryaElement { get; set; }
+		public ObvariaElementType VaryaElement { get; set; }
 
 		public long ParentDeviceNumber { get; set; }
 		public int EventNumber { get; set; }
@@ -35,7 +36,7 @@ namespace Calsavex.NIS.Common
 
 		#region
 
-		public List<VaryaOID> VaryaSNMPData { get; set; }
+		public List<ObvariaOID> VaryaSNMPData { get; set; }
 
 		[System.Xml.Serialization.XmlIgnore]
 		public List<string> PossibleSNMPObjects
@@ -122,7 +123,7 @@ namespace Calsavex.NIS.Common
 			}
 		}
 
-		public void RaiseStateChanged(VaryaStateEvent e)
+		public void RaiseStateChanged(ObvariaStateEvent e)
 		{
 			string dataName = Name;
 			try
@@ -194,7 +195,7 @@ namespace Calsavex.NIS.Common
 
 		public string OID { get; set; }
 
-		public event EventHandler<VaryaStateEvent> OnStateChanged;
+		public event EventHandler<ObvariaStateEvent> OnStateChanged;
 
 		public event EventHandler OnEventChanged;
 
@@ -330,7 +331,7 @@ namespace Calsavex.NIS.Common
 			}
 		}
 
-		public List<VaryaOID> VaryaOIDStates()
+		public List<ObvariaOID> VaryaOIDStates()
 		{
 			// Returns the configured list itself with no filtering, unlike the expander, which
 			// keeps only its state object.

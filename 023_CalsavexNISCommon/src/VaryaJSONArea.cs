@@ -9,23 +9,23 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONArea
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int AreaId { get; set; }
 
         [JsonProperty(PropertyName = "name")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string Name { get; set; }
 
         [JsonProperty(PropertyName = "description")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string Description { get; set; }
 
         [JsonProperty(PropertyName = "type")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Type { get; set; }
 
         [JsonProperty(PropertyName = "order")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int AreaNb { get; set; }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Calsavex.NIS.Common
         /// boolean read.
         /// </summary>
         [JsonProperty(PropertyName = "enabled")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int IsEnabled { get; set; }
     }
 }

@@ -10,11 +10,11 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONCamera
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int CameraId { get; set; }
 
         [JsonProperty(PropertyName = "type")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int CameraType { get; set; }
 
         /// <summary>
@@ -22,31 +22,31 @@ namespace Calsavex.NIS.Common
         /// identifier.
         /// </summary>
         [JsonProperty(PropertyName = "protocol_id")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string ProtocolId { get; set; }
 
         [JsonProperty(PropertyName = "protocol_name")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string ProtocolName { get; set; }
 
         [JsonProperty(PropertyName = "name")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string Name { get; set; }
 
         [JsonProperty(PropertyName = "ip")]
-        [JsonConverter(typeof(VaryaJSONIpConverter))]
+        [JsonConverter(typeof(ObvariaJSONIpConverter))]
         public IPAddress Ip { get; set; }
 
         [JsonProperty(PropertyName = "port")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Port { get; set; }
 
         [JsonProperty(PropertyName = "rs485_address")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int RS485Address { get; set; }
 
         [JsonProperty(PropertyName = "presets_cnt")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int PresetsCnt { get; set; }
 
         /// <summary>
@@ -62,11 +62,11 @@ namespace Calsavex.NIS.Common
     public class Preset
     {
         [JsonProperty(PropertyName = "order")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int PresetNumber { get; set; }
 
         [JsonProperty(PropertyName = "priority")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Priority { get; set; }
 
         /// <summary>

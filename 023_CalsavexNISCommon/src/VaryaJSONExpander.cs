@@ -9,19 +9,19 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONExpander
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int ExpanderId { get; set; }
 
         [JsonProperty(PropertyName = "type")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int ExpanderType { get; set; }
 
         [JsonProperty(PropertyName = "sn")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string ExpanderSerialNumber { get; set; }
 
         [JsonProperty(PropertyName = "bypass")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Bypass { get; set; }
 
         /// <summary>

@@ -10,30 +10,30 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONIodevice
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Id { get; set; }
 
         [JsonProperty(PropertyName = "type")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int DeviceType { get; set; }
 
         [JsonProperty(PropertyName = "sn")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string SerialNumber { get; set; }
 
         /// <summary>
         /// Read through the string converter like any other text, with no extra handling.
         /// </summary>
         [JsonProperty(PropertyName = "access_code")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string DeviceAccessCode { get; set; }
 
         [JsonProperty(PropertyName = "ip")]
-        [JsonConverter(typeof(VaryaJSONIpConverter))]
+        [JsonConverter(typeof(ObvariaJSONIpConverter))]
         public IPAddress Ip { get; set; }
 
         [JsonProperty(PropertyName = "port")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Port { get; set; }
 
         /// <summary>
@@ -41,34 +41,34 @@ namespace Calsavex.NIS.Common
         /// is set.
         /// </summary>
         [JsonProperty(PropertyName = "ext_ip")]
-        [JsonConverter(typeof(VaryaJSONIpConverter))]
+        [JsonConverter(typeof(ObvariaJSONIpConverter))]
         public IPAddress ExternIp { get; set; }
 
         [JsonProperty(PropertyName = "ext_port")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int ExternPort { get; set; }
 
         [JsonProperty(PropertyName = "proto_net")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int NetworkProtocol { get; set; }
 
         [JsonProperty(PropertyName = "proto_app")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int ApplicationProtocol { get; set; }
 
         [JsonProperty(PropertyName = "proto_ver")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int ProtocolVersion { get; set; }
 
         [JsonProperty(PropertyName = "bypass")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Bypass { get; set; }
 
         /// <summary>
         /// Read as plain text by the string converter.
         /// </summary>
         [JsonProperty(PropertyName = "community")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string CommunityString { get; set; }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONInputIODevice : VaryaJSONInput
     {
         [JsonProperty(PropertyName = "oid")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string ObjectId { get; set; }
     }
 
@@ -98,7 +98,7 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONOutputIODevice : VaryaJSONOutput
     {
         [JsonProperty(PropertyName = "oid")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string ObjectId { get; set; }
     }
 }

@@ -10,26 +10,26 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONMonitoringUnit
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmId { get; set; }
 
         [JsonProperty(PropertyName = "sn")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string FlmSerialNumber { get; set; }
 
         /// <summary>
         /// Parsed by the shared address converter into an IPAddress rather than kept as text.
         /// </summary>
         [JsonProperty(PropertyName = "ip")]
-        [JsonConverter(typeof(VaryaJSONIpConverter))]
+        [JsonConverter(typeof(ObvariaJSONIpConverter))]
         public IPAddress FlmIP { get; set; }
 
         [JsonProperty(PropertyName = "port")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmPort { get; set; }
 
         [JsonProperty(PropertyName = "rs485_address")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmRS485Address { get; set; }
 
         /// <summary>
@@ -37,19 +37,19 @@ namespace Calsavex.NIS.Common
         /// read.
         /// </summary>
         [JsonProperty(PropertyName = "prefered_com")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmPreferedCom { get; set; }
 
         [JsonProperty(PropertyName = "mode")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmMode { get; set; }
 
         [JsonProperty(PropertyName = "recv_flm")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Flmreceive { get; set; }
 
         [JsonProperty(PropertyName = "bypass")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmBypass { get; set; }
 
         /// <summary>
@@ -65,30 +65,30 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONDetector
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int DetectorId { get; set; }
 
         [JsonProperty(PropertyName = "type")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int DetectorType { get; set; }
 
         [JsonProperty(PropertyName = "flm")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmId { get; set; }
 
         [JsonProperty(PropertyName = "sector")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int SectorId { get; set; }
 
         /// <summary>
         /// Non-nullable, so an absent "area" key leaves zero, which looks the same as area zero.
         /// </summary>
         [JsonProperty(PropertyName = "area", Required = Required.Default)]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int AreaId { get; set; }
 
         [JsonProperty(PropertyName = "bypass")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Bypass { get; set; }
     }
 }

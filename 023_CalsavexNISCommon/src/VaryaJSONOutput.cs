@@ -9,22 +9,22 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONOutput
     {
         [JsonProperty(PropertyName = "order")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int OutputNumber { get; set; }
 
         /// <summary>
         /// Nullable so an absent "event" key leaves null, which stays distinct from event zero.
         /// </summary>
         [JsonProperty(PropertyName = "event", Required = Required.Default)]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int? EventNumber { get; set; }
 
         [JsonProperty(PropertyName = "area", Required = Required.Default)]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int? AreaNumber { get; set; }
 
         [JsonProperty(PropertyName = "negation")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Negation { get; set; }
     }
 }

@@ -8,22 +8,22 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONRelay
     {
         [JsonProperty(PropertyName = "order")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int RelayNumber { get; set; }
 
         /// <summary>
         /// Nullable so an absent "event" key stays null instead of becoming zero.
         /// </summary>
         [JsonProperty(PropertyName = "event", Required = Required.Default)]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int? EventNumber { get; set; }
 
         [JsonProperty(PropertyName = "area", Required = Required.Default)]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int? AreaNumber { get; set; }
 
         [JsonProperty(PropertyName = "negation")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int Negation { get; set; }
     }
 }

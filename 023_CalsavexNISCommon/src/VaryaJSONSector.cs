@@ -9,26 +9,26 @@ namespace Calsavex.NIS.Common
     public class VaryaJSONSector
     {
         [JsonProperty(PropertyName = "id")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int SectorId { get; set; }
 
         [JsonProperty(PropertyName = "name")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string SectorName { get; set; }
 
         [JsonProperty(PropertyName = "flm")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FlmId { get; set; }
 
         /// <summary>
         /// Nullable so a sector without an "area" key stays distinguishable from one in area zero.
         /// </summary>
         [JsonProperty(PropertyName = "area", Required = Required.Default)]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int? AreaNb { get; set; }
 
         [JsonProperty(PropertyName = "order")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int SectorNb { get; set; }
     }
 }

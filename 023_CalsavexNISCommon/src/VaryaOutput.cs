@@ -1,6 +1,6 @@
-using Varya.Configuration;
-using Varya.Events;
-using Varya.Interfaces;
+using Obvaria.Configuration;
+using Obvaria.Events;
+using Obvaria.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,13 +21,13 @@ namespace Calsavex.NIS.Common
     /// state with an event-log entry on each change.
     /// </summary>
     [Serializable]
-    public class VaryaOutput : Output, IVaryaIOR, IUndeletableElement
+    public class VaryaOutput : Output, IObvariaIOR, IUndeletableElement
     {
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
         public event EventHandler OnEventChanged;
         public int EventNumber { get; set; }
         public long VaryaDeviceId { get; set; }
-        public VaryaElementType VaryaElement { get; set; }
+        public ObvariaElementType VaryaElement { get; set; }
         public string OID { get; set; }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace Calsavex.NIS.Common
         /// Handles a pushed response. Events for any other object name are ignored, and incomplete
         /// ones change nothing.
         /// </summary>
-        public void RaiseStateChanged(VaryaStateEvent e)
+        public void RaiseStateChanged(ObvariaStateEvent e)
         {
             string name = this.Name;
             try
@@ -271,7 +271,7 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
         [XmlIgnore]
         public List<string> PossibleSNMPObjects
         {
@@ -313,7 +313,7 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public List<VaryaOID> VaryaOIDStates()
+        public List<ObvariaOID> VaryaOIDStates()
         {
             return this.VaryaSNMPData;
         }

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Utilities;
-using Varya.Configuration;
-using Varya.Events;
-using Varya.Interfaces;
+using Obvaria.Configuration;
+using Obvaria.Events;
+using Obvaria.Interfaces;
 using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
@@ -21,13 +21,13 @@ namespace Calsavex.NIS.Common
     /// with the "_rel" object name.
     /// </summary>
     [Serializable]
-    public class VaryaRelay : Output, IVaryaIOR, IUndeletableElement
+    public class VaryaRelay : Output, IObvariaIOR, IUndeletableElement
     {
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
         public event EventHandler OnEventChanged;
         public int EventNumber { get; set; }
         public long VaryaDeviceId { get; set; }
-        public VaryaElementType VaryaElement { get; set; }
+        public ObvariaElementType VaryaElement { get; set; }
 
         public string ParentDeviceType { get; set; }
         public long ParentDeviceNumber { get; set; }
@@ -86,7 +86,7 @@ namespace Calsavex.NIS.Common
         /// Handles a pushed response for "&lt;type&gt;&lt;NN&gt;_rel&lt;NN&gt;_raw". Other names
         /// are ignored, and only complete events update state.
         /// </summary>
-        public void RaiseStateChanged(VaryaStateEvent e)
+        public void RaiseStateChanged(ObvariaStateEvent e)
         {
             string name = this.Name;
             try
@@ -276,7 +276,7 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
         [XmlIgnore]
         public List<string> PossibleSNMPObjects
         {
@@ -324,7 +324,7 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public List<VaryaOID> VaryaOIDStates()
+        public List<ObvariaOID> VaryaOIDStates()
         {
             return this.VaryaSNMPData;
         }

@@ -1,16 +1,17 @@
 using System;
 using System.Collections.Generic;
 using Varya;
-using Varya.Configuration;
-using Varya.Events;
-using Varya.Interfaces;
+using Obvaria.Configuration;
+using Obvaria.Events;
+using Obvaria.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class VaryaSector : SimpleElemWithNb, IVaryaElement, INotifyStateAndElement, IUndeletableElement
+    public class VaryaSector : SimpleElemWithNb, IObvariaElement, INotifyStateAndElement, IUndeletableElement
     {
-        #region IVaryaElement Members
+        #region IObvariaElement Members
 
         public int AreaNb { get; set; }
 
@@ -18,7 +19,7 @@ namespace Calsavex.NIS.Common
 
         public long VaryaDeviceId { get; set; }
 
-        public VaryaElementType VaryaElement { get; set; }
+        public ObvariaElementType VaryaElement { get; set; }
 
         #endregion
 
@@ -46,7 +47,7 @@ namespace Calsavex.NIS.Common
 
         #region INotifyStateAndElement Members
 
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
 
         public event EventHandler OnEventChanged;
 
@@ -59,7 +60,7 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public void RaiseStateChanged(VaryaStateEvent e)
+        public void RaiseStateChanged(ObvariaStateEvent e)
         {
             // The name is taken before the try so the catch block can always log it, even when the
             // failure happens before the OID match.
@@ -90,9 +91,9 @@ namespace Calsavex.NIS.Common
             }
         }
 
-        public List<VaryaOID> VaryaOIDStates()
+        public List<ObvariaOID> VaryaOIDStates()
         {
-            List<VaryaOID> sl = new List<VaryaOID>();
+            List<ObvariaOID> sl = new List<ObvariaOID>();
             foreach (var oid in VaryaSNMPData)
             {
                 // This uses the same description pattern as RaiseStateChanged and
@@ -126,7 +127,7 @@ namespace Calsavex.NIS.Common
 
        
 
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
         #endregion
 
         #region IStateful Members

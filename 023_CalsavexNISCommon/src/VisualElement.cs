@@ -11,32 +11,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using br.com.prtec.ecrio.rer.webservice.client;
-using Kit;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.Essential.ClientSideSettings;
-using Calsavex.NIS.Common.Essential.Communication.Ftp;
-using Calsavex.NIS.Common.Essential.ConfigInfos.VisualElements;
-using Calsavex.NIS.Common.Essential.Visualization.VisualElements.DisplayElement;
 using DorsaTor.Essential;
 using Point = System.Windows.Point;
-using Video;
 using Calsavex.NIS.Common.Entities;
-using Seldelor.Model.ClientSide;
-using Calsavex.UI.Common.VisualElements.VideoElement;
-using Calsavex.UI.Common.VisualElements.AudioStream;
-using Calsavex.NIS.Common.Essential.Visualization.VisualElements.AlarmStackElement;
 using ModbusDevice;
-using Calsavex.Module.Polon;
-using Calsavex.SS;
-using Calsavex.WComm;
-using VMSVideo.References;
-using Polon.Base.DataModel;
-using Calsavex.NIS.Common.Essential.Visualization.Visual_Elements.LabelElement;
-using Ascom.Base.DataModel;
 using Seldelor.Utilities.Bindable;
-using Seldelor.Utilities.Bindable.PropertyElementAttributtes;
-using Calsavex.NIS.Common.Essential.Visualization.VisualElements.MultiVideoDisplay;
 
 namespace Calsavex.NIS.Common
 {

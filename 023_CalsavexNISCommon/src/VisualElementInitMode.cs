@@ -18,6 +18,7 @@ namespace Calsavex.NIS.Common
       /// <summary>
       /// Create a new VisualElement just after copy, paste operation
       /// </summary>
-      IsCopyPasted
+      IsCopyPasted,
+      LoadOrCopyWithAdaptation
    }
 }

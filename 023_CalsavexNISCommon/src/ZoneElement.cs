@@ -6,16 +6,12 @@ using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
-using Calsavex.NIS.Common.Interfaces;
 using Calsavex.NIS.Common.Helpers;
-using Polon;
-using Calsavex.NIS.Common.ShownPanels;
 using System.Windows.Threading;
 using System.Timers;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using System.Xml.Serialization;
-using Calsavex.NIS.Common.Objects;
 
 namespace Calsavex.NIS.Common
 {

@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.Properties;
 
 using System.Linq;
 using System.Text;

@@ -1,5 +1,4 @@
 using Logs.Enum;
-using Calsavex.NIS.Manager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

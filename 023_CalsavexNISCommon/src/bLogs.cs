@@ -1,12 +1,4 @@
-using Kantech.SmartLinkSDK;
-using Kantech.SmartLinkSDK.PV;
 using Logs.Enum;
-using Calsavex.NIS.Common.Essential.Logs.Categories;
-using Calsavex.NIS.Logs.Writer;
-using Calsavex.NIS.Manager;
-using ZENRIREN.Core.Helper;
-using ZENRIREN.Core.Interface;
-using Polon;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -5,6 +5,8 @@ namespace Translation
     /// </summary>
     public enum LanguageName
     {
-        pl, en, ru, tr, ro, de, pt, hu, il
+        pl, en, ru, tr, ro, de, pt, hu, il,
+        ar,
+        Others
     }
 }

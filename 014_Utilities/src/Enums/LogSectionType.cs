@@ -101,5 +101,8 @@ namespace Utilities.Enums
         infoOnly,
         All,
         Diagnostic,
+        Trivial,
+        DebugInfo,
+        Event
     }
 }

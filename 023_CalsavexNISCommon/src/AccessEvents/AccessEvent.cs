@@ -87,7 +87,7 @@ namespace Calsavex.NIS.Common.AccessEvents
         }
 
         [NotMapped]
-        public User Operator
+        public DorsaTor.Essential.User Operator
         {
             get { return _context.Operator; }
         }

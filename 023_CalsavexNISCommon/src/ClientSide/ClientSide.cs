@@ -7,15 +7,7 @@ using Calsavex.NIS.Common.Essential;
 using Calsavex.NIS.Common.Essential.Integrations;
 using Calsavex.NIS.Common.Essential.Logs;
 using Calsavex.NIS.Common.Essential.Logs.Categories;
-using Calsavex.NIS.Common.Essential.Monitors;
-using Calsavex.NIS.Common.Exceptions;
 using Calsavex.NIS.Common.Ids;
-using Calsavex.NIS.CommonFunctions;
-using Calsavex.NIS.ExceptionExplorer;
-using Calsavex.NIS.UserLimits;
-using Calsavex.NIS.WPF.Common.UI;
-using Calsavex.Video.DirectShow;
-using Calsavex.Video.DirectShow.Controls;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -402,12 +394,12 @@ namespace Calsavex.NIS.Common.ClientSide
             {
                 applicationLang = languageToSet;
                 if (applicationLang == LanguageName.Others)
-                    applicationLang = LanguageName.English;
+                    applicationLang = LanguageName.en;
                 Save();
             }
             if (applicationLang == LanguageName.Others)
             {
-                applicationLang = LanguageName.English;
+                applicationLang = LanguageName.en;
                 Save();
             }
         }

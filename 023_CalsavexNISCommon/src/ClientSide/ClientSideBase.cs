@@ -12,6 +12,7 @@ using Utilities.Enums;
 using Utilities.Tools.Logs;
 
 using Seldelor.Utilities.Logger;
+using LogsType = Utilities.Enums.LogsType;
 
 using DorsaTor.Essential;
 
@@ -66,7 +67,7 @@ namespace Calsavex.NIS.Common.ClientSide
 					result = this.HandleMessage(loginAnswerMsg);
 					// Order matters: activate the connection, then store the licence and the
 					// logged user, then let subclasses react, and only then request the COM ports.
-					if (result == LoginResult.OK)
+					if (result == LoginResult.Ok)
 					{
 						this.Activate();
 
@@ -75,7 +76,7 @@ namespace Calsavex.NIS.Common.ClientSide
 						UserWithHisGroup userWithHisGroup = (loginAnswerMsg.Value as LoginAnswerPacket).UserWithHisGroup;
 						CurrentLoggedUser.Load(userWithHisGroup);
 						this.OnConnect(userWithHisGroup);
-						this.Send(MessageType.GetComPorts2);
+						this.Send(MessageType.GetComPorts2, null);
 					}
 				}
 				return result;
@@ -97,7 +98,7 @@ namespace Calsavex.NIS.Common.ClientSide
 				System.Net.Sockets.TcpClient client = new TcpClientWithAttempts(serverIP.ToString(), configurationPort, 10).Connect();
 				this.InitStream(client, EncryptionSettings.Instance.actualEncryption);
 				// The login exchange itself is sent through the unencrypted call.
-				message = this.SendAndReadUnecrypted(new Message(MessageType.Login, new LoginRequestPacket(userName, encodedPassword)));
+				message = this.SendAndReadUnecrypted(new Message(MessageType.loginRequest, new LoginRequestPacket(userName, encodedPassword)));
 			}
 			catch (TimeoutException ex)
 			{
@@ -113,14 +114,14 @@ namespace Calsavex.NIS.Common.ClientSide
 		private LoginResult HandleMessage(Message loginAnswerMsg)
 		{
 			LoginResult result = LoginResult.Unknown;
-			// Any reply that is missing or not of type LoginAnswer leaves the result as Unknown.
-			if(loginAnswerMsg?.Type == MessageType.LoginAnswer)
+			// Any reply that is missing or not of type loginAnswer leaves the result as Unknown.
+			if(loginAnswerMsg?.Type == MessageType.loginAnswer)
 			{
 				LoginAnswerPacket loginAnswerPacket = (loginAnswerMsg.Value as LoginAnswerPacket);
 				this.ServerVersion = loginAnswerPacket.Version;
 				result = loginAnswerPacket.LoginResult;
 			}
-			if (result == LoginResult.OK)
+			if (result == LoginResult.Ok)
 			{
 				LogsTools.AddLog("Client - Log to Server", LogSectionType.Client, LogsType.Event);
 			}

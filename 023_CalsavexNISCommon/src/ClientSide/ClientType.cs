@@ -9,6 +9,9 @@ namespace Calsavex.NIS.Common.ClientSide
         Quasaren2Client,     // Calsavex Video
         KdClient,       // KD
         DvsClient,      // Calsavex Power
-        Torlaren2Client     // Torlaren
+        Torlaren2Client, // Torlaren
+        None,
+        Full = None,
+        Nis = TorlarenClient
     }
 }

@@ -1,6 +1,5 @@
 using System;
 
-using Seldelor.CommonEntites;
 
 using DorsaTor.Essential;
 

@@ -2,7 +2,6 @@ namespace Calsavex.NIS.Common.ClientSide
 {
     using Calsavex.NIS.Common.Comunication;
     using Calsavex.NIS.Common.DeviceTrouble;
-    using Calsavex.Video.Devices;
     using System;
     using System.Collections.Generic;
     using System.Linq;

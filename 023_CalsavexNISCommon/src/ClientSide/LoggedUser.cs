@@ -4,7 +4,6 @@ using System.Linq;
 
 using Calsavex.NIS.Common.Cards;
 using Calsavex.NIS.Common.Events;
-using Calsavex.NIS.Common.Translation;
 
 using DorsaTor.Essential;
 
@@ -20,7 +19,7 @@ namespace Calsavex.NIS.Common.ClientSide
 	{
 		private volatile bool isLogged;
 		private GroupWithUsers group;
-		private User user;
+		private DorsaTor.Essential.User user;
 
 		public static LoggedUser Instance => ClientSide.Instance.CurrentLoggedUser;
 
@@ -68,7 +67,7 @@ namespace Calsavex.NIS.Common.ClientSide
 			return group.Restrictions.Where(x => x.ElementID == visualElementId).ToList();
 		}
 
-		public string Information => $"({Translation.Translation.dictionary.Instance[this.Type.ToString()]}: {Login})";
+		public string Information => $"({Translation.dictionary.Instance[this.Type.ToString()]}: {Login})";
 
 		/// <summary>
 		/// A null argument marks the operator as logged out but keeps the previous user and group.

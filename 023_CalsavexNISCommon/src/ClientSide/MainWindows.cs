@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Common.ClientSide;
-using Polon;
-using Varya;
 using Dapper;
 
 namespace Calsavex.NIS.Common.ClientSide

@@ -8,7 +8,6 @@ using System.Speech.Synthesis;
 using System.Windows;
 using DorsaTor;
 using DorsaTor.Essential;
-using WPFCommon;
 
 namespace Calsavex.NIS.Common.ClientSide
 {

@@ -7,8 +7,6 @@ using Calsavex.NIS.Common.Comunication;
 using System.Windows;
 using Utilities;
 using Calsavex.NIS.Common.DeviceTrouble;
-using Polon;
-using Varya;
 using Dapper;
 
 namespace Calsavex.NIS.Common.ClientSide

@@ -1,9 +1,4 @@
-using Calsavex.NIS.Common.AscomUnite;
-using Calsavex.NIS.Common.Galaxy;
-using Calsavex.NIS.Common.Integra;
-using Calsavex.NIS.Common.Calteto;
 using Calsavex.NIS.Common.Saik;
-using Calsavex.NIS.Common.Siemens;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +73,7 @@ namespace Calsavex.NIS.Common.Comunication
                     return new GalaxyEditPersonCommand(msgTransfer.data as GalaxyPersonel);
                 case CommandType.galaxyRefreshPerson:
                     long gal_id = (long)msgTransfer.data;
-                    var gal = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(gal_id) as Galaxy.Galaxy;
+                    var gal = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(gal_id) as Galaxy;
                     if (gal != null)
                     {
                         if (gal != null)
@@ -112,7 +107,7 @@ namespace Calsavex.NIS.Common.Comunication
                     return new DeviceUpdateConfigurationCommand((long)msgTransfer.data);
                 case CommandType.siemensRefreshPerson:
                     long sim_id = (long)msgTransfer.data;
-                    var sim = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(sim_id) as Siemens.Siemens;
+                    var sim = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(sim_id) as Siemens;
                     if (sim != null )
                     {
                         if (sim != null)

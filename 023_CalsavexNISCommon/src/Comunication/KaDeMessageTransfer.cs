@@ -1,6 +1,5 @@
 using Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch;
 using System.Collections.Generic;
-using Utilities.Threads;
 
 namespace Calsavex.NIS.Common.Comunication
 {

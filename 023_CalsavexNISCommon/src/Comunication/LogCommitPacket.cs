@@ -1,4 +1,3 @@
-using Polon.Comunication.Messages.Abstract;
 using System;
 
 namespace Calsavex.NIS.Common.Comunication

@@ -1,4 +1,3 @@
-using Polon.Comunication.Messages.Abstract;
 using System;
 using Utilities.Communication;
 using DorsaTor.Essential;

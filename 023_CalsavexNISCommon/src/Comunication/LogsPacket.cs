@@ -1,4 +1,3 @@
-using Polon.Comunication.Messages.Abstract;
 using System;
 using System.Xml.Serialization;
 using DorsaTor.Essential;

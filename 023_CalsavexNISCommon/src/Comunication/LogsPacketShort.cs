@@ -1,4 +1,3 @@
-using Polon.Comunication.Messages.Abstract;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.Essential.Integrations.KaDe.Scenario.VirtualZone;
 using System;
 
 namespace Calsavex.NIS.Common.Comunication

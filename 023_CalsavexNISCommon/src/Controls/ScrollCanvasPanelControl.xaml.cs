@@ -22,7 +22,7 @@ namespace Calsavex.NIS.Common.Controls
         {
             // Only Polish keeps the canvas background from the XAML; other languages keep the
             // default.
-            if (ClientSide.ClientSide.Instance.applicationLang == Translation.LanguageName.PL)
+            if (ClientSide.ClientSide.Instance.applicationLang == Translation.LanguageName.pl)
             {
                 this.MainCanvas.Background = (System.Windows.Media.ImageBrush)this.Resources["backgroundPL"];
             }

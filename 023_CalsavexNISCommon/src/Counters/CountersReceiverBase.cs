@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common.Repositories;
-using Calsavex.QUASAREN.Common;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Seldelor.Utilities;

@@ -1,4 +1,3 @@
-using ZENRIREN.Core.DataTokens;
 using System.Collections.Generic;
 
 namespace Calsavex.NIS.Common.Devices

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using NisCommon.Entities.Kantech;
 using Calsavex.NIS.Common.Entities;
 using System.Numerics;
 namespace Calsavex.NIS.Common.Helpers

@@ -1,11 +1,9 @@
 using Logs.Enum;
-using Logs.New;
 using Newtonsoft.Json;
 using System;
 using System.Xml.Serialization;
 using Translation;
 using Utilities;
-using Utilities.Serialize.Xml;
 
 namespace Calsavex.NIS.Common.Reaction
 {

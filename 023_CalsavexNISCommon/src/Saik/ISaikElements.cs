@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.SaikDepricated;
 using IntegrationsCommunication.REST.Saik.JsonDto;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using IntegrationsCommunication.REST.Saik.JsonDto;
 using Logs.Enum;
-using Calsavex.Connectivity;
 using Calsavex.NIS.Common.Saik;
 using System;
 using System.Collections.Generic;

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using Seldelor.Utilities.Bindable;
 using Logs.Enum;
-using Calsavex.Connectivity;
-using Calsavex.ServerStatus;
-using CalsavexExceptions;
 using Utilities;
 
 namespace Calsavex.NIS.Common.Saik

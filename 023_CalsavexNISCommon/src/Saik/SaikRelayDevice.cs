@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Logs.Enum;
-using Calsavex.Connectivity;
-using Calsavex.ServerStatus;
 using Utilities;
 using IntegrationsCommunication.REST.Saik.JsonDto;
 

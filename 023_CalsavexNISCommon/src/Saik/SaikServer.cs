@@ -1,13 +1,11 @@
 using IntegrationsCommunication.REST.Saik;
 using Logs;
-using Calsavex.Devices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
 using Logs.Enum;
-using NisGeneric;
 using Obvaria;
 using Utilities;
 using Seldelor.Utilities;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Translation;
 using Logs.Enum;
-using Calsavex.Connectivity;
-using Calsavex.ServerStatus;
 using Utilities;
 using IntegrationsCommunication.REST.Saik.JsonDto;
 

@@ -1,6 +1,5 @@
 using Seldelor.Utilities;
 using Logs;
-using Logs.Export;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.Essential;
 using System;

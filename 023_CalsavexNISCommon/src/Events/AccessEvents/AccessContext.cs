@@ -51,7 +51,7 @@ namespace Calsavex.NIS.Common.Events.AccessEvents
 
         public virtual long CardPin { get; protected set; }
 
-        public virtual User Operator { get; protected set; }
+        public virtual DorsaTor.Essential.User Operator { get; protected set; }
 
         public virtual bool Button { get; protected set; }
 

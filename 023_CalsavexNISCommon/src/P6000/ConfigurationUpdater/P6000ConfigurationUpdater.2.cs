@@ -1,6 +1,4 @@
 using Calsavex.NIS.Common.Essential.Integrations.Polon;
-using Calsavex.NIS.Common.Essential.Integrations.Polon.P6000;
-using Calsavex.NIS.Common.Essential.Integrations.Polon.P6000.SplitInput;
 using Torlaren.Integrations.Polon.P6000;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ using Logs;
 using Logs.Enum;
 using Translation;
 
-namespace Calsavex.PELSALIA.Common
+namespace Calsavex.NIS.Common
 {
     [Serializable]
     public class HartmannDataBase : CommonSystem,IPermission

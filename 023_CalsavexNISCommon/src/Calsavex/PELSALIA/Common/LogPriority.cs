@@ -2,7 +2,7 @@ using System;
 using Logs;
 using Logs.Enum;
 
-namespace Calsavex.PELSALIA.Common
+namespace Calsavex.NIS.Common
 {
     /// <summary>
     /// The parameterless constructor and the settable properties allow serialization to rebuild the

@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 
-namespace Calsavex.PELSALIA.Common
+namespace Calsavex.NIS.Common
 {
     /// <summary>
     /// Static wrapper over smartdll.dll. Every command is framed as STX, then name=value pairs each

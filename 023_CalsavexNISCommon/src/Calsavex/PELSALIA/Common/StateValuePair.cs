@@ -1,6 +1,6 @@
 using System;
 
-namespace Calsavex.PELSALIA.Common
+namespace Calsavex.NIS.Common
 {
     /// <summary>
     /// Pairs a State with a count. The parameterless constructor is there for serialization.

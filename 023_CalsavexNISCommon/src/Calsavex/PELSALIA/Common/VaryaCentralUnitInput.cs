@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Calsavex.PELSALIA.Common
+namespace Calsavex.NIS.Common
 {
     [Serializable()]
     public class VaryaCentralUnitInput : VaryaInput

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
-using Varya.States;
-using Varya.Configuration;
-using Calsavex.PELSALIA.Kernel;
-using Varya.Interfaces;
-using Varya.Events;
+using Obvaria.States;
+using Obvaria.Configuration;
+using Obvaria.Interfaces;
+using Obvaria.Events;
 using IntegrationsCommunication.SNMP;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
 using Logs.Enum;
 using System.Threading;
+using Obvaria.Interfaces;
 
-namespace Calsavex.PELSALIA.Common
+namespace Calsavex.NIS.Common
 {
     /// <summary>
     /// A field monitoring unit under a central unit. It has no SNMP link of its own: every query is
@@ -21,7 +21,7 @@ namespace Calsavex.PELSALIA.Common
     /// and device logs.
     /// </summary>
     [Serializable()]
-    public class VaryaMonitoringUnit : SystemElem, IVaryaElement, INotifyStateAndElement, IVaryaDevice, IVaryaNetworkDevice, IUndeletableElement
+    public class VaryaMonitoringUnit : SystemElem, IObvariaElement, INotifyStateAndElement, IObvariaDevice, IObvariaNetworkDevice, IUndeletableElement
     {
         public int MonitoringUnitId { get; set; }
 
@@ -35,7 +35,7 @@ namespace Calsavex.PELSALIA.Common
             get
             {
                 var flm_detectors = new List<long>();
-                var parent = SingletonBase<AppObjects, Kernel.ManagerLoader<Calsavex.PELSALIA.Kernel.AppObjects>>.Instance.FindRoot(this);
+                var parent = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.FindRoot(this);
 
                 if (parent != null && parent is VaryaCentralUnit)
                 {
@@ -52,7 +52,7 @@ namespace Calsavex.PELSALIA.Common
 
         public long VaryaDeviceId { get; set; }
 
-        public VaryaElementType VaryaElement { get; set; }
+        public ObvariaElementType VaryaElement { get; set; }
 
         public string IP { get; set; }
 
@@ -69,7 +69,7 @@ namespace Calsavex.PELSALIA.Common
 		public int MonitoringUnitBypass { get; set; }
 
         #region Variables
-        public event EventHandler<VaryaStateEvent> OnStateChanged;
+        public event EventHandler<ObvariaStateEvent> OnStateChanged;
         public event EventHandler OnEventChanged;
         #endregion
 
@@ -115,12 +115,12 @@ namespace Calsavex.PELSALIA.Common
         /// a failed reply, and a default state when the root is not a central unit or the reply
         /// carries no data.
         /// </summary>
-        public VaryaFLMState AskForFLMState()
+        public ObvariaFLMState AskForFLMState()
         {
-            var state = new VaryaFLMState();
+            var state = new ObvariaFLMState();
             try
             {
-                var parent = SingletonBase<AppObjects, Calsavex.PELSALIA.Kernel.ManagerLoader<Calsavex.PELSALIA.Kernel.AppObjects>>.Instance.FindRoot(this);
+                var parent = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.FindRoot(this);
                 if (parent != null && parent is VaryaCentralUnit)
                 {
                     // An empty user name is passed to SendMessage for every poll.
@@ -180,7 +180,7 @@ namespace Calsavex.PELSALIA.Common
                                             typeText = type.Name;
                                         throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeText);
                                     }
-                                    state = new VaryaFLMState(data.Data is Lextm.SharpSnmpLib.Null ? 0 : ((Integer32)data.Data).ToInt32());
+                                    state = new ObvariaFLMState(data.Data is Lextm.SharpSnmpLib.Null ? 0 : ((Integer32)data.Data).ToInt32());
                                 }
                             }
                         }
@@ -209,7 +209,7 @@ namespace Calsavex.PELSALIA.Common
         /// Handles an asynchronous reply for one of this unit's SNMP variables. Failures are not
         /// passed back to the caller: they disconnect the unit and are written to the error file.
         /// </summary>
-        public void RaiseStateChanged(VaryaStateEvent e)
+        public void RaiseStateChanged(ObvariaStateEvent e)
         {
             var name = Name;
             try
@@ -241,7 +241,7 @@ namespace Calsavex.PELSALIA.Common
                     {
                         if (data.Data == null)
                             throw new Exception(Translation.dictionary.Instance["NoData"]);
-                        VaryaFLMState varyaFLMstate;
+                        ObvariaFLMState varyaFLMstate;
                         if (!(data.Data is Integer32))
                         {
                             var typeText = Translation.dictionary.Instance["UnknownDataType"];
@@ -250,7 +250,7 @@ namespace Calsavex.PELSALIA.Common
                                 typeText = type.Name;
                             throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeText);
                         }
-                        varyaFLMstate = new VaryaFLMState(data.Data is Lextm.SharpSnmpLib.Null ? 0 : ((Integer32)data.Data).ToInt32());
+                        varyaFLMstate = new ObvariaFLMState(data.Data is Lextm.SharpSnmpLib.Null ? 0 : ((Integer32)data.Data).ToInt32());
                         if (varyaFLMstate != null)
                         {
                             // Blocked synchronisation overrides the unsynchronized flag. The unit
@@ -395,12 +395,12 @@ namespace Calsavex.PELSALIA.Common
                 var voltage = VaryaSNMPData.Where(x => x.Description == String.Format("FLM{0}_voltage", MonitoringUnitId.ToString("D2"))).FirstOrDefault();
                 if (voltage != null)
                 {
-                    AppObject _parent = SingletonBase<AppObjects, Kernel.ManagerLoader<Calsavex.PELSALIA.Kernel.AppObjects>>.Instance.GetAppObjectById(this.ParentId);
+                    AppObject _parent = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(this.ParentId);
                     // Walks up through ParentId until a central unit is reached, so the unit can
                     // sit under intermediate elements.
                     while (!(_parent is VaryaCentralUnit))
                     {
-                        _parent = SingletonBase<AppObjects, Kernel.ManagerLoader<Calsavex.PELSALIA.Kernel.AppObjects>>.Instance.GetAppObjectById(((SystemElem)_parent).ParentId);
+                        _parent = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(((SystemElem)_parent).ParentId);
                     }
 
                     if (_parent != null)
@@ -494,9 +494,9 @@ namespace Calsavex.PELSALIA.Common
         /// Returns only this unit's FLMnn_state entry from its SNMP data, so the voltage entry is
         /// left out. It throws if VaryaSNMPData has not been set.
         /// </summary>
-        public List<VaryaOID> VaryaOIDStates()
+        public List<ObvariaOID> VaryaOIDStates()
         {
-            var states = new List<VaryaOID>();
+            var states = new List<ObvariaOID>();
             foreach (var item in VaryaSNMPData)
             {
                 if (item.Description == String.Format("FLM{0}_state", MonitoringUnitId.ToString("D2")))
@@ -507,7 +507,7 @@ namespace Calsavex.PELSALIA.Common
             return states;
         }
 
-        public List<VaryaOID> VaryaSNMPData { get; set; }
+        public List<ObvariaOID> VaryaSNMPData { get; set; }
 
         /// <summary>
         /// The states this element can take, added after the inherited ones. A new list is built on

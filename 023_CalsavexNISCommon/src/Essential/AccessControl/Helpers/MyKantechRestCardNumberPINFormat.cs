@@ -1,4 +1,3 @@
-using Kantech.Enumeration;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems.Cards;
 using System;
 using System.Collections.Generic;

@@ -7,6 +7,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Bellarel
     {
         TroubleRestore = 0,
         Trouble = 1,
-        TroubleInMemory = 2
+        TroubleInMemory = 2,
+        SetTrouble = Trouble,
+        UnSetTrouble = TroubleRestore
     }
 }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Utilities;
 
-using StateType; using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
+using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.DataReader
 {

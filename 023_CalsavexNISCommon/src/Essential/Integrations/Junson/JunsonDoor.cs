@@ -1,5 +1,4 @@
 using Seldelor.Utilities;
-using Seldelor.Utilities.PropertiesSh;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.Junson
 {

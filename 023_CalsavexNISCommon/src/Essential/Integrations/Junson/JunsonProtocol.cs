@@ -1,4 +1,3 @@
-using Calsavex.UI;
 using System.Collections.Generic;
 using WComm_UDP;
 

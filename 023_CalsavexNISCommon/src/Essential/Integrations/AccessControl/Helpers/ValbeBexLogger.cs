@@ -1,11 +1,9 @@
 using Logs;
-using PP;
 using ZENRIREN.Core.Communication;
 using ZENRIREN.Entities;
-using Calsavex.StateType;
 using System;
 using Utilities;
-using StateType; using Calsavex.NIS.Common.Essential.Integrations.AccessControl.Devices.ValbeBex;
+using Calsavex.NIS.Common.Essential.Integrations.AccessControl.Devices.ValbeBex;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
 {

@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common.Essential.Integrations.AccessControl.Devices.ValbeBex;
-using Calsavex.StateType;
 using ZENRIREN.Core.Communication;
 using ZENRIREN.Entities;
 using System.Linq;

@@ -127,7 +127,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         MomentaryKeyswitchDisarm = 68,
         MaintainedKeyswitchDisarm = 69,
         DoorbellZone = 71,
-        PushToSet = 72
+        PushToSet = 72,
+        None = NullZone
     }
     /// <summary>
     /// Values from 16 are modules and values below 16 are devices; 240 stands for every module
@@ -254,7 +255,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         /// <summary>
         /// 256 does not fit in a byte, so it cannot clash with any code the panel reports.
         /// </summary>
-        Other = 256
+        Other = 256,
+        success = Success
     }
     public enum DisarmResult : int
     {
@@ -266,7 +268,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         PartitionIsBusy = 19,
         InvalidPartition = 20,
         FunctionNotAvailable = 23,
-        Other = 256
+        Other = 256,
+        success = Success
     }
     public enum OutputResultError : int
     {
@@ -298,7 +301,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         InvalidTroubleType = 29,
         NoActiveSession = 33,
         WrongSessionID = 34,
-        Unknown = 256
+        Unknown = 256,
+        success = Success
     }
     /// <summary>
     /// This enum is backed by a byte, unlike the int-based result enums, so do not add any value
@@ -362,7 +366,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         [Description("TL280(R) TCP")]
         tcp = 2,
         [Description("TL280(R) UDP")]
-        udp = 3
+        udp = 3,
+        serial = rs
     }
     /// <summary>
     /// These are the starting register values for a 16-bit CRC, and both sides must use the same

@@ -4,7 +4,7 @@ using System.Text;
 
 
 
-using StateType; using Calsavex.NIS.Common.Essential.Integrations.DataReader;
+using Calsavex.NIS.Common.Essential.Integrations.DataReader;
 using IntegrationsCommunication.SerialPortBase;
 using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
 

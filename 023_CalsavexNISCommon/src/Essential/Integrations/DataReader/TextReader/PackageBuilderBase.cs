@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Logs;
-using StateType; using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
+using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
 using Calsavex.NIS.Common.Essential.Integrations.DataReader;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Logs;
 using Utilities;
-using StateType; using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
+using Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication;
 using Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader

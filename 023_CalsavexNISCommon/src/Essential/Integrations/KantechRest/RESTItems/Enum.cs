@@ -21,7 +21,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems
         OneTimeAccess = 5,
         UnlockOnAccess = 6,
         UnlockDoubleSwipe = 7,
-        UnlockTripleSwipe = 8
+        UnlockTripleSwipe = 8,
+        Locked = Lock
     }
     public enum KantechRestDoorOpenState : int
     {
@@ -30,7 +31,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems
         OpenTooLong = 2,
         PreAlarmOpenTooLong = 3,
         StillOpen = 4,
-        Open = 5
+        Open = 5,
+        Closed = Close
     }
     /// <summary>
     /// Here 0 means OK, which is the opposite of PanelComponentCommunication, where 0 is Unknown.

@@ -1,5 +1,4 @@
 using System;
-using Calsavex.NIS.Common.Essential.Visualization.VisualElements.EventsCommon;
 
 namespace Calsavex.NIS.Common.Essential.Visualization.VisualElements.NLogControl
 {

@@ -1,6 +1,4 @@
 using System;
-using Common.LogsServer;
-using Calsavex.NIS.Common.Essential.Visualization.VisualElements.EventsCommon;
 
 namespace Calsavex.NIS.Common.Essential.Visualization.VisualElements.NLogControl
 {

@@ -12,7 +12,27 @@ namespace Torlaren.Integrations.Polon.Common
         StateRegister,          // Alarmy
         DamageRegister,         // Uszkodzenia
         BlockRegister,          // Blokady
-        TestRegister            // Testy
+        TestRegister,           // Testy
+        state = StateRegister,
+        ElementState = StateRegister,
+        ELEMENT_STATE = StateRegister,
+        ElementOrExtendSlaveStatusRegister = StateRegister,
+        mainRegister = StateRegister,
+        Base = StateRegister,
+        damage = DamageRegister,
+        Damage = DamageRegister,
+        damageRegister = DamageRegister,
+        ElementFault = DamageRegister,
+        ElementOrExtendSlaveDamageRegister = DamageRegister,
+        MODULE_DAMAGE_STATE = DamageRegister,
+        block = BlockRegister,
+        Block = BlockRegister,
+        BlockState = BlockRegister,
+        ElementBlockRegister = BlockRegister,
+        test = TestRegister,
+        Test = TestRegister,
+        TestState = TestRegister,
+        ElementTestRegister = TestRegister
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Calsavex.NIS.Common.Essential.Visualization.VisualElements.EventsCommon;
 
 
 namespace Calsavex.NIS.Common.Essential.Visualization.VisualElements.EventsLog.CalendarControl
