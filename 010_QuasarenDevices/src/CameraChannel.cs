@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Quasaren.Common;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.Accounts;
-using Quasaren.Common.Base.Comunicate;
 using Quasaren.Common.Base.DataStream;
 using Quasaren.Common.Base.DIO;
 using Quasaren.Common.Base.Events.Device;
@@ -1892,7 +1891,7 @@ namespace Quasaren.Devices
         {
             get
             {
-                if (Device.Type == DeviceType.Client) return true;
+                if (Device.Type == DeviceType.QuasarenClient) return true;
 
                 return false;
             }
@@ -3147,7 +3146,7 @@ namespace Quasaren.Devices
                         // GetFrame reports the next read position through laststamp. The position
                         // only advances when that value is positive, so an empty read leaves the
                         // position unchanged.
-                        item = DataBuffer.GetFrame(varCameraChannel.currnetRecFrame, ref laststamp);
+                        item = DataBuffer.GetFrame(varCameraChannel.currnetRecFrame, ref laststamp, false);
 
                         if (laststamp > 0)
                             varCameraChannel.currnetRecFrame = laststamp;
@@ -3743,7 +3742,7 @@ namespace Quasaren.Devices
             while (maxCount > 0)
             {
                 maxCount--;
-                tmp = buffer.GetFrame(startIndex, ref lastIndex);
+                tmp = buffer.GetFrame(startIndex, ref lastIndex, false);
                 if (tmp != null)
                 {
                     if (tmp.IsFullFrame)

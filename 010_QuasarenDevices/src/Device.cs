@@ -5,16 +5,11 @@ using System.Xml.Serialization;
 
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.Accounts;
+using Quasaren.Common.Base.DataStream;
 using Quasaren.Common.Base.Devices;
-using Quasaren.Common.Base.Events.Camera;
 using Quasaren.Common.Base.Events.Device;
-using Quasaren.Common.Base.Events.Devices;
-using Quasaren.Common.Base.GUI;
-using Quasaren.Common.Base.GUI.Interfaces;
-using Quasaren.Common.Base.GUI.Items;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
-using Quasaren.Common.Enums.Devices.Events;
 using Quasaren.Common.Enums.LogSystem;
 using Quasaren.Common.Enums.WatchDog;
 using Quasaren.Common.Interfaces;
@@ -22,16 +17,11 @@ using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.Devices.IP;
 using Quasaren.Common.Interfaces.InputOutput;
 using Quasaren.Common.Interfaces.WatchDog;
-using Quasaren.Common.Resources;
 using Quasaren.Common;
 using Quasaren.Net.RtspServer;
-using Quasaren.Common.Base.DataClasses;
 using Quasaren.Common.Static;
-using Quasaren.Common.Base.GUI.Dialog;
 using Quasaren.Common.Base.DIO;
-using Quasaren.Common.Base.GUI.ItemProperty;
 using Quasaren.Globalizator;
-using Quasaren.Common.Base.Wcf;
 using Quasaren.Common.Enums.InputOutput;
 
 namespace Quasaren.Devices
@@ -928,6 +918,7 @@ namespace Quasaren.Devices
         }
 
         protected Dictionary<int, IInputBaseElement> r=null;
+        protected Dictionary<int, IInputBaseElement> Inputs { get { return r; } }
 
         Input_Sabotage input_Sabotage=null;
         /// <summary>

@@ -1,4 +1,3 @@
-using Seldelor.Controls;
 using Quasaren.Common;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.DataStream;
@@ -17,7 +16,6 @@ using Quasaren.Common.Net;
 using Quasaren.Common.Static;
 using Quasaren.Globalizator;
 using Quasaren.InputOutputModule.InputOutputEngine;
-using NVActivityRecorder;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,12 +4,9 @@ using System.Windows.Forms;
 using Quasaren.Common;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.Interfaces.Controller;
 using Quasaren.Common.Interfaces.NBuffer;
 using Quasaren.Common.Interfaces.Net;
 using Quasaren.Common.Static;
-using Quasaren.Common.Util;
-using Quasaren.Common.Util.Log;
 using Quasaren.Common.Base;
 
 namespace Quasaren.Devices

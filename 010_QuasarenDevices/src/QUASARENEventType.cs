@@ -1,10 +1,5 @@
 using Quasaren.Common.Enums;
-using Quasaren.Common.Interfaces.Devices.Events;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.Interfaces.Getter;
-using Quasaren.Common.Interfaces.Images;
-using Quasaren.Common.Base.CommonBaseLib;
-using Quasaren.Common.Base.CommonBaseLib.MaskObjectCmd;
 
 namespace Quasaren.Devices
 {

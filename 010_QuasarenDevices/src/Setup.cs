@@ -8,7 +8,6 @@ using Quasaren.Common.Interfaces;
 using Quasaren.Common.Enums;
 using Quasaren.Globalizator;
 using System.Configuration;
-using Quasaren.Common.Base.IOPort;
 
 
 namespace Quasaren.Devices

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using System.Linq;
 
-using Control;
 
 using Quasaren.Globalizator;
 
@@ -15,32 +14,15 @@ using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
-using Quasaren.Common.States;
-using Quasaren.Common.Base.Stamps.Reception;
-using Quasaren.Dal;
-using Quasaren.Common.EventService.Defs;
-using Quasaren.Common.EventService;
-using Quasaren.Common.Event;
-using Quasaren.Common.Event.Defs;
-using Seldelor.Utilities.Converter;
 
-using OnFrame = Quasaren.Common.Interfaces.ProcFrame.OnFrame;
-using VSS.Common.Keys;
 
-using Quasaren.Common.Base.IO;
-using Quasaren.Common.Base.Senders;
 
-using RTP;
 
 using Quasaren.Forms.NBase_GUI.Forms;
 using System.Windows.Forms;
 
-using Quasaren.Common.Base.Stamps;
-using NAT.Helpers;
 
-using NSNetwork = Quasaren.Common.Base.Network;
 using Quasaren.Common.Static;
-using Quasaren.Dal.Model;
 namespace Quasaren.Devices
 {
     /// <summary>Base class for Video Encoding devices</summary>

@@ -1,5 +1,6 @@
 using System;
 using VSS.Common.ServiceStatus;
+using Quasaren.Common.VssCommon.VideoEvents.Data;
 
 namespace Quasaren.CalviMex.CommonInterfaces
 {
@@ -13,6 +14,11 @@ namespace Quasaren.CalviMex.CommonInterfaces
         string ImagePath { get; set; }
 
         void UpdateSettings(EventModuleSettings settings);
+
+        /// <summary>
+        /// Stores an event's image and returns the name it is kept under.
+        /// </summary>
+        string Add(string data, string image, FaceTemperatureRanges ranges);
 
         /// <summary>
         /// Array-typed property exposing detection events alongside the EventOccurred notification.

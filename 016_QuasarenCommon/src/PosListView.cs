@@ -29,6 +29,18 @@ namespace Quasaren.Common
             Color = color;
         }
 
+        /// <summary>
+        /// A header line (a counter shown over the video); the mark tells which counter it shows,
+        /// so that a newer line with the same mark takes its place.
+        /// </summary>
+        public PosListView(string line, Color color, string identificationMark)
+            : this(line, color)
+        {
+            IdentificationMark = identificationMark;
+        }
+
+        public string IdentificationMark { get; set; } = "";
+
         public override string ToString()
         {
             return Line;

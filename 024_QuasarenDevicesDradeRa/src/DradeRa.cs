@@ -30,7 +30,6 @@ using Quasaren.Common.Interfaces.Devices.IP;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.InputOutput;
 using Quasaren.Common.Interfaces.PTZ;
-using Quasaren.Common.Interfaces.Devices.RtspCamera;
 using Quasaren.Common.Enums.PTZ;
 
 
@@ -643,6 +642,14 @@ namespace Quasaren.Devices.DradeRa
             ReturnCode ret = ReturnCode.Unknown;
             return ret;
 
+        }
+
+        /// <summary>
+        /// Default configuration of the device's type: its name.
+        /// </summary>
+        public virtual void InitConfiguration()
+        {
+            Name = DefaultName;
         }
 
         #region camera functions
@@ -1934,6 +1941,32 @@ namespace Quasaren.Devices.DradeRa
 
         #region IReciveElement
 
+        // The device is the client end of the link: the session pushes these updates only to
+        // an authorized server end, so here they do nothing (as SendPosUpdate above).
+        public void SendEvent(CurrentLog log)
+        {
+        }
+
+        public void SendCountersUpdateList(object o)
+        {
+        }
+
+        public void SendAnalyticsUpdate(object o)
+        {
+        }
+
+        public void SendThermalUpdate(object o)
+        {
+        }
+
+        public void SendActionCountersValueUpdate(object o)
+        {
+        }
+
+        public void SendIOStateChange(Common.Base.DIO.DIO io)
+        {
+        }
+
         [Serializable]
         protected class VariablesDradeRa
         {
@@ -2339,6 +2372,11 @@ namespace Quasaren.Devices.DradeRa
 		}
 
         #region QuasarenStartUp
+
+        /// <summary>
+        /// The inputs collection that the base builds (see GetInputsCollection).
+        /// </summary>
+        private Dictionary<int, IInputBaseElement> keyList => Inputs;
 
         public override Dictionary<int, IInputBaseElement> GetInputsCollection()
         {

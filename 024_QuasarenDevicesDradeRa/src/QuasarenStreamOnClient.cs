@@ -2,35 +2,16 @@ using Quasaren.Common.Base;
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Base.DataStream;
 using Quasaren.Common.Base.Events.Device;
-using Quasaren.Common.Base.Recording.Search;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.NBuffer;
 using Quasaren.Common.Net;
-using Quasaren.Common.Net.Alarm;
-using Quasaren.Common.Net.Messages.POS;
-using Quasaren.Common.Net.Search;
-using Quasaren.Common.Root;
-using Quasaren.Common.Security;
-using Quasaren.Common.Utilities;
-using Quasaren.D.Common.Base;
-using Quasaren.D.Common.Enums.Recording;
 using Quasaren.Devices.Camera;
-using Quasaren.FileSystem.Recorder.Idx;
-using Quasaren.FileSystem.Recorder.Tasks;
-using Quasaren.CalviMex.Client.Common.Enums;
-using Quasaren.CalviMex.Client.Events.MasterElementEvent;
-using Quasaren.CalviMex.Common;
-using Quasaren.CalviMex.Interfaces.Device;
-using nRecorder;
-using RTSP;
-using RTSP.Message;
-using Quasaren.CalviMex.Common.Helpers;
 using System;
 using System.Drawing;
 using System.Threading.Tasks;
-using Quasaren.ServerHttpMessages.DeviceMessage;
+using EFrameType = Quasaren.Common.Enums.FrameType;
 
 namespace Quasaren.Devices.DradeRa
 {
@@ -168,7 +149,7 @@ namespace Quasaren.Devices.DradeRa
     protected override bool DetectStreamLost()
     {
       // Stream loss is detected only when stream pause is enabled in setup.
-      if (Setup.EnableStreamPause)
+      if (Quasaren.Common.Root.Setup.EnableStreamPause)
         return base.DetectStreamLost();
       return false;
     }

@@ -44,7 +44,7 @@ namespace Quasaren.Net.PlaybackServer.PlaybackCamera
                 noGetFullFrame = true;
                 if (Device.ServerVersion != null)
                 {
-                    if (Device.ServerVersion >= new Version(1, 18, 72))
+                    if (Device.ServerVersion >= new System.Version(1, 18, 72))
                         noGetFullFrame = false;
                     if (Client != null)
                         Client.ServerVersion = Device.ServerVersion;

@@ -13,7 +13,6 @@ using Quasaren.Common;
 using Quasaren.NBuffer2;
 using Quasaren.Common.Interfaces.NBuffer;
 using Quasaren.Common.Base.Time;
-using Quasaren.Common.Devices;
 using Quasaren.Common.Base.Recorder;
 using Quasaren.Common.Interfaces.Devices.IP;
 using Quasaren.Common.Base;
@@ -24,7 +23,6 @@ using Newtonsoft.Json;
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Crypt;
 using Seldelor.Utilities.Serializers;
-using Quasaren.Common.Base.MSuport;
 
 namespace Quasaren.Net.PlaybackServer.PlayBackClient
 {
@@ -470,6 +468,19 @@ namespace Quasaren.Net.PlaybackServer.PlayBackClient
             }
             return true;
         }
+        /// <summary>
+        /// A JSON command's value arrives as a JSON object: read it as T.
+        /// </summary>
+        void ConvertJSONObject<T>(Command cmd)
+        {
+            if (cmd.ParameterValue is Newtonsoft.Json.Linq.JContainer)
+            {
+                object json = ((Newtonsoft.Json.Linq.JContainer)cmd.ParameterValue).ToObject<T>();
+                if (json != null)
+                    cmd.ParameterValue = json;
+            }
+        }
+
         CommandValue? ConverToCommandValue(object obj)
         {
             if (obj != null)

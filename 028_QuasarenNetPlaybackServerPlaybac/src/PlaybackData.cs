@@ -6,6 +6,17 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common
     public class PlaybackData
     {
         /// <summary>
+        /// Control byte after the length of each frame: what the payload is.
+        /// </summary>
+        public static class PlaybackHeaderControlBytes
+        {
+            public const byte Null = 0x00;
+            public const byte Data = 0x01;
+            public const byte Xml = 0x02;
+            public const byte Json = 0x03;
+        }
+
+        /// <summary>
         /// GUI --> PlaybackServer control code
         /// </summary>
         public byte ControlByte { get { return controlByte; } set { controlByte = value; } }

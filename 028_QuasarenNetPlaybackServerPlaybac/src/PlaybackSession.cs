@@ -530,6 +530,17 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common
             }
         }
 
+        // The playback link carries commands and recorded frames only: the live updates that a
+        // server pushes to its other sessions have no place in it.
+        public void SendEvent(Quasaren.Common.Structs.CurrentLog log) { }
+        public void SendPosUpdate() { }
+        public void SendActionCountersListUpdate(object o) { }
+        public void SendPosTextUpdate(object o) { }
+        public void SendAnalyticsUpdate(object o) { }
+        public void SendThermalUpdate(object o) { }
+        public void SendActionCountersValueUpdate(object o) { }
+        public void SendIOStateChange(Quasaren.Common.Base.DIO.DIO io) { }
+
         #endregion
 
         #region IPlaybackSession Members

@@ -22,6 +22,12 @@ namespace Quasaren.Net.Server
     /// </summary>
     public abstract class Server : IServer
     {
+        static Server()
+        {
+            if (Root.Firewall == null)
+                Root.Firewall = Quasaren.Net.Firewall.Firewall.Instance;
+        }
+
         /// <summary>
         /// Backing field for Configure; stays null until first read, when the getter fills it from
         /// GetDefaultConfig.

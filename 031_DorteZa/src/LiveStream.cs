@@ -53,7 +53,7 @@ namespace DorteZa
             if (Camera.DataBuffer.IsFreeProcent(nextID) < 50) nextID = Camera.DataBuffer.LastAddFrame;
             int outID = 0;
             int id = nextID;
-            DataFrame df = Camera.DataBuffer.GetFrame(id, out outID) as DataFrame;
+            DataFrame df = Camera.DataBuffer.GetFrame(id, ref outID, false) as DataFrame;
             // A positive outID is the position to read next. Zero leaves nextID unchanged, so the
             // same id is asked for again.
             if (outID > 0) nextID = outID;

@@ -2,7 +2,6 @@ using Seldelor.Utilities.Threading;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.DataStream;
 using Quasaren.Common.Base.Time;
-using Quasaren.Common.Base.VEvents;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Interfaces;

@@ -1,7 +1,6 @@
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Base.DIO;
-using Quasaren.Common.Base.POS;
 using Quasaren.Common.Base.Time;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;

@@ -1,5 +1,4 @@
 using System;
-using Quasaren.FileSystem.Common;
 using Quasaren.Common;
 namespace Quasaren.FileSystem.Recorder
 {

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Quasaren.Common;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.Recorder;
 using Quasaren.Common.Base.Time;
 using Quasaren.Common.Enums;
-using Quasaren.FileSystem.Common;
+using LogSystem = Quasaren.Common.Enums.LogSystem;
 using FirebirdSql.Data.FirebirdClient;
 
 using System.Data;

@@ -2,18 +2,15 @@ using Quasaren.Common;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.DataStream;
 using Quasaren.Common.Base.FileSystem;
-using Quasaren.Common.Base.GenericControl;
 using Quasaren.Common.Base.Recorder;
 using Quasaren.Common.Base.Time;
-using Quasaren.Common.Base.Time.MinSecDetail;
+using static Quasaren.Common.Base.Time.MinSecDetail;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.NBuffer;
-using Quasaren.FileSystem.NRecorderDataBase;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Quasaren.Common.Interfaces.Devices;
-using System.Windows.Forms;
 using System.IO;
 
 namespace Quasaren.FileSystem.Recorder

@@ -1,6 +1,6 @@
 using Quasaren.Common.Base.Counters;
 using Quasaren.Common.Interfaces.Devices;
-using Quasaren.Common.Root;
+using static Quasaren.Common.Root;
 using Quasaren.Common;
 using Quasaren.Pos.Nodes;
 using System.Collections.Generic;

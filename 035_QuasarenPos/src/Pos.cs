@@ -1197,7 +1197,7 @@ namespace Quasaren.Pos
                                     {
                                         try
                                         {
-                                            clientMessage += Encoding.UTF8.GetString(data);
+                                            clientMessage += Encoding.UTF8.GetString(data, 0, recv);
 
                                             recv = l_stream.Read(data, 0, data.Length);
                                         }

@@ -74,7 +74,7 @@ namespace Quasaren.Pos
                 Directory.CreateDirectory(Path.GetDirectoryName(dbPathAndName));
                 dbPathAndName = Path.Combine(Paths.PdbDirectory, FindLastDatabaseFileName());
             }
-            FbConnection.CreateDatabase(cs.ToString(), true);
+            FbConnection.CreateDatabase(cs.ToString(), overwrite: true);
         }
 
         public void DisconnectFromPosDB()

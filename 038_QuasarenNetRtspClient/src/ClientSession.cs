@@ -3,10 +3,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Collections.Generic;
 using System.Linq;
-using Quasaren.Net.TorreTo.Common;
-using Quasaren.Net.TorreTo.Rtsp;
-using Quasaren.Net.TorreTo.Sdp;
-using Quasaren.Net.TorreTo.Rtp;
+using Quasaren.Net.NvRTP.Common;
+using Quasaren.Net.NvRTP.Rtsp;
+using Quasaren.Net.NvRTP.Sdp;
+using Quasaren.Net.NvRTP.Rtp;
 
 namespace Quasaren.Net.RtspClient
 {

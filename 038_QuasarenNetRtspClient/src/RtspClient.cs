@@ -975,7 +975,10 @@ namespace Quasaren.Net.RtspClient
             TEARDOWN, WAIT_TEARDOWN_REPLY, ENDSESSION,
             KEEPALIVE, WAIT_KEEPALIVE_REPLY,
             AUTHENTICATION_FAILED,
-            FORBIDDEN
+            FORBIDDEN,
+            PLAYING = PLAY,
+            READY = SETUP,
+            UNAUTHORIZED = AUTHENTICATION_FAILED
         }
         private bool isState(States purportedState)
         {

@@ -1,5 +1,5 @@
-using Quasaren.Net.TorreTo.Common;
-using Quasaren.Net.TorreTo.Rtp;
+using Quasaren.Net.NvRTP.Common;
+using Quasaren.Net.NvRTP.Rtp;
 
 namespace Quasaren.Net.RtspClient
 {

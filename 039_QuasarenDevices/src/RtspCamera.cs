@@ -15,8 +15,6 @@ using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.NBuffer;
 using Quasaren.Common.Net;
-using Quasaren.Common.Settings;
-using Quasaren.Common.Setups.PK7;
 
 using Quasaren.Audio;
 using Quasaren.Audio.G711;
@@ -24,10 +22,8 @@ using Quasaren.Audio.G711;
 using Quasaren.Net;
 using Quasaren.Net.NvRTP;
 using Quasaren.Net.NvRTP.Common;
-using Quasaren.Net.NvRTP.Rtcp;
 using Quasaren.Net.NvRTP.Rtp;
 using Quasaren.Net.NvRTP.Rtsp;
-using Quasaren.Net.NvRTP.Rtsp.Headers;
 using Quasaren.Net.RtspClient;
 
 using Quasaren.Devices.Camera;

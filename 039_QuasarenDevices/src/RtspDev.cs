@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using Quasaren.Net.NvRTP.Rtsp;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
-using Quasaren.Common.Root;
+using static Quasaren.Common.Root;
 using Quasaren.Common.Static;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.Devices.IP;
-using Quasaren.Common.Interfaces.Devices.ArmDsp;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.Events.Device;
 
@@ -24,7 +23,7 @@ namespace Quasaren.Devices
   public RtspDev(QuasarenObject owner, int channels)
    : base(owner, channels)
   {
-   devType = Quasaren.Common.Enums.DeviceType.SRtspDevic;
+   devType = Quasaren.Common.Enums.DeviceType.RtspGeneric;
    this.Name = "Rtsp device";
   }
 
@@ -58,14 +57,14 @@ namespace Quasaren.Devices
     // Counts connected devices of either RTSP type. Once that count reaches the licensed limit,
     // connecting is refused before any stream is set up.
     foreach (IDevice device in BaseQuasarenRoot.Devices.Devices)
-     if (device.Type == Quasaren.Common.Enums.DeviceType.SRtspDevic || 
-      device.Type == Quasaren.Common.Enums.DeviceType.RtspDevice)
+     if (device.Type == Quasaren.Common.Enums.DeviceType.RtspGeneric || 
+      device.Type == Quasaren.Common.Enums.DeviceType.WebDevice)
       if (device is IDeviceIP)
        if (((IDeviceIP)device).IsConnected)
         rtspdevs.Add((IDeviceIP)device);
 
-    if ((this.Type == Quasaren.Common.Enums.DeviceType.SRtspDevic || 
-     this.Type == Quasaren.Common.Enums.DeviceType.RtspDevice) && this != null)
+    if ((this.Type == Quasaren.Common.Enums.DeviceType.RtspGeneric || 
+     this.Type == Quasaren.Common.Enums.DeviceType.WebDevice) && this != null)
      if (rtspdevs.Count >= Quasaren.Common.Static.Version.RtspCount)
      {
       rtspdevs.Clear();

@@ -29,7 +29,7 @@ namespace Quasaren.Net.RtspServer
 
         public RtpMediaSource(string path)
         {
-            
+            this.path = path;
         }
 
         /// <summary>

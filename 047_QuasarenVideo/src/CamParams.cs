@@ -2,7 +2,7 @@ using Quasaren.Common.Base;
 using Quasaren.Common.Base.Fisheye;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.PTZ;
-using Quasaren.Common.Root;
+using static Quasaren.Common.Root;
 using Quasaren.Common.Static;
 using Quasaren.Devices.PCI;
 using Quasaren.Forms.NBase_GUI;
@@ -654,7 +654,7 @@ namespace Quasaren.Video
             [NonSerialized] internal DateTime timeLastPtzSpeed;
             private float x;
             private float y;
-            private Color color = Color.White;
+            private Color color = System.Drawing.Color.White;
             private string text;
 
             public float X

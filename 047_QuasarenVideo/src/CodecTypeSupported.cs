@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CodecType = Quasaren.Common.Enums.VideoCodecType;
 
 namespace Quasaren.Video
 {
@@ -22,14 +23,14 @@ namespace Quasaren.Video
 				Dictionary[ct] = ct.ToString();
 				IsSupported[ct] = false;
 			}
-			Dictionary[CodecType.MPEG4h263] = "MPEG-4 (H.263)";
-			IsSupported[CodecType.MPEG4h263] = true;
+			Dictionary[CodecType.MPEG4] = "MPEG-4 (H.263)";
+			IsSupported[CodecType.MPEG4] = true;
 			Dictionary[CodecType.MJPEG] = "MJPEG";
 			IsSupported[CodecType.MJPEG] = true;
-			Dictionary[CodecType.MPEG4h264] = "H.264";
-			IsSupported[CodecType.MPEG4h264] = true;
-			Dictionary[CodecType.HEVCh265] = "H.265/HEVC";
-			IsSupported[CodecType.HEVCh265] = true;
+			Dictionary[CodecType.H264] = "H.264";
+			IsSupported[CodecType.H264] = true;
+			Dictionary[CodecType.H265] = "H.265/HEVC";
+			IsSupported[CodecType.H265] = true;
 
 			// A second pass over the enum order keeps Supported in enum order rather than in the
 			// order the codecs were set above.

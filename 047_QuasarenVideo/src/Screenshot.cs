@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 
 
-using Quasaren.Common.DataStream;
 using Quasaren.Common.Interfaces;
 using Seldelor.Utilities.IO;
 

@@ -2,7 +2,6 @@ using System;
 
 using Quasaren.Common;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.DataStream;
 
 namespace Quasaren.Video
 {

@@ -20,5 +20,13 @@ namespace Seldelor.Utilities.Date
         {
             return date.AddMilliseconds(miliseconds) < relativeTo || date > relativeTo;
         }
+
+        /// <summary>
+        /// True for DateTime.MinValue and DateTime.MaxValue, the values that stand for no time.
+        /// </summary>
+        public static bool IsMinOrMax(this DateTime date)
+        {
+            return date == DateTime.MinValue || date == DateTime.MaxValue;
+        }
     }
 }

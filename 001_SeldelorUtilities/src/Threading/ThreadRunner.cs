@@ -8,6 +8,7 @@ namespace Seldelor.Utilities.Threading
         private bool run = false;
         private Thread thWork = null;
         private Action action;
+        private Logger.ILogger logger;
 
         public string Name { get; private set; }
         public bool IsRunning { get { return run; } private set { run = value; } }
@@ -20,6 +21,15 @@ namespace Seldelor.Utilities.Threading
             action = actionOnWork;
             Name = name;
             AbortTimeout = abortTimeout;
+        }
+
+        /// <summary>
+        /// A runner whose work errors are written to logger.
+        /// </summary>
+        public ThreadRunner(string name, Action actionOnWork, Logger.ILogger logger)
+            : this(name, actionOnWork)
+        {
+            this.logger = logger;
         }
 
         public bool Run()
@@ -81,8 +91,9 @@ namespace Seldelor.Utilities.Threading
                 {
                     action();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    logger?.Error(Name, ex);
                     Thread.Sleep(1000);
                 }
             }

@@ -3,9 +3,7 @@ using Quasaren.Common.Base;
 using Quasaren.Common.Static;
 using Quasaren.Common.Interfaces.Devices.Alarm;
 using System.Collections.Generic;
-using Quasaren.Common.Interfaces.ClConfig;
 using System.Xml.Serialization;
-using Quasaren.Common.Enums.Device;
 
 namespace Quasaren.Devices.Alarm
 {

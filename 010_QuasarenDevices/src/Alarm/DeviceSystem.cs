@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Quasaren.Common.Enums;
-using Quasaren.Common.Base.CommonBaseLib;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.Devices.Alarm;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Quasaren.Common.Getter;
 using Quasaren.Common.Base;
 using Quasaren.Common.Enums;
-using Quasaren.Common.Base.CommonBaseLib;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.Interfaces.Management;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.Devices.Alarm;
 using System.Windows.Forms;

@@ -52,9 +52,9 @@ namespace Quasaren.Devices.Camera
         public StreamType Next()
         {
             df = null;
-            int last;
+            int last = 0;
             // On a miss the position does not advance, so the next call retries the same slot.
-            currentItem = buffer.GetFrame(posInBuff, out last);
+            currentItem = buffer.GetFrame(posInBuff, ref last, false);
             if (currentItem != null)
             {
                 posInBuff++;

@@ -7,7 +7,7 @@ using Quasaren.Common.Interfaces.Devices;
 using System.ComponentModel;
 using System.IO;
 using Quasaren.Save;
-using Quasaren.Common.Root;
+using static Quasaren.Common.Root;
 using Quasaren.Common.Static;
 
 namespace Quasaren.Devices.Groups

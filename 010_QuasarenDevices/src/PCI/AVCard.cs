@@ -1,7 +1,7 @@
+using Quasaren.Common.Enums;
 using Quasaren.Common.Enums.Devices;
 using Quasaren.Common.Enums.WatchDog;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.Interfaces.AV;
 using Quasaren.Common.Interfaces.Devices;
 using System;
 using System.Collections.Generic;

@@ -13,8 +13,6 @@ using Quasaren.Common.Base.Time;
 using Quasaren.FileSystem.Recorder;
 using Quasaren.Common.Static;
 using Quasaren.Common.Enums.Devices;
-using Quasaren.Common.Util;
-using Quasaren.Common.Util.Log;
 using Quasaren.Controller.Interfaces;
 
 namespace Quasaren.Devices.VirtualCamera

@@ -3,22 +3,11 @@ using Quasaren.Common.Interfaces.NBuffer;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.Net;
-using Quasaren.UI.Controls.Player;
-using Quasaren.Common.Interfaces.InternalCommunication;
-using Quasaren.Common.Util;
-using Quasaren.Common.Enums.General;
-using Quasaren.Common.Util.Log;
 using Quasaren.Common.Static;
 using Quasaren.Common.Base.Time;
 using Quasaren.Common;
 using Quasaren.FileSystem.Recorder;
-using Quasaren.Common.Util.Parser;
-using Quasaren.Common.Data.Internal;
 using Quasaren.Common.Base;
-using Quasaren.Common.Interfaces.Controller;
-using Quasaren.Common.Base.Formats;
-using Blink.LibAVCodec;
-using Quasaren.Forms.Controls.Resources;
 using Quasaren.Common.Interfaces;
 
 namespace Quasaren.Devices.VirtualCamera

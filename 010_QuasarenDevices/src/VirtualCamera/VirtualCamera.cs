@@ -30,7 +30,7 @@ using Quasaren.Controller.Interfaces;
 
 using Quasaren.FileSystem.Recorder;
 
-using Quasaren.Common.Base.Accounts.Permission;
+using static Quasaren.Common.Base.Accounts.Permission;
 
 namespace Quasaren.Devices.VirtualCamera
 {

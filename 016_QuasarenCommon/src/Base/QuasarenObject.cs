@@ -28,15 +28,37 @@ namespace Quasaren.Common.Base
         [NonSerialized]
         private Stats stats;
 
-        protected QuasarenObject()
+        /// <summary>
+        /// Working state of the object that is not configuration.
+        /// </summary>
+        [Serializable]
+        protected class VariablesQuasarenObject
         {
-            quasarenId = Interlocked.Increment(ref lastQuasarenId);
+            /// <summary>
+            /// False while a constructor is still setting the object up.
+            /// </summary>
+            public bool bInitComplete;
         }
 
-        protected QuasarenObject(QuasarenObject owner)
-            : this()
+        [NonSerialized]
+        protected VariablesQuasarenObject varQuasarenObject = new VariablesQuasarenObject();
+
+        protected QuasarenObject()
+            : this(null)
         {
+        }
+
+        /// <summary>
+        /// A new object sets up its working state (InitVar) and the objects it owns
+        /// (InitializeObjects) here, after its owner is known; a loaded one does it in OpenInit.
+        /// </summary>
+        protected QuasarenObject(QuasarenObject owner)
+        {
+            quasarenId = Interlocked.Increment(ref lastQuasarenId);
             parent = owner;
+            InitVar();
+            InitializeObjects();
+            varQuasarenObject.bInitComplete = true;
         }
 
         public virtual int QuasarenId
@@ -104,6 +126,12 @@ namespace Quasaren.Common.Base
             set { isDisposed = value; }
         }
 
+        [XmlIgnore]
+        public bool IsDisposed
+        {
+            get { return isDisposed; }
+        }
+
         /// <summary>
         /// Object to lock on when the state of this object is changed from several threads.
         /// </summary>
@@ -125,6 +153,7 @@ namespace Quasaren.Common.Base
                     stats = CreateStats();
                 return stats;
             }
+            protected set { stats = value; }
         }
 
         protected virtual Stats CreateStats()

@@ -47,7 +47,11 @@ namespace Quasaren.Common.Enums
         Client,
         Server,
         Standalone,
-        IPTool
+        IPTool,
+        /// <summary>
+        /// Video devices run inside another program (the NIS client), not in a video server.
+        /// </summary>
+        VIRTUAL
     }
 
     /// <summary>
@@ -158,7 +162,35 @@ namespace Quasaren.Common.Enums
         RecordSlowContinuousOnEvent = 512,
         Comunicate = 1024,
         ThermalDetected = 2048,
-        AnalyticDetected = 4096
+        AnalyticDetected = 4096,
+
+        /// <summary>
+        /// The names the recorder's minute index (MinInfoFrame) reads the same flags by.
+        /// </summary>
+        None = Empty,
+        RECInMotion = MotionDetect,
+        IsInstantInMotion = MotionDetect,
+        RECInAlarm = Alarm,
+        RECInBinaryInput = Alarm,
+        RECInCustomAlarm = Alarm,
+        RECInPanic = Panic,
+        RECInAudio = Comunicate,
+        IsInThermalDetection = ThermalDetected,
+        IsInAnalyticDetection = AnalyticDetected,
+
+        /// <summary>
+        /// The names the playback timeline (PlayControl) colours a second by; SaveMessage and
+        /// TryWatchMessage have no recorder flag of their own.
+        /// </summary>
+        Default = Empty,
+        SaveNoting = Record,
+        NotSaveNothingAsNoting = RecordSlow,
+        TryWatchAlarm = MotionDetect,
+        SaveAlarm = AlarmAndMotionDetect,
+        Message = Comunicate,
+        Error = Panic,
+        SaveMessage = 8192,
+        TryWatchMessage = 16384
     }
 
     /// <summary>
@@ -204,6 +236,10 @@ namespace Quasaren.Common.Enums
         DradeRaOld = 46,
         QuasarenClient = 47,
         NVIP_Nvc = 48,
+        /// <summary>
+        /// A remote server whose streams are added and removed at run time (DradeRaServer).
+        /// </summary>
+        DradeRaBase = 49,
         WebDevice = 64,  //Web
         ONVIF = 65,
         ONVIF_fisheye = 66,
@@ -660,6 +696,21 @@ namespace Quasaren.Common.Enums
         #endregion
 
         /// <summary>
+        /// Decoder and encoder models that get their own stream per camera and a sabotage input.
+        /// </summary>
+        TABOR_DECODER_DT4155 = 3001,
+        TABOR_DECODER_DT4177 = 3002,
+        TABOR_DECODER_DT4188 = 3003,
+        TABOR_DECODER_DT7312 = 3004,
+        JVC_DECODER_DT_R11 = 3011,
+        JVC_DECODER_DT_R11_DECODER = 3012,
+        JVC_DECODER_DT_R11_ENCODER = 3013,
+        JVC_DECODER_AD116_16V1U = 3014,
+        JVC_DECODER_AD116_2E3U = 3015,
+        AD116_16V1U_GE = 3016,
+        AD116_2E3U_GE = 3017,
+
+        /// <summary>
         /// 0xFFFF is 65535, above every other member, so it stays unique.
         /// </summary>
         Nvr6000Fake = 0xFFFF, //this is only for POS windows that requires unique device type and HANDLE the same as Nvr6000
@@ -817,6 +868,10 @@ namespace Quasaren.Common.Enums
         vH264_VI,
         VIDEO_3P_A_KEY,
         DT_3P_A_E,
+        /// <summary>
+        /// A black picture, sent in place of video that cannot be read.
+        /// </summary>
+        Black,
 
         /// <summary>
         /// 128 begins the audio range, so the top bit of the byte is set for audio and higher
@@ -866,7 +921,57 @@ namespace Quasaren.Common.Enums
         AUDIO_PCM = aPCM,
         MOTION_DETECTED = eMotionDetected,
         EmpityFullFrame = Control_SetNoVideo,
-        FlushVideoBufferFrame = Control_ClearVideoBuffer
+        FlushVideoBufferFrame = Control_ClearVideoBuffer,
+        Motion = eMotionDetected,
+        Audioin = eComunicateDetected,
+
+        /// <summary>
+        /// The names the devices' live pipeline and RTSP driver use. Parameter-set and IDR frames
+        /// of their own, G.722, raw MPEG-4 audio, AMR and thermal events have no older member.
+        /// </summary>
+        Unknown = UNKNOWN,
+        MJpeg = vMJPEG,
+        JPEGVideo = vMJPEG,
+        MPEGI = vMPEG4_I,
+        MPEGPB = vMPEG4_P,
+        MPEGVol = vMPEG_ES_HDR,
+        MPEG4Video = vMPEG4_I,
+        MPEG4Video_VS = vMPEG4_P,
+        H264I = vH264_I,
+        H264P = vH264_P,
+        H264Idr = 40,
+        H264SPS = 41,
+        VideoMP4_I = vH264_I,
+        VideoMP4_P = vH264_P,
+        VideoMP4_PVIRTUAL = vH264_VI,
+        H265I = vH265_I,
+        H265P = vH265_P,
+        H265Idr = 42,
+        H265VPS = 43,
+        VideoMP4_HEVC_I = vH265_I,
+        VideoMP4_HEVC_P = vH265_P,
+        VideoMP4_HEVC_PVIRTUAL = vH265_VI,
+        G711 = aG711_ALaw,
+        GAlaw = aG711_ALaw,
+        GMulaw = aG711_ULaw,
+        G726_16 = aG726_ADPCM,
+        MPA = aMP2,
+        Adpcm = aIMA_ADPCM,
+        Aac = aAAC,
+        AudioLineal = aPCM,
+        G722 = 176,
+        MPEG4Audio = 177,
+        GAMR = 178,
+        StreamLost = eConnection,
+        Communicate = eComunicateDetected,
+        Motion1 = eMotionDetected,
+        IODigitalInput = eDigitalInput,
+        Event_DigitalInput = eDigitalInput,
+        PropertyChanged = ePropertyChanged,
+        SerialDataReceived = eSerialDataReceived,
+        UnstableConnection = eUnstableConnection,
+        Event_AuthorizationException = eAuthorizationFailed,
+        Thermal = 201
     }
 
     public enum GroupType
@@ -875,7 +980,12 @@ namespace Quasaren.Common.Enums
         /// Admin is zero, so an unset group reads as Admin.
         /// </summary>
         Admin = 0,
-        User = 1
+        User = 1,
+
+        Administrators = Admin,
+        Operators = User,
+        SYSTEM_ADMIN = Admin,
+        Normal = User
     }
 
     /// <summary>
@@ -890,6 +1000,21 @@ namespace Quasaren.Common.Enums
         CIF4,
         CIF2,
         CIF,
-        QCIF
+        QCIF,
+
+        /// <summary>
+        /// The names of the snapshot cache (GroupOfDecodedFrames), which keeps one picture per
+        /// size below ImageSizeMax; ImageSizeOriginal is the decoded picture itself.
+        /// </summary>
+        ImageSizeD1_625PAL = D1,
+        ImageSizeVGA = VGA,
+        ImageSizeCIF625PAL = QVGA,
+        ImageSize2CIFx625PAL = CIF4,
+        ImageSize2CIF625PAL = CIF2,
+        ImageSize4CIF625PAL = CIF,
+        ImageSizeQCIF625PAL = QCIF,
+        ImageSizeOriginal = 8,
+        ImageSize16x16 = 9,
+        ImageSizeMax = 10
     }
 }

@@ -35,6 +35,7 @@ namespace Quasaren.Common.Interfaces
         string Description { get; set; }
         string TextState { get; set; }
         bool Enabled { get; set; }
+        bool Visible { get; set; }
         bool AllowControl { get; set; }
         bool IsDisposedQuasarenObject { get; set; }
     }

@@ -18,7 +18,7 @@ namespace Quasaren.Common.Interfaces
         /// <summary>
         /// With onlyCache set, only cached data is used to fill the day.
         /// </summary>
-        int FillDay(DateTime date, ref Day SharedDay, bool onlyCache);
+        int FillDay(DateTime date, ref Day SharedDay, bool onlyCache = false);
         void FillMin(ref ISecInfoFrame[] secounds, DateTime time);
         /// <summary>
         /// Frames stamped before minDateTime are not wanted.

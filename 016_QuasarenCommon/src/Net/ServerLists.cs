@@ -12,6 +12,11 @@ namespace Quasaren.Common.Net
     public class RecordInfo
     {
         public bool IsRecord { get; set; }
+        /// <summary>
+        /// First and last recorded moment of the stream.
+        /// </summary>
+        public DateTime RecordFrom { get; set; }
+        public DateTime RecordTo { get; set; }
     }
 
     /// <summary>
@@ -30,6 +35,14 @@ namespace Quasaren.Common.Net
         public ServerStreamInfo GetCameraInfo(int quasarenId)
         {
             return StreamsInfo?.FirstOrDefault(s => s.QUASARENId == quasarenId);
+        }
+
+        /// <summary>
+        /// The info of the stream a client mirrors, found by its path.
+        /// </summary>
+        public ServerStreamInfo GetCameraInfo(Interfaces.Devices.IP.IRtspCamera camera)
+        {
+            return StreamsInfo?.FirstOrDefault(s => s.Path == camera.Path);
         }
     }
 

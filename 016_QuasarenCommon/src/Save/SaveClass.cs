@@ -159,6 +159,17 @@ namespace Quasaren.Save
             }
         }
 
+        /// <summary>
+        /// With writeControlSum the file gets the checksum ControlSum checks.
+        /// </summary>
+        public static bool SaveAsBinary(string name, object o, bool makeBackup, bool writeControlSum)
+        {
+            bool saved = Save(name, o, SerializationMethod.DotNetBinary, makeBackup);
+            if (saved && writeControlSum)
+                Quasaren.Common.Base.ControlSum.WriteCheckSum(GetFilePath(name));
+            return saved;
+        }
+
         public static bool LoadFromBinary<T>(string name, out T result)
         {
             return Load(name, out result, SerializationMethod.DotNetBinary);

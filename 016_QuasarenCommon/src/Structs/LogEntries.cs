@@ -21,6 +21,14 @@ namespace Quasaren.Common.Structs
         public string UserName { get; set; } = "";
         public string Note { get; set; } = "";
         public string ImagePath { get; set; } = "";
+        public LogCategory Category { get; set; }
+        public int ChannelId { get; set; }
+
+        /// <summary>
+        /// The names a remote server's entries are read by: Name is the Note, Type the LogType.
+        /// </summary>
+        public string Name { get => Note; set => Note = value; }
+        public LogType Type { get => LogType; set => LogType = value; }
 
         public override string ToString()
         {

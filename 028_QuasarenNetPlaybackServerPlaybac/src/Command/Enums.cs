@@ -7,7 +7,10 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common.Command
     {
         Null=0x00,
         Question = 0x01,
-        Answer = 0x02
+        Answer = 0x02,
+
+        Command = Question,
+        Response = Answer
     }
 
     [Serializable]
@@ -36,7 +39,26 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common.Command
         ConnectionsLimitExceed,
         SetOverwriteReading,
         AviExportInit,
-        OneFullFramePrev
+        OneFullFramePrev,
+        AccessDenied,
+
+        Login = LoginInfo,
+        Password = UserPassword,
+        Error = ErrorInfo,
+        Share_Media_File = SetCamera,
+        ShareMediaTimeStamp = SetStartStamp,
+        GetAvailableDates = AvailableDates,
+        SetShareMediaStream = DateDetail,
+        GetFullNextFrame = OneFullFrame,
+        GetFullPrevFrame = OneFullFramePrev,
+        GetNextFrame = FramesByCount,
+        GetPrevFrame = FramesByCountReverse,
+        GetRecordInfo = RecordInfo,
+        PingCommand = Ping,
+        DisconectIntExt = Close,
+        TextMessage = Message,
+        LimitConnectionsExceeded = ConnectionsLimitExceed,
+        NewController = SetOverwriteReading
     }
 
     public enum CommandValue
@@ -44,6 +66,9 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common.Command
         False = 0,
         True,
         GoToHell,
+
+        Success = True,
+        Failed = False
     }
 
     [Serializable]
@@ -54,5 +79,7 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common.Command
         NoSetCamera,
         NoRecordAvailable,
         NoStreamAvailable,
+
+        NoRecords = NoRecordAvailable
     }
 }

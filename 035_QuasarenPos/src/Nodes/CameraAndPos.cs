@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.Devices;
-using Quasaren.Common.Root;
+using static Quasaren.Common.Root;
 
 namespace Quasaren.Pos.Nodes
 {

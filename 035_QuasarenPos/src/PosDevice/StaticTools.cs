@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Quasaren.Common.Root;
+using static Quasaren.Common.Root;
 
 namespace Quasaren.Pos.PosDevice
 {
@@ -18,7 +18,7 @@ namespace Quasaren.Pos.PosDevice
         /// "a|b" is an inclusive range, "a;b;c" is a list of exact values, a bare number is one
         /// exact value, and mixing '|' and ';' is a syntax error.
         /// </summary>
-        public static bool IsSourceMatchToAnyNumericCondition(string _source, string _conditions)
+        public static bool IsSourceMatchToAnyNumericCondition(this string _source, string _conditions)
         {
             if ((_conditions == null) || (_source == null)) return true;
             // Dots become commas so both forms parse under a culture that uses a comma as the
@@ -79,7 +79,7 @@ namespace Quasaren.Pos.PosDevice
         /// everything; a null source throws. An empty entry, such as one from a trailing ';',
         /// matches any source.
         /// </summary>
-        public static bool IsSourcMatchTextCondition(string _source, string _conditions)
+        public static bool IsSourcMatchTextCondition(this string _source, string _conditions)
         {
             if (_conditions != null)
             {

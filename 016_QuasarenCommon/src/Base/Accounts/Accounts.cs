@@ -39,10 +39,10 @@ namespace Quasaren.Common.Base.Accounts
     /// An operator account of the video system. Its rights come from its group.
     /// </summary>
     [Serializable]
-    public class User
+    public class User : QuasarenObject
     {
         public int ID { get; set; }
-        public string Name { get; set; } = "";
+        public override string Name { get; set; } = "";
         public string PasswordMD5 { get; set; } = "";
         public string Email { get; set; } = "";
         public Group OwnerGroup { get; set; }
@@ -85,6 +85,22 @@ namespace Quasaren.Common.Base.Accounts
         /// </summary>
         public int PlaybackMinutesLimit { get; set; } = -1;
 
+        /// <summary>
+        /// The privacy masks the group sees over the cameras.
+        /// </summary>
+        public Motion.MaskList MaskSaver { get; set; } = new Motion.MaskList();
+
+        /// <summary>
+        /// What a User group may do with each camera (see AccessPermision); an Admin group may do
+        /// everything.
+        /// </summary>
+        public List<CameraAccess> CamerasAccess { get; set; } = new List<CameraAccess>();
+
+        public bool AccessPermision(int cameraId, AccessPermissionType permission)
+        {
+            return GroupType == GroupType.Admin || CamerasAccess.Exists(a => a.CameraId == cameraId && a.Permission == permission);
+        }
+
         public override string ToString()
         {
             return Name;
@@ -116,6 +132,17 @@ namespace Quasaren.Common.Base.Accounts
                 if (group == null || group.GroupType == GroupType.Admin)
                     return -1;
                 return group.PlaybackMinutesLimit;
+            }
+
+            /// <summary>
+            /// A day may be played when the group's limit still reaches into it.
+            /// </summary>
+            public static bool IsDayAllowedInPlayback(Time.Day day, Group group)
+            {
+                int limit = PlaybackMinutesLimit(group);
+                if (limit < 0 || day == null)
+                    return true;
+                return day.DayStamp.Date >= DateTime.Now.AddMinutes(-limit).Date;
             }
         }
     }

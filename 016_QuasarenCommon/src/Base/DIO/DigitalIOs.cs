@@ -7,16 +7,16 @@ namespace Quasaren.Common.Base.DIO
     /// List of the digital inputs or outputs of a device.
     /// </summary>
     [Serializable]
-    public class DigitalIOs : CollectionBase
+    public class DigitalIOs : ArrayList
     {
         public int Add(DIO value)
         {
-            return List.Add(value);
+            return base.Add(value);
         }
 
-        public DIO this[int index]
+        public new DIO this[int index]
         {
-            get { return (DIO)List[index]; }
+            get { return (DIO)base[index]; }
         }
     }
 }

@@ -159,6 +159,9 @@ namespace Quasaren.Common.Base.DataStream
             } while (reads < count);
 
             //inserisce i dati letti nella memoria stream
+            // after the data already held: a reader that went back to try another format still
+            // has it ahead of it
+            Position = DataLength;
             Write(buff, 0, count);
 
             DataLength = this.Position;

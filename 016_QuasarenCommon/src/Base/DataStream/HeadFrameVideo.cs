@@ -50,6 +50,14 @@ namespace Quasaren.Common.Base.DataStream
                 SetBit(ref prm[4], 0, value);
             }
         }
+        /// <summary>
+        /// Frames per second the source sends (0: not known), in parameter byte 5.
+        /// </summary>
+        public byte FPS
+        {
+            get { return prm[5]; }
+            set { prm[5] = value; }
+        }
         public VideoCodecType Codec
         {
             get

@@ -50,6 +50,10 @@ namespace Quasaren.Common.Base.Motion
         LprNotSpecified = 130, // lpr blok result
         LprBlackList = 131,
         LprWhiteList = 132,
-        LprNotInList = 133
+        LprNotInList = 133,
+        /// <summary>
+        /// An event a device sends to test the analytics inputs.
+        /// </summary>
+        TestEvent = 200
     }
 }

@@ -107,7 +107,8 @@ namespace Quasaren.Common.Enums.LogSystem
         Information = Info,
         HIGH = High,
         MAINTENANCE = Maintenance,
-        CRITICAL = Critical
+        CRITICAL = Critical,
+        ERROR = Error
     }
 
     /// <summary>

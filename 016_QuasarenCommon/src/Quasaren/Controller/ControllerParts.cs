@@ -19,6 +19,11 @@ namespace Quasaren.Controller.Interfaces
     /// </summary>
     public interface IControllerPlayerNavigator
     {
+        /// <summary>
+        /// The player's position on the time line.
+        /// </summary>
+        System.DateTime CurrentTime { get; }
+        Quasaren.Common.Enums.Devices.ECameraState State { get; }
     }
 }
 

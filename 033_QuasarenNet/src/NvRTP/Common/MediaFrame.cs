@@ -34,15 +34,13 @@ namespace Quasaren.Net.NvRTP.Common
 
 		public bool IsErrorFrame { get { return errorFrame; } set { errorFrame = value; } }
 		/// <summary>
-		/// Relies on Codec enum order. Only codecs strictly between Pcmu and Aac444_1ChannelADTS
-		/// count as audio.
+		/// Relies on Codec enum order: Pcmu..Aac444_1ChannelADTS count as audio.
 		/// </summary>
-		public bool IsAudio { get { return ((this.codec <= Codec.Pcmu) || (this.codec >= Codec.Aac444_1ChannelADTS)) ? false : true; } }
+		public bool IsAudio { get { return ((this.codec < Codec.Pcmu) || (this.codec > Codec.Aac444_1ChannelADTS)) ? false : true; } }
 		/// <summary>
-		/// Video means strictly between RawVideo and H264 in enum order. Reordering Codec changes
-		/// both checks.
+		/// Video means RawVideo..H264 in enum order. Reordering Codec changes both checks.
 		/// </summary>
-		public bool IsVideo { get { return ((this.codec >= Codec.H264) || (this.codec <= Codec.RawVideo)) ? false : true; } }
+		public bool IsVideo { get { return ((this.codec > Codec.H264) || (this.codec < Codec.RawVideo)) ? false : true; } }
 
 		/// <summary>
 		/// Overwrites any existing file. A null frame or any exception returns false.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Quasaren.Net.NvRTP.Sdp;
 
 namespace Quasaren.Net.NvRTP.Rtsp
 {

@@ -1,3 +1,5 @@
+using Quasaren.Net.NvRTP.Sdp;
+
 namespace Quasaren.Net.NvRTP.Rtsp
 {
     /// <summary>

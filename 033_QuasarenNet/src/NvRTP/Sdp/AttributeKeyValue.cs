@@ -25,7 +25,7 @@ namespace Quasaren.Net.NvRTP.Sdp
         /// </summary>
         /// <param name="key">Key of the attribute.</param>
         /// <param name="val">Value of the attribute.</param>
-        public AttributeKeyValue(string key, string val)
+        public AttributeKeyValue(string key, string val = null)
         {
             this.key = key;
             this.value = val;

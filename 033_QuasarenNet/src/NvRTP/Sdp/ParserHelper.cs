@@ -186,5 +186,28 @@ namespace Quasaren.Net.NvRTP.Sdp
 
             return (stringToStrip.Substring(0, offset));
         }
+
+        /// <summary>
+        /// Base64 of the text's ISO-8859-1 bytes.
+        /// </summary>
+        public static string EncodeTo64(string toEncode)
+        {
+            return Convert.ToBase64String(System.Text.Encoding.GetEncoding(28591).GetBytes(toEncode ?? ""));
+        }
+
+        /// <summary>
+        /// The text of base64 data; empty when it is not valid base64.
+        /// </summary>
+        public static string DecodeFrom64(string encodedData)
+        {
+            try
+            {
+                return System.Text.Encoding.GetEncoding(28591).GetString(Convert.FromBase64String(encodedData));
+            }
+            catch (FormatException)
+            {
+                return "";
+            }
+        }
     }
 }

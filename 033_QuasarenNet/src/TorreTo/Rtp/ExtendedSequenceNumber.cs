@@ -1,4 +1,4 @@
-namespace Quasaren.Net.TorreTo.Rtp
+namespace Quasaren.Net.NvRTP.Rtp
 {
     public class ExtendedSequenceNumber
     {

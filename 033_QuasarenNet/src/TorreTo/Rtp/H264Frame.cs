@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using System.Drawing;
-using Quasaren.Net.TorreTo.Common;
+using Quasaren.Net.NvRTP.Common;
 
-namespace Quasaren.Net.TorreTo.Rtp
+namespace Quasaren.Net.NvRTP.Rtp
 {
     public class H264Frame : RtpFrame
     {
@@ -14,6 +14,7 @@ namespace Quasaren.Net.TorreTo.Rtp
         public static byte[] NAL_SPS1 = new byte[] { 0x00, 0x00, 0x01, 0x27 };
         public static byte[] NAL_PPS = new byte[] { 0x00, 0x00, 0x01, 0x68 };
         public static byte[] NAL_PPS1 = new byte[] { 0x00, 0x00, 0x01, 0x28 };
+        public const byte TYPE_SPS = 7;
 
         byte nal_unit_type = 0;
         bool bCustomHdrNeeded = true;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Quasaren.Net.TorreTo.Common;
+using Quasaren.Net.NvRTP.Common;
 
-namespace Quasaren.Net.TorreTo.Rtp
+namespace Quasaren.Net.NvRTP.Rtp
 {
     public class HevcFrame : RtpFrame
     {

@@ -1,7 +1,7 @@
 using System;
-using Quasaren.Net.TorreTo.Common;
+using Quasaren.Net.NvRTP.Common;
 
-namespace Quasaren.Net.TorreTo.Rtp
+namespace Quasaren.Net.NvRTP.Rtp
 {
     public class HevcPacket : RtpPacket
     {

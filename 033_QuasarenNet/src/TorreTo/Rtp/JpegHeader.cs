@@ -1,6 +1,6 @@
 using System;
 
-namespace Quasaren.Net.TorreTo.Rtp
+namespace Quasaren.Net.NvRTP.Rtp
 {
     /*
         https://tools.ietf.org/html/rfc2435

@@ -1,4 +1,3 @@
-using Quasaren.Forms.NBase_GUI.Device;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -173,7 +172,9 @@ namespace Quasaren.Pos.PosDevice.Posnet
             DiscountNumberMxN = 58,
             DiscountCancelationMxN = 59,
             DiscountCard = 70,
-            Drawer = 80
+            Drawer = 80,
+
+            Sale = ReceiptSale
         }
         public static PosnetFrameType GetFrameType(string message)
         {

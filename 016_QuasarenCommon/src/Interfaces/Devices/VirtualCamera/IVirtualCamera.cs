@@ -72,6 +72,7 @@ namespace Quasaren.Common.Interfaces.Devices
         bool IsRecord(DateTime time);
 
         bool OverwriteMode { get; set; }
+        double Speed { get; set; }
 
         bool DoesPreviewRecordingExists();
 

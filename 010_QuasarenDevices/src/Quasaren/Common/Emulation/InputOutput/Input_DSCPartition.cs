@@ -1,4 +1,3 @@
-using Quasaren.Common.Enums.Events;
 using Quasaren.Common.Interfaces;
 using Quasaren.Common.Interfaces.InputOutput;
 

@@ -9,7 +9,6 @@ using System.Threading;
 using Quasaren.Common;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces;
-using Quasaren.Common.Interfaces.CalviMex;
 using Quasaren.Common.Structs;
 using Quasaren.Common.Base;
 using SYS = System;
@@ -17,8 +16,8 @@ using System.IO;
 using Seldelor.Utilities.Serializers;
 using Quasaren.Common.Base.Accounts;
 using Quasaren.Common.Enums.Devices;
-using Quasaren.Common.Interfaces.NamespaceExtensions;
 using Interface = DorteZa.Interface;
+using Static = Quasaren.Common.Static;
 
 namespace Quasaren.Net.QuasarenServer.QuasarenServer_Engine
 {
@@ -169,7 +168,7 @@ namespace Quasaren.Net.QuasarenServer.QuasarenServer_Engine
                         cmd.Id = request.Id;
 
                     serializer.Serialize(outputStream, cmd);
-                    SendTotal += outputStream.DataLength;
+                    SendTotal = outputStream.TotalDataWrited;
                     outputStream.Flush();
                     AddDebugLog(string.Format("SendCommand {0} val: {1}", cmd.Parameter, cmd.ParameterValue));
                 }
@@ -557,17 +556,25 @@ namespace Quasaren.Net.QuasarenServer.QuasarenServer_Engine
             liveStreams[req.Path].RequestData(req.Timeout, req.FPS, req.EnableAudio);
         }
 
+        /// <summary>
+        /// The path a camera's stream is asked for by (its RTP media source path).
+        /// </summary>
+        private static string PathOf(ICamera cam)
+        {
+            return (cam as NvRTP.Rtp.IRtpMediaSource)?.Path ?? "";
+        }
+
         private void RemoveLiveStream(ICamera cam)
         {
             lock (liveStreams)
             {
                 LiveStream ls = null;
-                if (liveStreams.TryGetValue(cam.StreamMain.Path, out ls))
+                if (liveStreams.TryGetValue(PathOf(cam.StreamMain), out ls))
                 {
                     ls.Close();
                     liveStreams.Remove(ls.PathId);
                 }
-                if (liveStreams.TryGetValue(cam.StreamDivision.Path, out ls))
+                if (liveStreams.TryGetValue(PathOf(cam.StreamDivision), out ls))
                 {
                     ls.Close();
                     liveStreams.Remove(ls.PathId);
@@ -577,8 +584,8 @@ namespace Quasaren.Net.QuasarenServer.QuasarenServer_Engine
 
         private void RemovePlaybackStream(ICamera cam)
         {
-            RemovePlaybackStream(cam.StreamMain.Path);
-            RemovePlaybackStream(cam.StreamDivision.Path);
+            RemovePlaybackStream(PathOf(cam.StreamMain));
+            RemovePlaybackStream(PathOf(cam.StreamDivision));
         }
 
         private void RemovePlaybackStream(string path)
@@ -596,13 +603,13 @@ namespace Quasaren.Net.QuasarenServer.QuasarenServer_Engine
 
         private bool IsPlaybackStream(ICamera cam)
         {
-            return playbackStreams.ContainsKey(cam.StreamMain.Path) || playbackStreams.ContainsKey(cam.StreamDivision.Path);
+            return playbackStreams.ContainsKey(PathOf(cam.StreamMain)) || playbackStreams.ContainsKey(PathOf(cam.StreamDivision));
         }
 
         private PlaybackStream FindPlaybackSession(ICamera cam)
         {
             PlaybackStream ps = null;
-            if (playbackStreams.TryGetValue(cam.Path, out ps))
+            if (playbackStreams.TryGetValue(PathOf(cam), out ps))
                 return ps;
             return null;
         }
