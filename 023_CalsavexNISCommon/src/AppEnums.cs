@@ -9,7 +9,18 @@ namespace Calsavex.NIS.Common
         PIN5Wiegand,
         PIN5_32bits,
         PIN6Wiegand,
-        PIN6ABA
+        PIN6ABA,
+        [System.Xml.Serialization.XmlIgnore] PIN5BitWigand32 = PIN5_32bits,
+        [System.Xml.Serialization.XmlIgnore] Kantech_32bits = PIN5_32bits,
+        [System.Xml.Serialization.XmlIgnore] PIN5bitWiegand24 = PIN5Wiegand,
+        [System.Xml.Serialization.XmlIgnore] Kantech_Wiegand_24bits = PIN5Wiegand,
+        [System.Xml.Serialization.XmlIgnore] Hexa = PIN5Wiegand,
+        [System.Xml.Serialization.XmlIgnore] PIN6bitwiegand32 = PIN6Wiegand,
+        [System.Xml.Serialization.XmlIgnore] Kantech_Wiegand_48bits = PIN6Wiegand,
+        [System.Xml.Serialization.XmlIgnore] PIN6bityABA64 = PIN6ABA,
+        [System.Xml.Serialization.XmlIgnore] Kantech_Wiegand_ABA = PIN6ABA,
+        NotGlobal,
+        CARD_HEX_24_64
     }
 
     /// <summary>
@@ -87,7 +98,16 @@ namespace Calsavex.NIS.Common
         Roger,
         Saik,
         Obvaria,
-        None = Unknown
+        [System.Xml.Serialization.XmlIgnore] None = Unknown,
+        [System.Xml.Serialization.XmlIgnore] Assa_Abloy = AssaAbloy,
+        [System.Xml.Serialization.XmlIgnore] Integra = Satel,
+        [System.Xml.Serialization.XmlIgnore] LISTEC = Listec,
+        [System.Xml.Serialization.XmlIgnore] NorroTor = Ambient,
+        [System.Xml.Serialization.XmlIgnore] ObvariaCentralUnit = Obvaria,
+        [System.Xml.Serialization.XmlIgnore] SAIK = Saik,
+        [System.Xml.Serialization.XmlIgnore] V_ALERT = Valert,
+        [System.Xml.Serialization.XmlIgnore] VaryaCentralUnit = Varya,
+        CDG6000 = 20
     }
 
 
@@ -112,7 +132,7 @@ namespace Calsavex.NIS.Common
     {
         IP,
         RTU,
-        TCP = IP
+        [System.Xml.Serialization.XmlIgnore] TCP = IP
     }
 
     /// <summary>
@@ -134,7 +154,9 @@ namespace Calsavex.NIS.Common
     {
         RsModule,
         EthmModule,
-        RSModule = RsModule
+        [System.Xml.Serialization.XmlIgnore] RSModule = RsModule,
+        [System.Xml.Serialization.XmlIgnore] RS = RsModule,
+        [System.Xml.Serialization.XmlIgnore] ETM = EthmModule
     }
 
     public enum MoxaModelType
@@ -158,7 +180,13 @@ namespace Calsavex.NIS.Common
         All,
         Group,
         Operator,
-        Source
+        Source,
+        [System.Xml.Serialization.XmlIgnore] SourceOperator = Source,
+        [System.Xml.Serialization.XmlIgnore] StationOrOperator = Source,
+        [System.Xml.Serialization.XmlIgnore] User = Operator,
+        [System.Xml.Serialization.XmlIgnore] Null = All,
+        [System.Xml.Serialization.XmlIgnore] AlarmChanged = All,
+        [System.Xml.Serialization.XmlIgnore] Stations = All
     }
 
     public enum KantechRestPersonModified
@@ -167,7 +195,13 @@ namespace Calsavex.NIS.Common
         ADDED,
         MODIFIED,
         REMOVED,
-        UNMODIFIED = NONE
+        [System.Xml.Serialization.XmlIgnore] UNMODIFIED = NONE,
+        [System.Xml.Serialization.XmlIgnore] Added = ADDED,
+        [System.Xml.Serialization.XmlIgnore] New = ADDED,
+        [System.Xml.Serialization.XmlIgnore] NewItemModified = ADDED,
+        [System.Xml.Serialization.XmlIgnore] Changed = MODIFIED,
+        [System.Xml.Serialization.XmlIgnore] Deleted = REMOVED,
+        [System.Xml.Serialization.XmlIgnore] Unchanged = NONE
     }
 
     public enum ListecDamageStatusSource
@@ -189,12 +223,14 @@ namespace Calsavex.NIS.Common
         Succeed = 2,
         [System.ComponentModel.Description("Fail")]
         Fail = 4,
-        successfull = Succeed,
-        failed = Fail,
-        GRANTED = Succeed,
-        DENIED = Fail,
-        Information = Succeed,
-        Error = Fail
+        [System.Xml.Serialization.XmlIgnore] successfull = Succeed,
+        [System.Xml.Serialization.XmlIgnore] failed = Fail,
+        [System.Xml.Serialization.XmlIgnore] GRANTED = Succeed,
+        [System.Xml.Serialization.XmlIgnore] DENIED = Fail,
+        [System.Xml.Serialization.XmlIgnore] Information = Succeed,
+        [System.Xml.Serialization.XmlIgnore] Error = Fail,
+        [System.Xml.Serialization.XmlIgnore] None = Unknown,
+        [System.Xml.Serialization.XmlIgnore] Ok = Succeed
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace Calsavex.NIS.Common
     /// time only and change through Kernel.SetState, which tells the clients and the triggers.
     /// </summary>
     [Serializable]
-    public class AppObject : BindableBase, IElement, IIdentifiable<long>, IOwner, IComparable
+    public class AppObject : BindableBase, IElement, IIdentifiable, IIdentifiable<long>, INameable, IOwner, IComparable
     {
         protected static readonly IEnumerable<AppObject> s_emptyParents = new AppObject[0];
 

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Calsavex.NIS.Common.Reaction;
 
 
 namespace Calsavex.NIS.Common

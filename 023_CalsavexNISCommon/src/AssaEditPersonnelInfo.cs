@@ -30,6 +30,7 @@ namespace Calsavex.NIS.Common
             Add,
             Remove,
             Update,
+            [System.Xml.Serialization.XmlIgnore] Edit = Update
         }
 
         public AssaPerson Person { get; set; }

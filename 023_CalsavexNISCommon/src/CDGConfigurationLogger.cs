@@ -20,7 +20,7 @@ namespace Calsavex.NIS.Common
             if (ex != null)
                 LogsTools.AddErrorToFileWithInnerExceptions(msg, ex);
             else
-                msg.AddLog(LogSectionType.CDG_Configuration);
+                LogsTools.AddLog(msg, LogSectionType.CDG_Configuration, LogsType.Error);
 
             #endregion
 
@@ -32,7 +32,7 @@ namespace Calsavex.NIS.Common
             {
                 if (ex != null)
                     LogsTools.AddErrorToFileWithInnerExceptions(msg, ex, Name, false);
-                else msg.AddLogToFile(Name, false);
+                else LogsTools.AddLogToFile(msg, Name, false);
             }
 
             #endregion
@@ -42,6 +42,6 @@ namespace Calsavex.NIS.Common
         /// Unlike Error, this does not check Name, so a null or empty Name still reaches
         /// AddLogToFile.
         /// </summary>
-        public void Information(string msg) => msg.AddLogToFile(Name, false);
+        public void Information(string msg) => LogsTools.AddLogToFile(msg, Name, false);
     }
 }

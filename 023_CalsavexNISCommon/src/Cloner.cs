@@ -19,7 +19,7 @@ namespace Calsavex.NIS.Common
         /// Round-trips through XmlSerializer, so only public read/write members survive the copy. T
         /// needs a parameterless constructor to be deserialized.
         /// </summary>
-        public static T CloneObject<T>(T objClone) where T : new()
+        public static T CloneObject<T>(this T objClone) where T : new()
         {
             try
             {

@@ -23,7 +23,8 @@ namespace Calsavex.NIS.Common
         /// <summary>
         ///     TELSAP radial
         /// </summary>
-        TELSAP
+        TELSAP,
+        Addressed_Control
     }
 
     /// <summary>
@@ -116,7 +117,15 @@ namespace Calsavex.NIS.Common
         /// Восстановление стандартных настроек
         /// </summary>
         SetDefaultSettings = 15,
-        PrintFrom = 16
+        PrintFrom = 16,
+        [System.Xml.Serialization.XmlIgnore] Undefined = None,
+        [System.Xml.Serialization.XmlIgnore] ChangeCameraOnDisplayElement = ChangeCamera,
+        [System.Xml.Serialization.XmlIgnore] ShowCamera = ShowVideoOnCameraDisplay,
+        [System.Xml.Serialization.XmlIgnore] PlaySoundFile = PlayAudioFile,
+        [System.Xml.Serialization.XmlIgnore] PrintFromFile = PrintFrom,
+        [System.Xml.Serialization.XmlIgnore] PrintAction = PrintFrom,
+        [System.Xml.Serialization.XmlIgnore] ChangeElementLayer = SetDefaultSettings,
+        [System.Xml.Serialization.XmlIgnore] ChangeUniteOpacity = Screenshot
     }
 
     /// <summary>
@@ -168,7 +177,12 @@ namespace Calsavex.NIS.Common
         [System.ComponentModel.Description("mCDG-6000 4 detectors")]
         mCDG6000_4 = 3,
         [System.ComponentModel.Description("mCDG-6000 8 detectors")]
-        mCDG6000_8 = 4
+        mCDG6000_8 = 4,
+        CDG6000,
+        CDG6100,
+        DP2018,
+        DP2024,
+        DP2034
     }
 
     /// <summary>
@@ -180,7 +194,9 @@ namespace Calsavex.NIS.Common
         RsModule = 0,
         [System.ComponentModel.Description("IP")]
         EthmModule = 1,
-        USB
+        USB,
+        [System.Xml.Serialization.XmlIgnore] IP = EthmModule,
+        [System.Xml.Serialization.XmlIgnore] Serial = RsModule
     }
 
     /// <summary>
@@ -323,7 +339,48 @@ namespace Calsavex.NIS.Common
         HexDec32,
         /// <summary> Number:DDD+Card:DDDDDDDDDD+FC:DDD</summary>
 
-        HexHex32
+        HexHex32,
+        [System.Xml.Serialization.XmlIgnore] Hexa_Hexa = HexHex,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat0 = HexHex,
+        [System.Xml.Serialization.XmlIgnore] Hexa_Hexa_4x4 = HexHexHexHex64,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat1 = HexHexHexHex64,
+        [System.Xml.Serialization.XmlIgnore] CARD_HEX_64 = HexHexHexHex64,
+        [System.Xml.Serialization.XmlIgnore] Hexa_Dec = HexDec,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat2 = HexDec,
+        [System.Xml.Serialization.XmlIgnore] Oct_Oct_5x5 = OctOct5,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat3 = OctOct5,
+        [System.Xml.Serialization.XmlIgnore] Dec_Dec_5x5 = DecDec,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat4 = DecDec,
+        [System.Xml.Serialization.XmlIgnore] decABA64 = Dec,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat5 = Dec,
+        [System.Xml.Serialization.XmlIgnore] DecFormat = Dec,
+        [System.Xml.Serialization.XmlIgnore] PC = Dec,
+        [System.Xml.Serialization.XmlIgnore] Dec_Dec_Dec = DecDecDec,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat6 = DecDecDec,
+        [System.Xml.Serialization.XmlIgnore] Oct_Oct_6x6 = OctOct6,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat7 = OctOct6,
+        [System.Xml.Serialization.XmlIgnore] DecCorporate1000 = DecDecCorporate,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat8 = DecDecCorporate,
+        [System.Xml.Serialization.XmlIgnore] DecCorporate1000_48 = DecDecCorporate48,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat9 = DecDecCorporate48,
+        [System.Xml.Serialization.XmlIgnore] Hexa_Dec_4x5 = HexDec32,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat10 = HexDec32,
+        [System.Xml.Serialization.XmlIgnore] KantechFormat11 = HexHex32,
+        Hex,
+        Hex24,
+        WiegandHexadecimal444,
+        Dec32bitHexadecimal32,
+        Oct,
+        Dec37,
+        RemoteCode,
+        Paradox,
+        WiegandDec44_26bit,
+        Tecom26,
+        FormateDec,
+        PIN_Hex,
+        PinHex_CardDec,
+        PIN_Oct,
+        CARD_DEC_17
     }
 
     /// <summary>
@@ -334,7 +391,10 @@ namespace Calsavex.NIS.Common
         Default,
         Any,
         Specified,
-        Random
+        Random,
+        [System.Xml.Serialization.XmlIgnore] ANY = Any,
+        [System.Xml.Serialization.XmlIgnore] None = Default,
+        [System.Xml.Serialization.XmlIgnore] Composition = Specified
     }
 
     /// <summary>
@@ -355,7 +415,8 @@ namespace Calsavex.NIS.Common
         PC1616,
         PC1832,
         PC1864,
-        PC4020A
+        PC4020A,
+        PC4401
     }
 
     public enum DevType
@@ -397,6 +458,15 @@ namespace Calsavex.NIS.Common
         Category = 64,
         OpenPanel = 128,
         Mute = 256,
+        [System.Xml.Serialization.XmlIgnore] Commit = AlarmCommit,
+        [System.Xml.Serialization.XmlIgnore] Cmd = AlarmCommit,
+        [System.Xml.Serialization.XmlIgnore] MuteAlarm = Mute,
+        [System.Xml.Serialization.XmlIgnore] LogStatus = Status,
+        [System.Xml.Serialization.XmlIgnore] LogDateAndTime = ExecutionDate,
+        [System.Xml.Serialization.XmlIgnore] Date = ExecutionDate,
+        [System.Xml.Serialization.XmlIgnore] AlarmName = Type,
+        [System.Xml.Serialization.XmlIgnore] Object = Path,
+        [System.Xml.Serialization.XmlIgnore] Visualization = OpenPanel
     }
 
     /// <summary>

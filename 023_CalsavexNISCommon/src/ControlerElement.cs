@@ -62,11 +62,11 @@ namespace Calsavex.NIS.Common
         /// </summary>
         protected override void RedrawAction()
         {
-            if (HasActive(DorsaTor.Essential.State.alarm))
+            if (HasActive(State.alarm))
             {
                 SetImageSourceAsync(AlarmImage);
             }
-            else if (HasActive(DorsaTor.Essential.State.damage))
+            else if (HasActive(State.damage))
             {
                 SetImageSourceAsync(ObtainImage("damage"));
             }

@@ -82,7 +82,7 @@ namespace Calsavex.NIS.Common
                   }
               }
 
-              if (error.result != DscResultEnum.success)
+              if (error.result != ResponseResult.Ok)
               {
                   Kernel.Instance.AddLog(new DeviceLog(LogType.commandExecutionError, this, this.Name, dictionary.Instance[error.description], DateTime.Now));
               }
@@ -139,7 +139,7 @@ namespace Calsavex.NIS.Common
                         }
                     }
 
-                    if (error.result != DscResultEnum.success)
+                    if (error.result != ResponseResult.Ok)
                     {
                         Kernel.Instance.AddLog(new DeviceLog(LogType.commandExecutionError, this, this.Name, dictionary.Instance[error.description], DateTime.Now));
                     }
@@ -495,7 +495,7 @@ namespace Calsavex.NIS.Common
                         }
                     }
 
-                    if (error.result != DscResultEnum.success)
+                    if (error.result != ResponseResult.Ok)
                     {
                         Kernel.Instance.AddLog(new DeviceLog(LogType.commandExecutionError, this, this.Name, dictionary.Instance[error.description], DateTime.Now));
                     }
@@ -520,7 +520,7 @@ namespace Calsavex.NIS.Common
                         }
                     }
 
-                    if (error.result != DscResultEnum.success)
+                    if (error.result != ResponseResult.Ok)
                     {
                         Kernel.Instance.AddLog(new DeviceLog(LogType.commandExecutionError, this, this.Name, dictionary.Instance[error.description], DateTime.Now));
                     }
@@ -1040,9 +1040,9 @@ namespace Calsavex.NIS.Common
             if (dscEvent.eventCode != null)
             {
                 bool unknownLog = false;
-                if (dscEvent.eventCode.EventType != AppEventCode.system_error)
+                if (dscEvent.eventCode.EventType != DscEventType.system_error)
                 {
-                    // Enum.Parse needs every AppEventCode except system_error to have a LogType
+                    // Enum.Parse needs every DscEventType except system_error to have a LogType
                     // member of the same name, otherwise it throws ArgumentException.
                     LogType eventType = (LogType)Enum.Parse(typeof(LogType), dscEvent.eventCode.EventType.ToString());
                     String labelName = dscEvent.eventCode.Description;
@@ -1400,7 +1400,7 @@ namespace Calsavex.NIS.Common
                             bool fine = true;
                             for (int i = 0; i < dscPackage.Length; i++)
                             {
-                                if (DSCTools.checkEditPersonResponseResult(blockResult.Result[i]) != CommandResult.success)
+                                if (DSCTools.checkEditPersonResponseResult(blockResult.Result[i]) != EditPersonResult.Success)
                                 {
                                     fine = false;
                                     break;

@@ -17,6 +17,10 @@ using System.Management;
 using System.Windows.Controls;
 using System.Speech.Synthesis;
 using DorsaTor.Essential;
+using Quasaren.Common.Base.Fisheye;
+using Calsavex.Video.Devices;
+using Calsavex.Video.DirectShow.Controls;
+using Calsavex.Video.MediaFoundation;
 
 namespace Calsavex.NIS.Common
 {
@@ -849,7 +853,7 @@ namespace Calsavex.NIS.Common
                 // The command value nb is sent as a numeric order with range 0 to 1000; nothing is
                 // sent while the camera is missing or disconnected.
                 OrderPacket packet = new OrderPacket(new NumericOrder(order, 0, 1000, nb), Camera.Id);
-                ClientSide.ClientSide.Instance.Send((Utilities.Communication.MessageType)MessageType.ORDER_PACKET, packet,
+                ClientSide.ClientSide.Instance.Send(Utilities.Communication.MessageType.DeviceOrder, packet,
                                                     global::PriorityQueue.Command);
             }
         }

@@ -1,7 +1,6 @@
 using Seldelor.Utilities;
 using Quasaren.Net.PlaybackServer.PlaybackCamera;
 using Calsavex.NIS.Common.ClientSide;
-using Stentofon.AlphaCom.AlphaNet.Models;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

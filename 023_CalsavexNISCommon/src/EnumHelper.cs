@@ -8,7 +8,7 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// The text of the value's [Description] attribute, or the value's name when it has none.
         /// </summary>
-        public static string Description(Enum value)
+        public static string Description(this Enum value)
         {
             var name = value.ToString();
             var field = value.GetType().GetField(name);

@@ -101,6 +101,21 @@ namespace Calsavex.NIS.Common
             return Convert.ToString(i, 2).PadLeft(8, '0');
         }
 
+        public static bool IsFlagSet(this Enum value, Enum flag)
+        {
+            return value.HasFlag(flag);
+        }
+
+        public static string DecToHex(this byte i)
+        {
+            return ((int)i).DecToHex();
+        }
+
+        public static string DecToBinary(this byte i)
+        {
+            return ((int)i).DecToBinary();
+        }
+
         public static int CharToDec(this char x)
         {
             return x;

@@ -41,7 +41,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         protected override void RedrawAction()
         {
-            if (HasActive(DorsaTor.Essential.State.alarm))
+            if (HasActive(State.alarm))
             {
                 SetImageSourceAsync(AlarmImage);
             }
@@ -49,15 +49,15 @@ namespace Calsavex.NIS.Common
             {
                 SetImageSourceAsync(ObtainImage("techAlarm"));
             }
-            else if (HasActive(DorsaTor.Essential.State.bypass))
+            else if (HasActive(State.bypass))
             {
                 SetImageSourceAsync(ObtainImage("bypass"));
             }
-            else if (HasActive(DorsaTor.Essential.State.damage))
+            else if (HasActive(State.damage))
             {
                 SetImageSourceAsync(ObtainImage("damage"));
             }
-            else if (HasActive(DorsaTor.Essential.State.test))
+            else if (HasActive(State.test))
             {
                 SetImageSourceAsync(ObtainImage("test"));
             }

@@ -91,43 +91,43 @@ namespace Calsavex.NIS.Common
         /// </summary>
         protected override void RedrawAction()
         {
-            if (HasActive(DorsaTor.Essential.State.alarm))
+            if (HasActive(State.alarm))
             {
                 SetImageSourceAsync(AlarmImage);
             }
-            else if (HasActive(DorsaTor.Essential.State.deviceOn))
+            else if (HasActive(State.deviceOn))
             {
                 SetImageSourceAsync(ObtainImage("deviceOn"));
             }
-            else if (HasActive(DorsaTor.Essential.State.preAlarmSmoke))
+            else if (HasActive(State.preAlarmSmoke))
             {
                 SetImageSourceAsync(ObtainImage("preAlarmSmoke"));
             }
-            else if (HasActive(DorsaTor.Essential.State.preAlarmTemp))
+            else if (HasActive(State.preAlarmTemp))
             {
                 SetImageSourceAsync(ObtainImage("preAlarmTemp"));
             }
-            else if (HasActive(DorsaTor.Essential.State.bypass))
+            else if (HasActive(State.bypass))
             {
                 SetImageSourceAsync(ObtainImage("bypass"));
             }
-            else if (HasActive(DorsaTor.Essential.State.damage))
+            else if (HasActive(State.damage))
             {
                 SetImageSourceAsync(ObtainImage("damage"));
             }
-            else if (HasActive(DorsaTor.Essential.State.deviceDamage))
+            else if (HasActive(State.deviceDamage))
             {
                 SetImageSourceAsync(ObtainImage("deviceDamage"));
             }
-            else if (HasActive(DorsaTor.Essential.State.service))
+            else if (HasActive(State.service))
             {
                 SetImageSourceAsync(ObtainImage("service"));
             }
-            else if (HasActive(DorsaTor.Essential.State.replace))
+            else if (HasActive(State.replace))
             {
                 SetImageSourceAsync(ObtainImage("replace"));
             }
-            else if (HasActive(DorsaTor.Essential.State.test))
+            else if (HasActive(State.test))
             {
                 SetImageSourceAsync(ObtainImage("test"));
             }

@@ -13,10 +13,21 @@ namespace Utilities.StaticClasses
         /// <summary>
         /// The length items of data that start at index.
         /// </summary>
-        public static T[] SubArray<T>(T[] data, int index, int length)
+        public static T[] SubArray<T>(this T[] data, int index, int length)
         {
             var result = new T[length];
             System.Array.Copy(data, index, result, 0, length);
+            return result;
+        }
+
+        /// <summary>
+        /// The items of first followed by those of second.
+        /// </summary>
+        public static T[] ConcateArray<T>(this T[] first, T[] second)
+        {
+            var result = new T[first.Length + second.Length];
+            System.Array.Copy(first, result, first.Length);
+            System.Array.Copy(second, 0, result, first.Length, second.Length);
             return result;
         }
 

@@ -17,7 +17,7 @@ namespace Calsavex.NIS.Common
         /// Project name
         /// </summary>
         [JsonProperty("name")]
-        [JsonConverter(typeof(VaryaJSONStringConverter))]
+        [JsonConverter(typeof(ObvariaJSONStringConverter))]
         public string Name { get; set; }
 
         /// <summary>
@@ -76,35 +76,35 @@ namespace Calsavex.NIS.Common
         /// IP adress of central
         /// </summary>
         [JsonProperty("ip")]
-        [JsonConverter(typeof(VaryaJSONIpConverter))]
+        [JsonConverter(typeof(ObvariaJSONIpConverter))]
         public IPAddress FluIP { get; set; }
 
         /// <summary>
         /// IP Port of central
         /// </summary>
         [JsonProperty("port")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FluPort { get; set; }
 
         /// <summary>
         /// External IP adress
         /// </summary>
         [JsonProperty("ext_ip")]
-        [JsonConverter(typeof(VaryaJSONIpConverter))]
+        [JsonConverter(typeof(ObvariaJSONIpConverter))]
         public IPAddress FluExternIP { get; set; }
 
         /// <summary>
         /// External IP port
         /// </summary>
         [JsonProperty("ext_port")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FluExternPort { get; set; }
 
         /// <summary>
         /// System bypass
         /// </summary>
         [JsonProperty("bypass")]
-        [JsonConverter(typeof(VaryaJSONIntegerConverter))]
+        [JsonConverter(typeof(ObvariaJSONIntegerConverter))]
         public int FluBypass { get; set; }
 
         /// <summary>

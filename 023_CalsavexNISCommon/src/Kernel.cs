@@ -186,7 +186,7 @@ namespace Calsavex.NIS.Common
 
         #region Set
 
-        public bool SetState(AppObject ob, State newState, bool val)
+        public bool SetState(AppObject ob, State newState, bool val = true)
         {
             return SetState(ob, newState, Tools.BoolToInt(val));
         }

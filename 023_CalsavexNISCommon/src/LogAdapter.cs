@@ -19,6 +19,7 @@ using Quasaren.Net.PlaybackServer.PlaybackCamera;
 using Calsavex.NIS.Common.AccessEvents;
 using Calsavex.NIS.Common.ClientSide;
 using DorsaTor.CachedBitmapImages;
+using Calsavex.Video.Devices;
 
 namespace Calsavex.NIS.Common
 {

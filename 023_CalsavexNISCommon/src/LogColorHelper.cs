@@ -42,7 +42,7 @@ namespace Calsavex.NIS.Common
 		/// from the default. Comparison uses the ToString form of defaultFontColor, so
 		/// FontColorString must be stored in that same format.
 		/// </summary>
-		public static Boolean ShouldntChangeColor(LogPriority lp)
+		public static Boolean ShouldntChangeColor(this LogPriority lp)
 		{
 			if (GetLogTypesToIgnore().Contains(lp.Ltype) && lp.FontColorString != Log.defaultFontColor.ToString())
 			{

@@ -1,5 +1,4 @@
 using Kantech.SmartLinkSDK;
-using Kantech.SmartLinkSDK.PV;
 using Logs.Enum;
 using Calsavex.NIS.Common.Essential.Logs.Categories;
 using System;

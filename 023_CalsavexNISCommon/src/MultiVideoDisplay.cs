@@ -18,7 +18,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public override void Init(VisualElementInitParameters initParameters)
         {
-            WPFElement = (new MultiVideoWPFElement() as IWPFElement);
+            WPFElement = new MultiVideoWPFElement();
             base.Init(initParameters);
             ChangeDisplay();
         }

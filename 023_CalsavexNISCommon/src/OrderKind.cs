@@ -122,6 +122,15 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// This is the highest value so far, so the next command added takes 112.
         /// </summary>
-        enableTimeAfterRestart = 111
+        enableTimeAfterRestart = 111,
+        [System.Xml.Serialization.XmlIgnore] DEV_DOOR_UNLOCK = unlock,
+        [System.Xml.Serialization.XmlIgnore] DEV_DOOR_TIMED_UNLOCK = unlockTemp,
+        GomiSetActive = 112,
+        MaintenanceButton = 113,
+        OpenInput = 114,
+        V_Connect_Controller = 115,
+        V_Connect_InternetConnection = 116,
+        V_Disconnect_Controller = 117,
+        V_Disconnect_InternetConnection = 118
     }
 }

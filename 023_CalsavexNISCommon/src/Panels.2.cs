@@ -185,7 +185,7 @@ namespace Calsavex.NIS.Common
                     }
                 }
                 //Custom type list
-                retHash.Add(typeof(Video.Fisheye.FisheyePosition));
+                retHash.Add(typeof(Quasaren.Common.Base.Fisheye.FisheyePosition));
             }
             catch (Exception e)
             {

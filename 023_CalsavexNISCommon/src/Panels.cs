@@ -253,7 +253,7 @@ namespace Calsavex.NIS.Common
                     return BitmapImgFromFile.PixelSize(pathName);
                 }
                 else
-                    return new System.Drawing.Size(Calsavex.NIS.Common.ClientSide.Visualization.DEFAULT_WIDTH, Calsavex.NIS.Common.ClientSide.Visualization.DEFAULT_HEIGHT);
+                    return new System.Drawing.Size((int)Calsavex.NIS.Common.ClientSide.Visualization.DEFAULT_WIDTH, (int)Calsavex.NIS.Common.ClientSide.Visualization.DEFAULT_HEIGHT);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Obvaria.Interfaces;
 using Logs.Enum;
-using Varya.Interfaces;
 
 namespace Calsavex.NIS.Common
 {
@@ -30,7 +29,7 @@ namespace Calsavex.NIS.Common
                     parent = AppObjects.Instance.GetAppObjectById(((IKantechRestElement)parent).ParentId);
                 }
             }
-            else if(this is IVaryaElement || this is IObvariaElement)
+            else if(this is IObvariaElement)
             {
                 parent = AppObjects.Instance.GetAppObjectById(ParentId);
                 while(!(parent is IAlarmSystem))

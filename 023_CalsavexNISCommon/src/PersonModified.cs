@@ -8,6 +8,10 @@ namespace Calsavex.NIS.Common
         NONE = 0,
         ADDED = 1,
         MODIFIED = 2,
-        REMOVED = 3
+        REMOVED = 3,
+        [System.Xml.Serialization.XmlIgnore] New = ADDED,
+        [System.Xml.Serialization.XmlIgnore] Modified = MODIFIED,
+        [System.Xml.Serialization.XmlIgnore] Deleted = REMOVED,
+        [System.Xml.Serialization.XmlIgnore] NoChange = NONE
     }
 }

@@ -19,7 +19,7 @@ using System.Windows.Threading;
 
 namespace Calsavex.NIS.Common
 {
-    public partial class PlayControl : UserControl, IControllerPlayerNavigator, Quasaren.Common.Interfaces.IPlayer
+    public partial class PlayControl : UserControl, IControllerPlayerNavigator, IPlayer
     {
         /// <summary>
         /// Commands the worker thread acts on. NextFrame and BackFrame set FrameBlocker, so time

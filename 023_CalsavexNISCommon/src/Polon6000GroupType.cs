@@ -14,6 +14,7 @@ namespace Calsavex.NIS.Common
         Lines = 3,
         Elements = 4,
         Inputs = 5,
-        Outputs = 6
+        Outputs = 6,
+        [System.Xml.Serialization.XmlIgnore] Zone = Zones
     }
 }

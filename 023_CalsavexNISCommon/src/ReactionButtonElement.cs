@@ -1,4 +1,5 @@
 using System;
+using Common.Server.Visualization.VisualElements.AlarmButton;
 using System.Xml.Serialization;
 using System.Linq.Expressions;
 

@@ -7,6 +7,8 @@ namespace Calsavex.NIS.Common
     {
         Indefinitely = 0,
         ToDate = 1,
-        Blocked = 2
+        Blocked = 2,
+        [System.Xml.Serialization.XmlIgnore] Activated = ToDate,
+        [System.Xml.Serialization.XmlIgnore] NotAssigned = Indefinitely
     }
 }

@@ -88,6 +88,15 @@ namespace Calsavex.NIS.Common
             return LSchedules.Where<Schedule>(x => x.Id == id).FirstOrDefault();
         }
 
+        /// <summary>
+        /// Whether the schedule with the given id is active now; an unknown id is not.
+        /// </summary>
+        public static bool Active(long scheduleId)
+        {
+            Schedule schedule = Instance.GetScheduleById(scheduleId);
+            return schedule != null && schedule.IsActive == true;
+        }
+
         public override bool Save(List<Schedule> lSchedules)
         {
             bool res = false;

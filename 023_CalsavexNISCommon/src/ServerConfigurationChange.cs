@@ -11,6 +11,7 @@ namespace Calsavex.NIS.Common
         port = 0x02,
         reportsPath = 0x04,
         alarmBarSpecialMode = 0x08,
-        backupsPath = 0x10
+        backupsPath = 0x10,
+        [System.Xml.Serialization.XmlIgnore] Port = port
     }
 }

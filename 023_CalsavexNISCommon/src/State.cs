@@ -113,6 +113,21 @@ namespace Calsavex.NIS.Common
         notConfigured,
         normal,
         unknown,
-        license = noLicense
+        [System.Xml.Serialization.XmlIgnore] license = noLicense,
+        [System.Xml.Serialization.XmlIgnore] ValarmStarted = alarm,
+        [System.Xml.Serialization.XmlIgnore] Prelarm = preAlarm,
+        Activated = 98,
+        ActiveOpen = 99,
+        B_ClosedInput = 100,
+        CCTVCentralInState = 101,
+        Choice = 102,
+        None = 103,
+        PolonCentralGeneralAlarm = 104,
+        PolonCentralInState = 105,
+        V_Connect_Controller = 106,
+        V_Connect_InternetConnection = 107,
+        V_Disconnect_Controller = 108,
+        V_Disconnect_InternetConnection = 109,
+        unsetInt = 110
     }
 }

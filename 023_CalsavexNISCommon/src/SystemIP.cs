@@ -38,7 +38,7 @@ namespace Calsavex.NIS.Common
         {
         }
 
-        protected string SendRequest(string url, NetworkCredential user, int timeout)
+        protected string SendRequest(string url, NetworkCredential user, int timeout = 1000)
         {
             ServicePointManager.ServerCertificateValidationCallback -= ValidateRemoteCertificate;
             ServicePointManager.ServerCertificateValidationCallback += ValidateRemoteCertificate;

@@ -8,6 +8,7 @@ namespace Calsavex.NIS.Common
         None = 0,
         Source = 1,
         All = 2,
-        Selected = 3
+        Selected = 3,
+        [System.Xml.Serialization.XmlIgnore] Stations = All
     }
 }

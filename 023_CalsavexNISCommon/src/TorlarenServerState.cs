@@ -16,7 +16,8 @@ namespace Calsavex.NIS.Common
         Stopping = 3,
         RestoringBackup = 4,
         ReadOnlyMode = 5,
-        Run = Running,
-        Receiving = Running
+        [System.Xml.Serialization.XmlIgnore] Run = Running,
+        [System.Xml.Serialization.XmlIgnore] Receiving = Running,
+        [System.Xml.Serialization.XmlIgnore] Null = Stopped
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Common.Server.Visualization.VisualElements.AlarmButton;
 using System.Windows;
 using System.Windows.Controls;
 using DorsaTor.Essential;

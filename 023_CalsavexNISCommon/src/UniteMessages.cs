@@ -8,7 +8,11 @@ namespace Calsavex.NIS.Common
     [Serializable]
     public enum UniteMessages
     {
-        NormalMessage = 0, MessageWithConfirmation = 1, InteractiveMessage = 2
+        NormalMessage = 0, MessageWithConfirmation = 1, InteractiveMessage = 2,
+        [System.Xml.Serialization.XmlIgnore] Normal = NormalMessage,
+        [System.Xml.Serialization.XmlIgnore] Interactive = InteractiveMessage,
+        [System.Xml.Serialization.XmlIgnore] WithRequest = InteractiveMessage,
+        [System.Xml.Serialization.XmlIgnore] ConfirmationReceiptNeed = MessageWithConfirmation
     }
 
 }

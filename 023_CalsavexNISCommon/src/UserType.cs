@@ -9,6 +9,16 @@ namespace Calsavex.NIS.Common
       Manager=1,
       User=2,
       None,
-      Administrator = Admin
+      [System.Xml.Serialization.XmlIgnore] Administrator = Admin,
+      [System.Xml.Serialization.XmlIgnore] ADMIN = Admin,
+      [System.Xml.Serialization.XmlIgnore] SuperAdmin = Admin,
+      [System.Xml.Serialization.XmlIgnore] AdministratorHCD = Admin,
+      [System.Xml.Serialization.XmlIgnore] MANAGER = Manager,
+      [System.Xml.Serialization.XmlIgnore] USER = User,
+      [System.Xml.Serialization.XmlIgnore] Basic = User,
+      [System.Xml.Serialization.XmlIgnore] Operator = User,
+      Client = 4,
+      Integrator = 5,
+      Tenant = 6
    }
 }

@@ -932,20 +932,20 @@ namespace Calsavex.NIS.Common
         /// <param name="command">The command.</param>
         internal void Execute(ValbeBexDoor door, Order command)
         {
-            User u = null;
+            DorsaTor.Essential.User u = null;
             ClientCommunicationBase ccb = command.Source as ClientCommunicationBase;
             // Commands with no logged-in client user are recorded with an empty User, so the event
             // builder always receives a non-null user.
             if (ccb != null && ccb.CurrentLoggedUser != null)
             {
-                u = new User
+                u = new DorsaTor.Essential.User
                 {
                     Id = ccb.CurrentLoggedUser.Id
                 };
             }
             else
             {
-                u = new User();
+                u = new DorsaTor.Essential.User();
             }
             _eventBuilder.Add(u, door, command);
         }

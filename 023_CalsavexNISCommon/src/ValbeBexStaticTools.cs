@@ -3,7 +3,7 @@ using System;
 using ZENRIREN.Entities.Enums;
 using System.Collections.Generic;
 using Utilities;
-using Calsavex.NIS.Common.Essential.Integrations.KaDe.StaticToolsProtocol;
+using static Calsavex.NIS.Common.Essential.Integrations.KaDe.StaticToolsProtocol;
 
 namespace Calsavex.NIS.Common
 {

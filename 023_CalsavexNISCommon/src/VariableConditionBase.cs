@@ -17,7 +17,11 @@ namespace Calsavex.NIS.Common
             Less,
             LessEqual,
             Greater,
-            GreaterEqual
+            GreaterEqual,
+            [System.Xml.Serialization.XmlIgnore] GreaterThan = Greater,
+            [System.Xml.Serialization.XmlIgnore] GreaterThanEqual = GreaterEqual,
+            [System.Xml.Serialization.XmlIgnore] LessThan = Less,
+            [System.Xml.Serialization.XmlIgnore] LessThanEqual = LessEqual
         }
 
         public VariableConditionBase()

@@ -28,6 +28,12 @@ namespace Calsavex.NIS.Common
             MultiplyValue,
             DivideValue,
             NegateValue,
+            [System.Xml.Serialization.XmlIgnore] Set = SetValue,
+            [System.Xml.Serialization.XmlIgnore] Add = AddValue,
+            [System.Xml.Serialization.XmlIgnore] Subtract = SubstractValue,
+            [System.Xml.Serialization.XmlIgnore] Multiply = MultiplyValue,
+            [System.Xml.Serialization.XmlIgnore] Divide = DivideValue,
+            [System.Xml.Serialization.XmlIgnore] Negate = NegateValue
         }
 
         public VariableReactionBase() { }

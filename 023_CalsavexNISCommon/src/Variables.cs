@@ -2,7 +2,6 @@ using Logs.Enum;
 using Calsavex.NIS.Common.Counters;
 using Calsavex.NIS.Common.Essential.EF_XmlToDb;
 using Newtonsoft.Json;
-using Calsavex.NIS.Common.Reaction;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -624,6 +623,19 @@ namespace Calsavex.NIS.Common
                     }
                     LoggedCurrentValue(variable.Id, variable.Name, value);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Sets a literal value; listeners hear of it only when the value changed.
+        /// </summary>
+        public void SetVariable<T>(long variableId, T value)
+        {
+            var target = GetVariable<T>(variableId);
+            T oldValue;
+            if (target != null && target.SetValue(value, out oldValue))
+            {
+                OnVariableChanged(target, value);
             }
         }
 

@@ -75,6 +75,12 @@ namespace Calsavex.NIS.Common {
 
         public long VaryaDeviceId { get; set; }
 
+        // IObvariaElement under its Obvaria names, for the callers that reach this element through it.
+        long Obvaria.Interfaces.IObvariaElement.ObvariaDeviceId { get { return VaryaDeviceId; } set { VaryaDeviceId = value; } }
+        Obvaria.Configuration.ObvariaElementType Obvaria.Interfaces.IObvariaElement.ObvariaElement { get { return VaryaElement; } set { VaryaElement = value; } }
+        System.Collections.Generic.List<Obvaria.Events.ObvariaOID> Obvaria.Interfaces.IObvariaElement.ObvariaSNMPData { get { return VaryaSNMPData; } set { VaryaSNMPData = value; } }
+        System.Collections.Generic.List<Obvaria.Events.ObvariaOID> Obvaria.Interfaces.IObvariaElement.ObvariaOIDStates() { return VaryaOIDStates(); }
+
         public int AgentId { get; set; }
 
         public int SNMPTimeout { get; set; }
@@ -613,7 +619,7 @@ namespace Calsavex.NIS.Common {
         /// </summary>
         private bool AskForVaryaElementState(IObvariaElement el, ref string desc, BackgroundWorker bw = null, System.ComponentModel.DoWorkEventArgs e = null) {
             var result = false;
-            var listofElements = el.VaryaOIDStates();
+            var listofElements = el.ObvariaOIDStates();
 
             foreach (var g in listofElements) {
                 if (StopAskingStates(bw, e))
@@ -2958,7 +2964,7 @@ new Order(OrderKind.voltage)
             if (string.IsNullOrEmpty(pattern))
                 return list;
 
-            var elm = el.VaryaSNMPData.Where(x => x.Description == pattern).FirstOrDefault();
+            var elm = el.ObvariaSNMPData.Where(x => x.Description == pattern).FirstOrDefault();
             if (elm != null)
                 if (elm.Value != null)
                     list.Add(new Variable(new ObjectIdentifier(el.OID + elm.Value)));
@@ -2974,7 +2980,7 @@ new Order(OrderKind.voltage)
                 return list;
 
             foreach (var pattern in patternList) {
-                var elm = el.VaryaSNMPData.Where(x => x.Description == pattern).FirstOrDefault();
+                var elm = el.ObvariaSNMPData.Where(x => x.Description == pattern).FirstOrDefault();
                 if (elm != null)
                     if (elm.Value != null)
                         list.Add(new Variable(new ObjectIdentifier(el.OID + elm.Value)));

@@ -1,4 +1,3 @@
-using Varya;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
@@ -348,7 +347,7 @@ namespace Calsavex.NIS.Common
 		private void SetSNMPDataToAppObjects(Obvaria.Interfaces.IObvariaElement el)
 		{
 
-			el.VaryaSNMPData = new List<Obvaria.Events.ObvariaOID>();
+			el.ObvariaSNMPData = new List<Obvaria.Events.ObvariaOID>();
 
 			foreach (string item in el.PossibleSNMPObjects)
 			{
@@ -378,7 +377,7 @@ namespace Calsavex.NIS.Common
 					}
 				}
 
-				el.VaryaSNMPData.Add(data);
+				el.ObvariaSNMPData.Add(data);
 			}
 		}
 

@@ -308,6 +308,46 @@ namespace Calsavex.NIS.Common
         public static int InputEventArmed = 1;
 
         /// <summary>
+        /// Trap event numbers that VaryaCentralUnit.AddEvent dispatches on; each is the code of
+        /// the same event in GetEventDescription (the central unit of the Obvaria line handles the
+        /// same numbers).
+        /// </summary>
+        public const int SabotageMagnetDetected = 62;
+        public const int IRTamperOpen = 73;
+        public const int IRMagnetTamperOpen = 74;
+        public const int FLC_GeneralSbotage = 149;
+        public const int SabotageFalseAlarmDetectedByExpander = 85;
+        public const int AccelSensorStatus = 25;
+        public const int IRTamperOpenPort3 = 24;
+        public const int SabotageMagnetOpenDetected = 23;
+        public const int ExpanderGeneralSabotage = 39;
+        public const int GeneralTamper = 22;
+        public const int TamperSensorModuleOpen = 20;
+        public const int TamperSensorGeneralOpen = 21;
+        public const int DetectorCommunicationLost = 79;
+        public const int DetectorSyncLost = 53;
+        public const int PerimeterSynchronizationLost = 143;
+        public const int DetectorUnSyncLost = 119;
+        public const int DetectorRadioBreak = 142;
+        public const int PerimeterFLECommunicationLost = 47;
+        public const int CoutAram = 46;
+        public const int PerimeterSyncLost = 54;
+        public const int CounUnderVoltage = 45;
+        public const int DeviceSabotageActivated = 44;
+        public const int ExpanderCommunicationLost = 43;
+        public const int PerimeterFLECommunicationLostDetected = 42;
+        public const int PerimeterFLMCommunicationLost = 41;
+        public const int PartArmingMode = 107;
+        public const int FLUACTIVEINPUT = 101;
+        public const int ALARMViolation = 18;
+        public const int MagnetViolation = 103;
+        public const int OpenSignalDevice = 81;
+        public const int FlcInput = 10;
+        public const int DevInt = 19;
+        public const int OpenTamperSensorDevice = 13;
+        public const int NewVaryaMessageReceived = 6;
+
+        /// <summary>
         /// For paired codes, an eventValue of 1 gives the active text and any other value gives the
         /// restore text. Codes from 83 onward take one text whatever the value. Unknown codes
         /// return "Other" followed by the other text, for example "Other X" when other is "X".

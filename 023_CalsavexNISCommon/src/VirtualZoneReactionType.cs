@@ -6,6 +6,8 @@ namespace Calsavex.NIS.Common
     public enum VirtualZoneReactionType
     {
         ChangeCompositionOfZone = 0,
-        RevertCompositionOfZone = 1
+        RevertCompositionOfZone = 1,
+        [System.Xml.Serialization.XmlIgnore] ChangeZoneComposition = ChangeCompositionOfZone,
+        [System.Xml.Serialization.XmlIgnore] RevertZoneComposition = RevertCompositionOfZone
     }
 }

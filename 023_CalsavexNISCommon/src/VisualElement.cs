@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Numerics;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Windows;
@@ -15,7 +14,6 @@ using Calsavex.NIS.Common.ClientSide;
 using DorsaTor.Essential;
 using Point = System.Windows.Point;
 using Calsavex.NIS.Common.Entities;
-using ModbusDevice;
 using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Common
@@ -320,7 +318,7 @@ namespace Calsavex.NIS.Common
 
             if (editedShownPanel.InEditMode && VisibilityFilterPassed) SetEditMode();
 
-            Panel.SetZIndex(WPFElement, LayerNb);
+            System.Windows.Controls.Panel.SetZIndex(WPFElement, LayerNb);
         }
 
         public virtual void OnLoad()
@@ -402,9 +400,9 @@ namespace Calsavex.NIS.Common
                 layerNb = value;
 
                 if (WPFElement != null)
-                    Panel.SetZIndex(WPFElement, LayerNb);
+                    System.Windows.Controls.Panel.SetZIndex(WPFElement, LayerNb);
                 if (border != null)
-                    Panel.SetZIndex(border, LayerNb);
+                    System.Windows.Controls.Panel.SetZIndex(border, LayerNb);
             }
         }
 
@@ -741,7 +739,7 @@ namespace Calsavex.NIS.Common
                 }
                 else if (this is NotExistedDeviceElement)
                     border.ToolTip = GetToolTip();
-                Panel.SetZIndex(border, LayerNb);
+                System.Windows.Controls.Panel.SetZIndex(border, LayerNb);
             }
             if (canvas != null)
                 if (!canvas.Children.Contains(border))

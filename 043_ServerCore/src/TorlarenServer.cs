@@ -11,7 +11,6 @@ using Calsavex.NIS.Common.Devices;
 using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Common.HolidaySchedules;
 using Calsavex.NIS.Common.Repositories;
-using Calsavex.NIS.Common.TorlarenEventArgs;
 using Calsavex.NIS.Common.WeekSchedules;
 
 using Calsavex.NIS;
@@ -21,12 +20,10 @@ using Server.Core.Communication;
 using Server.Core.ConfigurationUpdater;
 using Server.Core.Devices.ValbeBex;
 using Server.Core.Factories;
-using Server.Core.Importers;
-using Server.Core.Networking.Connectivity;
-using Server.Core.Networking.EventProcessing.ValbeBex;
 using Server.Core.Providers;
 using Server.Core.Repositories;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 using IIdProvider = Calsavex.NIS.Providers.IIdProvider;
 
 

@@ -63,6 +63,11 @@ namespace Kantech.Enumeration
     {
     }
 
+    /// <summary>The kind of a panel component; the callers give it by number only.</summary>
+    public enum PanelComponentOfTypes
+    {
+    }
+
     public enum GatewayTypes
     {
     }

@@ -22,12 +22,30 @@ namespace Kantech.SmartLinkSDK
         {
             return Value;
         }
+
+        /// <summary>The field as a number; a missing field throws.</summary>
+        public static explicit operator int(SmartLinkDataValue value)
+        {
+            return int.Parse(value.Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        public static explicit operator string(SmartLinkDataValue value)
+        {
+            return value == null ? null : value.Value;
+        }
     }
 
     public class SmartLinkDataRow : Dictionary<string, ISmartLinkDataValue>, IXmlSerializable
     {
         private static readonly XmlSerializer KeySerializer = new XmlSerializer(typeof(string));
         private static readonly XmlSerializer ValueSerializer = new XmlSerializer(typeof(SmartLinkDataValue));
+
+        /// <summary>A field of the row, read as the value the table holds.</summary>
+        public new SmartLinkDataValue this[string key]
+        {
+            get { return (SmartLinkDataValue)base[key]; }
+            set { base[key] = value; }
+        }
 
         public XmlSchema GetSchema()
         {

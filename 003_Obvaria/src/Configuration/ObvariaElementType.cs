@@ -61,6 +61,32 @@ namespace Obvaria.Configuration
         [XmlIgnore]
         ExpanderOutput = ObvariaExpanderOutput,
         [XmlIgnore]
-        ExpanderRelay = ObvariaExpanderRelay
+        ExpanderRelay = ObvariaExpanderRelay,
+
+        // The names the Varya configuration import gives the elements it makes from a project file.
+        [XmlIgnore]
+        CentralUnitManual = ObvariaCentralUnit,
+        [XmlIgnore]
+        AreaManual = ObvariaArea,
+        [XmlIgnore]
+        SectorManual = ObvariaSector,
+        [XmlIgnore]
+        MonitoringUnitManual = ObvariaMonitoringUnit,
+        [XmlIgnore]
+        ExpanderManual = ObvariaExpander,
+        [XmlIgnore]
+        DetectorManual = ObvariaDetector,
+        [XmlIgnore]
+        ManuaCentralUnitInput = ObvariaInput,
+        [XmlIgnore]
+        ManualCentralUnitOutput = ObvariaOutput,
+        [XmlIgnore]
+        ManualCentralUnitRelay = ObvariaRelay,
+        [XmlIgnore]
+        ManuaExpanderInput = ObvariaExpanderInput,
+        [XmlIgnore]
+        ManualExpanderOutput = ObvariaExpanderOutput,
+        [XmlIgnore]
+        ManualExpanderRelay = ObvariaExpanderRelay
     }
 }

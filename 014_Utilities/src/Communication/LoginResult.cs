@@ -11,6 +11,15 @@ namespace Utilities.Communication
         DifferentVersion,
         NotInitialized,
         Ok,
-        RestoringBackup
+        RestoringBackup,
+        // The names the client program uses for the same results.
+        Success = Ok,
+        BadLoginPassword = BadLoginOrPassword,
+        CantConnectToServer = ConnectionError,
+        TooManyClientsConnected = ExceedLimitLicense,
+        ServerEncryptionIsNotExpected = EncryptionConfigurationError,
+        DecryptError = EncryptionKeyError,
+        ServerIsRestartingItsService = NotInitialized,
+        ServerIsRestoringBackups = RestoringBackup
     }
 }

@@ -6,6 +6,7 @@ namespace IntegrationsCommunication.Modbus
         NoError = (int)ModbusExceptionCode.NoError,
         NoValidResult = 0xFD,
         NoResponse = 0xFE,
-        NewTemporatyExeption = 0xFF // 255
+        NewTemporatyExeption = 0xFF, // 255
+        OTHER_PROTOCOL_ERROR = ModbusOtherError
     }
 }

@@ -2262,5 +2262,11 @@ namespace Logs.Enum
         TimeChanged,
         TimeNotChanged,
         ReportError,
+        StandByModeRestored,
+        StandByModeImplemented,
+        ReconditionOfDevice,
+        StartUpMsg,
+        Reset,
+        Undefined = UNDEFINED,
     }
 }

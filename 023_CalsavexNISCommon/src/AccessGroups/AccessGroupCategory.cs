@@ -9,6 +9,8 @@ namespace Calsavex.NIS.Common.AccessGroups
     {
         Mutable,
         NoAccess,
-        FullAccess
+        FullAccess,
+        [System.Xml.Serialization.XmlIgnore] Admin = FullAccess,
+        [System.Xml.Serialization.XmlIgnore] Editable = Mutable
     }
 }

@@ -11,5 +11,6 @@ namespace Calsavex.NIS.Common.CDG
         NO_USE = 0,
         [Description("Yes")]
         YES = 1,
+        [System.Xml.Serialization.XmlIgnore] PK_LK_Single = NO_USE
     }
 }

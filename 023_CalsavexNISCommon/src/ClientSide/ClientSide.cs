@@ -21,6 +21,7 @@ using Utilities;
 using Utilities.Communication;
 using DorsaTor;
 using DorsaTor.Essential;
+using Calsavex.Video.DirectShow.Controls;
 
 namespace Calsavex.NIS.Common.ClientSide
 {

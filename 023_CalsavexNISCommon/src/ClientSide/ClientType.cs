@@ -11,7 +11,19 @@ namespace Calsavex.NIS.Common.ClientSide
         DvsClient,      // Calsavex Power
         Torlaren2Client, // Torlaren
         None,
-        Full = None,
-        Nis = TorlarenClient
+        [System.Xml.Serialization.XmlIgnore] Full = None,
+        [System.Xml.Serialization.XmlIgnore] Nis = TorlarenClient,
+        [System.Xml.Serialization.XmlIgnore] Admin = TorlarenClient,
+        [System.Xml.Serialization.XmlIgnore] LEGACY = TorlarenClient,
+        [System.Xml.Serialization.XmlIgnore] QUASAREN2 = Quasaren2Client,
+        [System.Xml.Serialization.XmlIgnore] KaDeAdmin = KdClient,
+        [System.Xml.Serialization.XmlIgnore] KaDe = KdClient,
+        [System.Xml.Serialization.XmlIgnore] NORMAL = Torlaren2Client,
+        [System.Xml.Serialization.XmlIgnore] Normal = Torlaren2Client,
+        Browser = 6,
+        Desktop = 7,
+        Service = 8,
+        View = 9,
+        Veracity = 10
     }
 }

@@ -11,7 +11,7 @@ namespace Calsavex.NIS.Common.ClientSide
     using Utilities.Communication;
     using Torlaren.Integrations.Polon.P6000;
     using DorsaTor.Essential;
-    using Log = Utilities.Log;
+    using Calsavex.Video.Devices;
 
     internal partial class HandlingMessagesClientSide : HandlingMessagesClientSideBase<ClientSide>
     {
@@ -314,7 +314,7 @@ namespace Calsavex.NIS.Common.ClientSide
                     ob.States[packet.NewState] = packet.Value;
                 }
 
-                Calsavex.NIS.Common.Visualization.Instance.StateChange(packet);
+                Visualization.Instance.StateChange(packet);
                 this.handledParent.RaiseStateChange(packet);
             }
         }
@@ -323,7 +323,7 @@ namespace Calsavex.NIS.Common.ClientSide
         {
             if (msg.Value is Log log)
             {
-                Calsavex.NIS.Common.Visualization.Instance.LogsBuffer.Enqueue(new LogAdapter(log));
+                Visualization.Instance.LogsBuffer.Enqueue(new LogAdapter(log));
                 this.handledParent.CurrentLogs.Enqueue(new LogAdapter(log));
                 this.handledParent.RaiseGotLog(log);
             }
@@ -333,7 +333,7 @@ namespace Calsavex.NIS.Common.ClientSide
         {
             if (msg.Value is LogCommitPacket commitAlarm)
             {
-                Calsavex.NIS.Common.Visualization.Instance.LogsCommitsBuffer.Enqueue(commitAlarm);
+                Visualization.Instance.LogsCommitsBuffer.Enqueue(commitAlarm);
             }
         }
 
@@ -342,7 +342,7 @@ namespace Calsavex.NIS.Common.ClientSide
             if (msg.Value is LogCommitPacket commitDamage)
             {
                 var list = commitDamage.Log;
-                Calsavex.NIS.Common.Visualization.Instance.LogsCommitsBuffer.Enqueue(commitDamage);
+                Visualization.Instance.LogsCommitsBuffer.Enqueue(commitDamage);
             }
         }
 
@@ -350,7 +350,7 @@ namespace Calsavex.NIS.Common.ClientSide
         {
             if (msg.Value is Alarm commitAlarmByElement)
             {
-                Calsavex.NIS.Common.Visualization.Instance.CommitAlarmsByElementID(commitAlarmByElement.DevId, commitAlarmByElement.AdditionalInfo);
+                Visualization.Instance.CommitAlarmsByElementID(commitAlarmByElement.DevId, commitAlarmByElement.AdditionalInfo);
             }
         }
 
@@ -358,7 +358,7 @@ namespace Calsavex.NIS.Common.ClientSide
         {
             if (msg.Value is ApplicationReaction reaction)
             {
-                Calsavex.NIS.Common.Visualization.Instance.DoApplicationCommand(reaction);
+                Visualization.Instance.DoApplicationCommand(reaction);
             }
         }
 
@@ -543,11 +543,11 @@ namespace Calsavex.NIS.Common.ClientSide
                 var informations = msg.Value as VirtualZoneCompositionChangePacket;
                 if (informations.ReactionType == VirtualZoneReactionType.ChangeCompositionOfZone)
                 {
-                    Calsavex.NIS.Common.Visualization.Instance.ChangeCompositionOfVirtualZone(informations.ElementId, informations.Composition);
+                    Visualization.Instance.ChangeCompositionOfVirtualZone(informations.ElementId, informations.Composition);
                 }
                 else if (informations.ReactionType == VirtualZoneReactionType.RevertCompositionOfZone)
                 {
-                    Calsavex.NIS.Common.Visualization.Instance.RevertCompositionOfVirtualZone(informations.ElementId, informations.Composition);
+                    Visualization.Instance.RevertCompositionOfVirtualZone(informations.ElementId, informations.Composition);
                 }
             }
         }
@@ -558,7 +558,7 @@ namespace Calsavex.NIS.Common.ClientSide
             {
                 var info = msg.Value as VirtualZoneCompositionStatusPacket;
 
-                Calsavex.NIS.Common.Visualization.Instance.SetVirtualZoneCompositions(info.Compositions);
+                Visualization.Instance.SetVirtualZoneCompositions(info.Compositions);
                 UserPanels.Instance.UpdateCompositionVirtalZone(info.Dict);
             }
         }
@@ -636,7 +636,7 @@ namespace Calsavex.NIS.Common.ClientSide
             {
                 var ap = this.handledParent.GetCurrentAppObject(p.id);
                 p.HandleDevice(ap as IDeviceTrouble);
-                Calsavex.NIS.Common.Visualization.Instance.TroubleStatusChange(p);
+                Visualization.Instance.TroubleStatusChange(p);
             }
         }
         #endregion

@@ -1,4 +1,3 @@
-using Kantech.Card;
 using Logs.Enum;
 using Calsavex.NIS.Common.AccessAreas;
 using Calsavex.NIS.Common.AccessGroups;
@@ -23,7 +22,7 @@ using Utilities;
 using Utilities.Communication;
 using Utilities.StaticClasses;
 using DorsaTor.Essential;
-using Video.Core.Template;
+using Calsavex.Video.Core.Template;
 
 namespace Calsavex.NIS.Common.ClientSide
 {

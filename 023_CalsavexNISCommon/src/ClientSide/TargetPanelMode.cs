@@ -7,6 +7,8 @@ namespace Calsavex.NIS.Common.ClientSide
     {
         DontChange = 0,
         EditMode = 1,
-        NormalMode = 2
+        NormalMode = 2,
+        [System.Xml.Serialization.XmlIgnore] OnEditPanel = EditMode,
+        [System.Xml.Serialization.XmlIgnore] OpenInPanels = NormalMode
     }
 }

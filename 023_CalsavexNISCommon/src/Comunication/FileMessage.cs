@@ -11,7 +11,12 @@ namespace Calsavex.NIS.Common.Comunication
         part,
         complete,
         notExists,
-        overFlow
+        overFlow,
+        [System.Xml.Serialization.XmlIgnore] Ok = part,
+        [System.Xml.Serialization.XmlIgnore] filePartReady = part,
+        [System.Xml.Serialization.XmlIgnore] Last = complete,
+        [System.Xml.Serialization.XmlIgnore] finishedFile = complete,
+        [System.Xml.Serialization.XmlIgnore] failedFile = notExists
     }
 
     public enum FileType

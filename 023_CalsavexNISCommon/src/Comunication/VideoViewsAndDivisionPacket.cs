@@ -1,7 +1,7 @@
 using Calsavex.NIS.Common.QUASARENControls;
 using System;
 using System.Collections.Generic;
-using Video.Core.Template;
+using Calsavex.Video.Core.Template;
 
 namespace Calsavex.NIS.Common.Comunication
 {

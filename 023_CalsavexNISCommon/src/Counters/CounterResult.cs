@@ -22,6 +22,21 @@ namespace Calsavex.NIS.Common.Counters
         CounterExistWithDifferentName,
         CounterExistWithDifferentValue,
         CounterExistWithDifferentVariables,
-        UnexceptedError
+        UnexceptedError,
+        [System.Xml.Serialization.XmlIgnore] OK = Ok,
+        [System.Xml.Serialization.XmlIgnore] Success = Ok,
+        [System.Xml.Serialization.XmlIgnore] NotConnected = DeviceDisconnected,
+        [System.Xml.Serialization.XmlIgnore] DeviceUnavailable = DeviceDisconnected,
+        [System.Xml.Serialization.XmlIgnore] UnknownDevice = DeviceNotFound,
+        [System.Xml.Serialization.XmlIgnore] UnknownCounter = CounterNotFound,
+        [System.Xml.Serialization.XmlIgnore] UnableToGetCounter = CounterNotFound,
+        [System.Xml.Serialization.XmlIgnore] Removed = CounterRemoved,
+        [System.Xml.Serialization.XmlIgnore] DoubleObject = CounterExist,
+        [System.Xml.Serialization.XmlIgnore] CheckParameters = CounterExistWithDifferentName,
+        [System.Xml.Serialization.XmlIgnore] CouldNotAddVariable = CounterExistWithDifferentVariables,
+        [System.Xml.Serialization.XmlIgnore] WrongId = CounterHaveDefaultId,
+        [System.Xml.Serialization.XmlIgnore] NoValue = CounterEmpty,
+        RefreshStatus = 18,
+        CounterDisabled = 19
     }
 }

@@ -10,7 +10,7 @@ namespace Calsavex.NIS.Common.Devices
         /// <summary>
         /// Events come from two sources: an operator command on a door, or a device response frame.
         /// </summary>
-        bool Add(User @operator, IValbeBexSettableDoor door, Order command);
+        bool Add(DorsaTor.Essential.User @operator, IValbeBexSettableDoor door, Order command);
         bool Add(IValbeBexResponseFrameEvent frame);
         event EventHandler<global::AccessEventArgs> AccessResolved;
     }

@@ -16,6 +16,10 @@ namespace Calsavex.NIS.Common.Encryption
         Twofish,
         MARS,
         [Description("Aes Serpent")]
-        AESSerpent
+        AESSerpent,
+        [System.Xml.Serialization.XmlIgnore] Aes = AES,
+        [System.Xml.Serialization.XmlIgnore] AesSerpent = AESSerpent,
+        [System.Xml.Serialization.XmlIgnore] Mars = MARS,
+        [System.Xml.Serialization.XmlIgnore] Null = None
     }
 }

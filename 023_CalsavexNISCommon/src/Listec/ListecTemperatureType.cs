@@ -19,6 +19,9 @@ namespace Calsavex.NIS.Common.Listec
         [Description("Maximum registered temperature increase")]
         MaxDifferenceTemperature = 5,
         [Description("Mean temperature in zone")]
-        ZoneMeanTemperature = 6
+        ZoneMeanTemperature = 6,
+        Celsius,
+        Kelvin,
+        [System.Xml.Serialization.XmlIgnore] Centigrade = Celsius
     }
 }

@@ -18,6 +18,10 @@ namespace Calsavex.NIS.Common.Password
         [Description("Strong")]
         Strong = 4,
         [Description("Very Strong")]
-        VeryStrong
+        VeryStrong,
+        [System.Xml.Serialization.XmlIgnore] Empty = Blank,
+        [System.Xml.Serialization.XmlIgnore] VeryBad = VeryWeak,
+        [System.Xml.Serialization.XmlIgnore] Good = Medium,
+        Bad = 6
     }
 }

@@ -1,4 +1,4 @@
-using Video.Core.Template;
+using Calsavex.Video.Core.Template;
 using System;
 using System.Collections.Generic;
 using System.Linq;

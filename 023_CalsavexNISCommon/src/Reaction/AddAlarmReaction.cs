@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using Translation;
 using Utilities;
 
-namespace Calsavex.NIS.Common.Reaction
+namespace Calsavex.NIS.Common
 {
     /// <summary>
     /// Raises an alarm when run by an automated action. Without a target, or with target All, the
@@ -23,7 +23,7 @@ namespace Calsavex.NIS.Common.Reaction
         {
             if (TargetItem != null)
             {
-                if (TargetItem.Target != QUASARENTargetEnum.All)
+                if (TargetItem.Target != OperatorTarget.All)
                 {
                     Kernel.Instance.AddLogForTarget(new Alarm(LogType.AddAlarm, null, Name, Message, DateTime.Now, Priority), TargetItem, source);
                 }

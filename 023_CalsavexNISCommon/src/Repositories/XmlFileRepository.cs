@@ -5,7 +5,7 @@ namespace Calsavex.NIS.Common.Repositories
     public class XmlFileRepository<TContainer, TId, TItem> : SynchronizedRepository<TId, TItem>
         where TContainer : IRepository<TId, TItem>, new()
     {
-        public XmlFileRepository(string path, bool recreate)
+        public XmlFileRepository(string path, bool recreate = false)
         {
             this.Path = path;
             this.Recreate = recreate;

@@ -290,7 +290,7 @@ namespace Calsavex.NIS.Common.Saik
             {
                 Parameter = slot.ToString(),
                 DeviceId = DeviceId,
-                OrderType = (int)JsonOrderType.OpenCompartment                
+                OrderType = (int)SaikOrderType.HoleRelease                
             };
             try
             {
@@ -321,7 +321,7 @@ namespace Calsavex.NIS.Common.Saik
             {
                 KeyId = 0,
                 DeviceId = DeviceId,
-                OrderType = (int)JsonOrderType.Open
+                OrderType = (int)SaikOrderType.FrontDoorOpening
             };
             try
             {

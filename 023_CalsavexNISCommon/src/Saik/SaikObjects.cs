@@ -153,7 +153,7 @@ namespace Calsavex.NIS.Common.Saik
         /// <summary>
         /// Same as the full constructor, but Name is set to an empty string, not null.
         /// </summary>
-        public SaikEventType(int alarmtype, int applies, int eventtype, bool photo)
+        public SaikEventType(int alarmtype, int applies, int eventtype, bool photo = false)
         {
             this.AlarmType = alarmtype;
             this.AppliesTo = applies;

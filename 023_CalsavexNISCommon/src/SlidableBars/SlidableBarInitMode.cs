@@ -5,6 +5,7 @@ namespace Calsavex.NIS.Common.SlidableBars
     /// </summary>
     public enum SlidableBarInitMode : byte
     {
-        ConfigMenu = 1
+        ConfigMenu = 1,
+        [System.Xml.Serialization.XmlIgnore] ForConfigMenu = ConfigMenu
     }
 }

@@ -3,8 +3,6 @@ using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.Essential;
-using Server.Core.Managers;
-using Server.Core.Video.ComunicationWithClient;
 using System;
 using System.CodeDom;
 using System.Collections.Generic;
@@ -14,9 +12,8 @@ using System.Threading;
 using Translation;
 using Utilities;
 using Utilities.Communication;
-using Utilities.Extensions;
 using DorsaTor.Essential;
-using TorlarenSecureModule;
+using User = DorsaTor.Essential.User;
 using Client = Server.Core.Communication.Client;
 
 namespace Server.Core.Communication
@@ -178,6 +175,25 @@ namespace Server.Core.Communication
             AddLogs(user);
         }
 
+        /// <summary>
+        /// Answers a refused login unencrypted and closes the connection.
+        /// </summary>
+        internal void RefuseLogin(TcpStream tcpStream, string login, LoginResult result)
+        {
+            InitStream(tcpStream);
+            SendMessageUnencrypted(new Message(MessageType.loginAnswer, new LoginAnswerPacket(result)));
+            Utilities.LogsTools.AddLog("Refused client (IP: " + this.DisplayIPAddress + ", User: " + login + "): " + result, Utilities.Enums.LogSectionType.Communications, Utilities.Enums.LogsType.FileLog);
+            CloseTcpStream();
+        }
+
+        /// <summary>
+        /// Closes the connection from the server side.
+        /// </summary>
+        internal void Close()
+        {
+            Disconnect();
+        }
+
         private void AddLogs(User user)
         {
             AddConnectionLog(true);
@@ -258,7 +274,7 @@ namespace Server.Core.Communication
 
             // The login answer goes out unencrypted. The same text is logged either way; a failed
             // send also goes to the console.
-            if (SendMessageUnencrypted(new Message(MessageType.Login, new LoginAnswerPacket(TorlarenLicense.keyPolicy, userWithHisGroup, LoginResult.Ok))))
+            if (SendMessageUnencrypted(new Message(MessageType.loginAnswer, new LoginAnswerPacket(TorlarenLicense.keyPolicy, userWithHisGroup, LoginResult.Ok))))
             {
                 Utilities.LogsTools.AddLog("Accepted client (IP: " + this.DisplayIPAddress + ", User: " + userWithHisGroup.User.Login + ")", Utilities.Enums.LogSectionType.Communications, Utilities.Enums.LogsType.FileLog);
             }

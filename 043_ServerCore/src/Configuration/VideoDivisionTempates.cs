@@ -1,7 +1,7 @@
 using Calsavex.NIS.Common;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Video.Core.Template;
+using Calsavex.Video.Core.Template;
 
 namespace Server.Core.Configuration
 {

@@ -1,8 +1,4 @@
-using NisCommon;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Base;
-using Calsavex.NIS.Common.Mapper;
-using Calsavex.NIS.Common.Maps;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Common;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 namespace Server.Core.ConfigurationUpdater
 {

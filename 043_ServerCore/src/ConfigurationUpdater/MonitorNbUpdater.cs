@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.QUASARENControls.Screen;
 using System;
 using System.Linq;
 

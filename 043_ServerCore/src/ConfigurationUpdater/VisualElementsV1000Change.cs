@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Common;
-using Calsavex.Utilities;
 
 namespace Server.Core.ConfigurationUpdater
 {

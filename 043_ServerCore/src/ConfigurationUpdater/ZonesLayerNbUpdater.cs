@@ -1,6 +1,5 @@
 using System;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Configurations;
 
 namespace Server.Core.ConfigurationUpdater
 {

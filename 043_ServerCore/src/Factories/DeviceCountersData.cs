@@ -451,7 +451,7 @@ namespace Server.Core.Factories
             variablesRemove.Distinct();
 
             if(variablesRemove.Count > 0)
-                _variables.DeleteCounterBinding(variablesRemove);
+                _variables.DeleteCounterBinding<long>(variablesRemove);
         }
 
         /// <summary>
@@ -469,7 +469,7 @@ namespace Server.Core.Factories
             }
             refreshList.Distinct();
             if(refreshList.Count > 0)
-                _variables.ResetVariableValue(refreshList);
+                _variables.ResetVariableValue<long>(refreshList);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace Server.Core.Factories
 			return DeviceCountersData.Remove(deviceId, counterId, variableId, canRemoveDevice);
 		}
 
-		public IEnumerable<(long, CounterResult)> Remove(long deviceId, IEnumerable<(long counterId, long variableId)> counterIds, bool canRemoveDevice)
+		public IEnumerable<(long deviceId, CounterResult result)> Remove(long deviceId, IEnumerable<(long counterId, long variableId)> counterIds, bool canRemoveDevice)
 		{
 			return DeviceCountersData.Remove(deviceId, counterIds, canRemoveDevice);
 		}

@@ -32,6 +32,7 @@ using Calsavex.NIS.Common.HolidaySchedules;
 using Calsavex.NIS.Common.Repositories;
 using Calsavex.NIS.Common.WeekSchedules;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 using Calsavex.NIS.Common.Counters;
 
 namespace Server.Core.Factories

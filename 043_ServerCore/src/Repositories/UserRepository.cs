@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Calsavex.NIS.Common.Repositories;
 using Calsavex.NIS.Common;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 
 namespace Server.Core.Repositories

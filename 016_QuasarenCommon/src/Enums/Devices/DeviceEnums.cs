@@ -47,7 +47,8 @@ namespace Quasaren.Common.Enums.Devices
 
         Stoped = Stopped,
         PlayBack = Playback,
-        ConnectionsLimitExceeded = ConnectionsExceeded
+        ConnectionsLimitExceeded = ConnectionsExceeded,
+        NotAvaible = Unknown
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace DorsaTor.Essential
         /// <summary>
         /// The alarm bar columns shown, as EnumLogField flags.
         /// </summary>
-        public int AlarmBarFieldsVisibility { get; set; }
+        public EnumLogField AlarmBarFieldsVisibility { get; set; }
 
         public long StentofonStationId { get; set; }
     }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common.ClientSide;
-using Video.Core.Template;
+using Calsavex.Video.Core.Template;
 
 namespace Calsavex.NIS.Common.Essential.Integrations
 {

@@ -16,6 +16,13 @@ namespace Calsavex.NIS.Common.P6000.ConfigurationUpdater
         [Description("Deleted element")]
         Deleted = 3,
         [Description("In Progress")]
-        InProgress = 4
+        InProgress = 4,
+        [System.Xml.Serialization.XmlIgnore] Add = Added,
+        [System.Xml.Serialization.XmlIgnore] Change = Changed,
+        [System.Xml.Serialization.XmlIgnore] Remove = Deleted,
+        [System.Xml.Serialization.XmlIgnore] DoNothing = Identical,
+        None = 5,
+        UnknownDelete = 6,
+        Wrong = 7
     }
 }

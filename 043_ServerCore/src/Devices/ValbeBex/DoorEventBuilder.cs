@@ -1,7 +1,6 @@
 using ZENRIREN.Core.Communication;
 using ZENRIREN.Core.Enums;
 using ZENRIREN.Entities;
-using Server.Core.AccessEvents;
 using Server.Core.WeekSchedules;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.AccessEvents;
@@ -11,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 namespace Server.Core.Devices.ValbeBex
 {

@@ -103,7 +103,7 @@ namespace Server.Core.Devices.ValbeBex
                 {
                     foreach (var right in p.AccessRights)
                     {
-                        result.Add(right);
+                        result.Add(new ValbeBexAccessRightCore(right));
                     }
                 }
             }

@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common.AccessGroups;
-using Calsavex.NIS.Common.Mappings;
 using Server.Core.AccessGroups;
 using Server.Core.Cards;
 using Server.Core.HolidaySchedules;

@@ -12,6 +12,7 @@ using Server.Core.AccessHolders;
 using Server.Core.Cards;
 using Server.Core.WeekSchedules;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 using ValbeBexEntities = ZENRIREN.Entities;
 using ValbeBexCore = ZENRIREN.Core;
 

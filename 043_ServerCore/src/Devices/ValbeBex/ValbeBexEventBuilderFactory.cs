@@ -9,6 +9,7 @@ using Server.Core.AccessGroups;
 using Server.Core.Cards;
 using Server.Core.AccessHolders;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 namespace Server.Core.Devices.ValbeBex
 {

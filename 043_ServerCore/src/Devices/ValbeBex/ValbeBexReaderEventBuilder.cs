@@ -1,4 +1,3 @@
-using NisCommon;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.AccessEvents;
 using Calsavex.NIS.Common.Devices;
@@ -12,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 namespace Server.Core.Devices.ValbeBex
 {

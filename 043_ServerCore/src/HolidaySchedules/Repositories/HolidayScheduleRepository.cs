@@ -4,7 +4,6 @@ using Calsavex.NIS.Common.Entities;
 using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Common.Repositories;
 
-using Server.Core.ClientConnection;
 using Server.Core.Repositories;
 
 namespace Server.Core.HolidaySchedules.Repositories

@@ -52,6 +52,12 @@ namespace Calsavex.NIS.Common
 
         public long VaryaDeviceId { get; set; }
 
+        // IObvariaElement under its Obvaria names, for the callers that reach this element through it.
+        long Obvaria.Interfaces.IObvariaElement.ObvariaDeviceId { get { return VaryaDeviceId; } set { VaryaDeviceId = value; } }
+        Obvaria.Configuration.ObvariaElementType Obvaria.Interfaces.IObvariaElement.ObvariaElement { get { return VaryaElement; } set { VaryaElement = value; } }
+        System.Collections.Generic.List<Obvaria.Events.ObvariaOID> Obvaria.Interfaces.IObvariaElement.ObvariaSNMPData { get { return VaryaSNMPData; } set { VaryaSNMPData = value; } }
+        System.Collections.Generic.List<Obvaria.Events.ObvariaOID> Obvaria.Interfaces.IObvariaElement.ObvariaOIDStates() { return VaryaOIDStates(); }
+
         public ObvariaElementType VaryaElement { get; set; }
 
         public string IP { get; set; }

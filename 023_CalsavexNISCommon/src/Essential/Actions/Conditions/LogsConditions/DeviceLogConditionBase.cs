@@ -59,7 +59,7 @@ namespace Calsavex.NIS.Common.Essential.Actions.Conditions.LogsConditions
             // false.
             return
                 context != null
-                && context.Log.LType == (int)LogType.SystemLog_ReaderMaintainment
+                && context.Log.LType == LogType.SystemLog_ReaderMaintainment
                 && context.Log.Description.Contains(this.expression);
         }
 

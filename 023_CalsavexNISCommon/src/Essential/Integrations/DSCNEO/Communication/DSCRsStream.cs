@@ -67,7 +67,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
 
         private Calsavex.NIS.Common.DSCNEO FindPanelByIIN(byte[] integrationNumber)
         {
-            string iin = integrationNumber.getStringIIN();
+            string iin = DSCTools.getStringIIN(integrationNumber);
 
             foreach (var dscNeo in AppObjects.Instance.Collection.OfType<Calsavex.NIS.Common.DSCNEO>())
             {

@@ -116,7 +116,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
                 FrameDSCPanel frameDSC = DSCTools.createFrameFromPanel(frame);
                 if (frameDSC != null)
                 {
-                    string iin = frameDSC.IntegrationNumber.getStringIIN();
+                    string iin = DSCTools.getStringIIN(frameDSC.IntegrationNumber);
                     lock (forLock)
                     {
                         foreach (var activeTcpCom in activeTcpComs)

@@ -34,16 +34,16 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         /// The defaults leave every flag false and the type Unknown, so callers set only what
         /// applies.
         /// </summary>
-        public DSCEventCode(uint from, uint to, string description, bool isUser = false, bool isZone = false, bool isKeypad = false,
-            bool isPartition = false, bool isOutput = false, DscEventType eventType = DscEventType.Unknown)
+        public DSCEventCode(uint from, uint to, string text, bool isUser = false, bool isZone = false, bool isKeypad = false,
+            bool isPartition = false, bool isOutput = false, DscEventType description = DscEventType.Unknown)
         {
             From = from;
             To = to;
-            Description = description;
+            Description = text;
             IsUser = isUser;
             IsZone = isZone;
             IsKeypad = isKeypad;
-            EventType = eventType;
+            EventType = description;
             IsPartition = isPartition;
             IsOutput = isOutput;
         }
@@ -51,9 +51,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         /// <summary>
         /// This passes number as both From and To, so the entry covers exactly one code.
         /// </summary>
-        public DSCEventCode(uint number, string description, bool isUser = false, bool isZone = false, bool isKeypad = false,
-            bool isPartition = false, bool isOutput = false, DscEventType eventType = DscEventType.Unknown) :
-            this(number, number, description, isUser, isZone, isKeypad, isPartition, isOutput, eventType)
+        public DSCEventCode(uint number, string text, bool isUser = false, bool isZone = false, bool isKeypad = false,
+            bool isPartition = false, bool isOutput = false, DscEventType description = DscEventType.Unknown) :
+            this(number, number, text, isUser, isZone, isKeypad, isPartition, isOutput, description)
         { }
 
 

@@ -4363,7 +4363,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
             return sendCustomCmd(0x09, 0x00, true, frameData);
         }
 
-        public static byte[] generateRandomArray(int lenght)
+        public static byte[] generateRandomArray(int lenght = 16)
         {
             byte[] data = new byte[lenght];
             using (var generator = RandomNumberGenerator.Create())

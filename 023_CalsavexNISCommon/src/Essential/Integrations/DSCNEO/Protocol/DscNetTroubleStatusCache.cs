@@ -278,8 +278,10 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         {
             if (frame != null)
             {
-                if (frame.HighCmd == (int)FrameDSCPanel.HighCmd.Response &&
-                     frame.LowCmd == (int)FrameDSCPanel.LowCmdResponse.Acknowledge &&
+                // 05 02 is the panel's command response, as DSCTools.getPossibleResponseForCmd
+                // expects it.
+                if (frame.HighCmd == 0x05 &&
+                     frame.LowCmd == 0x02 &&
                      frame.Data.Length == 1)
                 {
                     return GetDscResult<T>(frame.Data[0]);

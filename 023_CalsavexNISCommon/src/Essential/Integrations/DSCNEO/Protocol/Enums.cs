@@ -47,7 +47,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         masking = 14,
         endofMasking = 15,
         OutputOn = 16,
-        OutputOff = 17
+        OutputOff = 17,
+        system_error = 18
     }
     public enum GeneralStatusPartition : int
     {
@@ -367,7 +368,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         tcp = 2,
         [Description("TL280(R) UDP")]
         udp = 3,
-        serial = rs
+        [System.Xml.Serialization.XmlIgnore] serial = rs,
+        [System.Xml.Serialization.XmlIgnore] RS232 = rs,
+        Receiver = 4,
+        ReceiverII = 5,
+        ReceiverIII = 6
     }
     /// <summary>
     /// These are the starting register values for a 16-bit CRC, and both sides must use the same

@@ -26,7 +26,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
             AppSeq = appSeq;
         }
 
-        public FrameBaseDsc(byte highCmd, byte lowCmd, byte? appSeq, byte[] data)
+        public FrameBaseDsc(byte highCmd, byte lowCmd, byte? appSeq = null, byte[] data = null)
         {
             HighCmd = highCmd;
             LowCmd = lowCmd;

@@ -4,13 +4,13 @@ using System.Text;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Tool
 {
-    public class DisplayTool
+    public static class DisplayTool
     {
         /// <summary>
         /// Each byte becomes two lowercase hex digits plus a colon, so {0x0A, 0xFF} gives "0a:ff:",
         /// with a trailing colon; null gives an empty string.
         /// </summary>
-        public static string getStingValueFromArray(byte[] byteArray)
+        public static string getStingValueFromArray(this byte[] byteArray)
         {
             StringBuilder sb = new StringBuilder();
             if (byteArray != null)

@@ -12,6 +12,13 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo
         Zone,
         Input,
         Relay,
-        Output
+        Output,
+        [System.Xml.Serialization.XmlIgnore] Norm = Zone,
+        [System.Xml.Serialization.XmlIgnore] Area = Zone,
+        [System.Xml.Serialization.XmlIgnore] Explosive = Zone,
+        [System.Xml.Serialization.XmlIgnore] Mepa = Zone,
+        [System.Xml.Serialization.XmlIgnore] ListecGroupInputs = Input,
+        [System.Xml.Serialization.XmlIgnore] ListecGroupOutputs = Output,
+        [System.Xml.Serialization.XmlIgnore] ListecGroupRelays = Relay
     }
 }

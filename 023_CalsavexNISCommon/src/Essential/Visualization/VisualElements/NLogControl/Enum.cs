@@ -20,6 +20,10 @@ namespace Calsavex.NIS.Common.Essential.Visualization.VisualElements.NLogControl
         Priority,
         DeviceId,
         DateTime,
-        Category
+        Category,
+        [System.Xml.Serialization.XmlIgnore] CATEGORY = Category,
+        [System.Xml.Serialization.XmlIgnore] DATE_PATH = DevicePath,
+        [System.Xml.Serialization.XmlIgnore] LOG_TYPE = LogType,
+        [System.Xml.Serialization.XmlIgnore] PERSONS = Person
     }
 }
