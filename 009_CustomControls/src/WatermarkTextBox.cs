@@ -27,6 +27,15 @@ namespace CustomControls
             set { SetValue(WatermarkProperty, value); }
         }
 
+        /// <summary>
+        /// Font size of the typed text.
+        /// </summary>
+        public double FontSizeText
+        {
+            get { return FontSize; }
+            set { FontSize = value; }
+        }
+
         private void UpdateWatermark()
         {
             if (textBackground == null)

@@ -8,7 +8,6 @@ using NorroTor.Enums;
 using NorroTor.Interfaces;
 using NorroTor.Messages;
 using Logs.Enum;
-using States = Calsavex.NIS.Common.State;
 using Task = System.Threading.Tasks.Task;
 
 namespace Calsavex.NIS.Common
@@ -101,8 +100,8 @@ namespace Calsavex.NIS.Common
 			{
 				var ret = new List<State>
 				{
-				  States.damage,
-				  States.alarm
+				  State.damage,
+				  State.alarm
 				}.Concat(base.PossibleStates);
 				return ret;
 			}
@@ -229,7 +228,7 @@ namespace Calsavex.NIS.Common
 				}
 
 
-				Kernel.Instance.SetState(this, States.connected, false);
+				Kernel.Instance.SetState(this, State.connected, false);
 				AddLogAndSetDeviceState(LogType.DeviceTryToReconnect);
 				SetAllChildren(false);
 				return true;
@@ -261,7 +260,7 @@ namespace Calsavex.NIS.Common
 		{
 			foreach (var appObject in AppObjects.Instance.GetAppObjectsForParentId(Id))
 			{
-				Kernel.Instance.SetState(appObject.Id, States.connected, Tools.BoolToInt(condition));
+				Kernel.Instance.SetState(appObject.Id, State.connected, Tools.BoolToInt(condition));
 				var appObjectForParentCollection = AppObjects.Instance.GetAppObjectsForParentId(appObject.Id);
 				if (appObjectForParentCollection != null && appObjectForParentCollection.Count > 0)
 				{
@@ -277,7 +276,7 @@ namespace Calsavex.NIS.Common
 		{
 			foreach (var appObject in AppObjects.Instance.GetAppObjectsForParentId(id))
 			{
-				Kernel.Instance.SetState(appObject.Id, States.connected, Tools.BoolToInt(condition));
+				Kernel.Instance.SetState(appObject.Id, State.connected, Tools.BoolToInt(condition));
 				var appObjectForParentCollection = AppObjects.Instance.GetAppObjectsForParentId(appObject.Id);
 				if (appObjectForParentCollection != null && appObjectForParentCollection.Count > 0)
 				{
@@ -427,26 +426,26 @@ namespace Calsavex.NIS.Common
 				// While a zone is updating, its damage, block and on states are all cleared. A log
 				// is written only when the state actually changed.
 				case (uint)AmbientZoneState.Updating:
-					if (Kernel.Instance.SetState(appObj, States.damage, false))
+					if (Kernel.Instance.SetState(appObj, State.damage, false))
 					{
 						Kernel.Instance.AddLog(new DeviceLog(LogType.RemoteUpdateObjectError, appObj, appObj.Name, Log.GetTypeDescription(LogType.RemoteUpdateObjectError), DateTime.Now));
 					}
 
-					if (Kernel.Instance.SetState(appObj, States.Blocked, false))
+					if (Kernel.Instance.SetState(appObj, State.Blocked, false))
 					{
 						Kernel.Instance.AddLog(new DeviceLog(LogType.ActuatorContactBlockStart, appObj, appObj.Name, Log.GetTypeDescription(LogType.ActuatorContactBlockStart), DateTime.Now));
 					}
-					Kernel.Instance.SetState(appObj, States.on, false);
+					Kernel.Instance.SetState(appObj, State.on, false);
 					break;
 				case (uint)AmbientZoneState.Blocked:
-					if (Kernel.Instance.SetState(appObj, States.Blocked, true))
+					if (Kernel.Instance.SetState(appObj, State.Blocked, true))
 					{
 						Kernel.Instance.AddLog(new DeviceLog(LogType.ActuatorContactBlockStop, appObj, appObj.Name, Log.GetTypeDescription(LogType.ActuatorContactBlockStop), DateTime.Now));
 					}
 					break;
 				case (uint)AmbientZoneState.Alarm:
 				case (uint)AmbientZoneState.AlarmUndecorrelate:
-					if (Kernel.Instance.SetState(appObj, States.damage, true))
+					if (Kernel.Instance.SetState(appObj, State.damage, true))
 					{
 						Kernel.Instance.AddLog(new Alarm(LogType.RemoteUpdateObjectProcess, appObj, appObj.Name, Log.GetTypeDescription(LogType.RemoteUpdateObjectProcess), DateTime.Now));
 					}
@@ -459,7 +458,7 @@ namespace Calsavex.NIS.Common
 						&& (stateUint < 0x2000)) ||
 						(stateUint >= 0x4000))
 					{
-						if (Kernel.Instance.SetState(appObj, States.on, true))
+						if (Kernel.Instance.SetState(appObj, State.on, true))
 						{
 							Kernel.Instance.AddLog(new DeviceLog(LogType.ChannelActuatorPolyStart, appObj, appObj.Name, Log.GetTypeDescription(LogType.ChannelActuatorPolyStart), DateTime.Now));
 						}
@@ -470,17 +469,17 @@ namespace Calsavex.NIS.Common
 
 		private void SetAmbientInsOutsState(uint state, AppObject appObj)
 		{
-			if ((state == (uint)InputOutputState.shuntOn) && (appObj != null))
+			if ((state == (uint)StateInputOutput.on) && (appObj != null))
 			{
-				if (Kernel.Instance.SetState(appObj, States.on, true))
+				if (Kernel.Instance.SetState(appObj, State.on, true))
 				{
 					LogType lg = appObj is Input ? LogType.InputGuardOn : LogType.OutpuActuatorOn;
 					Kernel.Instance.AddLog(new DeviceLog(lg, appObj, appObj.Name, Log.GetTypeDescription(lg), DateTime.Now));
 				}
 			}
-			else if ((state == (uint)InputOutputState.shuntOff) && (appObj != null))
+			else if ((state == (uint)StateInputOutput.off) && (appObj != null))
 			{
-				if (Kernel.Instance.SetState(appObj, States.on, false))
+				if (Kernel.Instance.SetState(appObj, State.on, false))
 				{
 					LogType lg = appObj is Input ? LogType.InputGuardOff : LogType.OutpuActuatorOff;
 					Kernel.Instance.AddLog(new DeviceLog(lg, appObj, appObj.Name, Log.GetTypeDescription(lg), DateTime.Now));
@@ -491,7 +490,7 @@ namespace Calsavex.NIS.Common
 		{
 			if (appObj != null)
 			{
-				if (Kernel.Instance.SetState(appObj, States.on, condition))
+				if (Kernel.Instance.SetState(appObj, State.on, condition))
 				{
 					LogType lg = condition ? LogType.ChannelActuatorPolyStart : LogType.ChannelActuatorPolyStop;
 					Kernel.Instance.AddLog(new DeviceLog(lg, appObj, appObj.Name, Log.GetTypeDescription(lg), DateTime.Now));
@@ -513,7 +512,7 @@ namespace Calsavex.NIS.Common
 			// branch is reached only with device IDs from DeviceStateActivate.
 			if (stateCode < 0x20000)//StatePingError - 0x20000 
 			{
-				Kernel.Instance.SetState(currObject, States.damage, true);
+				Kernel.Instance.SetState(currObject, State.damage, true);
 				Kernel.Instance.AddLog(new Alarm(LogType.ACSCriticalError, currObject, currObject.Name,
 					Translation.dictionary.Instance[message], DateTime.Now));
 			}
@@ -533,7 +532,7 @@ namespace Calsavex.NIS.Common
 				message = _eventAmbient.TryGetValue(stateCode, out message) ? message : "Unrecognized message";
 				// Only 0x30101 raises the alarm. 0x30102 and an accepted 0x70102 both clear it.
 				var val = (stateCode == 0x30101);
-				if (Kernel.Instance.SetState(currObject, States.alarm, val))
+				if (Kernel.Instance.SetState(currObject, State.alarm, val))
 				{
 					if (val)
 					{
@@ -566,11 +565,11 @@ namespace Calsavex.NIS.Common
 				// has been revoked. _counterErrorsServer counts activations minus revocations.
 				if (currObject == this && _counterErrorsServer == 0) // Reset StatePingError
 				{
-					Kernel.Instance.SetState(currObject, States.damage, false);
+					Kernel.Instance.SetState(currObject, State.damage, false);
 				}
 				else if (currObject != this)
 				{
-					Kernel.Instance.SetState(currObject, States.damage, false);//Reset essence state
+					Kernel.Instance.SetState(currObject, State.damage, false);//Reset essence state
 				}
 			}
 
@@ -677,7 +676,7 @@ namespace Calsavex.NIS.Common
 									}
 
 									var zone = GetAppObjectByIdAmbient(audioConnectionStop.ZoneID);
-									if (Kernel.Instance.SetState(zone, States.on, false))
+									if (Kernel.Instance.SetState(zone, State.on, false))
 									{
 										Kernel.Instance.AddLog(new DeviceLog(LogType.ChannelActuatorPolyStop, zone, zone.Name, Log.GetTypeDescription(LogType.ChannelActuatorPolyStop), DateTime.Now));
 									}
@@ -695,7 +694,7 @@ namespace Calsavex.NIS.Common
 									}
 
 									var audioInput = GetAppObjectByIdAmbient(audioInputMute.AudioID);
-									if (Kernel.Instance.SetState(audioInput, States.Blocked, true))
+									if (Kernel.Instance.SetState(audioInput, State.Blocked, true))
 									{
 										Kernel.Instance.AddLog(new DeviceLog(LogType.ActuatorContactBlockStop, audioInput, audioInput.Name, Log.GetTypeDescription(LogType.ActuatorContactBlockStop), DateTime.Now));
 									}
@@ -710,7 +709,7 @@ namespace Calsavex.NIS.Common
 									}
 
 									var audioInput = GetAppObjectByIdAmbient(audioInputUnMute.AudioID);
-									if (Kernel.Instance.SetState(audioInput, States.Blocked, false))
+									if (Kernel.Instance.SetState(audioInput, State.Blocked, false))
 									{
 										Kernel.Instance.AddLog(new DeviceLog(LogType.ActuatorContactBlockStart, audioInput, audioInput.Name, Log.GetTypeDescription(LogType.ActuatorContactBlockStart), DateTime.Now));
 									}
@@ -763,7 +762,7 @@ namespace Calsavex.NIS.Common
 									}
 
 									var appObj = GetAppObjectByIdAmbient(zoneUndamaged.ControlCartID);
-									if (Kernel.Instance.SetState(appObj, States.damage, false))
+									if (Kernel.Instance.SetState(appObj, State.damage, false))
 									{
 										Kernel.Instance.AddLog(new DeviceLog(LogType.RemoteUpdateObjectError, appObj, appObj.Name, Log.GetTypeDescription(LogType.RemoteUpdateObjectError), DateTime.Now));
 									}
@@ -790,7 +789,7 @@ namespace Calsavex.NIS.Common
 										continue;
 									}
 									var zone = GetAppObjectByIdAmbient(zoneUnblocked.ZoneID);
-									if (Kernel.Instance.SetState(zone, States.Blocked, false))
+									if (Kernel.Instance.SetState(zone, State.Blocked, false))
 									{
 										Kernel.Instance.AddLog(new DeviceLog(LogType.ActuatorContactBlockStart, zone, zone.Name, Log.GetTypeDescription(LogType.ActuatorContactBlockStart), DateTime.Now));
 									}

@@ -528,6 +528,21 @@ namespace Calsavex.NIS.Common
         List<ListecPossibleDamage> PossibleDamages { get; }
     }
 
+    /// <summary>
+    /// A Listec zone or sensor: an element read from the central that also carries trouble and
+    /// temperature measures.
+    /// </summary>
+    public interface IListecMeasurent : IListecElement, IListecElementTrouble, IMeasurment
+    {
+    }
+
+    /// <summary>
+    /// Marks the Listec inputs, relays and main board outputs.
+    /// </summary>
+    public interface IListecInputOutput
+    {
+    }
+
     public interface IBellarelDamageDescription
     {
         List<PossibleDamageElement> PossibleDiagnostics { get; }

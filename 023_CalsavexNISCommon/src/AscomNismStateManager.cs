@@ -424,7 +424,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         private void SetStateOnRoom(AppObject device, AscomStateEvent e)
         {
-            AscomNismRoom room = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(device.ParentId) as AscomNismRoom;
+            AscomNismRoom room = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(((SystemElem)device).ParentId) as AscomNismRoom;
             if (room != null)
             {
                 if (SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(room, e.DeviceState, e.DeviceStateValue))

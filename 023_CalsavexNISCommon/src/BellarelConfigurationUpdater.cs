@@ -275,9 +275,9 @@ namespace Calsavex.NIS.Common
                 if (Bellarel.IsConnected)
                 {
                     var elm = new List<BellarelDeviceNode>();
-                    // The call fills elm through its ref argument; the returned object only
+                    // The call fills elm through its out argument; the returned object only
                     // carries the outcome, so elm is read only after the result checks below pass.
-                    var ret = Bellarel.bellarelClient.GetAllElements(ref elm);
+                    var ret = Bellarel.bellarelClient.GetAllElements(out elm);
 
                     // A missing response, a missing Result or an explicit false are all treated as
                     // a failed read, and nothing is added to NewElements.

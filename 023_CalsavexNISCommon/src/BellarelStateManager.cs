@@ -317,7 +317,7 @@ namespace Calsavex.NIS.Common
                             if (value)
                             {
                                 //اگر ورودی آلارم داشت آلارم ایجاد میگردد
-                                Log = new Event.Alarm(type,
+                                Log = new Alarm(type,
                                     input, input.Name,
                                     Log.GetTypeDescription(type) + ((string.IsNullOrEmpty(des)) ? "" : " " + des),
                                     d, null);
@@ -991,7 +991,7 @@ namespace Calsavex.NIS.Common
                 if (status == true)
                 {
                     Kernel.Instance.AddLog(
-                        new Event.Damage(Logs.Enum.LogType.INPUT_DAMAGE,
+                        new Damage(Logs.Enum.LogType.INPUT_DAMAGE,
                             ob, ob.Name, Log.GetTypeDescription(Logs.Enum.LogType.INPUT_DAMAGE) +
                                                     ((string.IsNullOrEmpty(desc) ? "" : " " + desc)),
                             DateTime.Now));
@@ -1025,7 +1025,7 @@ namespace Calsavex.NIS.Common
                 if (status == true)
                 {
                     Kernel.Instance.AddLog(
-                        new Event.Damage(Logs.Enum.LogType.INPUT_VIOLATION,
+                        new Damage(Logs.Enum.LogType.INPUT_VIOLATION,
                             ob, ob.Name, Log.GetTypeDescription(Logs.Enum.LogType.INPUT_VIOLATION) +
                                                     ((string.IsNullOrEmpty(desc) ? "" : " " + desc)),
                             DateTime.Now));

@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using System.Linq;
 using Logs;
 using UserDoor = Calteto.CaltetoDB.AccessPermissions.UserDoor;
-using ModeType = Calteto.CaltetoDB.DoorTypes.ComplexDoor.UpdateOptions.ModeType;
 using UserGroup = Calteto.CaltetoDB.Membership.UserGroup;
 using UserZone = Calteto.CaltetoDB.AccessPermissions.UserZone;
 

@@ -84,7 +84,7 @@ namespace Calsavex.NIS.Common
           {
             // Example: Partitions {1, 3} gives the partitions with PartitionNb 1 and 3 under the
             // same ParentId.
-            return elements.Where(e => (e is Partition) && (e.ParentId == ParentId) && Partitions.Contains((e as Partition).PartitionNb)).ToList();
+            return elements.Where(e => (e is Partition) && ((e as Partition).ParentId == ParentId) && Partitions.Contains((e as Partition).PartitionNb)).ToList();
           }
         }
    }

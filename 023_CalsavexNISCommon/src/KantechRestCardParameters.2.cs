@@ -7,7 +7,7 @@ namespace Calsavex.NIS.Common
     /// A card owner's card parameters
     /// </summary>
     [Serializable]
-    public class KantechRestCardParameters : CardParameters
+    public partial class KantechRestCardParameters : CardParameters
     {
         public bool IsPictureDefined { get; set; }
         public bool IsPictureDeleted { get; set; }

@@ -4,7 +4,7 @@ namespace Calsavex.NIS.Common
     /// <summary>
     /// Default card number limits and formats. All ranges start at zero.
     /// </summary>
-    public class KantechRestCardParameters
+    public partial class KantechRestCardParameters
     {
         public CardsPINFormats CardsFormat = CardsPINFormats.Dec;
         public GlobalCardsFormats GlobalCardFormat = GlobalCardsFormats.PIN5Wiegand;

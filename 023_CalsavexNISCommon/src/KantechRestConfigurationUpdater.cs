@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Logs;
-using Calsavex.NIS.Common.Essential.Integrations.KantechRest.Models;
 using Utilities;
 
 namespace Calsavex.NIS.Common

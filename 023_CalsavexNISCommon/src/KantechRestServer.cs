@@ -1,7 +1,6 @@
 using IntegrationsCommunication.REST;
 using IntegrationsCommunication.REST.KantechCommunication;
 using IntegrationsCommunication.REST.KantechCommunication.Components;
-using IntegrationsCommunication.REST.KantechCommunication.ComponentsExt;
 using IntegrationsCommunication.REST.KantechCommunication.XmlElements;
 using Kantech.Enumeration;
 using Kantech.SmartLinkSDK;
@@ -14,7 +13,6 @@ using Calsavex.NIS.Common.Essential.Integrations.KantechRest;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems;
 using Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems.Cards;
 using Calsavex.NIS.Common.Helpers;
-using Calsavex.NIS.Common.Managers.KantechCommunication;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -1952,7 +1950,7 @@ namespace Calsavex.NIS.Common
                         if (rrestItem.ControllerFailure == KantechRestItemControllerState.NO)
                         {
                             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(kantechOutput, State.connected, true);
-                            if (rrestItem.RelayState != KantechRestItemRelayState.OFF)
+                            if (rrestItem.RelayState != KantechRestRelayState.Deactivate)
                             {
                                 SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(kantechOutput, State.on, true);                                
                             }

@@ -37,7 +37,7 @@ namespace Calsavex.NIS.Common
             {
                 // The card number is not changed by the conversion, so the holder can be looked up
                 // by the same number that was sent.
-                Person person = SingletonBase<Persons, Calsavex.SingletonManager.ManagerLoader<Persons>>.Instance.GetPersonByCard(this.Id, cardParams.CardNumber);
+                Person person = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.GetPersonByCard(this.Id, cardParams.CardNumber);
                 this.AddCardLog(person, LogType.ADD_ACCESS_CARD, Translation.dictionary.Instance["Card added"], cardParams.CardNumber);
             }
 

@@ -1824,7 +1824,7 @@ namespace Calsavex.NIS.Common
 			get
 			{
 				if (_testStates == null)
-					_testStates = new ElementTestState();
+					_testStates = new ElementTestState(0);
 				return _testStates;
 			}
 			set
@@ -1839,7 +1839,7 @@ namespace Calsavex.NIS.Common
 			get
 			{
 				if (_blockStates == null)
-					_blockStates = new ElementBlockState();
+					_blockStates = new ElementBlockState(0);
 				return _blockStates;
 			}
 			set

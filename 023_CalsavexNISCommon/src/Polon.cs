@@ -1446,7 +1446,7 @@ namespace Calsavex.NIS.Common
                     }
                 }
 
-                CheckTimeSynchronization(packet.EvTime);
+                CheckTimeSynchronization(packet.EvTime, 60);
             }
             catch (Exception e)
             {

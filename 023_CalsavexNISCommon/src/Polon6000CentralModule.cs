@@ -19,6 +19,15 @@ namespace Calsavex.NIS.Common
     public class Polon6000CentralModule : SystemElem
                                         , IPolon6000Element, IPolon6000DamageDescription , IDeviceTrouble
     {
+        /// <summary>
+        /// The log types of a module's damage, the same as those of the line elements.
+        /// </summary>
+        private enum eventType
+        {
+            CENTRAL_MODULE_DAMAGE_SET = (int)LogType.damage,
+            CENTRAL_MODULE_DAMAGE_RESET = (int)LogType.endOfDamage
+        }
+
         #region IDeviceTrouble
         /// <summary>
         /// Not serialized; it is rebuilt lazily after deserialization and its event is wired up

@@ -289,7 +289,7 @@ namespace Calsavex.NIS.Common
         /// Возможные типы команд, которые могут быть выполнены объектом.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
-        [AppObjectComparer.IgnorePropertyOnComparasion]
+        [IgnorePropertyOnComparasion]
         public override IEnumerable<Order> PossibleOrders { get { return base.PossibleOrders; } }
     }
 }

@@ -91,9 +91,7 @@ namespace Calsavex.NIS.Common
                     if (troubleCahe.IsActive() && troubleCahe.IsActiveTrouble(e.value))
                     {
                         DeviceLog log = null;
-                        // The clear log is local only (doNotSendToServer), while the server side
-                        // is cleared through unsetTroubleOnServer.
-                        log = new DeviceLog(LogType.DeviceComponentDamageOff, this, this.Name, Translation.dictionary.Instance[e.value], DateTime.Now, doNotSendToServer: true);
+                        log = new DeviceLog(LogType.DeviceComponentDamageOff, this, this.Name, Translation.dictionary.Instance[e.value], DateTime.Now, true);
                         if (log != null)
                             Kernel.Instance.AddLog(log);
                         //снимаем неисправость с элемента
@@ -138,7 +136,7 @@ namespace Calsavex.NIS.Common
                     if (logTypeBegin == LogType.DeviceAlarmOn)
                         Kernel.Instance.AddLog(
                             new Alarm(logTypeBegin, this, this.Name, logBeginDescr, DateTime.Now,
-                                settingsValue: null));
+                                priority: null));
                     else if (logTypeBegin == LogType.DeviceComponentDamageOn)
                         Kernel.Instance.AddLog(
                             new Damage(logTypeBegin, this, this.Name, logBeginDescr, DateTime.Now));

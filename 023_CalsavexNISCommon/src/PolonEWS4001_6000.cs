@@ -16,7 +16,7 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Возможные состояния.
         /// </summary>
-        [AppObjectComparer.IgnorePropertyOnComparasion]
+        [IgnorePropertyOnComparasion]
         [System.Xml.Serialization.XmlIgnore]
         public override IEnumerable<State> PossibleStates
         {
@@ -37,7 +37,7 @@ namespace Calsavex.NIS.Common
         /// Возможные типы событий, которые может генерировать объект.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
-        [AppObjectComparer.IgnorePropertyOnComparasion]
+        [IgnorePropertyOnComparasion]
         public override IEnumerable<Logs.Enum.LogType> PossibleLogTypes
         {
             get

@@ -317,7 +317,7 @@ namespace Calsavex.NIS.Common
             DevState ds = new DevState();
             ds.Type = io.IOType == DIOType.Input ? DevType.input : DevType.output;
             // Always reports State.on; the actual input level is carried in Value as 1 or 0.
-            ds.MyState = State.on;
+            ds.MyState = Calsavex.NIS.Common.State.on;
             ds.Value = io.Value == true ? 1 : 0;
             ds.Path = io.Path;
 

@@ -73,6 +73,7 @@ namespace Calsavex.NIS.Common
     /// </summary>
     public class KernelFactory : Kernel.KernelFactory
     {
+        public static long GetNewId() => Kernel.GetNewId();
     }
 
     public static class SingletonAppObjects
@@ -88,6 +89,14 @@ namespace Calsavex.NIS.Common
     {
         public static T Instance => (T)typeof(T).GetProperty("Instance",
             BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+    }
+
+    /// <summary>
+    /// A singleton reached by its type alone, under the base's name.
+    /// </summary>
+    public static class SingletonBase<T> where T : class
+    {
+        public static T Instance => Singleton<T>.Instance;
     }
 
     public static class Manager

@@ -14,6 +14,8 @@ using Torlaren.Integrations.Polon.P6000;
 
 namespace Calsavex.NIS.Common
 {
+	using Modbus = IntegrationsCommunication.Modbus;
+
 	[Serializable]
 	public class Slave6000 : SystemElem, INotLicensed
 	{

@@ -86,7 +86,7 @@ namespace Calsavex.NIS.Common
         }
         private void GenerateLog(EventLogData logData)
         {
-            Kernel.Instance.AddLog(new DeviceLog(LogType.LogTexecom, texecom, texecom.Name, logData.ToString()));
+            Kernel.Instance.AddLog(new DeviceLog(LogType.LogTexecom, texecom, texecom.Name, logData.ToString(), System.DateTime.Now));
         }
         private void UpdateState(EventLogData logData)
         {
@@ -116,11 +116,11 @@ namespace Calsavex.NIS.Common
             }
             else if (logData.IsSystemSabotage())
             {
-                Kernel.Instance.AddLog(new Alarm(LogType.LogTamper, texecom, texecom.Name, logData.EventType.ToString()));
+                Kernel.Instance.AddLog(new Alarm(LogType.LogTamper, texecom, texecom.Name, logData.EventType.ToString(), System.DateTime.Now));
             }
             else if (logData.IsAnyReportedAlarm())
             {
-                Kernel.Instance.AddLog(new Alarm(LogType.LogReportedAlarm, texecom, texecom.Name, logData.EventType.ToString()));
+                Kernel.Instance.AddLog(new Alarm(LogType.LogReportedAlarm, texecom, texecom.Name, logData.EventType.ToString(), System.DateTime.Now));
             }
         }
     }

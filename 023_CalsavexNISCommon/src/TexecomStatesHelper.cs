@@ -87,17 +87,17 @@ namespace Calsavex.NIS.Common
             else if (appObject is TexecomPartition)
                 PRIVATE_Prefix = dictionary.Instance["Partition in alarm"];
             //в кернел передавать LogReportedAlarm, чтобы не проигрывалась стандартная озвучка аларма НИС
-            Kernel.Instance.AddLog(new Alarm(LogType.LogReportedAlarm, appObject, appObject.Name, PRIVATE_Prefix));
+            Kernel.Instance.AddLog(new Alarm(LogType.LogReportedAlarm, appObject, appObject.Name, PRIVATE_Prefix, DateTime.Now));
         }
         private static void GenerateSabotageAlarm(AppObject appObject)
         {
-            Kernel.Instance.AddLog(new Alarm(LogType.LogTamper, appObject, appObject.Name, dictionary.Instance["Tamper"]));
+            Kernel.Instance.AddLog(new Alarm(LogType.LogTamper, appObject, appObject.Name, dictionary.Instance["Tamper"], DateTime.Now));
         }
         private static void GeneratePartitionArmedLog(AppObject appObject, bool armed)
         {
             LogType logType = armed ? LogType.LogPartitionArmed : LogType.LogPartitionDisarmed;
             string eventText = dictionary.Instance[logType.ToString()];
-            Kernel.Instance.AddLog(new DeviceLog(logType, appObject, appObject.Name, eventText));
+            Kernel.Instance.AddLog(new DeviceLog(logType, appObject, appObject.Name, eventText, DateTime.Now));
         }
         public static bool IsZoneAlarm(this EventLogData eventLogData)
         {

@@ -13,7 +13,7 @@ namespace Calsavex.NIS.Common
     class VAlertConnection : SerialPortConnectionBase
     {
         internal static readonly string ErrorLogFileName = "V-alert.log";
-        internal VAlertConnection() : base(VAlertConnection.ErrorLogFileName, StopBits.One, mSecReadTimeout: 50, mSecWriteTimeout: 50, parity: Parity.None)
+        internal VAlertConnection() : base(VAlertConnection.ErrorLogFileName, StopBits.One, readTimeout: 50, writeTimeout: 50, parity: Parity.None)
         { }
         public VAlertOpenConnectionStatus OpenConnection(string portName, int baudRate)
         {

@@ -103,6 +103,7 @@ namespace Utilities.Enums
         Diagnostic,
         Trivial,
         DebugInfo,
-        Event
+        Event,
+        LogsTypeTrace
     }
 }

@@ -9,7 +9,7 @@ namespace Utilities.StaticClasses
         /// Position 0 is the least significant bit. A position of 8 or more makes the mask 0 after
         /// the byte cast, so the byte is returned unchanged.
         /// </summary>
-        public static byte unSetBitOnPosition(byte b, int position)
+        public static byte unSetBitOnPosition(this byte b, int position)
         {
             var mask = (byte)(1 << position);
             return (byte)(b & ~mask);
@@ -18,7 +18,7 @@ namespace Utilities.StaticClasses
         /// <summary>
         /// Same position rule as unSetBitOnPosition. Only the one bit is forced to 1.
         /// </summary>
-        public static byte setBitOnPosition(byte b, int position)
+        public static byte setBitOnPosition(this byte b, int position)
         {
             var mask = (byte)(1 << position);
             return (byte)(b | mask);

@@ -52,6 +52,7 @@ namespace Quasaren.Common.Net
     [Serializable]
     public class ServerIOInfo
     {
+        public int Id { get; set; }
         public int QUASARENId { get; set; }
         public int OwnerQUASARENId { get; set; }
         public string Path { get; set; } = "";

@@ -25,10 +25,28 @@ namespace Quasaren.Common.Structs
         public int ChannelId { get; set; }
 
         /// <summary>
-        /// The names a remote server's entries are read by: Name is the Note, Type the LogType.
+        /// The names a remote server's entries are read by: Name is the Note, Type the LogType,
+        /// Date the Time.
         /// </summary>
         public string Name { get => Note; set => Note = value; }
         public LogType Type { get => LogType; set => LogType = value; }
+        public DateTime Date { get => Time; set => Time = value; }
+
+        /// <summary>
+        /// The remote server's own record of the entry, carried as received.
+        /// </summary>
+        public int Id { get; set; }
+        public string Address { get; set; }
+        public int DevId { get; set; }
+        public string DeviceName { get; set; }
+        public string ChannelName { get; set; }
+        public string ChanelNb { get; set; }
+        public string SPriority { get; set; }
+        public string Confirmed { get; set; }
+        public string ConfirmedBy { get; set; }
+        public string ConfirmedDate { get; set; }
+        public string ConfirmedNote { get; set; }
+        public string Recording { get; set; }
 
         public override string ToString()
         {

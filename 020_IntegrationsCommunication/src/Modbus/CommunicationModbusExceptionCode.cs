@@ -7,6 +7,14 @@ namespace IntegrationsCommunication.Modbus
         NoValidResult = 0xFD,
         NoResponse = 0xFE,
         NewTemporatyExeption = 0xFF, // 255
-        OTHER_PROTOCOL_ERROR = ModbusOtherError
+        OTHER_PROTOCOL_ERROR = ModbusOtherError,
+        ModbusTransactionSucceeded = NoError,
+        Nothing = NoError,
+        ModbusError = ModbusOtherError,
+        Exception = NoResponse,
+        Unknown = ModbusOtherError,
+        fineResponse = NoError,
+        isConnectedError = NoResponse,
+        othertError = ModbusOtherError
     }
 }

@@ -64,7 +64,13 @@ namespace IntegrationsCommunication.Texecom
         IPPathFault,
         LowFobBattery,
         PSFailure,
-        ChargerFault
+        ChargerFault,
+        Tamper = AuxiliaryTamper,
+        SirenTamper = BellTamper,
+        PanelTamper = PanelLidTamper,
+        HardwareFault = AuxiliaryFuseBlown,
+        HardwareSirenFault = BellFuseBlown,
+        HardwarePanelFault = PSUFuseBlown
     }
 
     /// <summary>
@@ -91,6 +97,9 @@ namespace IntegrationsCommunication.Texecom
         /// </summary>
         LatchedAlarm = 20,
         WalkTested,
-        ActivityRequired
+        ActivityRequired,
+        FIRE_ALARM,
+        OPEN = Alarm,
+        ALARM = Alarmed
     }
 }

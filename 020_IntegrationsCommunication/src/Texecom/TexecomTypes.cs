@@ -15,7 +15,8 @@ namespace IntegrationsCommunication.Texecom
         ReadPanelIdentificationFailed = 12,
         NotSupportedPanelType = 13,
         WrongFirmwareVersion = 14,
-        SetConnectionFailed = 15
+        SetConnectionFailed = 15,
+        succeed = Succeed
     }
     /// <summary>
     /// Values 0 to 2 come from the panel reply, and values 91 and above are set locally when a
@@ -118,7 +119,9 @@ namespace IntegrationsCommunication.Texecom
         FullArmedEntry = 68,
         FireSounder = 69,
         PAConfirmed = 70,
-        ConfirmedAlarm2 = 71
+        ConfirmedAlarm2 = 71,
+        EntryDelay = Entry,
+        ExitDelay = Exit
     }
 
 

@@ -2267,6 +2267,13 @@ namespace Logs.Enum
         ReconditionOfDevice,
         StartUpMsg,
         Reset,
+        DeviceDoorAlarmStop,
+        DeviceSettingsStatus,
+        IdentifierReceived,
+        ConnectionStatus,
+        DeviceInformationPackageReceived,
+        [System.Xml.Serialization.XmlIgnore] DeviceDoorForcedOpenAlarm = doorForcedOpen,
+        [System.Xml.Serialization.XmlIgnore] SystemError = systemError,
         Undefined = UNDEFINED,
     }
 }

@@ -5,7 +5,7 @@ using Calsavex.NIS.Common.Entities;
 using System.Numerics;
 namespace Calsavex.NIS.Common.Helpers
 {
-	public class KantechRestHelper
+	public static class KantechRestHelper
 	{
 		/// <summary>
 		/// Colons are stripped. The leading "0" stops a high first digit from being read as
@@ -32,7 +32,7 @@ namespace Calsavex.NIS.Common.Helpers
 		/// Splits the text into blocks joined by ":". The last block may be shorter. Example:
 		/// "ABCDE" with a block length of 2 gives "AB:CD:E".
 		/// </summary>
-		public static string DivideHex(string txt, int BlockLength)
+		public static string DivideHex(this string txt, int BlockLength)
 		{
 			string text = "";
 			for (int i = 0; i < txt.Length; i += BlockLength)
@@ -58,7 +58,7 @@ namespace Calsavex.NIS.Common.Helpers
 			return text;
 		}
 
-		public static string PadLeftZeros(string txt, int num)
+		public static string PadLeftZeros(this string txt, int num)
 		{
 			return txt.PadLeft(num, '0');
 		}
@@ -67,7 +67,7 @@ namespace Calsavex.NIS.Common.Helpers
 		/// ToString("X") on a positive number may add a leading 0 as a sign digit, which is removed
 		/// here. Example: "255" gives "FF". Invalid input gives "".
 		/// </summary>
-		public static string ConvertDec17toHex64(string msg)
+		public static string ConvertDec17toHex64(this string msg)
 		{
 			string result = "";
 			BigInteger result2;

@@ -1,5 +1,6 @@
 using Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo;
 using System;
+using Utilities.ExtensionMethods;
 
 namespace Calsavex.NIS.Common.Listec
 {

@@ -59,6 +59,8 @@ namespace Calteto.Enums
         unknown = -1,
         normal = 0,
         alarmed = 1,
+
+        [System.Xml.Serialization.XmlIgnore] COVER_OPEN = alarmed,
     }
 
     /// <summary>
@@ -74,6 +76,14 @@ namespace Calteto.Enums
         emergency_open = 4,
         emergency_close = 5,
         initializing = 6,
+
+        [System.Xml.Serialization.XmlIgnore] DOOR_OPENED = opened,
+        [System.Xml.Serialization.XmlIgnore] DOOR_CLOSED = closed,
+        [System.Xml.Serialization.XmlIgnore] DOOR_OPENED_TOO_LONG = left_opened,
+        [System.Xml.Serialization.XmlIgnore] DOOR_FORCED_OPEN = intrusion,
+        [System.Xml.Serialization.XmlIgnore] DOOR_OPENED_BY_PRIVILEGE = emergency_open,
+        [System.Xml.Serialization.XmlIgnore] DOOR_BLOCKED_BY_PRIVILEGE = emergency_close,
+        [System.Xml.Serialization.XmlIgnore] DOOR_INITIALIZING = initializing,
     }
 
     /// <summary>

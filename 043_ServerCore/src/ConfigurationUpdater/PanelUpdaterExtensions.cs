@@ -8,7 +8,7 @@ namespace Server.Core.ConfigurationUpdater
         /// Copies only the four relative position and size values onto target and returns target
         /// for chaining. Other properties are left unchanged.
         /// </summary>
-        public static VisualElement CopyPropFrom(VisualElement source, VisualElement target)
+        public static VisualElement CopyPropFrom(this VisualElement source, VisualElement target)
         {
             target.RelativeHeight = source.RelativeHeight;
             target.RelativeLeft = source.RelativeLeft;

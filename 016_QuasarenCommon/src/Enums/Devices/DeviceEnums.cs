@@ -112,6 +112,8 @@ namespace Quasaren.Common.Enums.Devices
         ConnectionLost,
         ConnectingError,
         LoginFailed,
-        AuthorizationFailed
+        AuthorizationFailed,
+
+        authenticationError = LoginFailed
     }
 }

@@ -50,6 +50,15 @@ namespace IntegrationsCommunication.REST.KantechCommunication
         SCHEDULE = 52,
         SITE = 53,
         TIMEANDATTENDANCE = 54,
-        TENANTGROUP = 55
+        TENANTGROUP = 55,
+
+        // The names an event row gives its component slots (controller, door, input, relay, card
+        // holder and operator), each the component type above.
+        CHNUM = CONTROLLER,
+        DRNUM = DOOR,
+        PNUM = INPUT,
+        RENUM = RELAY,
+        UNUM = CARD,
+        UNAME = OPERATOR
     }
 }

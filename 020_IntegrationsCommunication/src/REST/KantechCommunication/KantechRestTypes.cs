@@ -293,7 +293,12 @@ namespace IntegrationsCommunication.REST.KantechCommunication
         /// <summary>
         /// Kantech special operator
         /// </summary>
-        SPECIAL = 2
+        SPECIAL = 2,
+
+        // The system a SmartService reports in its SYSTEMID field ("0", "1", anything else).
+        CORE_2000 = 3,
+        EntraPass = 4,
+        Unknown = 5
     }
     /// <summary>
     /// Implicit numbering starts at 1, so the value 0 is never a valid method and can stand for an

@@ -14,6 +14,14 @@ namespace IntegrationsCommunication.REST.KantechCommunication.XmlElements
         public int? ResultCode { get; set; }
 
         public string StatusMessage { get; set; }
+
+        /// <summary>
+        /// The command succeeded: the service answered with result code 0.
+        /// </summary>
+        public bool IsOK()
+        {
+            return ResultCode == 0;
+        }
     }
 
     /// <summary>

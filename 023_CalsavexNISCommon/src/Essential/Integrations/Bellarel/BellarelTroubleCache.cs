@@ -103,6 +103,12 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Bellarel
             return new BellarelTrouble[] { BellarelTrouble.GeneralDeviceAlarm, BellarelTrouble.Open };
         }
 
+        public BellarelTrouble[] GetCriticalDiagnostic()
+        {
+            // The critical diagnostics a device, its heads or its summary frame report.
+            return new BellarelTrouble[] { BellarelTrouble.CriticalDiagnostic, BellarelTrouble.CriticalHeadDiagnostic, BellarelTrouble.AnyCriticalDiagAlarmActive };
+        }
+
         protected override void HandleNewTrouble(ITroubleStatus arg)
         {
             if (arg is BellarelTroubleStatusInfo)

@@ -44,7 +44,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader
             {
                 if (Communication.Disconnect())
                 {
-                    SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, StateType.State.connected, false);
+                    SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.connected, false);
                     return true;
                 }
                 else
@@ -72,7 +72,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader
                 ErrorReceivedHandler(new Exception("Cant connect device"));
                 return false;
             }
-            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, StateType.State.connected, true);
+            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.connected, true);
             return true;
         }
 

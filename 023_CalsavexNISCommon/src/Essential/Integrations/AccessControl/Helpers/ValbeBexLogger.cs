@@ -19,7 +19,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         /// When L is ACLog, an access log with person id -1 and the card number is built. Any other
         /// L yields a plain DeviceLog, so L only chooses between the two.
         /// </summary>
-        public static Log GetLogFromEvent<T, L>(Logs.Enum.LogType lt, IValbeBexResponseFrameEvent ev, IValbeBexController cont)
+        public static Log GetLogFromEvent<T, L>(global::Logs.Enum.LogType lt, IValbeBexResponseFrameEvent ev, IValbeBexController cont)
            where T : IValbeBexElementIdentifiable
            where L : DeviceLog
         {
@@ -34,7 +34,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         /// LLog does not change the result: this always returns a DeviceLog for the element at
         /// al.POSITION.
         /// </summary>
-        public static Log GetLogFromAlarm<TElem, LLog>(Logs.Enum.LogType lt, IValbeBexResponseFrameAlarm al, IValbeBexController cont)
+        public static Log GetLogFromAlarm<TElem, LLog>(global::Logs.Enum.LogType lt, IValbeBexResponseFrameAlarm al, IValbeBexController cont)
             where TElem : IValbeBexElementIdentifiable
             where LLog : DeviceLog
         {
@@ -48,11 +48,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         public static Log GetDoorAlarmFromAlarm(IValbeBexResponseFrameAlarm alarm, IValbeBexController cont)
         {
             if (alarm.STATE)
-                return new Alarm(Logs.Enum.LogType.DeviceDoorForcedOpenAlarm,
+                return new Alarm(global::Logs.Enum.LogType.DeviceDoorForcedOpenAlarm,
                     ValbeBexAppObjectsManager.SpecificElement<ValbeBexDoor>(alarm.POSITION, cont.Id),
                     cont.Name, "Alarm", DateTime.Now);
             else
-                return new DeviceLog(Logs.Enum.LogType.DeviceDoorAlarmStop,
+                return new DeviceLog(global::Logs.Enum.LogType.DeviceDoorAlarmStop,
                     ValbeBexAppObjectsManager.SpecificElement<ValbeBexDoor>(alarm.POSITION, cont.Id),
                     cont.Name, "Alarm", DateTime.Now);
         }
@@ -66,7 +66,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         {
             lock (_lock)
             {
-                DeviceLog l = new DeviceLog(Logs.Enum.LogType.DeviceSettingsStatus, (AppObject)elem, (elem as AppObject).Name,
+                DeviceLog l = new DeviceLog(global::Logs.Enum.LogType.DeviceSettingsStatus, (AppObject)elem, (elem as AppObject).Name,
                     desc, DateTime.Now, settingsStatus ? LogStatus.Information : LogStatus.Error);
                 SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(l);
                 return settingsStatus;

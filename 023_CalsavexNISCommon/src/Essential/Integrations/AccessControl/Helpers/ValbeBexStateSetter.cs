@@ -73,7 +73,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
                 {
                     ValbeBexOutput myOut = GetElements.FirstOrDefault(o => o.Nb == i + 1);
                     if (myOut != null)
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(myOut, Calsavex.StateType.State.on, array[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(myOut, State.on, array[i] != 0);
                 }
             }
         }
@@ -94,8 +94,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
                     ValbeBexInput input = GetElements.FirstOrDefault(x => x.Nb == i + 1);
                     if (input != null)
                     {
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(input, StateType.State.closed, inputState[i] != 0);
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(input, StateType.State.armed, inputArmed[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(input, State.closed, inputState[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(input, State.armed, inputArmed[i] != 0);
                     }
                 }
             }
@@ -114,7 +114,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
                 {
                     ValbeBexExtensionOutput output = GetelemOutput.FirstOrDefault(x => x.Nb == i + 1);
                     if (output != null)
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(output, Calsavex.StateType.State.on, exOutputState[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(output, State.on, exOutputState[i] != 0);
                 }
             }
         }
@@ -133,8 +133,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
                     ValbeBexExtensionInput exInput = GetelemInput.FirstOrDefault(x => x.Nb == i + 1);
                     if (exInput != null)
                     {
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(exInput, StateType.State.closed, exInputState[i] != 0);
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(exInput, StateType.State.armed, exInputArmed[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(exInput, State.closed, exInputState[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(exInput, State.armed, exInputArmed[i] != 0);
                     }
                 }
             }

@@ -10,6 +10,8 @@ using Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader;
 
 namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader
 {
+    using Logs = global::Logs;
+
     [Serializable]
     public class TextReader : DataReader
     {
