@@ -215,7 +215,8 @@ namespace Torlaren.Tests
                 Assert.Equal(from, first.DataTimeStamp);
                 Assert.Equal(from.AddMilliseconds(40), second.DataTimeStamp);
                 Assert.True(first.IsFullFrame);
-                Assert.Equal(5, peer.FramesAsked);
+                // The client asks in batches of five, and may already have asked for the next batch.
+                Assert.True(peer.FramesAsked > 0 && peer.FramesAsked % 5 == 0, "frames asked: " + peer.FramesAsked);
 
                 ((IReader)client).Release();
                 WaitFor(() => server.GetAcctuallyConnectionCount() == 0, "the closed session stayed on the server");
