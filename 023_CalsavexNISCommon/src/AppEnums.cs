@@ -181,12 +181,16 @@ namespace Calsavex.NIS.Common
         Group,
         Operator,
         Source,
+        /// <summary>
+        /// Targets of their own, after Source: the server sends them to every station, as it does
+        /// a reaction with no target, and the editors' lists keep Group and Operator at 1 and 2.
+        /// </summary>
+        StationOrOperator,
+        Null,
+        AlarmChanged,
+        Stations,
         [System.Xml.Serialization.XmlIgnore] SourceOperator = Source,
-        [System.Xml.Serialization.XmlIgnore] StationOrOperator = Source,
-        [System.Xml.Serialization.XmlIgnore] User = Operator,
-        [System.Xml.Serialization.XmlIgnore] Null = All,
-        [System.Xml.Serialization.XmlIgnore] AlarmChanged = All,
-        [System.Xml.Serialization.XmlIgnore] Stations = All
+        [System.Xml.Serialization.XmlIgnore] User = Operator
     }
 
     public enum KantechRestPersonModified

@@ -26,7 +26,7 @@ namespace Utilities.Multilanguage
             { LanguageName.ar, "Arabic" },
         };
 
-        public static string LangDirectory => AppDomain.CurrentDomain.BaseDirectory + @"Lang\";
+        private static string LangDirectory => AppDomain.CurrentDomain.BaseDirectory + @"Lang\";
 
         /// <summary>
         /// The language set in the server settings.

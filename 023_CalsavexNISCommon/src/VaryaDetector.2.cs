@@ -6,7 +6,6 @@ using Lextm.SharpSnmpLib;
 using Obvaria.Events;
 using Obvaria.Interfaces;
 using Obvaria.States;
-using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Common
 {

@@ -35,12 +35,13 @@ namespace Quasaren.FileSystem.Recorder
     /// record space.
     /// </summary>
     [Serializable]
-    public class Recorder : QuasarenObject, IRecorder, IInput_RecorderMulti, IInput_DirectoryNotExist, IInput_DirectoryChangeSize
+    [XmlInclude(typeof(SRecorder)), XmlInclude(typeof(EmptyRecorder))]
+    public class Recorder : QuasarenObject, IRecorder, IInput_DirectoryNotExist, IInput_DirectoryChangeSize
     {
-        public const string SettingsFileName = "Settings.xml";
-        public const string LockFileName = "Record.lock";
-        public const string MessageFileName = "Messages.txt";
-        public const string LoginsFileName = "Logins.txt";
+        private const string SettingsFileName = "Settings.xml";
+        private const string LockFileName = "Record.lock";
+        private const string MessageFileName = "Messages.txt";
+        private const string LoginsFileName = "Logins.txt";
         private const int FILE_HEADER_LENGHT = 100;
 
         protected string baseName = "Data";
@@ -118,6 +119,7 @@ namespace Quasaren.FileSystem.Recorder
             set { allowWriter = value; }
         }
 
+        [XmlIgnore]
         public ICamera CameraChannel
         {
             get { return cameraChannel; }
@@ -1104,7 +1106,7 @@ namespace Quasaren.FileSystem.Recorder
         {
             string name = !string.IsNullOrEmpty(DeviceName) ? DeviceName : CameraChannel != null ? CameraChannel.Name : "Camera";
             foreach (char c in Path.GetInvalidFileNameChars()) name = name.Replace(c, '_');
-            return "REC_" + name;
+            return name;
         }
 
         /// <summary>
@@ -1166,9 +1168,6 @@ namespace Quasaren.FileSystem.Recorder
             get { return RootFolder; }
         }
 
-        IInput_DirectoryNotExist IInput_RecorderMulti.DirectoryNotExist { get { return this; } }
-        IInput_DirectoryChangeSize IInput_RecorderMulti.DirectoryChangeSize { get { return this; } }
-
         string IInput_DirectoryNotExist.Path { get { return RootFolder; } }
         InputOutputState IInput_DirectoryNotExist.IsOn { get { return dirNotExistState; } }
         DateTime IInput_DirectoryNotExist.LastOnStamp { get { return dirNotExistStamp; } }
@@ -1195,6 +1194,10 @@ namespace Quasaren.FileSystem.Recorder
     [Serializable]
     public class SRecorder : Recorder
     {
+        public SRecorder() : this(null)
+        {
+        }
+
         public SRecorder(QuasarenObject owner) : base(owner)
         {
             CameraChannel = owner as ICamera;

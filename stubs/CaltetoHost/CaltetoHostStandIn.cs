@@ -261,7 +261,8 @@ namespace CaltetoHost
 
         /// <summary>
         /// Pages a list: from the record whose id equals StartingFrom&lt;Id&gt; (that record
-        /// included), at most MaxCount records; EOF is 1 when nothing follows the page.
+        /// included), at most MaxCount records; EOF is 1 when nothing follows the page. An id
+        /// that no record has gives an empty last page (the list readers parse no error element).
         /// </summary>
         XElement ReadList(string list, XElement p)
         {
@@ -273,7 +274,7 @@ namespace CaltetoHost
                 string idField = from.Name.LocalName.Substring("StartingFrom".Length);
                 start = records.FindIndex(r => (string)r.Element(idField) == from.Value);
                 if (start < 0)
-                    return Error(4, "Record not found: " + from.Value);
+                    start = records.Count;
             }
             int max = (int)p.Element("MaxCount");
             var page = records.Skip(start).Take(max).Select(r => new XElement(r));

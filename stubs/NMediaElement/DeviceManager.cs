@@ -1,7 +1,9 @@
 // Plain stand-in for the video device manager of the client's player library (NMediaElement),
 // which is not to be had. It keeps, per NIS object id, one video device of the project's own
-// video code: a QUASAREN video server reached with a DradeRa client, or an RTSP source. Devices are
-// connected when added and their cameras found by path.
+// video code: a QUASAREN video server reached with a DradeRa client. Devices are connected when
+// added and their cameras found by path. It connects no RTSP source: 039's RTSP licence count
+// (RtspDev.DoConnect) sees only the devices of Root.BaseQuasarenRoot, which the client does not
+// set, so a source connected here would pass it.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -9,7 +11,6 @@ using Quasaren.Common.Base;
 using Quasaren.Common.Enums;
 using Quasaren.Common.Interfaces.Devices;
 using Quasaren.Common.Interfaces.Devices.IP;
-using Quasaren.Devices;
 using Quasaren.Devices.DradeRa;
 
 namespace Calsavex.Video.Devices
@@ -51,26 +52,11 @@ namespace Calsavex.Video.Devices
         }
 
         /// <summary>
-        /// Adds (or replaces) an RTSP source given as host[:port][/stream] and connects it.
+        /// An RTSP source is never added (see the top of this file).
         /// </summary>
         public bool AddRtspDevice(string address, string login, string password, long id)
         {
-            if (string.IsNullOrWhiteSpace(address))
-            {
-                return false;
-            }
-            string hostAndPort = address.Split('/')[0];
-            string[] parts = hostAndPort.Split(':');
-            int port;
-            var device = new SRtspDev
-            {
-                Login = login,
-                Password = password,
-                Address = new AddressIP(parts[0]),
-                RtspPort = parts.Length > 1 && int.TryParse(parts[1], out port) ? port : 554
-            };
-            Replace(id, device);
-            return device.Connect() == ReturnCode.Success;
+            return false;
         }
 
         public bool ContainsDevice(long id)
@@ -85,26 +71,11 @@ namespace Calsavex.Video.Devices
         }
 
         /// <summary>
-        /// The camera of the object's device with the given path; an RTSP source that has no such
-        /// stream yet gets it added.
+        /// The camera of the object's device with the given path.
         /// </summary>
         public ICamera GetCamera(long id, string path)
         {
-            IDevice device = GetDevice(id);
-            if (device == null)
-            {
-                return null;
-            }
-            ICamera camera = device.GetCameraByPath(path);
-            if (camera == null && device is IDynamicStreams streams && streams.AddStream(path))
-            {
-                camera = device.Channels.OfType<ICamera>().LastOrDefault(x => x.Name == path);
-                if (camera is IRtspCamera rtspCamera)
-                {
-                    rtspCamera.Path = path;
-                }
-            }
-            return camera;
+            return GetDevice(id)?.GetCameraByPath(path);
         }
 
         public ReturnCode DisconnectDevice(long id)

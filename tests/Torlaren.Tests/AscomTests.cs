@@ -15,21 +15,23 @@ namespace Torlaren.Tests
 {
     /// <summary>
     /// The NISM host is Debian's openssh-server, started here on a free 127.0.0.1 port with its own
-    /// host key; a password user (created once, needs root) gets a forced command that prints the
-    /// host's XML lines.
+    /// host key; a password user (created for the host and removed after it, needs root) gets a
+    /// forced command that prints the host's XML lines.
     /// </summary>
     public sealed class NismSshHost : IDisposable
     {
         public const string User = "ascomnism", Password = "Nism-test-1";
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "nism-" + Guid.NewGuid().ToString("N"));
         private readonly Process _sshd;
+        private readonly bool _userAdded;
         public int Port { get; }
 
         public NismSshHost(params string[] lines)
         {
             Directory.CreateDirectory(_dir);
             Directory.CreateDirectory("/run/sshd");
-            if (Run("id", "-u " + User) != 0)
+            _userAdded = Run("id", "-u " + User) != 0;
+            if (_userAdded)
                 Assert.Equal(0, Run("useradd", "--system --home-dir / --shell /bin/sh " + User));
             Assert.Equal(0, Run("chpasswd", "", User + ":" + Password));
             Assert.Equal(0, Run("ssh-keygen", $"-q -t ed25519 -N \"\" -f {_dir}/host_key"));
@@ -87,6 +89,9 @@ namespace Torlaren.Tests
                 _sshd.Kill();
             _sshd.WaitForExit();
             Directory.Delete(_dir, true);
+            // The user's session ends when its connection closes; userdel refuses while it runs.
+            for (int i = 0; _userAdded && i < 50 && Run("userdel", User) != 0; i++)
+                Thread.Sleep(100);
         }
     }
 

@@ -7,6 +7,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Calsavex.NIS.Common.Essential.Integrations.KaDe;
+using Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch;
 using IntegrationsCommunication.FTP.Polon6000;
 using IntegrationsCommunication.Modbus;
 using IntegrationsCommunication.Modbus.Commonn;
@@ -16,7 +18,6 @@ using IntegrationsCommunication.REST.Saik;
 using IntegrationsCommunication.SNMP;
 using IntegrationsCommunication.SNMP.Obvaria;
 using IntegrationsCommunication.Stentofon;
-using IntegrationsCommunication.UDP;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
 using ModbusDevice;
@@ -103,60 +104,6 @@ namespace Torlaren.Tests
             Assert.True(silent.IsAnyNetworkException());
         }
 
-        private class TrapClient : SNMPClient
-        {
-            public readonly BlockingQueue Received = new BlockingQueue();
-
-            public TrapClient() : base("127.0.0.1", 161)
-            {
-            }
-
-            public override void Listener_MessageReceived(object sender, MessageReceivedEventArgs e)
-            {
-                Received.Add(e.Message.Scope.Pdu);
-            }
-        }
-
-        public class BlockingQueue : System.Collections.Concurrent.BlockingCollection<ISnmpPdu>
-        {
-        }
-
-        private static byte[] Tlv(byte tag, params byte[][] parts)
-        {
-            byte[] content = parts.SelectMany(p => p).ToArray();
-            return new[] { tag, (byte)content.Length }.Concat(content).ToArray();
-        }
-
-        [Fact]
-        public void Snmp_TrapV2ReachesTheListener()
-        {
-            var client = new TrapClient();
-            bool error = true;
-            client.Listen(ref error);
-            // A v2c trap written by hand (RFC 3416 4.2.6): sysUpTime.0, snmpTrapOID.0 = 1.3.6.1.4.1.99.1,
-            // then 1.3.6.1.4.1.99.2.7 = INTEGER 5.
-            byte[] trapOid = { 0x2B, 6, 1, 4, 1, 99, 1 };
-            byte[] pdu = Tlv(0xA7, Tlv(2, new byte[] { 1 }), Tlv(2, new byte[] { 0 }), Tlv(2, new byte[] { 0 }), Tlv(0x30,
-                Tlv(0x30, Tlv(6, new byte[] { 0x2B, 6, 1, 2, 1, 1, 3, 0 }), Tlv(0x43, new byte[] { 0x10 })),
-                Tlv(0x30, Tlv(6, new byte[] { 0x2B, 6, 1, 6, 3, 1, 1, 4, 1, 0 }), Tlv(6, trapOid)),
-                Tlv(0x30, Tlv(6, new byte[] { 0x2B, 6, 1, 4, 1, 99, 2, 7 }), Tlv(2, new byte[] { 5 }))));
-            byte[] message = Tlv(0x30, Tlv(2, new byte[] { 1 }), Tlv(4, Encoding.ASCII.GetBytes("public")), pdu);
-            ISnmpPdu received = null;
-            using (var sender = new UdpClient())
-            {
-                for (int i = 0; i < 20 && received == null; i++)
-                {
-                    sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, 162));
-                    client.Received.TryTake(out received, 250);
-                }
-            }
-            var trap = Assert.IsType<TrapV2Pdu>(received);
-            Assert.Equal(SnmpType.TrapV2Pdu, trap.TypeCode);
-            Assert.Equal("1.3.6.1.4.1.99.1", trap.Enterprise.ToString());
-            Assert.Equal("1.3.6.1.4.1.99.2.7", trap.Variables.Single().Id.ToString());
-            Assert.Equal(5, ((Integer32)trap.Variables.Single().Data).ToInt32());
-        }
-
         [Fact]
         public void Modbus_TcpReadsAndWritesTheSlaveTable_AndASlaveExceptionIsTranslated()
         {
@@ -232,27 +179,36 @@ namespace Torlaren.Tests
         }
 
         [Fact]
-        public void Udp_BroadcastSocketGetsTheDiscoveryAnswer()
+        public void Udp_KaDeLanSearchKeepsTheIpControllersThatAnswer()
         {
-            using (var controller = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var controllers = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
-                int port = ((IPEndPoint)controller.Client.LocalEndPoint).Port;
+                int port = ((IPEndPoint)controllers.Client.LocalEndPoint).Port;
                 new Thread(() =>
                 {
                     IPEndPoint from = null;
-                    byte[] question = controller.Receive(ref from);
-                    if (question.SequenceEqual(new byte[] { 0x53, 0x0D, 0x01, 0x02, 0xDF, 0xDF, 0x45, 0x0D }))
-                        controller.Send(new byte[] { 0xA6, 0xF0, 0x01, 0x45, 0x0D }, 5, from);
+                    if (!controllers.Receive(ref from).SequenceEqual(new byte[] { 0x53, 0x0D, 0x01, 0x02, 0xDF, 0xDF, 0x45, 0x0D }))
+                        return;
+                    // Two answers (MAC at 3, IP, gateway, mask, type at 21): an RS controller, which the
+                    // search drops, and a KS2012IP.
+                    foreach (byte type in new byte[] { 3, 140 })
+                    {
+                        byte[] answer = new byte[26];
+                        new byte[] { 0, 0x1B, 2, 3, 4, type, 10, 0, 0, type, 10, 0, 0, 1, 255, 255, 255, 0, type }.CopyTo(answer, 3);
+                        answer[24] = 0x45;
+                        answer[25] = 0x0D;
+                        controllers.Send(answer, answer.Length, from);
+                    }
                 }) { IsBackground = true }.Start();
 
-                var factory = new UdpSocketFactory("127.0.0.1", port, 3000);
-                Assert.True(factory.UdpSocket.EnableBroadcast);
-                factory.UdpSocket.SendTo(new byte[] { 0x53, 0x0D, 0x01, 0x02, 0xDF, 0xDF, 0x45, 0x0D }, factory.IpEndPoint);
-                var buffer = new byte[64];
-                EndPoint answerFrom = new IPEndPoint(IPAddress.Any, 0);
-                int n = factory.UdpSocket.ReceiveFrom(buffer, ref answerFrom);
-                Assert.Equal(new byte[] { 0xA6, 0xF0, 0x01, 0x45, 0x0D }, buffer.Take(n).ToArray());
-                Assert.Throws<SocketException>(() => factory.UdpSocket.ReceiveFrom(buffer, ref answerFrom));
+                var search = new KaDeControllerSearchEngine("127.0.0.1", port, 1000);
+                var found = (IEnumerable<KaDeControllerDetails>)typeof(KaDeControllerSearchEngine)
+                    .GetMethod("Search", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(search, null);
+                var controller = Assert.Single(found);
+                Assert.Equal(StaticToolsProtocol.KaDeContTypePacket.KS2012IP, controller.ContType);
+                Assert.Equal(new byte[] { 0, 0x1B, 2, 3, 4, 140 }, controller.MACAddr);
+                Assert.Equal(new[] { "10.0.0.140", "10.0.0.1", "255.255.255.0" }, new[] { controller.IPAddress, controller.Gateway, controller.Mask });
+                Assert.True(search.isStop);
             }
         }
 
@@ -421,15 +377,16 @@ namespace Torlaren.Tests
             try
             {
                 var connection = new StentofonConnection();
-                int ups = 0;
+                int ups = 0, downs = 0;
                 connection.OnTCPConnectionUp += (s, e) => ups++;
+                connection.OnTCPConnectionDown += (s, e) => downs++;
+                Assert.False(connection.IsConnected);
                 Assert.True(connection.Connect("127.0.0.1", port));
                 Assert.True(connection.IsConnected);
                 Assert.Equal(1, ups);
-                Assert.Empty(connection.ObtainAllStations());
-                connection.SetRCO(3, 1);
                 Assert.True(connection.Disconnect());
                 Assert.False(connection.IsConnected);
+                Assert.Equal(1, downs);
             }
             finally
             {

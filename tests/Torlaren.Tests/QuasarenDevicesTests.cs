@@ -194,5 +194,22 @@ namespace Torlaren.Tests
             Assert.Same(frames[0], buffer.NextFrame());
             Assert.Equal(48, buffer.Count);
         }
+
+        [Fact]
+        public void ChannelListWritesACameraWithItsRecorder()
+        {
+            var camera = new SRtspCamera { Path = "live" };
+            camera.Recorder.RootFolder = "rec";
+            var text = new StringWriter();
+            using (var writer = System.Xml.XmlWriter.Create(text))
+            {
+                writer.WriteStartElement("Channels");
+                new ChannelsCollection(new IChannel[] { camera }).WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            var recorder = System.Xml.Linq.XElement.Parse(text.ToString()).Element("SRtspCamera").Element("Recorder");
+            Assert.Equal("SRecorder", (string)recorder.Attribute(System.Xml.Linq.XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance") + "type"));
+            Assert.Equal("rec", (string)recorder.Element("RootFolder"));
+        }
     }
 }

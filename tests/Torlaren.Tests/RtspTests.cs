@@ -200,5 +200,20 @@ namespace Torlaren.Tests
             using (var image = Image.FromStream(new MemoryStream(received.GetAssembledFrame())))
                 Assert.Equal(new Size(64, 48), image.Size);
         }
+
+        [Fact]
+        public void CompoundRtcpReadsEachPacketWithinItsOwnLength()
+        {
+            // A sender report cut to its SSRC, then a receiver report with one block.
+            var rr = new RtcpRR { SSRC = 0x22 };
+            rr.AddReportBlock(new RtcpReportBlock { SSRC = 0x11, Jitter = 9 });
+            byte[] data = new byte[] { 0x80, 200, 0, 1, 0, 0, 0, 0x11 }.Concat(rr.ToByteArray()).ToArray();
+
+            var packets = new RtcpCompoundPacket(data).Packets;
+            var sr = Assert.IsType<RtcpSR>(packets[0]);
+            Assert.Equal(0x11u, sr.SSRC);
+            Assert.Equal(0u, sr.NtpTimestampIntegerPart);
+            Assert.Equal(0x22u, Assert.IsType<RtcpRR>(packets[1]).SSRC);
+        }
     }
 }

@@ -260,6 +260,7 @@ namespace Utilities.Communication
         getHardwareIdNumber,
         removeAudio,
         getBitmapsForDirectoryFromDefault,
+        MeasureChange,
         /*
         * HARTMANN ZALOGOWANY PERSONEL
         */
@@ -268,9 +269,6 @@ namespace Utilities.Communication
         SetSaikKeyPermissions,
         ObtainFile,
         PartFileTransfer,
-        AddReplacedirectRequest,
-        UpdateVideoView,
-        ClientSideLogout,
         Sleeper,
         DeviceOrder,
         ExecuteScenario,
@@ -283,7 +281,6 @@ namespace Utilities.Communication
         LogoutAfterIdle,
         Logout,
         executeScenario,
-        VirtualZoneCompositionChange,
         QUASARENRemoved,
         ResetCentralAlarmResults,
         CentralObelhaUpdate,
@@ -346,7 +343,6 @@ namespace Utilities.Communication
         MsgReadOnlyMode,
         MsgDeleteDeviceBitmapFolder,
         MsgUpdateDeviceBitmaps,
-        MsgGateReadersMeasurment,
         getDefaultBackupPath,
         getDefaultReportPath,
         SaveVirtualZoneCompositionParameters,
@@ -421,7 +417,7 @@ namespace Utilities.Communication
         StateChange = MsgState,
         SingleMessage = MsgLog,
         ValueChange = MsgValueChange,
-        MeasureChange = MsgGateReadersMeasurment,
+        MsgGateReadersMeasurment = MeasureChange,
         NewDevice = MsgNewDevice,
         DelDevice = MsgDelDevice,
         AppObjectChanged = MsgDevChange,
@@ -439,5 +435,9 @@ namespace Utilities.Communication
         ChangeElementOpacityReaction = MsgValueChangeDisplayNb,
         AlarmCommit = MsgCommitAlarmByElementId,
         ServerPlaceInReadOnlyModeTimeout = MsgReadOnlyMode,
+        AddReplacedirectRequest = MsgChangeOnTrigger,
+        VirtualZoneCompositionChange = MsgVirtualZoneStateChanged,
+        ClientSideLogout = logoutDueToLicenseLimitExceeded,
+        UpdateVideoView = MsgSendVideoViewsAndDivision,
     }
 }

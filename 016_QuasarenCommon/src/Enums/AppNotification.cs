@@ -971,7 +971,7 @@ namespace Quasaren.Common.Enums
         SerialDataReceived = eSerialDataReceived,
         UnstableConnection = eUnstableConnection,
         Event_AuthorizationException = eAuthorizationFailed,
-        Thermal = 201
+        Thermal = 202
     }
 
     public enum GroupType

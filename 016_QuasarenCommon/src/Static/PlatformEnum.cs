@@ -6,6 +6,5 @@ namespace Quasaren.Common.Static
     public static class PlatformEnum
     {
         public const int Platform32 = 32;
-        public const int Platform64 = 64;
     }
 }

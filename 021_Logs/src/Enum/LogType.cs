@@ -2274,6 +2274,6 @@ namespace Logs.Enum
         DeviceInformationPackageReceived,
         [System.Xml.Serialization.XmlIgnore] DeviceDoorForcedOpenAlarm = doorForcedOpen,
         [System.Xml.Serialization.XmlIgnore] SystemError = systemError,
-        Undefined = UNDEFINED,
+        [System.Xml.Serialization.XmlIgnore] Undefined = UNDEFINED,
     }
 }

@@ -9,7 +9,7 @@ namespace Bellarel.Common
     /// </summary>
     public class BellarelConnectionParams
     {
-        public const int BasePort = 5000;
+        private const int BasePort = 5000;
 
         public string IpAddress { get; set; }
 

@@ -27,6 +27,7 @@ namespace Server.Core.Communication
         private readonly object _syncRoot = new object();
         private readonly List<Client> _clients = new List<Client>();
         private TcpListener _listener;
+        private TcpListener _updateListener;
 
         private Connections()
         {
@@ -43,7 +44,8 @@ namespace Server.Core.Communication
         }
 
         /// <summary>
-        /// Listens on both IPv6 and IPv4 and logs each new connection in on its own thread.
+        /// Logs each connection to the client port in; beside it, the update port serves the
+        /// stations that must first download the server's version (ClientUpdaterBase).
         /// </summary>
         public void StartListener()
         {
@@ -51,23 +53,32 @@ namespace Server.Core.Communication
             {
                 if (_listener != null)
                     return;
-                _listener = new TcpListener(IPAddress.IPv6Any, SingletonServerSetting.Instance.Port);
-                _listener.Server.DualMode = true;
-                _listener.Start();
+                _listener = Listen(SingletonServerSetting.Instance.Port, Login);
+                _updateListener = Listen(Kernel.UpdatingPort, tcp => new UpdateConnection().Serve(tcp));
             }
-            var thread = new Thread(AcceptConnections) { IsBackground = true, Name = "Connections" };
-            thread.Start(_listener);
         }
 
-        private void AcceptConnections(object state)
+        /// <summary>
+        /// Listens on both IPv6 and IPv4 and serves each new connection on its own thread.
+        /// </summary>
+        private static TcpListener Listen(int port, Action<TcpClient> serve)
         {
-            var listener = (TcpListener)state;
+            var listener = new TcpListener(IPAddress.IPv6Any, port);
+            listener.Server.DualMode = true;
+            listener.Start();
+            var thread = new Thread(() => AcceptConnections(listener, serve)) { IsBackground = true, Name = "Connections " + port };
+            thread.Start();
+            return listener;
+        }
+
+        private static void AcceptConnections(TcpListener listener, Action<TcpClient> serve)
+        {
             try
             {
                 while (true)
                 {
                     TcpClient tcp = listener.AcceptTcpClient();
-                    ThreadPool.QueueUserWorkItem(_ => Login(tcp));
+                    ThreadPool.QueueUserWorkItem(_ => serve(tcp));
                 }
             }
             catch (SocketException)
@@ -241,7 +252,8 @@ namespace Server.Core.Communication
 
         /// <summary>
         /// Reloads every station's user and group from the user store and sends them to it; a
-        /// station whose user is gone gets nothing.
+        /// station whose user is gone gets nothing, and one whose password was changed is logged
+        /// out.
         /// </summary>
         public void UpdateLoggedUserForAll()
         {
@@ -251,6 +263,11 @@ namespace Server.Core.Communication
                 var group = GroupsWithUsers.Instance.LGroupsWithUsersList.FirstOrDefault(g => g.Users.Contains(user));
                 if (user == null || group == null)
                     continue;
+                if (user.EncodedPass != client.CurrentLoggedUser.EncodedPass)
+                {
+                    client.Send(MessageType.logoutDuePasswordChange, null, PriorityQueue.High);
+                    continue;
+                }
                 var userWithHisGroup = new UserWithHisGroup(user, group);
                 client.CurrentLoggedUser.Load(userWithHisGroup);
                 client.Send(MessageType.MsgUpdateLoggedUser, userWithHisGroup);
@@ -271,6 +288,8 @@ namespace Server.Core.Communication
             {
                 _listener?.Stop();
                 _listener = null;
+                _updateListener?.Stop();
+                _updateListener = null;
             }
             foreach (var client in Clients)
             {

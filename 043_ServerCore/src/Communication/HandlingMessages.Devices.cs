@@ -27,6 +27,11 @@ namespace Server.Core.Communication
         /// </summary>
         private const int FilePartSize = 512 * 1024;
 
+        /// <summary>
+        /// The folder of the server that the update port serves, and the only one it serves.
+        /// </summary>
+        private const string UpdateFolder = "Update";
+
         private static string BaseDirectory => AppDomain.CurrentDomain.BaseDirectory;
 
         private static T Device<T>(long id) where T : AppObject
@@ -80,6 +85,25 @@ namespace Server.Core.Communication
             Reply(MessageType.getUniqeNameFromTempFile, msg => Path.GetFileName(BackupEngine.Instance.getPathToUniqeBackupFile()));
             Reply(MessageType.getPartFile, msg => ReadPart((PartFileTransferReqest)msg.Value));
             Reply(MessageType.sendPartFile, msg => WritePart((PartFileTransfer)msg.Value));
+        }
+
+        /// <summary>
+        /// The update port's answers (UpdaterConnection): the names of the files in the Update
+        /// folder, and one of them in parts. It takes no login, so only that folder is read;
+        /// null for any other request.
+        /// </summary>
+        internal static Message AnswerUpdate(Message request)
+        {
+            switch (request.Type)
+            {
+                case MessageType.ObtainFile:
+                    return request.ObtainResponseMessage(FilesIn(BaseDirectory + UpdateFolder).Select(f => f.Name).ToList());
+                case MessageType.PartFileTransfer:
+                    var part = (PartFileTransferReqest)request.Value;
+                    return request.ObtainResponseMessage(ReadPart(new PartFileTransferReqest { fileName = Path.GetFileName(part.fileName), filePath = UpdateFolder, filePart = part.filePart }));
+                default:
+                    return null;
+            }
         }
 
         private static bool DeleteFile(string path)
@@ -254,9 +278,12 @@ namespace Server.Core.Communication
 
             Reply(MessageType.getKantechCardTypes, msg => AppObjects.Instance.Items.OfType<KantechServer>().FirstOrDefault()?.ObtainCardTypesFromSmartlink() ?? new List<CardSettings>());
             Reply(MessageType.getCardTypeAccessGroups, msg => CardTypesAccessGroups((long)msg.Value));
+            // The KaDe card editor sends the Kantech card requests with its KaDe system's id.
             Reply(MessageType.deleteKantechCard, msg =>
             {
                 var packet = (CardPacket)msg.Value;
+                if (Device<KaDe>(packet.Id) is KaDe kade)
+                    return DeleteKaDeCard(kade, packet.CardNumber);
                 return Device<KantechServer>(packet.Id)?.DeleteCard(packet.CardNumber) ?? -1;
             });
             Reply(MessageType.deleteCardById, msg =>
@@ -269,29 +296,44 @@ namespace Server.Core.Communication
                 var id = (long)msg.Value;
                 Device<KantechServer>(id)?.RefreshCards(id);
                 Device<KantechRestServer>(id)?.RefreshCards(id);
+                Device<KaDe>(id)?.ReadCardsFromDatabase();
                 _send(msg.ObtainResponseMessage(true));
+                // The card editor that asked waits for the device's cards.
+                Client.Send(MessageType.MsgCards, Persons.Instance.GetPersonsByDeviceId(id));
             });
             Reply(MessageType.addKantechCard, msg =>
             {
                 var card = (CardParameters)msg.Value;
+                if (Device<KaDe>(card.DeviceId) is KaDe kade)
+                    return WithSentPhoto(photo => kade.AddCard(card, photo));
                 return Device<KantechServer>(card.DeviceId)?.AddCard(card, Persons.PictureDirectory + Person.GetPictureName(card.PersonId)) ?? -1;
             });
             Reply(MessageType.modifyKantechCard, msg =>
             {
                 var card = (CardParameters)msg.Value;
+                if (Device<KaDe>(card.DeviceId) is KaDe kade)
+                    return WithSentPhoto(photo => kade.ModifyCard(card, photo)) ? 0 : -1;
                 return Device<KantechServer>(card.DeviceId)?.ModifyCard(card, Persons.PictureDirectory + Person.GetPictureName(card.PersonId)) ?? -1;
             });
             Reply(MessageType.getKantechCard, msg =>
             {
                 var packet = (CardPacket)msg.Value;
-                var kantech = Device<KantechServer>(packet.Id);
-                if (kantech == null)
-                    return null;
                 var card = new CardParameters();
                 var person = Persons.Instance.GetPersonByCard(packet.Id, packet.CardNumber);
-                kantech.GetCardInfo(packet.CardNumber, ref card, person?.PicturePath ?? string.Empty);
+                if (Device<KaDe>(packet.Id) is KaDe kade)
+                    kade.GetCardInfoPicture(packet.CardNumber, ref card, person?.Id ?? 0);
+                else if (Device<KantechServer>(packet.Id) is KantechServer kantech)
+                    kantech.GetCardInfo(packet.CardNumber, ref card, person?.PicturePath ?? string.Empty);
+                else
+                    return null;
                 return card;
             });
+            // The number formats of the card editors, each in its own file, as KantechRestServer
+            // reads its own.
+            Reply(MessageType.getKantechCardFormat, msg => Loader.Load<MyCardNumberPINFormat>(null));
+            Reply(MessageType.saveKantechCardFormat, msg => Loader.Save((MyCardNumberPINFormat)msg.Value, null));
+            Reply(MessageType.getKantechRestCardFormat, msg => Loader.Load<MyKantechRestCardNumberPINFormat>(null));
+            Reply(MessageType.saveKantechRestCardFormat, msg => Loader.Save((MyKantechRestCardNumberPINFormat)msg.Value, null));
             Reply(MessageType.getKantechRestFriendlyError, msg =>
             {
                 var packet = (KantechRestFriendlyErrorPacket)msg.Value;
@@ -362,12 +404,49 @@ namespace Server.Core.Communication
             int errorCode = 0;
             if (Device<KantechRestServer>(id) is KantechRestServer rest)
                 rest.GetCardTypesAccessGroups(ref cardTypes, ref cardAccessGroups, ref errorCode);
+            else if (Device<KaDe>(id) is KaDe kade)
+            {
+                // The KaDe card editor lists the departments as the card types.
+                cardTypes = kade.GetDepartments();
+                cardAccessGroups = kade.GetCardAccessGroup();
+            }
             else
                 Device<KantechServer>(id)?.GetCardTypesAccessGroups(ref cardTypes, ref cardAccessGroups);
             packet.CardTypes = cardTypes;
             packet.CardAccessGroups = cardAccessGroups;
             packet.ErrorCode = errorCode;
             return packet;
+        }
+
+        /// <summary>
+        /// Deletes the card's employee from the KaDe database: 1 when deleted, as the KaDe card
+        /// editor reads it, else 0.
+        /// </summary>
+        private static int DeleteKaDeCard(KaDe kade, string cardNumber)
+        {
+            var person = Persons.Instance.GetPersonByCard(kade.Id, cardNumber);
+            var card = person?.Cards.FirstOrDefault(c => c.CardNb == cardNumber);
+            return (card != null && kade.DeleteCard(person, card.ACId.ToString())).BoolToInt();
+        }
+
+        /// <summary>
+        /// Runs a KaDe card change with the photo its editor sent just before the card
+        /// (TransferedFile.SavePhotoFile writes Photo.jpg), or with none when it sent none; a sent
+        /// photo serves one card only.
+        /// </summary>
+        private static T WithSentPhoto<T>(Func<string, T> change)
+        {
+            var photo = BaseDirectory + "Photo.jpg";
+            if (!File.Exists(photo))
+                return change(string.Empty);
+            try
+            {
+                return change(photo);
+            }
+            finally
+            {
+                File.Delete(photo);
+            }
         }
 
         #endregion

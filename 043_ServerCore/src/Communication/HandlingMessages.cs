@@ -72,6 +72,16 @@ namespace Server.Core.Communication
             return msg.Value as List<T> ?? ((IEnumerable<T>)msg.Value).ToList();
         }
 
+        /// <summary>
+        /// After a successful save, every station gets the saved data under the type it listens for.
+        /// </summary>
+        private static bool PushIfSaved(bool saved, MessageType push, Func<object> value)
+        {
+            if (saved)
+                Connections.Instance.SendToAll(push, value());
+            return saved;
+        }
+
         #region Session
 
         private void AddSession()
@@ -196,19 +206,21 @@ namespace Server.Core.Communication
             Reply(MessageType.getSystemCategorybaseEvents, msg => ObtainSystemCategoryEvents());
             Reply(MessageType.GetAppObjectLogsCache, msg => AppObjectLogsStore.Instance.Dict);
             Reply(MessageType.getAppObjectsPriorites, msg => AppObjectsPriorities.Instance.Items);
-            Reply(MessageType.saveAppObjectsPriorites, msg => AppObjectsPriorities.Instance.Save(ItemsOf<ElementPriority>(msg)));
+            Reply(MessageType.saveAppObjectsPriorites, msg => PushIfSaved(AppObjectsPriorities.Instance.Save(ItemsOf<ElementPriority>(msg)),
+                MessageType.MsgUpdateLogsPriorities, () => AppObjectsPriorities.Instance.Items));
             Reply(MessageType.getFilters, msg => Filters.Instance.Items);
             Reply(MessageType.saveFilters, msg => Filters.Instance.Save(ItemsOf<Filter>(msg).Where(f => f.Id != 0).ToList()));
             Reply(MessageType.getSetTimeFilters, msg => SetTimeFilters.Instance.Items);
             Reply(MessageType.saveSetTimeFilters, msg => SetTimeFilters.Instance.Save(ItemsOf<SetTimeFilter>(msg)));
-            Reply(MessageType.GetVideoViews, msg => new VideoViewsAndDivisionPacket { VideoViews = VideoViews.Instance.Items, VideoDivision = VideoDivisionTempates.Instance.Items });
+            Reply(MessageType.GetVideoViews, msg => VideoViews.Instance.ObtainPacket());
             Reply(MessageType.SaveVideoViews, msg =>
             {
                 var packet = (VideoViewsAndDivisionPacket)msg.Value;
                 return VideoDivisionTempates.Instance.Save(packet.VideoDivision) && VideoViews.Instance.Save(packet.VideoViews);
             });
             Reply(MessageType.GetVirtualZoneCompositionParameters, msg => VirtualZoneCompositions.Instance.Items);
-            Reply(MessageType.SaveVirtualZoneCompositionParameters, msg => VirtualZoneCompositions.Instance.SaveWithMerge(ItemsOf<VirtualZoneComposition>(msg), Client.IntegrationType));
+            Reply(MessageType.SaveVirtualZoneCompositionParameters, msg => PushIfSaved(VirtualZoneCompositions.Instance.SaveWithMerge(ItemsOf<VirtualZoneComposition>(msg), Client.IntegrationType),
+                MessageType.MsgVirtualZoneComposition, ObtainVirtualZoneStatus));
             Reply(MessageType.GetVirtualZoneCompositionsStatus, msg => ObtainVirtualZoneStatus());
             Reply(MessageType.GetSNMPListenerBindings, msg => SNMPListener.Instance.GetBindings());
 
@@ -219,7 +231,8 @@ namespace Server.Core.Communication
                 var group = GroupOfUser((long)msg.Value);
                 return group == null ? new List<Panel>() : Panels.Instance.ObtainPanelsForGroup(group);
             });
-            Reply(MessageType.savePanel, msg => Panels.Instance.SavePanel((Panel)msg.Value));
+            // The station that saved skips the refresh of the panel it is editing.
+            Reply(MessageType.savePanel, msg => PushIfSaved(Panels.Instance.SavePanel((Panel)msg.Value), MessageType.MsgPanelHasChangedOnSave, () => msg.Value));
             Reply(MessageType.savePanels, msg => Panels.Instance.SaveWithMerge(ItemsOf<Panel>(msg), Client.IntegrationType));
             // The user's startup panels of the older configuration: each opens on its window's
             // monitor, counted from 1.
@@ -303,6 +316,8 @@ namespace Server.Core.Communication
             }
             if (change != 0)
                 settings.Save();
+            if ((change & ServerConfigurationChange.language) != 0)
+                Connections.Instance.SendToAll(MessageType.MsgLanguageChange, settings.Language);
             return change;
         }
 

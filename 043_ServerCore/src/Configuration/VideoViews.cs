@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Calsavex.NIS.Common;
+using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.QUASARENControls;
 using Server.Core.Communication;
 using Utilities.Communication;
@@ -29,7 +30,7 @@ namespace Server.Core.Configuration
 
         /// <summary>
         /// Clients are told of the change only when the save succeeded, and they receive the full
-        /// list.
+        /// list with the division templates.
         /// </summary>
         public override bool Save(List<VideoView> lViews)
         {
@@ -42,8 +43,16 @@ namespace Server.Core.Configuration
         {
             if (hasBeenSaved)
             {
-                Connections.Instance.SendToAll(MessageType.UpdateVideoView, Items);
+                Connections.Instance.SendToAll(MessageType.UpdateVideoView, ObtainPacket());
             }
+        }
+
+        /// <summary>
+        /// The views with the division templates, as the stations read them.
+        /// </summary>
+        internal VideoViewsAndDivisionPacket ObtainPacket()
+        {
+            return new VideoViewsAndDivisionPacket { VideoViews = Items, VideoDivision = VideoDivisionTempates.Instance.Items };
         }
     }
 }

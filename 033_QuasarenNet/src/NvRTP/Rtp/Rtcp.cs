@@ -145,8 +145,6 @@ namespace Quasaren.Net.NvRTP.Rtp
             PacketType = RtcpPacketType.RR;
         }
 
-        public List<RtcpReportBlock> ReportBlocks { get { return blocks; } }
-
         public void AddReportBlock(RtcpReportBlock block)
         {
             blocks.Add(block);
@@ -168,7 +166,7 @@ namespace Quasaren.Net.NvRTP.Rtp
             return list.ToArray();
         }
 
-        protected virtual int ReadSenderInfo(byte[] b, int offset)
+        protected virtual int ReadSenderInfo(byte[] b, int offset, int end)
         {
             return offset;
         }
@@ -178,7 +176,7 @@ namespace Quasaren.Net.NvRTP.Rtp
             if (offset + 4 > end)
                 return;
             SSRC = RtpPacket.ReadUInt32(b, offset);
-            offset = ReadSenderInfo(b, offset + 4);
+            offset = ReadSenderInfo(b, offset + 4, end);
             for (int i = 0; i < count && offset + RtcpReportBlock.Size <= end; i++, offset += RtcpReportBlock.Size)
                 blocks.Add(RtcpReportBlock.Read(b, offset));
         }
@@ -209,10 +207,10 @@ namespace Quasaren.Net.NvRTP.Rtp
             Put(list, SenderOctetCount);
         }
 
-        protected override int ReadSenderInfo(byte[] b, int offset)
+        protected override int ReadSenderInfo(byte[] b, int offset, int end)
         {
-            if (offset + 20 > b.Length)
-                return b.Length;
+            if (offset + 20 > end)
+                return end;
             NtpTimestampIntegerPart = RtpPacket.ReadUInt32(b, offset);
             NtpTimestampFractionPart = RtpPacket.ReadUInt32(b, offset + 4);
             RtpTimestamp = RtpPacket.ReadUInt32(b, offset + 8);
@@ -239,8 +237,6 @@ namespace Quasaren.Net.NvRTP.Rtp
         {
             PacketType = RtcpPacketType.SDES;
         }
-
-        public List<RtcpSDESChunk> Chunks { get { return chunks; } }
 
         public void AddChunk(RtcpSDESChunk chunk)
         {

@@ -30,7 +30,6 @@ namespace Quasaren.Net.NvRTP.Rtsp
         public int InterleavedRtp { get { return First(Interleaved); } }
         public int InterleavedRtcp { get { return Second(Interleaved); } }
         public int ClientRtpPort { get { return First(ClientPort); } }
-        public int ClientRtcpPort { get { return Second(ClientPort); } }
 
         /// <summary>
         /// server_port, or for multicast the port parameter; 0 when absent.

@@ -17,19 +17,13 @@ namespace Quasaren.Net.NvRTP.Rtsp
         }
 
         public static readonly StatusCode OK = 200;
-        public static readonly StatusCode MovedPermanently = 301;
-        public static readonly StatusCode MovedTemporarily = 302;
-        public static readonly StatusCode BadRequest = 400;
         public static readonly StatusCode Unauthorized = 401;
         public static readonly StatusCode Forbidden = 403;
         public static readonly StatusCode NotFound = 404;
-        public static readonly StatusCode MethodNotAllowed = 405;
-        public static readonly StatusCode SessionNotFound = 454;
         public static readonly StatusCode MethodNotValidInThisState = 455;
         public static readonly StatusCode UnsupportedTransport = 461;
         public static readonly StatusCode InternalServerError = 500;
         public static readonly StatusCode NotImplemented = 501;
-        public static readonly StatusCode ServiceUnavailable = 503;
 
         public static implicit operator int(StatusCode status)
         {

@@ -33,10 +33,7 @@ namespace Quasaren.Net.NvRTP.Rtsp
                 rest = pathStart < 0 ? "" : rest.Substring(pathStart);
                 int at = authority.LastIndexOf('@');
                 if (at >= 0)
-                {
-                    UserInfo = authority.Substring(0, at);
                     authority = authority.Substring(at + 1);
-                }
                 int colon = authority.LastIndexOf(':');
                 int port;
                 if (colon >= 0 && authority.IndexOf(']') < colon && int.TryParse(authority.Substring(colon + 1), out port))
@@ -56,7 +53,6 @@ namespace Quasaren.Net.NvRTP.Rtsp
         }
 
         public string UriScheme { get; set; }
-        public string UserInfo { get; set; }
         public string Host { get; set; }
         public int Port { get; set; }
 

@@ -315,7 +315,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
             KS1024RS = 65604,
             KZ2000UIP = 66117,
             KZ2000MIP = 66118,
-            KZ1018UIP = KZ2000MIP
+            /// <summary>
+            /// No code for it is in the tree: 0x10145 follows the codes above (0x01 series byte of
+            /// the 10xx models, 0x45 of a KZ UIP model), a value of its own.
+            /// </summary>
+            KZ1018UIP = 65861
         }
 
         public enum KaDeContTypeIP : long

@@ -54,7 +54,7 @@ namespace Calsavex.NIS.Common.Essential.Logs.Categories
             ReplaceData(events);
         }
 
-        public static SystemCategoryType CategoryOf(LogType kind)
+        private static SystemCategoryType CategoryOf(LogType kind)
         {
             var name = kind.ToString().ToLowerInvariant();
             var rule = s_rules.FirstOrDefault(r => r.Item2.Any(name.Contains));

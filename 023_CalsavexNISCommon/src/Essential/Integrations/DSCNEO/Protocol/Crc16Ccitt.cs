@@ -16,7 +16,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
             this.initialValue = (ushort)initialValue;
         }
 
-        public ushort ComputeChecksum(byte[] bytes)
+        private ushort ComputeChecksum(byte[] bytes)
         {
             ushort crc = initialValue;
             foreach (byte b in bytes)
