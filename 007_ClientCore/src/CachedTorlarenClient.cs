@@ -13,6 +13,7 @@ using Calsavex.NIS.Common.HolidaySchedules;
 using Calsavex.NIS.Common.Counters;
 using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Common.WeekSchedules;
+using User = DorsaTor.Essential.User;
 
 namespace Client.Core
 {
@@ -78,6 +79,10 @@ namespace Client.Core
         /// mediator.
         /// </summary>
         public IValbeBexMediator ValbeBexMediator => Source.ValbeBexMediator;
+
+        public IValbeBexEventBuilderFactory ValbeBexEventBuilderFactory => Source.ValbeBexEventBuilderFactory;
+
+        public IDeviceCountersFactory<DeviceCounters, CountersReceiver> DeviceCounters => Source.DeviceCounters;
 
         public TorlarenServerState ServerState { get; set; }
         public PerformanceMonitor PerformanceCounterInstance { get; set; }

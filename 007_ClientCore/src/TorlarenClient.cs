@@ -14,6 +14,7 @@ using Calsavex.NIS.Common.Counters;
 using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Common.WeekSchedules;
 using Client.Core.Providers;
+using User = DorsaTor.Essential.User;
 
 namespace Client.Core
 {
@@ -92,5 +93,16 @@ namespace Client.Core
         public TorlarenServerState ServerState { get; set; }
 
         public PerformanceMonitor PerformanceCounterInstance { get; set; }
+
+        /// <summary>
+        /// A station drives no ValbeBex controller and keeps no device counters (it asks the
+        /// server for them through MessagesSender): these three stay null here and are filled
+        /// by the server's ITorlaren.
+        /// </summary>
+        public IValbeBexMediator ValbeBexMediator => null;
+
+        public IValbeBexEventBuilderFactory ValbeBexEventBuilderFactory => null;
+
+        public IDeviceCountersFactory<DeviceCounters, CountersReceiver> DeviceCounters => null;
     }
 }

@@ -54,7 +54,7 @@ namespace Utilities
 		}
 
 
-		public static void AddLog( string text, LogSectionType deviceType, LogsType logType )
+		public static void AddLog( string text, LogSectionType deviceType, LogsType logType = LogsType.Information )
 		{
 			AddLogToFile( string.Format( "[{0}][{1}] {2}", deviceType.ToString(), logType, text ) );
 		}

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Calsavex.NIS.Client.Windows.Communication_Window;
+using Enums = Utilities.Enums;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Utilities;

@@ -8,7 +8,7 @@ namespace Calsavex.NIS.Client
 {
     public partial class SelectDeviceWindow : ToolWindowBase
     {
-        private Devices Devices;
+        private Controls.Devices Devices;
 
         public List<VisualElement> NewSelectedViusalElements { get; set; }
         public List<AppObject> NewCheckedAppObjects { get; set; }
@@ -20,7 +20,7 @@ namespace Calsavex.NIS.Client
             buttonCancel.Content = Translation.dictionary.Instance["Cancel"];
         }
 
-        public SelectDeviceWindow(Devices devices, string title)
+        public SelectDeviceWindow(Controls.Devices devices, string title)
             : this(title)
         {
             Devices = devices;

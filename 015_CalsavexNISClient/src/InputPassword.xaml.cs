@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using UserControlWithoutDialogResult;
 
 namespace Calsavex.NIS.Client
 {

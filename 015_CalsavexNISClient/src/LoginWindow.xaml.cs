@@ -1,4 +1,3 @@
-using Calsavex.NIS.Client.BaseViews;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Client.FullView;
 using Calsavex.NIS.Common;

@@ -58,6 +58,40 @@ namespace Calsavex.NIS.Client
 		}
 
 		/// <summary>
+		/// Displays a message box with the icon for a System.Windows message box image.
+		/// </summary>
+		public static MessageBoxResult Show(string text, MessageBoxButton mbb, MessageBoxImage mbi, int seconds = 0)
+		{
+			return Show(text, string.Empty, mbb, ToIcon(mbi), seconds);
+		}
+
+		/// <summary>
+		/// Displays a message box with a title and the icon for a System.Windows message box image.
+		/// </summary>
+		public static MessageBoxResult Show(string text, string title, MessageBoxButton mbb, MessageBoxImage mbi, int seconds = 0)
+		{
+			return Show(text, title, mbb, ToIcon(mbi), seconds);
+		}
+
+		/// <summary>
+		/// The window has icons for information, warning and error only; a question gets none.
+		/// </summary>
+		private static MessageBoxIcon ToIcon(MessageBoxImage mbi)
+		{
+			switch (mbi)
+			{
+				case MessageBoxImage.Information:
+					return MessageBoxIcon.Information;
+				case MessageBoxImage.Warning:
+					return MessageBoxIcon.Warning;
+				case MessageBoxImage.Error:
+					return MessageBoxIcon.Error;
+				default:
+					return MessageBoxIcon.None;
+			}
+		}
+
+		/// <summary>
 		/// Initialize closing himself window
 		/// </summary>
 		/// <param name="time">Time in seconds after then window close</param>

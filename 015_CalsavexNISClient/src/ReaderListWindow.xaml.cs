@@ -1,4 +1,3 @@
-using Calsavex.NIS.Client.BaseViews;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.FO;
 using Calsavex.NIS.QUASAREN2_Windows;

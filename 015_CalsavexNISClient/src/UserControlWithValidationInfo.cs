@@ -9,7 +9,6 @@ using CustomControls;
 using System.Windows.Controls;
 using Calsavex.NIS.Client.Converters;
 using Translation;
-using Calsavex.NIS.Client.Utils;
 
 namespace Calsavex.NIS.Client
 {

@@ -125,11 +125,17 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
-        /// The simulator's own state change, with no kernel behind it.
+        /// The simulator's own state change, with no kernel behind it; a change goes into the
+        /// simulator's log, whose new entries refresh its state buttons.
         /// </summary>
         public virtual bool SetStateInSim(State state, int val)
         {
-            return SetState(state, val);
+            bool changed = SetState(state, val);
+            if (changed)
+            {
+                LogsEngingeSim.Instance.AddLogSim(new DescriptionLog(Name, state, val));
+            }
+            return changed;
         }
 
         public virtual bool SetConnectedState(bool value)

@@ -1,7 +1,6 @@
 using Seldelor.Utilities.Bindable;
 using System;
 using Calsavex.NIS.Common.Collections;
-using Seldelor.Utilities.Mvvm;
 
 namespace Calsavex.NIS.Common
 {

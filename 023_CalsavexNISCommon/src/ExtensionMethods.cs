@@ -166,6 +166,15 @@ namespace Calsavex.NIS.Common
             return adapters.Where(x => x.IsChecked).Select(x => x.Element).ToList();
         }
 
+        /// <summary>
+        /// The attribute of type T on the enum value's member, or null when it has none.
+        /// </summary>
+        public static T GetAttributeOfType<T>(this Enum enumValue) where T : Attribute
+        {
+            var member = enumValue.GetType().GetField(enumValue.ToString());
+            return member == null ? null : (T)Attribute.GetCustomAttribute(member, typeof(T));
+        }
+
         public static string ObtainTranslation(this Enum enumKind)
         {
             string translationKey = enumKind.ToString();

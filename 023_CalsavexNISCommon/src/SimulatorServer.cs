@@ -59,12 +59,7 @@ namespace Calsavex.NIS.Common
             CCTV,
             SSWIN,
             PPOZ,
-            V1000,
-            [System.Xml.Serialization.XmlIgnore] KACentral = KD,
-            [System.Xml.Serialization.XmlIgnore] CCTVCentral = CCTV,
-            [System.Xml.Serialization.XmlIgnore] SSWINCentral = SSWIN,
-            [System.Xml.Serialization.XmlIgnore] PozarnicaCentral = PPOZ,
-            [System.Xml.Serialization.XmlIgnore] LANCentral = V1000
+            V1000
         }
 
         #endregion

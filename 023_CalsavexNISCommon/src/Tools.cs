@@ -217,6 +217,14 @@ namespace Calsavex.NIS.Common
 
         #region Language
 
+        /// <summary>
+        /// Sets up what the tools keep for a program's run; the client calls it at its start,
+        /// before it loads its language. The tools keep nothing that needs setting yet.
+        /// </summary>
+        public static void InitFields()
+        {
+        }
+
         public static void LoadLang(LanguageName language)
         {
             Languages.Load(language);
@@ -312,5 +320,17 @@ namespace Calsavex.NIS.Common
         }
 
         #endregion Dispatcher
+
+        /// <summary>
+        /// Appends the bytes to the end of the file, which is created when it does not exist yet;
+        /// a file that arrives in parts is written this way part after part.
+        /// </summary>
+        public static void AppendAllBytes(string path, byte[] bytes)
+        {
+            using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Append, System.IO.FileAccess.Write))
+            {
+                stream.Write(bytes, 0, bytes.Length);
+            }
+        }
     }
 }

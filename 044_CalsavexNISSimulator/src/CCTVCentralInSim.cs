@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Calsavex.NIS.Common.Kse;
-using Calsavex.Interface;
 using System.Collections;
-using Calsavex.Communication.SNMP;
 using Logs.Enum;
-using Calsavex.NIS.Common.Connector;
 
 namespace Calsavex.NIS.Simulator
 {

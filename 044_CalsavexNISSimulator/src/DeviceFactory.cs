@@ -1,10 +1,3 @@
-using Calsavex.Interface;
-using Calsavex.NIS.Common.Connector;
-using Calsavex.NIS.Common.Kse;
-using SimulatorServer;
-using SNMPIDefine = Calsavex.Communication.SNMPInterface.SNMPInterfaceMib.SNMPInterfaceMObject;
-
-
 namespace Calsavex.NIS.Simulator
 {
     /// <summary>
@@ -22,19 +15,19 @@ namespace Calsavex.NIS.Simulator
             DeviceSim device = null;
             switch ((Calsavex.NIS.Common.SimulatorServer.SimulatorType)System.Enum.Parse(typeof(Calsavex.NIS.Common.SimulatorServer.SimulatorType), type))
             {
-                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.KACentral:
+                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.KD:
                     device = new KaDeCentralInSim(name, ip, port, type);
                     break;
-                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.CCTVCentral:
+                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.CCTV:
                     device = new CCTVCentralInSim(name, ip, port, type);
                     break;
-                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.SSWINCentral:
+                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.SSWIN:
                     device = new SSWINCentralInSim(name, ip, port, type);
                     break;
-                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.PozarnicaCentral:
+                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.PPOZ:
                     device = new PPOZCentralInSim(name, ip, port, type);
                     break;
-                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.LANCentral:
+                case Calsavex.NIS.Common.SimulatorServer.SimulatorType.V1000:
                     device = new V1000CentralInSim(name, ip, port, type);
                     break;
                 default:

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Calsavex.NIS.Common.Kse;
-using Calsavex.Interface;
 using System.Collections;
-using Calsavex.Communication.SNMP;
-using Calsavex.NIS.Common.Connector;
 using Logs.Enum;
 using Calsavex.NIS.Common;
 

@@ -9,6 +9,7 @@ using Calsavex.NIS.Client;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
 using Translation;
+using Utilities.Multilanguage;
 
 namespace Calsavex.NIS.Simulator
 {
@@ -127,6 +128,15 @@ namespace Calsavex.NIS.Simulator
             if (newDeviceForm.ShowDialog().Value)
             {
                 AddNewElements(newDeviceForm.NewDevices);
+            }
+        }
+
+        private void button_subElementAdd_Click(object sender, RoutedEventArgs e)
+        {
+            var newSubDevice = new NewSubDeviceSim(ActualDevice, DeviceSims.Instance.LDeviceSims);
+            if (newSubDevice.ShowDialog() == true)
+            {
+                AddNewElements(newSubDevice.NewDevicesList);
             }
         }
 

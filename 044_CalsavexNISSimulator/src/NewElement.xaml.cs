@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Calsavex.NIS.Client;
 using System.Collections.Generic;
-using Calsavex.NIS.Common.SimulatorServer;
+using static Calsavex.NIS.Common.SimulatorServer;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Client.Controls;
 using Translation;
@@ -78,7 +78,8 @@ namespace Calsavex.NIS.Simulator
                 switch (type)
                 {
                     case "KD":
-                        KaDeControlerSim konSim = new KaDeControlerSim(dictionary.Instance["Controler"] + " KD", newDevice.Id);
+                        // The doors take its id before DeviceSims.AddDeviceSim gives the others theirs.
+                        KaDeControlerSim konSim = new KaDeControlerSim(dictionary.Instance["Controler"] + " KD", newDevice.Id) { Id = Kernel.GetNewId() };
                         newDevices.Add(konSim);
                         KaDeDoorSim drzwiSim = new KaDeDoorSim(dictionary.Instance["Door"] + " 1", konSim.Id, newDevice.Id, 1);
                         newDevices.Add(drzwiSim);
@@ -118,7 +119,8 @@ namespace Calsavex.NIS.Simulator
                         }
                         break;
                     case "PPOZ":
-                        PPOZZoneSim strefaSim = new PPOZZoneSim(dictionary.Instance["Zone"] + " 1", 1, newDevice.Id);
+                        // The detectors take its id before DeviceSims.AddDeviceSim gives the others theirs.
+                        PPOZZoneSim strefaSim = new PPOZZoneSim(dictionary.Instance["Zone"] + " 1", 1, newDevice.Id) { Id = Kernel.GetNewId() };
                         newDevices.Add(strefaSim);
                         // Fire detectors hang under the zone, not the central. They take the
                         // zone's Id and its Nb.

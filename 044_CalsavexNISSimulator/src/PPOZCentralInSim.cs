@@ -1,4 +1,3 @@
-using Calsavex.NIS.Common.Connector;
 using System;
 using System.Collections.Generic;
 using Calsavex.NIS.Common;

@@ -1,10 +1,6 @@
 using System.Collections.Generic; 
-using Calsavex.NIS.Common.Kse;
-using Calsavex.Interface;
 using System.Collections;
-using Calsavex.Communication.SNMP;
 using Logs.Enum;
-using Calsavex.NIS.Common.Connector;
 using Calsavex.NIS.Common;
 
 namespace Calsavex.NIS.Simulator

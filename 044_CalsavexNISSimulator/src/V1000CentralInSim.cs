@@ -1,12 +1,6 @@
 using System;
 using Logs.Enum;
-using Calsavex.Interface;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Connector;
-using Calsavex.NIS.Common.Exception;
-using Calsavex.NIS.Common.Kse;
-using Calsavex.NIS.Common.KseMessage;
-using SimulatorServer;
 
 namespace Calsavex.NIS.Simulator
 {

@@ -1,6 +1,5 @@
 using Calsavex.NIS.Common.AccessAreas;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.Matchers;
 using Calsavex.NIS.Common.Repositories;
 using System.Collections.Generic;
 using System.Linq;

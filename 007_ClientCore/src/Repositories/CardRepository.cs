@@ -1,8 +1,6 @@
 using Calsavex.NIS.Common.Cards;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.Matchers;
 using Calsavex.NIS.Common.Repositories;
-using Calsavex.NIS.Common.Repositories.Saver;
 using System.Collections.Generic;
 using System.Linq;
 

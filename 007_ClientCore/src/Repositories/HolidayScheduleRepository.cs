@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common.HolidaySchedules;
-using Calsavex.NIS.Common.Matchers;
 using Calsavex.NIS.Common.Repositories;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 using System;
-using Seldelor.Utilities.Mvvm;
+using Seldelor.Utilities.Bindable;
 
 namespace Utilities.BindableTemporary
 {

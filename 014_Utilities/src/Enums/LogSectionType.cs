@@ -63,6 +63,7 @@ namespace Utilities.Enums
         PolonProtocol,
         QuasarenServer_Devices,
         ModbusCommunication,
+        Start,
     }
 
     /// <summary>

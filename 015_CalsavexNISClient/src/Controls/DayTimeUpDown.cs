@@ -439,7 +439,7 @@ namespace Calsavex.NIS.Client.Controls
 
         private void OnSpinButtonSpin(object sender, SpinEventArgs e)
         {
-            if (e.Direction == SpinDirection.Increase)
+            if (e.Direction == SpinDirection.Increment)
             {
                 // The stepped value goes through coercion, so spinning past a bound stops at
                 // Minimum or Maximum.

@@ -1,7 +1,3 @@
-using Calsavex.NIS.Client.Controls.Commands;
-using Calsavex.NIS.Common.Entities.Elements;
-using Calsavex.NIS.Common.Entities.Elements.Attribute;
-using Calsavex.NIS.Common.Entities.Item;
 using System;
 
 namespace Calsavex.NIS.Client.Controls

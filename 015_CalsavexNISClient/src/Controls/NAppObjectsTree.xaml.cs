@@ -12,12 +12,10 @@ using System.Threading.Tasks;
 
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.IO;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.Collections;
 using Calsavex.NIS.Common.Helpers;
 
-using Calsavex.NIS.Client.Objects;
 using Calsavex.NIS.Client.Configuration;
 
 /// <summary>

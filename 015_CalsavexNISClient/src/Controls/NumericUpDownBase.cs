@@ -257,7 +257,7 @@ namespace Calsavex.NIS.Client.Controls
         {
             switch (e.Direction)
             {
-                case SpinDirection.Increase:
+                case SpinDirection.Increment:
                     Value = ClipValue(IncrementValue(Value, Increment), Minimum, Maximum);
                     break;
                 // Any direction other than Increase is treated as a decrease.

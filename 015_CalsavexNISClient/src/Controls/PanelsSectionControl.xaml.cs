@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 
 using Seldelor.Utilities.Bindable;
-using Seldelor.Utilities.Bindable.WithDelay;
 
 using Calsavex.NIS.Common;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Calsavex.NIS.Client.Core;
 
 namespace Calsavex.NIS.Client.Controls
 {

@@ -4,7 +4,7 @@ namespace Calsavex.NIS.Client.Controls
 {
 
     /// <summary>
-    /// Text and MatchCase are kept only for the Main operation. For any other operation they stay
+    /// Text and MatchCase are kept only for the Search operation. For any other operation they stay
     /// null and false.
     /// </summary>
     public class SearchEventArgs : EventArgs
@@ -17,7 +17,7 @@ namespace Calsavex.NIS.Client.Controls
         public SearchEventArgs(SearchOperation operation, string text, bool matchCase)
         {
             this.operation = operation;
-            if (operation == SearchOperation.Main)
+            if (operation == SearchOperation.Search)
             {
                 this.text = text;
                 this.matchCase = matchCase;

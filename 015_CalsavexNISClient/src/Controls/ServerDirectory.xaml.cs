@@ -7,7 +7,6 @@ namespace Calsavex.NIS.Client.Controls
     using System.Windows.Markup;
     using Calsavex.NIS.Common;
     using Calsavex.NIS.Common.ClientSide;
-    using Calsavex.NIS.Common.Interfaces;
     using Translation;
 
     public partial class ServerDirectory : CfgControlWithPrimitiveValidation, IDialogResult, IComponentConnector

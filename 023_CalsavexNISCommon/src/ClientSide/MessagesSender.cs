@@ -529,9 +529,9 @@ namespace Calsavex.NIS.Common.ClientSide
 
         #region SET/GET USERS...
 
-        public User GetUser(string login)
+        public DorsaTor.Essential.User GetUser(string login)
         {
-            return GetItem<User>(MessageType.GetUser,login);
+            return GetItem<DorsaTor.Essential.User>(MessageType.GetUser,login);
         }
 
         public List<long> GetGroupDevicesIds(long userId)
@@ -539,9 +539,9 @@ namespace Calsavex.NIS.Common.ClientSide
             return GetItemsSafe<long>(MessageType.getGroupDevicesIds, userId);
         }
 
-        public List<User> GetAllUsers()
+        public List<DorsaTor.Essential.User> GetAllUsers()
         {
-            return GetItemsSafe<User>(MessageType.getUsers);
+            return GetItemsSafe<DorsaTor.Essential.User>(MessageType.getUsers);
         }
         #endregion SET/GET USERS...
 

@@ -30,6 +30,11 @@ namespace Calsavex.NIS.Common.Collections
         public bool IsRoot => Parent == null;
 
         /// <summary>
+        /// The number of nodes of the whole subtree, this node included.
+        /// </summary>
+        public int Count => Enumerable.Count(this);
+
+        /// <summary>
         /// The values of the whole subtree, this node's first.
         /// </summary>
         public IEnumerable<T> Values => this.Select(node => node.Value);

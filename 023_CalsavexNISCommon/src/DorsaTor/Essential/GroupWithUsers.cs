@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Utilities.Bindable;
 using DorsaTor.CachedBitmapImages;
-using Seldelor.Utilities.Mvvm;
+using Seldelor.Utilities.Bindable;
 
 namespace DorsaTor.Essential
 {

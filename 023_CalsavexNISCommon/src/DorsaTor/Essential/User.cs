@@ -10,7 +10,7 @@ namespace DorsaTor.Essential
     /// alarm bar settings. Rights come from the group that holds the user (GroupWithUsers).
     /// </summary>
     [Serializable]
-    public class User : BindableBase
+    public class User : BindableBase, Calsavex.NIS.Common.Entities.IIdentifiable
     {
         private string _login;
         private List<PasswordEntry> _previousPasswords;

@@ -2,9 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Calsavex.PELSALIA.Common.ClientSide;
+using Calsavex.NIS.Common.ClientSide;
 
-namespace Calsavex.PELSALIA.Client.Controls
+namespace Calsavex.NIS.Client.Controls
 {
     /// <summary>
     /// Interaction logic for SearchTextBox.xaml

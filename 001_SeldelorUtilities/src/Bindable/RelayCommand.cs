@@ -1,6 +1,6 @@
 using System;
 
-namespace Seldelor.Utilities.Mvvm
+namespace Seldelor.Utilities.Bindable
 {
     public class RelayCommand : RelayCommand<object>
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 
-namespace Seldelor.Utilities.Mvvm
+namespace Seldelor.Utilities.Bindable
 {
     /// <summary>
     /// Command that can report a run and tell bindings to recheck CanExecute.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Seldelor.Utilities.Mvvm
+namespace Seldelor.Utilities.Bindable
 {
     /// <summary>
     /// Runs an action for a command parameter of type T, when the optional predicate allows it.

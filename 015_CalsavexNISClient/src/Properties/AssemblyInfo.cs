@@ -1,0 +1,4 @@
+using System.Windows;
+
+// The default templates of the client's own templated controls are in Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
