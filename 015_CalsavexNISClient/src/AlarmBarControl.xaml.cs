@@ -2,7 +2,6 @@ using Calsavex.NIS.Client.Res;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.ClientSide.Audio;
-using Calsavex.NIS.Common.DB;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

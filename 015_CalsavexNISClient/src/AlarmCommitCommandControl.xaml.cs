@@ -2,7 +2,6 @@ using Calsavex.NIS.Client;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.Collections;
 using Calsavex.NIS.Common.Helpers;
-using Calsavex.NIS.Common.SubObject;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,7 @@ namespace Calsavex.NIS.Client
     {
         protected override void OnStartup(StartupEventArgs e)
         {
-            StartupInitialization("Torlaren", ClientType.QUASAREN2, e, "Dark");
+            StartupInitialization("Torlaren", ClientType.NORMAL, e, "Dark");
             base.OnStartup(e);
         }
     }

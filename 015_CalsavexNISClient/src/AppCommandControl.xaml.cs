@@ -10,16 +10,16 @@ using Microsoft.Win32;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
+using Calsavex.NIS.Common.ClientSide.Audio;
 using Calsavex.NIS.Common.Entities;
-using Polon;
 using Translation;
 using Utilities;
 using Utilities.ExtensionMethods;
-using DorsaTor.ClientServer;
 using DorsaTor.Essential;
 using static Calsavex.NIS.Client.ConnectionTools;
 using Panel = Calsavex.NIS.Common.Panel;
 using Stream = Calsavex.NIS.Common.Stream;
+using User = DorsaTor.Essential.User;
 
 namespace Calsavex.NIS.Client
 {

@@ -1,5 +1,5 @@
 using Calsavex.NIS.Client.Helpers;
-using Calsavex.NIS.Client.Translation;
+using Translation;
 using Calsavex.NIS.Common;
 using System;
 using System.Collections.Generic;

@@ -96,7 +96,7 @@ namespace Calsavex.NIS.Client
 				}
 				else
 				{
-					MessageWindow.Show(Translation.dictionary.Instance["Element with that address already exists"], MessageBoxButton.OK, MessageType.Error);
+					MessageWindow.Show(Translation.dictionary.Instance["Element with that address already exists"], MessageBoxButton.OK, MessageBoxImage.Error);
 					return null;
 				}
 				return list;

@@ -12,6 +12,7 @@ using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Comunication;
 using Translation;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client
 {

@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using System.Windows.Media.Imaging;
 using System.Collections.ObjectModel;
 using Utilities.ExtensionMethods;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client
 {

@@ -14,6 +14,7 @@ using System.Windows.Threading;
 using System.Diagnostics;
 using System.Security.Principal;
 using Utilities;
+using Stream = System.IO.Stream;
 
 namespace Calsavex.NIS.Client
 {

@@ -1,4 +1,5 @@
 using Calsavex.NIS.Client.CustomValidation;
+using CustomControls;
 using Calsavex.NIS.Common;
 using System.Windows;
 using System.Windows.Controls;

@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using Calsavex.NIS.Common;
 using Client.Core;
-using Calsavex.NIS.Enums;
-using Welrono.NIS.ViewModel;
 
 namespace Calsavex.NIS.Client
 {

@@ -5,10 +5,6 @@ using Translation;
 using Calsavex.NIS.Common;
 using System.ComponentModel;
 using Client.Core;
-using Calsavex.NIS.Enums;
-using Calsavex.NIS.Commands;
-using Welrono.NIS.ViewModel;
-using Calsavex.NIS.ViewModel;
 
 namespace Calsavex.NIS.Client
 {

@@ -5,9 +5,6 @@ using Translation;
 using Calsavex.NIS.Common;
 using System.ComponentModel;
 using Client.Core;
-using Calsavex.NIS.Enums;
-using Calsavex.NIS.Commands;
-using Welrono.NIS.ViewModel;
 
 namespace Calsavex.NIS.Client
 {

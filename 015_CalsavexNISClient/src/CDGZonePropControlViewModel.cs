@@ -11,7 +11,8 @@ using System.Windows.Data;
 
 using Translation;
 
-using static Calsavex.NIS.Common.GlobalMethods;
+using static Calsavex.NIS.Client.GlobalMethods;
+using Seldelor.Utilities.Bindable;
 using System.IO.Compression;
 
 namespace Calsavex.NIS.Client

@@ -49,7 +49,7 @@ namespace Calsavex.NIS.Client
                 // The warning does not block. The suite is returned even when the name is blank.
                 if (!AllSet)
                 {
-                    MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageWindow.Image.Error);
+                    MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageBoxImage.Error);
 
                    
                 }

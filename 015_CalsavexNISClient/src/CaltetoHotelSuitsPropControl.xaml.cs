@@ -45,7 +45,7 @@ namespace Calsavex.NIS.Client
                 // Only warns. The object is still returned when the name is blank.
                 if (!AllSet)
                 {
-                    MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageWindow.Image.Error);
+                    MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageBoxImage.Error);
 
                    
                 }

@@ -47,7 +47,7 @@ namespace Calsavex.NIS.Client
                 // The warning does not block. The locker is returned even when the name is blank.
                 if(!AllSet)
                 {
-                    MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageWindow.Image.Error);
+                    MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageBoxImage.Error);
 
                    
                 }

@@ -13,8 +13,8 @@ using System.Threading.Tasks;
 using System.Threading;
 using Calsavex.NIS.Common.Comunication;
 using Translation;
-using Calsavex.NIS.Common.Services;
 using System.Reflection.Emit;
+using MessageType = System.Windows.MessageBoxImage;
 
 namespace Calsavex.NIS.Client
 {
@@ -32,7 +32,7 @@ namespace Calsavex.NIS.Client
         /// flag is not re-read later, so every command's availability stays fixed for the life of
         /// this view model.
         /// </summary>
-        public CaltetoPermissionViewModel(Calteto calteto)
+        public CaltetoPermissionViewModel(Common.Calteto calteto)
         {
             Calteto = calteto;
             OCaltetoPersons = new ObservableCollection<CaltetoPersonViewModel>();
@@ -40,7 +40,7 @@ namespace Calsavex.NIS.Client
             // _oldPersons is the unchanged baseline that SavePersons compares against, so the view
             // models get clones and edits never touch it.
             _oldPersons = MessagesSender.Instance.GetCaltetoPersonel(calteto.Id);
-            var newCalteto = MessagesSender.Instance.GetAppObject(calteto.Id) as Calteto;
+            var newCalteto = MessagesSender.Instance.GetAppObject(calteto.Id) as Common.Calteto;
             _caltetoOffline = !newCalteto.IsConnected;
 
             if (_oldPersons.Count > 0)
@@ -69,7 +69,7 @@ namespace Calsavex.NIS.Client
 
 
 
-        public Calteto Calteto { get; private set; }
+        public Common.Calteto Calteto { get; private set; }
         public ObservableCollection<CaltetoPersonViewModel> OCaltetoPersons { get; private set; }
 
         public CaltetoPersonViewModel SelectedPerson

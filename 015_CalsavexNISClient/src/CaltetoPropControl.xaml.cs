@@ -35,14 +35,14 @@ namespace Calsavex.NIS.Client
             nTextBoxName.validation = new AppObjectNameValidation(-1, appObjects);
         }
 
-        public CaltetoPropControl(Calteto server, List<AppObject> appObjects)
+        public CaltetoPropControl(Common.Calteto server, List<AppObject> appObjects)
             : this()
         {
             Server = server;
             nTextBoxName.validation = new AppObjectNameValidation(Server.Id, appObjects);
         }
 
-        public Calteto Server
+        public Common.Calteto Server
         {
             get
             {

@@ -1,6 +1,7 @@
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using System.Windows.Input;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client
 {

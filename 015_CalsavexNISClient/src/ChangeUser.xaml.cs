@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Calsavex.NIS.Common;
+using Calsavex.NIS.Common.ClientSide;
 using Translation;
 
 namespace Calsavex.NIS.Client

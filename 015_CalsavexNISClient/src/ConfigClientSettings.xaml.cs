@@ -1,6 +1,7 @@
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
+using Calsavex.NIS.Common.ClientSide.Audio;
 using Calsavex.NIS.Common.Encryption;
 using System;
 using System.IO;

@@ -10,6 +10,7 @@ using Seldelor.Utilities.Bindable;
 using Logs.Enum;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
+using Calsavex.NIS.Common.ClientSide.Audio;
 using Translation;
 using Utilities;
 using ClientSide = Calsavex.NIS.Common.ClientSide;

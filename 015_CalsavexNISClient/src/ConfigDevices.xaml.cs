@@ -2,6 +2,7 @@ using NorroTor.Interfaces;
 using Obvaria.Interfaces;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Client.Devices.QUASAREN;
+using Calsavex.NIS.Client.Devices.SAIK;
 using Calsavex.NIS.Client.PolonFactory;
 using Calsavex.NIS.Client.PolonFactory.P6000;
 using Calsavex.NIS.Common;
@@ -13,6 +14,7 @@ using Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo;
 using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Common.Listec;
 using Calsavex.NIS.Common.P6000.ConfigurationUpdater;
+using Calsavex.NIS.Common.Saik;
 using ZENRIREN.Entities;
 using System;
 using System.Collections.Generic;
@@ -882,6 +884,166 @@ namespace Calsavex.NIS.Client
             else
             {
                 this.LabelState.Dispatcher.Invoke(new DelSetState(SetState), appObject);
+            }
+        }
+
+        /// <summary>
+        /// Shows the editor of the selected object's family below the tree. The hint that new
+        /// elements need a reconnection follows the connected panels that have one (see SetState).
+        /// </summary>
+        private void ShowPropControl(AppObject appObject)
+        {
+            StackPanelDet.Children.Clear();
+            selectedDeviceControl = CreatePropControl(appObject);
+            StackPanelDet.Children.Add(selectedDeviceControl);
+
+            if (appObject is DSC || appObject is Common.Polon || appObject is Polon6000 || appObject is TinyControlDevice || appObject is MPDUSocket || appObject is LanControllerV4)
+            {
+                l.Visibility = appObject.IsConnected ? Visibility.Visible : Visibility.Hidden;
+                StackPanelDet.Children.Add(l);
+            }
+            else if (appObject is KantechServer || appObject is KantechRestServer)
+            {
+                labelKantechVersion.Visibility = appObject.IsConnected ? Visibility.Visible : Visibility.Hidden;
+                StackPanelDet.Children.Add(labelKantechVersion);
+            }
+        }
+
+        /// <summary>
+        /// The editor of an existing object: numbers read from a panel are not editable there. A
+        /// family without its own editor gets the name editor.
+        /// </summary>
+        private UserControl CreatePropControl(AppObject appObject)
+        {
+            switch (appObject)
+            {
+                case Polon6000 polon6000: return new Polon6000PropControl(polon6000, appObjects, this);
+                case Polon6000AddressedLine line: return new Polon6000AddressedLinePropControl(line, appObjects);
+                case Polon6000ConventionalLine line: return new Polon6000ConventionalLinePropControl(line, appObjects);
+                case Polon6000BaseLinearElement element: return new Polon6000BaseLinearElementPropControl(element, appObjects);
+                case Polon6000Input input: return new Polon6000InputPropControl(input, appObjects);
+                case Common.Polon polon: return new PolonPropControl(polon, appObjects, PolonPropControl_HideShowPermanentConnection);
+                case PolonInput input: return new PolonInputPropControl(input, appObjects);
+                case PolonOutput output: return new PolonOutputPropControl(output, appObjects);
+                case PolonLinearElement element: return new PolonLinearPropControl(element, appObjects);
+                case PolonTSR tsr: return new PolonTSRPropControl(tsr, appObjects);
+                case CDG6000 central: return new CDG6000PropControl(central, appObjects);
+                case MCDG6000 central: return new MCDG6000PropControl(central, appObjects);
+                case CDGInput input: return new CDGInputPropControl(input, appObjects);
+                case CDGMagOutput output: return new CDGMagOutputPropControl(output, appObjects);
+                case CDGOutput output: return new CDGOutputPropControl(output, appObjects);
+                case CDGZone zone: return new CDGZonePropControl(zone, appObjects);
+                case CDGBaseElement element: return new CDGDetectorPropControl(element, appObjects);
+                case DSCNEO central: return new NewDSCNeoPropControl(central, appObjects);
+                case DSC central: return new DSCPropControl(central, appObjects);
+                case IntegraEthn central: return new IntegraPropControl(central, appObjects);
+                case Galaxy central: return new GalaxyPropControl(central, appObjects);
+                case GalaxyDCMModule module: return new GalaxyDCMModulePropControl(module, appObjects, false);
+                case GalaxyDCMReader reader: return new GalaxyDCMReaderPropControl(reader, appObjects);
+                case GalaxyDetector detector: return new GalaxyDetectorPropControl(detector, appObjects, false);
+                case GalaxyKeypad keypad: return new GalaxyKeypadPropControl(keypad, appObjects, false);
+                case GalaxyOutput output: return new GalaxyOutputPropControl(output, appObjects);
+                case GalaxyGroup group: return new GalaxyPartitionPropControl(group, appObjects);
+                case GalaxyRioModule rio: return new GalaxyRIOModulePropControl(rio, appObjects, false);
+                case Siemens central: return new SiemensPropControl(central, appObjects);
+                case SiemensDetector detector: return new SiemensDetectorPropControl(detector, appObjects);
+                case Texecom central: return new TexecomPropControl(central, appObjects);
+                case ListecCentral central: return new ListecCentralPropControl(central, appObjects);
+                case ListecLine line: return new ListecLinePropControl(line, appObjects);
+                case ListecSensor sensor: return new ListecSensorPropControl(sensor, appObjects);
+                case ListecZone zone: return new ListecZonePropControl(zone, appObjects);
+                case ObvariaCentralUnit central: return new ObvariaCentralUnitPropControl(central, appObjects);
+                case ObvariaArea area: return new ObvariaAreaPropControl(area, appObjects);
+                case ObvariaDetector detector: return new ObvariaDetectorPropControl(detector, appObjects);
+                case ObvariaExpander expander: return new ObvariaExpanderPropControl(expander, appObjects);
+                case ObvariaInput input: return new ObvariaInputOutputRelayPropControl(input, appObjects);
+                case ObvariaOutput output: return new ObvariaInputOutputRelayPropControl(output, appObjects);
+                case ObvariaRelay relay: return new ObvariaInputOutputRelayPropControl(relay, appObjects);
+                case ObvariaMonitoringUnit unit: return new ObvariaMonitoringUnitPropControl(unit, appObjects);
+                case ObvariaSector sector: return new ObvariaSectorPropControl(sector, appObjects);
+                case VaryaCentralUnit central: return new VaryaCentralUnitPropControl(central, appObjects);
+                case VaryaArea area: return new VaryaAreaPropControl(area, appObjects);
+                case VaryaDetector detector: return new VaryaDetectorPropControl(detector, appObjects);
+                case VaryaExpander expander: return new VaryaExpanderPropControl(expander, appObjects);
+                case VaryaInput input: return new VaryaInputOutputRelayPropControl(input, appObjects);
+                case VaryaOutput output: return new VaryaInputOutputRelayPropControl(output, appObjects);
+                case VaryaRelay relay: return new VaryaInputOutputRelayPropControl(relay, appObjects);
+                case VaryaMonitoringUnit unit: return new VaryaMonitoringUnitPropControl(unit, appObjects);
+                case VaryaSector sector: return new VaryaSectorPropControl(sector, appObjects);
+                case KaDeDetectorBase detector: return new KaDeDetectorPropControl(detector, appObjects);
+                case KaDeSystem system: return new KaDeSystemPropControl(system, appObjects, IsNewDevice.Existed);
+                case KaDe server: return new KaDePropControl(server, appObjects);
+                case KantechServer server: return new KantechPropControl(server, appObjects);
+                case KantechRestServer server: return new KantechRestPropControl(server, appObjects);
+                case HartmannDataBase database: return new HartmannDataBasePropControl(database, appObjects);
+                case Common.Hartmann cabinet: return new HartmannPropControl(cabinet, appObjects.FirstOrDefault(x => x.Id == cabinet.ParentId) as HartmannDataBase);
+                case HartmannKey key: return new HartmannKeyPropControl(key, appObjects);
+                case SaikServer server: return new SaikServerPropControl(server, appObjects);
+                case SaikDevice device: return new SaikDevicePropControl(device, appObjects);
+                case SaikDeviceChild key: return new SaikKeyPropControl(key, appObjects);
+                case SaikRelay relay: return new SaikRelayPropControl(relay, appObjects);
+                case AssaServer server: return new AssaPropertiesControl(server, appObjects);
+                case Common.Calteto server: return new CaltetoPropControl(server, appObjects);
+                case CaltetoHotelRoom room: return new CaltetoHotelRoomPropControl(room, appObjects);
+                case CaltetoHotelSuite suite: return new CaltetoHotelSuitePropControl(suite, appObjects);
+                case CaltetoLocker locker: return new CaltetoLockerPropControl(locker, appObjects);
+                case CaltetoDoor door: return new CaltetoDoorPropControl(door, appObjects);
+                case CaltetoDoors doors: return new CaltetoDoorsPropControl(doors, appObjects);
+                case CaltetoFunction function: return new CaltetoFunctionPropControl(function, appObjects);
+                case CaltetoFunctions functions: return new CaltetoFunctionsPropControl(functions, appObjects);
+                case CaltetoHotelRooms rooms: return new CaltetoHotelRoomsPropControl(rooms, appObjects);
+                case CaltetoHotelSuits suites: return new CaltetoHotelSuitsPropControl(suites, appObjects);
+                case CaltetoLocation location: return new CaltetoLocationPropControl(location, appObjects);
+                case CaltetoLocations locations: return new CaltetoLocationsPropControl(locations, appObjects);
+                case CaltetoLockers lockers: return new CaltetoLockersPropControl(lockers, appObjects);
+                case CaltetoZone zone: return new CaltetoZonePropControl(zone, appObjects);
+                case CaltetoZones zones: return new CaltetoZonesPropControl(zones, appObjects);
+                case AccessSystem system: return new AccessSystemPropControl(system, appObjects);
+                case AscomNismServer server: return new AscomNISMPropControl(server, appObjects);
+                case AscomNismLocation location: return new AscomNISMLocationPropControl(location, appObjects);
+                case UniteServer server: return new AscomUnitePropControl(server, appObjects);
+                case UnitePhone phone: return new AscomUnitePhonePropControl(phone, appObjects);
+                case UnitePhoneGroup group: return new AscomUnitePhoneGroupPropControl(group, appObjects);
+                case BellarelCentral central: return new BellarelPropControl(central, appObjects);
+                case BellarelDevice device: return new BellarelDevicePropControl(device, appObjects);
+                case BellarelSensor sensor: return new BellarelSensorPropControl(sensor, appObjects);
+                case Common.Stentofon central: return new StentofonPropControl(central, appObjects);
+                case StentofonStation station: return new StentofonStationPropControl(station);
+                case QUASAREN server: return new QUASARENPropControl(server, appObjects);
+                case QUASARENInput input: return new QUASARENInputPropControl(input);
+                case QUASARENOutput output: return new QUASARENOutputPropControl(output);
+                case Stream stream: return new QUASARENStreamPropControl(stream);
+                case AmbientServer central: return new NorroTorPropControl(central, appObjects);
+                case JunsonServer server: return new JunsonPropControl(server, appObjects);
+                case SimulatorServer central: return new SimulatorPropControl(central);
+                case Moxa central: return new MoxaPropControl(central, appObjects);
+                case LANController central: return new LANControllerPropControl(central, appObjects);
+                case IPPowerSocket central: return new IPPowerSocketPropControl(central, appObjects);
+                case Socket socket: return new SocketPropControl(socket, appObjects);
+                case LANControllerAnalogInput input: return new LANAnalogInputPropControl(input, appObjects);
+                case TemperatureSensor sensor: return new TemperatureSensorPropControl(sensor, appObjects);
+                case LanControllerV4 central: return new LanControllerV4PropControl(central, appObjects);
+                case LanControllerV4AnalogInput input: return new LanControllerV4AnalogInputPropControl(input, appObjects);
+                case LanControllerV4DsSensor sensor: return new LanControllerV4DsSensorPropControl(sensor, appObjects);
+                case LanControllerV4I2CSensor sensor: return new LanControllerV4I2CSensorPropControl(sensor, appObjects);
+                case LanControllerV4Output output: return new LanControllerV4OutputPropControl(output, appObjects);
+                case MPDUSocket central: return new MPDUSocketPropControl(central, appObjects);
+                case SocketMpdu socket: return new SocketPropControlMpdu(socket, appObjects);
+                case TemperatureSensorMpdu sensor: return new TemperatureSensorPropControlMpdu(sensor, appObjects);
+                case TemperatureI2CMpdu sensor: return new TemperatureI2CPropControlMpdu(sensor, appObjects);
+                case VAlert central: return new VAlertPropControl(central, appObjects);
+                case VAlertLine line: return new VAlertLinePropControl(line, appObjects);
+                case VAlertSensor sensor: return new VAlertSensorPropControl(sensor, appObjects);
+                case Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader.TextReader reader: return new TextReaderPropControl(reader, appObjects);
+                case ElementGroup group: return new ElementGroupControl(group, appObjects);
+                case Door door: return new DoorPropControl(door, appObjects);
+                case FireDetector detector: return new FireDetectorPropControl(detector, appObjects);
+                case DetectorMulti detector: return new DetectorMultiPropControl(detector, appObjects);
+                case Detector detector: return new DetectorPropControl(detector, appObjects);
+                case Partition partition: return new PartitionPropControl(partition, appObjects);
+                case ICommandOutput output: return new CommandOutputPropControl(output, appObjects);
+                case SimpleElemWithNb element: return new SimpleElemWithNbPropControl(element, appObjects);
+                default: return new BaseDevicePropControl(appObject);
             }
         }
 

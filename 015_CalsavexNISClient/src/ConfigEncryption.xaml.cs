@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Calsavex.Win32;
 using Calsavex.NIS.Common.Encryption;
 
 namespace Calsavex.NIS.Client

@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Encryption;
@@ -511,7 +512,8 @@ namespace Calsavex.NIS.Client
         {
             var list = new List<Tuple<EncryptionType, string>>();
             
-            foreach (EncryptionType type in Enum.GetValues(typeof(EncryptionType)))
+            // The enum also has aliases (Aes, AesSerpent, Mars, Null): each value is offered once.
+            foreach (EncryptionType type in Enum.GetValues(typeof(EncryptionType)).Cast<EncryptionType>().Distinct())
             {
                 string encryptedTypeAsStr = type.GetDescription();
                 list.Add(new Tuple<EncryptionType, string>(type, dictionary.Instance[encryptedTypeAsStr]));

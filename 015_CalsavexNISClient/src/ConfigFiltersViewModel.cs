@@ -1,5 +1,6 @@
 namespace Calsavex.NIS.Client
 {
+    using Seldelor.Utilities.Bindable;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Log;
 using Calsavex.NIS.Client.Events;
 
 namespace Calsavex.NIS.Client

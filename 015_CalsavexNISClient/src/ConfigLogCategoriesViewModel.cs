@@ -5,10 +5,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Seldelor.Utilities.Bindable;
-using Obvaria.Nis;
 using Microsoft.Win32;
 using Calsavex.NIS.Client.ViewModels;
-using Calsavex.NIS.Client.Views.Widgets;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 

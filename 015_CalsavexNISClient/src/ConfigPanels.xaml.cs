@@ -1,5 +1,6 @@
 namespace Calsavex.NIS.Client
 {
+    using Seldelor.Utilities.Bindable;
     using Client.QUASAREN2_Windows;
     using Calsavex.NIS.Client.Controls;
     using Calsavex.NIS.Common;

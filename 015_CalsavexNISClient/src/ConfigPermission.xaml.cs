@@ -162,9 +162,9 @@ namespace Calsavex.NIS.Client
                 List<DscNeoPersonel> pers = MessagesSender.Instance.GetDscNeoPersonel(activeDevice.Id);
                 DeviceConfiguration.Child = new DscNeoPermissionControl(pers, activeDevice as DSCNEO, appObjects);
             }
-            else if (activeDevice is Calteto)
+            else if (activeDevice is Common.Calteto)
             {
-                DeviceConfiguration.Child = new CaltetoPermissionControl((Calteto)activeDevice);
+                DeviceConfiguration.Child = new CaltetoPermissionControl((Common.Calteto)activeDevice);
             }
         }
 

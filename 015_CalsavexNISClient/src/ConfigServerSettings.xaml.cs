@@ -3,6 +3,7 @@ using System.Windows.Input;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Client.ConfigControls;
 using Calsavex.NIS.Common;
+using Utilities.Multilanguage;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.ClientSide;
 using Translation;

@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using Calsavex.NIS.Client.Variable;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
@@ -114,7 +115,7 @@ namespace Calsavex.NIS.Client
             {
                 if (SelectedVariable != null)
                 {
-                    var counterAdapter = Counters.FirstOrDefault(c => c.DeviceId == SelectedVariable.CounterData.deviceId && c.CounterId == SelectedVariable.CounterData.counterId);
+                    var counterAdapter = Counters.FirstOrDefault(c => c.DeviceId == SelectedVariable.CounterData.DeviceId && c.CounterId == SelectedVariable.CounterData.CounterId);
                     if (counterAdapter != null && selectedCounterId != counterAdapter.Id)
                     {
                         selectedCounterId = counterAdapter.Id;
@@ -134,7 +135,7 @@ namespace Calsavex.NIS.Client
                     // entry drops the placeholders.
                     if (counterAdapter != null && counterAdapter.Result == CounterResult.Success)
                     {
-                        var counterAdapterExist = Counters.FirstOrDefault(c => c.DeviceId == SelectedVariable.CounterData.deviceId && c.CounterId == SelectedVariable.CounterData.counterId);
+                        var counterAdapterExist = Counters.FirstOrDefault(c => c.DeviceId == SelectedVariable.CounterData.DeviceId && c.CounterId == SelectedVariable.CounterData.CounterId);
                         if (counterAdapterExist != null && counterAdapterExist.Result != CounterResult.Success && counterAdapter.Id != counterAdapterExist.Id)
                         {
                             RemoveAllFictionalCounter();

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using NUtilities.Extensions;
-using Utilities.Extensions;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;

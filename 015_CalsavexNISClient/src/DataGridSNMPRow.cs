@@ -1,4 +1,3 @@
-using NisCommon.Utilities;
 using Calsavex.NIS.Client.Converters;
 using System.Net;
 

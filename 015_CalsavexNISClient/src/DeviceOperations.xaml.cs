@@ -1,12 +1,12 @@
 using Calsavex.NIS.Client.ConfigControls;
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.OrdersControls;
 using Calsavex.NIS.Common;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client
 {

@@ -77,6 +77,20 @@ namespace Calsavex.NIS.Client
         }
 
         /// <summary>
+        /// Copies the form's name and number into Device; the number goes to the property that
+        /// IsDeviceTheSame compares for the device's type (none for a controller or a camera).
+        /// </summary>
+        private void SetDeviceProperty()
+        {
+            Device.Name = propertyDevice.Name;
+            string numberPropertyName = Device is KaDeDoorSim ? nameof(KaDeDoorSim.DoorNb)
+                : Device is SSWINPartitionSim ? nameof(SSWINPartitionSim.PartitionNb)
+                : Device is SSWINDetector ? nameof(SSWINDetector.DetectorNb)
+                : nameof(Common.Input.Nb);
+            Device.GetType().GetProperty(numberPropertyName)?.SetValue(Device, propertyDevice.Number);
+        }
+
+        /// <summary>
         /// Returns true when Device clashes with the list. Names are compared first, across all
         /// devices, with case-sensitive string equality. Numbers are then compared only among
         /// devices of exactly the same runtime type. Types not listed below are checked by name

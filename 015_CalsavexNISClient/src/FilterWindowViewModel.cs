@@ -2,9 +2,7 @@ using Seldelor.Utilities.Bindable;
 using Logs.Enum;
 using Calsavex.NIS.Client.ActionTriggers;
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.Device.ViewModels;
 using Calsavex.NIS.Client.Events;
-using Calsavex.NIS.Client.User.Configuration;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.AccessHolders;
 using Calsavex.NIS.Common.ClientSide;
@@ -22,6 +20,9 @@ using System.Windows.Input;
 using Translation;
 using Utilities.ExtensionMethods;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
+using UserAdapter = Calsavex.NIS.Client.Events.UserAdapter;
+using VirtualZoneAdapter = Calsavex.NIS.Client.Events.VirtualZoneAdapter;
 
 namespace Calsavex.NIS.Client
 {

@@ -75,7 +75,7 @@ namespace Calsavex.NIS.Client
             {
                 // A Partition under the same parent with the same number blocks creation. The null
                 // return tells the host that nothing was created.
-                if (devices.Cast<AppObject>().Where(ob => ob is Partition && ob.ParentId == partition.ParentId && ((Partition)ob).PartitionNb == partition.PartitionNb).Count() > 0)
+                if (devices.Cast<AppObject>().Where(ob => ob is Partition && ((Partition)ob).ParentId == partition.ParentId && ((Partition)ob).PartitionNb == partition.PartitionNb).Count() > 0)
                 {
                     MessageWindow.Show(dictionary.Instance["Element with that address already exists"]);
                     return null;

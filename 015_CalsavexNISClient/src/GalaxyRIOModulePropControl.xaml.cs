@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using Calsavex.NIS.Common;
-using Polon;
+using MessageWindowType = System.Windows.MessageBoxImage;
 
 namespace Calsavex.NIS.Client
 {

@@ -8,6 +8,7 @@ using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Client.Sleeper;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
+using Calsavex.NIS.Common.ClientSide.Audio;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.DeviceTrouble;
 using System;
@@ -557,7 +558,7 @@ namespace Calsavex.NIS.Client
 			Popup pop = GlobalMethods.GetPopup(canvas, stackPanel);
 			AppObject ao = element._AppObject;
 			bool isConnected = ao.IsConnected;
-			if (ao is Stentofon || ao is StentofonStation)
+			if (ao is Common.Stentofon || ao is StentofonStation)
 			{
 				// Stentofon devices count as connected only if the logged-in user has a station
 				// assigned. The &= keeps a false from IsConnected.
@@ -981,6 +982,16 @@ namespace Calsavex.NIS.Client
 					ClientSide.Instance.Send(MessageType.DeviceOrder, new OrderPacket(order, ao.Id), PriorityQueue.Priority);
 				}
 			}
+		}
+
+		/// <summary>
+		/// An order whose kind has a dialog is sent only once its dialog completes it; any other
+		/// order is sent as it is.
+		/// </summary>
+		private static bool PrepareOrder(Order order, IEnumerable<AppObject> appObjects)
+		{
+			CommandWindow window = CommandWindow.ObtainWindow(order, appObjects);
+			return window == null || window.Handle();
 		}
 
 		private static void ShowEventsClicked(long id)

@@ -1,5 +1,4 @@
 using Calsavex.NIS.Client.CustomValidation;
-using Calsavex.NIS.Client.ViewModel;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using Seldelor.Utilities;
-using Devices.Common;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Client.CustomValidation;
 using Calsavex.NIS.Common;

@@ -6,6 +6,7 @@ namespace Calsavex.NIS.Client
     public enum IsNewDevice
     {
         New,
-        Existed
+        Existed,
+        THIS
     }
 }

@@ -52,6 +52,17 @@ namespace Calsavex.NIS.Client
             nTextBoxAddress.IsEnabled = state;
         }
 
+        /// <summary>
+        /// A controller being added: its fields are editable, and devices is the list searched
+        /// for a controller of the same system with the same IP.
+        /// </summary>
+        public KaDeControlerPropControl(KaDeControlerBase controler, List<AppObject> devices)
+            : this(true)
+        {
+            _Controler = controler;
+            this.devices = devices;
+        }
+
         #region INewDevice Members
 
         public List<AppObject> NewDevices
@@ -59,7 +70,7 @@ namespace Calsavex.NIS.Client
             get
             {
                 if (devices.Cast<AppObject>()
-                    .Where(ob => ob is KaDeControlerBase && ob.ParentId == controler.ParentId &&
+                    .Where(ob => ob is KaDeControlerBase && ((KaDeControlerBase)ob).ParentId == controler.ParentId &&
                         ((KaDeControlerBase)ob).IP == controler.IP).Any())
                 {
                     MessageWindow.Show(Translation.dictionary.Instance["IP address already assigned to controler"],

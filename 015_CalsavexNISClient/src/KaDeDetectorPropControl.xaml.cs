@@ -65,7 +65,7 @@ namespace Calsavex.NIS.Client
                 // Rejects a detector whose number is already used under the same parent, returning
                 // null after a message.
                 if (devices.Cast<AppObject>()
-                    .Where(ob => ob is KaDeDetectorBase && ob.ParentId == detector.ParentId &&
+                    .Where(ob => ob is KaDeDetectorBase && ((KaDeDetectorBase)ob).ParentId == detector.ParentId &&
                         ((KaDeDetectorBase)ob).DetectorNb == detector.DetectorNb).Any())
                 {
                     MessageWindow.Show(Translation.dictionary.Instance["Element with that address already exists"],

@@ -16,7 +16,7 @@ namespace Calsavex.NIS.Client
     public partial class KantechRestPropControl : UserControlWithValidationInfo, ISetProp
     {
         internal KantechRestPropViewModel ViewModel { get; set; }
-        public AppObject Server { get { return ViewModel.MainObject; } set { ViewModel.MainObject = value; } }
+        public AppObject Server { get { return ViewModel.MainObject; } set { ViewModel.MainObject = value as KantechRestServer; } }
 
         public List<AppObject> objects = new List<AppObject>();
 

@@ -35,6 +35,10 @@ namespace Calsavex.NIS.Client
         /// </summary>
         private Tuple<KantechConnectBy, string> connectBy = new Tuple<KantechConnectBy, string>(KantechConnectBy.IP, EnumHelper.Description(KantechConnectBy.IP));
         private int timeout = KantechRestStaticClass.DefaultConnectionTimeout;
+        /// <summary>
+        /// The base's MainObject, seen as the Kantech REST server this editor works on.
+        /// </summary>
+        public new KantechRestServer MainObject { get => base.MainObject as KantechRestServer; set => base.MainObject = value; }
         public KantechRestPropViewModel(INavigator navigator, ITorlaren torlaren, List<AppObject> objs) : base(navigator, torlaren, objs)
         {
             // Label widths are captured once. A later language switch does not update

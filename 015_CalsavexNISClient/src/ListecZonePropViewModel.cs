@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Calsavex.NIS.Client.Helpers;
-using Calsavex.NIS.Client.Indicators;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.Listec;
 using Calsavex.NIS.Common.Essential.MeasureData;
@@ -17,6 +16,8 @@ namespace Calsavex.NIS.Client
     /// </summary>
     class ListecZonePropViewModel : BasePropControlViewModel
     {
+        private new ListecZone MainObject { get => (ListecZone)base.MainObject; set => base.MainObject = value; }
+
         private int zone;
         public int Zone
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Calsavex.NIS.Client.HelperWindows;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 

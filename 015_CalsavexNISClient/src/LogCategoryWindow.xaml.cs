@@ -1,8 +1,5 @@
 using Calsavex.NIS.Client;
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Common.Constants;
-using Calsavex.NIS.Common.SlogCodes;
-using Calsavex.NIS.Views.Translation;
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Controls;

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using Seldelor.Utilities.Bindable;
-using Calsavex.NIS.Common.Log;
 using Logs.Enum;
 
 namespace Calsavex.NIS.Client

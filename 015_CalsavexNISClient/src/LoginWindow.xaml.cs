@@ -1,5 +1,4 @@
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.FullView;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using System;

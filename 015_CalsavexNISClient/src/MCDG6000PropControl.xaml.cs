@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.Extentions;
 using CustomControls;
 using Client.Core;
 

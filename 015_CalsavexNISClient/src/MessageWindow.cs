@@ -131,6 +131,14 @@ namespace Calsavex.NIS.Client
 			mw.Show();
 		}
 
+		/// <summary>
+		/// Displays an OK message box with the icon.
+		/// </summary>
+		public static MessageBoxResult Show(string text, string title, MessageBoxIcon mbi)
+		{
+			return Show(text, title, MessageBoxButton.OK, mbi);
+		}
+
 		private static MessageWindow GetMessageWindow(string text, string title)
 		{
 			MessageWindow mw = new MessageWindow

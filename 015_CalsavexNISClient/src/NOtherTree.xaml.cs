@@ -1,5 +1,4 @@
 using Calsavex.NIS.Common;
-using Polon.Common.Structures;
 using System;
 using System.Windows.Controls;
 
@@ -48,7 +47,7 @@ namespace Calsavex.NIS.Client
             treeView.Items.Add(new OtherTreeViewItem(typeof(UsersElement), this));
             // The configured devices are checked only once, when the panel is built. A device
             // added later does not bring in its entry until a new panel is created.
-            if (Common.ClientSide.ClientSide.Instance.CurrentAppObjects.Exists(x => x is Stentofon))            
+            if (Common.ClientSide.ClientSide.Instance.CurrentAppObjects.Exists(x => x is Common.Stentofon))            
                 treeView.Items.Add(new OtherTreeViewItem(typeof(StentofonCallRequestsElement), this));            
             if (Common.ClientSide.ClientSide.Instance.CurrentAppObjects.Exists(x => x is IMeasurment)) 
                 treeView.Items.Add(new OtherTreeViewItem(typeof(MeasureElement), this));             

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
+using Calsavex.NIS.Client.Controls;
 
 namespace Calsavex.NIS.Client
 {

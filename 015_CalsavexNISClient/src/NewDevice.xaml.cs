@@ -89,7 +89,7 @@ namespace Calsavex.NIS.Client
         /// </summary>
         private void InitDevices()
         {
-            LicenseOption[] lic = ClientSide.CurrentLicenseSetting.LicenseOptions;
+            LicenseOption[] lic = Common.ClientSide.CurrentLicenseSetting.LicenseOptions;
             devices = new Dictionary<string, UserControl>();
 
             if (lic.Contains(LicenseOption.CDG6000))

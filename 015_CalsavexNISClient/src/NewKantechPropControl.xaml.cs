@@ -1,7 +1,6 @@
 using Calsavex.NIS.Common;
 using System.Collections.Generic;
 using Calsavex.NIS.Client.CustomValidation;
-using Calsavex.NIS.BaseEntity;
 
 namespace Calsavex.NIS.Client
 {

@@ -644,7 +644,7 @@ namespace Calsavex.NIS.Client
             {
                 // The key element and its editor both receive the parent as HartmannDataBase. This
                 // branch is reached only when the parent has that type.
-                Hartmann key = new Hartmann(sKeyManagement, parent.Id, parent as HartmannDataBase);
+                Hartmann key = new Hartmann(sKeyManagement, parent.Id, parent as HartmannDataBase, 0);
                 selectedDeviceControl = new HartmannPropControl(key, parent as HartmannDataBase);
             }
             if ((selectedValue == sControler) && (parent is KaDeSystem))

@@ -86,7 +86,7 @@ namespace Calsavex.NIS.Client
 				}
 				else
 				{
-					MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageType.Error);
+					MessageWindow.Show(Translation.dictionary.Instance["Set all fields"], MessageBoxButton.OK, MessageBoxImage.Error);
 				}
 				return null;
 			}

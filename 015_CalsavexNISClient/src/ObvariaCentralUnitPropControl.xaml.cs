@@ -1,5 +1,4 @@
 using CustomControls;
-using Microsoft.Xaml.Behaviors.Core;
 using Calsavex.NIS.Client;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Common;

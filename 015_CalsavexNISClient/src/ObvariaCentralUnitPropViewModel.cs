@@ -10,20 +10,15 @@ using Calsavex.NIS;
 using Calsavex.NIS.Client;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Common;
-using Calsavex.Win32;
-using Calsavex.UserManagement;
-using Calsavex.NIS.MainModule;
 using System.Xml.Serialization;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
-using Calsavex.NIS.Helpers;
 
 using Microsoft.Win32;
 
 using System.Security;
 using Obvaria.Interfaces;
 using Lextm.SharpSnmpLib;
-using Calsavex.NIS.SNMP;
 using Calsavex.NIS.Client.ViewModels;
 using Translation;
 

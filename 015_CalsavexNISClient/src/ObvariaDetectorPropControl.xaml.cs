@@ -104,6 +104,15 @@ namespace Calsavex.NIS.Client
         {
             Detector = viewModel.GetNewAppObject<ObvariaDetector>();
         }
+
+        /// <summary>
+        /// An ignored alarm is never raised whatever its level, so the level is only editable while
+        /// alarms are not ignored.
+        /// </summary>
+        private void cbBlockAlarmsFromDetectors_Value_Checked(object sender, RoutedEventArgs e)
+        {
+            textBoxAlarmLevel_Value.IsEnabled = cbBlockAlarmsFromDetectors_Value.IsChecked != true;
+        }
         /// <summary>
         /// Any typed text containing a non-digit is rejected, so a minus sign or decimal point
         /// never reaches AlarmBlockLevel.

@@ -6,11 +6,15 @@ using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Controls;
 using Calsavex.NIS.Client.SlidableBars;
+using Panel = Calsavex.NIS.Common.Panel;
 
 namespace Calsavex.NIS.Client
 {
     public partial class PanelWindow : UserControl, IPanelWindow
     {
+        private ShownPanel shownPanel;
+        private ShownSlidableBar shownSlidableBar;
+
         public PanelWindow()
         {
             InitializeComponent();
@@ -25,6 +29,8 @@ namespace Calsavex.NIS.Client
             MonitorNb = monitorNb;
             MainMenu.Initialize(OnEditModeClicked, this.MonitorNb);
             this.shownPanel = new ShownPanel(this.PanelWithMinimap, this.MonitorNb);
+            this.PanelWindowLayoutManager = new PanelWindowLayoutManager(new PanelWindowLayout(this.mainGrid));
+            this.shownSlidableBar = new ShownSlidableBar(this.SlidableBarsControl, this.PanelWindowLayoutManager);
             this.PanelWithMinimap.ZoomValueHasChanged += (s, e) => SetZoomValueInStatusBar(e);
 
             this.CommandBindings.AddRange(this.shownPanel.ApplicationCommandBindings);
@@ -53,6 +59,7 @@ namespace Calsavex.NIS.Client
                                            if (this.shownPanel.PanelId != panel.Id)
                                            {
                                                this.shownPanel.Load(panel);
+                                               this.shownSlidableBar.Load(panel);
                                                this.SetZoomValueInStatusBar(zoomValue);
                                            }
 
@@ -114,6 +121,7 @@ namespace Calsavex.NIS.Client
             if (InEditMode)
                 return;
             this.shownPanel.StartEditMode(ExitEditMode);
+            this.shownSlidableBar.StartEditMode();
             this.MainMenu.SetForEditMode(true);
         }
 

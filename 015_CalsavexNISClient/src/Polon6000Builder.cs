@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Client.Devices.PolonFactory.P6000;
-using Calsavex.NIS.Client.Domain;
-using Calsavex.NIS.Client.Processor;
 using Calsavex.NIS.Common;
 using Translation;
 using Torlaren.Integrations.Polon.P6000;

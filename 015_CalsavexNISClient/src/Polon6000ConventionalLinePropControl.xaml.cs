@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Calsavex.NIS.Common;
-using NisCommon = Calsavex.Platform.Common;
-using Calsavex.NIS.Client.Devices.PolonIpFactory.P6000_32;
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.Common;
 using System.Windows.Data;
 
 namespace Calsavex.NIS.Client

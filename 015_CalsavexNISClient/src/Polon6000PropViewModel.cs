@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Client.Helpers;
-using Calsavex.NIS.Client.Indicators;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.P6000.ConfigurationXml;
 using System.Text.RegularExpressions;
@@ -15,6 +14,8 @@ namespace Calsavex.NIS.Client
     /// </summary>
     class Polon6000PropViewModel : BasePropControlViewModel
     {
+        private new Polon6000 MainObject { get => (Polon6000)base.MainObject; set => base.MainObject = value; }
+
         public string IP
         {
             get => _ip;

@@ -34,15 +34,15 @@ namespace Calsavex.NIS.Client
                     {
                         // Combo items are enum member names, so each check compares text. Baud
                         // rate is parsed from the item text, e.g. "9600" becomes 9600.
-                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4100.ToString())
+                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4100.ToString())
                             polon = new Polon4100(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
-                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4200.ToString())
+                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4200.ToString())
                             polon = new Polon4200(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
-                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4500.ToString())
+                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4500.ToString())
                             polon = new Polon4500(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
-                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4900.ToString())
+                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4900.ToString())
                             polon = new Polon4900(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
-                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4800.ToString())
+                        if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4800.ToString())
                             polon = new Polon4800(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
                     }
                     else
@@ -67,23 +67,23 @@ namespace Calsavex.NIS.Client
                 nComboBoxBoundRate.SelectItem(polon.BaudRate.ToString());
                 if (polon is Polon4200)
                 {
-                    nComboBoxCentType.SelectItem(PolonCentralType._4200.ToString());
+                    nComboBoxCentType.SelectItem(PolonCentralType.Polon4200.ToString());
                 }
                 else if (polon is Polon4500)
                 {
-                    nComboBoxCentType.SelectItem(PolonCentralType._4500.ToString());
+                    nComboBoxCentType.SelectItem(PolonCentralType.Polon4500.ToString());
                 }
                 else if (polon is Polon4100)
                 {
-                    nComboBoxCentType.SelectItem(PolonCentralType._4100.ToString());
+                    nComboBoxCentType.SelectItem(PolonCentralType.Polon4100.ToString());
                 }
                 else if (polon is Polon4900)
                 {
-                    nComboBoxCentType.SelectItem(PolonCentralType._4900.ToString());
+                    nComboBoxCentType.SelectItem(PolonCentralType.Polon4900.ToString());
                 }
                 else if (polon is Polon4800)
                 {
-                    nComboBoxCentType.SelectItem(PolonCentralType._4800.ToString());
+                    nComboBoxCentType.SelectItem(PolonCentralType.Polon4800.ToString());
                 }
                 // The type is locked once a panel is assigned, because the concrete class chosen
                 // at creation fixes it.
@@ -186,11 +186,11 @@ namespace Calsavex.NIS.Client
         {
             if (polon == null)
             {
-                if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4100.ToString())
+                if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4100.ToString())
                     polon = new Polon4100(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
-                else if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4500.ToString())
+                else if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4500.ToString())
                     polon = new Polon4500(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
-                else if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType._4900.ToString())
+                else if (nComboBoxCentType.SelectedValue.ToString() == PolonCentralType.Polon4900.ToString())
                     polon = new Polon4900(nTextBoxName.Value, (int)nUpDownCom.Value, int.Parse(nComboBoxBoundRate.SelectedValue.ToString()));
             }
 
@@ -215,7 +215,7 @@ namespace Calsavex.NIS.Client
             PolonCentralType polonCentral = nComboBoxCentType.SelectedValue.ToString().ToEnum<PolonCentralType>();
             // The 4200 and 4800 types get no network controls. Hidden rather than Collapsed keeps
             // their space, so the layout does not shift when the type changes.
-            if (polonCentral == PolonCentralType._4200 || polonCentral == PolonCentralType._4800)
+            if (polonCentral == PolonCentralType.Polon4200 || polonCentral == PolonCentralType.Polon4800)
                 stckNet.Visibility = Visibility.Hidden;
             else
                 stckNet.Visibility = Visibility.Visible;
@@ -244,7 +244,7 @@ namespace Calsavex.NIS.Client
             {
                 polon.TransmissionCentral = true;
                 polon.MasterId = 0;
-                polon.NetworkCentralType = default(PolonCentralNetworkType);
+                polon.NetworkCentralType = 0;
                 polon.CentNb = 0;
                 polon.CentralGroup = new List<int>();
 

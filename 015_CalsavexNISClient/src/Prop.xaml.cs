@@ -935,7 +935,7 @@ namespace Calsavex.NIS.Client
 		{
 			// Single selection mode is used, and only the first returned element is used as the
 			// template.
-			SelectDeviceWindow sdw = new SelectDeviceWindow(new Devices(false, SelectionMethod.Single, Visibility.Visible), "Select a new element");
+			SelectDeviceWindow sdw = new SelectDeviceWindow(new Controls.Devices(false, SelectionMethod.Single, Visibility.Visible), "Select a new element");
 			bool? result = sdw.ShowDialog();
 			if (result == true)
 				ChangeType_Click(sdw.NewSelectedViusalElements);

@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using Calsavex.NIS.Client.Converters;
 using Calsavex.NIS.Common;
 using System;

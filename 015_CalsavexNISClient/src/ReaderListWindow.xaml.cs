@@ -1,6 +1,4 @@
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.FO;
-using Calsavex.NIS.QUASAREN2_Windows;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

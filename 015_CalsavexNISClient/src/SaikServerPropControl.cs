@@ -11,7 +11,6 @@ using Binding = System.Windows.Data.Binding;
 using System.Windows.Data;
 using Calsavex.NIS.Common.Saik;
 using Client.Core;
-using Calsavex.NIS.Enums;
 using Calsavex.NIS.Client.Helpers;
 
 namespace Calsavex.NIS.Client

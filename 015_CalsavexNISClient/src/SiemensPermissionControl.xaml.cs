@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Calsavex.NIS.Client.Event;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Comunication;

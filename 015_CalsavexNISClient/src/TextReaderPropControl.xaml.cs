@@ -29,6 +29,9 @@ namespace Calsavex.NIS.Client
             // while the rest of the view binds to the reader that later becomes DataContext.
             ConfigurationContent.DataContext = this;
             SeparatorContent.DataContext = this;
+            // The handlers read the selection from their sender, so they listen on the inner combo boxes.
+            nComboBoxCommunicationType.comboBox.SelectionChanged += nComboBoxCommunicationType_SelectionChanged;
+            nComboBoxSeparatorType.comboBox.SelectionChanged += nComboBoxSeparatorType_SelectionChanged;
             setBinding(nTextBoxName);
         }
 

@@ -25,7 +25,7 @@ namespace Calsavex.NIS.Client
 
         private IEditedPanelMediator editedPanelMediator;
         private bool CanSetPolonViewType;
-        private Devices devices;
+        private Controls.Devices devices;
 
         #endregion Private Fields
 
@@ -201,7 +201,7 @@ namespace Calsavex.NIS.Client
         {
             // Each call builds a fresh tree, so SetVisibility(true) replaces the previous tree
             // instance.
-            this.devices = new Devices(false, SelectionMethod.Multiple, Visibility.Visible);
+            this.devices = new Controls.Devices(false, SelectionMethod.Multiple, Visibility.Visible);
             if (this.devices != null)
             {
                 this.devices.nAppObjectsTree.SelectedItemChanged += this.NAppObjectsTree_SelectedItemChanged;

@@ -1,4 +1,3 @@
-using Seldelor.Controls;
 using Calsavex.NIS.Common;
 using Translation;
 using System;

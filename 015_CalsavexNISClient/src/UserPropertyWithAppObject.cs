@@ -6,7 +6,6 @@ using Calsavex.NIS.Common.ClientSide;
 
 using System.Linq;
 using System.Windows;
-using Calsavex.NIS.Client.Normal_Mode;
 using System;
 using Calsavex.NIS.Client.Configuration;
 using Calsavex.NIS.Client.Controls;

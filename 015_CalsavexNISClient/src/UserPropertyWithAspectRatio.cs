@@ -1,4 +1,3 @@
-using Calsavex.NIS.Client.Normal_Mode;
 using Calsavex.NIS.Common;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using Calsavex.NIS.Common;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows;
-using Calsavex.NIS.Client.Normal_Mode;
 
 namespace Calsavex.NIS.Client
 {

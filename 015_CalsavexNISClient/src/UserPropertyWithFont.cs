@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Collections.Generic;
 using Calsavex.NIS.Client;
-using Calsavex.NIS.Client.Normal_Mode;
 using Calsavex.NIS.Common;
 using System.ComponentModel;
 using Calsavex.NIS.Common.ClientSide;

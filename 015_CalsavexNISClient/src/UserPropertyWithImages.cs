@@ -2,7 +2,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Linq;
 using Calsavex.NIS.Client;
-using Calsavex.NIS.Client.Normal_Mode;
 using Calsavex.NIS.Common;
 using System.IO;
 using System.ComponentModel;

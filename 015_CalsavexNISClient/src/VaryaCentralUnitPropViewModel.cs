@@ -1,4 +1,3 @@
-using Ascom.NIS;
 using Lextm.SharpSnmpLib;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Common;
@@ -9,6 +8,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using Varya.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Client
 {
@@ -303,15 +303,15 @@ namespace Calsavex.NIS.Client
             else
             {
                 SystemIP sys = null;
-                IVaryaNetworkDevice nwd = null;
+                IObvariaNetworkDevice nwd = null;
                 if (AppObjects != null)
                 {
                     // When editing, the unit's own Id is excluded so it does not clash with
                     // itself.
                     if (MainObject == null)
-                        nwd = AppObjects.Where(x => x is IVaryaNetworkDevice && ((IVaryaNetworkDevice)x).IP == _ip).Select(a => a as IVaryaNetworkDevice).FirstOrDefault();
+                        nwd = AppObjects.Where(x => x is IObvariaNetworkDevice && ((IObvariaNetworkDevice)x).IP == _ip).Select(a => a as IObvariaNetworkDevice).FirstOrDefault();
                     else
-                        nwd = AppObjects.Where(x => x is IVaryaNetworkDevice && ((IVaryaNetworkDevice)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as IVaryaNetworkDevice).FirstOrDefault();
+                        nwd = AppObjects.Where(x => x is IObvariaNetworkDevice && ((IObvariaNetworkDevice)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as IObvariaNetworkDevice).FirstOrDefault();
                     if (MainObject == null)
                         sys = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip).Select(a => a as SystemIP).FirstOrDefault();
                     else
@@ -340,7 +340,7 @@ namespace Calsavex.NIS.Client
             {
                 if (AppObjects != null)
                 {
-                    if (AppObjects.Where(x => x is IVaryaDevice && ((IVaryaDevice)x).SerialNumber == _serialnumber && x.Id != MainObject.Id).FirstOrDefault() != null)
+                    if (AppObjects.Where(x => x is IObvariaDevice && ((IObvariaDevice)x).SerialNumber == _serialnumber && x.Id != MainObject.Id).FirstOrDefault() != null)
                     {
                         return new RuleResult(Translation.dictionary.Instance["Device with this serial number already exists"]);
                     }
@@ -391,7 +391,7 @@ namespace Calsavex.NIS.Client
             if (AppObjects != null)
             {
                 SystemIP acu1 = null;
-                IVaryaNetworkDevice dev = null;
+                IObvariaNetworkDevice dev = null;
                 if (MainObject == null)
                 {
                     acu1 = (AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == IP && ((SystemIP)x).Port == Convert.ToInt32(Port)).FirstOrDefault() as SystemIP);
@@ -402,11 +402,11 @@ namespace Calsavex.NIS.Client
                 }
                 if (MainObject == null)
                 {
-                    dev = (AppObjects.Where(x => x is IVaryaNetworkDevice && ((IVaryaNetworkDevice)x).IP == IP && ((IVaryaNetworkDevice)x).Port == Convert.ToInt32(Port)).FirstOrDefault() as IVaryaNetworkDevice);
+                    dev = (AppObjects.Where(x => x is IObvariaNetworkDevice && ((IObvariaNetworkDevice)x).IP == IP && ((IObvariaNetworkDevice)x).Port == Convert.ToInt32(Port)).FirstOrDefault() as IObvariaNetworkDevice);
                 }
                 else
                 {
-                    dev = (AppObjects.Where(x => x is IVaryaNetworkDevice && ((IVaryaNetworkDevice)x).IP == IP && ((IVaryaNetworkDevice)x).Port == Convert.ToInt32(Port) && x.Id != MainObject.Id).FirstOrDefault() as IVaryaNetworkDevice);
+                    dev = (AppObjects.Where(x => x is IObvariaNetworkDevice && ((IObvariaNetworkDevice)x).IP == IP && ((IObvariaNetworkDevice)x).Port == Convert.ToInt32(Port) && x.Id != MainObject.Id).FirstOrDefault() as IObvariaNetworkDevice);
                 }
                 if (acu1 != null || dev != null)
                 {

@@ -5,6 +5,7 @@ using System.Linq;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Client.Helpers;
 using Varya.Interfaces;
+using Obvaria.Interfaces;
 
 namespace Calsavex.NIS.Client
 {
@@ -105,9 +106,9 @@ namespace Calsavex.NIS.Client
             {
                 return new RuleResult(Translation.dictionary.Instance["Serial number must be not empty"]);
             }
-            // Unlike the number, the serial number must be unique across every IVaryaDevice, not
+            // Unlike the number, the serial number must be unique across every IObvariaDevice, not
             // only monitoring units. The comparison is exact, so "A1" and "a1" count as different.
-            if (MainObject != null && AppObjects != null && AppObjects.Where((AppObject x) => x is IVaryaDevice && ((IVaryaDevice)x).SerialNumber == _serialnumber && x.Id != MainObject.Id).FirstOrDefault() != null)
+            if (MainObject != null && AppObjects != null && AppObjects.Where((AppObject x) => x is IObvariaDevice && ((IObvariaDevice)x).SerialNumber == _serialnumber && x.Id != MainObject.Id).FirstOrDefault() != null)
             {
                 return new RuleResult(Translation.dictionary.Instance["Device with this serial number already exists"]);
             }
@@ -121,8 +122,8 @@ namespace Calsavex.NIS.Client
             {
                 SystemIP systemIP = MainObject == null ? (SystemIP)AppObjects.Where(x => (x is SystemIP) && (((SystemIP)x).IP == IP && ((SystemIP)x).Port == Convert.ToInt32(Port))).FirstOrDefault()
                     : (SystemIP)AppObjects.Where(x => (x is SystemIP) && (((SystemIP)x).IP == IP && ((SystemIP)x).Port == Convert.ToInt32(Port) && x.Id != MainObject.Id)).FirstOrDefault();
-                IVaryaNetworkDevice varya = MainObject == null ? (IVaryaNetworkDevice)AppObjects.Where(x => (x is IVaryaNetworkDevice) && (((IVaryaNetworkDevice)x).IP == IP && ((IVaryaNetworkDevice)x).Port == Convert.ToInt32(Port))).FirstOrDefault()
-                    : (IVaryaNetworkDevice)AppObjects.Where(x => (x is IVaryaNetworkDevice) && (((IVaryaNetworkDevice)x).IP == IP && ((IVaryaNetworkDevice)x).Port == Convert.ToInt32(Port) && x.Id != MainObject.Id)).FirstOrDefault();
+                IObvariaNetworkDevice varya = MainObject == null ? (IObvariaNetworkDevice)AppObjects.Where(x => (x is IObvariaNetworkDevice) && (((IObvariaNetworkDevice)x).IP == IP && ((IObvariaNetworkDevice)x).Port == Convert.ToInt32(Port))).FirstOrDefault()
+                    : (IObvariaNetworkDevice)AppObjects.Where(x => (x is IObvariaNetworkDevice) && (((IObvariaNetworkDevice)x).IP == IP && ((IObvariaNetworkDevice)x).Port == Convert.ToInt32(Port) && x.Id != MainObject.Id)).FirstOrDefault();
                 if (systemIP != null || varya != null)
                 {
                     return new RuleResult(Translation.dictionary.Instance["Device with this credentials alredy exists"]);
@@ -142,15 +143,15 @@ namespace Calsavex.NIS.Client
             {
                 return new RuleResult(Translation.dictionary.Instance["Enter the correct IP address"]);
             }
-            IVaryaNetworkDevice varya = null;
+            IObvariaNetworkDevice varya = null;
             SystemIP systemIP = null;
 
             if (AppObjects != null)
             {
                 // Here the IP alone is a clash, whatever the port. The same dual check as in
                 // ValidateDeviceCredentials covers both network devices and SystemIP entries.
-                varya = MainObject == null ? AppObjects.Where(x => x is IVaryaNetworkDevice && ((IVaryaNetworkDevice)x).IP == _ip).Select(a => a as IVaryaNetworkDevice).FirstOrDefault()
-                    : AppObjects.Where(x => x is IVaryaNetworkDevice && ((IVaryaNetworkDevice)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as IVaryaNetworkDevice).FirstOrDefault();
+                varya = MainObject == null ? AppObjects.Where(x => x is IObvariaNetworkDevice && ((IObvariaNetworkDevice)x).IP == _ip).Select(a => a as IObvariaNetworkDevice).FirstOrDefault()
+                    : AppObjects.Where(x => x is IObvariaNetworkDevice && ((IObvariaNetworkDevice)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as IObvariaNetworkDevice).FirstOrDefault();
                 systemIP = MainObject == null ? AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip).Select(a => a as SystemIP).FirstOrDefault()
                     : AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as SystemIP).FirstOrDefault();
                 if (varya != null || systemIP != null)

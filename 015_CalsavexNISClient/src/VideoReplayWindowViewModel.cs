@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Utilities.Commands;
 using Calsavex.NIS.Common;
-using Frame = Calsavex.NIS.Common.Frame;
 using Calsavex.NIS.Common.ClientSide;
 
 namespace Calsavex.NIS.Client

@@ -4,16 +4,13 @@ using System.Collections.Generic;
 using Calsavex.NIS.Common;
 using Torlaren.Integrations.Polon.P6000;
 using Torlaren.Integrations.Polon.Common;
-using Calsavex.NIS.Common.ParameterDictionary;
 using Calsavex.NIS.Common.P6000.ConfigurationXml;
 using Calsavex.NIS.Client.Devices.PolonFactory.P6000;
-using Calsavex.UieZoneContainers.Contracts;
 using Calsavex.NIS.Client.Devices;
 using Calsavex.NIS.Common.P6000;
-using Calsavex.NIS.Common.Data;
 using System.Windows;
 using System.Windows.Threading;
-using Calsavex.NIS.Common.Data.Structure.Enum;
+using Calsavex.PELSALIA.Client.Devices.PolonFactory.P6000;
 
 namespace Calsavex.NIS.Client
 {

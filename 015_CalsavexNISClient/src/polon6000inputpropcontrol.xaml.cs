@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Calsavex.NIS.Client.Devices.PolonFactory.P6000;
 using Calsavex.NIS.Common;
+using Calsavex.NIS.Client.Controls;
+using Calsavex.PELSALIA.Client.Devices.PolonFactory.P6000;
 
 namespace Calsavex.NIS.Client
 {

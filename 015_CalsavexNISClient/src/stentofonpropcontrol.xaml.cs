@@ -11,7 +11,7 @@ namespace Calsavex.NIS.Client
     /// </summary>
     public partial class StentofonPropControl : UserControlWithValidationInfo, ISetProp, INewDevice
     {
-        Stentofon central;
+        Common.Stentofon central;
 
         public StentofonPropControl()
         {
@@ -25,13 +25,13 @@ namespace Calsavex.NIS.Client
             nTextBoxName.validation = new AppObjectNameValidation(id, appObjects);          
         }
 
-        public StentofonPropControl(Stentofon central, List<Common.AppObject> appObjects)
+        public StentofonPropControl(Common.Stentofon central, List<Common.AppObject> appObjects)
             : this(appObjects, central.Id)
         {
             this.Central = central;
         }
 
-        public Stentofon Central
+        public Common.Stentofon Central
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Calsavex.NIS.Client
                     {
                         if (central == null)
                         {
-                            central = new Stentofon(nTextBoxName.Value, nTextBoxIP.Value, (int)nUpDownPort.Value);
+                            central = new Common.Stentofon(nTextBoxName.Value, nTextBoxIP.Value, (int)nUpDownPort.Value);
                         }
                         else
                             SetProp();

@@ -1,6 +1,7 @@
 #nullable disable
 namespace Calsavex.NIS.Client;
 
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

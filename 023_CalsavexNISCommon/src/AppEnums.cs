@@ -132,7 +132,8 @@ namespace Calsavex.NIS.Common
     {
         IP,
         RTU,
-        [System.Xml.Serialization.XmlIgnore] TCP = IP
+        [System.Xml.Serialization.XmlIgnore] TCP = IP,
+        [System.Xml.Serialization.XmlIgnore] RS = RTU
     }
 
     /// <summary>
@@ -147,7 +148,8 @@ namespace Calsavex.NIS.Common
         [System.ComponentModel.Description("dList Controller")]
         dList = 1,
         [System.ComponentModel.Description("Sensor control unit 835")]
-        SCU835 = 2
+        SCU835 = 2,
+        [System.Xml.Serialization.XmlIgnore] CEN01 = dList
     }
 
     public enum GalaxyModuleType

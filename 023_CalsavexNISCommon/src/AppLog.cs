@@ -53,5 +53,17 @@ namespace Calsavex.NIS.Common
                 }
             }
         }
+
+        /// <summary>
+        /// The event types logged by the application itself (a new array on each read).
+        /// </summary>
+        public static LogType[] PossibleLogTypesList =>
+            new LogType[]
+            {
+                LogType.Application_Start, LogType.Application_Restart, LogType.Application_Stop,
+                LogType.ApplicationReaction_Execute, LogType.BackupStart, LogType.BackupEnded, LogType.BackupErrorOccured,
+                LogType.Report_Execute, LogType.Report_Error, LogType.Report_NotGenerated, LogType.EMailNotSend,
+                LogType.SMSNotSend, LogType.LicenseLimitDisconnection, LogType.SNMPBindDown, LogType.SNMPCommunicationEstablished,
+            };
     }
 }

@@ -29,9 +29,15 @@ namespace Calsavex.NIS.Common
         {
         }
 
+        /// <summary>
+        /// A new object takes its Id from the range this process holds (a client asks the server
+        /// for ranges), so the objects built with it can be linked to it at once. Objects read
+        /// back from XML keep theirs.
+        /// </summary>
         public AppObject(string name)
         {
             _name = name;
+            Id = Kernel.GetNewId();
         }
 
         #region Configuration

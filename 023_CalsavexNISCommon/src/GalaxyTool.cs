@@ -26,6 +26,15 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public static readonly int[] KeyPadArray = GalaxyProtocol.avaibleKeyPad.Values.Select(x => Convert.ToInt32(x)).ToArray();
 
+        /// <summary>
+        /// The user mask a new central starts with: every ordinary user (1 to NormalUserCount) of
+        /// the first model, the one the editor preselects.
+        /// </summary>
+        public static System.Collections.Generic.List<int> GetDefaultMaskedValue()
+        {
+            return Enumerable.Range(1, GalaxyInfoSystemFactory.GetInfoSystem(default(GalaxyModelType)).NormalUserCount).ToList();
+        }
+
         public static byte[] ConcatenateArrays(byte[] first, byte[] second)
         {
             return first.ConcateArray(second);

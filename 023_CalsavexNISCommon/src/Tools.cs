@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Mail;
 using System.Reflection;
+using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using Translation;
@@ -19,6 +20,61 @@ namespace Calsavex.NIS.Common
     /// </summary>
     public static class Tools
     {
+        /// <summary>
+        /// The size of one part of a file sent to or read from the server (its part size).
+        /// </summary>
+        public const int bufferSize = 512 * 1024;
+
+        public delegate void stopPlayingHandler(object sender, EventArgs e);
+
+        /// <summary>
+        /// Raised once when the test audio of PlayTestAudio ends; each play subscribes anew.
+        /// </summary>
+        public static event stopPlayingHandler stopPlayingEvent;
+
+        /// <summary>
+        /// Plays an audio file for a test, stopping the one that plays.
+        /// </summary>
+        public static void PlayTestAudio(string path)
+        {
+            TestAudio.Play(path);
+        }
+
+        public static void StopTestAudio()
+        {
+            TestAudio.Stop();
+        }
+
+        /// <summary>
+        /// The player of the test audio, apart so that Tools loads without PresentationCore.
+        /// </summary>
+        private static class TestAudio
+        {
+            private static MediaPlayer player;
+
+            public static void Play(string path)
+            {
+                Stop();
+                player = new MediaPlayer();
+                player.MediaEnded += (sender, e) =>
+                {
+                    Stop();
+                    var handler = stopPlayingEvent;
+                    stopPlayingEvent = null;
+                    handler?.Invoke(sender, e);
+                };
+                player.Open(new Uri(path, UriKind.Absolute));
+                player.Play();
+            }
+
+            public static void Stop()
+            {
+                player?.Stop();
+                player?.Close();
+                player = null;
+            }
+        }
+
         #region States
 
         public static int BoolToInt(this bool value)
@@ -172,6 +228,20 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
+        /// The element's name behind those of its parents, topmost first: "System-Panel-Zone1".
+        /// </summary>
+        public static string getDeviceRecurency(AppObject element, IEnumerable<AppObject> list)
+        {
+            string name = element.Name;
+            var visited = new HashSet<long> { element.Id };
+            for (var parent = ElementHasParent(element, list); parent != null && visited.Add(parent.Id); parent = ElementHasParent(parent, list))
+            {
+                name = parent.Name + "-" + name;
+            }
+            return name;
+        }
+
+        /// <summary>
         /// The licence option of the system that the object belongs to (the object itself when it
         /// is a system); Unknown when it belongs to none.
         /// </summary>
@@ -208,12 +278,75 @@ namespace Calsavex.NIS.Common
             return result;
         }
 
+        /// <summary>
+        /// The text of the enum value's [Description] attribute, or its name when it has none.
+        /// </summary>
+        public static string GetEnumDescription(Enum value)
+        {
+            return value.Description();
+        }
+
+        public static string GenereteUniqueName(IEnumerable<string> existingNames, string name)
+        {
+            return SetOrGenerateUniqeName(existingNames, name);
+        }
+
+        /// <summary>
+        /// The baud rate of its number ("9600"); BR_Unknown for another text.
+        /// </summary>
+        public static Baudrate StringToBoundRate(string rate)
+        {
+            return int.TryParse(rate, out int value) && Enum.IsDefined(typeof(Baudrate), value) ? (Baudrate)value : Baudrate.BR_Unknown;
+        }
+
+        /// <summary>
+        /// The product name of this machine's Windows, or the OS version where the registry has none.
+        /// </summary>
+        public static string GetOSFriendlyName()
+        {
+            try
+            {
+                using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+                {
+                    if (key?.GetValue("ProductName") is string name)
+                        return name;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return Environment.OSVersion.VersionString;
+        }
+
+        public static System.Drawing.Color MediaToDrawing(System.Windows.Media.Color color)
+        {
+            return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+        }
+
         public static Version ParseVersion(string version)
         {
             return new Version(version.Trim());
         }
 
         #endregion Names and versions
+
+        /// <summary>
+        /// True when neither the element nor anything in its logical tree holds a validation
+        /// error (a bound field whose rule failed).
+        /// </summary>
+        public static bool IsValid(System.Windows.DependencyObject element)
+        {
+            return !System.Windows.Controls.Validation.GetHasError(element) &&
+                System.Windows.LogicalTreeHelper.GetChildren(element).OfType<System.Windows.DependencyObject>().All(IsValid);
+        }
+
+        /// <summary>
+        /// True when the text is made of that one character only, such as a PIN of "0000".
+        /// </summary>
+        public static bool checkIfStringConsistOneChar(string text, char character)
+        {
+            return !string.IsNullOrEmpty(text) && text.All(c => c == character);
+        }
 
         #region Language
 

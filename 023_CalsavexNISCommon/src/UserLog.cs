@@ -71,5 +71,15 @@ namespace Calsavex.NIS.Common
                 }
             }
         }
+
+        /// <summary>
+        /// The event types logged as an operator's (a new array on each read).
+        /// </summary>
+        public static LogType[] PossibleLogTypesList =>
+            new LogType[]
+            {
+                LogType.Login, LogType.Logout, LogType.LoginSystem, LogType.LogoutSystem, LogType.ExitProg,
+                LogType.WorkplaceLocked, LogType.WorkplaceUnlocked, LogType.AlarmCommit, LogType.User,
+            };
     }
 }

@@ -23,7 +23,7 @@ namespace Calsavex.NIS.Common
     /// Base Class of all ValbeBex controllers.
     /// </summary>
     [Serializable]
-    public abstract class ValbeBexControllerBase : CommonSystem, IValbeBexSettableController
+    public abstract class ValbeBexControllerBase : CommonSystem, IValbeBexSettableController, Entities.IAccessController
     {
         #region attributes
 

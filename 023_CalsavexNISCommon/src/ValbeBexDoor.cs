@@ -20,7 +20,7 @@ namespace Calsavex.NIS.Common
     /// A door driven by a ValbeBex controller, which it finds through ContID.
     /// </summary>
     [Serializable]
-    public class ValbeBexDoor : Door, ZENRIREN.Entities.IValbeBexSettableDoor, IUndeletableElement
+    public class ValbeBexDoor : Door, ZENRIREN.Entities.IValbeBexSettableDoor, IUndeletableElement, Entities.IAccessDoor
     {
         /// <summary>
         /// Starts dirty, so a new door counts as not yet configured on the controller until a setup

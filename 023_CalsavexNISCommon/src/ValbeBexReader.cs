@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 namespace Calsavex.NIS.Common
 {
 	[Serializable]
-	public class ValbeBexReader : Reader, IValbeBexSettableReader, ICloneable, IUndeletableElement
+	public class ValbeBexReader : Reader, IValbeBexSettableReader, ICloneable, IUndeletableElement, Entities.IAccessReader
 	{
 
 		public ValbeBexReader()

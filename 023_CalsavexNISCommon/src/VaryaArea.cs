@@ -18,7 +18,7 @@ namespace Calsavex.NIS.Common
     /// A class that represents area in Varepy
     /// </summary>
     [Serializable]
-    public class VaryaArea : Partition, IObvariaElement, INotifyStateAndElement, IUndeletableElement
+    public class VaryaArea : Partition, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IUndeletableElement
     {
         /// <summary>
         /// OID where alarm type is stored

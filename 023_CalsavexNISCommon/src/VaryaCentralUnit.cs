@@ -21,7 +21,7 @@ namespace Calsavex.NIS.Common {
     using Obvaria.Interfaces;
 
     [Serializable]
-    public class VaryaCentralUnit : SystemIP, IObvariaElement, INotifyStateAndElement, IObvariaDevice, ISNMPTrapReceivingDevice, IObvariaNetworkDevice, IAlarmSystem {
+    public class VaryaCentralUnit : SystemIP, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IObvariaDevice, ISNMPTrapReceivingDevice, IObvariaNetworkDevice, IAlarmSystem {
 
         public int CentralUnitId { get; set; }
 

@@ -14,7 +14,7 @@ namespace Calsavex.NIS.Common
     /// logs, and it answers temperature and voltage orders.
     /// </summary>
     [Serializable]
-    public class VaryaDetector : Detector, IObvariaElement, INotifyStateAndElement, IObvariaDevice, IUndeletableElement
+    public class VaryaDetector : Detector, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IObvariaDevice, IUndeletableElement
     {
         #region Serializable fields
 

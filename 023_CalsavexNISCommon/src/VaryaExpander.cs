@@ -24,7 +24,7 @@ namespace Calsavex.NIS.Common
 	/// every descendant that is an IObvariaElement.
 	/// </summary>
 	[Serializable]
-	public class VaryaExpander : SystemElem, IObvariaElement, INotifyStateAndElement, IObvariaDevice, IUndeletableElement
+	public class VaryaExpander : SystemElem, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IObvariaDevice, IUndeletableElement
 	{
 		public int ExpanderId { get; set; }
 		public long VaryaDeviceId { get; set; }

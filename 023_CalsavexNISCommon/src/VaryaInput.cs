@@ -22,7 +22,7 @@ namespace Calsavex.NIS.Common
 	/// decides which extra state, if any, follows the raw value.
 	/// </summary>
 	[Serializable]
-	public class VaryaInput : Input, IObvariaIOR, IObvariaElement, INotifyStateAndElement, IUndeletableElement
+	public class VaryaInput : Input, IObvariaIOR, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IUndeletableElement
 	{
 		public string ParentDeviceType { get; set; }
 

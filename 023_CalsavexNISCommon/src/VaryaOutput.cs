@@ -21,7 +21,7 @@ namespace Calsavex.NIS.Common
     /// state with an event-log entry on each change.
     /// </summary>
     [Serializable]
-    public class VaryaOutput : Output, IObvariaIOR, IUndeletableElement
+    public class VaryaOutput : Output, IObvariaIOR, Varya.Interfaces.IVaryaElement, IUndeletableElement
     {
         public event EventHandler<ObvariaStateEvent> OnStateChanged;
         public event EventHandler OnEventChanged;

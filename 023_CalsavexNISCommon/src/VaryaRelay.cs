@@ -21,7 +21,7 @@ namespace Calsavex.NIS.Common
     /// with the "_rel" object name.
     /// </summary>
     [Serializable]
-    public class VaryaRelay : Output, IObvariaIOR, IUndeletableElement
+    public class VaryaRelay : Output, IObvariaIOR, Varya.Interfaces.IVaryaElement, IUndeletableElement
     {
         public event EventHandler<ObvariaStateEvent> OnStateChanged;
         public event EventHandler OnEventChanged;

@@ -8,7 +8,7 @@ using Obvaria.Interfaces;
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class VaryaSector : SimpleElemWithNb, IObvariaElement, INotifyStateAndElement, IUndeletableElement
+    public class VaryaSector : SimpleElemWithNb, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IUndeletableElement
     {
         #region IObvariaElement Members
 

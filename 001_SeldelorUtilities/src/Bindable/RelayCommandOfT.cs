@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 namespace Seldelor.Utilities.Bindable
 {
@@ -9,6 +10,7 @@ namespace Seldelor.Utilities.Bindable
     {
         private readonly Action<T> execute;
         private readonly Predicate<T> canExecute;
+        private readonly SynchronizationContext context = SynchronizationContext.Current;
 
         public event EventHandler CanExecuteChanged;
         public event EventHandler Executed;
@@ -33,6 +35,18 @@ namespace Seldelor.Utilities.Bindable
         public void RaiseCanExecuteChanged()
         {
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Raises CanExecuteChanged later, on the thread that made the command (through its
+        /// synchronization context), without waiting; with no context it is raised at once.
+        /// </summary>
+        public void RaiseCanExecuteChangedAsync()
+        {
+            if (context != null)
+                context.Post(_ => RaiseCanExecuteChanged(), null);
+            else
+                RaiseCanExecuteChanged();
         }
     }
 }

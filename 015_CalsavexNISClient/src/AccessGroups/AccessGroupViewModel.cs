@@ -1,4 +1,3 @@
-using Client.Core.Patrimonial;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Client.ViewModels;
 using Calsavex.NIS.Common;
@@ -11,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.AccessGroups
 {

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.AccessGroups
 {

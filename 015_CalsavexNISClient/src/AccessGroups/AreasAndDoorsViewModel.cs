@@ -9,6 +9,7 @@ using Calsavex.NIS.Common.Repositories;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.AccessGroups
 {

@@ -1,4 +1,3 @@
-using Calsavex.NIS.Client.PatriPirePages;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.AccessAreas;
 using Calsavex.NIS.Common.AccessGroups;
@@ -7,7 +6,6 @@ using Calsavex.NIS.Common.Entities;
 using Calsavex.NIS.Common.HolidaySchedules;
 using Calsavex.NIS.Common.Repositories;
 using Calsavex.NIS.Common.WeekSchedules;
-using Calsavex.NIS.Communication;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -315,7 +313,7 @@ namespace Calsavex.NIS.Client.AccessGroups
                 // Readers are attached to the door that is their first parent. The door shows
                 // their common schedule, which is null when they differ or when there are no
                 // readers.
-                var parent = node.Value.Component.GetParents(elements).FirstOrDefault();
+                var parent = ((AppObject)node.Value.Component).GetParents(elements).FirstOrDefault();
                 if (parent != null && parent.Id == door.Id)
                     children.Add(node);
             }

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using Calsavex.NIS.Client.Cards;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Common;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.AccessHolders
 { 

@@ -20,6 +20,8 @@ using Calsavex.NIS.Common.Helpers;
 using Translation;
 
 using DorsaTor.CachedBitmapImages;
+using Seldelor.Utilities.Bindable;
+using Calsavex.NIS.Client.Helpers;
 
 namespace Calsavex.NIS.Client.AccessHolders
 {

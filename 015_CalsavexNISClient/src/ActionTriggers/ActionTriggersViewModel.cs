@@ -1,7 +1,5 @@
 using Seldelor.Utilities;
 using Seldelor.Utilities.Bindable;
-using Seldelor.Utilities.Interfaces;
-using Obvaria.Nis.Client;
 using Client.Core;
 using Logs.Enum;
 using Microsoft.Win32;
@@ -22,7 +20,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using System.ServiceModel;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -30,6 +27,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Trigger = DorsaTor.Essential.Trigger;
+using User = DorsaTor.Essential.User;
 
 namespace Calsavex.NIS.Client.ActionTriggers {
     internal partial class ActionTriggersViewModel : ViewModelBase, IDataErrorInfo
@@ -1167,14 +1165,14 @@ namespace Calsavex.NIS.Client.ActionTriggers {
             List<Tuple<string, string>> resultList = new List<Tuple<string, string>>();
 
             // take all DeviceTrouble devices
-            List<AppObject> emitTestDevices = appObjectList.Where(x => x is DeviceTrouble.IDeviceTrouble).ToList();
+            List<AppObject> emitTestDevices = appObjectList.Where(x => x is IDeviceTrouble).ToList();
             
             // holds name of trouble
             List<string> damages = new List<string>();
 
             if (emitTestDevices != null)
             {
-                foreach (DeviceTrouble.IDeviceTrouble device in emitTestDevices)
+                foreach (IDeviceTrouble device in emitTestDevices)
                 {
                     foreach (string s in device.troubleCahe.GetPossibleTroubleTypes()) {
                         if (!damages.Contains(s)) damages.Add(s);
@@ -1983,6 +1981,25 @@ namespace Calsavex.NIS.Client.ActionTriggers {
         }
 
         #region Validation
+        /// <summary>
+        /// Checks the condition rows of the selected scenario as one expression, as the server
+        /// parses it (Evaluator.IsValid, ActionTrigger.BracketNestingLevel). An error names the row
+        /// of the faulty token and marks the scenario; no rows is no error.
+        /// </summary>
+        private void ValidateConditions() {
+            string error = null;
+            var tokens = Conditions.SelectMany(c => c.GetTokens()).ToList();
+            if (tokens.Count > 0 && !Evaluator<ConditionToken, bool>.IsValid(tokens, ActionTrigger.BracketNestingLevel, out _, out var result)) {
+                ConditionEntry entry = GetConditionEntry(result.TokenIndex);
+                error = Translation.dictionary.Instance[result.ErrorType.ToString()]
+                    + (entry != null ? " (" + (Conditions.IndexOf(entry) + 1) + ")" : string.Empty);
+            }
+            ConditionsError = error;
+            if (SelectedTrigger != null) {
+                SelectedTrigger.ConditionsError = error != null;
+            }
+        }
+
         /// <summary>
         /// Maps a position in the flat token list to the row that holds it, using running token
         /// counts. With counts 3, 2 and 4, index 4 falls in the second row (3 &lt;= 4 &lt; 5). An

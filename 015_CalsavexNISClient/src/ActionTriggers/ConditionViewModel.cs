@@ -37,9 +37,9 @@ namespace Calsavex.NIS.Client.ActionTriggers
             // IndexOutOfRangeException.
             _conditionViewModels = new ConditionViewModelBase[10];
             _conditionViewModels[(int)TriggerType.Log] = new ElementConditionViewModel(appObjects, treeView, logs, states, persons, compositePersons, damages, polonLines, logCategories, users);
-            // Device and application events share one ElementConditionViewModel instance, so
+            // Device events and state changes share one ElementConditionViewModel instance, so
             // switching between these two triggers keeps whatever was already entered.
-            _conditionViewModels[(int)TriggerType.LogApp] = _conditionViewModels[(int)TriggerType.Log];
+            _conditionViewModels[(int)TriggerType.State] = _conditionViewModels[(int)TriggerType.Log];
             _conditionViewModels[(int)TriggerType.LogCategory] = new LogCategoryConditionViewModel(logCategories);
             _conditionViewModels[(int)TriggerType.LogAccountApp] = new ApplicationConditionViewModel(users);
             _conditionViewModels[(int)TriggerType.ButtonOrCommand] = new ManualConditionViewModel();
@@ -101,7 +101,7 @@ namespace Calsavex.NIS.Client.ActionTriggers
         /// </summary>
         public string AddOrOkText => Conditions == null ? Translation.dictionary.Instance["Add"] : Translation.dictionary.Instance["Ok"];
         /// <summary>
-        /// Only the Log slot needs loading and unloading. The LogApp slot points to the same
+        /// Only the Log slot needs loading and unloading. The State slot points to the same
         /// instance.
         /// </summary>
         public void Load()

@@ -5,7 +5,6 @@ using Calsavex.NIS.Common.Entities;
 using Calsavex.NIS.Common.Helpers;
 using Calsavex.NIS.Client.Actions.DevLogConfigurationCtrl;
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.Users;
 using Calsavex.NIS.Common.AccessHolders;
 using Calsavex.NIS.Common.DeviceTrouble;
 using System;

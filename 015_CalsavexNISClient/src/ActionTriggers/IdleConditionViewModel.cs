@@ -1,6 +1,7 @@
 using Calsavex.NIS.Common;
 using System.Collections.Generic;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 namespace Calsavex.NIS.Client.ActionTriggers
 {

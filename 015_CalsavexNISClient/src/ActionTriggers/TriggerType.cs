@@ -15,6 +15,10 @@ namespace Calsavex.NIS.Client.ActionTriggers
         Variable,
         VirtualZone,
         IdleTimeout,
-        Trigger
+        Trigger,
+        /// <summary>
+        /// The operators' application events: the editor slot of LogApp.
+        /// </summary>
+        LogAccountApp = LogApp
     }
 }

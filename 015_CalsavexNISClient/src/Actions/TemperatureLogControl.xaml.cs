@@ -8,8 +8,6 @@ using System.Windows.Input;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Collections;
-using Calsavex.NIS.Common.Tools;
-using Calsavex.NIS.DataAccessExtension;
 using Calsavex.NIS.Client.Controls;
 namespace Calsavex.NIS.Client.Actions
 {

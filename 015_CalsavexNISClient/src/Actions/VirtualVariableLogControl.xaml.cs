@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Collections;
-using Calsavex.NIS.Common.Tools;
-using Calsavex.NIS.DataAccessExtension;
 namespace Calsavex.NIS.Client.Actions
 {
     /// <summary>

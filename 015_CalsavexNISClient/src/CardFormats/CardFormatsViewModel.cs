@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.CardFormats;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.CardFormats
 {

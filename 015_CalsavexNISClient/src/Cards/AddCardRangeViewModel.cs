@@ -5,6 +5,7 @@ using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Providers;
 using System;
 using System.Collections.Generic;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Cards
 {

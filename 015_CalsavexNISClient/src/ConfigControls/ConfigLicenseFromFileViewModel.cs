@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using System;
 using System.Collections.Generic;
 using System.Windows;

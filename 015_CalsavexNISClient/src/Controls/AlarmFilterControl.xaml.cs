@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -5,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CustomControls;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.AppLogic;
 using Calsavex.NIS.Common.Collections;
 using Utilities.ExtensionMethods;
 

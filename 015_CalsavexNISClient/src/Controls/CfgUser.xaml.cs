@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using DorsaTor.Essential;
+using User = DorsaTor.Essential.User;
 
 namespace Calsavex.NIS.Client.Controls
 {
@@ -14,7 +15,7 @@ namespace Calsavex.NIS.Client.Controls
             InitializeComponent();
         }
 
-        public bool HasStentofon => ClientSide.Instance.CurrentAppObjects.Exists(x => x is Stentofon);
+        public bool HasStentofon => ClientSide.Instance.CurrentAppObjects.Exists(x => x is Common.Stentofon);
 
         public System.Collections.Generic.IEnumerable<StentofonStation> Stations => ClientSide.Instance.CurrentAppObjects.OfType<StentofonStation>();
 

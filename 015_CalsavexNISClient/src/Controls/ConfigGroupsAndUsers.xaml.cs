@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.Win32;
 using Translation;
 using DorsaTor.Essential;
 

@@ -5,6 +5,8 @@ using DorsaTor.Essential;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Utilities.StaticClasses;
+using Seldelor.Utilities.Bindable;
+using User = DorsaTor.Essential.User;
 
 namespace Calsavex.NIS.Client.Controls
 {

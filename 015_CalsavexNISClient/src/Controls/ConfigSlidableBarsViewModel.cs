@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using System.Collections;

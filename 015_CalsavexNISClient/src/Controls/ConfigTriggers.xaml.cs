@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using DorsaTor.Essential;
-using Client.Common.Dialogs;
 
 namespace Calsavex.NIS.Client.Controls
 {

@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using System;
@@ -9,6 +10,7 @@ using System.Text;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using MessageBoxType = System.Windows.MessageBoxImage;
 using Translation;
 using Utilities.WPF;
 using DorsaTor.Essential;

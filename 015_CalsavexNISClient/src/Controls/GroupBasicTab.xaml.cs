@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Calsavex.NIS.Client.Converters;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.Win32;
 using Button = System.Windows.Controls.Button;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;

@@ -5,10 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Common.AppLogic;
 using Calsavex.NIS.Common.Collections;
 using Calsavex.NIS.Common.ClientSide;
 using Utilities.ExtensionMethods;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Controls
 {

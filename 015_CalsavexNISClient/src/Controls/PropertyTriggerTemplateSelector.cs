@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using DorsaTor.Essential;
+using Trigger = DorsaTor.Essential.Trigger;
 
 namespace Calsavex.NIS.Client.Controls
 {

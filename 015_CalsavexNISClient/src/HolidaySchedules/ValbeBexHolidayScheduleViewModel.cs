@@ -4,9 +4,9 @@ using Calsavex.NIS.Common.HolidaySchedules;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Calsavex.NIS.Common.Enums;
 using Translation;
 using System.Linq;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.HolidaySchedules
 {

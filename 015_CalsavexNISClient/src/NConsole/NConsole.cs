@@ -237,8 +237,12 @@ namespace Calsavex.NIS.Client.NConsole
             return text;
         }
 
+        /// <summary>
+        /// Shows a line (the input echoed, or an answer) as the newest entry of this console.
+        /// </summary>
         public void WriteLine(String line)
         {
+            Content.Insert(0, new LogAdapterAppObject(new DeviceLog(LogType.STATUS_DEVICE, null, String.Empty, line, DateTime.Now, true)));
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace Calsavex.NIS.Client.Permissions
             var results = string.Empty;
             // A code is accepted only if it has 4 to 8 characters, all digits. Anything else is
             // ignored and the prompt stays visible.
-            if (InputPasswordCentral.ShowInput(Translation.dictionary.Instance["Password"], out results))
+            if (InputPasswordCentral.ShowInput(Translation.dictionary.Instance["Password"], ref results))
                 if (!string.IsNullOrWhiteSpace(results))
                     if (results.Length >= 4 && results.Length <= 8 && results.IsDigitsOnly())
                     {

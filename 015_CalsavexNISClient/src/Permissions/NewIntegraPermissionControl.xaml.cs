@@ -1,5 +1,4 @@
 using CustomControls;
-using Calsavex.FontAwesome;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
 using static Calsavex.NIS.Client.Controls.ArrayByteListControl;

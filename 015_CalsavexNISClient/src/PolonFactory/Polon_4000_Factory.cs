@@ -1560,6 +1560,86 @@ namespace Calsavex.NIS.Client.PolonFactory
         }
 
         /// <summary>
+        /// Methode de actualizer pour les zones
+        /// </summary>
+        /// <param name="oldListAppObjects"></param>
+        /// <param name="newListAppObjects"></param>
+        private void ActualizePolonZones(ref List<AppObject> oldListAppObjects, ref List<AppObject> newListAppObjects)
+        {
+            List<AppObject> oldZones = oldListAppObjects.Where(appOb => appOb is PolonZone && ((PolonZone)appOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> newZones = newListAppObjects.Where(newAppOb => newAppOb is PolonZone && ((PolonZone)newAppOb).ParentId == copySelectedObject.Id).ToList();
+
+            foreach (AppObject oldZone in oldZones)
+            {
+                // Zones match on Nb. The old zone is kept with its Id, and its elements are
+                // reconciled with those of the new zone: same type, loop and number, as for the
+                // central's linear elements. An old zone with no match is removed with its
+                // elements and their inputs and outputs.
+                AppObject newZone = newZones.FirstOrDefault(zone => (zone as PolonZone).Nb == (oldZone as PolonZone).Nb);
+                List<AppObject> oldElements = oldListAppObjects.Where(appOb => appOb is SystemElem && ((SystemElem)appOb).ParentId == oldZone.Id).ToList();
+                List<AppObject> newElements = newZone == null ? new List<AppObject>()
+                    : newListAppObjects.Where(newAppOb => newAppOb is SystemElem && ((SystemElem)newAppOb).ParentId == newZone.Id).ToList();
+                foreach (AppObject oldElement in oldElements)
+                {
+                    AppObject newElement = newElements.FirstOrDefault(element => element.GetType() == oldElement.GetType()
+                                && Equals(LoopAndNumber(element), LoopAndNumber(oldElement)));
+                    if (newElement != null)
+                    {
+                        ActualizePolonLinearInputsOutputs(ref oldListAppObjects, ref newListAppObjects, oldElement, newElement);
+                        newElements.Remove(newElement);
+                    }
+                    else
+                    {
+                        oldListAppObjects.RemoveAll(appOb => appOb is SystemElem && ((SystemElem)appOb).ParentId == oldElement.Id);
+                        oldListAppObjects.Remove(oldElement);
+                    }
+                }
+
+                if (newZone == null)
+                {
+                    oldListAppObjects.Remove(oldZone);
+                    continue;
+                }
+
+                // Elements new to the zone move under the kept zone, with their inputs and outputs.
+                foreach (AppObject newElement in newElements)
+                {
+                    ((SystemElem)newElement).ParentId = oldZone.Id;
+                    oldListAppObjects.Add(newElement);
+                    oldListAppObjects.AddRange(newListAppObjects.Where(appOb => appOb is SystemElem && ((SystemElem)appOb).ParentId == newElement.Id));
+                }
+                newZones.Remove(newZone);
+            }
+
+            // A new zone is added with its elements and their inputs and outputs.
+            foreach (AppObject newZone in newZones)
+            {
+                oldListAppObjects.Add(newZone);
+                foreach (AppObject newElement in newListAppObjects.Where(appOb => appOb is SystemElem && ((SystemElem)appOb).ParentId == newZone.Id).ToList())
+                {
+                    oldListAppObjects.Add(newElement);
+                    oldListAppObjects.AddRange(newListAppObjects.Where(appOb => appOb is SystemElem && ((SystemElem)appOb).ParentId == newElement.Id));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The loop and number that place a detector or a linear element; null for other objects.
+        /// </summary>
+        private static Tuple<int, int> LoopAndNumber(AppObject element)
+        {
+            if (element is PolonLinearElement linear)
+            {
+                return Tuple.Create(linear.LoopNb, linear.Nb);
+            }
+            if (element is FireDetector detector)
+            {
+                return Tuple.Create(detector.LoopNb, detector.Nb);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Methode de actualizer pour les elements envenueux de configuration Polon
         /// </summary>
         /// <param name="oldListAppObjects"></param>

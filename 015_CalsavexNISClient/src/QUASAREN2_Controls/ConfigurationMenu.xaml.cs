@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Client.Controls;
+using Calsavex.NIS.Client.QUASAREN2_Controls.MenuControl;
 using Calsavex.NIS.Client.QUASAREN2_Windows;
 using Calsavex.NIS.Client.SlidableBars;
 using Utilities.WPF;
@@ -172,6 +173,16 @@ namespace Calsavex.NIS.Client.QUASAREN2_Controls
         public void ExitEditMode()
         {
             return;
+        }
+
+        public void ExitEditModeWithoutChanges()
+        {
+        }
+
+        public IPanelWindowLayoutManager PanelWindowLayoutManager
+        {
+            get { return _layoutManager; }
+            set { _layoutManager = value; }
         }
 
         public void RefreshStatusBar()

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common;
+using EnumPopupType = Calsavex.NIS.Client.MessageBoxIcon;
 
 
 namespace Calsavex.NIS.Client.Res

@@ -1,5 +1,4 @@
 using System.Windows;
-using Calsavex.NIS.SilentLogOn;
 
 namespace Calsavex.NIS.Client.Sleeper
 {

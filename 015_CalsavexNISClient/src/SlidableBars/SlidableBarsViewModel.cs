@@ -4,6 +4,7 @@ using Calsavex.NIS.Common.SlidableBars;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.SlidableBars
 {

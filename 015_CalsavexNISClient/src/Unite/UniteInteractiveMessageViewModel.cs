@@ -148,7 +148,7 @@ namespace Calsavex.NIS.Client.Unite
             }
             catch (Exception ex)
             {
-                LogsTools.AddErrorToFileWithInnerExceptions($"{nameof(UniteSendNormalMessageViewModel)} GetOrders ", ex);
+                LogsTools.AddErrorToFileWithInnerExceptions($"{nameof(UniteMessageViewModelBase)} GetOrders ", ex);
             }
         }
         #endregion

@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Translation;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.WeekSchedules
 {
@@ -451,9 +452,9 @@ namespace Calsavex.NIS.Client.WeekSchedules
         public ViewModelBase SelectedSchedule { get; set; }
 
         /// <summary>
-        /// Every category other than Regular counts as fixed: it cannot be renamed or removed.
+        /// Every category other than Mutable counts as fixed: it cannot be renamed or removed.
         /// </summary>
-        public bool IsFixed => Composite.Category != CompositeWeekScheduleCategory.Regular;
+        public bool IsFixed => Composite.Category != WeekScheduleCategory.Mutable;
 
         public string Name
         {

@@ -56,18 +56,13 @@ namespace Calsavex.NIS.Common.Collections
         /// </summary>
         public int Count => Root.Count;
 
-        public static TreeNodeView<T> CreateView(TreeNode<T> source, Func<TreeNode<T>, bool> filter)
-        {
-            return CreateView(source, filter, null, null, int.MaxValue, null);
-        }
-
         /// <summary>
         /// Builds the view at once. Progress is reported in percent every progressStep source
         /// nodes; edits of the tree and refreshes take syncRoot; a refresh made off the
         /// dispatcher's thread hands the new nodes to that thread.
         /// </summary>
-        public static TreeNodeView<T> CreateView(TreeNode<T> source, Func<TreeNode<T>, bool> filter, IProgress<double> progress,
-            Dispatcher dispatcher, int progressStep, object syncRoot)
+        public static TreeNodeView<T> CreateView(TreeNode<T> source, Func<TreeNode<T>, bool> filter = null, IProgress<double> progress = null,
+            Dispatcher dispatcher = null, int progressStep = int.MaxValue, object syncRoot = null)
         {
             if (source == null)
             {

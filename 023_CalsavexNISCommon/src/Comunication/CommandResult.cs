@@ -45,7 +45,11 @@ namespace Calsavex.NIS.Common.Comunication
         [System.Xml.Serialization.XmlIgnore] ReturnError = errorResult,
         [System.Xml.Serialization.XmlIgnore] CommandError = errorResult,
         [System.Xml.Serialization.XmlIgnore] OperationFailed = errorResult,
-        [System.Xml.Serialization.XmlIgnore] commandFailed = errorResult
+        [System.Xml.Serialization.XmlIgnore] commandFailed = errorResult,
+        [System.Xml.Serialization.XmlIgnore] kStarted = initialState,
+        [System.Xml.Serialization.XmlIgnore] kInProgress = isWorking,
+        [System.Xml.Serialization.XmlIgnore] kSuccessful = isFinish,
+        [System.Xml.Serialization.XmlIgnore] kFailed = errorResult
     }
 
 }

@@ -54,6 +54,8 @@ namespace Calsavex.NIS.Common.Comunication
         [System.Xml.Serialization.XmlIgnore] SaveSaikEmployeeGroup = SaikSaveEmployeeGroups,
         [System.Xml.Serialization.XmlIgnore] SearchKadeControllerOnLAN = KaDeGetControllerLAN,
         [System.Xml.Serialization.XmlIgnore] getRefreshCaltetoPersonel = caltetoRefreshPersons,
+        [System.Xml.Serialization.XmlIgnore] kRefreshPerson = galaxyRefreshPerson,
+        [System.Xml.Serialization.XmlIgnore] kSetPerson = galaxyEditPerson,
         CommandCreatePerson = 27,
         CommandStartLearnCards = 28    
     }

@@ -6,7 +6,7 @@ namespace Calsavex.NIS.Common.Controls
     /// <summary>
     /// CheckBox that raises a bubbling AfterClick once the normal click handling has finished.
     /// </summary>
-    class MyCheckBox : CheckBox
+    public class MyCheckBox : CheckBox
     {
         public static readonly RoutedEvent AfterClickEvent =
             EventManager.RegisterRoutedEvent("AfterClick", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MyCheckBox));

@@ -5,8 +5,8 @@ namespace Calsavex.NIS.Common.Encryption
 {
     /// <summary>
     /// The session encryption chosen on this computer (Config\ file of the client). encryption is
-    /// what is stored; actualEncryption is what the connection uses now, never null (no
-    /// encryption when nothing is chosen).
+    /// what is stored; actualEncryption is what the connection uses now, never null
+    /// (NullEncryption when nothing is chosen).
     /// </summary>
     [Serializable]
     public class EncryptionSettings : ConfigurationBase<EncryptionSettings, ConfigurationFactory<EncryptionSettings>>
@@ -19,12 +19,12 @@ namespace Calsavex.NIS.Common.Encryption
         [XmlIgnore]
         public EncryptionBase actualEncryption
         {
-            get { return _actualEncryption ?? (_actualEncryption = encryption ?? new EncryptionBase()); }
+            get { return _actualEncryption ?? (_actualEncryption = encryption ?? new NullEncryption()); }
         }
 
         public void changeEncryption(EncryptionBase newEncryption)
         {
-            _actualEncryption = newEncryption ?? new EncryptionBase();
+            _actualEncryption = newEncryption ?? new NullEncryption();
         }
     }
 }

@@ -33,5 +33,11 @@ namespace Calsavex.NIS.Common.Encryption
         {
             return PasswordKey;
         }
+
+        public override bool settingEquals(EncryptionBase other)
+        {
+            return base.settingEquals(other) && other is SymmetricAlgorithm algorithm
+                && algorithm.KeySize == KeySize && algorithm.Mode == Mode && algorithm.Padding == Padding;
+        }
     }
 }

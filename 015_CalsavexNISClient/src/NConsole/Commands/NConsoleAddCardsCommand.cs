@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.Cards;
 
@@ -31,9 +32,12 @@ namespace Calsavex.NIS.Client.NConsole.Commands
                     {
                         Number = i,
                         Id = Kernel.GetNewId(),
-                        GroupId = 307
+                        GroupId = 307,
+                        HolderId = Convert.ToInt64(Params[3])
                     });
                 }
+                // The link carries whole card lists: the new cards are sent with the ones the server has.
+                torlaren.Cards.TrySet(torlaren.Cards.GetAll().Concat(cards));
             }
         }
     }

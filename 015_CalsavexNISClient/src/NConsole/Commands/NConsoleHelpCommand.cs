@@ -21,7 +21,7 @@ namespace Calsavex.NIS.Client.NConsole.Commands
                 "HELP - PRINT HELP" + Environment.NewLine +
                 "CLEAR - CLEAR CONSOLE"+ Environment.NewLine +
                 "ADD-CARDS [START NUMBER] [STOP NUMBER] [PERSON ID] : WHERE [PERSON ID] = 0 MEANS UNSIGNED";
-            new LogAdapter(new DeviceLog(LogType.STATUS_DEVICE, null, String.Empty, helpMessage, DateTime.Now, true));
+            nConsole.Content.Insert(0, new LogAdapterAppObject(new DeviceLog(LogType.STATUS_DEVICE, null, String.Empty, helpMessage, DateTime.Now, true)));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Client.Helpers;
 using System;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.CaltetoPermission
 {

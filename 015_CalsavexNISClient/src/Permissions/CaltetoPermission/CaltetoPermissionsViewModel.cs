@@ -11,30 +11,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Client.Events;
-using Calsavex.NIS.Client.GoMapNew;
-using Calsavex.NIS.Client.HardwareConnections;
-using Calsavex.NIS.Client.HardwareConnections.Calteto;
 using Calsavex.NIS.Client.Helpers;
-using Calsavex.NIS.Client.Messages;
-using Calsavex.NIS.Client.ToolbarWindow;
-using Calsavex.NIS.Common.GoMap;
-using Calsavex.NIS.Common.Messages.Toolbar;
-using Calsavex.NIS.Common.Messages.Toolbar.Archive;
-using Calsavex.NIS.Common.Messages.Toolbar.Event;
-using Calsavex.NIS.Common.Messages.Toolbar.GoMap;
-using Calsavex.NIS.Common.Messages.Toolbar.Map;
-using Calsavex.NIS.Common.Messages.Toolbar.Seach;
-using Device = Calsavex.NIS.Common.Device;
-using Event = Calsavex.NIS.Common.NC.CDEvents.Event;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
-using Calsavex.NIS.Client.Html;
-using Calsavex.NIS.Common.Messages.alon.Convert.Enums;
-using Calsavex.NIS.Common.Messages.alon.Convert;
-using Calsavex.NIS.Common.Messages.BL;
-using Calsavex.NIS.Common.Messages.DAL;
-using Calsavex.NIS.Common.Messages.DAL.Request;
 using Point = System.Windows.Point;
 using Translation;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.CaltetoPermission
 {
@@ -179,7 +160,7 @@ namespace Calsavex.NIS.Client.Permissions.CaltetoPermission
         }
 
         public List<String> TimezoneTableNameList { get; private set; }
-        private void SetTimezonTableNames(Calteto _calteto)
+        private void SetTimezonTableNames(Common.Calteto _calteto)
         {
             if ((_calteto != null) && (_calteto.IsConnected))
             {
@@ -205,7 +186,7 @@ namespace Calsavex.NIS.Client.Permissions.CaltetoPermission
         }
 
         public List<Tuple<String, String>> PersonLevelList { get; private set; }
-        private void SetUserLevelNames(Calteto _calteto)
+        private void SetUserLevelNames(Common.Calteto _calteto)
         {
             PersonLevelList = new List<Tuple<string, string>>();
             if ((_calteto != null) && (_calteto.IsConnected))

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Common;
 using System;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.CaltetoPermission
 {

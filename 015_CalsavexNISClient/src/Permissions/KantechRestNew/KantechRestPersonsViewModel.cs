@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using Utilities;
+using Door = Calsavex.NIS.Common.Door;
 
 namespace Calsavex.NIS.Client.Permissions.KantechRestNew
 {

@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Data;
 using Translation;
 using Utilities;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.Saik
 {

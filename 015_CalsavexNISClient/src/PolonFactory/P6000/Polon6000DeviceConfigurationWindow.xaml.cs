@@ -2,28 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Calsavex.NIS.Client.Enums;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.P6000.ConfigurationUpdater;
 using Calsavex.NIS.Client.Devices.PolonFactory.P6000;
-using Calsavex.NIS.Common.P6000.ConfigurationUpdater.P6000Entity.Device;
+using Calsavex.NIS.Client.Devices.PolonModel;
 using Utilities;
 using Common;
 using System.Windows;
-using MSYS.EntityModel;
-using Calsavex.NIS.Client.Devices.Configs;
 using Seldelor.Utilities;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.Enums.Icons;
 using Calsavex.NIS.Client.Helpers;
-using Calsavex.NIS.Client.IDialogResultOfPolon6000;
 using Calsavex.NIS.Client.PolonFactory;
-using Client.XMLConfigurationReader.Polon6000.ConfigurationLoader;
-using XMLData.ConfigYaml;
 
 namespace Calsavex.NIS.Client.PolonFactory.P6000
 {

@@ -1,7 +1,6 @@
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Common.ClientSide;
-using Calsavex.NIS.Common.Enums;
 using System.Collections.Generic;
 using System.Windows;
 using Translation;

@@ -1,5 +1,6 @@
 namespace Calsavex.NIS.Client.QUASAREN2_Controls.VideoConfig
 {
+    using Seldelor.Utilities.Bindable;
     using Calsavex.NIS.Common;
     using Calsavex.NIS.Common.ClientSide;
     using Calsavex.NIS.Common.QUASARENControls;

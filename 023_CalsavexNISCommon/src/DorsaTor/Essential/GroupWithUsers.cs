@@ -16,7 +16,7 @@ namespace DorsaTor.Essential
     /// password-expiry settings they share.
     /// </summary>
     [Serializable]
-    public class GroupWithUsers : BindableBaseWithCollection<User>, IGroupOrUserViewModel, IElement
+    public class GroupWithUsers : BindableBaseWithCollection<User>, IGroupOrUserViewModel, IElement, Calsavex.NIS.Common.Entities.IIdentifiable
     {
         private string _passwordDurationString;
         private string _previousPasswordDurationString;

@@ -10,13 +10,23 @@ namespace DorsaTor.Essential
     /// alarm bar settings. Rights come from the group that holds the user (GroupWithUsers).
     /// </summary>
     [Serializable]
-    public class User : BindableBase, Calsavex.NIS.Common.Entities.IIdentifiable
+    public class User : BindableBase, Calsavex.NIS.Common.Entities.IIdentifiable, IGroupOrUserViewModel
     {
         private string _login;
         private List<PasswordEntry> _previousPasswords;
+        [NonSerialized]
+        private bool _isDirectlySelected;
 
         public User()
         {
+        }
+
+        /// <summary>
+        /// A new operator, added to a group on the users screen.
+        /// </summary>
+        public User(string login)
+        {
+            _login = login;
         }
 
         /// <summary>
@@ -48,6 +58,16 @@ namespace DorsaTor.Essential
         public string EncodedPass { get; set; }
 
         public string DisplayName => Login;
+
+        /// <summary>
+        /// The users screen marks the group or user that its commands work on.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsDirectlySelected
+        {
+            get { return _isDirectlySelected; }
+            set { SetProperty(ref _isDirectlySelected, value); }
+        }
 
         /// <summary>
         /// When the current password was first used; the group's password duration counts from

@@ -1,13 +1,13 @@
 using System;
 using System.Threading.Tasks;
-using Calsavex.PELSALIA.Client.Controls;
-using Calsavex.PELSALIA.Common;
+using Calsavex.NIS.Client.Controls;
+using Calsavex.NIS.Common;
 
-namespace Calsavex.PELSALIA.Client;
+namespace Calsavex.NIS.Client;
 
 public partial class CaltetoPermissionControl : CfgControlWithSimpleValidation
 {
-    public CaltetoPermissionControl(Calteto calteto)
+    public CaltetoPermissionControl(Common.Calteto calteto)
     {
         InitializeComponent();
         ViewModel = new CaltetoPermissionViewModel(calteto);

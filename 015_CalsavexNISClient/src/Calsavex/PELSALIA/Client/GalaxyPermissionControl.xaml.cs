@@ -5,13 +5,13 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Calsavex.PELSALIA.Client.CustomValidation;
-using Calsavex.PELSALIA.Common;
-using Calsavex.PELSALIA.Common.ClientSide;
-using Calsavex.PELSALIA.Common.Comunication;
+using Calsavex.NIS.Client.CustomValidation;
+using Calsavex.NIS.Common;
+using Calsavex.NIS.Common.ClientSide;
+using Calsavex.NIS.Common.Comunication;
 using CustomControls;
 
-namespace Calsavex.PELSALIA.Client
+namespace Calsavex.NIS.Client
 {
     /// <summary>
     /// Interaction logic for GalaxyPermissionControl.xaml

@@ -1,13 +1,13 @@
-using Calsavex.PELSALIA.Client.Helpers;
-using Calsavex.PELSALIA.Common;
-using Calsavex.PELSALIA.Common.Essential.Integrations.Listec.ProtocolInfo;
+using Calsavex.NIS.Client.Helpers;
+using Calsavex.NIS.Common;
+using Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO.Ports;
 using System.Linq;
 
-namespace Calsavex.PELSALIA.Client
+namespace Calsavex.NIS.Client
 {
     internal class ListecCentralPropViewModel : BasePropControlViewModel
     {

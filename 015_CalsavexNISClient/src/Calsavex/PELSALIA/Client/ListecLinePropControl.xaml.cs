@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Calsavex.PELSALIA.Client.Windows;
-using Calsavex.PELSALIA.Common;
+using Calsavex.NIS.Common;
 
-namespace Calsavex.PELSALIA.Client;
+namespace Calsavex.NIS.Client;
 
 public partial class ListecLinePropControl : UserControlWithValidationInfo, ISetProp, INewDevice
 {

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Calsavex.PELSALIA.Client.Devices.Listec;
-using Calsavex.PELSALIA.Common;
+using Calsavex.NIS.Client.Devices.Listec;
+using Calsavex.NIS.Common;
 
-namespace Calsavex.PELSALIA.Client;
+namespace Calsavex.NIS.Client;
 
 /// <summary>
 //  Листек - חיישן

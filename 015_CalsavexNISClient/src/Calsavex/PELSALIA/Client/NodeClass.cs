@@ -1,7 +1,7 @@
 using System.Windows.Controls;
-using Calsavex.PELSALIA.Common;
+using Calsavex.NIS.Common;
 
-namespace Calsavex.PELSALIA.Client
+namespace Calsavex.NIS.Client
 {
 
     /// <summary>

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using Calsavex.PELSALIA.Common;
-using Calsavex.PELSALIA.Common.Static;
+using Calsavex.NIS.Common;
 
-namespace Calsavex.PELSALIA.Client
+namespace Calsavex.NIS.Client
 {
     /// <summary>
     /// Interaction logic for PartitionPropControl.xaml

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Calsavex.PELSALIA.Common;
+using Calsavex.NIS.Common;
 
-namespace Calsavex.PELSALIA.Client
+namespace Calsavex.NIS.Client
 {
     /// <summary>
     /// Interaction logic for QUASARENInputPropControl.xaml

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Calsavex.NIS.Client.Devices.PolonModel;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Client.PolonFactory.P6000;
-using Calsavex.NIS.Client.PolonViews.P6000;
 using Calsavex.NIS.Client.Properties;
 using Calsavex.NIS.Client.ViewModels;
 using Calsavex.NIS.Common;
@@ -19,6 +18,8 @@ using System.Windows.Threading;
 using Translation;
 using Torlaren.Integrations.Polon.P6000;
 using Element = Calsavex.NIS.Common.SystemElem;
+using Seldelor.Utilities.Bindable;
+using Calsavex.PELSALIA.Client.Devices.PolonFactory.P6000;
 
 namespace Calsavex.NIS.Client.Devices.PolonFactory.P6000
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Torlaren.Integrations.Polon.P6000;
 using Calsavex.NIS.Common;
 using Translation;
-using Calsavex.NIS.Common.AZPPK;
 using Calsavex.NIS.Common.P6000.ConfigurationUpdater;
-using Calsavex.NIS.Interfaces;
 namespace Calsavex.NIS.Client.Devices.PolonFactory.P6000
 {
     /// <summary>

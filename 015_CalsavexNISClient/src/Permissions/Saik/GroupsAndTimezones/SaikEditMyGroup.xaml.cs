@@ -4,7 +4,6 @@ using System.Windows;
 using CustomControls;
 using Calsavex.NIS.Client.Controls;
 using Calsavex.NIS.Common;
-using Calsavex.NIS.Interfaces.Communication;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 {

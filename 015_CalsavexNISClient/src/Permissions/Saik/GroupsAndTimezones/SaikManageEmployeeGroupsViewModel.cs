@@ -11,6 +11,7 @@ using Translation;
 using Utilities;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Client.Helpers;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 {

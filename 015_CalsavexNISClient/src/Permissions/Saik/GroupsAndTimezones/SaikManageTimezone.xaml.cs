@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Calsavex.NIS.Common;
 using Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones;
 using Translation;
-using Calsavex.NIS.Permissions.Saik.GroupsAndTimezones;
 using Calsavex.NIS.Client.Controls;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones

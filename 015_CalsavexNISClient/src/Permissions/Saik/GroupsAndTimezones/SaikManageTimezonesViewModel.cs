@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using MessageType = System.Windows.MessageBoxImage;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 {

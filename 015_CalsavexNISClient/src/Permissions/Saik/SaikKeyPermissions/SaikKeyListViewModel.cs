@@ -1,3 +1,4 @@
+using Seldelor.Utilities.Bindable;
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikKeyPermissions
 {
     using Calsavex.NIS.Client.Helpers;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Timers;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPermissions
 {

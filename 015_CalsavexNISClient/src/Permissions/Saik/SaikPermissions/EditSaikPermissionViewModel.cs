@@ -3,6 +3,7 @@ using Calsavex.NIS.Common;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPermissions
 {

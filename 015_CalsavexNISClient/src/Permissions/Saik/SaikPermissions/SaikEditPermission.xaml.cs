@@ -1,5 +1,4 @@
 using Calsavex.NIS.Client.Controls;
-using Calsavex.NIS.Client.Interfaces;
 using System;
 using System.ComponentModel;
 using System.Windows;

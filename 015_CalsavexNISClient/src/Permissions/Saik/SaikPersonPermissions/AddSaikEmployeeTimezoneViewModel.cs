@@ -10,7 +10,7 @@ using System2 = System;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions
 {
-    class AddSaikEmployeeTimezoneViewModel : SaikPermissions.AddSaikPermisionViewModel
+    class AddSaikEmployeeTimezoneViewModel : Saik.SaikPermissions.AddSaikPermisionViewModel
     {
         /// <summary>
         /// Offers only timezones whose OnlyForKey equals keyZones and whose TimezoneId is not
@@ -26,7 +26,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions
                     var dev = currentPermissions.OfType<SaikPermissionTimezone>().Where(x => x.TimezoneId == item.TimezoneId).Count();
                     if (dev == 0)
                     {
-                        Items.Add(new SaikPermissions.AddSaikObjectPermission(item));
+                        Items.Add(new Saik.SaikPermissions.AddSaikObjectPermission(item));
                     }
                 }
             }

@@ -8,7 +8,7 @@ using System2 = System;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions
 {
-    class AddSaikKeyPermissionViewModel : SaikPermissions.AddSaikPermisionViewModel
+    class AddSaikKeyPermissionViewModel : Saik.SaikPermissions.AddSaikPermisionViewModel
     {
         List<AppObject> children = new List<AppObject>();
         /// <summary>
@@ -24,7 +24,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions
                 var dev = currentPermissions.OfType<SaikPermissionKey>().Where(x => x.KeyId == item.KeyId).Count();
                 if (dev == 0)
                 {
-                    Items.Add(new SaikPermissions.AddSaikObjectPermission(item));
+                    Items.Add(new Saik.SaikPermissions.AddSaikObjectPermission(item));
                 }
             }
         }

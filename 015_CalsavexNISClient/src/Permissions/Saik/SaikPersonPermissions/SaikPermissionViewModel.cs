@@ -11,6 +11,7 @@ using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Saik;
 using Translation;
 using Utilities;
+using Seldelor.Utilities.Bindable;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions
 {

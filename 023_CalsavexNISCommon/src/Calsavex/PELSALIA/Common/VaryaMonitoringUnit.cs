@@ -21,7 +21,7 @@ namespace Calsavex.NIS.Common
     /// and device logs.
     /// </summary>
     [Serializable()]
-    public class VaryaMonitoringUnit : SystemElem, IObvariaElement, INotifyStateAndElement, IObvariaDevice, IObvariaNetworkDevice, IUndeletableElement
+    public class VaryaMonitoringUnit : SystemElem, IObvariaElement, Varya.Interfaces.IVaryaElement, INotifyStateAndElement, IObvariaDevice, IObvariaNetworkDevice, IUndeletableElement
     {
         public int MonitoringUnitId { get; set; }
 

@@ -50,9 +50,25 @@ namespace Calsavex.NIS.Common
         POLON_PHYSICAL_OUTPUT_KKS,
         SAB3006_4000_In,
         UCS7008,
+        Input_Output,
+        Neutral,
         AvaxTech6000SAB3001 = SAB3001,
         AvaxTech6000SAB3006 = SAB3006,
         AvaxTech6000SAW3001 = SAW3001,
-        AvaxTech6000SAW3006 = SAW3006
+        AvaxTech6000SAW3006 = SAW3006,
+        [System.Xml.Serialization.XmlIgnore] EKS = EKS4001,
+        [System.Xml.Serialization.XmlIgnore] EWS = EWS4001,
+        [System.Xml.Serialization.XmlIgnore] EWK = EWK4001,
+        [System.Xml.Serialization.XmlIgnore] SAL = SAL4001,
+        [System.Xml.Serialization.XmlIgnore] _4001 = TSR4001,
+        [System.Xml.Serialization.XmlIgnore] RELE_INPUT = ControlInput,
+        [System.Xml.Serialization.XmlIgnore] POTENTIAL_RELAY_OUTPUT = RelayOutput,
+        [System.Xml.Serialization.XmlIgnore] POTENTIAL_OUTPUT = PotentialOutput,
+        [System.Xml.Serialization.XmlIgnore] Control = ControlInput,
+        [System.Xml.Serialization.XmlIgnore] Relay = RelayOutput,
+        [System.Xml.Serialization.XmlIgnore] Potential = PotentialOutput,
+        [System.Xml.Serialization.XmlIgnore] _CENTRAL_MODULE_INPUT_OFFSET = ControlInput,
+        [System.Xml.Serialization.XmlIgnore] _P60_CENTRAL_MODULE_OUTPUT_OFFSET0 = RelayOutput,
+        [System.Xml.Serialization.XmlIgnore] _P60_CENTRAL_MODULE_OUTPUT_OFFSET1 = PotentialOutput
     }
 }

@@ -133,7 +133,7 @@ namespace Calsavex.NIS.Common.Essential.Visualization.VisualElements.NLogControl
             return row != null && row.ActualHeight > 0 ? row.ActualHeight : DefaultRowHeight;
         }
 
-        public void SetLogNumberRows(int rows)
+        public void SetLogNumberRows(double rows)
         {
             NLogListHeight = rows * GetListViewItemHeight();
         }

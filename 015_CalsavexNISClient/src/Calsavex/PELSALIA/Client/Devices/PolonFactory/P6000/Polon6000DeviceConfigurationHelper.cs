@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Calsavex.PELSALIA.Common;
+using Calsavex.NIS.Client.Devices.PolonModel;
+using Calsavex.NIS.Common;
 using Torlaren.Integrations.Polon.P6000;
 using Translation;
 

@@ -1,0 +1,58 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using Xunit;
+
+namespace Torlaren.Tests
+{
+    /// <summary>
+    /// C1: the client's start asks for its login window and its two style dictionaries by
+    /// component URI (/Client;component/QUASAREN2_Windows/LoginWindow.xaml, Styles/Dark.xaml,
+    /// Styles/BaseResources.xaml); the built client must hold them under those paths. Read from
+    /// its Client.g.resources without loading WPF.
+    /// </summary>
+    public class ClientTests
+    {
+        [Fact]
+        public void ClientHoldsTheLoginWindowAndStyleDictionariesUnderTheirComponentUris()
+        {
+            var keys = ReadResourceKeys(ClientAssemblyPath(), "Client.g.resources");
+
+            Assert.Contains("styles/dark.baml", keys);
+            Assert.Contains("styles/baseresources.baml", keys);
+            Assert.Contains("quasaren2_windows/loginwindow.baml", keys);
+        }
+
+        /// <summary>
+        /// The client's build output beside this test's: the same configuration and framework
+        /// folders under 015_CalsavexNISClient/bin.
+        /// </summary>
+        private static string ClientAssemblyPath()
+        {
+            var testDir = new DirectoryInfo(Path.GetDirectoryName(typeof(ClientTests).Assembly.Location));
+            string framework = testDir.Name;
+            string configuration = testDir.Parent.Name;
+            var root = testDir.Parent.Parent.Parent.Parent.Parent;
+            string clientDir = Path.Combine(root.FullName, "015_CalsavexNISClient", "bin", configuration, framework);
+            string exe = Path.Combine(clientDir, "Client.exe");
+            return File.Exists(exe) ? exe : Path.Combine(clientDir, "Client.dll");
+        }
+
+        private static HashSet<string> ReadResourceKeys(string assemblyPath, string resourceName)
+        {
+            var keys = new HashSet<string>();
+            var assembly = Assembly.LoadFile(assemblyPath);
+            using (var stream = assembly.GetManifestResourceStream(resourceName))
+            using (var reader = new ResourceReader(stream))
+            {
+                foreach (DictionaryEntry entry in reader)
+                {
+                    keys.Add((string)entry.Key);
+                }
+            }
+            return keys;
+        }
+    }
+}
