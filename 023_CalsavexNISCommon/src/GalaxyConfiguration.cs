@@ -313,8 +313,7 @@ namespace Calsavex.NIS.Common
                                     }
                                     else
                                     {
-                                        // Updated keypads are not added to tempelems, so they are
-                                        // removed by the final cleanup as well.
+                                        tempelems.Add(galaxyKeypad);
                                         galaxyKeypad.Name = name;
                                     }
 
@@ -369,8 +368,7 @@ namespace Calsavex.NIS.Common
                                     }
                                     else
                                     {
-                                        // Renamed existing modules are also left out of tempelems
-                                        // and so are removed at the end.
+                                        tempelems.Add(galaxyDcmModule);
                                         galaxyDcmModule.Name = name;
                                     }
 
@@ -411,9 +409,7 @@ namespace Calsavex.NIS.Common
                                     int readerNumber = doubleNumber % 10;
                                     int dcmModuleNumber = doubleNumber / 10;
 
-                                    // The lookup compares the raw module number, while new readers
-                                    // store the converted module index.
-                                    GalaxyDCMReader galaxyDcmReader = appObjects.Where(xx => xx is GalaxyDCMReader && (xx as GalaxyDCMReader).ParentId == selectedObject.Id && (xx as GalaxyDCMReader).ReaderNb == readerNumber && (xx as GalaxyDCMReader).DcmModuleNb == dcmModuleNumber).Select(xx => xx as GalaxyDCMReader).FirstOrDefault();
+                                    GalaxyDCMReader galaxyDcmReader = appObjects.Where(xx => xx is GalaxyDCMReader && (xx as GalaxyDCMReader).ParentId == selectedObject.Id && (xx as GalaxyDCMReader).ReaderNb == readerNumber && (xx as GalaxyDCMReader).DcmModuleNb == GalaxyProtocol.getIndexOfgalaxyModule(dcmModuleNumber)).Select(xx => xx as GalaxyDCMReader).FirstOrDefault();
 
                                     if (galaxyDcmReader == null)
                                     {
@@ -424,6 +420,7 @@ namespace Calsavex.NIS.Common
                                     }
                                     else
                                     {
+                                        tempelems.Add(galaxyDcmReader);
                                         galaxyDcmReader.Name = name;
                                     }
                                 }
