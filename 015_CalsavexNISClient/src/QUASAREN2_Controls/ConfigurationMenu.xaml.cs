@@ -32,6 +32,15 @@ namespace Calsavex.NIS.Client.QUASAREN2_Controls
             // Needs InitializeComponent first, so the child tab controls exist.
             SetConfigMenuReferenceOnChildren();
 
+            system.Header = Translation.Texts.System;
+            config.Header = Translation.dictionary.Instance["Config"];
+            composition.Header = Translation.dictionary.Instance["Composition"];
+            panels.Header = Translation.Texts.Panels;
+            events.Header = Translation.Texts.Events;
+            // A tab shows when its host has a page for this user; the panels editor by its own rule.
+            foreach (TabItem tab in TabControlMenu.Items)
+                tab.Visibility = tab.Content is CfgControl page ? page.TabVisibility : ((UIElement)tab.Content).Visibility;
+
             // If exactly one top-level tab is visible it is collapsed; with none or several, all
             // stay as they are.
             List<TabItem> list = TabControlMenu.Items.Cast<TabItem>().Where(x => x.Visibility == Visibility.Visible).ToList();

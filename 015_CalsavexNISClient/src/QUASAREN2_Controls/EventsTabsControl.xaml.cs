@@ -1,4 +1,5 @@
 using Calsavex.NIS.Client.QUASAREN2_Controls.MenuControl;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Calsavex.NIS.Client.QUASAREN2_Controls
@@ -15,16 +16,29 @@ namespace Calsavex.NIS.Client.QUASAREN2_Controls
         {
             InitializeComponent();
 
+            TabControllerHelper.SetTabsFromPages(tabControl);
             Visibility = TabControllerHelper.GetTabControlVisibility(tabControl);
             TabControllerHelper.SelectFirstAvailableTab(tabControl);
         }
 
         public void tabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (e.Source == tabControl)
+                ((TabController)DataContext).TabsChangedCmd.Execute(tabControl);
+
             // Selection events from any TabControl pass on; those bubbling up from other selectors
             // inside a tab stop here.
             if (e.Source is TabControl) return;
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Showing the host counts as selecting its current tab, so the event list enters the
+        /// back history before a filter or category it links to is opened.
+        /// </summary>
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((TabController)DataContext).TabsChangedCmd.Execute(tabControl);
         }
     }
 }

@@ -21,6 +21,20 @@ namespace Calsavex.NIS.Client.QUASAREN2_Controls
         }
 
         /// <summary>
+        /// Each tab is headed by its page's window name and shown only to the users the page allows
+        /// (CfgControl.TabVisibility).
+        /// </summary>
+        public static void SetTabsFromPages(TabControl tabControl)
+        {
+            foreach (var tab in tabControl.Items.OfType<TabItem>())
+            {
+                var page = GetSelectedCfgControl(tab);
+                tab.Header = page.WindowName;
+                tab.Visibility = page.TabVisibility;
+            }
+        }
+
+        /// <summary>
         /// A host whose tabs are all hidden is collapsed too.
         /// </summary>
         public static Visibility GetTabControlVisibility(TabControl tabControl)
