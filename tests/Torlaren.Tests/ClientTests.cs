@@ -1,6 +1,8 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Resources;
 using Xunit;
@@ -10,8 +12,9 @@ namespace Torlaren.Tests
     /// <summary>
     /// C1: the client's start asks for its login window and its two style dictionaries by
     /// component URI (/Client;component/QUASAREN2_Windows/LoginWindow.xaml, Styles/Dark.xaml,
-    /// Styles/BaseResources.xaml); the built client must hold them under those paths. Read from
-    /// its Client.g.resources without loading WPF.
+    /// Styles/BaseResources.xaml); the built client must hold them under those paths. So too the
+    /// images the code loads from /Client;component/Images/ and /NisCommon;component/Images/. Read
+    /// from the g.resources without loading WPF.
     /// </summary>
     public class ClientTests
     {
@@ -23,6 +26,27 @@ namespace Torlaren.Tests
             Assert.Contains("styles/dark.baml", keys);
             Assert.Contains("styles/baseresources.baml", keys);
             Assert.Contains("quasaren2_windows/loginwindow.baml", keys);
+
+            // CachedBitmapImages.FromUri("Client", name): the login window's settings image, the
+            // message window's icons (None hides the image), the DSC and Polon central types, and
+            // the empty images.
+            var clientImages = new[] { "login_configBlack", "login_configOrange", "none", "default16x9" }
+                .Concat(Enum.GetNames(typeof(Calsavex.NIS.Client.MessageBoxIcon)).Where(n => n != "None"))
+                .Concat(Enum.GetNames(typeof(Calsavex.NIS.Common.DSCCentralType)))
+                .Concat(Enum.GetNames(typeof(Calsavex.NIS.Common.PolonCentralType)));
+            foreach (string name in clientImages)
+            {
+                Assert.Contains("images/" + name.ToLowerInvariant() + ".png", keys);
+            }
+
+            // NisCommon's FromUri("NisCommon", "none"), the log menu's redo.png, and the images
+            // PWMOutputControl.xaml names relative to its own path.
+            var commonKeys = ReadResourceKeys(typeof(Calsavex.NIS.Common.DSCCentralType).Assembly.Location, "NisCommon.g.resources");
+            Assert.Contains("pwmoutputcontrol.baml", commonKeys);
+            foreach (string name in new[] { "none", "redo", "on", "off", "unactive" })
+            {
+                Assert.Contains("images/" + name + ".png", commonKeys);
+            }
         }
 
         /// <summary>

@@ -425,6 +425,13 @@ namespace Calsavex.NIS.Common.ClientSide
                 {
                     return;
                 }
+                // A monitor showing the configuration menu gets a panel window in its place.
+                IMainWindow mainWindow = MainWindows.Instance.GetMainWindowFor(monitorNb);
+                if (!mainWindow.HasPanelWindow(monitorNb))
+                {
+                    mainWindow.ReplacePanelWindow(panel, monitorNb);
+                    panelWindow = PanelWindows.Instance[monitorNb];
+                }
                 if (mode == TargetPanelMode.NormalMode && panelWindow.InEditMode)
                 {
                     panelWindow.ExitEditMode();
@@ -454,8 +461,9 @@ namespace Calsavex.NIS.Common.ClientSide
         }
 
         /// <summary>
-        /// Opens the panels the logged user had open on each monitor at the last logout and closes
-        /// the windows of other monitors.
+        /// Opens the panels the logged user had open on each monitor at the last logout, or the
+        /// configuration menu where the monitor had no panel, and closes the windows of other
+        /// monitors.
         /// </summary>
         public void OpenStartupPanelsAndWindowsForCurrentUser()
         {
@@ -465,10 +473,13 @@ namespace Calsavex.NIS.Common.ClientSide
                 PanelWindows.Instance.CloseWindowsExcept(startup.Select(x => x.MonitorNumber).ToList());
                 foreach (var monitor in startup)
                 {
-                    PanelWindows.Instance.CreateAndShowPanelWindowINeeded(monitor.MonitorNumber);
                     if (monitor.PanelId > 0)
                     {
                         OpenPanelOnMonitor(monitor.PanelId, TargetPanelMode.NormalMode, monitor.MonitorNumber);
+                    }
+                    else
+                    {
+                        PanelWindows.Instance.CreateAndShowConfigWindowINeeded(monitor.MonitorNumber);
                     }
                 }
             }, DispatcherPriority.Normal);
