@@ -38,8 +38,6 @@ namespace Calsavex.NIS.Simulator
         public DeviceSim(string name, string ip, int port, string type)
             : base(name, 0)
         {
-            // The default elements made with the panel take this id as their parent.
-            Id = Kernel.GetNewId();
             IP = ip;
             Port = port;
             simulatorType = type;

@@ -78,8 +78,7 @@ namespace Calsavex.NIS.Simulator
                 switch (type)
                 {
                     case "KD":
-                        // The doors take its id before DeviceSims.AddDeviceSim gives the others theirs.
-                        KaDeControlerSim konSim = new KaDeControlerSim(dictionary.Instance["Controler"] + " KD", newDevice.Id) { Id = Kernel.GetNewId() };
+                        KaDeControlerSim konSim = new KaDeControlerSim(dictionary.Instance["Controler"] + " KD", newDevice.Id);
                         newDevices.Add(konSim);
                         KaDeDoorSim drzwiSim = new KaDeDoorSim(dictionary.Instance["Door"] + " 1", konSim.Id, newDevice.Id, 1);
                         newDevices.Add(drzwiSim);
@@ -119,8 +118,7 @@ namespace Calsavex.NIS.Simulator
                         }
                         break;
                     case "PPOZ":
-                        // The detectors take its id before DeviceSims.AddDeviceSim gives the others theirs.
-                        PPOZZoneSim strefaSim = new PPOZZoneSim(dictionary.Instance["Zone"] + " 1", 1, newDevice.Id) { Id = Kernel.GetNewId() };
+                        PPOZZoneSim strefaSim = new PPOZZoneSim(dictionary.Instance["Zone"] + " 1", 1, newDevice.Id);
                         newDevices.Add(strefaSim);
                         // Fire detectors hang under the zone, not the central. They take the
                         // zone's Id and its Nb.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Runtime.Serialization;
 using System.Reflection;
@@ -24,7 +25,7 @@ namespace Torlaren.Tests
         /// with Padding None), encrypting on the client's end; the server's end is its copy as the
         /// server stores it (XML of EncryptionBase), which must decrypt the message. A server copy
         /// with another password must not give the message back (it throws or reads other bytes).
-        /// MARS, written here, also gives a known answer for one block.
+        /// MARS, written here, also gives a published known answer for one block.
         /// </summary>
         [Fact]
         public void EveryOfferedLinkCipherDecryptsOnTheOtherEndAndRefusesAnotherPassword()
@@ -72,20 +73,14 @@ namespace Torlaren.Tests
                 Assert.NotEqual(message, read);
             }
 
-            // MARS has no served implementation: its block matches a known answer (128-bit key
-            // 01 08 0f ..., block 05 12 1f ...).
+            // MARS has no served implementation: its block must give a published known answer, a
+            // 128-bit row of the MARS test vectors (as Crypto++ carries them in marsval.dat).
             var mars = new MarsEngine();
-            var key = new byte[16];
-            var block = new byte[16];
-            for (int i = 0; i < 16; i++)
-            {
-                key[i] = (byte)(i * 7 + 1);
-                block[i] = (byte)(i * 13 + 5);
-            }
-            mars.Init(true, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key));
+            Func<string, byte[]> hex = text => Enumerable.Range(0, text.Length / 2).Select(i => Convert.ToByte(text.Substring(i * 2, 2), 16)).ToArray();
+            mars.Init(true, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(hex("CB14A1776ABBC1CDAFE7243DEF2CEA02")));
             var encrypted = new byte[16];
-            mars.ProcessBlock(block, 0, encrypted, 0);
-            Assert.Equal("c9231bfa459a132e76cfe7c6298c07cf", BitConverter.ToString(encrypted).Replace("-", "").ToLowerInvariant());
+            mars.ProcessBlock(hex("F94512A9B42D034EC4792204D708A69B"), 0, encrypted, 0);
+            Assert.Equal("225DA2CB64B73F79069F21A5E3CB8522", BitConverter.ToString(encrypted).Replace("-", ""));
         }
 
         /// <summary>

@@ -128,15 +128,18 @@ namespace Torlaren.Tests
     using System.IO.Compression;
     using System.Reflection;
     using System.Threading;
+    using Calsavex.NIS.Common.Comunication;
     using Server.Core;
     using Server.Core.ConfigurationUpdater;
 
     /// <summary>
     /// S7: backup and restore of the server folder, with BackupEngine joined to the configuration
-    /// updaters as TorlarenServer.Start joins them. Under Mono handleConfig cannot be compiled (it
-    /// writes the WPF-coloured Log BackupStart), so the tests call the save and the load beneath it;
-    /// the load ends by starting restore.cmd, which only Windows runs, so they read the folder it
-    /// unpacked and updated.
+    /// updaters as TorlarenServer.Start joins them. A station restores a backup as BackupWindow
+    /// does: it asks the server for a temporary file (getUniqeNameFromTempFile), sends the archive
+    /// there in parts (sendPartFile) and has the server load that path. Under Mono handleConfig
+    /// cannot be compiled (it writes the WPF-coloured Log BackupStart), so the tests call the save
+    /// and the load beneath it, the load with the path the station got; the load ends by starting
+    /// restore.cmd, which only Windows runs, so they read the folder it unpacked and updated.
     /// </summary>
     public class ServerBackupTests : IDisposable
     {
@@ -206,17 +209,37 @@ namespace Torlaren.Tests
         }
 
         [Fact]
-        public void BackupOfTheConfigFolderRestoresTheSameFiles()
+        public void BackupSentFromAStationInPartsRestoresTheSameFiles()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(_ownConfigFile));
-            File.WriteAllText(_ownConfigFile, "<Variables><VariableList /></Variables>");
+            // A comment of random text makes the archive span several parts.
+            var random = new byte[1200 * 1024];
+            new Random(22).NextBytes(random);
+            File.WriteAllText(_ownConfigFile, "<Variables><!--" + Convert.ToBase64String(random) + "--><VariableList /></Variables>");
             var config = Files(Path.Combine(Base, "Config")).ToList();
-
             var args = new object[] { new BackupSettings { Command = BackupCommandOption.Save }, null, BackupEngine.Instance.createUniqeBackupFolder(), null };
             Assert.True((bool)Run("saveBackup", args));
             var name = (string)args[3];
-            var restored = Restore(Path.Combine(Temp, name), name, out _);
+            // The station holds the archive (as after its download); the server keeps none.
+            var archive = File.ReadAllBytes(Path.Combine(Temp, name));
+            File.Delete(Path.Combine(Temp, name));
 
+            var answers = new List<Message>();
+            var handling = new HandlingMessages(answers.Add, new Server.Core.Communication.Client());
+            handling.Handle(new Message(MessageType.getUniqeNameFromTempFile, null));
+            var destination = (string)answers.Single().Value;
+            int parts = 0;
+            for (; parts * Tools.bufferSize < archive.Length; parts++)
+            {
+                var buffer = archive.Skip(parts * Tools.bufferSize).Take(Tools.bufferSize).ToArray();
+                handling.Handle(new Message(MessageType.sendPartFile, new PartFileTransfer { buffer = buffer, filePart = parts, filePath = destination }));
+            }
+            var restored = Restore(destination, name, out _);
+
+            Assert.True(parts > 1);
+            Assert.All(answers.Skip(1), a => Assert.True((bool)a.Value));
+            Assert.Equal(parts + 1, answers.Count);
+            Assert.Equal(archive, File.ReadAllBytes(destination));
             Assert.Equal(config, Files(Path.Combine(restored, "Config")));
         }
 
@@ -367,11 +390,12 @@ namespace Torlaren.Tests
             var handling = new HandlingMessages(answers.Add, new Server.Core.Communication.Client());
             var format = new MyKantechRestCardNumberPINFormat("000000", "0000:0000:0000:0000", CardsPINFormats.CARD_HEX_64, GlobalCardsFormats.CARD_HEX_24_64);
 
+            // The save answers after its journal entry (CardFormatChanged), a WPF-coloured Log that
+            // Mono cannot load: the saved format is read back instead.
             handling.Handle(new Message(MessageType.saveKantechRestCardFormat, format));
             handling.Handle(new Message(MessageType.getKantechRestCardFormat, null));
 
-            Assert.True((bool)answers[0].Value);
-            var read = (MyKantechRestCardNumberPINFormat)answers[1].Value;
+            var read = (MyKantechRestCardNumberPINFormat)answers.Last().Value;
             Assert.Equal("000000", read.StrPINFormat);
             Assert.Equal(GlobalCardsFormats.CARD_HEX_24_64, read.GlobalCardFormat);
             Assert.Equal(Enumerable.Range(1, 5).Select(i => i + " 0000:0000:0000:0000 " + CardsPINFormats.CARD_HEX_64),

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using Utilities.Communication;
 namespace Calsavex.NIS.Common.DeviceTrouble
 {
@@ -104,58 +103,22 @@ namespace Calsavex.NIS.Common.DeviceTrouble
 
 	/// <summary>
 	/// A trouble cache whose possible trouble types are declared by the device when the cache is
-	/// made.
+	/// made; the troubles themselves are kept as PolonDeviceTroubleCache keeps them.
 	/// </summary>
 	[System.Serializable]
-	public class DeclaredTroubleCache : BaseTroubleCache
+	public class DeclaredTroubleCache : PolonDeviceTroubleCache
 	{
 		private readonly List<string> possibleTroubleTypes;
 
 		public DeclaredTroubleCache(long id, string[] possible)
+			: base(id)
 		{
-			deviceId = id;
 			possibleTroubleTypes = new List<string>(possible);
 		}
 
 		public override List<string> GetPossibleTroubleTypes()
 		{
 			return possibleTroubleTypes.ToList();
-		}
-
-		public override string display()
-		{
-			StringBuilder stringBuilder = new StringBuilder();
-			lock (mutex)
-			{
-				foreach (string item in ActiveTroubleType)
-				{
-					stringBuilder.AppendLine(item);
-				}
-			}
-			return stringBuilder.ToString();
-		}
-
-		public override void setTrouble(string value)
-		{
-			lock (mutex)
-			{
-				if (!ActiveTroubleType.Contains(value))
-				{
-					ActiveTroubleType.Add(value);
-				}
-			}
-		}
-
-		public override void setTroubleOnServer(string value)
-		{
-			lock (mutex)
-			{
-				if (!ActiveTroubleType.Contains(value))
-				{
-					ActiveTroubleType.Add(value);
-					sendNotificationToClients(generatePacket(UpdateTroubleAction.add, value));
-				}
-			}
 		}
 	}
 }

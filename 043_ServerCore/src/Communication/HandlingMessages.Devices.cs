@@ -49,7 +49,7 @@ namespace Server.Core.Communication
         private void AddFiles()
         {
             Reply(MessageType.getServerDirectories, msg => GetPathFolder.Instance.GetServerDirectories(msg.Value));
-            Reply(MessageType.removeServerFile, msg => DeleteFile((string)msg.Value));
+            Reply(MessageType.removeServerFile, msg => DeleteFile(BaseDirectory + (string)msg.Value));
             Reply(MessageType.removeAudio, msg => DeleteFile(BaseDirectory + @"Audio\" + (string)msg.Value));
             Reply(MessageType.removeBackupFile, msg => DeleteFile(Path.Combine(SingletonServerSetting.Instance.BackupsPath, (string)msg.Value)));
             Reply(MessageType.CopyFile, msg =>
@@ -82,7 +82,7 @@ namespace Server.Core.Communication
                 return removed;
             });
             Reply(MessageType.getFileStorageManagerUpdate, msg => ((FileRequestBase)msg.Value).CreateResponse());
-            Reply(MessageType.getUniqeNameFromTempFile, msg => Path.GetFileName(BackupEngine.Instance.getPathToUniqeBackupFile()));
+            Reply(MessageType.getUniqeNameFromTempFile, msg => BackupEngine.Instance.getPathToUniqeBackupFile());
             Reply(MessageType.getPartFile, msg => ReadPart((PartFileTransferReqest)msg.Value));
             Reply(MessageType.sendPartFile, msg => WritePart((PartFileTransfer)msg.Value));
         }
@@ -215,11 +215,12 @@ namespace Server.Core.Communication
         }
 
         /// <summary>
-        /// Parts sent to the server go to its temporary folder, part 0 starting the file.
+        /// Parts sent to the server go to its temporary folder, under the name of the path the
+        /// station sends (the one getUniqeNameFromTempFile answered), part 0 starting the file.
         /// </summary>
         private static bool WritePart(PartFileTransfer part)
         {
-            var path = BaseDirectory + @"tempFile\" + Path.GetFileName(part.fileName);
+            var path = BaseDirectory + @"tempFile\" + Path.GetFileName(part.filePath);
             using (var stream = new FileStream(path, part.filePart == 0 ? FileMode.Create : FileMode.Append))
             {
                 stream.Write(part.buffer, 0, part.buffer.Length);
@@ -331,9 +332,9 @@ namespace Server.Core.Communication
             // The number formats of the card editors, each in its own file, as KantechRestServer
             // reads its own.
             Reply(MessageType.getKantechCardFormat, msg => Loader.Load<MyCardNumberPINFormat>(null));
-            Reply(MessageType.saveKantechCardFormat, msg => Loader.Save((MyCardNumberPINFormat)msg.Value, null));
+            Reply(MessageType.saveKantechCardFormat, msg => LogIfSaved(Loader.Save((MyCardNumberPINFormat)msg.Value, null), LogType.CardFormatChanged));
             Reply(MessageType.getKantechRestCardFormat, msg => Loader.Load<MyKantechRestCardNumberPINFormat>(null));
-            Reply(MessageType.saveKantechRestCardFormat, msg => Loader.Save((MyKantechRestCardNumberPINFormat)msg.Value, null));
+            Reply(MessageType.saveKantechRestCardFormat, msg => LogIfSaved(Loader.Save((MyKantechRestCardNumberPINFormat)msg.Value, null), LogType.CardFormatChanged));
             Reply(MessageType.getKantechRestFriendlyError, msg =>
             {
                 var packet = (KantechRestFriendlyErrorPacket)msg.Value;
@@ -394,6 +395,20 @@ namespace Server.Core.Communication
             string text = Translation.dictionary.Instance["Operator"] + ": " + user.Login + " - " + packet.CommitMessage;
             Kernel.Instance.AddLog(new UserLog(LogType.AlarmCommit, text, user.Id, user.Login, device));
             Connections.Instance.SendToAll(broadcast, packet);
+        }
+
+        /// <summary>
+        /// A successful save goes to the journal under the operator who saved; the stations act on
+        /// its type (a card format change refreshes their open Kantech REST person lists).
+        /// </summary>
+        private bool LogIfSaved(bool saved, LogType type)
+        {
+            if (saved)
+            {
+                var user = Client.CurrentLoggedUser;
+                Kernel.Instance.AddLog(new UserLog(type, Log.GetTypeDescription(type), user.Id, user.Login));
+            }
+            return saved;
         }
 
         private static CardTypesAccessGroupsPacket CardTypesAccessGroups(long id)

@@ -246,10 +246,14 @@ namespace Server.Core.Communication
             Reply(MessageType.getAppObjects, msg => AppObjects.Instance.Items);
             Reply(MessageType.getAppObjectsSortByTree, msg => AppObjects.Instance.SortedCollectionByTree?.ToList());
             Reply(MessageType.getAppObject, msg => AppObjects.Instance.GetAppObjectById((long)msg.Value));
+            // The station's device screen stays disabled until MsgSetStateControls tells it the
+            // save is applied.
             Reply(MessageType.btnActionSaveAppObjects, msg =>
             {
                 var packet = (AppObjectsPacket)msg.Value;
-                return AppObjects.Instance.Replace(packet.AppObjects, packet.UserName, Client.IntegrationType, packet as AppObjectsPolon6000Packet);
+                bool saved = AppObjects.Instance.Replace(packet.AppObjects, packet.UserName, Client.IntegrationType, packet as AppObjectsPolon6000Packet);
+                Client.Send(MessageType.MsgSetStateControls, true);
+                return saved;
             });
             Reply(MessageType.actualiseAppObject, msg => Client.ActualiseAppObjectConfig(msg));
             Reply(MessageType.getPersons, msg => Persons.Instance.Items);

@@ -18,6 +18,8 @@ namespace Server.Core.Communication
             try
             {
                 InitStream(new TcpStream(tcp));
+                // The station may ask its operator before it downloads: no read timeout here.
+                tcp.ReceiveTimeout = 0;
                 Message request;
                 while ((request = ReadMessageUnecrypted()) != null)
                 {
