@@ -176,12 +176,12 @@ namespace Calsavex.NIS.Client
             nCBAppType.Items.Clear();
             foreach (var item in Enum.GetValues(typeof(ApplicationReactionType)))
             {
-                // Undefined and ChangeCameraOnDisplayElement are not offered.
+                // None and ChangeCamera are not offered.
                 switch ((ApplicationReactionType)item)
                 {
-                    case ApplicationReactionType.Undefined:
+                    case ApplicationReactionType.None:
                         break;
-                    case ApplicationReactionType.ChangeCameraOnDisplayElement:
+                    case ApplicationReactionType.ChangeCamera:
                         break;
                     default:
                         nCBAppType.Items.Add(
@@ -235,10 +235,10 @@ namespace Calsavex.NIS.Client
                         case ApplicationReactionType.ShowMessage:
                             cr = new ShowMessageReaction();
                             break;
-                        case ApplicationReactionType.ChangeCameraOnDisplayElement:
+                        case ApplicationReactionType.ChangeCamera:
                             cr = new ChangeCameraOnDisplayReaction();
                             break;
-                        case ApplicationReactionType.ShowCamera:
+                        case ApplicationReactionType.ShowVideoOnCameraDisplay:
                             cr = new ShowVideoOnCameraDisplayReaction();
                             break;
                         case ApplicationReactionType.ClosePanel:
@@ -247,7 +247,7 @@ namespace Calsavex.NIS.Client
                         case ApplicationReactionType.Screenshot:
                             cr = new ScreenshotReaction();
                             break;
-                        case ApplicationReactionType.PrintFromFile:
+                        case ApplicationReactionType.PrintFrom:
                             cr = new PrintFromFile();
                             break;
                         default:
@@ -362,7 +362,7 @@ namespace Calsavex.NIS.Client
                 // Groups and users are matched by Id in separate lists, so the list used follows
                 // the chosen target.
                 IEnumerable<IIdentifiable> items = groupsWithUsers;
-                if (cr.OperatorTarget == OperatorTarget.User)
+                if (cr.OperatorTarget == OperatorTarget.Operator)
                     items = Users;
 
                 NComboBox.SelectItem(nCBOperatorOrGroup, items.Where(x => x.Id == cr.TargetId).Select(x => x.ToString()).FirstOrDefault());
@@ -811,7 +811,7 @@ namespace Calsavex.NIS.Client
                 nCBOperatorOrGroup.Title = dictionary.Instance["Operator"];
                 nCBOperatorOrGroup.ItemsSource = Users;
             }
-            if (nCBTarget.SelectedValue.ToString() == dictionary.Instance[OperatorTarget.SourceOperator.ToString()])
+            if (nCBTarget.SelectedValue.ToString() == dictionary.Instance[OperatorTarget.Source.ToString()])
             {
                 alert.Visibility = Visibility.Visible;     // podczas wybranego triggera jako wykonawcy, to znaczy, że komenda zostanie wykonania tylko przy kliknięciu na przycisk w operatorze, który wywoła którę komendę transferowaną przez serwer 
                 alert.Text = dictionary.Instance["If the target is set to source it should be remembered that the command will be executed only when called from a button on the client"];
@@ -831,12 +831,12 @@ namespace Calsavex.NIS.Client
         private void NCBPrinter_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Other values leave the printer choice visibility unchanged.
-            if (nCBPrinter.SelectedValue.ToString() == dictionary.Instance[PrintReactionType.PrinterByUser.ToString()])
+            if (nCBPrinter.SelectedValue.ToString() == dictionary.Instance[PrintReactionType.SetDefaultPrinter.ToString()])
             {
                 PrinterSelection.Visibility = Visibility.Collapsed;
                 return;
             }
-            if (nCBPrinter.SelectedValue.ToString() == dictionary.Instance[PrintReactionType.SpecificPrinter.ToString()])
+            if (nCBPrinter.SelectedValue.ToString() == dictionary.Instance[PrintReactionType.SetPrinter.ToString()])
             {
                 PrinterSelection.Visibility = Visibility.Visible;
             }
@@ -852,7 +852,7 @@ namespace Calsavex.NIS.Client
         /// </summary>
         private void nComboBoxType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!IsSelected(ApplicationReactionType.PrintFromFile))
+            if (!IsSelected(ApplicationReactionType.PrintFrom))
             {
                 PrinterOptionPanel.Visibility = Visibility.Collapsed;
                 PrinterSelection.Visibility = Visibility.Collapsed;
@@ -860,12 +860,12 @@ namespace Calsavex.NIS.Client
 
             // One type cannot be both, so this is always true. The option is hidden first and
             // shown again below for PrintFromFile and Screenshot.
-            if (!IsSelected(ApplicationReactionType.PrintFromFile) || !IsSelected(ApplicationReactionType.Screenshot))
+            if (!IsSelected(ApplicationReactionType.PrintFrom) || !IsSelected(ApplicationReactionType.Screenshot))
             {
                 enableScreenshotPanelOp.Visibility = Visibility.Collapsed;
             }
 
-            if (IsSelected(ApplicationReactionType.ShowCamera) || IsSelected(ApplicationReactionType.OpenPanel))
+            if (IsSelected(ApplicationReactionType.ShowVideoOnCameraDisplay) || IsSelected(ApplicationReactionType.OpenPanel))
             {
                 SPMonitorNb.Visibility = Visibility.Visible;
                 // The monitor number resets to 1 on every type change; the setter restores the
@@ -877,7 +877,7 @@ namespace Calsavex.NIS.Client
                 SPMonitorNb.Visibility = Visibility.Collapsed;
             }
 
-            if (IsSelected(ApplicationReactionType.ShowCamera))
+            if (IsSelected(ApplicationReactionType.ShowVideoOnCameraDisplay))
             {
                 FillDisplayElementCombo();
                 PrinterOptionPanel.Visibility = Visibility.Collapsed;
@@ -905,7 +905,7 @@ namespace Calsavex.NIS.Client
                 GetPanels();
                 FillPanelCombo();
             }
-            else if (IsSelected(ApplicationReactionType.PrintFromFile))
+            else if (IsSelected(ApplicationReactionType.PrintFrom))
             {
                 SPDefaultSettingsControl.Visibility = Visibility.Collapsed;
                 SPPanel.Visibility = Visibility.Visible;
@@ -973,7 +973,7 @@ namespace Calsavex.NIS.Client
 
             SPText.Visibility = IsSelected(ApplicationReactionType.Speak) || IsSelected(ApplicationReactionType.ShowMessage) ? Visibility.Visible : Visibility.Collapsed;
 
-            if (IsSelected(ApplicationReactionType.ChangeCameraOnDisplayElement) || IsSelected(ApplicationReactionType.ShowCamera))
+            if (IsSelected(ApplicationReactionType.ChangeCamera) || IsSelected(ApplicationReactionType.ShowVideoOnCameraDisplay))
             {
                 PrinterOptionPanel.Visibility = Visibility.Collapsed;
                 PrinterSelection.Visibility = Visibility.Collapsed;

@@ -320,7 +320,7 @@ namespace Calsavex.NIS.Client
             // button.
             var user = Common.ClientSide.LoggedUser.Instance;
 
-            if (user.IsLogged && user.Type == UserType.Operator)
+            if (user.IsLogged && user.Type == UserType.User)
                 if (!IsNewClient)
                 {
                     // The list is reloaded after ControlInWindow returns so edits made there show
@@ -338,7 +338,7 @@ namespace Calsavex.NIS.Client
         {
             var user = Common.ClientSide.LoggedUser.Instance;
 
-            if (user.IsLogged && user.Type == UserType.Operator)
+            if (user.IsLogged && user.Type == UserType.User)
                 if (!IsNewClient)
                 {
                     Show.ControlInWindow(new TimeFilters.ConfigTimeFilters(getTimeFromCBControl()));
@@ -354,7 +354,7 @@ namespace Calsavex.NIS.Client
         {
             var user = Common.ClientSide.LoggedUser.Instance;
 
-            if (user.IsLogged && user.Type == UserType.Operator)
+            if (user.IsLogged && user.Type == UserType.User)
                 if (!IsNewClient)
                 {
                     Show.ControlInWindow(new ConfigTriggers(getTriggerFromCBControl()));
@@ -384,7 +384,7 @@ namespace Calsavex.NIS.Client
         {
             var user = Common.ClientSide.LoggedUser.Instance;
 
-            if (user.IsLogged && user.Type == UserType.Operator)
+            if (user.IsLogged && user.Type == UserType.User)
                 if (!IsNewClient)
                 {
                     Show.ControlInWindow(new ConfigLogCategories(getCategoryFromCBControl()));

@@ -138,7 +138,7 @@ namespace Calsavex.NIS.Client
             FillControlStates(sen.ControlStates);
 
             // If the stored mode matches no enum value, for example an out-of-range integer, the
-            // input falls back to Isolated_Input.
+            // input falls back to LK_INACTIVE.
             var md = Modes.Where(x => x.Item1 == sen.Mode).FirstOrDefault();
             if (md != null)
             {
@@ -146,9 +146,9 @@ namespace Calsavex.NIS.Client
             }
             else
             {
-                // Tuple equality compares both items. This tuple equals the Isolated_Input entry
+                // Tuple equality compares both items. This tuple equals the LK_INACTIVE entry
                 // in Modes as long as the translation returns the same text.
-                Mode = new Tuple<LKMode_TypeDef, string>(LKMode_TypeDef.Isolated_Input, Translation.dictionary.Instance[EnumHelper.Description(LKMode_TypeDef.Isolated_Input)]);
+                Mode = new Tuple<LKMode_TypeDef, string>(LKMode_TypeDef.LK_INACTIVE, Translation.dictionary.Instance[EnumHelper.Description(LKMode_TypeDef.LK_INACTIVE)]);
             }
         }
 

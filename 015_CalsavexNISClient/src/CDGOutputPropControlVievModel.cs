@@ -198,7 +198,7 @@ namespace Calsavex.NIS.Client
             Pulses = sen.Pulses;
 
             // If the stored mode matches no enum value, for example an out-of-range integer, the
-            // output falls back to Impulse_Continuous_Stop.
+            // output falls back to PK_INACTIVE.
             var md = Modes.Where(x => x.Item1 == sen.Mode).FirstOrDefault();
             if (md != null)
             {
@@ -208,10 +208,10 @@ namespace Calsavex.NIS.Client
             {
                 // Tuple equality compares both items. This tuple equals the matching Modes entry
                 // as long as the translation returns the same text.
-                Mode = new Tuple<PKMode_Typedef, string>(PKMode_Typedef.Impulse_Continuous_Stop, Translation.dictionary.Instance[EnumHelper.Description(PKMode_Typedef.Impulse_Continuous_Stop)]);
+                Mode = new Tuple<PKMode_Typedef, string>(PKMode_Typedef.PK_INACTIVE, Translation.dictionary.Instance[EnumHelper.Description(PKMode_Typedef.PK_INACTIVE)]);
             }
 
-            // If the stored usage matches no enum value, the output falls back to PK_LK_Single.
+            // If the stored usage matches no enum value, the output falls back to NO_USE.
             // This is chosen on its own, separately from the mode.
             var us = LKUsages.Where(x => x.Item1 == sen.LKUsage).FirstOrDefault();
             if (us != null)
@@ -220,7 +220,7 @@ namespace Calsavex.NIS.Client
             }
             else
             {
-                LKUssage = new Tuple<PK_LK_Usage_Typedef, string>(PK_LK_Usage_Typedef.PK_LK_Single, Translation.dictionary.Instance[EnumHelper.Description(PK_LK_Usage_Typedef.PK_LK_Single)]);
+                LKUssage = new Tuple<PK_LK_Usage_Typedef, string>(PK_LK_Usage_Typedef.NO_USE, Translation.dictionary.Instance[EnumHelper.Description(PK_LK_Usage_Typedef.NO_USE)]);
             }
         }
         /// <summary>

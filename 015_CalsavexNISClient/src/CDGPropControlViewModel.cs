@@ -51,7 +51,7 @@ namespace Calsavex.NIS.Client
 
         private string ip = "127.0.0.1";
 
-        private Tuple<CDGCommunicationType, string> selectedCommunication = new Tuple<CDGCommunicationType, string>(CDGCommunicationType.IP, CDGCommunicationType.IP.Description());
+        private Tuple<CDGCommunicationType, string> selectedCommunication = new Tuple<CDGCommunicationType, string>(CDGCommunicationType.EthmModule, CDGCommunicationType.EthmModule.Description());
 
         private int usbport;
 
@@ -320,7 +320,7 @@ namespace Calsavex.NIS.Client
                 // Serial clears the address and resets Port to "0", which is still in range if IP
                 // mode is chosen again. CommunicationType itself reaches the record only in
                 // GetNewAppObject.
-                if (selectedCommunication.Item1 == CDGCommunicationType.Serial)
+                if (selectedCommunication.Item1 == CDGCommunicationType.RsModule)
                 {
                     IP = "";
                     Port = "0";
@@ -336,7 +336,7 @@ namespace Calsavex.NIS.Client
             get
             {
                 // Reports false while no communication type is selected.
-                return SelectedCommunication is null ? false : SelectedCommunication.Item1 == CDGCommunicationType.IP;
+                return SelectedCommunication is null ? false : SelectedCommunication.Item1 == CDGCommunicationType.EthmModule;
             }
         }
 
@@ -633,7 +633,7 @@ namespace Calsavex.NIS.Client
         {
             try
             {
-                if (SelectedCommunication is not null && SelectedCommunication.Item1 == CDGCommunicationType.Serial)
+                if (SelectedCommunication is not null && SelectedCommunication.Item1 == CDGCommunicationType.RsModule)
                 {
                     return RuleResult.Valid;
                 }
@@ -682,7 +682,7 @@ namespace Calsavex.NIS.Client
         {
             try
             {
-                if (SelectedCommunication is not null && SelectedCommunication.Item1 == CDGCommunicationType.Serial)
+                if (SelectedCommunication is not null && SelectedCommunication.Item1 == CDGCommunicationType.RsModule)
                 {
                     return RuleResult.Valid;
                 }
@@ -718,7 +718,7 @@ namespace Calsavex.NIS.Client
         {
 
             // Repeats the Serial check so this method stays correct when called on its own.
-            if (SelectedCommunication is not null && SelectedCommunication.Item1 == CDGCommunicationType.Serial)
+            if (SelectedCommunication is not null && SelectedCommunication.Item1 == CDGCommunicationType.RsModule)
             {
                 return RuleResult.Valid;
             }
@@ -825,7 +825,7 @@ namespace Calsavex.NIS.Client
             // since its rule passes under Serial anyway.
             base.InitData();
             Validate(nameof(Name));
-            if (SelectedCommunication != null && SelectedCommunication.Item1 == CDGCommunicationType.IP)
+            if (SelectedCommunication != null && SelectedCommunication.Item1 == CDGCommunicationType.EthmModule)
             {
                 Validate(nameof(IP));
             }

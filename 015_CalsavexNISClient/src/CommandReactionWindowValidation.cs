@@ -83,14 +83,14 @@ namespace Calsavex.NIS.Client
                             }
                         }
                     }
-                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.PlaySoundFile)
+                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.PlayAudioFile)
                     {
                         if ((selectedCommandControl as AppCommandControl).labelAudioPathMessage.Visibility == System.Windows.Visibility.Visible)
                         {
                             return Translation.dictionary.Instance["The correct file is required"];
                         }
                     }
-                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.ChangeElementLayer)
+                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.SetDefaultSettings)
                     {
                         // Panel and element are required only while their combo boxes are visible.
                         if ((selectedCommandControl as AppCommandControl).nCBPanel.Visibility == System.Windows.Visibility.Visible)
@@ -108,7 +108,7 @@ namespace Calsavex.NIS.Client
                             }
                         }
                     }
-                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.ChangeUniteOpacity)
+                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.Screenshot)
                     {
                         // For this reaction type only the panel is required.
                         if ((selectedCommandControl as AppCommandControl).nCBPanel.Visibility == System.Windows.Visibility.Visible)
@@ -119,7 +119,7 @@ namespace Calsavex.NIS.Client
                             }
                         }
                     }
-                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.PrintAction)
+                    else if (((Tuple<ApplicationReactionType, string>)(selectedCommandControl as AppCommandControl).nCBAppType.SelectedValue).Item1 == ApplicationReactionType.PrintFrom)
                     {
                         // The panel is checked first, then the printer.
                         if ((selectedCommandControl as AppCommandControl).nCBPanel.Visibility == System.Windows.Visibility.Visible && (selectedCommandControl as AppCommandControl).nCBPanel.SelectedItem == null)

@@ -566,7 +566,7 @@ namespace Calsavex.NIS.Client
         {
             LoggedUser user = LoggedUser.Instance;
             // Only a logged-in SuperAdmin can edit. For other users the click does nothing.
-            if (user.IsLogged && user.Type == UserType.SuperAdmin)
+            if (user.IsLogged && user.Type == UserType.Admin)
             {
                 if (!IsNewClient)
                 {
@@ -586,7 +586,7 @@ namespace Calsavex.NIS.Client
         private void cbTimeFilter_addButtonClick(object sender, EventArgs e)
         {
             LoggedUser user = LoggedUser.Instance;
-            if (user.IsLogged && user.Type == UserType.SuperAdmin)
+            if (user.IsLogged && user.Type == UserType.Admin)
             {
                 if (!IsNewClient)
                 {
@@ -642,7 +642,7 @@ namespace Calsavex.NIS.Client
         private void cbCategories_addButtonClick(object sender, EventArgs e)
         {
             LoggedUser user = LoggedUser.Instance;
-            if (user.IsLogged && user.Type == UserType.SuperAdmin)
+            if (user.IsLogged && user.Type == UserType.Admin)
             {
                 if (!IsNewClient)
                 {

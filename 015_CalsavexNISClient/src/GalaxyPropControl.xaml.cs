@@ -328,7 +328,7 @@ namespace Calsavex.NIS.Client
                 string aString = e.AddedItems[0] as string;
 
                 GalaxyModuleType currentType = (GalaxyModuleType)System.Enum.Parse(typeof(GalaxyModuleType), aString);
-                if (currentType == GalaxyModuleType.RS)
+                if (currentType == GalaxyModuleType.RsModule)
                 {
                     stackEtmOption.Visibility = Visibility.Collapsed;
                     stackRSOption.Visibility = Visibility.Visible;
@@ -338,7 +338,7 @@ namespace Calsavex.NIS.Client
                     // The IP is cleared for serial modules so a stale address is not stored.
                     nTextBoxIP.Value = "";
                 }
-                else if (currentType == GalaxyModuleType.ETM)
+                else if (currentType == GalaxyModuleType.EthmModule)
                 {
                     stackEtmOption.Visibility = Visibility.Visible;
                     stackRSOption.Visibility = Visibility.Collapsed;

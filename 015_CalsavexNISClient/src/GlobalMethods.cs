@@ -1143,7 +1143,7 @@ namespace Calsavex.NIS.Client
 			{
 				result = permittedDevices;
 			}
-			else if (GlobalMethods.CurrentLoggedUser.Type == UserType.Basic)
+			else if (GlobalMethods.CurrentLoggedUser.Type == UserType.User)
 			{
 				List<long> groupDevicesIds = MessagesSender.Instance.GetGroupDevicesIds(GlobalMethods.CurrentLoggedUser.Id);
 				result = (from x in permittedDevices

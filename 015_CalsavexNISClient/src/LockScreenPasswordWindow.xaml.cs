@@ -18,7 +18,7 @@ namespace Calsavex.NIS.Client
             buttonCancel.Content = Translation.dictionary.Instance["Cancel"];
             btnSwitch.Content = Translation.dictionary.Instance["Change User"];
 
-            if (LoggedUser.Instance.Type == UserType.ADMIN)
+            if (LoggedUser.Instance.Type == UserType.Admin)
                 btnSwitch.Visibility = Visibility.Visible;
         }
 

@@ -282,7 +282,7 @@ namespace Calsavex.NIS.Client
             if (current >= 0)
             {
                 DscNeoCommunicationType dscNeoType = (DscNeoCommunicationType)current;
-                if (dscNeoType == DscNeoCommunicationType.RS232)
+                if (dscNeoType == DscNeoCommunicationType.rs)
                 {
                     stackRs.Visibility = Visibility.Visible;
                     stackTcp.Visibility = Visibility.Collapsed;

@@ -103,7 +103,7 @@ namespace Calsavex.NIS.Client
         {
             var type = nCBAppType.SelectedValue.ToString();
 
-            if (type == Translation.dictionary.Instance[VirtualZoneReactionType.ChangeZoneComposition.ToString()])
+            if (type == Translation.dictionary.Instance[VirtualZoneReactionType.ChangeCompositionOfZone.ToString()])
             {
                 SPZoneComposition.Visibility = Visibility.Visible;
                 // The zone and template combos are filled only here, so a stored selection can be
@@ -115,7 +115,7 @@ namespace Calsavex.NIS.Client
             else
                 SPZoneComposition.Visibility = Visibility.Collapsed;
 
-            if (type == Translation.dictionary.Instance[VirtualZoneReactionType.RevertZoneComposition.ToString()])
+            if (type == Translation.dictionary.Instance[VirtualZoneReactionType.RevertCompositionOfZone.ToString()])
             {
                 SPRevertZoneComposition.Visibility = Visibility.Visible;
                 FillVirtualZoneElementForRevertCombo();
@@ -190,10 +190,10 @@ namespace Calsavex.NIS.Client
                 {
                     switch (NComboBox.GetSelectedEnumVal<VirtualZoneReactionType>(nCBAppType))
                     {
-                        case VirtualZoneReactionType.ChangeZoneComposition:
+                        case VirtualZoneReactionType.ChangeCompositionOfZone:
                             virtualZoneReaction = new ChangeZoneCompositionReaction();
                             break;
-                        case VirtualZoneReactionType.RevertZoneComposition:
+                        case VirtualZoneReactionType.RevertCompositionOfZone:
                             virtualZoneReaction = new RevertZoneCompositionReaction();
                             break;
                     }

@@ -131,9 +131,7 @@ namespace Calsavex.NIS.Common
     public enum ListecModbusConnectionType
     {
         IP,
-        RTU,
-        [System.Xml.Serialization.XmlIgnore] TCP = IP,
-        [System.Xml.Serialization.XmlIgnore] RS = RTU
+        RTU
     }
 
     /// <summary>
@@ -148,17 +146,13 @@ namespace Calsavex.NIS.Common
         [System.ComponentModel.Description("dList Controller")]
         dList = 1,
         [System.ComponentModel.Description("Sensor control unit 835")]
-        SCU835 = 2,
-        [System.Xml.Serialization.XmlIgnore] CEN01 = dList
+        SCU835 = 2
     }
 
     public enum GalaxyModuleType
     {
         RsModule,
-        EthmModule,
-        [System.Xml.Serialization.XmlIgnore] RSModule = RsModule,
-        [System.Xml.Serialization.XmlIgnore] RS = RsModule,
-        [System.Xml.Serialization.XmlIgnore] ETM = EthmModule
+        EthmModule
     }
 
     public enum MoxaModelType
@@ -190,9 +184,7 @@ namespace Calsavex.NIS.Common
         StationOrOperator,
         Null,
         AlarmChanged,
-        Stations,
-        [System.Xml.Serialization.XmlIgnore] SourceOperator = Source,
-        [System.Xml.Serialization.XmlIgnore] User = Operator
+        Stations
     }
 
     public enum KantechRestPersonModified

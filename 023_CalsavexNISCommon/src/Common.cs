@@ -117,15 +117,7 @@ namespace Calsavex.NIS.Common
         /// Восстановление стандартных настроек
         /// </summary>
         SetDefaultSettings = 15,
-        PrintFrom = 16,
-        [System.Xml.Serialization.XmlIgnore] Undefined = None,
-        [System.Xml.Serialization.XmlIgnore] ChangeCameraOnDisplayElement = ChangeCamera,
-        [System.Xml.Serialization.XmlIgnore] ShowCamera = ShowVideoOnCameraDisplay,
-        [System.Xml.Serialization.XmlIgnore] PlaySoundFile = PlayAudioFile,
-        [System.Xml.Serialization.XmlIgnore] PrintFromFile = PrintFrom,
-        [System.Xml.Serialization.XmlIgnore] PrintAction = PrintFrom,
-        [System.Xml.Serialization.XmlIgnore] ChangeElementLayer = SetDefaultSettings,
-        [System.Xml.Serialization.XmlIgnore] ChangeUniteOpacity = Screenshot
+        PrintFrom = 16
     }
 
     /// <summary>
@@ -194,9 +186,7 @@ namespace Calsavex.NIS.Common
         RsModule = 0,
         [System.ComponentModel.Description("IP")]
         EthmModule = 1,
-        USB,
-        [System.Xml.Serialization.XmlIgnore] IP = EthmModule,
-        [System.Xml.Serialization.XmlIgnore] Serial = RsModule
+        USB
     }
 
     /// <summary>

@@ -345,7 +345,7 @@ namespace Calsavex.NIS.Common
             {
                 switch (Modul)
                 {
-                    case GalaxyModuleType.RSModule:
+                    case GalaxyModuleType.RsModule:
                         // An existing serial module is reused and only reconfigured; an empty or
                         // Ethernet module is replaced. The Ethernet case always builds a new
                         // module.

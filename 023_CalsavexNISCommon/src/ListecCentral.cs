@@ -1627,7 +1627,7 @@ namespace Calsavex.NIS.Common
                     if (!CheckIfConnected())
                     {
                         desc = dictionary.Instance["Device doesn't answer"];
-                        if (this.ConnectionType == ListecModbusConnectionType.TCP)
+                        if (this.ConnectionType == ListecModbusConnectionType.IP)
                         {
                             Logger?.Information(dictionary.Instance["Device doesn't answer"] + " " + this.IP + ": " + this.Port.ToString());
                         }

@@ -7,8 +7,6 @@ namespace Calsavex.NIS.Common
     {
         None = 0,
         SetPrinter = 1,
-        SetDefaultPrinter = 2,
-        [System.Xml.Serialization.XmlIgnore] PrinterByUser = SetDefaultPrinter,
-        [System.Xml.Serialization.XmlIgnore] SpecificPrinter = SetPrinter
+        SetDefaultPrinter = 2
     }
 }

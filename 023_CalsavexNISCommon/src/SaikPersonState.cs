@@ -7,8 +7,6 @@ namespace Calsavex.NIS.Common
     {
         Indefinitely = 0,
         ToDate = 1,
-        Blocked = 2,
-        [System.Xml.Serialization.XmlIgnore] Activated = ToDate,
-        [System.Xml.Serialization.XmlIgnore] NotAssigned = Indefinitely
+        Blocked = 2
     }
 }

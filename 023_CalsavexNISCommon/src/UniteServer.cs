@@ -815,12 +815,12 @@ namespace Calsavex.NIS.Common
         }
         private IAlgorithmPacket SetAlgorithm()
         {
-            if (Algorithm == dictionary.Instance[OAPEncryptionType.Aes_256_ECB.ToString()])
+            if (Algorithm == dictionary.Instance[OAPEncryptionType.AES.ToString()])
             {
                 return new OAPAesAlgorithmPacket(DecryptedPassword, 256, CipherMode.ECB, PaddingMode.PKCS7);
             }
             else
-                return new OAPAlgorithmPacket(OAPEncryptionType.NONE, "");
+                return new OAPAlgorithmPacket(OAPEncryptionType.None, "");
         }
         private OAPProtocolVersion SetVersion()
         {

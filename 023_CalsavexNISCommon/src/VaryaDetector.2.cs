@@ -640,7 +640,7 @@ namespace Calsavex.NIS.Common
             get
             {
                 List<Logs.Enum.LogType> lst = new List<Logs.Enum.LogType>() {   Logs.Enum.LogType.AlarmEnd,
-                                                                                Logs.Enum.LogType.Undefined,
+                                                                                Logs.Enum.LogType.UNDEFINED,
                                                                                 Logs.Enum.LogType.WrongSerialNumberFLM,
                                                                                 Logs.Enum.LogType.WrongSerialNumberFLMRestored,
                                                                                 Logs.Enum.LogType.StandByModeRestored,

@@ -6,8 +6,6 @@ namespace Calsavex.NIS.Common
     public enum VirtualZoneReactionType
     {
         ChangeCompositionOfZone = 0,
-        RevertCompositionOfZone = 1,
-        [System.Xml.Serialization.XmlIgnore] ChangeZoneComposition = ChangeCompositionOfZone,
-        [System.Xml.Serialization.XmlIgnore] RevertZoneComposition = RevertCompositionOfZone
+        RevertCompositionOfZone = 1
     }
 }

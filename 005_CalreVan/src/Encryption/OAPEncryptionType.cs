@@ -7,9 +7,5 @@ namespace CalreVan.Encryption
     {
         None = 0,
         AES = 1,
-
-        // Names used by the NIS server and client for the same values.
-        NONE = None,
-        Aes_256_ECB = AES,
     }
 }

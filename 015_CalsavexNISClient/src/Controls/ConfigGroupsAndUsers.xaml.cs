@@ -25,7 +25,7 @@ namespace Calsavex.NIS.Client.Controls
         {
             get
             {
-                if ((LoggedUser.Instance.Type == UserType.Administrator) || (LoggedUser.Instance.Type == UserType.AdministratorHCD))
+                if ((LoggedUser.Instance.Type == UserType.Admin) || (LoggedUser.Instance.Type == UserType.Admin))
                     return Visibility.Visible;
 
                 return Visibility.Collapsed;

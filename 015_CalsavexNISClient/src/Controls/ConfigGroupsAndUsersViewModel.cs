@@ -100,7 +100,7 @@ namespace Calsavex.NIS.Client.Controls
         /// </summary>
         public bool IsSelectedItemAccessible => SelectedGroup != null
                                                 && (!loggedUserIsManager
-                                                    || SelectedGroup.Type == UserType.Operator);
+                                                    || SelectedGroup.Type == UserType.User);
 
         #endregion
 
@@ -158,7 +158,7 @@ namespace Calsavex.NIS.Client.Controls
                 errorMessage = $"{Translation.dictionary.Instance["Login assigned to more than one operator:"]} {repeatedUserLogins.Key}";
             
             // Saving requires at least one Administrator group.
-            if (!Items.Exists(x => x.Type == UserType.Administrator))
+            if (!Items.Exists(x => x.Type == UserType.Admin))
                 errorMessage = Translation.dictionary.Instance["AtLeastOneAdminsGroupMustExists"];
             
             if (Items.Any(x => x.PanelsAreEdited))

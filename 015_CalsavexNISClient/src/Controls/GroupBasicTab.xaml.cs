@@ -22,7 +22,7 @@ namespace Calsavex.NIS.Client.Controls
             InitializeComponent(); 
             
             userTypesChangerControl.ItemsSource = System.Enum.GetValues(typeof(UserType));
-            userTypesChangerControl.IsEnabled = LoggedUser.Instance.Type == UserType.Administrator;
+            userTypesChangerControl.IsEnabled = LoggedUser.Instance.Type == UserType.Admin;
         }
 
         private void ColorButtonWorkControl_Click(object sender, RoutedEventArgs e)

@@ -2272,8 +2272,5 @@ namespace Logs.Enum
         IdentifierReceived,
         ConnectionStatus,
         DeviceInformationPackageReceived,
-        [System.Xml.Serialization.XmlIgnore] DeviceDoorForcedOpenAlarm = doorForcedOpen,
-        [System.Xml.Serialization.XmlIgnore] SystemError = systemError,
-        [System.Xml.Serialization.XmlIgnore] Undefined = UNDEFINED,
     }
 }

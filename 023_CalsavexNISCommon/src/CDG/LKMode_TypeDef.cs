@@ -24,6 +24,5 @@ namespace Calsavex.NIS.Common.CDG
         LK_LS_MODE_D,
         [Description("off")]
         LK_TURN_OFF,
-        [System.Xml.Serialization.XmlIgnore] Isolated_Input = LK_INACTIVE
     }
 }

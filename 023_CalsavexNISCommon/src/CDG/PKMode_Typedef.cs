@@ -18,7 +18,6 @@ namespace Calsavex.NIS.Common.CDG
         PK_PULSE_INFINITE_MODE,   //Tryb pulsowania
         [Description("Pulse - finite")]
         PK_PULSE_FINITE_MODE,     //Tryb pulsowania skończonego
-        PK_LS_MODE,
-        [System.Xml.Serialization.XmlIgnore] Impulse_Continuous_Stop = PK_INACTIVE
+        PK_LS_MODE
     }
 }

@@ -11,6 +11,5 @@ namespace Calsavex.NIS.Common.CDG
         NO_USE = 0,
         [Description("Yes")]
         YES = 1,
-        [System.Xml.Serialization.XmlIgnore] PK_LK_Single = NO_USE
     }
 }

@@ -77,9 +77,9 @@ namespace Server.Core.ConfigurationUpdater
 
         private string ObtainGroupTypeName(Calsavex.NIS.Common.UserType type)
         {
-            if (type == Calsavex.NIS.Common.UserType.MANAGER)
+            if (type == Calsavex.NIS.Common.UserType.Manager)
                 return Translation.dictionary.Instance["Managers"];
-            else if (type == Calsavex.NIS.Common.UserType.USER)
+            else if (type == Calsavex.NIS.Common.UserType.User)
                 return Translation.dictionary.Instance["Users"];
             // Any type other than MANAGER or USER is labelled as admins.
             return Translation.dictionary.Instance["Admins"];

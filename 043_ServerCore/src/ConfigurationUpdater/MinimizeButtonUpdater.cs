@@ -20,7 +20,7 @@ namespace Server.Core.ConfigurationUpdater
             {
                 foreach (var user in users.LUsers)
                 {
-                    if(user.Type == UserType.Operator)
+                    if(user.Type == UserType.User)
                     {
                         user.CanMinimize = true;
                     }

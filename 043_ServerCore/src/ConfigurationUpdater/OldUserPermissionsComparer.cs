@@ -62,7 +62,7 @@ namespace Server.Core.ConfigurationUpdater
         private bool ComparePanels(User x, User y)
         {
             // Admins see every panel, so their panel lists are ignored.
-            if (x.Type == UserType.ADMIN)
+            if (x.Type == UserType.Admin)
                 return true;
             // Ids are sorted first, so the same panels in a different order still compare equal.
             return UserPanelsIDs(x).SequenceEqual(UserPanelsIDs(y));
@@ -77,7 +77,7 @@ namespace Server.Core.ConfigurationUpdater
                     x.CanMinimize == y.CanMinimize;
 
             // canCloseApp and ShowEventsMenu count only for USER-type users.
-            if (x.Type == Calsavex.NIS.Common.UserType.USER)
+            if (x.Type == Calsavex.NIS.Common.UserType.User)
                 return result && x.canCloseApp == y.canCloseApp && x.ShowEventsMenu == y.ShowEventsMenu;
             return result;
         }
@@ -97,7 +97,7 @@ namespace Server.Core.ConfigurationUpdater
         private bool CompareDevices(User x, User y)
         {
             // Device lists and card types separate only managers, and they are compared in order.
-            if (x.Type != Calsavex.NIS.Common.UserType.MANAGER)
+            if (x.Type != Calsavex.NIS.Common.UserType.Manager)
                 return true;
             return x.DevicesIds.SequenceEqual(y.DevicesIds);
         }
@@ -109,7 +109,7 @@ namespace Server.Core.ConfigurationUpdater
 
         private bool CompareCardTypes(User x, User y)
         {
-            if (x.Type != Calsavex.NIS.Common.UserType.MANAGER)
+            if (x.Type != Calsavex.NIS.Common.UserType.Manager)
                 return true;
             return x.CardTypes.SequenceEqual(y.CardTypes);
         }

@@ -57,7 +57,7 @@ namespace Server.Core.ConfigurationUpdater
             {
                 // Admins get restrictions for every panel, while other groups only get them for
                 // the panels in their PanelsIds.
-                if (!(pGroup.Type == UserType.ADMIN || pGroup.PanelsIds.Exists(p => p == panelId)))
+                if (!(pGroup.Type == UserType.Admin || pGroup.PanelsIds.Exists(p => p == panelId)))
                     continue;
 
                 // The types come from the element, so each handler can cast vE to the matching

@@ -681,7 +681,7 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
             LoggedUser loggedUser = LoggedUser.Instance;
             // Operator accounts get their card types from the logged user, all other account types
             // from the server reply.
-            if (loggedUser.Type == UserType.Operator)
+            if (loggedUser.Type == UserType.User)
             {
                 CardTypes = loggedUser.CardTypes;
             }

@@ -1493,7 +1493,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
                 { 
                 if (value != null)
                 {
-                    if (value.Item1 == SaikPersonState.Activated)
+                    if (value.Item1 == SaikPersonState.ToDate)
                     {
                         // Only an empty or blocked end date is replaced; a date the user already
                         // entered is kept. Example: an employee activated on the 10th with no end
@@ -1509,7 +1509,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
                         // shown before is not kept.
                         DateTo = blockDate;
                     }
-                    else if (value.Item1 == SaikPersonState.NotAssigned)
+                    else if (value.Item1 == SaikPersonState.Indefinitely)
                     {
                         // Clearing the end date makes SetStateByDate report NotAssigned, the state
                         // just chosen.
@@ -1755,12 +1755,12 @@ namespace Calsavex.NIS.Client.Permissions.Saik
                 }
                 else
                 {
-                    State = GetTupleFromList(SaikPersonState.Activated, ComboBoxStates);
+                    State = GetTupleFromList(SaikPersonState.ToDate, ComboBoxStates);
                 }
             }
             else
             {
-                State = GetTupleFromList(SaikPersonState.NotAssigned, ComboBoxStates);
+                State = GetTupleFromList(SaikPersonState.Indefinitely, ComboBoxStates);
             }
         }
 
@@ -1769,7 +1769,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
             get
             {
                 // The time fields show only for an activated state with a person attached.
-                return (Person!= null && State != null && State.Item1 == SaikPersonState.Activated);
+                return (Person!= null && State != null && State.Item1 == SaikPersonState.ToDate);
             } 
         }
 

@@ -326,7 +326,7 @@ namespace DorsaTor.Essential
             Type = oldUser.Type;
             // Administrators keep no explicit panel list; theirs is rebuilt from all panels on
             // load.
-            if (Type != UserType.Administrator)
+            if (Type != UserType.Admin)
             {
                 PanelsIds = oldUser.MyPanelIds.Select(x => x.Id).ToList();
             }
@@ -375,7 +375,7 @@ namespace DorsaTor.Essential
             PanelsIds = Panels.Select(x => x.Id).ToList();
             // Administrators implicitly have everything, so no explicit lists are saved;
             // RefreshPanelsAndDevicesIds fills them again on load.
-            if (Type == UserType.Administrator)
+            if (Type == UserType.Admin)
             {
                 PanelsIds.Clear();
                 // DevicesIds and CardTypes must be non-null here for administrators, or Clear
@@ -401,7 +401,7 @@ namespace DorsaTor.Essential
         {
             // Admin rights cover every panel, every permission-bearing system object and every
             // card type; other types keep their stored selection.
-            if (Type == UserType.Administrator)
+            if (Type == UserType.Admin)
             {
                 PanelsIds = AllPanels.Select(x => x.Id).ToList();
                 DevicesIds = Calsavex.NIS.Common.ClientSide.ClientSide.Instance.CurrentAppObjects.OfType<CommonSystem>().Where(x => x is IPermission).Select(x => x.Id).ToList();

@@ -119,7 +119,7 @@ namespace Calsavex.NIS.Client
                 // This is created only when no central exists yet. It is always built with TCP
                 // parameters and the current RWTimeout. GetNewAppObject later overwrites the
                 // connection type and the other settings from the form.
-                MainObject = new ListecCentral(Name, new ListecConnectionParams(ListecModbusConnectionType.TCP)
+                MainObject = new ListecCentral(Name, new ListecConnectionParams(ListecModbusConnectionType.IP)
                 {
                     WriteTimeout = RWTimeout,
                     ReadTimeout = RWTimeout
@@ -274,7 +274,7 @@ namespace Calsavex.NIS.Client
                 // must never receive null. The resets below go through the property setters. The
                 // IP change is revalidated by the PropertyChanged handler, but a Port change is
                 // not.
-                if (selectedConnection.Item1 == ListecModbusConnectionType.RS)
+                if (selectedConnection.Item1 == ListecModbusConnectionType.RTU)
                 {
                     IP = "";
                     Port = "0";
@@ -299,7 +299,7 @@ namespace Calsavex.NIS.Client
         {
             get
             {
-                return SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.TCP;
+                return SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.IP;
             }
         }
 
@@ -476,10 +476,10 @@ namespace Calsavex.NIS.Client
         private Tuple<StopBits, string> selectedStopBit = new Tuple<StopBits, string>(System.IO.Ports.StopBits.None, Translation.dictionary.Instance[System.IO.Ports.StopBits.None.ToString()]);
         private Tuple<Parity, string> selectedParity = new Tuple<Parity, string>(System.IO.Ports.Parity.None, Translation.dictionary.Instance[System.IO.Ports.Parity.None.ToString()]);
         private Tuple<int, string> selectedBaudRate = new Tuple<int, string>(4800, "4800");
-        private Tuple<ListecCentralType, string> selectedType = new Tuple<ListecCentralType, string>(ListecCentralType.CEN01, Translation.dictionary.Instance[ListecCentralType.CEN01.Description()]);
+        private Tuple<ListecCentralType, string> selectedType = new Tuple<ListecCentralType, string>(ListecCentralType.dList, Translation.dictionary.Instance[ListecCentralType.dList.Description()]);
         private string port = "0";
         private string ip = "127.0.0.1";
-        private Tuple<ListecModbusConnectionType, string> selectedConnection = new Tuple<ListecModbusConnectionType, string>(ListecModbusConnectionType.TCP, ListecModbusConnectionType.TCP.Description());
+        private Tuple<ListecModbusConnectionType, string> selectedConnection = new Tuple<ListecModbusConnectionType, string>(ListecModbusConnectionType.IP, ListecModbusConnectionType.IP.Description());
         private byte slaveAddress;
         private int comNb;
         private int lineASensors;
@@ -572,7 +572,7 @@ namespace Calsavex.NIS.Client
                     // Slave addresses only need to be unique among serial centrals on the same COM
                     // number. For example, two centrals on COM 3 with address 5 clash, while
                     // address 5 on COM 3 and on COM 4 do not.
-                    var centrals = AppObjects.OfType<ListecCentral>().Where(x => x.ConnectionType == ListecModbusConnectionType.RS && x.Com == ComNb).ToList();
+                    var centrals = AppObjects.OfType<ListecCentral>().Where(x => x.ConnectionType == ListecModbusConnectionType.RTU && x.Com == ComNb).ToList();
                     bool alreadyExists = false;
                     if (centrals != null)
                     {
@@ -609,7 +609,7 @@ namespace Calsavex.NIS.Client
             {
                 // IP, port and credential checks apply only to TCP. A null connection is validated
                 // as TCP here.
-                if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.RS)
+                if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.RTU)
                 {
                     return RuleResult.Valid;
                 }
@@ -655,7 +655,7 @@ namespace Calsavex.NIS.Client
         {
             try
             {
-                if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.RS)
+                if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.RTU)
                 {
                     return RuleResult.Valid;
                 }
@@ -686,7 +686,7 @@ namespace Calsavex.NIS.Client
 
         private RuleResult ValidateDeviceCredentials()
         {
-            if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.RS)
+            if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.RTU)
             {
                 return RuleResult.Valid;
             }
@@ -786,7 +786,7 @@ namespace Calsavex.NIS.Client
             base.InitData();
             Validate(nameof(this.Name));
             // The IP is validated on load only for TCP, since serial mode clears it.
-            if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.TCP)
+            if (SelectedConnection != null && SelectedConnection.Item1 == ListecModbusConnectionType.IP)
             {
                 Validate(nameof(IP));
             }

@@ -48,7 +48,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         public static Log GetDoorAlarmFromAlarm(IValbeBexResponseFrameAlarm alarm, IValbeBexController cont)
         {
             if (alarm.STATE)
-                return new Alarm(global::Logs.Enum.LogType.DeviceDoorForcedOpenAlarm,
+                return new Alarm(global::Logs.Enum.LogType.doorForcedOpen,
                     ValbeBexAppObjectsManager.SpecificElement<ValbeBexDoor>(alarm.POSITION, cont.Id),
                     cont.Name, "Alarm", DateTime.Now);
             else

@@ -27,7 +27,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
         protected override bool IsSettingChange()
         {
             return RsCom != this.dscNeo.RsPort || this.BaudRate != this.dscNeo.BaudRate || this.ParityRs != this.dscNeo.ParityRs
-                || this.StopBitsRS != this.dscNeo.StopBitsRS || this.dscNeo.CommunicationType != DscNeoCommunicationType.serial;
+                || this.StopBitsRS != this.dscNeo.StopBitsRS || this.dscNeo.CommunicationType != DscNeoCommunicationType.rs;
         }
 
         internal bool InitRs()

@@ -368,8 +368,6 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         tcp = 2,
         [Description("TL280(R) UDP")]
         udp = 3,
-        [System.Xml.Serialization.XmlIgnore] serial = rs,
-        [System.Xml.Serialization.XmlIgnore] RS232 = rs,
         Receiver = 4,
         ReceiverII = 5,
         ReceiverIII = 6

@@ -131,7 +131,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader
             {
                 List<Logs.Enum.LogType> logs = new List<Logs.Enum.LogType>
                 {
-                    Logs.Enum.LogType.SystemError,
+                    Logs.Enum.LogType.systemError,
                     Logs.Enum.LogType.IdentifierReceived,
                     Logs.Enum.LogType.Information,
                     Logs.Enum.LogType.ConnectionStatus,
