@@ -29,6 +29,9 @@ namespace Calsavex.NIS.Client
       // Must run before the lines below, which all read viewModel.
       InitViewModel(objs);
       cbModes.comboBox.IsEnabled = false;
+      // The mode is shown only (the box is disabled); NComboBox takes no binding, so it is filled here.
+      cbModes.ItemsSource = viewModel.Modes;
+      cbModes.SelectedItem = viewModel.Mode;
       cbModes.textBlock_Title.IsEnabled = true;
       textBlockName_Title.Content = viewModel.LabelName;
       hasError = true;

@@ -907,6 +907,8 @@ namespace Calsavex.NIS.Client
                 labelKantechVersion.Visibility = appObject.IsConnected ? Visibility.Visible : Visibility.Hidden;
                 StackPanelDet.Children.Add(labelKantechVersion);
             }
+
+            ButtonNMSRDP.Visibility = appObject is QUASAREN ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

@@ -28,6 +28,8 @@ namespace Calsavex.NIS.Client
             cbEncryptionType.Title = Translation.dictionary.Instance["Type"];
             Title = Translation.dictionary.Instance["Encryption"];
             expanderLabel.Text = Translation.dictionary.Instance["Advanced"];
+            buttonCancel.Content = Translation.dictionary.Instance["Cancel"];
+            buttonSave.Content = Translation.dictionary.Instance["Save"];
 
         }
 
@@ -41,7 +43,26 @@ namespace Calsavex.NIS.Client
 
             ViewModel = new ConfigEncryptionViewModel(ServerIsConnected, this ,encryption);
 			DataContext = ViewModel;
+            // NComboBox takes no binding itself: its inner combo box is joined to the view model's
+            // list and selection, the list first so that the selection is found in it.
+            Join(cbEncryptionType, "EncryptionTypes", "SelectedEncryptionType");
+            Join(cbEncryptionMode, "EncryptionModes", "SelectedEncryptionMode");
+            Join(cbSerpentEncryptionMode, "SerpentEncryptionModes", "SelectedSerpentEncryptionMode");
+            Join(cbEncryptionPadding, "PaddingModes", "SelectedPaddingMode");
+            Join(cbAesSize, "AesSizes", "SelectedAesSize");
+            Join(cbAesSerpentSize, "AesSerpentSizes", "SelectedAesSerpentSize");
+            Join(cbRC2Sizes, "RC2Sizes", "SelectedRC2Size");
+            Join(cbTripleDesSizes, "TripleDesSizes", "SelectedTripleDesSizesSize");
+            Join(cbSerpentSizes, "SerpentSizes", "SelectedSerpentSize");
+            Join(cbTwofishSizes, "TwofishSizes", "SelectedTwofishSize");
+            Join(cbMarsSizes, "MarsSizes", "SelectedMarsSize");
 		}
+
+        private static void Join(Controls.NComboBox box, string items, string selected)
+        {
+            box.comboBox.SetBinding(ItemsControl.ItemsSourceProperty, items);
+            box.comboBox.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, selected);
+        }
 
 		ConfigEncryptionViewModel ViewModel { get; set; }
 

@@ -84,6 +84,7 @@ namespace Calsavex.NIS.Client
             nTextBoxElement.DataContext = this.DataContext;
 
 
+            SetBindingProperty(nTextBoxName, "Name", NTextBox.ValueProperty);
             SetBindingProperty(nTextBoxLine, "LoopNb", NTextBox.ValueProperty);
             SetBindingProperty(nTextBoxZone, "ZoneNb", NTextBox.ValueProperty);
             SetBindingProperty(nTextBoxElement, "Nb", NTextBox.ValueProperty);

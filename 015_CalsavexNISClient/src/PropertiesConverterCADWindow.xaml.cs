@@ -17,6 +17,10 @@ namespace Calsavex.NIS.Client
             heightTextBox.Max = 20000;
             widthTextBox.Min = 0;
             heightTextBox.Min = 0;
+            buttonSelect.Content = Translation.dictionary.Instance["Select all"];
+            buttonUnselect.Content = Translation.dictionary.Instance["Deselect"];
+            buttonOk.Content = Translation.dictionary.Instance["OK"];
+            buttonCancel.Content = Translation.dictionary.Instance["Cancel"];
         }       
 
         private void DefaultSizeCheckBox_Click(object sender, RoutedEventArgs e)

@@ -11,6 +11,7 @@ namespace Seldelor.Utilities.Bindable
         private readonly Action<T> execute;
         private readonly Predicate<T> canExecute;
         private readonly SynchronizationContext context = SynchronizationContext.Current;
+        private readonly int contextThreadId = Thread.CurrentThread.ManagedThreadId;
 
         public event EventHandler CanExecuteChanged;
         public event EventHandler Executed;
@@ -32,9 +33,17 @@ namespace Seldelor.Utilities.Bindable
             Executed?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Raises CanExecuteChanged at once; called from another thread than the one that made the
+        /// command (a worker that polls the server), it is posted to that thread's context, where
+        /// the bound controls live.
+        /// </summary>
         public void RaiseCanExecuteChanged()
         {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            if (context != null && Thread.CurrentThread.ManagedThreadId != contextThreadId)
+                context.Post(_ => CanExecuteChanged?.Invoke(this, EventArgs.Empty), null);
+            else
+                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

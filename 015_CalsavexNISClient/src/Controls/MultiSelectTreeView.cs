@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -9,7 +10,8 @@ namespace Calsavex.NIS.Client.Controls
 {
     /// <summary>
     /// A tree view whose items are selected with the mouse: one at a time, or with Multiple and
-    /// Ctrl held, several, each click toggling its item. Selected items are highlighted.
+    /// Ctrl held, several, each click toggling its item. Selected items are highlighted, and each
+    /// change of the selection raises SelectionChanged.
     /// </summary>
     public class MultiSelectTreeView : TreeView
     {
@@ -17,7 +19,22 @@ namespace Calsavex.NIS.Client.Controls
             DependencyProperty.Register("SelectionMethod", typeof(SelectionMethod), typeof(MultiSelectTreeView),
             new FrameworkPropertyMetadata(SelectionMethod.Single));
 
+        /// <summary>
+        /// The selector's event, so it bubbles to owners that add themselves to it (NAppObjectsTree).
+        /// </summary>
+        public static readonly RoutedEvent SelectionChangedEvent =
+            Selector.SelectionChangedEvent.AddOwner(typeof(MultiSelectTreeView));
+
         private readonly List<TreeViewItem> selectedContainers = new List<TreeViewItem>();
+
+        /// <summary>
+        /// Raised after the selection changed, with the data items that left and joined it.
+        /// </summary>
+        public event SelectionChangedEventHandler SelectionChanged
+        {
+            add { AddHandler(SelectionChangedEvent, value); }
+            remove { RemoveHandler(SelectionChangedEvent, value); }
+        }
 
         public SelectionMethod SelectionMethod
         {
@@ -37,8 +54,10 @@ namespace Calsavex.NIS.Client.Controls
 
         public void SelectOne(TreeViewItem item)
         {
-            UnselectAll();
+            List<object> before = SelectedItems;
+            ClearSelection();
             Select(item);
+            OnSelectionChanged(before);
         }
 
         /// <summary>
@@ -46,14 +65,23 @@ namespace Calsavex.NIS.Client.Controls
         /// </summary>
         public void SelectAll()
         {
-            UnselectAll();
+            List<object> before = SelectedItems;
+            ClearSelection();
             foreach (TreeViewItem item in Containers(this))
             {
                 Select(item);
             }
+            OnSelectionChanged(before);
         }
 
         public void UnselectAll()
+        {
+            List<object> before = SelectedItems;
+            ClearSelection();
+            OnSelectionChanged(before);
+        }
+
+        private void ClearSelection()
         {
             foreach (TreeViewItem item in selectedContainers)
             {
@@ -73,6 +101,7 @@ namespace Calsavex.NIS.Client.Controls
             }
             if (SelectionMethod == SelectionMethod.Multiple && (Keyboard.Modifiers & ModifierKeys.Control) != 0)
             {
+                List<object> before = SelectedItems;
                 if (selectedContainers.Remove(item))
                 {
                     item.ClearValue(BackgroundProperty);
@@ -82,6 +111,7 @@ namespace Calsavex.NIS.Client.Controls
                 {
                     Select(item);
                 }
+                OnSelectionChanged(before);
             }
             else
             {
@@ -94,6 +124,20 @@ namespace Calsavex.NIS.Client.Controls
             selectedContainers.Add(item);
             item.Background = SystemColors.HighlightBrush;
             item.Foreground = SystemColors.HighlightTextBrush;
+        }
+
+        /// <summary>
+        /// Raises SelectionChanged when the selection differs from the one taken before the change.
+        /// </summary>
+        private void OnSelectionChanged(List<object> before)
+        {
+            List<object> after = SelectedItems;
+            List<object> removed = before.Except(after).ToList();
+            List<object> added = after.Except(before).ToList();
+            if (removed.Count > 0 || added.Count > 0)
+            {
+                RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent, removed, added));
+            }
         }
 
         private static object ItemOf(TreeViewItem container)

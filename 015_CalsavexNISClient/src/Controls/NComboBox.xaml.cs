@@ -3,18 +3,16 @@ using System.Collections;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using Calsavex.NIS.Common.Entities;
 
 namespace Calsavex.NIS.Client.Controls
 {
     /// <summary>
-    /// A titled combo box. SelectionChanged is the inner combo box's, raised on this control.
+    /// A titled combo box. SelectionChanged is the inner combo box's: its handlers get that combo
+    /// box as sender, as the views' handlers read it.
     /// </summary>
     public partial class NComboBox : UserControl
     {
-        public static readonly RoutedEvent SelectionChangedEvent = Selector.SelectionChangedEvent.AddOwner(typeof(NComboBox));
-
         public NComboBox()
         {
             InitializeComponent();
@@ -22,8 +20,8 @@ namespace Calsavex.NIS.Client.Controls
 
         public event SelectionChangedEventHandler SelectionChanged
         {
-            add { AddHandler(SelectionChangedEvent, value); }
-            remove { RemoveHandler(SelectionChangedEvent, value); }
+            add { comboBox.SelectionChanged += value; }
+            remove { comboBox.SelectionChanged -= value; }
         }
 
         public string Title

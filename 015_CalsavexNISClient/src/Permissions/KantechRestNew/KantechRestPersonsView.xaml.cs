@@ -140,7 +140,7 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
 
         private void treeViewUsersAndCards_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-
+            viewModel.SelectedElement = e.NewValue as KantechRestBaseTreeItemViewModel;
         }
 
         private void treeViewUsersAndCards_PreviewMouseDown(object sender, MouseButtonEventArgs e)

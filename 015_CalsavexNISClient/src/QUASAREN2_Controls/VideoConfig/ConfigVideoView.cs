@@ -14,6 +14,8 @@ namespace Calsavex.NIS.Client.QUASAREN2_Controls.VideoConfig
     public ConfigVideoView()
     {
       InitializeComponent();
+      buttonAddView.Content = Texts.Add;
+      buttonRemoveView.Content = Texts.Remove;
 
       ViewModel = new ConfigVideoViewViewModel();
 
