@@ -221,6 +221,8 @@ namespace Calsavex.NIS.Client
             this.BtEditMode.Content = Translation.dictionary.Instance["Open in edit mode"];
             this.defaultButton.Content = Translation.dictionary.Instance["Default background"];
             this.BtClone.Content = Translation.dictionary.Instance["Clone"];
+            this.BtOpenPanel.Content = Translation.dictionary.Instance["Open"];
+            this.BtSendPanel.Content = Translation.dictionary.Instance["Send to monitor"];
             this.nComboBox_nvPoints.Title = Translation.dictionary.Instance["NavigationPoint"];
             this.nUpDown_Zoom.Title = Translation.dictionary.Instance["Zoom[%]"];
             this.nUpDown_AlarmZoom.Title = Translation.dictionary.Instance["ZoomInAlarm[%]"];

@@ -444,7 +444,8 @@ namespace Calsavex.NIS.Client
 
 		/// <summary>
 		/// The first WindowToDisplayControls, in Application.Current.Windows order, that yields a
-		/// non-null control wins. The out value is default(T) when none does.
+		/// non-null control wins, then the configuration menus open in the main windows' monitor
+		/// tabs. The out value is default(T) when none does.
 		/// </summary>
 		private static void SetControl<T>(out T control) where T : class
 		{
@@ -454,6 +455,17 @@ namespace Calsavex.NIS.Client
 				if (control != null)
 				{
 					return;
+				}
+			}
+			foreach (MainWindow mainWindow in Application.Current.Windows.OfType<MainWindow>())
+			{
+				foreach (QUASAREN2_Controls.ConfigurationMenu menu in mainWindow.monitorsTabControl.MonitorTabItems.Select(tab => tab.MyContent).OfType<QUASAREN2_Controls.ConfigurationMenu>())
+				{
+					control = menu.GetControl(typeof(T)) as T;
+					if (control != null)
+					{
+						return;
+					}
 				}
 			}
 			control = default(T);

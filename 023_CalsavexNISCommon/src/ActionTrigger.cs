@@ -10,7 +10,7 @@ using Utilities;
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class ActionTrigger : IOwner, IElement
+    public class ActionTrigger : IOwner, IElement, IIdentifiable
     {
         #region Константы
 

@@ -10,7 +10,7 @@ namespace Calsavex.NIS.Common
 {
     [Serializable]
     [XmlInclude(typeof(SystemLogCategory))]
-    public class LogCategory : BindableBase, IComparable, IElement
+    public class LogCategory : BindableBase, IComparable, IElement, IIdentifiable
     {
         private string _name;
 

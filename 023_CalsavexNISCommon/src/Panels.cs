@@ -23,7 +23,7 @@ using Calsavex.NIS.Common.P6000.ConfigurationUpdater;
 namespace Calsavex.NIS.Common
 {
     [Serializable]
-    public class Panel : BindableBase, IOwner, Entities.IElement
+    public class Panel : BindableBase, IOwner, Entities.IElement, Entities.IIdentifiable
     {
         public int SortingIndex { get; set; }
 

@@ -13,7 +13,7 @@ namespace Calsavex.NIS.Common
     /// itself is excluded from XML.
     /// </summary>
     [Serializable]
-    public class VirtualZoneComposition : IOwner, IElement
+    public class VirtualZoneComposition : IOwner, IElement, IIdentifiable
     {
         private ClientType owner;
         public VirtualZoneComposition()

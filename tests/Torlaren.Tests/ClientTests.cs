@@ -27,6 +27,15 @@ namespace Torlaren.Tests
             Assert.Contains("styles/baseresources.baml", keys);
             Assert.Contains("quasaren2_windows/loginwindow.baml", keys);
 
+            // Every view, App.xaml included (App.InitializeComponent loads /Client;component/app.xaml),
+            // under the path the project links it to: its path below src/.
+            string src = Path.Combine(RepositoryRoot().FullName, "015_CalsavexNISClient", "src");
+            foreach (string xaml in Directory.GetFiles(src, "*.xaml", SearchOption.AllDirectories))
+            {
+                string linked = xaml.Substring(src.Length + 1).Replace('\\', '/');
+                Assert.Contains(Path.ChangeExtension(linked, ".baml").ToLowerInvariant(), keys);
+            }
+
             // CachedBitmapImages.FromUri("Client", name): the login window's settings image, the
             // message window's icons (None hides the image), the DSC and Polon central types, and
             // the empty images.
@@ -58,10 +67,15 @@ namespace Torlaren.Tests
             var testDir = new DirectoryInfo(Path.GetDirectoryName(typeof(ClientTests).Assembly.Location));
             string framework = testDir.Name;
             string configuration = testDir.Parent.Name;
-            var root = testDir.Parent.Parent.Parent.Parent.Parent;
-            string clientDir = Path.Combine(root.FullName, "015_CalsavexNISClient", "bin", configuration, framework);
+            string clientDir = Path.Combine(RepositoryRoot().FullName, "015_CalsavexNISClient", "bin", configuration, framework);
             string exe = Path.Combine(clientDir, "Client.exe");
             return File.Exists(exe) ? exe : Path.Combine(clientDir, "Client.dll");
+        }
+
+        private static DirectoryInfo RepositoryRoot()
+        {
+            var testDir = new DirectoryInfo(Path.GetDirectoryName(typeof(ClientTests).Assembly.Location));
+            return testDir.Parent.Parent.Parent.Parent.Parent;
         }
 
         private static HashSet<string> ReadResourceKeys(string assemblyPath, string resourceName)
