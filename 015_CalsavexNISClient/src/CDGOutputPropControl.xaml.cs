@@ -38,6 +38,11 @@ namespace Calsavex.NIS.Client
             cbModes.comboBox.IsEnabled = false;
             cbUsages.textBlock_Title.IsEnabled = true;
             cbUsages.comboBox.IsEnabled = false;
+            // NComboBox takes no binding, so the shown mode and usage are filled here.
+            cbModes.ItemsSource = viewModel.Modes;
+            cbModes.SelectedItem = viewModel.Mode;
+            cbUsages.ItemsSource = viewModel.LKUsages;
+            cbUsages.SelectedItem = viewModel.LKUssage;
 
             textBlockName_Title.Content = viewModel.LabelName;
 

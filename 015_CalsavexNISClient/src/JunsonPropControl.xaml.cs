@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 namespace Calsavex.NIS.Client
 {
-    public partial class JunsonPropControl : UserControlWithValidationInfo
+    public partial class JunsonPropControl : UserControlWithValidationInfo, ISetProp
     {
         JunsonServer server = null;
         public JunsonPropControl()

@@ -9,7 +9,7 @@ namespace Calsavex.NIS.Client
     /// <summary>
     /// Interaction logic for KaDeSystemPropControl.xaml
     /// </summary>
-    public partial class KaDeSystemPropControl : UserControlWithValidationInfo, INewDevice, IUndeletableElement
+    public partial class KaDeSystemPropControl : UserControlWithValidationInfo, INewDevice, IUndeletableElement, ISetProp
     {
         KaDeSystem kadeSystemm;
         public KaDeSystem KaDeSystem
@@ -77,6 +77,7 @@ namespace Calsavex.NIS.Client
         public KaDeSystemPropControl(KaDeSystem kadeSystem, List<AppObject> appObjects, IsNewDevice isnew)
             : this(isnew)
         {
+            KaDeSystem = kadeSystem;
             nTextBoxName.validation = new AppObjectNameValidation(kadeSystem.Id, appObjects);
         }
 

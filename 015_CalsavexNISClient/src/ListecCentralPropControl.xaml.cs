@@ -26,6 +26,15 @@ namespace Calsavex.NIS.Client
     public ListecCentralPropControl()
     {
       InitializeComponent();
+      // NComboBox takes no binding, so its inner combo box is bound to the view model's lists and choices.
+      cbType.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(ListecCentralPropViewModel.CentralTypes));
+      cbType.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(ListecCentralPropViewModel.SelectedType));
+      cbBaudRate.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(ListecCentralPropViewModel.BaudRates));
+      cbBaudRate.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(ListecCentralPropViewModel.SelectedBaudRate));
+      cbStop.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(ListecCentralPropViewModel.StopBits));
+      cbStop.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(ListecCentralPropViewModel.SelectedStopBit));
+      cbParity.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(ListecCentralPropViewModel.Parities));
+      cbParity.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(ListecCentralPropViewModel.SelectedParity));
       Loaded += OnLoaded;
       // The sensor-count inputs stay hidden unless the add-device constructor shows them.
       spNew.Visibility = Visibility.Collapsed;

@@ -37,6 +37,17 @@ namespace Calsavex.NIS.Client
         public MCDG6000PropControl()
         {
             InitializeComponent();
+            // NComboBox takes no binding, so its inner combo box is bound to the view model's lists and choices.
+            cbType.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(CDGPropControlViewModel.CentralTypes));
+            cbType.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(CDGPropControlViewModel.SelectedType));
+            cbCommType.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(CDGPropControlViewModel.CommunicationTypes));
+            cbCommType.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(CDGPropControlViewModel.SelectedCommunication));
+            cbBaudRate.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(CDGPropControlViewModel.BaudRates));
+            cbBaudRate.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(CDGPropControlViewModel.SelectedBaudRate));
+            cbStop.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(CDGPropControlViewModel.StopBits));
+            cbStop.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(CDGPropControlViewModel.SelectedStopBit));
+            cbParity.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(CDGPropControlViewModel.Parities));
+            cbParity.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(CDGPropControlViewModel.SelectedParity));
             nUpDownTimeout.Title = Translation.dictionary.Instance["Timeout"];
             Loaded += CDG6000PropControl_Loaded;
         }

@@ -81,6 +81,10 @@ namespace Calsavex.NIS.Client
                 Central = saik;
                 hasError = true;
                 DataContext = viewModel;
+                // NComboBox takes no binding in XAML, so its inner combo box is bound here, after
+                // DataContext, the list before the selection. The box is titled Protocol.
+                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, new Binding(nameof(viewModel.AvaliableProtocols)));
+                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, new Binding(nameof(viewModel.Protocol)));
                 viewModel.ErrorsChanged += Errors;
                 viewModel.AppObjects = objs;
                 objects = objs;
