@@ -87,10 +87,10 @@ namespace Calsavex.NIS.Client
             DataContext = viewModel;
             // NComboBox takes no binding in XAML, so its inner combo boxes are bound here, after
             // DataContext, each list before its selection.
-            comboboxVersion.comboBox.SetBinding(ComboBox.ItemsSourceProperty, new System.Windows.Data.Binding(nameof(viewModel.OAPVersions)));
-            comboboxVersion.comboBox.SetBinding(ComboBox.SelectedItemProperty, new System.Windows.Data.Binding(nameof(viewModel.OAPVersion)));
-            cbEncryption.comboBox.SetBinding(ComboBox.ItemsSourceProperty, new System.Windows.Data.Binding(nameof(viewModel.OAPAlgorithms)));
-            cbEncryption.comboBox.SetBinding(ComboBox.SelectedItemProperty, new System.Windows.Data.Binding(nameof(viewModel.OAPAlgorithm)));
+            comboboxVersion.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(viewModel.OAPVersions));
+            comboboxVersion.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(viewModel.OAPVersion));
+            cbEncryption.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(viewModel.OAPAlgorithms));
+            cbEncryption.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(viewModel.OAPAlgorithm));
             viewModel.ErrorsChanged += Errors;
             viewModel.AppObjects = objs;
         }

@@ -83,8 +83,8 @@ namespace Calsavex.NIS.Client
                 DataContext = viewModel;
                 // NComboBox takes no binding in XAML, so its inner combo box is bound here, after
                 // DataContext, the list before the selection. The box is titled Protocol.
-                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, new Binding(nameof(viewModel.AvaliableProtocols)));
-                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, new Binding(nameof(viewModel.Protocol)));
+                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(viewModel.AvaliableProtocols));
+                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(viewModel.Protocol));
                 viewModel.ErrorsChanged += Errors;
                 viewModel.AppObjects = objs;
                 objects = objs;
