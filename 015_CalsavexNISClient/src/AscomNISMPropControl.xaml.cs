@@ -105,5 +105,22 @@ namespace Calsavex.NIS.Client
             CentralUnit = viewModel.GetNewAppObject<AscomNismServer>();
             return;
         }
+
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's password when the DataContext is set,
+        /// and each change is written back, so the password rule runs.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            textBoxPass_Value.Password = (e.NewValue as AscomNISMPropViewModel)?.Password ?? "";
+        }
+
+        private void textBoxPass_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is AscomNISMPropViewModel vm && (vm.Password ?? "") != textBoxPass_Value.Password)
+            {
+                vm.Password = textBoxPass_Value.Password;
+            }
+        }
     }
 }

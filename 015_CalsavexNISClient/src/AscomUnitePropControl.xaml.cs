@@ -32,6 +32,12 @@ namespace Calsavex.NIS.Client
         public AscomUnitePropControl()
         {
             InitializeComponent();
+            // NComboBox takes no binding in XAML, so its inner combo boxes are bound to the view
+            // model's lists and choices here, for both the edit and the add path.
+            comboboxVersion.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(AscomUnitePropViewModel.OAPVersions));
+            comboboxVersion.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(AscomUnitePropViewModel.OAPVersion));
+            cbEncryption.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(AscomUnitePropViewModel.OAPAlgorithms));
+            cbEncryption.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(AscomUnitePropViewModel.OAPAlgorithm));
         }
         public List<AppObject> NewDevices
         {
@@ -85,12 +91,6 @@ namespace Calsavex.NIS.Client
             nUpDownSupervision.Title = viewModel.LabelSupervision;
             cbEncryption.Title = viewModel.LabelEncryption;
             DataContext = viewModel;
-            // NComboBox takes no binding in XAML, so its inner combo boxes are bound here, after
-            // DataContext, each list before its selection.
-            comboboxVersion.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(viewModel.OAPVersions));
-            comboboxVersion.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(viewModel.OAPVersion));
-            cbEncryption.comboBox.SetBinding(ComboBox.ItemsSourceProperty, nameof(viewModel.OAPAlgorithms));
-            cbEncryption.comboBox.SetBinding(ComboBox.SelectedItemProperty, nameof(viewModel.OAPAlgorithm));
             viewModel.ErrorsChanged += Errors;
             viewModel.AppObjects = objs;
         }
@@ -117,6 +117,23 @@ namespace Calsavex.NIS.Client
         public void SetProp()
         {
             CentralUnit = viewModel.GetNewAppObject<UniteServer>();
+        }
+
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's password when the DataContext is set,
+        /// and each change is written back, so the password rule runs.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            textBoxPass_Value.Password = (e.NewValue as AscomUnitePropViewModel)?.Password ?? "";
+        }
+
+        private void textBoxPass_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is AscomUnitePropViewModel vm && (vm.Password ?? "") != textBoxPass_Value.Password)
+            {
+                vm.Password = textBoxPass_Value.Password;
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using Calsavex.NIS.Client.Helpers;
 using Calsavex.NIS.Common;
 using UserControl = System.Windows.Controls.UserControl;
@@ -88,6 +89,9 @@ namespace Calsavex.NIS.Client
                 hasError = true;
 
                 DataContext = viewModel;
+                // The pickers show the names of the stored certificate and key files.
+                fileSelectCertificate.Text = Path.GetFileName(viewModel.CertificatePath);
+                fileSelectKey.Text = Path.GetFileName(viewModel.KeyPath);
                 viewModel.ErrorsChanged += Errors;
                 viewModel.AppObjects = objs;
                 objects = objs;
@@ -122,6 +126,16 @@ namespace Calsavex.NIS.Client
         public void SetProp()
         {
             CentralUnit = viewModel.GetNewAppObject<BellarelCentral>();
+        }
+
+        private void fileSelectCertificate_OnFileLoaded(object sender, EventArgs e)
+        {
+            viewModel.CertificatePath = fileSelectCertificate.SelectedFullFileName;
+        }
+
+        private void fileSelectKey_OnFileLoaded(object sender, EventArgs e)
+        {
+            viewModel.KeyPath = fileSelectKey.SelectedFullFileName;
         }
     }
 }

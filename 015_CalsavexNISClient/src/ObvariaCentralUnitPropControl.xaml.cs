@@ -100,5 +100,32 @@ namespace Calsavex.NIS.Client
             CentralUnit = viewModel.GetNewAppObject<ObvariaCentralUnit>();
         }
 
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's community, also when the view
+        /// model refills it for another SNMP agent, and each change is written back.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is ObvariaCentralUnitPropViewModel old) old.PropertyChanged -= ViewModel_PropertyChanged;
+            if (e.NewValue is ObvariaCentralUnitPropViewModel vm) vm.PropertyChanged += ViewModel_PropertyChanged;
+            ViewModel_PropertyChanged(this, new PropertyChangedEventArgs(nameof(ObvariaCentralUnitPropViewModel.Community)));
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            string community = (DataContext as ObvariaCentralUnitPropViewModel)?.Community ?? "";
+            if (e.PropertyName == nameof(ObvariaCentralUnitPropViewModel.Community) && community != textBoxPass_Value.Password)
+            {
+                textBoxPass_Value.Password = community;
+            }
+        }
+
+        private void textBoxPass_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is ObvariaCentralUnitPropViewModel vm && (vm.Community ?? "") != textBoxPass_Value.Password)
+            {
+                vm.Community = textBoxPass_Value.Password;
+            }
+        }
     }
 }

@@ -45,6 +45,10 @@ namespace Calsavex.NIS.Client
             nUpDownTimeout.Title = Translation.Texts.Timeout + "[s]";
             Loaded += OnLoaded;
             nComboBoxPort.Title = Translation.dictionary.Instance["Protocol"];
+            // NComboBox takes no binding in XAML, so its inner combo box is bound to the view model's
+            // protocols here, for both the edit and the add path, the list before the selection.
+            nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(SaikServerPropControlViewModel.AvaliableProtocols));
+            nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(SaikServerPropControlViewModel.Protocol));
         }
 
         public SaikServerPropControl(List<AppObject> appObjs) : this()
@@ -81,10 +85,6 @@ namespace Calsavex.NIS.Client
                 Central = saik;
                 hasError = true;
                 DataContext = viewModel;
-                // NComboBox takes no binding in XAML, so its inner combo box is bound here, after
-                // DataContext, the list before the selection. The box is titled Protocol.
-                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.ItemsSourceProperty, nameof(viewModel.AvaliableProtocols));
-                nComboBoxPort.comboBox.SetBinding(System.Windows.Controls.ComboBox.SelectedItemProperty, nameof(viewModel.Protocol));
                 viewModel.ErrorsChanged += Errors;
                 viewModel.AppObjects = objs;
                 objects = objs;
@@ -118,5 +118,22 @@ namespace Calsavex.NIS.Client
         /// Replaces Central with a fresh object from the view model without checking its errors.
         /// </summary>
         public void SetProp() => Central = viewModel.GetNewAppObject<SaikServer>();
+
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's password when the DataContext is set,
+        /// and each change is written back, so the password rule runs.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            textBoxPass_Value.Password = (e.NewValue as SaikServerPropControlViewModel)?.Password ?? "";
+        }
+
+        private void textBoxPass_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is SaikServerPropControlViewModel vm && (vm.Password ?? "") != textBoxPass_Value.Password)
+            {
+                vm.Password = textBoxPass_Value.Password;
+            }
+        }
     }
 }

@@ -90,5 +90,33 @@ namespace Calsavex.NIS.Client
             // Replaces MainObject with a unit built from the current entries.
             CentralUnit = viewModel.GetNewAppObject<VaryaCentralUnit>();
         }
+
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's community, also when the view
+        /// model refills it for another SNMP agent, and each change is written back.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is VaryaCentralUnitPropViewModel old) old.PropertyChanged -= ViewModel_PropertyChanged;
+            if (e.NewValue is VaryaCentralUnitPropViewModel vm) vm.PropertyChanged += ViewModel_PropertyChanged;
+            ViewModel_PropertyChanged(this, new PropertyChangedEventArgs(nameof(VaryaCentralUnitPropViewModel.Community)));
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            string community = (DataContext as VaryaCentralUnitPropViewModel)?.Community ?? "";
+            if (e.PropertyName == nameof(VaryaCentralUnitPropViewModel.Community) && community != textBoxPass_Value.Password)
+            {
+                textBoxPass_Value.Password = community;
+            }
+        }
+
+        private void textBoxPass_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is VaryaCentralUnitPropViewModel vm && (vm.Community ?? "") != textBoxPass_Value.Password)
+            {
+                vm.Community = textBoxPass_Value.Password;
+            }
+        }
     }
 }

@@ -333,5 +333,22 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
         private void cbCardStates_MouseMove(object sender, MouseEventArgs e)
         {
         }
+
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's PIN when the DataContext is set,
+        /// and each change is written back, so the PIN rule runs.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            textBoxPIN_Value.Password = (e.NewValue as KantechRestPersonViewModel)?.PIN ?? "";
+        }
+
+        private void textBoxPIN_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is KantechRestPersonViewModel vm && (vm.PIN ?? "") != textBoxPIN_Value.Password)
+            {
+                vm.PIN = textBoxPIN_Value.Password;
+            }
+        }
     }
 }

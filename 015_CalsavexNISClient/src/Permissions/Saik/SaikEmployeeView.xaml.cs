@@ -24,5 +24,22 @@ namespace Calsavex.NIS.Client.Permissions.Saik
         {
 
         }
+
+        /// <summary>
+        /// A PasswordBox takes no binding: it shows the view model's PIN when the DataContext is set,
+        /// and each change is written back, so the PIN rule runs.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            textBoxPIN_Value.Password = (e.NewValue as SaikEmployeeViewModel)?.PIN ?? "";
+        }
+
+        private void textBoxPIN_Value_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is SaikEmployeeViewModel vm && (vm.PIN ?? "") != textBoxPIN_Value.Password)
+            {
+                vm.PIN = textBoxPIN_Value.Password;
+            }
+        }
     }
 }
