@@ -55,7 +55,13 @@ namespace Seldelor.Utilities.Collections
 
 		public void Clear()
 		{
-			// Vertices keep their Graph link and edges here, unlike Remove.
+			// As in Remove, each vertex loses its edges and its Graph link.
+			foreach (var vertex in Vertices)
+			{
+				vertex.OutgoingEdges.Clear();
+				vertex.IncomingEdges.Clear();
+				vertex.Graph = null;
+			}
 			Vertices.Clear();
 		}
 
