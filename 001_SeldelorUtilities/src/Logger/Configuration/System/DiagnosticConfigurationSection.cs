@@ -90,6 +90,8 @@ namespace Seldelor.Utilities.Logger.Configuration.System
             foreach (string logType in supportedSection)
             {
                 LogSection stand = settings.SettingList.Where(a => a.SectionName == logType).FirstOrDefault();
+                if (stand == null)
+                    continue;
                 DiagnosticSectionElement element = new DiagnosticSectionElement
                 {
                     Name = logType.ToString(),
