@@ -185,6 +185,10 @@ namespace Seldelor.Utilities.Serializers
             {
                 this.Serialize(ms, o);
                 ms.Seek(0, SeekOrigin.Begin);
+                if (Method == SerializationMethod.DotNetBinary || Method == SerializationMethod.Bson)
+                {
+                    return Convert.ToBase64String(ms.ToArray());
+                }
                 using (StreamReader reader = new StreamReader(ms))
                 {
                     return reader.ReadToEnd();
@@ -209,7 +213,10 @@ namespace Seldelor.Utilities.Serializers
                 return default(T);
             }
 
-            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(text)))
+            byte[] bytes = (Method == SerializationMethod.DotNetBinary || Method == SerializationMethod.Bson)
+                ? Convert.FromBase64String(text)
+                : Encoding.UTF8.GetBytes(text);
+            using (MemoryStream ms = new MemoryStream(bytes))
             {
                 return this.Deserialize<T>(ms);
             }
