@@ -152,7 +152,8 @@ namespace Seldelor.Utilities.Security
 
         public static int DecryptNumeric(int encrypted)
         {
-            return (int)DecryptNumeric((long)encrypted);
+            // 3303820997 is the multiplicative inverse of 13 modulo 2^32, so wrapped values decode too.
+            return unchecked((int)(((uint)encrypted + 7u) * 3303820997u) - 3);
         }
 
         public static long EncryptNumeric(long value)
