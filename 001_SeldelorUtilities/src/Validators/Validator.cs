@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace Seldelor.Utilities.Validators
 {
@@ -164,7 +165,7 @@ namespace Seldelor.Utilities.Validators
         }
 
         [NonSerialized]
-        private readonly Dictionary<string, Dictionary<ValidationRule, RuleResult>> _rules;
+        private Dictionary<string, Dictionary<ValidationRule, RuleResult>> _rules;
 
         private void OnErrorsChanged(string propertyName)
         {
@@ -179,6 +180,14 @@ namespace Seldelor.Utilities.Validators
             return name ?? string.Empty;
         }
 
-        private readonly object _syncRoot;
+        [NonSerialized]
+        private object _syncRoot;
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            _syncRoot = new object();
+            _rules = new Dictionary<string, Dictionary<ValidationRule, RuleResult>>();
+        }
     }
 }
