@@ -241,7 +241,7 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
                 if (respons is IAmbientElementsCount || respons is IAmbientListParametersElem<string>
                                                      || respons is IAmbientListParametersElem<uint> || respons is IAmbientInfoElem ||
                                                      respons is IAmbientIndexElm)
-                    AddParamToServerParameters(respons);
+                    lock (ServerParameters) AddParamToServerParameters(respons);
                 else if (respons is IAmbientStateElem)
                     CollectionElementsStates.TryAdd(respons, 100);
             }
@@ -408,8 +408,8 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             AddRequest(count);
             AddRequest(parameters);
             Thread.Sleep(200);
-            countServer = (T1)ServerParameters.Find(x => x is T1);
-            parametersServer = (T2)ServerParameters.Find(x => x is T2);
+            countServer = (T1)FindServerParameter(x => x is T1);
+            parametersServer = (T2)FindServerParameter(x => x is T2);
         } while (countServer == null || parametersServer == null);
 
         while (countServer.Count != parametersServer.Parameters.Count)
@@ -417,7 +417,7 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             parametersServer = new T2 { StartOffcet = (uint)parametersServer?.Parameters.Count };
             AddRequest(parametersServer);
             Thread.Sleep(200);
-            parametersServer = (T2)ServerParameters.Find(x => x is T2);
+            parametersServer = (T2)FindServerParameter(x => x is T2);
         }
     }
 
@@ -432,8 +432,8 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             AddRequest(count);
             AddRequest(parameters);
             Thread.Sleep(200);
-            countServer = (T1)ServerParameters.Find(x => x is T1);
-            parametersServer = (T2)ServerParameters.Find(x => x is T2);
+            countServer = (T1)FindServerParameter(x => x is T1);
+            parametersServer = (T2)FindServerParameter(x => x is T2);
         } while (countServer == null || parametersServer == null);
 
         while (countServer.Count != parametersServer.Parameters.Count)
@@ -441,7 +441,7 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             parametersServer = new T2 { StartOffcet = (uint)parametersServer?.Parameters.Count };
             AddRequest(parametersServer);
             Thread.Sleep(200);
-            parametersServer = (T2)ServerParameters.Find(x => x is T2);
+            parametersServer = (T2)FindServerParameter(x => x is T2);
         }
     }
 
@@ -450,9 +450,9 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
         where T2 : AmbientBuilidFrame, IAmbientListParametersElem<uint>, new()
         where T3 : AmbientBuilidFrame, IAmbientInfoElem, new()
     {
-        var countServer = (T1)ServerParameters.Find(x => x is T1);
-        var parametersServer = (T2)ServerParameters.Find(x => x is T2);
-        var getInfoList = ServerParameters.FindAll(x => x is T3);
+        var countServer = (T1)FindServerParameter(x => x is T1);
+        var parametersServer = (T2)FindServerParameter(x => x is T2);
+        var getInfoList = FindAllServerParameters(x => x is T3);
         while (countServer.Count != getInfoList.Count)
         {
             foreach (var param in parametersServer.Parameters)
@@ -462,7 +462,7 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             }
 
             Thread.Sleep(200);
-            getInfoList = ServerParameters.FindAll(x => x is T3);
+            getInfoList = FindAllServerParameters(x => x is T3);
         }
     }
 
@@ -470,8 +470,8 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
         where T1 : AmbientBuilidFrame, IAmbientElementsCount
         where T2 : AmbientBuilidFrame, IAmbientIndexElm, new()
     {
-        var countServer = (T1)ServerParameters.Find(x => x is T1);
-        var parametersList = ServerParameters.FindAll(x => x is T2);
+        var countServer = (T1)FindServerParameter(x => x is T1);
+        var parametersList = FindAllServerParameters(x => x is T2);
         while (countServer.Count != parametersList.Count)
         {
             for (var i = 1; i <= countServer.Count; i++)
@@ -481,8 +481,20 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
             }
 
             Thread.Sleep(200);
-            parametersList = ServerParameters.FindAll(x => x is T2);
+            parametersList = FindAllServerParameters(x => x is T2);
         }
+    }
+
+    private AmbientBuilidFrame FindServerParameter(Predicate<AmbientBuilidFrame> match)
+    {
+        lock (ServerParameters)
+            return ServerParameters.Find(match);
+    }
+
+    private List<AmbientBuilidFrame> FindAllServerParameters(Predicate<AmbientBuilidFrame> match)
+    {
+        lock (ServerParameters)
+            return ServerParameters.FindAll(match);
     }
 
     private Task<bool> AskAboutState()
@@ -490,13 +502,13 @@ public class AmbientUdpComEngine : AmbientUdpBaseCom
         if (IsAllElements.Result)
             while (IsEstablished)
             {
-                if (ServerParameters.Find(x => x is ZonesIds) is ZonesIds zonesIds)
+                if (FindServerParameter(x => x is ZonesIds) is ZonesIds zonesIds)
                     foreach (var zonezone in zonesIds.Parameters)
                         AddRequest(new ZoneState(zonezone));
-                if (ServerParameters.Find(x => x is ControlInsIds) is ControlInsIds controlInsIds)
+                if (FindServerParameter(x => x is ControlInsIds) is ControlInsIds controlInsIds)
                     foreach (var controlInsState in controlInsIds.Parameters)
                         AddRequest(new ControlInputState(controlInsState));
-                if (ServerParameters.Find(x => x is ControlOutsIds) is ControlOutsIds controlOutsIds)
+                if (FindServerParameter(x => x is ControlOutsIds) is ControlOutsIds controlOutsIds)
                     foreach (var controlOutsId in controlOutsIds.Parameters)
                         AddRequest(new ControlOutputState(controlOutsId));
 
