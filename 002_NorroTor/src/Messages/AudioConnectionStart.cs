@@ -28,7 +28,7 @@ namespace NorroTor.Messages
                 if (this.DecodeNotifiType == (uint)NotifiTypesMssg)
                 {
                     byte[] buffer = new byte[4];
-                    if (bufferNofifi.Count >= 19)
+                    if (bufferNofifi.Count >= 20)
                     {
                         for (int i = 1; i < buffer.Length + 1; i++)
                         {
@@ -63,7 +63,7 @@ namespace NorroTor.Messages
                         return false;
                     }
 
-                    if (bufferNofifi.Count > 21)
+                    if (bufferNofifi.Count > 24)
                     {
                         for (int i = 21; i < buffer.Length + 21; i++)
                         {
@@ -73,7 +73,7 @@ namespace NorroTor.Messages
                         this.Pregong = this.Tools.ConverterBytesToUInt(buffer);
                     }
 
-                    if (bufferNofifi.Count > 26)
+                    if (bufferNofifi.Count > 29)
                     {
                         for (int i = 26; i < buffer.Length + 26; i++)
                         {

@@ -25,7 +25,7 @@ namespace NorroTor.Messages
                 {
                     byte[] buffer = new byte[4];
 
-                    if (bufferNofifi.Count > 11)
+                    if (bufferNofifi.Count > 14)
                     {
                         for (int i = 1; i < buffer.Length + 1; i++)
                         {
@@ -53,7 +53,7 @@ namespace NorroTor.Messages
                         return false;
                     }
 
-                    if (bufferNofifi.Count > 16)
+                    if (bufferNofifi.Count > 19)
                     {
                         for (int i = 16; i < buffer.Length + 16; i++)
                         {

@@ -17,7 +17,7 @@ namespace NorroTor.Messages
             {
                 if (this.DecodeNotifiType == (uint)NotifiTypesMssg)
                 {
-                    if (bufferNofifi.Count >= 4)
+                    if (bufferNofifi.Count >= 5)
                     {
                         byte[] buffer = new byte[4];
 

@@ -21,7 +21,7 @@ namespace NorroTor.Messages
             {
                 if (this.DecodeNotifiType == (uint)NotifiTypesMssg)
                 {
-                    if (bufferNofifi.Count >= 14)
+                    if (bufferNofifi.Count >= 15)
                     {
                         byte[] buffer = new byte[4];
 

@@ -19,7 +19,7 @@ namespace NorroTor.Messages
             {
                 if (this.DecodeNotifiType == (uint)NotifiTypesMssg)
                 {
-                    if (bufferNofifi.Count >= 9)
+                    if (bufferNofifi.Count >= 10)
                     {
                         byte[] buffer = new byte[4];
 
