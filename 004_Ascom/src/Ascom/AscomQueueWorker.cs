@@ -154,14 +154,15 @@ namespace Ascom.Ascom
 
         /// <summary>
         /// Data with control bytes becomes a raw SSHMessage and returns true. Otherwise the result
-        /// is always false, even for parsed XML. When one chunk holds several elements, only the
-        /// last parsed one is kept in msg.
+        /// is always false, even for parsed XML. When one chunk holds several elements, the earlier
+        /// ones are raised through MessageReceived and the last parsed one is kept in msg.
         /// </summary>
         public bool DeserializeMessage(byte[] xmlData, out ISSHMessage msg)
         {
             try
             {
                 bool isXmlReceived = false;
+                bool elementParsed = false;
 
                 if (SSHMessage.ContainsControlCharacters(xmlData))
                 {
@@ -179,15 +180,18 @@ namespace Ascom.Ascom
 
                     using (MemoryStream strm = new MemoryStream(xmlData))
                     using (XmlReader reader = XmlReader.Create(strm, settings))
-                        while (reader.Read())
+                        while (!reader.EOF)
                         {
                             // The name must be read before ReadFrom, which moves the reader past
                             // the element.
                             var msgType = reader.Name;
-                            // ReadFrom consumes the whole element; the next Read then skips one
-                            // more node, so directly adjacent elements can be missed.
-                            if (XNode.ReadFrom(reader) is XElement element)
+                            // ReadFrom consumes the whole element and leaves the reader on the
+                            // next node; Read is used only for nodes that are not elements.
+                            if (reader.NodeType == XmlNodeType.Element && XNode.ReadFrom(reader) is XElement element)
                             {
+                                if (elementParsed)
+                                    SendMessageResive(msg);
+                                elementParsed = true;
                                 switch (msgType)
                                 {
                                     case "Call":
@@ -221,6 +225,8 @@ namespace Ascom.Ascom
                                         break;
                                 }
                             }
+                            else
+                                reader.Read();
 
                         }
                 }
