@@ -27,8 +27,7 @@ namespace CalreVan
         {
             get
             {
-               // This throws if MessageFromServer is null, and so does HasError through its Source
-               // check.
+               // This throws if MessageFromServer is null.
                return MessageFromServer.Source;
             }
         }
@@ -57,7 +56,7 @@ namespace CalreVan
             {
                 // A message the server sends on its own initiative takes its error from the
                 // request only when one exists, and otherwise counts as no error.
-                if (!IsResponse && Source == OAPMessageSource.Server)
+                if (!IsResponse && MessageFromServer != null && Source == OAPMessageSource.Server)
                 {
                     if (SendingItem != null)
                     {
