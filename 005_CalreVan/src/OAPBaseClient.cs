@@ -675,6 +675,11 @@ namespace CalreVan
 											MessagesWorker.AddMessage(messageFromServer);
                                         System.Console.WriteLine("ReceiveSubscription: " + messageFromServer);
                                     }
+									else if (listenerClient.Client.Poll(0, SelectMode.SelectRead) && listenerClient.Client.Available == 0)
+									{
+										// The peer closed the connection, so go back to wait on Accept.
+										break;
+									}
 
 								}
 							}
@@ -749,7 +754,7 @@ namespace CalreVan
 				}
 				// Leaving the loop because of closing or Disconnecting raises nothing. Only a
 				// dropped connection is reported as lost.
-				if (!IsConnected)
+				if (!IsConnected && !isClosing && ClientState != OAPClientState.Disconnecting)
 					RaiseOnConnectionLostClient(new OAPConnectionEventArgs(OapConnectionResult.ConnectionLost,
 								"Communication with Unite server is lost"));
 
