@@ -84,8 +84,12 @@ namespace CalreVan
                     AddClientToUniteServer();
                     //po dodaniu klienta wysyłamy supervision
                     Thread.Sleep(1);//czekamy na poprawne przesłanie danych
-                    SendSupervision();
-                    this.ClientState = OAPClientState.Connected;
+                    if (IsConnected)
+                        SendSupervision();
+                    if (IsConnected)
+                        this.ClientState = OAPClientState.Connected;
+                    else
+                        RaiseOnConnectionLostClient(new OAPConnectionEventArgs(OapConnectionResult.ConnectionError, "Not connected"));
                 }
                 else
                     RaiseOnConnectionLostClient(new OAPConnectionEventArgs(OapConnectionResult.ConnectionError, "Not connected"));
