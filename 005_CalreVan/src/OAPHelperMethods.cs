@@ -31,12 +31,13 @@ namespace CalreVan
                     // message split across packets comes back partial.
                     while (s.CanRead && reader.Peek() > 0)
                     {
-                        string line = reader.ReadLine();
-                        if (line == null)//end of the file
+                        int ch = reader.Read();
+                        if (ch < 0)//end of the file
                             break;
-                        // Line breaks are dropped when lines are joined, so for example
+                        // Line breaks are dropped when characters are joined, so for example
                         // "<a>\n</a>" becomes "<a></a>".
-                        stringer += line;
+                        if (ch != '\r' && ch != '\n')
+                            stringer += (char)ch;
                     }
                 }
             }
