@@ -80,13 +80,14 @@ namespace CalreVan.OAXMLMessages
             {
                 var typesTxt = "";
                 var locsTxt = "";
-                // When EventData is set, Types and Locations must also be set, or the loops below
-                // throw.
+                // A Types or Locations list that is not set adds nothing to the text.
+                if (EventData.Types != null)
                 foreach (var type in EventData.Types)
                 {
                     typesTxt += " " + type.Description;
                 }
 
+                if (this.EventData.Locations != null)
                 foreach (var loc in this.EventData.Locations)
                 {
                     locsTxt += " " + loc.Description;
