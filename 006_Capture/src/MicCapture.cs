@@ -137,7 +137,7 @@ namespace Capture
         /// <exception cref="System.InvalidOperationException">Capture has already been started.</exception>
         public void Start()
         {
-            singleton.IsRunning = true;
+            IsRunning = true;
             if (running)
             {
                 throw new InvalidOperationException();
@@ -200,6 +200,7 @@ namespace Capture
         public void Stop()
         {
             running = false;
+            IsRunning = false;
             if (captureThread != null)
             {
                 // The thread leaves its loop only after its current wait returns, and it must
