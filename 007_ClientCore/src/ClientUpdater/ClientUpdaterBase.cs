@@ -92,7 +92,15 @@ namespace Client.Core.ClientUpdater
 
         private void DoDownloading()
         {
-            updaterConnection.DownloadFile(folderOnServer,fileName, tempFullPath);
+            try
+            {
+                updaterConnection.DownloadFile(folderOnServer,fileName, tempFullPath);
+            }
+            catch (Exception)
+            {
+                RaiseDownloadCompleted(true);
+                return;
+            }
             AfterDownloading();
         }
 
