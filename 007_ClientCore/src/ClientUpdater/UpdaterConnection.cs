@@ -49,7 +49,8 @@ namespace Client.Core.ClientUpdater
                 catch (Exception exc)
                 {
                     Utilities.LogsTools.AddErrorToFileWithInnerExceptions("UpdaterConnection.DownloadFile AppendAllBytes", exc);
-                    continue;
+                    CloseTcpStream();
+                    throw;
                 }
                 if (transfer.status == FileTransferStatus.Last)
                 {
