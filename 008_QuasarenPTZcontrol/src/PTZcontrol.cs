@@ -36,7 +36,7 @@ namespace Quasaren.PTZcontrol
             UNKNOWN,
 
             _800x600,
-            _1024x768 = 1,
+            _1024x768 = 2,
             _1280x1024 = 3
         }
         #endregion
