@@ -102,9 +102,9 @@ namespace CustomControls
 
         private void btPlus_Click(object sender, RoutedEventArgs e)
         {
-            // The dot is turned into a comma so that "1.5" still parses where the current culture
-            // uses a comma as decimal separator.
-            if (Text != null && double.TryParse(Text.Replace('.', ','), out var res))
+            // The dot is turned into the current culture's decimal separator so that "1.5" still
+            // parses where that separator is a comma.
+            if (Text != null && double.TryParse(Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out var res))
             {
                 res = Inc(res);
                 // A result outside Min..Max is dropped, not clamped. With Max 10 and Step 1, 10
@@ -122,6 +122,10 @@ namespace CustomControls
             // and is returned. 2.4 rounds to 2, which is not above, so 2 + 1 = 3 is returned.
             // Math.Round rounds halves to even, so 2.5 becomes 2 and then 3.
             var num = System.Math.Round(res, (int) System.Math.Round(0.1 / Step));
+            while (num + Step <= res)
+            {
+                num += Step;
+            }
             return num > res
                 ? num
                 : num + Step;
@@ -129,7 +133,7 @@ namespace CustomControls
 
         private void btMinus_Click(object sender, RoutedEventArgs e)
         {
-            if (Text != null && double.TryParse(Text.Replace('.', ','), out var res))
+            if (Text != null && double.TryParse(Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out var res))
             {
                 res = Dec(res);
                 if (res >= Min && res <= Max && Text != res.ToString())
@@ -144,6 +148,10 @@ namespace CustomControls
             // Mirror of Inc. With Step 1, 2.4 rounds to 2 and is returned, while 3 stays 3 and 3 -
             // 1 = 2 is returned.
             var num = System.Math.Round(res, (int) System.Math.Round(0.1 / Step));
+            while (num - Step >= res)
+            {
+                num -= Step;
+            }
             return num < res 
                 ? num
                 : num - Step;

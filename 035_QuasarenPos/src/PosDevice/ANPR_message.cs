@@ -15,7 +15,7 @@ namespace Quasaren.Pos.PosDevice
             {
                 try
                 {
-                    return Convert.ToInt16(double.Parse(PlateConfidence.Replace('.', ',')) * 100);
+                    return Convert.ToInt16(double.Parse(PlateConfidence.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) * 100);
                 }
                 catch (Exception)
                 {

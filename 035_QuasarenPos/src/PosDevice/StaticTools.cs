@@ -21,10 +21,10 @@ namespace Quasaren.Pos.PosDevice
         public static bool IsSourceMatchToAnyNumericCondition(this string _source, string _conditions)
         {
             if ((_conditions == null) || (_source == null)) return true;
-            // Dots become commas so both forms parse under a culture that uses a comma as the
-            // decimal separator; under a dot-decimal culture, "1.5" is read as 15.
-            _source = _source.Replace(".", ",");
-            _conditions = _conditions.Replace(".", ",");
+            // Dots become the current culture's decimal separator so both forms parse under a
+            // culture that uses a comma as the decimal separator.
+            _source = _source.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            _conditions = _conditions.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             if (_conditions == null) return true;
             try
             {
