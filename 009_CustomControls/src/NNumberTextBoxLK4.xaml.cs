@@ -101,9 +101,9 @@ namespace CustomControls
 
         private void btPlus_Click(object sender, RoutedEventArgs e)
         {
-            // The dot is turned into a comma so that "1.5" still parses where the current culture
-            // uses a comma as decimal separator.
-            if (Text != null && double.TryParse(Text.Replace('.', ','), out var res))
+            // The dot is turned into the current culture's decimal separator so that "1.5" still
+            // parses where the current culture uses a comma as decimal separator.
+            if (Text != null && double.TryParse(Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out var res))
             {
                 res = Inc(res);
                 // A result outside Min..Max is dropped, not clamped, and the box keeps its value.
@@ -129,7 +129,7 @@ namespace CustomControls
 
         private void btMinus_Click(object sender, RoutedEventArgs e)
         {
-            if (Text != null && double.TryParse(Text.Replace('.', ','), out var res))
+            if (Text != null && double.TryParse(Text.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), out var res))
             {
                 res = Dec(res);
                 if (res >= Min && res <= Max && Text != res.ToString())
@@ -147,7 +147,7 @@ namespace CustomControls
             var num = System.Math.Round(res, (int) System.Math.Round(0.1 / Step));
             return num < res
                 ? num
-                : num - Step;
+                : num - Step < res ? num - Step : res - Step;
         }
 
         /// <summary>
