@@ -85,7 +85,7 @@ namespace Quasaren.Devices.Alarm
         #endregion
 
         #region конструктор/деструктор
-        public DeviceCentral() : this(null, null, null) { }
+        public DeviceCentral() : this(null, null, new StructCentralAll()) { }
         public bool isCheckChanged = false;
         public DeviceCentral(DeviceSystemSerial owner, ISourceAlarmSystem sourceAlarmSystem, StructCentralAll data)
         {
@@ -254,7 +254,7 @@ namespace Quasaren.Devices.Alarm
         {
             get
             {
-                return check.Equals(checkOld);
+                return !check.Equals(checkOld);
             }
         }
         #endregion
