@@ -267,15 +267,15 @@ namespace Quasaren.Devices.Alarm
                 // see the ON.
                 get
                 {
-                    // When the alarm clears, the stored flag is not reset here, because this
-                    // branch is only taken while the alarm is set, so a later alarm will not fire
-                    // again.
+                    // When the alarm clears, the stored flag is reset below, so a later alarm
+                    // fires again.
                     if (Partition.PartitionData.IsInAlarm() && Partition.isInAlarm != Partition.partitionData.IsInAlarm())
                     {
                         Partition.isInAlarm = Partition.partitionData.IsInAlarm();
                         return InputOutputState.ON;
                     }
-                    else return InputOutputState.OFF;
+                    Partition.isInAlarm = Partition.partitionData.IsInAlarm();
+                    return InputOutputState.OFF;
                 }
 
             }
@@ -317,14 +317,15 @@ namespace Quasaren.Devices.Alarm
             {
                 get
                 {
-                    // Same one-shot rule as Alarm; isInTamper is only ever set to true, so tamper
-                    // fires at most once per instance.
+                    // Same one-shot rule as Alarm; isInTamper is reset when tamper clears, so a
+                    // later tamper fires again.
                     if (Partition.PartitionData.tamper && Partition.isInTamper != Partition.partitionData.tamper)
                     {
                         Partition.isInTamper = Partition.partitionData.tamper;
                         return InputOutputState.ON;
                     }
-                    else return InputOutputState.OFF;
+                    Partition.isInTamper = Partition.partitionData.tamper;
+                    return InputOutputState.OFF;
                 }
 
             }
@@ -366,14 +367,15 @@ namespace Quasaren.Devices.Alarm
             {
                 get
                 {
-                    // Fires once when armed becomes true; the flag is not cleared on disarm, so
-                    // re-arming does not fire again.
+                    // Fires once when armed becomes true; the flag is cleared on disarm, so
+                    // re-arming fires again.
                     if (Partition.PartitionData.armed && Partition.isInArmedState != Partition.partitionData.armed)
                     {
                         Partition.isInArmedState = Partition.partitionData.armed;
                         return InputOutputState.ON;
                     }
-                    else return InputOutputState.OFF;
+                    Partition.isInArmedState = Partition.partitionData.armed;
+                    return InputOutputState.OFF;
                 }
 
             }
@@ -422,7 +424,8 @@ namespace Quasaren.Devices.Alarm
                         Partition.isDisarmed = !Partition.partitionData.armed;
                         return InputOutputState.ON;
                     }
-                    else return InputOutputState.OFF;
+                    Partition.isDisarmed = !Partition.partitionData.armed;
+                    return InputOutputState.OFF;
                 }
 
             }
@@ -469,7 +472,8 @@ namespace Quasaren.Devices.Alarm
                         Partition.isFault = Partition.partitionData.fault;
                         return InputOutputState.ON;
                     }
-                    else return InputOutputState.OFF;
+                    Partition.isFault = Partition.partitionData.fault;
+                    return InputOutputState.OFF;
                 }
 
             }
