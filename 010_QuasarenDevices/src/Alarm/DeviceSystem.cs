@@ -105,7 +105,7 @@ namespace Quasaren.Devices.Alarm
         /// <returns></returns>
         public bool DeleteCentral(int index)
         {
-            // The last panel with a matching index is removed, and ConfigStamp stays unchanged.
+            // The last panel with a matching index is removed, and ConfigStamp is then updated.
             DeviceCentral objRemove = null;
             foreach (DeviceCentral central in CentralList)
             {
@@ -117,6 +117,7 @@ namespace Quasaren.Devices.Alarm
             if (objRemove != null)
             {
                 CentralList.Remove(objRemove);
+                ConfigStamp = DateTime.Now;
                 return true;
             }
             else

@@ -129,7 +129,7 @@ namespace Quasaren.Devices.Alarm
         public bool DeleteCentral(int index)
         {
             // If several panels share the index, the last match is the one removed; this overload
-            // does not update ConfigStamp.
+            // then updates ConfigStamp.
             DeviceCentral objRemove = null;
             foreach (DeviceCentral central in CentralList)
             {
@@ -141,6 +141,7 @@ namespace Quasaren.Devices.Alarm
             if (objRemove != null)
             {
                 CentralList.Remove(objRemove);
+                ConfigStamp = DateTime.Now;
                 return true;
             }
             else
