@@ -245,8 +245,8 @@ namespace Quasaren.Devices.Alarm
             }
 
             /// <summary>
-            /// Edge-triggered: returns ON only on the first read after the alarm is set, and since
-            /// isInAlarm is never set back to false, a zone alarm fires at most once per instance.
+            /// Edge-triggered: returns ON only on the first read after the alarm is set; isInAlarm
+            /// is set back to false once the alarm clears, so a later alarm fires again.
             /// </summary>
             public InputOutputState IsOn
             {
@@ -257,7 +257,11 @@ namespace Quasaren.Devices.Alarm
                         Zone.isInAlarm = Zone.zoneData.alarm;
                         return InputOutputState.ON; 
                     }
-                    else return InputOutputState.OFF; 
+                    else
+                    {
+                        Zone.isInAlarm = Zone.zoneData.alarm;
+                        return InputOutputState.OFF;
+                    }
                 }
                     
             }
@@ -302,7 +306,8 @@ namespace Quasaren.Devices.Alarm
                         return InputOutputState.ON;
                     }
 
-                    else return InputOutputState.OFF;
+                    Zone.isInTamper = Zone.IsFaultOrTamper;
+                    return InputOutputState.OFF;
                 }
             }
 
@@ -336,8 +341,7 @@ namespace Quasaren.Devices.Alarm
             }
 
             /// <summary>
-            /// Same one-shot rule: opening fires once, and closing and reopening does not fire
-            /// again.
+            /// Same one-shot rule: opening fires once, and closing and reopening fires again.
             /// </summary>
             public InputOutputState IsOn
             {
@@ -348,7 +352,8 @@ namespace Quasaren.Devices.Alarm
                         Zone.isOpen = Zone.zoneData.open;
                         return InputOutputState.ON;
                     }
-                    else return InputOutputState.OFF;
+                    Zone.isOpen = Zone.zoneData.open;
+                    return InputOutputState.OFF;
                 }
             }
 
