@@ -67,7 +67,7 @@ namespace Quasaren.Devices.Camera
                     return df.head.StreamType;
                 }
             }
-            else if ((posInBuff >= 0) && (last >= posInBuff) && ((last - posInBuff) > buffer.BufforSize))
+            else if ((posInBuff < 0) || ((last >= posInBuff) && ((last - posInBuff) > buffer.BufforSize)))
                 SetSource(ref buffer);
 
             return StreamType.UnknownDataType;
