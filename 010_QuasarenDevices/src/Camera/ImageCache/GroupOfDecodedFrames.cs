@@ -42,10 +42,11 @@ namespace Quasaren.Devices.Camera.ImageCache
                     if (jpeg != null)
                     {
                         using (var ms = new MemoryStream(jpeg))
+                        using (Image loaded = Image.FromStream(ms))
                         {
                             // Each read builds a new Image from the stored bytes. The caller owns
                             // that Image.
-                            Image img = Image.FromStream(ms);
+                            Image img = new Bitmap(loaded);
                             if (img != null)
                             {
                                 return img;
@@ -205,6 +206,7 @@ namespace Quasaren.Devices.Camera.ImageCache
                                 imageInfoFullSize.jpeg = ms.ToArray();
                                 imageInfoFullSize.source = frame;
                             }
+                            img.Dispose();
                         }
                     }
                 }
@@ -220,9 +222,11 @@ namespace Quasaren.Devices.Camera.ImageCache
                     {
                         using (MemoryStream resizedMs = new MemoryStream())
                         {
-                            Image img = Image.FromStream(ms);
-                            img = Resize(img, imageSize);
-                            img.Save(resizedMs, ImageFormat.Jpeg);
+                            using (Image full = Image.FromStream(ms))
+                            using (Image img = Resize(full, imageSize))
+                            {
+                                img.Save(resizedMs, ImageFormat.Jpeg);
+                            }
                             imageInfo.jpeg = resizedMs.ToArray();
                         }
                     }
