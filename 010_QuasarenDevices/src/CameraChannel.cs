@@ -2491,6 +2491,13 @@ namespace Quasaren.Devices
         /// </summary>
         [NonSerialized]
         private DateTime timestampLastPlayAttempt;
+        /// <summary>
+        /// Communicate frame put in the buffer by OnEverySecond and the stamp it replaced
+        /// </summary>
+        [NonSerialized]
+        private DataFrame comunicateRenewFrame;
+        [NonSerialized]
+        private DateTime comunicateRenewStamp;
 
         #endregion Private Variables
 
@@ -2890,17 +2897,19 @@ namespace Quasaren.Devices
                     }
 
             // While communication is active, the stamp is cleared and a Communicate event frame is
-            // put in the buffer. When the worker reads that frame back, OnComunicateDetected
-            // stamps it again, so the state renews itself once per second.
+            // put in the buffer. When the worker reads that frame back, the earlier stamp is
+            // restored, so the state still ends 5 seconds after the last real event.
             if (IsComunicate)
             {
+                comunicateRenewStamp = Stats.TimeStampLastComunicate;
                 Stats.TimeStampLastComunicate = DateTime.MinValue;
                 HeadFrameEvent hf = new HeadFrameEvent();
                 hf.ChannelId = (sbyte)Number;
                 hf.FrameType = FrameType.Communicate;
                 hf.TimeStamp = DateTime.Now;
                 hf.DataLength = 0;
-                DataBuffer.AddFrame(new DataFrame(hf, new byte[0]));
+                comunicateRenewFrame = new DataFrame(hf, new byte[0]);
+                DataBuffer.AddFrame(comunicateRenewFrame);
             }
         }
 
@@ -4635,6 +4644,13 @@ namespace Quasaren.Devices
 
         protected virtual ReturnCode OnEventComunicateDetected(DataFrame df)
         {
+            if (object.ReferenceEquals(df, comunicateRenewFrame))
+            {
+                if (comunicateRenewStamp > Stats.TimeStampLastComunicate)
+                    Stats.TimeStampLastComunicate = comunicateRenewStamp;
+                return ReturnCode.Ok;
+            }
+
             ComunicateEventArgs evArg = new ComunicateEventArgs();
 
             if (df.data != null)
