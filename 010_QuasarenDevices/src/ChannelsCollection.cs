@@ -36,6 +36,11 @@ namespace Quasaren.Devices
 					if (string.IsNullOrEmpty(attr))
 					{
 						// An element without ObjectType ends the list.
+						while (reader.NodeType != XmlNodeType.EndElement)
+						{
+							reader.Skip();
+						}
+
 						break;
 					}
 
@@ -61,6 +66,10 @@ namespace Quasaren.Devices
 				}
 
 				reader.ReadEndElement();
+			}
+			else
+			{
+				reader.Read();
 			}
 		}
 
