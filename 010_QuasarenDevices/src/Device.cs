@@ -140,8 +140,8 @@ namespace Quasaren.Devices
                 if (device is IDradeRa || Quasaren.Common.Root.BaseQuasarenRoot == null)
                     return false;
 
-                // c and s are declared outside the loop, so a pair without a camera at one index
-                // keeps the camera found in the previous pair.
+                // c and s are declared outside the loop and reset for each pair, so a pair without
+                // a camera at one index leaves that one null.
                 ICamera c = null;
                 ICamera s = null;
 
@@ -155,6 +155,9 @@ namespace Quasaren.Devices
                 // last pair has only c.
                 for (int i = 0; i < list.Count; i += 2)
                 {
+                    c = null;
+                    s = null;
+
                     if (i < list.Count)
                         if (list[i] != null && list[i] is ICamera)
                             c = (ICamera)device.Channels[i];
@@ -582,9 +585,9 @@ namespace Quasaren.Devices
             {
                 if (((IDynamicStreams)this).MaxCount > Channels.Count)
                 {
-                    // The bound shrinks as streams are added. From 0 of 4 only 2 are added,
-                    // assuming AddStream grows Channels by one each time.
-                    for (int i = 0; i < ((IDynamicStreams)this).MaxCount - Channels.Count; i++)
+                    // The number of missing streams is taken once, before any are added.
+                    int missingStreams = ((IDynamicStreams)this).MaxCount - Channels.Count;
+                    for (int i = 0; i < missingStreams; i++)
                         ((IDynamicStreams)this).AddStream(StaticTexts.text_stream);
                 }
 
