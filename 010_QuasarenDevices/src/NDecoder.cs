@@ -50,11 +50,11 @@ namespace Quasaren.Devices
             try
             {
                 if (data.head.StreamType == StreamType.VIDEO)
-                    decoderVideo.DecodeFrame(ref data);
+                    return decoderVideo.DecodeFrame(ref data);
                 else if (data.head.StreamType == StreamType.AUDIO)
-                    decoderAudio.DecodeFrame(ref data);
+                    return decoderAudio.DecodeFrame(ref data);
                 else if (data.head.StreamType == StreamType.EVENT)
-                    decoderEvent.DecodeFrame(ref data);
+                    return decoderEvent.DecodeFrame(ref data);
 
                 return ReturnCode.OK;
             }
