@@ -63,7 +63,7 @@ namespace Quasaren.Devices
         {
             get
             {
-                return cameras.Count;
+                return Cameras.Count;
             }
         }
 
@@ -123,7 +123,7 @@ namespace Quasaren.Devices
                     if (cam != null)
                     {
                         OnCameraCreated(cam);
-                        cameras.Add(cam);
+                        Cameras.Add(cam);
                     }
                     
                 }
@@ -166,7 +166,7 @@ namespace Quasaren.Devices
                         }
                     }
                 }
-            return ReturnCode.OKNotAllowed;
+            return ret;
         }
 
         /// <summary>Selects the channel.</summary>

@@ -571,7 +571,7 @@ namespace Quasaren.Devices.DradeRa
                     }
                 }
             }
-            return ReturnCode.Busy;
+            return ret;
         }
 
         public DateTime lastDateSuccesedConnection
