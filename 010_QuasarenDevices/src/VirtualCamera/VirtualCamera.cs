@@ -482,7 +482,7 @@ namespace Quasaren.Devices.VirtualCamera
                     // previous read, at READ_LIMIT bytes per second, so 1 ms removes 999750 bytes.
                     // The setter clamps the budget at zero. Reading the property has side effects,
                     // so read it once per pass.
-                    BandwitdthLimit -= passedMiliSec * READ_LIMIT / 1000;
+                    BandwitdthLimit = (int)Math.Min(int.MaxValue, Math.Max(0L, bandwitdthLimit - Math.Max(0L, passedMiliSec) * READ_LIMIT / 1000));
                     
                     milisecondInSec = (int)(now - timeLastStat).TotalMilliseconds;
 
@@ -1678,7 +1678,7 @@ namespace Quasaren.Devices.VirtualCamera
                 DateTime recordFrom;
                 if (Root.BaseQuasarenRoot != null)
                 {
-                    if (CurrentGroup.GroupType == GroupType.User)
+                    if (CurrentGroup != null && CurrentGroup.GroupType == GroupType.User)
                     {
                         // A negative limit means no limit. Otherwise anything older than now minus
                         // the limit is hidden, so 60 minutes at 14:30 hides everything before
@@ -1711,7 +1711,7 @@ namespace Quasaren.Devices.VirtualCamera
         public virtual void HideCalendarRecordsOnPlayer(ref List<DateTimeAndCount> calendarRecords)
         {
             if (calendarRecords != null)
-                if (CurrentGroup.GroupType == GroupType.User)
+                if (CurrentGroup != null && CurrentGroup.GroupType == GroupType.User)
                 {
                     int limitMinutes = UserPermisions.PlaybackMinutesLimit(CurrentGroup);
                     if (limitMinutes >= 0)
