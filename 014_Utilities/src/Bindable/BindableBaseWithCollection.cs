@@ -21,6 +21,7 @@ namespace Utilities.Bindable
                 var result = new ObservableCollection<T>(Items);
                 foreach (var item in result)
                 {
+                    item.PropertyChanged -= Item_PropertyChanged;
                     item.PropertyChanged += Item_PropertyChanged;
                 }
                 return result;
