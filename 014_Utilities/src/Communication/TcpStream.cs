@@ -102,12 +102,14 @@ namespace Utilities.Communication
 
         byte[] ReadBytes(int totalBytesToRead)
         {
-            byte[] buff = new byte[totalBytesToRead];
+            byte[] buff = new byte[Math.Min(totalBytesToRead, Math.Max(1, tcp.ReceiveBufferSize))];
             int bytesLeftToRead = totalBytesToRead;
             int bytesTotalRead = 0;
             while (bytesLeftToRead > 0)
             {
-                int newRead = stream.Read(buff, bytesTotalRead, bytesLeftToRead);
+                if (bytesTotalRead == buff.Length)
+                    Array.Resize(ref buff, (int)Math.Min((long)totalBytesToRead, 2L * buff.Length));
+                int newRead = stream.Read(buff, bytesTotalRead, Math.Min(bytesLeftToRead, buff.Length - bytesTotalRead));
                 if (newRead == 0)
                     break;
                 bytesLeftToRead -= newRead;
