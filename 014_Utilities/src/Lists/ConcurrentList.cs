@@ -19,7 +19,7 @@ namespace Utilities.Lists
         /// lock in that case.
         /// </summary>
         [NonSerialized]
-        ReaderWriterLockSlim _lock = new ReaderWriterLockSlim();
+        ReaderWriterLockSlim _lock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
         ReaderWriterLockSlim safeLock
         {
@@ -27,7 +27,7 @@ namespace Utilities.Lists
             {
                 if (_lock == null)
                 {
-                    _lock = new ReaderWriterLockSlim();
+                    _lock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
                 }
                 return _lock;
             }
@@ -76,9 +76,9 @@ namespace Utilities.Lists
         public IEnumerable<T> Where(Func<T, bool> p)
         {
             safeLock.EnterReadLock();
-            // Where is lazy, so the predicate runs when the result is enumerated, after the read
-            // lock has been released.
-            IEnumerable<T> result = list.Where(p);
+            // The result is copied while the read lock is held, so the predicate runs under the
+            // lock.
+            IEnumerable<T> result = list.Where(p).ToList();
             safeLock.ExitReadLock();
             return result;
         }
