@@ -7,12 +7,11 @@ namespace Utilities.Tools.Logs
     using Seldelor.Utilities.Logger;
 
     /// <summary>
-    /// A base for loggers that write to one file. The engine is static, so every instance shares
-    /// it, and each new instance replaces it.
+    /// A base for loggers that write to one file. Each instance has its own engine.
     /// </summary>
     public abstract class AdvancedLogsTools
     {
-        private static IFileLogger logEngine;
+        private IFileLogger logEngine;
 
         public string LogDirectory
         {
@@ -32,7 +31,7 @@ namespace Utilities.Tools.Logs
 
         public AdvancedLogsTools()
         {
-            // Creating any subclass instance resets the shared engine's directory, file name and
+            // Each instance starts with its own engine, with default directory, file name and
             // size limit.
             logEngine = new FileLogger("");
         }
