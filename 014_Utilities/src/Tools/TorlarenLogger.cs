@@ -132,7 +132,14 @@ namespace Utilities.Tools
             // there, and then saves the whole configuration.
             defectConfiguration.LoadDefault(supportedSection);
 
-            configuration.Save(ConfigurationSaveMode.Full);
+            try
+            {
+                configuration.Save(ConfigurationSaveMode.Full);
+            }
+            catch (Exception)
+            {
+            }
+
             return defectConfiguration;
         }
 
