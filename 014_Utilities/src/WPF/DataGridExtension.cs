@@ -44,7 +44,7 @@ namespace Utilities.WPF
 				var presenter = GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(row);
 				if (presenter == null)
 				{
-					grid.ScrollIntoView( row, grid.Columns[column] );
+					grid.ScrollIntoView( row.Item, grid.Columns[column] );
 					presenter = GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(row);
 				}
 
