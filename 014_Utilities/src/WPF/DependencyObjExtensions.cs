@@ -48,9 +48,12 @@ namespace Utilities.WPF
 
 			foreach( var child in LogicalTreeHelper.GetChildren( parent ).OfType<DependencyObject>() )
 			{
-				// Skips logical children already listed from the visual tree, so a node reached
+				// Skips logical children already reachable through the visual tree, so a node reached
 				// through both trees is visited only once.
-				if( !children.Contains( child ) )
+				if( !children.Contains( child )
+					&& !( ( parent is Visual || parent is Visual3D )
+						&& ( ( child is Visual && ( (Visual)child ).IsDescendantOf( parent ) )
+							|| ( child is Visual3D && ( (Visual3D)child ).IsDescendantOf( parent ) ) ) ) )
 				{
 					children.Add( child );
 				}
