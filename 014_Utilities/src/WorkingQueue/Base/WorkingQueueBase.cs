@@ -95,9 +95,15 @@ namespace Utilities.WorkingQueue.Base
                 T item = default(T);
                 if (queue.TryDequeue(out item))
                 {
-                    // An exception here leaves the while loop and ends the worker task, and no
-                    // later item is processed.
-                    item.Process();
+                    // An exception from an item is caught here so that the worker task keeps
+                    // running and later items are still processed.
+                    try
+                    {
+                        item.Process();
+                    }
+                    catch (System.Exception)
+                    {
+                    }
 
                     return true;
                 }
