@@ -121,9 +121,10 @@ namespace Calsavex.NIS.Client.AccessAreas
 			{
 				data = await Task.Run(CreateData);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-
+				System.Windows.MessageBox.Show(ex.Message);
+				return;
 			}
 
 			_root = data.ValbeBexTree;
