@@ -65,8 +65,9 @@ namespace Calsavex.NIS.Client.AccessGroups
 
                 Subscribe();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -268,10 +269,8 @@ namespace Calsavex.NIS.Client.AccessGroups
 
                     RemoveCommand.RaiseCanExecuteChanged();
                 }
-                if (_version++ == 0)
-                {
-                    SaveCommand.RaiseCanExecuteChanged();
-                }
+                _version++;
+                SaveCommand.RaiseCanExecuteChanged();
             }
         }
 
