@@ -124,7 +124,7 @@ namespace Calsavex.NIS.Client.AccessGroups
             _doorTreeView = TreeNodeView<DeviceComponent>.CreateView(fullTree, FilterDoor);
             foreach (var deviceComponent in _doorTreeView.Root.Values)
             {
-                if (!(deviceComponent is IAccessDoor door))
+                if (!(deviceComponent.Component is IAccessDoor door))
                 {
                     continue;
                 };
