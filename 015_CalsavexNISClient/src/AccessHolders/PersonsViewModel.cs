@@ -100,9 +100,9 @@ namespace Calsavex.NIS.Client.AccessHolders
                 OnPropertyChanged("Persons");
                 ExportCommand.RaiseCanExecuteChanged();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-               
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
