@@ -1144,9 +1144,11 @@ namespace Calsavex.NIS.Client.ActionTriggers {
                 catch(Exception error)
                 {
 
-                    // A failure while creating the report scenario is only written to the log
-                    // file.
+                    // A failure while creating the report scenario is written to the log file and
+                    // shown to the user.
                     LogsTools.AddLogToFile(Translation.Texts.AutomaticReport + ":\n" + error);
+                    IsBusy = false;
+                    dispatcher.BeginInvoke(new System.Action(() => { MessageWindow.Show(Translation.Texts.AutomaticReport + ":\n" + error.Message, string.Empty, MessageBoxButton.OK, MessageBoxImage.Error); }));
                     
                 }
             }
@@ -1710,6 +1712,7 @@ namespace Calsavex.NIS.Client.ActionTriggers {
             if (selector != null) {
                 selector.SelectedItem = entry;
             }
+            ordersModified = true;
             IsModified = true;
         }
 
@@ -1725,6 +1728,7 @@ namespace Calsavex.NIS.Client.ActionTriggers {
             if (selector != null) {
                 selector.SelectedItem = entry;
             }
+            ordersModified = true;
             IsModified = true;
         }
 
@@ -1849,7 +1853,7 @@ namespace Calsavex.NIS.Client.ActionTriggers {
         /// list as modified and refreshes these checks.
         /// </summary>
         private bool CanDisableAll(object parameter) {
-            return Triggers.Any(t => t.IsEnabled);
+            return Triggers != null && Triggers.Any(t => t.IsEnabled);
         }
 
         private void DisableAll(object parameter) {
@@ -1859,7 +1863,7 @@ namespace Calsavex.NIS.Client.ActionTriggers {
         }
 
         private bool CanEnableAll(object parameter) {
-            return Triggers.Any(t => !t.IsEnabled);
+            return Triggers != null && Triggers.Any(t => !t.IsEnabled);
         }
 
         private void EnableAll(object parameter) {
