@@ -179,6 +179,16 @@ namespace Calsavex.NIS.Client.ActionTriggers
             var oldTree = _treeView;
             if (obj != null)
             {
+                foreach (var oldNode in oldTree.Source)
+                {
+                    if (oldNode.Value != null)
+                    {
+                        oldNode.Value.PropertyChanged -= ProcessPropertyChange;
+                        oldNode.Value.CheckAllCommand = null;
+                        oldNode.Value.UncheckAllCommand = null;
+                    }
+                }
+
                 var valueObj = (string)obj;
 
                 if (valueObj == Translation.dictionary.Instance["Zone view"])
