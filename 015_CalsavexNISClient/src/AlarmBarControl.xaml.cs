@@ -328,6 +328,7 @@ namespace Calsavex.NIS.Client
                 SortAlarms();
             }
 
+            OnPropertyChanged("HasGoToVisible");
             OnPropertyChanged("HasPriorityVisible");
             OnPropertyChanged("HasCommitVisible");
             OnPropertyChanged("HasMuteVisible");
@@ -342,6 +343,7 @@ namespace Calsavex.NIS.Client
             OnPropertyChanged("GoToColumnWidth");
             OnPropertyChanged("CommitColumnWidth");
             OnPropertyChanged("PriorityColumnWidth");
+            OnPropertyChanged("MuteColumnWidth");
             OnPropertyChanged("ExecutionDateColumnWidth");
             OnPropertyChanged("TypeColumnWidth");
             OnPropertyChanged("PathColumnWidth");
