@@ -136,6 +136,8 @@ namespace Calsavex.NIS.Client.AnalogInputControl
 
         private void dataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
+            if (e.EditAction == DataGridEditAction.Cancel)
+                return;
             double d;
             // Failed text disables OK and the edit buttons until a later edit parses. Cancel stays
             // enabled. The invariant culture makes '.' the decimal separator.
