@@ -434,7 +434,8 @@ namespace Calsavex.NIS.Client
         private void SetFieldsForDefaultSettingsReaction(ApplicationReaction cr)
         {
             (cr as SetDefaultSettingsReaction).PanelId = ((Calsavex.NIS.Common.Panel)nCBPanel.SelectedValue).Id;
-            (cr as SetDefaultSettingsReaction).VisualId = ((IDefaultSettings)nCBDefaultSettingsControl.SelectedValue).Id;
+            if (nCBDefaultSettingsControl.SelectedValue != null)
+                (cr as SetDefaultSettingsReaction).VisualId = ((IDefaultSettings)nCBDefaultSettingsControl.SelectedValue).Id;
         }
 
         private void SetPropForChangeLogFilter(ApplicationReaction cr)
@@ -781,15 +782,15 @@ namespace Calsavex.NIS.Client
         /// <param name="panelId">Id panelu</param>
         private void SelectPanel(long panelId)
         {
-            // The loop counts over panelsList but reads nCBPanel.Items. This is valid only while
-            // FillPanelCombo has filled the combo from panelsList, in the same order.
-            for (int i = 0; i < panelsList.Count; i++)
+            // The loop counts over nCBPanel.Items, which FillPanelCombo fills from panelsList in
+            // the same order; an unfilled combo selects nothing.
+            for (int i = 0; i < nCBPanel.Items.Count; i++)
             {
                 if (((Calsavex.NIS.Common.Panel)nCBPanel.Items[i]).Id == panelId)
                 {
                     nCBPanel.SelectedIndex = i;
                     // Setting i to Count ends the loop after the first match.
-                    i = panelsList.Count;
+                    i = nCBPanel.Items.Count;
                 }
             }
         }
