@@ -42,6 +42,8 @@ namespace Calsavex.NIS.Client
             AddRule("Port", () => ValidateDeviceIpPort());
             AddRule("Login", () => ValidateLogin());
             AddRule("Password", () => ValidatePass());
+            AddRule("KeepAliveConnection", () => ValidateInteger(KeepAliveConnection));
+            AddRule("Timeout", () => ValidateInteger(Timeout));
 
             PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(AscomNISMPropViewModel_PropertyChanged);
 
@@ -91,6 +93,8 @@ namespace Calsavex.NIS.Client
             AddRule("Port", () => ValidateDeviceIpPort());
             AddRule("Login", () => ValidateLogin());
             AddRule("Password", () => ValidatePass());
+            AddRule("KeepAliveConnection", () => ValidateInteger(KeepAliveConnection));
+            AddRule("Timeout", () => ValidateInteger(Timeout));
             PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(AscomNISMPropViewModel_PropertyChanged);
         }
 
@@ -264,7 +268,7 @@ namespace Calsavex.NIS.Client
                     return new RuleResult(Translation.dictionary.Instance["IP Address must be not empty"]);
                 }
 
-                var ip = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                var ip = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 var match = ip.Match(_ip);
 
                 if (!match.Success)
@@ -300,13 +304,22 @@ namespace Calsavex.NIS.Client
         }
         private void AscomNISMPropViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // Only these four fields have rules; KeepAliveConnection and Timeout are never
-            // validated here.
+            // Each field that has a rule is validated when it changes.
             OnPropertyNameChanged(sender, e);
             if (e.PropertyName == nameof(IpAddress)) { Validate(nameof(IpAddress)); }
             if (e.PropertyName == nameof(Port)) { Validate(nameof(Port)); }
             if (e.PropertyName == nameof(Login)) { Validate(nameof(Login)); }
             if (e.PropertyName == nameof(Password)) { Validate(nameof(Password)); }
+            if (e.PropertyName == nameof(KeepAliveConnection)) { Validate(nameof(KeepAliveConnection)); }
+            if (e.PropertyName == nameof(Timeout)) { Validate(nameof(Timeout)); }
+        }
+        private RuleResult ValidateInteger(string value)
+        {
+            if (!int.TryParse(value, out _))
+            {
+                return new RuleResult(Translation.dictionary.Instance["Error"]);
+            }
+            return RuleResult.Valid;
         }
         public override void InitData()
         {
@@ -325,7 +338,7 @@ namespace Calsavex.NIS.Client
         }
         /// <summary>
         /// Copies every field back onto MainObject, which must be an AscomNismServer. Keep-alive
-        /// and timeout have no rule, and Convert.ToInt32 throws on non-numeric text. A
+        /// and timeout have rules that reject non-numeric text, on which Convert.ToInt32 throws. A
         /// UniteServerId of -1 means no linked server.
         /// </summary>
         public override T GetNewAppObject<T>()
