@@ -435,7 +435,7 @@ namespace Calsavex.NIS.Client
                         $"{Translation.dictionary.Instance["IP Address must be not empty"]}");
                 }
 
-                System.Text.RegularExpressions.Regex ip = new System.Text.RegularExpressions.Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$",
+                System.Text.RegularExpressions.Regex ip = new System.Text.RegularExpressions.Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$",
                     System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
 
                 // The format check runs only after the blank check, so an empty entry gets the
@@ -523,7 +523,7 @@ namespace Calsavex.NIS.Client
         }
 
         /// <summary>
-        /// Each edited field re-runs only its own rule. A change to Port does not re-run the
+        /// Each edited field re-runs its own rule. A change to Port also re-runs the
         /// ClientPort rule.
         /// </summary>
         private void AscomUnitePropViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -536,6 +536,7 @@ namespace Calsavex.NIS.Client
             if (e.PropertyName == nameof(Port))
             {
                 this.Validate(nameof(Port));
+                this.Validate(nameof(ClientPort));
             }
             if (e.PropertyName == nameof(Client))
             {
