@@ -496,6 +496,7 @@ namespace Calsavex.NIS.Client
                 Invoke(() =>
                 {
                     RemoveWrappers(removeList);
+                    addWrappers.RemoveAll(added => this.removeList.Exists(removed => removed.Original.Id == added.Original.Id));
                     AddWrappers(addWrappers);
                     UpdateWrappers(updateList);
 
