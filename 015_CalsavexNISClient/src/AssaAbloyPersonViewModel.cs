@@ -128,7 +128,8 @@ namespace Calsavex.NIS.Client
 
                             // The load runs off the UI thread. LoadImage marshals the result back
                             // with Invoke.
-                            Task.Factory.StartNew(() => LoadImage(person));
+                            PersonWrapper loadingPerson = person;
+                            Task.Factory.StartNew(() => LoadImage(loadingPerson));
                         }
                     }
 
@@ -605,12 +606,17 @@ namespace Calsavex.NIS.Client
             {
                 if (ClientMethods.CheckServerReadOnlyMode())
                 {
-                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                    if (!readOnlyMessageShown)
+                    {
+                        readOnlyMessageShown = true;
+                        ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                    }
                     return false;
                 }
             }
             return true;
         }
+        private bool readOnlyMessageShown;
         private bool CanEditCard(object parameter)
         {
             if (!CanEdit || Card == null)
@@ -785,7 +791,7 @@ namespace Calsavex.NIS.Client
             // Count + 1 equal to the total means the list was full before the removal. For
             // example, with 5 of 5 assigned, removing one gives 4 + 1 == 5, so Add becomes
             // possible again.
-            if (AccessCategories.Count + 1 == Categories.Count)
+            if (Categories != null && AccessCategories.Count + 1 == Categories.Count)
             {
                 addCategoryCommand.RaiseCanExecuteChanged();
             }
