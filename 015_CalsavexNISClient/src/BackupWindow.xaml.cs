@@ -182,7 +182,7 @@ namespace Calsavex.NIS.Client
 
             // Only a complete download replaces the target and removes the server's temporary
             // copy.
-            if (msgTransfer.status == FileTransferStatus.finishedFile)
+            if (msgTransfer != null && msgTransfer.status == FileTransferStatus.finishedFile)
             {
                 File.Copy(filePath, pathWithName, true);
                 File.Delete(filePath);
@@ -212,7 +212,8 @@ namespace Calsavex.NIS.Client
         private void askStateOfCommand(int id)
         {
             stop= false;
-            while(!stop)
+            bool done = false;
+            while(!stop && !done)
             {
                 MessageTransfer msgTransfer = MessagesSender.Instance.AskCommandState(id);
                 // A null reply, or one for another command id, is ignored and polled again at
@@ -250,7 +251,7 @@ namespace Calsavex.NIS.Client
                             else if (sett != null && sett.Command == BackupCommandOption.Load)
                             {
                                 // A finished restore ends the session. The break skips setting
-                                // stop, but the UI is still restored below.
+                                // done, but the UI is still restored below.
                                 ClientSide.Instance.Logout();
                                 break;
                             }
@@ -263,7 +264,7 @@ namespace Calsavex.NIS.Client
 
                     }
                     
-                    stop = true;
+                    done = true;
                 }
             }
 
