@@ -134,7 +134,7 @@ namespace Calsavex.NIS.Client
             if (string.IsNullOrEmpty(_ip) || string.IsNullOrWhiteSpace(_ip))
                 return new RuleResult(dictionary.Instance["IP Address must be not empty"]);
             // Only dotted-decimal IPv4 text passes, so a host name such as localhost is rejected.
-            var pattern = "^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$";
+            var pattern = "^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$";
             var ipAddress = _ip;
             Regex regex = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
@@ -203,10 +203,10 @@ namespace Calsavex.NIS.Client
      
         private void OnPropChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // The base handler runs first. After that, only the rule of the changed field is run
-            // again.
+            // The base handler runs first. After that, the rule of the changed field is run
+            // again; a NetworkId change also reruns the IP rule, whose duplicate test uses it.
             OnPropertyNameChanged(sender, e);
-            if (e.PropertyName == nameof(IP))
+            if (e.PropertyName == nameof(IP) || e.PropertyName == nameof(NetworkId))
                 Validate(nameof(IP));
             if (e.PropertyName == nameof(KeyPath))
                 Validate(nameof(KeyPath));
