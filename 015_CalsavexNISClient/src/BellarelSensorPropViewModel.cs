@@ -133,14 +133,14 @@ namespace Calsavex.NIS.Client
             }
             else
             {
-                // When editing, only BellarelSensors that differ in both numbers clash, compared
-                // with the stored numbers rather than the edited ones. With this sensor at device
-                // 3, sensor 1: a namesake at device 3, sensor 2 passes; one at device 4, sensor 2
-                // fails.
+                // When editing, BellarelSensors that differ in either number clash, compared
+                // with the stored numbers rather than the edited ones, so the sensor itself is
+                // skipped. With this sensor at device 3, sensor 1: a namesake at device 3,
+                // sensor 2 fails; one at device 4, sensor 2 fails.
                 if (AppObjects.Where(x => x.Name == Name
                 && x is BellarelSensor
-          && (x as BellarelSensor).SensorNumber != (MainObject as BellarelSensor).SensorNumber
-          && (x as BellarelSensor).DeviceAddress != (MainObject as BellarelSensor).DeviceAddress)
+          && ((x as BellarelSensor).SensorNumber != (MainObject as BellarelSensor).SensorNumber
+          || (x as BellarelSensor).DeviceAddress != (MainObject as BellarelSensor).DeviceAddress))
                     .FirstOrDefault() != null)
                     return new RuleResult(Translation.dictionary.Instance["Name is reapeted"]);
             }
