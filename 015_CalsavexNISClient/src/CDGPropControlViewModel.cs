@@ -236,9 +236,9 @@ namespace Calsavex.NIS.Client
             {
                 // Held as text so that the Port rule can parse it and report out-of-range values.
                 // The record stores it as an int.
-                if (SetProperty(ref port, value) && MainObject is not null)
+                if (SetProperty(ref port, value) && MainObject is not null && int.TryParse(value, out int nPort))
                 {
-                    (MainObject as CDGCentral).Port = Convert.ToInt32(value);
+                    (MainObject as CDGCentral).Port = nPort;
                 }
             }
         }
@@ -644,7 +644,7 @@ namespace Calsavex.NIS.Client
                     return new RuleResult(dictionary.Instance["IP Address must be not empty"]);
                 }
 
-                Regex ip_adr = new Regex(@"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9‌​]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                Regex ip_adr = new Regex(@"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (!ip_adr.Match(ip).Success)
                 {
                     return new RuleResult(dictionary.Instance["Enter the correct IP address"]);
@@ -748,9 +748,11 @@ namespace Calsavex.NIS.Client
         {
             OnPropertyNameChanged(sender, e);
 
-            // Only IP and SelectedType are revalidated here. Port is revalidated through the
+            // IP, Port and SelectedType are revalidated here. Port is also revalidated through the
             // SelectedCommunication setter.
             if (e.PropertyName == nameof(IP)) { Validate(nameof(IP)); }
+
+            if (e.PropertyName == nameof(Port)) { Validate(nameof(Port)); }
 
             if (e.PropertyName == nameof(SelectedType)) { Validate(nameof(SelectedType)); }
 
