@@ -66,7 +66,7 @@ namespace Calsavex.NIS.Client
                             _CurrentPersonCancellable = origValue;
                             OnPropertyChanged(nameof(CurrentPersonCancellable));
                         }), DispatcherPriority.ContextIdle);
-                        SaveOnCentral();
+                        SaveOnCentral(origValue);
                         // Returns without raising the change; the queued callback raises it once
                         // the old person is back.
                         return;
@@ -300,6 +300,11 @@ namespace Calsavex.NIS.Client
 
         private void SaveOnCentral()
         {
+            SaveOnCentral(listViewGalaxyPersonel.SelectedItem as GalaxyPersonel);
+        }
+
+        private void SaveOnCentral(GalaxyPersonel person)
+        {
             // Nothing is sent while the server is read-only.
             if (ClientMethods.CheckServerReadOnlyMode())
             {
@@ -309,7 +314,7 @@ namespace Calsavex.NIS.Client
             // Both the PIN and the tag number must pass validation before the save is sent.
             if (Tools.IsValid(this.pinControlText) && Tools.IsValid(this.cardNumberControl))
             {
-                MessageTransfer msgTransfer = MessagesSender.Instance.SetCommandEditGalaxyPerson(listViewGalaxyPersonel.SelectedItem as GalaxyPersonel);
+                MessageTransfer msgTransfer = MessagesSender.Instance.SetCommandEditGalaxyPerson(person);
                 HandleCommand(msgTransfer);
             }
             else
