@@ -24,6 +24,7 @@ namespace Calsavex.NIS.Client
         public CaltetoDoorPropControl(List<AppObject> appObjects)
             : this()
         {
+            CaltetoDoor = new CaltetoDoor();
             // A new door has no Id yet, so -1 is passed; the edit constructor passes the door's
             // own Id.
             nTextBoxName.validation = new AppObjectNameValidation(-1, appObjects);
