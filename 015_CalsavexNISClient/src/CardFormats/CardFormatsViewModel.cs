@@ -168,8 +168,11 @@ namespace Calsavex.NIS.Client.CardFormats
 
         private bool CanSave(object parameter)
         {
-            // Every can-execute query trims the selected name in place.
-            SelectedCardFormat.Name = SelectedCardFormat.Name.Trim();
+            // Every can-execute query trims the selected name, if any, in place.
+            if (SelectedCardFormat != null)
+            {
+                SelectedCardFormat.Name = SelectedCardFormat.Name.Trim();
+            }
             return IsSelected && HasNoError;
 
         }
