@@ -87,9 +87,9 @@ namespace Calsavex.NIS.Client
 
         void GetCardInformation()
         {
-            // Writes reach the constructor's list only while it holds exactly ten entries. Any
-            // other count swaps in a new list of ten empty strings, which only this window holds.
-            if (cardInfo.Count() != 10)
+            // Writes reach the constructor's list while it holds at least ten entries. A shorter
+            // list is swapped for a new list of ten empty strings, which only this window holds.
+            if (cardInfo.Count() < 10)
             {
                 cardInfo = new List<string>();
                 for (int i = 0; i < 10; i++)
