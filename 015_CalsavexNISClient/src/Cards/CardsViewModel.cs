@@ -106,8 +106,10 @@ namespace Calsavex.NIS.Client.Cards
 				// the view must therefore come after the await, so they use the new collection.
 				await Task.Run(Initialize);
 			}
-			catch (Exception)
-			{ }
+			catch (Exception ex)
+			{
+				System.Windows.MessageBox.Show(ex.Message, dictionary.Instance["Cards"]);
+			}
 			Subscribe();
 			// A new default view is needed because _compositeCards now refers to a different
 			// collection.
