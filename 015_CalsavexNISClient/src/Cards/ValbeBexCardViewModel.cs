@@ -11,7 +11,7 @@ namespace Calsavex.NIS.Client.Cards
 		{
 			Card = card;
 			// A default DateTime means the card does not expire.
-			CanExpire = card.ExpirationDate != default(DateTime);
+			_canExpire = card.ExpirationDate != default(DateTime);
 		}
 
 		public override string Name
