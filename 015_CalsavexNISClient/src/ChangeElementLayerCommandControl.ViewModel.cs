@@ -46,11 +46,13 @@ namespace Calsavex.NIS.Client
             this.LoadPanels();
             this.CommandReactionControl = commandControlReaction;
             if (this.CommandReactionControl != null)
+            {
                 this.CommandReactionControl.NewCommandReaction = cr;
-            ((CommandReactionControl)this.CommandReactionControl).SetControls();
+                ((CommandReactionControl)this.CommandReactionControl).SetControls();
+            }
             // Passing the reaction back through the setter selects its stored panel, element and
             // layer in this editor.
-            this.NewCommandReaction = this.CommandReactionControl.NewCommandReaction;
+            this.NewCommandReaction = this.CommandReactionControl != null ? this.CommandReactionControl.NewCommandReaction : cr;
         }
         #endregion
         #region Metody
@@ -124,7 +126,7 @@ namespace Calsavex.NIS.Client
                     {
                         // A new collection replaces the old one, so Elements must be announced
                         // explicitly for the view to pick it up.
-                        this.elements = new ObservableCollection<VisualElement>(this.selectedPanel.LVisulaElements);
+                        this.elements = new ObservableCollection<VisualElement>(this.selectedPanel.LVisulaElements ?? Enumerable.Empty<VisualElement>());
                         this.OnPropertyChanged(nameof(this.Elements));
                         this.ElementsVisibility = Visibility.Visible;
                         // The layer field stays hidden until an element of the new panel is
