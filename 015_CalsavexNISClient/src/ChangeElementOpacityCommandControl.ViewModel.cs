@@ -125,7 +125,7 @@ namespace Calsavex.NIS.Client
                     {
                         // Elements implementing IOpacityHidden are left out, so they never appear
                         // in the list.
-                        var eleme = this.selectedPanel.LVisulaElements.Where(x => !x.HasInterface(typeof(IOpacityHidden)));
+                        var eleme = this.selectedPanel.LVisulaElements?.Where(x => !x.HasInterface(typeof(IOpacityHidden)));
                         if (eleme == null)
                             eleme = new List<VisualElement>();
                         this.elements = new ObservableCollection<VisualElement>(eleme);
