@@ -87,8 +87,8 @@ namespace Calsavex.NIS.Client
                     var alterVariable = _variableReaction as AlterVariableBase;
                     if (alterVariable != null)
                     {
-                        FirstSource = Targets.FirstOrDefault(v => v.Id == alterVariable.FirstSourceId);
-                        SecondSource = Targets.FirstOrDefault(v => v.Id == alterVariable.SecondSourceId);
+                        FirstSource = Sources.SourceCollection.OfType<NumericVariableBase>().FirstOrDefault(v => v.Id == alterVariable.FirstSourceId);
+                        SecondSource = Sources.SourceCollection.OfType<NumericVariableBase>().FirstOrDefault(v => v.Id == alterVariable.SecondSourceId);
 
                         VariableMode = true;
                     }
@@ -112,7 +112,10 @@ namespace Calsavex.NIS.Client
 
                     // The loaded reaction becomes the command reaction, and SetControls then shows
                     // its delay in the spin box.
-                    _commandReaction.NewCommandReaction = _variableReaction;
+                    if (_commandReaction != null)
+                    {
+                        _commandReaction.NewCommandReaction = _variableReaction;
+                    }
 
                     (_commandReaction as CommandReactionControl)?.SetControls();
                 }
