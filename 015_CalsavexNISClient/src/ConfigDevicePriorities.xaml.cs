@@ -314,6 +314,15 @@ namespace Calsavex.NIS.Client
                                     .Select(a => a.Item1)
                                     .FirstOrDefault();
                             }
+                            if(SelectedElementPriority.Voice == null)
+                            {
+                                SelectedElementPriority.Voice = AllAlarmVoicesTypes.Where(x => x.Item1.VoiceValue == ClientSide.ClientSide.Instance.AlertVoice.VoiceValue)
+                                    .Select(a => a.Item1)
+                                    .FirstOrDefault()
+                                    ?? AllAlarmVoicesTypes.Where(x => x.Item1.VoiceType == Voice.Default)
+                                    .Select(a => a.Item1)
+                                    .FirstOrDefault();
+                            }
                             // Matching is by type only. When several voices are installed, the
                             // first one listed is selected.
                             Tuple<VoiceSetting, string> item = AllAlarmVoicesTypes.Where(x => x.Item1.VoiceType == SelectedElementPriority.Voice.VoiceType)
