@@ -50,6 +50,7 @@ namespace Calsavex.NIS.Client
 
         public ConfigFilters(Filter setFilter) : this()
         {
+            SetElement = setFilter;
         }
 
         #endregion Constructors
