@@ -33,6 +33,7 @@ namespace Calsavex.NIS.Client
         public Task LoadTask;
         private CancellationTokenSource tokenSource;
         private CancellationToken token;
+        private readonly object loadLock = new object();
 
         #endregion Data
 
@@ -71,7 +72,10 @@ namespace Calsavex.NIS.Client
                     // While IsLoading is true, RefreshValidationError reports "Working".
                     IsLoading = true;
                     RefreshValidationError();
-                    this.Refr(param, token);
+                    lock (this.loadLock)
+                    {
+                        this.Refr(param, token);
+                    }
                     IsLoading = false;
                     RefreshValidationError();
                 }
@@ -313,7 +317,10 @@ namespace Calsavex.NIS.Client
                 // the task.
                 Task.Run(() =>
                 {
-                    AddFilter();
+                    lock (this.loadLock)
+                    {
+                        AddFilter();
+                    }
                 }, this.token);
             }
             catch (Exception ex)
