@@ -1013,7 +1013,7 @@ namespace Calsavex.NIS.Client
         private void down_Click(object sender, RoutedEventArgs e)
         {
             var selectedIndex = this.listViewPanels.SelectedIndex;
-            if (selectedIndex + 1 < this.lPanels.Count)
+            if (selectedIndex >= 0 && selectedIndex + 1 < this.lPanels.Count)
             {
                 // The panel below the selection is moved up, which moves the selected one down.
                 this.MoveItems(selectedIndex + 1, selectedIndex);
