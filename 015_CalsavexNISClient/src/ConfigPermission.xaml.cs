@@ -187,7 +187,7 @@ namespace Calsavex.NIS.Client
                 case SearchOperation.Search:
                     deviceSearchText = e.Text;
                     deviceMatchCase = e.MatchCase;
-                    userDevices.Refresh();
+                    userDevices?.Refresh();
                     // CompleteSearch is called only after the filtered view has been rebuilt.
                     deviceSearch.CompleteSearch();
                     break;
@@ -195,7 +195,7 @@ namespace Calsavex.NIS.Client
                     // Only the text is cleared. The match-case flag stays set, but an empty search
                     // text lets every device through, so the flag has no effect.
                     deviceSearchText = null;
-                    userDevices.Refresh();
+                    userDevices?.Refresh();
                     break;
             }
         }
