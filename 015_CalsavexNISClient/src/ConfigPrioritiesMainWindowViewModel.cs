@@ -187,11 +187,11 @@ namespace Calsavex.NIS.Client
 								foreach (AddProgramAlarmReaction programAlarmReaction in
 									at.Commands.OfType<AddProgramAlarmReaction>())
 								{
-									// Reaction priorities come from the list passed to the
-									// constructor, and only a device with an E_24HOUR_COMMAND
+									// Reaction priorities come from the priorities just
+									// saved, and only a device with an E_24HOUR_COMMAND
 									// entry changes its reaction; other reactions keep their
 									// priority.
-									foreach (ElementPriority loadedEp in this.LAppObjectsPriorities)
+									foreach (ElementPriority loadedEp in elPriorities)
 									{
 										if (loadedEp.ElementID == programAlarmReaction.AppObj.Id)
 										{
