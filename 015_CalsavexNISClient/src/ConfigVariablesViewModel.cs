@@ -116,7 +116,7 @@ namespace Calsavex.NIS.Client
                 if (SelectedVariable != null)
                 {
                     var counterAdapter = Counters.FirstOrDefault(c => c.DeviceId == SelectedVariable.CounterData.DeviceId && c.CounterId == SelectedVariable.CounterData.CounterId);
-                    if (counterAdapter != null && selectedCounterId != counterAdapter.Id)
+                    if (counterAdapter != null)
                     {
                         selectedCounterId = counterAdapter.Id;
                         return counterAdapter.Id;
@@ -738,7 +738,7 @@ namespace Calsavex.NIS.Client
             // The clone goes directly after its source.
             int cloneIndex = Variables.IndexOf(variableOriginal) + 1;
             Variables.Insert(cloneIndex, variableClone);
-            TryAddCorrectionVariable(cloneIndex, variableClone);
+            TryAddCorrectionVariable(CorrectionVariables.IndexOf(variableOriginal) + 1, variableClone);
             if (selector != null)
                 selector.SelectedItem = variableClone;
 
