@@ -118,11 +118,13 @@ namespace Calsavex.NIS.Client
                 if (!MessagesSender.Instance.SaveCardFormat(cardFormat))
                 {
                     MessageWindow.Show("SaveCardFormat: Error occurred", MessageBoxButton.OK);
+                    return false;
                 }
             }
             catch (Exception ex)
             {
                 LogsTools.AddErrorToFileWithInnerExceptions("SaveCardFormat: ", ex);
+                return false;
             }
             return true;
         }
@@ -136,11 +138,13 @@ namespace Calsavex.NIS.Client
                 if (!MessagesSender.Instance.SaveKantechRestCardFormat(cardFormat))
                 {
                     MessageWindow.Show("SaveCardFormat: Error occurred", MessageBoxButton.OK);
+                    return false;
                 }
             }
             catch (Exception ex)
             {
                 LogsTools.AddErrorToFileWithInnerExceptions("SaveCardFormat: ", ex);
+                return false;
             }
             return true;
         }
@@ -153,11 +157,13 @@ namespace Calsavex.NIS.Client
                 if (!MessagesSender.Instance.SavePersons(lPersons))
                 {
                     MessageWindow.Show("SavePersons: Error occurred", MessageBoxButton.OK);
+                    return false;
                 }
             }
             catch (Exception ex)
             {
                 LogsTools.AddErrorToFileWithInnerExceptions("SavePersons", ex);
+                return false;
             }
             return true;
         }
