@@ -343,6 +343,7 @@ namespace Calsavex.NIS.Client
 
 		private void btToActualWeek_Click(object sender, RoutedEventArgs e)
 		{
+			isScheduleChanged = false;
 			SetActualMonday(DateTime.Now);
 		}
 
