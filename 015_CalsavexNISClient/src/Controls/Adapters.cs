@@ -13,7 +13,8 @@ namespace Calsavex.NIS.Client.Controls
 			: base(appObject)
 		{
 			_restrictionProperty = restrictionProperty;
-			_restrictionProperty.PropertyChanged += _restrictionProperty_PropertyChanged;
+			if (_restrictionProperty != null)
+				_restrictionProperty.PropertyChanged += _restrictionProperty_PropertyChanged;
 		}
 
 		void _restrictionProperty_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -26,11 +27,12 @@ namespace Calsavex.NIS.Client.Controls
 		{
 			get
 			{
-				return _restrictionProperty.Value;
+				return _restrictionProperty != null ? _restrictionProperty.Value : null;
 			}
 			set
 			{
-				_restrictionProperty.Value = value;
+				if (_restrictionProperty != null)
+					_restrictionProperty.Value = value;
 			}
 		}
 
