@@ -67,6 +67,9 @@ namespace Calsavex.NIS.Client.Controls
 
         private static void OnDeviceAdaptersPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (e.NewValue == null)
+                return;
+
             (d as AlarmFilterControl).ObserveDeviceAdaptersIsCheckedProperty();
         }
 
