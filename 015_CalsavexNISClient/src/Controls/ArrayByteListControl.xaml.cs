@@ -59,6 +59,8 @@ namespace Calsavex.NIS.Client.Controls
                 {
                     ElementArrayByteListControl el = item as ElementArrayByteListControl;
                     ListViewItem lvi = (ListViewItem)control.ListControl.ItemContainerGenerator.ContainerFromItem(item);
+                    if (lvi == null)
+                        continue;
                     //walk the visual tree to get the CheckBox control of the current ListViewItem
                     DependencyObject o = VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(control.ListControl.ItemContainerGenerator.ContainerFromItem(item), 0), 0), 0);
                     if (o is CheckBox)
