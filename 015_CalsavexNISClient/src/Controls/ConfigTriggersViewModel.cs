@@ -253,8 +253,8 @@ namespace Calsavex.NIS.Client.Controls
                         //Поиск триггера который изменяется 
                         for (int i = 0; i < this.Items.Count; i++)
                         {
-                            // Every item with the Id is replaced, not just the first.
-                            if (Items[i].Id == ch_type.Id)
+                            // Only the selected instance is replaced, even when other items share its Id.
+                            if (ReferenceEquals(Items[i], SelectedTrigger))
                             {
                                 Items[i] = ch_type;
                             }
