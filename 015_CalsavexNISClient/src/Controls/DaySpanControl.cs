@@ -110,8 +110,12 @@ namespace Calsavex.NIS.Client.Controls
                 if (_fromDayTimeUpDown != null)
                 {
                     // The part is seeded before its handler is attached, so this copy does not
-                    // reach OnFromValueChanged. Only Value is copied here; Minimum, Maximum,
-                    // Increment and Format reach a part only through their change callbacks.
+                    // reach OnFromValueChanged. Minimum, Maximum, Increment and Format are copied
+                    // as well, since their change callbacks may have run before the part existed.
+                    _fromDayTimeUpDown.Minimum = Minimum;
+                    _fromDayTimeUpDown.Maximum = Maximum;
+                    _fromDayTimeUpDown.Increment = Increment;
+                    _fromDayTimeUpDown.Format = Format;
                     _fromDayTimeUpDown.Value = Value.From;
                     _fromDayTimeUpDown.ValueChanged += OnFromValueChanged;
                 }
@@ -133,6 +137,10 @@ namespace Calsavex.NIS.Client.Controls
                 if (_toDayTimeUpDown != null)
                 {
                     // Seeded before subscribing, as with the From part.
+                    _toDayTimeUpDown.Minimum = Minimum;
+                    _toDayTimeUpDown.Maximum = Maximum;
+                    _toDayTimeUpDown.Increment = Increment;
+                    _toDayTimeUpDown.Format = Format;
                     _toDayTimeUpDown.Value = Value.To;
                     _toDayTimeUpDown.ValueChanged += OnToValueChanged;
                 }
