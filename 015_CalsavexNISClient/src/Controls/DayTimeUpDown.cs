@@ -197,7 +197,7 @@ namespace Calsavex.NIS.Client.Controls
             Second = 2,
             Minute = 4,
             Hour = 8,
-            SecondMillisecond = Minute | Second,
+            SecondMillisecond = Second | Millisecond,
             MinuteSecond = Minute | Second,
             MinuteSecondMillisecond = Minute | Second | Millisecond,
             HourMinute = Hour | Minute,
