@@ -122,6 +122,8 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
             if (value != null && IsConnectionStatus)
             {
                 CheckTreeNodeStates(null);
+                ClientSide.Instance.AppObjectsStateChanged -= AppObjectStatesChanged;
+                ClientSide.Instance.AppObjectUpdated -= AppObjectUpdated;
                 ClientSide.Instance.AppObjectsStateChanged += AppObjectStatesChanged;
                 ClientSide.Instance.AppObjectUpdated += AppObjectUpdated;
             }
@@ -167,6 +169,8 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
             if (IsConnectionStatus)
             {
                 CheckTreeNodeStates(null);
+                ClientSide.Instance.AppObjectsStateChanged -= AppObjectStatesChanged;
+                ClientSide.Instance.AppObjectUpdated -= AppObjectUpdated;
                 ClientSide.Instance.AppObjectsStateChanged += AppObjectStatesChanged;
                 ClientSide.Instance.AppObjectUpdated += AppObjectUpdated;
             }
@@ -444,6 +448,8 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
         if (IsConnectionStatus)
         {
             CheckTreeNodeStates(null);
+            ClientSide.Instance.AppObjectsStateChanged -= AppObjectStatesChanged;
+            ClientSide.Instance.AppObjectUpdated -= AppObjectUpdated;
             ClientSide.Instance.AppObjectsStateChanged
                 += AppObjectStatesChanged;
             ClientSide.Instance.AppObjectUpdated += AppObjectUpdated;
@@ -825,7 +831,7 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
     /// </summary>
     void SelectParentAndCheckChildren(List<AppObject> list, TreeNode<AppObjectNode> parent)
     {
-        if (parent.Value.IsChecked.Value == true)
+        if (parent.Value.IsChecked == true)
         {
             list.Add(parent.Value.AppObject);
         }
@@ -1387,9 +1393,12 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
 
     void CheckTreeNodeStates(List<long> LAppObjectsId)
     {
-        foreach (var node in AppObjectsTreeNodeView?.Source.Children)
+        lock (_syncRoot)
         {
-            RefreshTreeNodesStates(node, LAppObjectsId, node.Value.checkPermanentDisconnect());
+            foreach (var node in AppObjectsTreeNodeView?.Source.Children)
+            {
+                RefreshTreeNodesStates(node, LAppObjectsId, node.Value.checkPermanentDisconnect());
+            }
         }
     }
 
@@ -1429,6 +1438,11 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
         // Queued at Normal priority, so the search box is disabled before the Background refresh
         // below enables it again from the view's count.
         Dispatcher?.BeginInvoke(() => searchTextBox.IsEnabled = false);
+
+        if (IsConnectionStatus)
+        {
+            OnOffLights();
+        }
 
         Refresh();
     }
