@@ -99,10 +99,12 @@ namespace Calsavex.NIS.Client.Controls
                     }
 
                     userChange = false;
-                    textBox.Text = string.Empty.PadRight(val.Length, '*');
-                    // If the box was already empty, assigning an empty string raises no
+                    string masked = string.Empty.PadRight(val.Length, '*');
+                    bool alreadyMasked = textBox.Text == masked;
+                    textBox.Text = masked;
+                    // If the box already held the masked text, assigning it again raises no
                     // TextChanged, so the flag is restored here instead of by the next event.
-                    if (textBox.Text == string.Empty)
+                    if (alreadyMasked)
                     {
                         userChange = true;
                     }
