@@ -140,6 +140,9 @@ namespace Calsavex.NIS.Client.Controls
 
         protected virtual void OnMaximumChanged(T oldValue, T newValue)
         {
+            // Lowers Value to a new maximum that is below it.
+            if (GreaterThan(Value, newValue))
+                Value = newValue;
         }
 
         protected virtual T OnCoerceValue(T baseValue)
@@ -341,12 +344,12 @@ namespace Calsavex.NIS.Client.Controls
 
         private static bool LessThan(T value0, T value1)
         {
-            return Comparer<T>.Default.Compare(value0, value1) == -1;
+            return Comparer<T>.Default.Compare(value0, value1) < 0;
         }
 
         private static bool GreaterThan(T value0, T value1)
         {
-            return Comparer<T>.Default.Compare(value0, value1) == 1;
+            return Comparer<T>.Default.Compare(value0, value1) > 0;
         }
 
         private static bool Equals(T value0, T value1)
