@@ -133,7 +133,8 @@ namespace Calsavex.NIS.Client.Controls
 
                     BindingExpression expression = GetBindingExpression(AllowedPanelsProperty);
                     // Sends the new list to the bound source once editing ends.
-                    expression.UpdateSource();
+                    if (expression != null)
+                        expression.UpdateSource();
                 }
             }
         }
