@@ -66,7 +66,7 @@ namespace Calsavex.NIS.Client.Controls
             matchCase = searchArgs.MatchCase;
             searchedText = searchArgs.Text;
 
-            DeviceAdapterCollectionView.Refresh();
+            DeviceAdapterCollectionView?.Refresh();
         }
 
         public List<PermissionDeviceAdapter> PermissionDeviceAdapters
@@ -110,7 +110,7 @@ namespace Calsavex.NIS.Client.Controls
 
         private void ObservePermissionDeviceAdapterItemPropertyChange()
         {
-            foreach (var adap in PermissionDeviceAdapters)
+            foreach (var adap in PermissionDeviceAdapters ?? new List<PermissionDeviceAdapter>())
             {
                 adap.PropertyChanged += PermissionDeviceAdapters_CollectionItemPropertyHasChanged;
 
@@ -151,7 +151,8 @@ namespace Calsavex.NIS.Client.Controls
             // filter set below therefore applies to all of them.
             DeviceAdapterCollectionView =
                 CollectionViewSource.GetDefaultView(PermissionDeviceAdapters);
-            DeviceAdapterCollectionView.Filter = FilterDevices;
+            if (DeviceAdapterCollectionView != null)
+                DeviceAdapterCollectionView.Filter = FilterDevices;
         }
 
         private void PermissionDeviceAdapters_CollectionItemPropertyHasChanged(object sender, EventArgs e)
@@ -180,7 +181,7 @@ namespace Calsavex.NIS.Client.Controls
 
         private void ObserveCardSettingsAdapterItemPropertyChange()
         {
-            foreach (var adap in CardSettingsAdapters)
+            foreach (var adap in CardSettingsAdapters ?? new List<CardSettingsAdapter>())
                 adap.PropertyChanged += CardSettingsAdapters_CollectionItemPropertyHasChanged;
         }
 
