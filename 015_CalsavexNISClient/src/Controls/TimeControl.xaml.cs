@@ -143,7 +143,7 @@ namespace Calsavex.NIS.Client.Controls
 
         private void calendar_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
-            DateTime newDate = ((Calendar)e.OriginalSource).SelectedDate.Value;
+            DateTime newDate = ((Calendar)e.OriginalSource).SelectedDate.GetValueOrDefault();
             if (newDate != DateTime.MinValue)
                 Value = newDate.Add(TimeSpan.FromHours(Value.Hour) + TimeSpan.FromMinutes(Value.Minute));
         }
