@@ -165,7 +165,7 @@ namespace Calsavex.NIS.Client
 
 		public bool AllSet
 		{
-			get { return (!string.IsNullOrWhiteSpace(this.nTextBoxName.Title) && this.nComboBoxBoundRate.SelectedIndex != -1 && this.nComboBoxCentType.SelectedIndex != -1 && this.nComboBoxModule.SelectedIndex != -1); }
+			get { return (!string.IsNullOrWhiteSpace(this.nTextBoxName.Value) && this.nComboBoxBoundRate.SelectedIndex != -1 && this.nComboBoxCentType.SelectedIndex != -1 && this.nComboBoxModule.SelectedIndex != -1); }
 		}
 
 		public void SetProp()
