@@ -211,15 +211,22 @@ namespace Calsavex.NIS.Client
                 if (commandReaction.OrderToExecute is EnableAfterRestartOrder)
                 {
                     (commandReaction.OrderToExecute as EnableAfterRestartOrder).Value = nUpDownOutputValue.Value;
-                    // A checked box writes 1. An unchecked box leaves the current Enable or Keep
-                    // value unchanged.
+                    // A checked box writes 1. An unchecked box writes 0.
                     if (checkBoxAfterRestartEnable.IsChecked == true)
                     {
                         (commandReaction.OrderToExecute as EnableAfterRestartOrder).Enable = 1;
                     }
+                    else
+                    {
+                        (commandReaction.OrderToExecute as EnableAfterRestartOrder).Enable = 0;
+                    }
                     if (checkBoxStateKeep.IsChecked == true)
                     {
                         (commandReaction.OrderToExecute as EnableAfterRestartOrder).Keep = 1;
+                    }
+                    else
+                    {
+                        (commandReaction.OrderToExecute as EnableAfterRestartOrder).Keep = 0;
                     }
                 }
 
@@ -376,6 +383,9 @@ namespace Calsavex.NIS.Client
                     stackPanelCommandValueLK4.Visibility = System.Windows.Visibility.Collapsed;
                 }
 
+                nComboBoxChooseAudio.Visibility = Visibility.Collapsed;
+                pinRequiredOptionControl.Visibility = Visibility.Collapsed;
+                pinRequiredWithTimePeriodOptionControl.Visibility = Visibility.Collapsed;
                 if (order is PinRequiredWitTimePeriodOrder)
                 {
                     pinRequiredOptionControl.Visibility = Visibility.Collapsed;
