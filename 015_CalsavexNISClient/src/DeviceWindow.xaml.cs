@@ -36,16 +36,16 @@ namespace Calsavex.NIS.Client
 
         private void buttonOk_Click(object sender, RoutedEventArgs e)
         {
-            this.NewCheckedAppObjects = Devices.nAppObjectsTree.CheckedAppObjectsRecurency;
-            this.NewSelectedViusalElements = Devices.NewVisualElements; //не по NewCheckedAppObjects, т.к. Stream и Image родители визуальных элементов, а в NewCheckedAppObjects их не получится сопоставить с нужным визуальным элементом (одного уда)
+            this.NewCheckedAppObjects = Devices?.nAppObjectsTree.CheckedAppObjectsRecurency;
+            this.NewSelectedViusalElements = Devices?.NewVisualElements; //не по NewCheckedAppObjects, т.к. Stream и Image родители визуальных элементов, а в NewCheckedAppObjects их не получится сопоставить с нужным визуальным элементом (одного уда)
             // DragedOver is called on both the Ok and the Cancel path before the dialog ends.
-            Devices.DragedOver();
+            Devices?.DragedOver();
             DialogResult = true;
         }
 
         private void buttonCancel_Click(object sender, RoutedEventArgs e)
         {
-            Devices.DragedOver();
+            Devices?.DragedOver();
             // Cancel leaves NewCheckedAppObjects and NewSelectedViusalElements unset.
             DoClose();
         }
