@@ -169,7 +169,7 @@ namespace Calsavex.NIS.Client.Devices.PolonFactory.P6000
 
     private bool CanSave(object obj)
     {
-      if (HasActionErrors())
+      if (!HasActionErrors())
       {
         return true;
       }
@@ -1571,14 +1571,14 @@ namespace Calsavex.NIS.Client.Devices.PolonFactory.P6000
         // The same empty row instance is used for every padding row.
         DataGridPolonConfigurationViewModel item = new DataGridPolonConfigurationViewModel(null);
         item.SecondDeviceElement = null;
-        if (this.NewAppObjects.Count > this.OldAppObjects.Count)
+        if (this.newList.Count() > this.oldList.Count())
         {
           while (this.oldList.Count() < this.newList.Count())
           {
             this.oldList.Add(item);
           }
         }
-        else if (this.NewAppObjects.Count < this.OldAppObjects.Count)
+        else if (this.newList.Count() < this.oldList.Count())
         {
           while (this.oldList.Count() > this.newList.Count())
           {
@@ -1587,13 +1587,13 @@ namespace Calsavex.NIS.Client.Devices.PolonFactory.P6000
         }
 
         int num;
-        if (NewAppObjects.Count() >= OldAppObjects.Count())
+        if (newList.Count() >= oldList.Count())
         {
-          num = NewAppObjects.Count();
+          num = newList.Count();
         }
         else
         {
-          num = OldAppObjects.Count();
+          num = oldList.Count();
         }
         for (int i = 0; i < num; i++)
         {
@@ -1618,7 +1618,7 @@ namespace Calsavex.NIS.Client.Devices.PolonFactory.P6000
     private void DoActionOnChildren(Polon6000DeviceAction action, AppObject obj)
     {
       if ((obj is Polon6000BaseLinearElement && !(obj is Polon6000Line)) || (obj is Polon6000CentralModule &&
-            (!(obj is PolonMLD61_6000) || !(obj is PolonMLD62_6000))))
+            (!(obj is PolonMLD61_6000) && !(obj is PolonMLD62_6000))))
       {
         int indx = 0;
         int indx2 = 0;
