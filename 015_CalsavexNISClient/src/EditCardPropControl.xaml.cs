@@ -75,6 +75,10 @@ namespace Calsavex.NIS.Client
             }
 
             Visualization.Instance.CardNumberChanged += new EventHandler(CardNumberChanged);
+            // The singleton would keep a replaced control alive and filling its form, so the
+            // handler is held only while the control is loaded.
+            Loaded += (s, e) => { Visualization.Instance.CardNumberChanged -= CardNumberChanged; Visualization.Instance.CardNumberChanged += CardNumberChanged; };
+            Unloaded += (s, e) => Visualization.Instance.CardNumberChanged -= CardNumberChanged;
 
             SetCardFormatControls(myCardFormat);
 
@@ -1070,12 +1074,20 @@ namespace Calsavex.NIS.Client
                     File.Delete(filename);
                 }
 
-                using (var ms = new MemoryStream(File.ReadAllBytes(dlg.FileName)))
+                try
                 {
-                    using (System.Drawing.Image image = System.Drawing.Image.FromStream(ms))
+                    using (var ms = new MemoryStream(File.ReadAllBytes(dlg.FileName)))
                     {
-                        image.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        using (System.Drawing.Image image = System.Drawing.Image.FromStream(ms))
+                        {
+                            image.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    LogsTools.AddErrorToFileWithInnerExceptions("buttonImage_Click:", ex);
+                    return;
                 }
 
                 LoadPhoto(filename);
@@ -1501,13 +1513,13 @@ namespace Calsavex.NIS.Client
         }
 
         /// <summary>
-        /// Only the first character of the key name is tested. Keys that are rejected, other than
+        /// Only single-character key names are accepted. Keys that are rejected, other than
         /// Left/Right, are swallowed, and typing stops once pos reaches the pattern length.
         /// </summary>
         private void HandleHexFormat(object sender, string strFormat, string strKey, int pos, string lastText, KeyEventArgs e)
         {
             char strToChar = strKey[0];
-            if (CharIsHex(strToChar) && (pos < strFormat.Length))
+            if (CharIsHex(strToChar) && (strKey.Length == 1) && (pos < strFormat.Length))
             {
                 ReplaceChar(sender, strFormat, strKey, pos, lastText, e);
                 return;
