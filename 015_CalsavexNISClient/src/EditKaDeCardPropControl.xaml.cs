@@ -85,6 +85,10 @@ namespace Calsavex.NIS.Client
         /// Set when a photo was loaded or removed, so SaveCardIfChanged counts it as a change.
         /// </summary>
         private bool newPhotoLoaded;
+        /// <summary>
+        /// Set when a save did not go through, so SaveCardIfChanged still offers to save the form.
+        /// </summary>
+        private bool pendingFormChanges;
         private Brush oldBorderBrush;
         /// <summary>
         /// Builds the form for one controller, subscribes to the card events of
@@ -105,6 +109,8 @@ namespace Calsavex.NIS.Client
             Visualization.Instance.CardDeleteSendErrorKaDe += CardDeleteSendErrorKaDe;
             Visualization.Instance.CardDeletedKaDe += CardDeletedKaDe;
             Visualization.Instance.CardDeletedErrorKaDe += CardDeletedErrorKaDe;
+            this.Loaded += SubscribeVisualizationEvents;
+            this.Unloaded += UnsubscribeVisualizationEvents;
             this.SetCardFormatControls();
             this.cBDepartment.SelectedIndex = -1;
             this.timeControlBirth.PopupMain.Width = 225;
@@ -172,6 +178,25 @@ namespace Calsavex.NIS.Client
 
         }
 
+        private void SubscribeVisualizationEvents(object sender, RoutedEventArgs e)
+        {
+            UnsubscribeVisualizationEvents(sender, e);
+            Visualization.Instance.CardNumberChanged += CardNumberChanged;
+            Visualization.Instance.CardAddSendErrorKaDe += CardAddSendErrorKaDe;
+            Visualization.Instance.CardModifySendErrorKaDe += CardModifySendErrorKaDe;
+            Visualization.Instance.CardDeleteSendErrorKaDe += CardDeleteSendErrorKaDe;
+            Visualization.Instance.CardDeletedKaDe += CardDeletedKaDe;
+            Visualization.Instance.CardDeletedErrorKaDe += CardDeletedErrorKaDe;
+        }
+        private void UnsubscribeVisualizationEvents(object sender, RoutedEventArgs e)
+        {
+            Visualization.Instance.CardNumberChanged -= CardNumberChanged;
+            Visualization.Instance.CardAddSendErrorKaDe -= CardAddSendErrorKaDe;
+            Visualization.Instance.CardModifySendErrorKaDe -= CardModifySendErrorKaDe;
+            Visualization.Instance.CardDeleteSendErrorKaDe -= CardDeleteSendErrorKaDe;
+            Visualization.Instance.CardDeletedKaDe -= CardDeletedKaDe;
+            Visualization.Instance.CardDeletedErrorKaDe -= CardDeletedErrorKaDe;
+        }
         private void SetTexts()
         {
             this.nTextBox_CardNumber.Title = Translation.dictionary.Instance["Card number"];
@@ -259,6 +284,7 @@ namespace Calsavex.NIS.Client
                         else
                         {
                             HandleError(result);
+                            pendingFormChanges = true;
                         }
                     }
                     else
@@ -282,6 +308,10 @@ namespace Calsavex.NIS.Client
                             HandleError(result);
                         }
                     }
+                }
+                else
+                {
+                    pendingFormChanges = true;
                 }
             }
             catch (Exception ex)
@@ -765,7 +795,8 @@ namespace Calsavex.NIS.Client
 
 
         /// <summary>
-        /// Returns true only when the form differs from kadeCardParams, or the photo changed, and
+        /// Returns true only when the form differs from kadeCardParams, the photo changed, or a
+        /// save did not go through, and
         /// the user chose Yes; the caller then saves. Reading the form here can show the same
         /// validation messages as a save.
         /// </summary>
@@ -776,7 +807,7 @@ namespace Calsavex.NIS.Client
                 if (kadeCardParams != null && kadeCardParams.CardNumber != null)
                 {
                     GetCardParams(newKaDeCardParams);
-                    if (newKaDeCardParams.CompareKaDe(kadeCardParams) != 0 || newPhotoLoaded)
+                    if (newKaDeCardParams.CompareKaDe(kadeCardParams) != 0 || newPhotoLoaded || pendingFormChanges)
                     {
                         if (MessageWindow.Show(Translation.dictionary.Instance["Do you want to save changes?"], "",
                                                MessageBoxButton.YesNo) == MessageBoxResult.Yes)
@@ -828,6 +859,9 @@ namespace Calsavex.NIS.Client
             {
                 // Every chosen picture is re-encoded as JPEG into Photo.jpg in the application
                 // folder, replacing the previous one. SendPhoto uploads this file on save.
+                string previousFilename = filename;
+                try
+                {
                 filename = System.AppDomain.CurrentDomain.BaseDirectory + "Photo.jpg";
                 if (File.Exists(filename))
                 {
@@ -845,6 +879,13 @@ namespace Calsavex.NIS.Client
                 LoadPhoto(filename);
                 newPhotoLoaded = true;
                 txtBlockPhoto.Text = imgPhoto.Source == null ? Translation.dictionary.Instance["Load photo"] : "";
+                }
+                catch (Exception ex)
+                {
+                    filename = previousFilename;
+                    LogsTools.AddErrorToFileWithInnerExceptions("buttonImage_Click (KaDe card):", ex);
+                    MessageWindow.Show(Translation.dictionary.Instance["Error"], MessageBoxButton.OK);
+                }
             }
         }
         private void buttonImage_RightClick(object sender, RoutedEventArgs e)
@@ -1054,6 +1095,7 @@ namespace Calsavex.NIS.Client
             try
             {
                 newPhotoLoaded = false;
+                pendingFormChanges = false;
                 isModifyingCard = true;
                 // An existing card is addressed by its number, so the number cannot be edited
                 // while modifying.

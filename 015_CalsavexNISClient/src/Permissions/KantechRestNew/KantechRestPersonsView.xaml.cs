@@ -25,7 +25,16 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
             viewModel = new KantechRestPersonsViewModel(s, new Client.Helpers.Navigator());
             Visualization.Instance.CardNumberChanged += CardNumberChanged;
             Visualization.Instance.OnChangeCardFormat += CardFormatChanged;
+            // Held only while loaded, so a replaced view no longer reacts to the singleton.
+            Loaded += (sender, e) => { Unsubscribe(); Visualization.Instance.CardNumberChanged += CardNumberChanged; Visualization.Instance.OnChangeCardFormat += CardFormatChanged; };
+            Unloaded += (sender, e) => Unsubscribe();
             DataContext = viewModel;
+        }
+
+        private void Unsubscribe()
+        {
+            Visualization.Instance.CardNumberChanged -= CardNumberChanged;
+            Visualization.Instance.OnChangeCardFormat -= CardFormatChanged;
         }
 
         public void StopReloadCards()
