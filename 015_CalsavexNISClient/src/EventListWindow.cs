@@ -183,6 +183,12 @@ namespace Calsavex.NIS.Client
                 }
             }
 
+            // The fields must be read from the combos before the search starts, because AskForLogs
+            // uses filter, timeFilter and category.
+            ChooseOwnFilter(null, null);
+            ChooseOwnTimeFilter(null, null);
+            ChooseOwnCategory(null, null);
+
             // An index of -1 means no item with the saved Id was found. The message goes through
             // Validations, which sets BtSearch.IsEnabled.
             if (cbTimeFilter.SelectedIndex == -1)
@@ -198,13 +204,11 @@ namespace Calsavex.NIS.Client
                 Validations(Translation.dictionary.Instance["WasDeleteCategory"]);
             }
 
-            // The fields must be read from the combos before the search starts, because AskForLogs
-            // uses filter, timeFilter and category.
-            ChooseOwnFilter(null, null);
-            ChooseOwnTimeFilter(null, null);
-            ChooseOwnCategory(null, null);
             // This calls the handler directly, so the search starts without a click.
-            BtSearch_Click(null, null);
+            if (BtSearch.IsEnabled)
+            {
+                BtSearch_Click(null, null);
+            }
         }
         #endregion
 
@@ -458,7 +462,10 @@ namespace Calsavex.NIS.Client
         /// </summary>
         private async void AskForLogs()
         {
-            LogsPacketShort alp = MessagesSender.Instance.GetLogs(timeFilter, TimeFrom, TimeTo, filter, category);
+            SetTimeFilter searchTimeFilter = timeFilter;
+            Filter searchFilter = filter;
+            LogCategory searchCategory = category;
+            LogsPacketShort alp = MessagesSender.Instance.GetLogs(searchTimeFilter, TimeFrom, TimeTo, searchFilter, searchCategory);
 
             List<Log> list = alp?.logs;
             if (list != null)
@@ -489,7 +496,7 @@ namespace Calsavex.NIS.Client
             {
                 // There is a 300 ms pause between server requests.
                 await System.Threading.Tasks.Task.Delay(300);
-                over = MessagesSender.Instance.GetLogs(timeFilter, TimeFrom, TimeTo, filter, (over as AdditionalLogsPacketShort).indexFileInfo, category);
+                over = MessagesSender.Instance.GetLogs(searchTimeFilter, TimeFrom, TimeTo, searchFilter, (over as AdditionalLogsPacketShort).indexFileInfo, searchCategory);
                 if (over != null)
                 {
                     List<Log> list2 = over.logs;
