@@ -144,6 +144,9 @@ namespace Calsavex.NIS.Client
             nAppObjectsTree.Init(appObjects, true);
             spUniteMessage.Visibility = Visibility.Collapsed;
             spUniteSubscriptions.Visibility = Visibility.Collapsed;
+            pinRequiredOptionControl.Visibility = Visibility.Collapsed;
+            pinRequiredWithTimePeriodOptionControl.Visibility = Visibility.Collapsed;
+            nComboBoxChooseAudio.Visibility = Visibility.Collapsed;
 
             seperatorTree.Visibility = Visibility.Visible;
             selectedOrder = (Order)nComboBoxOrders.SelectedValue;
