@@ -36,6 +36,7 @@ namespace Calsavex.NIS.Client
             // First throws if no device has the keypad's ParentId. as Galaxy gives null if that
             // device is not a Galaxy.
             parent = devices.First(x => x.Id == keypad.ParentId) as Galaxy;
+            nUpDownNb.IsEnabled = isEditingAvaible;
         }
 
         #endregion
