@@ -423,13 +423,13 @@ namespace Calsavex.NIS.Client
 		private static T ObtainWindowOrControlBginInvoke<T>() where T : class
 		{
 			T conOrWin = default(T);
-			Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
+			Application.Current.Dispatcher.Invoke(new Action(delegate ()
 			{
 				GlobalMethods.SetWindow<T>(out conOrWin);
 			}), Array.Empty<object>());
 			if (conOrWin == null)
 			{
-				Application.Current.Dispatcher.BeginInvoke(new Action(delegate ()
+				Application.Current.Dispatcher.Invoke(new Action(delegate ()
 				{
 					GlobalMethods.SetControl<T>(out conOrWin);
 				}), Array.Empty<object>());
