@@ -59,7 +59,7 @@ namespace Calsavex.NIS.Client
             }
             foreach (var x in NodeList)
             {
-                x.Node.ItemsSource = appObjects.Where(xx => xx is HartmannKey).Select(xx => xx as HartmannKey).ToList();
+                x.Node.ItemsSource = appObjects.Where(xx => xx is HartmannKey && (xx as HartmannKey).HartmannSystemNb == x.Device.HartmannNb).Select(xx => xx as HartmannKey).ToList();
             }
             treeViewDevices.Items.Clear();
             foreach (var x in NodeList)
