@@ -52,9 +52,16 @@ namespace Calsavex.NIS.Client
 
                 using (connection = new SqlConnection(HartmannDB.connectionString))
                 {
-                    // WITH ROLLBACK IMMEDIATE rolls back open transactions of other sessions on
-                    // the ecos database so that the ALTER can take effect.
-                    connection.Execute("ALTER DATABASE ecos SET ENABLE_BROKER with rollback immediate;");
+                    // WITH NO_WAIT fails rather than rolling back open transactions of other sessions on
+                    // the ecos database; the broker is only enabled when it is still off.
+                    try
+                    {
+                        connection.Execute("IF (SELECT is_broker_enabled FROM sys.databases WHERE name = 'ecos') = 0 ALTER DATABASE ecos SET ENABLE_BROKER WITH NO_WAIT;");
+                    }
+                    catch (SqlException e)
+                    {
+                        Trace.WriteLine("Error: " + e.Message);
+                    }
                 }
 
                 var systemsInfos = new List<SystemInfo>();
