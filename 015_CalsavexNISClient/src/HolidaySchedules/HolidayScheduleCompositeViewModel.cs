@@ -108,8 +108,8 @@ namespace Calsavex.NIS.Client.HolidaySchedules
         }
 
         /// <summary>
-        /// HasError mirrors whichever child report came last, either HasError or the inverse of
-        /// DayMonthNoError. With several children, the latest report wins.
+        /// HasError is true while any child reports HasError or does not report DayMonthNoError.
+        /// It is recomputed over all children whenever one of them reports a change.
         /// </summary>
         private void OnValbeBexChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -117,13 +117,13 @@ namespace Calsavex.NIS.Client.HolidaySchedules
             {
                 if (e.PropertyName == nameof(ValbeBexHolidayScheduleViewModel.HasError))
                 {
-                    HasError = (sender as ValbeBexHolidayScheduleViewModel).HasError;
+                    HasError = HolidaySchedules.OfType<ValbeBexHolidayScheduleViewModel>().Any(m => m.HasError || !m.DayMonthNoError);
 
 
                 }
                 if (e.PropertyName == nameof(ValbeBexHolidayScheduleViewModel.DayMonthNoError))
                 {
-                    HasError = (!(sender as ValbeBexHolidayScheduleViewModel).DayMonthNoError);
+                    HasError = HolidaySchedules.OfType<ValbeBexHolidayScheduleViewModel>().Any(m => m.HasError || !m.DayMonthNoError);
                 }
 
             }
