@@ -74,6 +74,7 @@ namespace Calsavex.NIS.Client.HolidaySchedules
 
                 if (day != Date.Day)
                 {
+                    _date.Day = day;
                     OnPropertyChanged(nameof(Day));
                 }
                 // Raised so a bound day range follows the new month's length.
