@@ -135,9 +135,11 @@ namespace Calsavex.NIS.Client
         {
             if (central == null)
             {
-                // A new panel gets only name, IP and port; prefix and user code are not set in
-                // this branch.
+                // A new panel gets name, IP and port from the constructor; prefix and user code
+                // are set right after it.
                 central = new IntegraEthn(nTextBoxName.Value, nTextBoxIP.Value, (int)nUpDownPort.Value);
+                (central as IntegraEthn).DecryptedUserCode = nPasswordUserCode.Value;
+                (central as IntegraEthn).DecryptedPrefix = nPasswordPrefix.Value;
             }
             else
             {
