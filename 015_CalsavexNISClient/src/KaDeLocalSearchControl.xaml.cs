@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Calsavex.NIS.Common.Comunication;
 using Calsavex.NIS.Common.ClientSide;
 using Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch;
@@ -94,7 +95,7 @@ namespace Calsavex.NIS.Client
                 MessageTransfer messageTransfer = MessagesSender.Instance.AskCommandState(id);
                 if (messageTransfer != null && messageTransfer != null && messageTransfer.id == id)
                 {
-                    if (messageTransfer.commandResult == CommandResult.Sent || messageTransfer.commandResult == CommandResult.InQueue)
+                    if (messageTransfer.commandResult == CommandResult.Sent || messageTransfer.commandResult == CommandResult.InQueue || messageTransfer.commandResult == CommandResult.InProgress)
                     {
                         Thread.Sleep(100);
                         flag = true;
@@ -105,6 +106,7 @@ namespace Calsavex.NIS.Client
                         if (messageTransfer.commandType == CommandType.SearchKadeControllerOnLAN)
                         {
                             var list = messageTransfer.result;
+                            listCont = (list as KaDeSearchControllerPacket)?.LcontsDetails?.ToList();
 
                         controllersDataGrid.Dispatcher.Invoke(() =>
                         {
@@ -113,7 +115,15 @@ namespace Calsavex.NIS.Client
                             t = null;
                         }
                     }
+                    else
+                    {
+                        flag = false;
+                    }
 
+                }
+                else
+                {
+                    flag = false;
                 }
             }
         }
