@@ -112,6 +112,11 @@ namespace Calsavex.NIS.Client
                                 server = new KantechServer7130(nTextBoxName.Value, nbTag, nTextBoxIP.Value, nTextBoxLogin.Value, nTextBoxPassword.Value);
                                 break;
                         }
+                        if (server != null)
+                        {
+                            server.AskEventPeriod = System.Convert.ToInt32(nTextBoxEventPeriod.Value);
+                            server.AskPeriod = System.Convert.ToInt32(nTextBoxStatePeriod.Value);
+                        }
                     }
                     else
                     {
