@@ -86,9 +86,9 @@ namespace Calsavex.NIS.Client
                 // Validation runs under the new mode before the inactive field is cleared.
                 // Clearing raises PropertyChanged, which revalidates that field, and it then
                 // passes because its rule only checks the active mode.
-                if (connectBy.Item1 == KantechConnectBy.Domain)
+                if (connectBy?.Item1 == KantechConnectBy.Domain)
                     IpAddress = "";
-                else
+                else if (connectBy != null)
                     Domain = "";
             }
         }
@@ -120,7 +120,7 @@ namespace Calsavex.NIS.Client
             EventPeriodOfTime = s.AskEventPeriod == 0 ? "1000" : s.AskEventPeriod.ToString();
             StatePeriodOfTime = s.AskPeriod == 0 ? "1000" : s.AskPeriod.ToString();
             // Port was just formatted from an int, so this conversion cannot fail.
-            ConnectionParameters = new KantechBaseRestParam(ConnectBy.Item1, IpAddress, Domain, Convert.ToInt32(Port), Protocol);
+            ConnectionParameters = new KantechBaseRestParam(s.ConnectionWay, IpAddress, Domain, Convert.ToInt32(Port), Protocol);
             ConnectionParameters.Timeout = Timeout;
             ConnectionParameters.Login = Login;
             ConnectionParameters.Password = Password;
@@ -294,8 +294,8 @@ namespace Calsavex.NIS.Client
             set
             {
                 bool flag = SetProperty(ref _port, value);
-                if (flag && MainObject != null)
-                    MainObject.Port = Convert.ToInt32(value);
+                if (flag && MainObject != null && int.TryParse(value, out int nPort))
+                    MainObject.Port = nPort;
             }
         }
         public string StatePeriodOfTime
@@ -471,7 +471,7 @@ namespace Calsavex.NIS.Client
                 var result = RuleResult.Valid;
                 if (string.IsNullOrEmpty(_ipAddress) || string.IsNullOrWhiteSpace(_ipAddress))
                     return new RuleResult(dictionary.Instance["IP Address must be not empty"]);
-                Regex regex = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                Regex regex = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 Match match = regex.Match(_ipAddress);
                 if (!match.Success)
                     return new RuleResult(Translation.dictionary.Instance["Enter the correct IP address"]);
