@@ -93,6 +93,7 @@ namespace Calsavex.NIS.Client
             _central.Port = (int)nUpDownPort.Value;
             _central.Login = nLogin.Value;
             _central.DecryptedPassword = nPassword.Value;
+            _central.IsHttps = checkBoxHttps.IsChecked == true ? 1 : 0;
         }
 
         /// <summary>
@@ -141,8 +142,8 @@ namespace Calsavex.NIS.Client
                     if (_central == null)
                     {
                         _central = new LanControllerV4(nTextBoxName.Value, nTextBoxIP.Value, (int)nUpDownPort.Value, nLogin.Value, nPassword.Value);
-                        // HTTPS is applied only when the controller is created. SetProp never
-                        // changes IsHttps.
+                        // HTTPS is applied here when the controller is created; later SetProp
+                        // copies it from the checkbox.
                         if (checkBoxHttps.IsChecked==true)
                         {
                             _central.IsHttps = 1;
@@ -172,6 +173,7 @@ namespace Calsavex.NIS.Client
                 nUpDownPort.Value = _central.Port;
                 nLogin.Value = _central.Login;
                 nPassword.Value = _central.DecryptedPassword;
+                checkBoxHttps.IsChecked = _central.IsHttps == 1;
             }
         }
 

@@ -88,6 +88,7 @@ namespace Calsavex.NIS.Client
             _central.Port = (int)nUpDownPort.Value;
             _central.Login = nLogin.Value;
             _central.DecryptedPassword = nPassword.Value;
+            _central.IsHttps = checkBoxHttps.IsChecked == true ? 1 : 0;
         }
 
         public List<AppObject> NewDevices
@@ -141,6 +142,7 @@ namespace Calsavex.NIS.Client
                 nUpDownPort.Value = _central.Port;
                 nLogin.Value = _central.Login;
                 nPassword.Value = _central.DecryptedPassword;
+                checkBoxHttps.IsChecked = _central.IsHttps == 1;
             }
         }
 
