@@ -17,10 +17,10 @@ namespace Calsavex.NIS.Client
 		private MessageBoxResult result = MessageBoxResult.None;
 
 		/// <summary>
-		/// Static, so all message windows share one timer reference, and each constructor resets it
-		/// to null.
+		/// Per instance, so each message window holds its own timer reference, and the constructor
+		/// resets it to null.
 		/// </summary>
-		private static System.Windows.Forms.Timer timerToClose;
+		private System.Windows.Forms.Timer timerToClose;
 
 		public MessageWindow()
 		{
