@@ -105,7 +105,7 @@ namespace Calsavex.NIS.Client.NConsole
         }
 
         /// <summary>
-        /// Passes a received log to the consoles when its type is handled
+        /// Passes a received log to this console when its type is handled
         /// </summary>
         /// <param name="s"></param>
         /// <param name="e"></param>
@@ -115,7 +115,7 @@ namespace Calsavex.NIS.Client.NConsole
             {
                 if (HasLog(e))
                 {
-                    UpdateContent(e);
+                    WriteLineDispatcherThread(e);
                 }
             }
         }
