@@ -12,6 +12,8 @@ namespace Calsavex.NIS.Client.NConsole
     {
         public NConsoleViewModel ViewModel { get; set; }
 
+        private bool _released;
+
         /// <summary>
         /// Each view makes its own view model, and so gets its own console id.
         /// </summary>
@@ -38,6 +40,7 @@ namespace Calsavex.NIS.Client.NConsole
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             ViewModel.ReleaseInstanceNConsole();
+            _released = true;
         }
 
         /// <summary>
@@ -66,7 +69,13 @@ namespace Calsavex.NIS.Client.NConsole
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            
+            if (_released)
+            {
+                // A released view model is out of the registry; a new one registers again.
+                ViewModel = new NConsoleViewModel();
+                DataContext = ViewModel;
+                _released = false;
+            }
         }
     }
 }
