@@ -252,6 +252,10 @@ namespace Calsavex.NIS.Client
 
         private void buttonAdd_Click(object sender, RoutedEventArgs e)
         {
+            if (mainGrid.Children.Count == 0)
+            {
+                return;
+            }
             // Location controls copy their field values into the element before NewDevices is
             // read.
             if (mainGrid.Children[0] is AscomNISMLocationPropControl)
