@@ -123,9 +123,12 @@ namespace Calsavex.NIS.Client
 
 
                 // The selected agent's community replaces the one loaded from the unit above.
-                Community = SelectedAgent.Device.DecryptedCommunityString;
-                SNMPTrapPort = SelectedAgent.Device.ExternDevicePort;
-                SNMPAgentPort = SelectedAgent.Device.DevicePort;
+                if (SelectedAgent != null)
+                {
+                    Community = SelectedAgent.Device.DecryptedCommunityString;
+                    SNMPTrapPort = SelectedAgent.Device.ExternDevicePort;
+                    SNMPAgentPort = SelectedAgent.Device.DevicePort;
+                }
 
                 AgentVisibility = Visibility.Visible;
             }
@@ -260,7 +263,7 @@ namespace Calsavex.NIS.Client
 
             fillSnmpVersions();
             SNMPTimeout = 10000;
-            AskTimeout = 3000;
+            AskTimeout = 3;
 
 
 
@@ -519,7 +522,7 @@ namespace Calsavex.NIS.Client
             {
                 return new RuleResult(dictionary.Instance["IP Address must be not empty"]);
             }
-            var regex = new Regex(@"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var regex = new Regex(@"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (!regex.Match(_ip).Success)
             {
                 return new RuleResult(dictionary.Instance["Enter the correct IP address"]);
