@@ -28,6 +28,7 @@ namespace Calsavex.NIS.Client.Permissions
         public event PropertyChangedEventHandler PropertyChanged;
         private bool addMode = false;
         private bool stop;
+        private int pollers;
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
         {
             if (PropertyChanged != null)
@@ -214,7 +215,8 @@ namespace Calsavex.NIS.Client.Permissions
         /// </summary>
         private void askStateOfCommand(int id)
         {
-            while (!stop)
+            bool done = false;
+            while (!stop && !done)
             {
                 var res = Common.ClientSide.MessagesSender.Instance.AskCommandState(id);
                 if (res != null && res != null && res.id == id)
@@ -334,13 +336,15 @@ namespace Calsavex.NIS.Client.Permissions
 
                         // Any non-running state ends polling, including completions of command
                         // types not handled above.
-                        stop = true;
+                        done = true;
                     }
                 }
 
             }
-            // Cleanup also runs when stop was set by Unloaded, so the cursor, progress bar and
-            // form are always restored.
+            // Cleanup runs when the last poller ends, also when stop was set by Unloaded, so the
+            // cursor, progress bar and form are always restored.
+            if (System.Threading.Interlocked.Decrement(ref pollers) > 0)
+                return;
             commandId = 0;
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
@@ -370,7 +374,9 @@ namespace Calsavex.NIS.Client.Permissions
                     Mouse.OverrideCursor = Cursors.Wait;
                     progressBarSearch.Visibility = System.Windows.Visibility.Visible;
                     mainBorder.IsEnabled = false;
-                    Task.Factory.StartNew(() => { askStateOfCommand(commandId); });
+                    var id = commandId;
+                    System.Threading.Interlocked.Increment(ref pollers);
+                    Task.Factory.StartNew(() => { askStateOfCommand(id); });
                 }
             }
         }
