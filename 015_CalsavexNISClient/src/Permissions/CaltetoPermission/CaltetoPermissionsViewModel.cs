@@ -191,14 +191,16 @@ namespace Calsavex.NIS.Client.Permissions.CaltetoPermission
             PersonLevelList = new List<Tuple<string, string>>();
             if ((_calteto != null) && (_calteto.IsConnected))
             {
-                // Item1 is matched against ExtPermID and Item2 becomes the display name. Every
-                // held ExtPermID must appear here, because Find returns null for a missing one.
+                // Item1 is matched against ExtPermID and Item2 becomes the display name. A held
+                // ExtPermID missing here keeps its current name.
                 PersonLevelList = _calteto.UserGroupList;
 
                 foreach (var userLevel in CaltetoPermissions)
                 {
                     var ul = (Common.CaltetoPersonLevel)userLevel;
-                    ul.AppObjectName = PersonLevelList.Find(x => x.Item1 == ul.ExtPermID).Item2;
+                    var level = PersonLevelList.Find(x => x.Item1 == ul.ExtPermID);
+                    if (level != null)
+                        ul.AppObjectName = level.Item2;
                 }
             }
         }
