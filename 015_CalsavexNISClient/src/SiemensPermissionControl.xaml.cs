@@ -125,10 +125,9 @@ namespace Calsavex.NIS.Client
                                 {
                                     _CurrentPersonCancellable = origValue;
                                     OnPropertyChanged("CurrentPersonCancellable");
+                                    // Saved once the edited person is selected again.
+                                    SaveOnCentral();
                                 }), DispatcherPriority.ContextIdle);
-                                // The save starts right away. The selection is restored later by
-                                // the queued action above.
-                                SaveOnCentral();
                                 return;
                             }
                             else if (result == MessageBoxResult.Cancel)

@@ -112,9 +112,9 @@ namespace Calsavex.NIS.Client.Permissions
                         {
                             _CurrentPersonCancellable = origValue;
                             OnPropertyChanged("CurrentPersonCancellable");
+                            Application.Current.Dispatcher.BeginInvoke((Action)SaveOnCentral, DispatcherPriority.ContextIdle, null);
                         }, DispatcherPriority.ContextIdle, null);
 
-                        SaveOnCentral();
                         return;
                     }
                     else if (result == MessageBoxResult.Cancel)
