@@ -287,6 +287,8 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
                 importantKey = true;
             else if (e.Key == Key.Subtract)
                 importantKey = true;
+            else if (e.Key == Key.Decimal)
+                importantKey = true;
 
             ///  3. Special keys
 
