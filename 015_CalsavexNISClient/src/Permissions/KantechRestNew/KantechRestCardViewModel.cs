@@ -459,6 +459,9 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
                     foreach (KantechRestCardViewModel cardFromViewModel in item.Cards)
                     {
                         //validate if the other card have the same number or the other card doesnt own the new one
+                        if (!cardFromViewModel.ConversionHexToDec17)
+                            continue;
+
                         if (String.IsNullOrEmpty(cardFromViewModel.ConvertedCardNumber))
                         {
                             result = new RuleResult(Translation.dictionary.Instance["Card number cannot be empty"]);
