@@ -45,6 +45,7 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
         public List<CardSettings> CardAccessGroups;
         private bool _progressBarVisibility;
         private bool _buttonSaveEnabled;
+        private bool readOnlyMessageShown;
         private bool _usersEnabled;
         private string _findUser = "";
         private string _findCardNb = "";
@@ -254,10 +255,14 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
         }
         private bool CanSaveCards(object obj)
         {
-            // Each evaluation in read-only mode also shows the read-only message.
+            // In read-only mode the read-only message is shown once.
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
             return ButtonSaveEnabled && !isOffline;
@@ -424,7 +429,7 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
                 var result = formatCardDlg.ShowDialog();
                 if (result.HasValue && result.Value)
                 {
-                    MyKantechRestCardNumberPINFormat frmt = null;
+                    MyKantechRestCardNumberPINFormat frmt = Cloner.CloneObject<MyKantechRestCardNumberPINFormat>(CardPINFormat);
                     SetCardFormatVariables(formatCardDlg.myCardsFormat, ref frmt);
                     CardPINFormat = frmt;
                     foreach (var person in OKantechRestPersons)
@@ -569,7 +574,11 @@ namespace Calsavex.NIS.Client.Permissions.KantechRestNew
             bool serverDefined = false;
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
 
