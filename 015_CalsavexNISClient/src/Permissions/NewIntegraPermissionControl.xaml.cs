@@ -388,7 +388,7 @@ namespace Calsavex.NIS.Client.Permissions
                     {
                         // Every completed command type returns the panel's full user list. The
                         // list is replaced and the snapshot retaken together, so compreChanges
-                        // finds no changes afterwards. Only Create and Edit also leave add mode.
+                        // finds no changes afterwards. Load, Create and Edit also leave add mode.
                         if (msgTransfer.commandResult == CommandResult.CommandComplete)
                         {
                             if (msgTransfer.commandType == CommandType.CommandLoadSatelUsers)
@@ -413,6 +413,10 @@ namespace Calsavex.NIS.Client.Permissions
                                 AlertLabel.Dispatcher.Invoke(new Action(() =>
                                 {
                                     AlertLabel.Content = "";
+                                }));
+                                App.Current.Dispatcher.Invoke(new Action(() =>
+                                {
+                                    disableAddMode();
                                 }));
                             }
 
@@ -645,7 +649,7 @@ namespace Calsavex.NIS.Client.Permissions
         }
 
         /// <summary>
-        /// In add mode this removes the selected new person, not copyPerson, and leaves add mode.
+        /// In add mode this removes copyPerson, the unsaved new person, and leaves add mode.
         /// Otherwise fields are copied back from the snapshot, and setNewPassword(null) drops any
         /// password not yet sent.
         /// </summary>
@@ -653,7 +657,7 @@ namespace Calsavex.NIS.Client.Permissions
         {
             if (addMode)
             {
-                People.Remove((listViewPerson.SelectedItem as Personnel));
+                People.Remove(copyPerson);
                 disableAddMode();
                 AlertLabel.Content = "";
             }
@@ -745,9 +749,8 @@ namespace Calsavex.NIS.Client.Permissions
 							// command completes, the list and the snapshot are replaced from the
 							// server's result.
 							Application.Current.Dispatcher.BeginInvoke(new Action
-								(() => { _CurrentPersonCancellable = origValue; OnPropertyChanged("CurrentPersonCancellable"); }),
+								(() => { _CurrentPersonCancellable = origValue; OnPropertyChanged("CurrentPersonCancellable"); SaveOnCentral(); }),
 								System.Windows.Threading.DispatcherPriority.ContextIdle, null);
-							SaveOnCentral();
 						}
 						else if (result == MessageBoxResult.Cancel)
 						{
