@@ -23,6 +23,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 	{
 		private SaikEmployeeGroupViewModel selected;
 		private bool _saveEnabled;
+		private bool readOnlyMessageShown;
 		private bool _groupsEnabled;
 
 		private bool _progressBarVisibility;
@@ -79,11 +80,14 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 
 		private bool CanSave(object obj)
 		{
-			// In read-only mode this also shows a message each time the command state is
-			// evaluated.
+			// In read-only mode this also shows a message, once.
 			if (ClientMethods.CheckServerReadOnlyMode())
 			{
-				ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+				if (!readOnlyMessageShown)
+				{
+					readOnlyMessageShown = true;
+					ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+				}
 				return false;
 			}
 			return this.SaveEnabled;
@@ -217,7 +221,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 			bool databaseSelected = false;
 			if (ClientMethods.CheckServerReadOnlyMode())
 			{
-				ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+				if (!readOnlyMessageShown)
+				{
+					readOnlyMessageShown = true;
+					ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+				}
 				return false;
 			}
 			// A ServerId of 0 means no server is selected, so there is nothing to refresh.
@@ -346,7 +354,6 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 					MessageWindow.Show(dictionary.Instance["Communication error"], MessageBoxButton.OK);
 				});
 			}
-			SaveEnabled = true;
 		}
 
 
@@ -506,7 +513,6 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 					ProgressBarVisibility = true;
 					this.SaveEnabled = true;
 				}
-				_removedGroups.Clear();
 			}
 			catch (Exception ex)
 			{
