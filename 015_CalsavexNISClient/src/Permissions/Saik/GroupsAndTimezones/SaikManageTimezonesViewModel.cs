@@ -23,6 +23,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
         #region fields
         SaikTimezoneViewModel selected;
         bool _saveEnabled;
+        bool readOnlyMessageShown;
         bool _timezonesEnabled;
         bool _progressBarVisibility;
         #endregion
@@ -67,7 +68,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
         {
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                }
                 return false;
             }
 
@@ -217,7 +222,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 
         /// <summary>
         /// True only when the server is not read-only, ServerId is not 0 and there is no error. In
-        /// read-only mode each evaluation also shows the read-only message.
+        /// read-only mode the read-only message is shown once.
         /// </summary>
         private bool CanRefresh(object obj)
         {
@@ -225,7 +230,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                }
                 return false;
             }
 
@@ -434,7 +443,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
                     MessageWindow.Show(Translation.dictionary.Instance["Communication error"], MessageBoxButton.OK, MessageType.Error);
                 }));
             }
-            SaveEnabled = true;
+            SaveEnabled = CanManageEmployees;
         }
 
         /// <summary>
