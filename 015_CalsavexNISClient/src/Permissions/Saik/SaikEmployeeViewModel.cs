@@ -679,6 +679,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
         public SaikEmployeeViewModel(Helpers.INavigator n, SaikPerson p, List<CardSettings> types, List<SaikEmployeeGroup> groups, long server, string name) : base(n, p, types, groups, server, name)
         {
             AddRule("Surname", () => ValidateSurname());
+            AddRule("Email", () => ValidateUserEmail());
             AddRule("Name", () => ValidateName());
             AddRule("PIN", () => ValidatePIN());
             AddRule("Login", () => ValidateLogin());
@@ -1714,6 +1715,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
                 Validate("Login");
 
                 // Each card view model is loaded after the employee fields are set.
+                if (Cards != null)
                 foreach (var cr in Cards)
                 {
                     cr.Load();
