@@ -21,6 +21,7 @@ namespace Calsavex.NIS.Client
     class CaltetoPermissionViewModel : SimpleViewModelWithValidation
     {
         private bool _blockSelectedPerson;
+        private bool readOnlyMessageShown;
         private CaltetoPersonViewModel _selectedPerson;
         private List<CaltetoPerson> _oldPersons;
         private List<CaltetoPerson> _removedPersons = new List<CaltetoPerson>();
@@ -138,10 +139,14 @@ namespace Calsavex.NIS.Client
         private bool CanSave(object parameter)
         {
             // When the server is in read-only mode, saving is disabled whatever the other state,
-            // and the message is shown each time this check runs.
+            // and the message is shown once.
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                }
                 return false;
             }
 

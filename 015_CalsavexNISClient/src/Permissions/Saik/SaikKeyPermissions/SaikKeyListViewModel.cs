@@ -36,6 +36,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikKeyPermissions
         private ObservableCollection<SaikKeyTypeItem> keyTypesToFind = new ObservableCollection<SaikKeyTypeItem>();
         private bool _keysEnabled;
         private bool buttonSavEnabled;
+        private bool readOnlyMessageShown;
 
         /// <summary>
         /// this view model is used for managing the key permissions
@@ -54,7 +55,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikKeyPermissions
 
         /// <summary>
         /// Refresh is allowed only for a real server (ServerId not 0) with no validation errors. In
-        /// read-only mode a message window is shown every time this is evaluated, and it returns
+        /// read-only mode a message window is shown once, and it returns
         /// false.
         /// </summary>
         private bool CanRefresh(object obj)
@@ -63,7 +64,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikKeyPermissions
 
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                if (!this.readOnlyMessageShown)
+                {
+                    this.readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                }
                 return false;
             }
 
@@ -464,13 +469,17 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikKeyPermissions
         }
         /// <summary>
         /// Saving needs a server that is not read-only and CanAssignEmployePermissions. In
-        /// read-only mode the message appears on every evaluation.
+        /// read-only mode the message appears once.
         /// </summary>
         private bool CanSave(object obj)
         {
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                if (!this.readOnlyMessageShown)
+                {
+                    this.readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Texts.ReadOnlyMode);
+                }
                 return false;
             }
 
@@ -509,7 +518,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikKeyPermissions
                     foreach (SaikKeyItemViewModel sp in this.Keys)
                     {
                         //find one by one the keys with changes
-                        if (sp.SaikKeyItem.CompareTo(this.oldKeys.Find(x => x.Id == sp.SaikKeyItem.Id)) == 1)
+                        if (sp.SaikKeyItem.Id != 0 && sp.SaikKeyItem.CompareTo(this.oldKeys.Find(x => x.Id == sp.SaikKeyItem.Id)) == 1)
                         {
                             modifiedKeys.Add(sp.SaikKeyItem);
                         }
