@@ -87,22 +87,23 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikPermissions
 
         public EditSaikPermissionViewModel(INavigator n, SaikPermission p, long server, string name) : base(n, server, name)
         {
-            // Each date change re-runs the rule for that date.
+            // Each date change re-runs the rules for both dates.
             PropertyChanged += OnPropChanged;
             Permission = p;
+            AddRule(nameof(StartDate), () => ValidateStartDate());
+            AddRule(nameof(EndDate), () => ValidateEndDate());
             Load();
             CancelCommand = new RelayCommand(Cancel);
             SaveCommand = new RelayCommand(Save);
-            AddRule(nameof(StartDate), () => ValidateStartDate());
-            AddRule(nameof(EndDate), () => ValidateEndDate());
         }
 
         private void OnPropChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(StartDate))
+            if (e.PropertyName == nameof(StartDate) || e.PropertyName == nameof(EndDate))
+            {
                 Validate(nameof(StartDate));
-            if (e.PropertyName == nameof(EndDate))
                 Validate(nameof(EndDate));
+            }
         }
 
         /// <summary>
@@ -133,9 +134,9 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikPermissions
         {
             try
             {
-                // Skipped for locked past start dates and for hidden start dates, so an existing
-                // past start does not block saving.
-                if (CanChangeStartDate && IsStartDateVisible)
+                // Skipped while the start date is the loaded one and for hidden start dates, so an
+                // existing past start does not block saving.
+                if (StartDate != loadedStartDate && IsStartDateVisible)
                 {
                     // Compares with the current time of day, unlike CanChangeStartDate, which
                     // compares dates only. For example, a start earlier today stays editable but
@@ -168,6 +169,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikPermissions
                     Priorities.Add(new Tuple<int, string>(v.Key, v.Value));
                 // The list is filled first so the current priority can be matched against it.
                 SelectedPriority = GetTupleFromList<int>(Permission.Priority, Priorities);
+                loadedStartDate = Permission.StartDate;
                 StartDate = Permission.StartDate;
                 // A null end date is held as default(DateTime).
                 EndDate = Permission.EndDate == null ? default(DateTime) : Permission.EndDate.Value;
@@ -219,6 +221,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.SaikPermissions
         }
 
         DateTime startDate;
+        DateTime loadedStartDate;
         bool useEndDate;
         DateTime endDate;
         /// <summary>
