@@ -332,7 +332,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
 						}
 						else
 						{
-							CardState = GetTupleFromList(Card.CardState, ComboBoxCardStates);
+							SetCardStateValue(Card.CardState);
 						}
 					}
 					else
