@@ -289,7 +289,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik
             // whatever else holds.
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
             // A ServerId of 0 means there is no server, and the command stays off.
@@ -314,7 +318,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik
             bool fine = false;
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
             if (ServerId != 0)
@@ -369,7 +377,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik
             bool fine = false;
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
             if (ServerId != 0)
@@ -425,7 +437,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik
         {
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
 
@@ -562,6 +578,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
                     {
                         var error = msgTransfer.result as string;
                         Application.Current.Dispatcher.Invoke((Action)(() => { ShowError("Saik " + error); }));
+                        OnCommandEnd();
                     }
                 }
 
@@ -684,7 +701,11 @@ namespace Calsavex.NIS.Client.Permissions.Saik
             bool fine = false;
             if (ClientMethods.CheckServerReadOnlyMode())
             {
-                ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                if (!readOnlyMessageShown)
+                {
+                    readOnlyMessageShown = true;
+                    ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                }
                 return false;
             }
             if (ServerId != 0)
@@ -973,6 +994,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik
         #region AplyButton
 
         private bool _buttonSaveEnabled;
+        private bool readOnlyMessageShown;
 
         public bool ButtonSaveEnabled
         {
