@@ -184,7 +184,7 @@ namespace Calsavex.NIS.Client
                 return new RuleResult(Translation.dictionary.Instance["IP Address must be not empty"]);
             }
             // A failed match returns here, before the duplicate search runs.
-            var regex = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var regex = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             var match = regex.Match(_ip);
             if (!match.Success)
             {

@@ -104,9 +104,9 @@ namespace Calsavex.NIS.Client
                 {
                     // The text is converted here, before any rule runs. The range check happens
                     // afterwards in the PropertyChanged handler.
-                    if (MainObject != null)
+                    if (MainObject != null && int.TryParse(value, out int nPort))
                     {
-                        (MainObject as SystemIP).Port = Convert.ToInt32(value);
+                        (MainObject as SystemIP).Port = nPort;
                     }
                 }
             }
@@ -289,7 +289,7 @@ namespace Calsavex.NIS.Client
             if (string.IsNullOrEmpty(_ipAddress) || string.IsNullOrWhiteSpace(_ipAddress))
                 return new RuleResult(Translation.dictionary.Instance["IP Address must be not empty"]);
 
-            Regex regex = new Regex(@"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9‌​]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            Regex regex = new Regex(@"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             Match match = regex.Match(_ipAddress);
             if (!match.Success)
                 return new RuleResult(Translation.dictionary.Instance["Enter the correct IP address"]);

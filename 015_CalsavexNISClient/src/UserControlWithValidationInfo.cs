@@ -86,7 +86,7 @@ namespace Calsavex.NIS.Client
         /// </summary>
         protected virtual bool validateAddressIP(string IP)
         {
-            Regex matchIp = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            Regex matchIp = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (!matchIp.Match(IP).Success)
             {
                 MessageWindow.Show(dictionary.Instance["Enter the correct IP address"],

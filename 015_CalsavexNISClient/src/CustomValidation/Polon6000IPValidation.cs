@@ -24,7 +24,7 @@ namespace Calsavex.NIS.Client.CustomValidation
             if (string.IsNullOrEmpty(text))
                 return Translation.dictionary.Instance["IP Address must be not empty"];
 
-            Regex regex = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9\u200C\u200B]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            Regex regex = new Regex("^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             if (!regex.Match(text).Success)          
                 return Translation.dictionary.Instance["Enter the correct IP address"]; 
