@@ -79,9 +79,9 @@ namespace Calsavex.NIS.Client.PolonFactory.P6000
         }
 
         /// <summary>
-        /// Returns only after the reader has cleared xml6000Thread. That happens when the builder
-        /// polls ExitReadingFromXML6000 or when the read ends. If no reader is running, it returns
-        /// at once.
+        /// Returns only after the reader has cleared xml6000Thread. That happens when the reader
+        /// thread finishes, after the builder has polled ExitReadingFromXML6000 or the read ends.
+        /// If no reader is running, it returns at once.
         /// </summary>
         public void StopXMLThread()
         {
@@ -95,16 +95,13 @@ namespace Calsavex.NIS.Client.PolonFactory.P6000
         }
 
         /// <summary>
-        /// The builder calls this as a callback. It returns true once per stop request and resets
-        /// both the thread reference and the flag, so the next import starts from a clean state.
+        /// The builder calls this as a callback. It returns true while a stop is requested. The
+        /// reader thread resets the thread reference and the flag when it finishes.
         /// </summary>
         private bool ExitReadingFromXML6000()
         {
             if (stopReadingFromXML6000)
             {
-                xml6000Thread = null;
-                stopReadingFromXML6000 = false;
-
                 return true;
             }
             return false;
@@ -142,6 +139,13 @@ namespace Calsavex.NIS.Client.PolonFactory.P6000
                         newPolonAppObjects = polonBuilder.CreatePolon6000(objectToConfigure as Polon6000, setupsys, oIdToNonConfigure, ExitReadingFromXML6000);
         
                         configControl.HideStatusWindow();
+
+                        if (stopReadingFromXML6000)
+                        {
+                            stopReadingFromXML6000 = false;
+                            xml6000Thread = null;
+                            return;
+                        }
 
                         // Works on a copy of appObjects, so the old layout is removed from the
                         // copy only. The new objects are appended after the old ones are gone.
