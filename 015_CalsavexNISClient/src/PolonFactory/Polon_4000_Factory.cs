@@ -170,7 +170,7 @@ namespace Calsavex.NIS.Client.PolonFactory
             // Blocks the caller until the import thread sets xmlThread to null. It does that at
             // its next ExitReadingFromXML check or when ReadPolon4000Configuration_FromXML ends or
             // catches an exception. With no thread running, this returns at once.
-            while (xmlThread != null) { }
+            SpinWait.SpinUntil(() => Volatile.Read(ref xmlThread) == null);
         }
 
         /// <summary>
@@ -1772,9 +1772,9 @@ namespace Calsavex.NIS.Client.PolonFactory
 
             for (int i = 0; i < oldControlInputs.Count; i++)
             {
-                // Control inputs match on Nb. The old object is kept and the new one dropped, an
+                // Control inputs match on LoopNb. The old object is kept and the new one dropped, an
                 // old one with no match is removed, and new ones left over are appended.
-                AppObject elementAlreadyExists = newListAppObjects.Where(input => input is PolonInputControl && ((SystemElem)(PolonInputControl)input).ParentId == copySelectedObject.Id && (input as PolonInputControl).Nb == (oldControlInputs[i] as PolonInputControl).Nb).FirstOrDefault();
+                AppObject elementAlreadyExists = newListAppObjects.Where(input => input is PolonInputControl && ((SystemElem)(PolonInputControl)input).ParentId == copySelectedObject.Id && (input as PolonInputControl).LoopNb == (oldControlInputs[i] as PolonInputControl).LoopNb).FirstOrDefault();
                 if (elementAlreadyExists != null)
                 {
                     newControlInputs.Remove(elementAlreadyExists);
