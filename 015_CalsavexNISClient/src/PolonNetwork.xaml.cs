@@ -99,7 +99,7 @@ namespace Calsavex.NIS.Client
             public void CheckNetworkCentralConfiguration(Polon polonNet)
             {
                 var p = (from ao in appObjects.Cast<AppObject>()
-                         where ao is Polon4100 || ao is Polon4500 || ao is Polon4900
+                         where (ao is Polon4100 || ao is Polon4500 || ao is Polon4900)
                              && ao.Id != polonNet.Id
                              && (ao as Polon).MasterId == polonNet.MasterId
                              && (ao as Polon).CentNb == polonNet.CentNb
