@@ -136,5 +136,18 @@ namespace Torlaren.Tests
                 Assert.Contains((byte)0x07, Assert.IsType<SSHMessage>(messages[9]).DataMessage);
             }
         }
+
+        [Fact]
+        public void AdjacentElementsOfOneChunkAreAllDelivered()
+        {
+            const string time = "time=\"2024-01-31 14:05:09\"";
+            var worker = new AscomQueueWorker(System.Text.Encoding.UTF8);
+            var received = new System.Collections.Generic.List<ISSHMessage>();
+            worker.MessageReceived += (s, e) => received.Add(e.Message);
+            worker.DeserializeMessage(System.Text.Encoding.UTF8.GetBytes(
+                $"<RemoteCancel {time} location=\"R1\" device=\"B1\"/><RemoteCancel {time} location=\"R2\" device=\"B2\"/>"), out ISSHMessage last);
+            received.Add(last);
+            Assert.Equal(new[] { "R1", "R2" }, received.Select(m => Assert.IsType<AscomRemoteCancel>(m).Location));
+        }
     }
 }

@@ -102,6 +102,26 @@ namespace Torlaren.Tests
             Assert.Equal(new[] { "Key return" }, Offered(Activator.CreateInstance(dialog, null, timezones, granted, true)));
         }
 
+        [Fact]
+        public void OpeningACardKeepsItsExpiryDate()
+        {
+            var expires = new DateTime(2030, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+            var card = new ValbeBexCard { Number = 1234567, Code = 12, ExpirationDate = expires };
+            Type editor = Client.GetType("Calsavex.NIS.Client.Cards.ValbeBexCardViewModel", true);
+            object viewModel = Activator.CreateInstance(editor, card);
+            Assert.Equal(expires, card.ExpirationDate);
+            Assert.True((bool)editor.GetProperty("CanExpire").GetValue(viewModel));
+        }
+
+        [Fact]
+        public void AHolidayDayFollowsItsMonthsLength()
+        {
+            Type day = Client.GetType("Calsavex.NIS.Client.HolidaySchedules.ValbeBexDay", true);
+            object holiday = Activator.CreateInstance(day, "Holiday 1", new Seldelor.Utilities.Date.MonthDay(1, 31));
+            day.GetProperty("Month").SetValue(holiday, 2);
+            Assert.Equal(29, ((Seldelor.Utilities.Date.MonthDay)day.GetProperty("Date").GetValue(holiday)).Day);
+        }
+
         private static IEnumerable<string> Offered(object dialog)
         {
             var items = (IEnumerable)dialog.GetType().GetProperty("Items").GetValue(dialog);

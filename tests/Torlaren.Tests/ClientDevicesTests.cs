@@ -40,6 +40,10 @@ namespace Torlaren.Tests
             Fill(added, "NISM B", "10.0.0.6", "2023");
             Assert.All(fields, field => Assert.Empty(added.GetErrors(field).Cast<string>()));
             Assert.False(added.HasErrors);
+
+            // A cleared keep-alive is refused by its rule, not thrown at.
+            viewModelType.GetProperty("KeepAliveConnection").SetValue(added, "");
+            Assert.NotEmpty(added.GetErrors("KeepAliveConnection").Cast<string>());
         }
 
         /// <summary>

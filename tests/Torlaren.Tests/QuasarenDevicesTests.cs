@@ -211,5 +211,36 @@ namespace Torlaren.Tests
             Assert.Equal("SRecorder", (string)recorder.Attribute(System.Xml.Linq.XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance") + "type"));
             Assert.Equal("rec", (string)recorder.Element("RootFolder"));
         }
+
+        [Fact]
+        public void ZoneAndPartitionAlarmsAreReportedAgainAfterTheyClear()
+        {
+            var zone = new Quasaren.Devices.Alarm.DeviceZone(null, null, 1);
+            var zoneAlarm = (IInputBoolElement)zone.GetInputsCollection()[0];
+            var partition = new Quasaren.Devices.Alarm.DevicePartition(null, null, 1);
+            var partitionAlarm = (IInputBoolElement)partition.GetInputsCollection()[0];
+            foreach (bool alarm in new[] { true, false, true })
+            {
+                zone.zoneData.alarm = alarm;
+                partition.partitionData.alarm = alarm;
+                var expected = alarm ? InputOutputState.ON : InputOutputState.OFF;
+                Assert.Equal(expected, zoneAlarm.IsOn);
+                Assert.Equal(expected, partitionAlarm.IsOn);
+            }
+        }
+
+        [Fact]
+        public void AScanStartedOnAnEmptyBufferReadsTheFramesAddedLater()
+        {
+            Quasaren.Common.Interfaces.NBuffer.INBuffer2 buffer = new Quasaren.NBuffer2.NBuffer2(8);
+            var scan = new Quasaren.Devices.Camera.BufferScan(ref buffer);
+            scan.Next();
+            for (int i = 0; i < 5; i++)
+                buffer.AddFrame(new DataFrame(new HeadFrameVideo { FrameType = FrameType.vH264_I, StreamType = StreamType.VIDEO }, new byte[] { 1 }) { DataTimeStamp = DateTime.Now });
+            StreamType read = StreamType.UnknownDataType;
+            for (int i = 0; i < 4 && read == StreamType.UnknownDataType; i++)
+                read = scan.Next();
+            Assert.Equal(StreamType.VIDEO, read);
+        }
     }
 }

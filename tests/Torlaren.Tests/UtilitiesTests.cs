@@ -121,6 +121,9 @@ namespace Torlaren.Tests
             Assert.NotEqual("secret", text);
             Assert.Equal("secret", Seldelor.Utilities.SimpleEncryptor.DecryptFromString(text));
             Assert.Equal(42, Seldelor.Utilities.Security.SimpleEncryptor.DecryptNumeric(Seldelor.Utilities.Security.SimpleEncryptor.EncryptNumeric(42)));
+            // Values whose encrypted form wraps past int.MaxValue decode too.
+            Assert.Equal(200000000, Seldelor.Utilities.SimpleEncryptor.DecryptNumeric(Seldelor.Utilities.SimpleEncryptor.EncryptNumeric(200000000)));
+            Assert.Equal(200000000, Seldelor.Utilities.Security.SimpleEncryptor.DecryptNumeric(Seldelor.Utilities.Security.SimpleEncryptor.EncryptNumeric(200000000)));
         }
 
         [Fact]
@@ -151,6 +154,26 @@ namespace Torlaren.Tests
             var seen = Enumerable.Range(0, 4).Select(_ => { Assert.True(order.TryTake(out var s, 5000)); return s; }).ToArray();
             Assert.Equal(new[] { "first", "high", "medium", "low" }, seen);
             queue.Stop();
+        }
+
+        [Fact]
+        public void WorkingQueueKeepsServingAfterAnItemThrows()
+        {
+            var done = new ManualResetEventSlim();
+            var queue = new ActionWorkingQueue<string>(s => { if (s == "bad") throw new InvalidOperationException(); done.Set(); });
+            queue.Enqueue("bad");
+            queue.Enqueue("good");
+            Assert.True(done.Wait(5000));
+            queue.Stop();
+        }
+
+        enum TroubleKind { Ac = 1, Battery = 2 }
+
+        [Fact]
+        public void AByteMapsToItsEnumMemberAndAnUndefinedOneIsRefused()
+        {
+            Assert.Equal(TroubleKind.Battery, EnumUtilities.GetEnumFromByte<TroubleKind>(2));
+            Assert.Throws<ArgumentException>(() => EnumUtilities.GetEnumFromByte<TroubleKind>(7));
         }
     }
 }
