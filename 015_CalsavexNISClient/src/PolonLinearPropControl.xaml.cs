@@ -166,6 +166,9 @@ namespace Calsavex.NIS.Client
 
         private void nComboType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The first selection only shows the element's own type (OnSetType); the element stays.
+            if (e.RemovedItems.Count == 0)
+                return;
             string s = nComboType.SelectedValue.ToString();
 
             if (s == sEKS)

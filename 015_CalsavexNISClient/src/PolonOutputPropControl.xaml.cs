@@ -80,6 +80,8 @@ namespace Calsavex.NIS.Client
 		{
 			// Switching type swaps in a new object of the other class; only the name, number,
 			// parent and loop carry over.
+			if ((nComboType.SelectedValue.ToString() == sRelayOutput) != (polonOutput is PolonCentralOutputPotential))
+				return;
 			if (nComboType.SelectedValue.ToString() == sRelayOutput)
 				polonOutput = new PolonCentralOutputRelay(polonOutput.Name, polonOutput.Nb, polonOutput.ParentId, polonOutput.LoopNb, PolonIOType.POTENTIAL_RELAY_OUTPUT);
 			else
