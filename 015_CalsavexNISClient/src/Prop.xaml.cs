@@ -72,7 +72,7 @@ namespace Calsavex.NIS.Client
                 }
                 else
                 {
-                    retVal = false;
+                    return false;
                 }
             }
 
