@@ -79,7 +79,10 @@ namespace Calsavex.NIS.Client.QUASAREN2_Controls.MenuControl
                     selTabItemCfgControl.OnSave();
                 }
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         // Refresh Command
         public ICommand RefreshCmd
