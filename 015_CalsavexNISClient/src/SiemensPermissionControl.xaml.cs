@@ -126,7 +126,10 @@ namespace Calsavex.NIS.Client
                                     _CurrentPersonCancellable = origValue;
                                     OnPropertyChanged("CurrentPersonCancellable");
                                     // Saved once the edited person is selected again.
-                                    SaveOnCentral();
+                                    if (ClientMethods.CheckServerReadOnlyMode())
+                                        ClientMethods.ShowMessageWindow(Translation.Texts.ReadOnlyMode);
+                                    else
+                                        HandleCommand(MessagesSender.Instance.SetCommandSetSiemensPersonPinCode(origValue));
                                 }), DispatcherPriority.ContextIdle);
                                 return;
                             }
@@ -280,8 +283,8 @@ namespace Calsavex.NIS.Client
                                 copyPropertyToCloneObject(msgTransfer.result as SiemensPersonel);
                                 // A null or empty code, or one matched by the '0' check, is
                                 // reported to the operator as an inactive PIN.
-                                if((msgTransfer.result is SiemensPersonel && ((msgTransfer.result as SiemensPersonel).code == null || (msgTransfer.result as SiemensPersonel).code == "")) ||
-                                    Tools.checkIfStringConsistOneChar((msgTransfer.result as SiemensPersonel).code, '0'))
+                                if(msgTransfer.result is SiemensPersonel && ((msgTransfer.result as SiemensPersonel).code == null || (msgTransfer.result as SiemensPersonel).code == "" ||
+                                    Tools.checkIfStringConsistOneChar((msgTransfer.result as SiemensPersonel).code, '0')))
                                 {
                                     pinLabelInformation.Dispatcher.Invoke(new Action(() =>
                                     {
