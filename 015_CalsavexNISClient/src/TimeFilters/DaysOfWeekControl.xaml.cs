@@ -178,7 +178,7 @@ namespace Calsavex.NIS.Client.TimeFilters
                 }
 
             }
-            ActualizeList();
+            CheckBox_Checked(this, null);
         }
         #endregion
         #region Second day selectors
@@ -254,7 +254,7 @@ namespace Calsavex.NIS.Client.TimeFilters
                     }
                 }
             }
-            ActualizeList();
+            CheckBox_Checked(this, null);
         }
         #endregion
 
