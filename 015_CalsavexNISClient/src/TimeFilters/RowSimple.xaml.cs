@@ -278,7 +278,7 @@ namespace Calsavex.NIS.Client.TimeFilters
                         isSelectedHour = false;
                         // A selected detail item keeps its normal item, and the scan of that group
                         // stops.
-                        i = ((i / 15) + 1) * 15;
+                        i = ((i / 15) + 1) * 15 - 1;
                         selectCounter = 15;
                     }
                     if (isSelectedHour && selectCounter == 15)
