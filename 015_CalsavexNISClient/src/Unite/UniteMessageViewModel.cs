@@ -187,9 +187,11 @@ namespace Calsavex.NIS.Client.Unite
             AddRule(nameof(SelectedPriority), () => ValidatePriority());
             AddRule(nameof(Body), () => ValidateBody());
             AddRule(nameof(MessageCategory), () => ValidateCategory());
+            AddRule(nameof(RepetitionsCount), () => ValidateNumber(RepetitionsCount, nameof(RepetitionsCount)));
+            AddRule(nameof(TimeInterval), () => ValidateNumber(TimeInterval, nameof(TimeInterval)));
+            AddRule(nameof(MessageTime), () => ValidateNumber(MessageTime, nameof(MessageTime)));
 
-            // Re-runs the matching rule whenever one of the seven rule-backed properties changes.
-            // Editing the numeric text fields triggers no rule.
+            // Re-runs the matching rule whenever one of the ten rule-backed properties changes.
             PropertyChanged += UniteNormalMessageViewModel_PropertyChanged;
 
             Priorities = CreatePriorities();
@@ -303,6 +305,9 @@ namespace Calsavex.NIS.Client.Unite
             Validate(nameof(SelectedBeep));
             Validate(nameof(SelectedColor));
             Validate(nameof(SelectedIntensity));
+            Validate(nameof(RepetitionsCount));
+            Validate(nameof(TimeInterval));
+            Validate(nameof(MessageTime));
             Validate(nameof(SelectedPriority));            
         }
 
@@ -432,6 +437,24 @@ namespace Calsavex.NIS.Client.Unite
             {
                 Validate(nameof(SelectedPriority));
             }
+            if (e.PropertyName == nameof(RepetitionsCount) || e.PropertyName == nameof(TimeInterval) || e.PropertyName == nameof(MessageTime))
+            {
+                Validate(e.PropertyName);
+            }
+        }
+
+        private RuleResult ValidateNumber(string value, string propertyName)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return new RuleResult(Translation.dictionary.Instance["Field cannot be empty"]);
+            }
+            int number;
+            if (!int.TryParse(value, out number))
+            {
+                return new RuleResult(Translation.dictionary.Instance["Error"] + ": " + Translation.dictionary.Instance[propertyName]);
+            }
+            return RuleResult.Valid;
         }
 
         /// <summary>
@@ -450,8 +473,8 @@ namespace Calsavex.NIS.Client.Unite
                 Order.Subject = Subject;
                 Order.Beep = SelectedBeep.Item1;
                 Order.Priority = SelectedPriority.Item1;
-                // RepetitionsCount, TimeInterval and MessageTime have no validation rule, so this
-                // conversion is the only check on them. A null string converts to 0.
+                // RepetitionsCount, TimeInterval and MessageTime are checked by their validation
+                // rules before this conversion. A null string converts to 0.
                 Order.RepetitionsCount = Convert.ToInt32(RepetitionsCount);
                 Order.TimeInterval = Convert.ToInt32(TimeInterval);
                 Order.Intensity = SelectedIntensity.Item1;
