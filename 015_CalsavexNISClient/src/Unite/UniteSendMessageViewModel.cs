@@ -46,6 +46,11 @@ namespace Calsavex.NIS.Client.Unite
             {
                 if (SetProperty(ref _selectedMessage, value))
                 {
+                    if (SelectedMessageModel == null)
+                    {
+                        OnPropertyChanged("SelectedMessageModel");
+                        return;
+                    }
                     // SelectedMessageModel is derived from _selectedMessage, so this must run
                     // after SetProperty has stored the new value.
                     SelectedMessageModel.SelectedMessage = _selectedMessage;
