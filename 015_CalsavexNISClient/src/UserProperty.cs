@@ -82,9 +82,13 @@ namespace Calsavex.NIS.Client
             get
             {
                 SolidColorBrush brush = null;
-                // Unboxing fails when the elements differ and the value is null.
-                Color col = (Color)this.Value;
-                brush = new SolidColorBrush(col);
+                // When the elements differ the value is null and no brush is returned.
+                object val = this.Value;
+                if (val != null)
+                {
+                    Color col = (Color)val;
+                    brush = new SolidColorBrush(col);
+                }
                 return brush;
             }
         }
