@@ -107,7 +107,7 @@ namespace Calsavex.NIS.Client
         private bool FreeNumber()
         {
             bool result = true;
-            foreach (var line in VAlertLine)
+            foreach (var line in VAlertLine ?? new List<VAlertLine>())
             {
                 if (line.Number == vAlertLineNumber.Value)
                 {
