@@ -84,9 +84,12 @@ namespace Calsavex.NIS.Client
                 }
                 // This replaces the community read from the unit above, so with agents present the
                 // selected agent's community string is what gets shown.
-                Community = SelectedAgent.Device.DecryptedCommunityString;
-                SNMPTrapPort = SelectedAgent.Device.ExternDevicePort;
-                SNMPAgentPort = SelectedAgent.Device.DevicePort;
+                if (SelectedAgent != null)
+                {
+                    Community = SelectedAgent.Device.DecryptedCommunityString;
+                    SNMPTrapPort = SelectedAgent.Device.ExternDevicePort;
+                    SNMPAgentPort = SelectedAgent.Device.DevicePort;
+                }
                 AgentVisibility = Visibility.Visible;
             }
         }
