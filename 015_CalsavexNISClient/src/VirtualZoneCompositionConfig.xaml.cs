@@ -97,6 +97,8 @@ namespace Calsavex.NIS.Client
         {
             // Every new template gets the same translated name. Validate rejects duplicate names
             // on save, so repeated adds must be renamed before OK succeeds.
+            if (CompositionList == null)
+                return;
             var template = new VirtualZoneComposition(Translation.dictionary.Instance["Template"]);
             CompositionList.Add(template);
             listViewZoneState.SelectedItem = template;
@@ -155,6 +157,8 @@ namespace Calsavex.NIS.Client
         /// </summary>
         private bool Validate()
         {
+            if (CompositionList == null)
+                return false;
             foreach (var item in CompositionList)
             {
                 
