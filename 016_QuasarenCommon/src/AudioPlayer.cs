@@ -71,7 +71,7 @@ namespace Quasaren.Common
 
             // A new thread starts only when none is running. A file enqueued just as the previous
             // thread is leaving its loop may wait until the next enqueue.
-            if (playerThread == null || playerThread.ThreadState != ThreadState.Running)
+            if (playerThread == null || !playerThread.IsAlive)
             {
                 playerThread = new System.Threading.Thread(PlayAllSounds);
                 playerThread.IsBackground = true;
