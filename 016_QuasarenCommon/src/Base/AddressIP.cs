@@ -189,7 +189,7 @@ namespace Quasaren.Common.Base
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            if (IsEmpty()) return "";
+            if (IsEmpty() && string.IsNullOrEmpty(domain)) return "";
 
             if (!string.IsNullOrEmpty(typeUrl))
             {
@@ -416,9 +416,17 @@ namespace Quasaren.Common.Base
             }
             if (hostEntry != null)
             {
-                // Only the first resolved address is used.
-                SetAddress(hostEntry.AddressList[0].GetAddressBytes());
-                return true;
+                // Only the first resolved IPv4 address is used.
+                foreach (IPAddress ip in hostEntry.AddressList)
+                {
+                    if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                    {
+                        SetAddress(ip.GetAddressBytes());
+                        return true;
+                    }
+                }
+                SetAddress(new byte[4]);
+                return false;
             }
             else
             {
