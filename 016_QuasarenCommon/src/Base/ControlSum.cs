@@ -92,13 +92,21 @@ namespace Quasaren.Common.Base
                 // Every loop block is added whole, even if Read returned fewer bytes, so this sum
                 // follows a different rule from BuildControlSum.
                 AddToSum(sum, buff);
-                Procent = stream.Position * 100 / stream.Length;
+                if (stream.Length > 0)
+                    Procent = stream.Position * 100 / stream.Length;
             }
             while (stream.Position < (maxPosition-150));
 
             // Bytes left before the trailer; only a full 150 counts, matching BuildControlSum's
             // skipping of short blocks.
             long add = maxPosition - stream.Position;
+            if (add < 0)
+            {
+                // Content shorter than one block: nothing is summed, as in BuildControlSum.
+                Array.Clear(sum, 0, sum.Length);
+                stream.Position = Math.Max(maxPosition, 0);
+                add = 0;
+            }
 
             numberOfReadBytes = stream.Read(buff, 0, (int)add);
             if (numberOfReadBytes == 150)
