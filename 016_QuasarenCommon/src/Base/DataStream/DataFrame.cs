@@ -37,6 +37,7 @@ namespace Quasaren.Common.Base.DataStream
 		public static DataFrame CreateEvent(FrameType type)
 		{
 			HeadFrameEvent head = new HeadFrameEvent();
+			head.FrameType = type;
 			return new DataFrame(head, null);
 		}
         /// <summary>
@@ -106,7 +107,11 @@ namespace Quasaren.Common.Base.DataStream
                             //fisheye
                             if(htmp is HeadFrameVideo)
                                 if(((HeadFrameVideo)htmp).IsFisheye)
+                                {
+                                    if (vdf == null)
+                                        vdf = new DataFrame(htmp, null);
                                     vdf.fisheyeParams.FromBinary(metadata);
+                                }
 
                         }
                     }
@@ -248,6 +253,7 @@ namespace Quasaren.Common.Base.DataStream
             length = 0;
             byte[] buff = head.ToBinary();
             byte* b = dataOut;
+            int dataLen = data != null ? data.Length : 0;
             fixed (byte* Buf = &buff[0], D = data)
             {
                 byte* buf = Buf;
@@ -259,13 +265,13 @@ namespace Quasaren.Common.Base.DataStream
                     (*b) = (*buf); ++buf; ++b;
                 }
 
-                for (int i = 0; i < data.Length; i++)
+                for (int i = 0; i < dataLen; i++)
                 {
                     (*b) = (*d); ++d; ++b;
                 }
             }
 
-            length = buff.Length + data.Length;
+            length = buff.Length + dataLen;
 
             return true;
         }
