@@ -285,7 +285,7 @@ namespace Quasaren.Common.Base.Devices
         protected override void Dispose(bool disposing)
         {
             // Because Dispose(bool) is virtual, this also runs from the finalizer.
-            StopTheard();
+            Stop();
             base.Dispose(disposing);
         }
     }
