@@ -293,7 +293,7 @@ namespace Quasaren.Common.Base.Devices
                     // sleepTimeout is 100 ms, or sleep ms for a long search. The loop also ends as
                     // soon as isRunning is false.
                     int sleepTimeout = longSearch ? sleep : 100;
-                    while (isRunning && !DateTimeExtension.IsTimeout(DateTime.Now, sleepTimeout))
+                    while (isRunning && !DateTimeExtension.IsTimeout(eaa, sleepTimeout))
                         Thread.Sleep(10);
 
                     SendMessage(message);
