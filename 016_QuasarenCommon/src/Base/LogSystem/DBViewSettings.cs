@@ -98,7 +98,7 @@ namespace Quasaren.Common.Base.LogSystem
             public int storingTime = 30;            
             public int NumberOfLogsInDB
             {
-                get { return 1000000; }
+                get { return numberOfLogsInDB; }
                 set { numberOfLogsInDB = value; }
             }
             private int numberOfLogsInDB = 10000;
@@ -316,6 +316,7 @@ namespace Quasaren.Common.Base.LogSystem
                         // Goes through the DbSettings setter. The as-cast yields null if Load
                         // produced an object of another type.
                         DbSettings = local as DBSettings;
+                        return true;
                     }
                     else
                     {
