@@ -432,6 +432,8 @@ namespace Quasaren.Common.Base.LogSystem
             lf.DLogsData.Clear();
             foreach (LogType val in DLogsData.Keys)
                 lf.DLogsData[val] = new FilterData(DLogsData[val].BackColor, DLogsData[val].Enabled);
+            lf.dateTimeStart = dateTimeStart;
+            lf.dateTimeEnd = dateTimeEnd;
             lf.enabled = enabled;
             lf.isSaved = isSaved;            
             lf.textFilter = textFilter;            
