@@ -122,9 +122,11 @@ namespace Quasaren.Common.Base.Motion
 				if (regions == null) regions = new List<MotionRegion>();
 				while (true)
 				{
-					// Create returns null for any type other than Rectangle, so the next line
-					// throws when it meets one.
+					// Create returns null for any type other than Rectangle, so reading stops
+					// when it meets one.
 					var codeObj = MotionRegion.Create(data, offset);
+					if (codeObj == null)
+						break;
 					offset += codeObj.Size;
 
 					if (codeObj.RegionType == MotionRegionType.Unkown)
