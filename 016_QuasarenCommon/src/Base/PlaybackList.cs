@@ -20,9 +20,12 @@ namespace Quasaren.Common.Base
 			get
 			{
 				List<IVirtualCamera> list = new List<IVirtualCamera>();
-				foreach (VirtualCam vcam in this.list)
+				lock (this) // lock при обращении к контейнеру
 				{
-					list.Add(vcam.camera);
+					foreach (VirtualCam vcam in this.list)
+					{
+						list.Add(vcam.camera);
+					}
 				}
 				return list;
 			}
@@ -126,7 +129,8 @@ namespace Quasaren.Common.Base
 		public void AddVirtualCamera(IVirtualCamera vcam)
 		{
 			if (vcam != null)
-				list.Add(new VirtualCam(vcam));
+				lock (this) // lock при обращении к контейнеру
+					list.Add(new VirtualCam(vcam));
 		}
 
 		#region IEnumerable<IVirtualCamera> Members
