@@ -72,6 +72,7 @@ namespace Quasaren.Common.Base.Recorder
         {
             if (parts != null && parts.Count > 0)
             {
+                endMin = null;
                 if (!overwritesMode)
                 {
                     if (!parts[parts.Count - 1].IsOverwrite)
