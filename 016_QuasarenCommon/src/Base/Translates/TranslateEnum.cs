@@ -301,11 +301,11 @@ namespace Quasaren.Common.Base.Translates
     public class True : TrueFalse
     {
         /// <summary>
-        /// The flag is static, so only the first instance ever gets the translated text; later
-        /// instances keep the untranslated default.
+        /// The flag and text are static, so the translated text is looked up once and shared by
+        /// all instances.
         /// </summary>
         static bool isTranslate;
-        string text_TrueText = Quasaren.Common.Static.StaticTexts.text_Yes;
+        static string text_TrueText = Quasaren.Common.Static.StaticTexts.text_Yes;
 
         public True()
         {
@@ -332,11 +332,11 @@ namespace Quasaren.Common.Base.Translates
     public class False : TrueFalse
     {
         /// <summary>
-        /// The flag is static, so only the first instance ever gets the translated text; later
-        /// instances keep the untranslated default.
+        /// The flag and text are static, so the translated text is looked up once and shared by
+        /// all instances.
         /// </summary>
         static bool isTranslate;
-        string text_FalseText = Quasaren.Common.Static.StaticTexts.text_No;
+        static string text_FalseText = Quasaren.Common.Static.StaticTexts.text_No;
 
         public False()
         {
