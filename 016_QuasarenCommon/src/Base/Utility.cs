@@ -197,7 +197,8 @@ namespace Quasaren.Common.Base
                 long prevPos = st.Position;
                 if (formatter != null)
                     formatter.Serialize(st, obj);
-                length = (int)(st.Position - prevPos);
+                if (formatter != null)
+                    length = (int)(st.Position - prevPos);
             }
             catch (SerializationException)
             {
@@ -205,7 +206,7 @@ namespace Quasaren.Common.Base
             }
             finally
             {
-                st.Close();
+                st.Flush();
             }
             return length;
         }
@@ -224,8 +225,10 @@ namespace Quasaren.Common.Base
                     formatter = new SoapFormatter();
                     break;
                 case ECmdSerializationType.ArrayByte:
-                    stream.Seek(1, SeekOrigin.Begin);
-                    return stream.ToArray();
+                    byte[] data = new byte[length];
+                    int read = stream.Read(data, 0, length);
+                    if (read < length) Array.Resize(ref data, read);
+                    return data;
                 default:
                     return null;
             }
@@ -329,7 +332,7 @@ namespace Quasaren.Common.Base
 					return obj;
 			}
 		}
-        public Type TypeOfObject { get { return obj.GetType(); } }
+        public Type TypeOfObject { get { return Obj.GetType(); } }
         public Boolean IsType(Type t)
         {
             if (TypeOfObject == t) return true;
