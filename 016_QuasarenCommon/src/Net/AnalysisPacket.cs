@@ -247,7 +247,7 @@ namespace Quasaren.Common.Net
                     DeviceLog info = new DeviceLog()
                     {
                         LogType = Enums.LogSystem.LogType.deviceAnalyticDetection,
-                        Priority = Priority.High,
+                        Priority = priority,
                         DevType = Enums.LogSystem.DevTypes.Camera,
                         Confirm = Enums.LogSystem.Confirm.No,
                         CurrentLogin = null,
