@@ -16,8 +16,8 @@ namespace Quasaren.Common.Static
         /// </summary>
         public static async Task<bool> MigrateDeviceUpAsync(IDevice device, bool silentMode = false)
         {
-            // A device that is not IMigrable skips the firmware check but still reaches the cast
-            // below, which then yields null.
+            // A device that is not IMigrable skips the firmware check and yields a false result
+            // below.
             if (device is IMigrable)
                 if ((device as IMigrable).FirmwareIsSupported() == false)
                 {
@@ -27,7 +27,7 @@ namespace Quasaren.Common.Static
                 }
             if (silentMode || NMessageBox.ShowF(StaticTexts.text_doYouWantToMigrateToNewerVersion, StaticTexts.text_CaptionWarning, Forms.NBase_GUI.Forms.NMessageBoxButtons.YesNo) == DialogResult.Yes)
             {
-                bool rslt = await (device as IMigrable).Migrate();
+                bool rslt = device is IMigrable && await (device as IMigrable).Migrate();
                 if (!rslt && !silentMode)
                     NMessageBox.ShowF(StaticTexts.text_errorDuringMigration);
                 return rslt;
