@@ -210,7 +210,7 @@ namespace Quasaren.Common
         {
             // Brings the player back from the auto-hide strip so it stays open while in use.
             TryShowForm(playerForm, CreateFormPlayer);
-            if (playerForm != null)
+            if (PlayerForm != null)
             {
                 // Queued on the form's thread so it runs after the show has finished. Any failure,
                 // for example when the form is not dock content, is ignored.
@@ -227,11 +227,11 @@ namespace Quasaren.Common
         }
         public void SetPlayerAutoHide()
         {
-            if (playerForm != null)
+            if (PlayerForm != null)
             {
                 // Only the docked-bottom state is changed, so a floating or differently docked
                 // player keeps its layout.
-                playerForm.BeginInvoke(new Action(() =>
+                PlayerForm.BeginInvoke(new Action(() =>
                 {
                     try
                     {
