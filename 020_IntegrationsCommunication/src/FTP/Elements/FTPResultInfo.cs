@@ -13,6 +13,8 @@ namespace IntegrationsCommunication.FTP.Elements
         /// </summary>
         private List<FTPElement> list = new List<FTPElement>();      
 
+        private bool downloadCreatedFile;
+
 		public IList<IFTPListDetailsParser> Parsers;
 
 		public object ResultData { get; set; }
@@ -70,6 +72,7 @@ namespace IntegrationsCommunication.FTP.Elements
                 else if (Method == FTPMethod.Download)
                 {
                     ResultData = false;
+                    downloadCreatedFile = false;
                     if (StreamCanRead)
                     {
                         Download();
@@ -127,10 +130,9 @@ namespace IntegrationsCommunication.FTP.Elements
             {
                 Error = ex;
                 HasError = true;
-                if (Method == FTPMethod.Download)
+                if (Method == FTPMethod.Download && downloadCreatedFile)
                 {
-                    // A failed download removes whatever exists at ElementPath, including a file
-                    // that was there before the download.
+                    // A failed download removes the partial file it created at ElementPath.
                     if (CheckIfDownloadedFileExist())
                     {
                         File.Delete(ElementPath);
@@ -255,6 +257,7 @@ namespace IntegrationsCommunication.FTP.Elements
 
             using (Stream reader = File.Create(ElementPath))
             {
+                downloadCreatedFile = true;
                 var buffer = new byte[FTPResponse.BufferSize];
                 int length;
                 while ((length = Stream.Read(buffer, 0, buffer.Length)) > 0)
