@@ -118,6 +118,10 @@ namespace IntegrationsCommunication.REST.KantechCommunication.Components
                         }
                         // Duplicate keys keep the first value seen; later ones are dropped without
                         // error.
+                        if (ExtendedFields == null)
+                        {
+                            ExtendedFields = new SmartLinkDataRow();
+                        }
                         if (!ExtendedFields.ContainsKey(key))
                         {
                             ExtendedFields.Add(key, value);
