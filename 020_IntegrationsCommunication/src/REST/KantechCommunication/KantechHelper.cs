@@ -61,8 +61,9 @@ namespace IntegrationsCommunication.REST.KantechCommunication
 
         public static string GetPictureType(string extension)
         {
-            // The comparison is exact and case-sensitive, so ".PNG" or ".tif" fall back to "BMP".
+            // The comparison ignores case but is otherwise exact, so ".tif" falls back to "BMP".
             string pictureType = "BMP";
+            extension = extension?.ToLowerInvariant();
 
 
             if (extension == ".bmp")
