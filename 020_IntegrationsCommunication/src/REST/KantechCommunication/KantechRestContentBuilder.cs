@@ -24,17 +24,17 @@ namespace IntegrationsCommunication.REST.KantechCommunication
 
             if (version.IsEarlierThan7)
             {
-                return String.Format("{0}/Login?userName={1}&password={2}", ServiceName, baseParam.Login.ToLower(),baseParam.Password);
+                return String.Format("{0}/Login?userName={1}&password={2}", ServiceName, baseParam.Login.ToLower(),HttpUtility.UrlEncode(baseParam.Password));
             }
             else if (version.IsVersion7)
             {
                 if (version.IsOlderOrEqualThan711)
                 {
-                    return String.Format("{0}/Login?userName={1}&password={2}",ServiceName,baseParam.Login.ToLower(),baseParam.Password);
+                    return String.Format("{0}/Login?userName={1}&password={2}",ServiceName,baseParam.Login.ToLower(),HttpUtility.UrlEncode(baseParam.Password));
                 }
                 else if (version.IsOlderThan730)
                 {
-                    return String.Format("{0}/Login?userName={1}&password={2}",ServiceName,baseParam.Login.ToLower(),baseParam.Password);
+                    return String.Format("{0}/Login?userName={1}&password={2}",ServiceName,baseParam.Login.ToLower(),HttpUtility.UrlEncode(baseParam.Password));
                 }
                 else
                 {
@@ -339,7 +339,7 @@ namespace IntegrationsCommunication.REST.KantechCommunication
 
         public String GetDeleteCardByIdContentContent(String sessionKey, int elementId)
         {
-            return String.Format("{0}/Cards/{1}?sdKey={2}", ServiceName, "{id}", sessionKey);
+            return String.Format("{0}/Cards/{1}?sdKey={2}", ServiceName, elementId.ToString(), sessionKey);
         }
 
         public String GetDeleteCardByCardNbContentContent(String sessionKey, String CardNb)
