@@ -108,8 +108,8 @@ namespace IntegrationsCommunication.REST.KantechCommunication
                     this.friendlyErrorTxt = deserialize.Deserialize<KantechXmlFriendlyErrorCodeText>(this.RestResponse);
                     if (this.friendlyErrorTxt != null)
                     {
-                        // A friendly error text does not set isStandardFault, so its message is
-                        // kept only if a later branch does not overwrite ErrorMessage.
+                        // A friendly error text does not set isStandardFault; its message is
+                        // kept unless a transport or HTTP error overwrites ErrorMessage.
                         this.ErrorMessage = this.friendlyErrorTxt.ErrorSmartlinkCode;
                     }
                 }
@@ -210,6 +210,12 @@ namespace IntegrationsCommunication.REST.KantechCommunication
                     this.ErrorMessage = "HTTP status" + resp.StatusDescription + resp.Content;
                     this.hasError = true;
                     this.ErrorNumber = -1;
+                }
+                else if (this.friendlyErrorTxt != null)
+                {
+                    // The friendly text is the reply itself, so its message is kept.
+                    this.ErrorNumber = 0;
+                    this.hasError = false;
                 }
                 else
                 {
