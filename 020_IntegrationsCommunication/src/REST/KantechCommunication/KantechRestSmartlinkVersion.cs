@@ -49,8 +49,8 @@ namespace IntegrationsCommunication.REST.KantechCommunication
         public bool IsOlderOrEqualThan711
         {
             // With System.Version, "7.11.0" is greater than "7.11", because a missing part counts
-            // as lower, so 7.11.0 returns false here.
-            get { return this.SmartlinkVersion <= new System.Version("7.11"); }
+            // as lower, so only major and minor are compared here.
+            get { return new System.Version(this.SmartlinkVersion.Major, this.SmartlinkVersion.Minor) <= new System.Version("7.11"); }
         }
 
         public bool IsOlderThan730
@@ -64,9 +64,9 @@ namespace IntegrationsCommunication.REST.KantechCommunication
         /// </summary>
         public bool IsEarlierThan7
         {
-            // Despite the name, this uses <=, so exactly 7.0 counts as earlier than 7 while
-            // IsVersion7 is also true for it.
-            get { return this.SmartlinkVersion <= new System.Version("7.0"); }
+            // This uses <, so exactly 7.0 is not earlier than 7 and only
+            // IsVersion7 is true for it.
+            get { return this.SmartlinkVersion < new System.Version("7.0"); }
         }
 
         /// <summary>
