@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using IntegrationsCommunication.REST.Saik.JsonDto;
 using RestSharp;
@@ -106,9 +107,9 @@ namespace IntegrationsCommunication.REST.Saik
         
         public RestRequest GetVisitorsRequest(string token, DateTime from, DateTime to, int key, int guest)
         {
-            // The dates are put in with the current culture's default DateTime format and are not
-            // URL-encoded, unlike GetEvents which uses a fixed format.
-            var request_url = $"date_from={from}&date_to={to}";
+            // The dates are put in with the same fixed sortable format as GetEvents, independent of
+            // the current culture.
+            var request_url = $"date_from={from.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)}&date_to={to.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)}";
             if (key != -1)
                 request_url += $"&key_id={key}";
             if (guest != -1)
@@ -139,7 +140,7 @@ namespace IntegrationsCommunication.REST.Saik
         {
             // Dates are sent in a fixed sortable form with no time zone, e.g. 2020-01-31T08:05:00,
             // so the server reads them as its own local time.
-            string addr = $"?date_from={from.ToString("yyyy-MM-ddTHH:mm:ss")}&date_to={to.ToString("yyyy-MM-ddTHH:mm:ss")}";
+            string addr = $"?date_from={from.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)}&date_to={to.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)}";
             return MakeRequest($"v1/tab/events{addr}", Method.GET, token);
 				
         }
