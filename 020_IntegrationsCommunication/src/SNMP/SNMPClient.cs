@@ -42,8 +42,13 @@ namespace IntegrationsCommunication.SNMP
                 // call in the process, not just this client.
                 Messenger.UseFullRange = false;
 
-                // Unlike Get and Set, this call passes no timeout, so Timeout is not applied here.
-                response.Data = await Messenger.GetAsync(SNMPVersion, ip, community, variables);
+                // The async call takes no timeout, so Timeout is applied by racing it against a delay.
+                var getTask = Messenger.GetAsync(SNMPVersion, ip, community, variables);
+                if (await Task.WhenAny(getTask, Task.Delay(Timeout)) != getTask)
+                {
+                    throw new Lextm.SharpSnmpLib.Messaging.TimeoutException(Timeout);
+                }
+                response.Data = await getTask;
                 response.ErrorException = null;
                 response.HasError = false;
             }
@@ -78,8 +83,8 @@ namespace IntegrationsCommunication.SNMP
         }
 
         /// <summary>
-        /// HasError is never assigned, so the caller's flag keeps whatever value it had before the
-        /// call.
+        /// HasError is set to true when starting the listener fails; otherwise the caller's flag
+        /// keeps whatever value it had before the call.
         /// </summary>
         public virtual void Listen(ref bool HasError)
         {
@@ -87,7 +92,7 @@ namespace IntegrationsCommunication.SNMP
             {
                 Listener listener = new Listener();
                 // Port 162 is the standard SNMP trap port; binding it can fail when another
-                // process holds it or privileges are lacking, and any such exception is swallowed.
+                // process holds it or privileges are lacking, and any such exception sets HasError.
                 listener.AddBinding(new IPEndPoint(IPAddress.Any, 162));
 
                 listener.MessageReceived += Listener_MessageReceived;
@@ -97,6 +102,7 @@ namespace IntegrationsCommunication.SNMP
 
             catch (Exception)
             {
+                HasError = true;
             }
         }
 
