@@ -28,6 +28,7 @@ namespace IntegrationsCommunication.Stentofon
         {
             try
             {
+                client?.Dispose();
                 client = new AlphaNetClient(ip, port, AlphaComConnctionType.IP);
                 // Handlers are wired before Connect so that events raised during the initial
                 // synchronisation are not missed.
