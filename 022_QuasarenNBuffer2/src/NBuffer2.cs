@@ -162,6 +162,7 @@ namespace Quasaren.NBuffer2
 			{
 				this.lastAddFrame ++;
 				AddFrameNoIncrement(fram);
+				reset.Set();
 				// firstFrame is reset to the newest frame each time a full ring's worth of frames
 				// has been added since it was last set.
 				if (this.firstFrame < 1)
@@ -221,6 +222,7 @@ namespace Quasaren.NBuffer2
 				}
 
 				this.lastAddFrame ++;
+				reset.Set();
 
 			}
 		}
@@ -257,9 +259,9 @@ namespace Quasaren.NBuffer2
 				return null;
 			}
 
-			// If the request is more than one ring behind the newest frame, its slot has been
+			// If the request is one ring or more behind the newest frame, its slot has been
 			// overwritten, so the reader is moved to the newest frame.
-			if (Math.Abs(nrFrame - lastF) > bufforSize)
+			if (Math.Abs(nrFrame - lastF) >= bufforSize)
 			{
 				NextFrame = lastF;				
 				return null;//encoderul scrie peste si secventa este pierduta
@@ -308,6 +310,10 @@ namespace Quasaren.NBuffer2
 
 		public IDataItem GetLastFrame()
 		{
+			if (this.lastAddFrame < 0)
+			{
+				return null;
+			}
 			int indexP = this.lastAddFrame % this.bufforSize;
 			IDataItem item = this.buffor[indexP];			
 			this.lastGetFrame = this.lastAddFrame;
@@ -360,6 +366,12 @@ namespace Quasaren.NBuffer2
 				{
 					NextFrame = this.lastAddFrame;
 				}
+				return null;
+			}
+
+			if (this.lastAddFrame - nrFrame >= bufforSize)
+			{
+				NextFrame = this.lastAddFrame;
 				return null;
 			}
 
