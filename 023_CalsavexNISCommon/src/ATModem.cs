@@ -28,27 +28,33 @@ namespace Calsavex.NIS.Common
 
                 if (Open(serialport, comNb, rate))
                 {
-                    int length = 0;
-                    // Only lowercase Polish letters are replaced; uppercase ones pass through.
-                    message = NoPolishLeters(message);
+                    try
+                    {
+                        int length = 0;
+                        // Only lowercase Polish letters are replaced; uppercase ones pass through.
+                        message = NoPolishLeters(message);
 
-                    string pdu = SMS_PDU.GetPdu(phone, message, "", out length);
+                        string pdu = SMS_PDU.GetPdu(phone, message, "", out length);
 
-                    // Drains pending bytes first. If nothing arrives, this waits up to the 1000 ms
-                    // ReadTimeout, then logs and continues.
-                    Read(serialport);
-                    // WriteLine appends NewLine after the explicit "\r".
-                    serialport.WriteLine("AT+CMGS=" + length.ToString() + "\r");
-                    // Character 26 (Ctrl-Z) ends the PDU input that AT+CMGS waits for.
-                    serialport.WriteLine(pdu + "" + (char)26);
+                        // Drains pending bytes first. If nothing arrives, this waits up to the 1000 ms
+                        // ReadTimeout, then logs and continues.
+                        Read(serialport);
+                        // WriteLine appends NewLine after the explicit "\r".
+                        serialport.WriteLine("AT+CMGS=" + length.ToString() + "\r");
+                        // Character 26 (Ctrl-Z) ends the PDU input that AT+CMGS waits for.
+                        serialport.WriteLine(pdu + "" + (char)26);
 
-                    // Gives the modem three seconds to answer. The answer is read but not
-                    // inspected.
-                    System.Threading.Thread.Sleep(3000);
+                        // Gives the modem three seconds to answer. The answer is read but not
+                        // inspected.
+                        System.Threading.Thread.Sleep(3000);
 
-                    Read(serialport);
-                    result = string.Empty;
-                    serialport.Close();
+                        Read(serialport);
+                        result = string.Empty;
+                    }
+                    finally
+                    {
+                        serialport.Close();
+                    }
                 }
 
                 return result;
