@@ -124,6 +124,7 @@ namespace Calsavex.NIS.Common
                 {
                     Utilities.LogsTools.AddLogToFile(string.Format("Error in scenario \"{0}\": type={1}, index={2}",
                         Name, error.ErrorType.ToString(), error.TokenIndex));
+                    _postfixConditions = new List<ConditionToken>();
                 }
             }
             SetStatesAppObjectStateCondition();
