@@ -87,9 +87,8 @@ namespace Calsavex.NIS.Common
             bool save = false;
             foreach (ActionTrigger trigger in TriggerList)
             {
-                // The || short-circuits, so once any trigger reports a change the later triggers
-                // are not called at all.
-                save = save || trigger.RemoveAppObjectCommands(appObjectId);
+                // The trigger is called before the || is read, so every trigger is processed.
+                save = trigger.RemoveAppObjectCommands(appObjectId) || save;
             }
             return save;
         }
@@ -99,9 +98,8 @@ namespace Calsavex.NIS.Common
             bool save = false;
             foreach (ActionTrigger trigger in TriggerList)
             {
-                // Same short-circuit as above: triggers after the first one that returns true are
-                // skipped.
-                save = save || trigger.RemoveVariableCommands(variableId);
+                // Same order as above: every trigger is processed.
+                save = trigger.RemoveVariableCommands(variableId) || save;
             }
             return save;
         }
@@ -115,9 +113,8 @@ namespace Calsavex.NIS.Common
             {
                 foreach (ActionTrigger trigger in TriggerList)
                 {
-                    // Short-circuits like the remove methods; only triggers up to the first change
-                    // are updated.
-                    save = save || trigger.UpdateVariableCommands(variable);
+                    // Same order as the remove methods; every trigger is updated.
+                    save = trigger.UpdateVariableCommands(variable) || save;
                 }
             }
             return save;
