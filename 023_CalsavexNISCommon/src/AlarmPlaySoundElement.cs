@@ -164,10 +164,11 @@ namespace Calsavex.NIS.Common
 
         public void Stop(bool stopPermanently = true)
         {
+            bool wasPlaying = IsPlaying;
             if (ShouldStartBanging || ShouldStartPlayingFromFile)
                 this.mainMediaPlayer.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (IsPlaying == true)
+                    if (wasPlaying == true)
                     {
                         this.mainMediaPlayer.Stop();
                         this.mainMediaPlayer.Close();
