@@ -170,6 +170,7 @@ namespace Calsavex.NIS.Common
 			}
 			else if (AmbientUdpCom.Ip != IP || AmbientUdpCom.Port != Port || AmbientUdpCom.LoginData.Login != Login || AmbientUdpCom.LoginData.Password != DecryptedPassword)
 			{
+				AmbientUdpCom.StopThread();
 				AmbientUdpCom = new AmbientUdpComEngine(IP, Port, Login, DecryptedPassword, Security);
 				AmbientUdpCom.OnDisconnect += (sender, eventArgs) => Disconnect();
 				AmbientUdpCom.OnDisconnect +=
@@ -245,7 +246,7 @@ namespace Calsavex.NIS.Common
 
 		internal override void DoCommand(Order order)
 		{
-			if (order.Kind == OrderKind.clearAlarm)
+			if (order.Kind == OrderKind.clearAlarm && AmbientUdpCom != null)
 			{
 				FailureDelete();
 			}
@@ -287,42 +288,42 @@ namespace Calsavex.NIS.Common
 
 
 		/// <summary>
-		/// These request methods only queue a request and always return true. They need
-		/// AmbientUdpCom to be created first.
+		/// These request methods only queue a request and always return true. Without an
+		/// AmbientUdpCom the request is dropped.
 		/// </summary>
 		public bool TurnOnVirtualInput(uint idVirtualInput)
 		{
-			AmbientUdpCom.AddRequest(new SetVirtualInputState(idVirtualInput, StateInputOutput.on));
+			AmbientUdpCom?.AddRequest(new SetVirtualInputState(idVirtualInput, StateInputOutput.on));
 			return true;
 		}
 
 		public bool TurnOffVirtualInput(uint idVirtualInput)
 		{
-			AmbientUdpCom.AddRequest(new SetVirtualInputState(idVirtualInput, StateInputOutput.off));
+			AmbientUdpCom?.AddRequest(new SetVirtualInputState(idVirtualInput, StateInputOutput.off));
 			return true;
 		}
 
 		public bool SwitchVirtualInput(uint idVirtualInput)
 		{
-			AmbientUdpCom.AddRequest(new SetVirtualInputState(idVirtualInput, StateInputOutput.switchto));
+			AmbientUdpCom?.AddRequest(new SetVirtualInputState(idVirtualInput, StateInputOutput.switchto));
 			return true;
 		}
 
 		public bool TurnOnInput(uint idControlInput)
 		{
-			AmbientUdpCom.AddRequest(new SetControlInputState(idControlInput, StateInputOutput.on));
+			AmbientUdpCom?.AddRequest(new SetControlInputState(idControlInput, StateInputOutput.on));
 			return true;
 		}
 
 		public bool TurnOffInput(uint idControlInput)
 		{
-			AmbientUdpCom.AddRequest(new SetControlInputState(idControlInput, StateInputOutput.off));
+			AmbientUdpCom?.AddRequest(new SetControlInputState(idControlInput, StateInputOutput.off));
 			return true;
 		}
 
 		public bool StartAudio(uint idAudioAmbient, uint idZoneAmbient)
 		{
-			AmbientUdpCom.AddRequest(new StartAudioConnection(idAudioAmbient, idZoneAmbient));
+			AmbientUdpCom?.AddRequest(new StartAudioConnection(idAudioAmbient, idZoneAmbient));
 			return true;
 		}
 
@@ -332,12 +333,12 @@ namespace Calsavex.NIS.Common
 			// caller does not say which input feeds the zone.
 			foreach (AmbientAudioInput aai in AppObjects.Instance.Collection.OfType<AmbientAudioInput>())
 			{
-				AmbientUdpCom.AddRequest(new StopAudioConnection(aai.IdAmbient, idZoneAmbient));
+				AmbientUdpCom?.AddRequest(new StopAudioConnection(aai.IdAmbient, idZoneAmbient));
 			}
 
 			foreach (AmbientAudioInputsHiden hideAAI in AudioInputsHidens)
 			{
-				AmbientUdpCom.AddRequest(new StopAudioConnection(hideAAI.IdAmbient, idZoneAmbient));
+				AmbientUdpCom?.AddRequest(new StopAudioConnection(hideAAI.IdAmbient, idZoneAmbient));
 			}
 			return true;
 		}
@@ -369,10 +370,21 @@ namespace Calsavex.NIS.Common
 
 		private AppObject GetAppObjectByIdAmbient(uint idAmbient)
 		{
-			// This searches every application object and returns the first element with the given
+			// This searches the objects under this server and returns the first element with the given
 			// protocol ID, or null when there is none.
-			AppObject appObject = AppObjects.Instance.Collection.OfType<AppObject>().Where(x => x is IAmbientElem && (x as IAmbientElem)?.IdAmbient == idAmbient).FirstOrDefault();
+			AppObject appObject = AppObjects.Instance.Collection.OfType<AppObject>().Where(x => x is IAmbientElem && (x as IAmbientElem)?.IdAmbient == idAmbient && IsUnderThisServer(x)).FirstOrDefault();
 			return appObject;
+		}
+
+		private bool IsUnderThisServer(AppObject appObject)
+		{
+			// Climbs the parent chain until this server is reached or the chain ends.
+			SystemElem elem = appObject as SystemElem;
+			while (elem != null && elem.ParentId != Id)
+			{
+				elem = AppObjects.Instance.GetAppObjectById(elem.ParentId) as SystemElem;
+			}
+			return elem != null;
 		}
 
 		/// <summary>
