@@ -28,14 +28,26 @@ namespace Calsavex.NIS.Common
         private Dictionary<long, List<DeviceLog>> dict = new Dictionary<long, List<DeviceLog>>();
 
 
+        /// <summary>
+        /// A copy of the cache taken under the lock, so it can be sent while AddLogToCache runs.
+        /// </summary>
         public Dictionary<long, List<DeviceLog>> Dict
         {
-            get { return dict; }
+            get
+            {
+                lock (dual)
+                {
+                    var copy = new Dictionary<long, List<DeviceLog>>();
+                    foreach (var pair in dict)
+                        copy.Add(pair.Key, new List<DeviceLog>(pair.Value));
+                    return copy;
+                }
+            }
         }
 
         /// <summary>
-        /// Returns the cached list itself; callers reading it outside the lock race with
-        /// AddLogToCache.
+        /// Returns a copy of the cached list taken under the lock, so callers may read it
+        /// while AddLogToCache runs.
         /// </summary>
         public List<DeviceLog> getLogs(long Id)
         {
@@ -44,7 +56,7 @@ namespace Calsavex.NIS.Common
             {
                 // An unknown device gets a new empty list that is not stored.
                 if (dict.TryGetValue(Id, out list))
-                    return list;
+                    return new List<DeviceLog>(list);
             }
             return new List<DeviceLog>();
         }
