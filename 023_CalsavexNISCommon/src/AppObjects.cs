@@ -227,7 +227,7 @@ namespace Calsavex.NIS.Common
 
         public List<AppObject> GetLogicalChildrenForCurrentElementId(long id)
         {
-            return LAppObjects
+            return Collection
                 .Where(x => x is ILogicalChild && ((ILogicalChild)x).LogicalParentID == id)
                 .ToList();
         }
@@ -1308,9 +1308,9 @@ namespace Calsavex.NIS.Common
             var dictItems = new Dictionary<long, AppObject>();
             try
             {
-                // ToDictionary throws on a duplicate Id. In that case the error is logged, and the
-                // registry starts with an empty dictionary instead of a partial one.
-                dictItems = _appObjectList.ToDictionary(item => item.Id, item => item);
+                // For a duplicate Id the first object with that Id is kept. Any other error is
+                // logged, and the registry starts with an empty dictionary.
+                dictItems = _appObjectList.GroupBy(item => item.Id).ToDictionary(g => g.Key, g => g.First());
             }
             catch (Exception e)
             {
