@@ -138,7 +138,7 @@ namespace Calsavex.NIS.Common
                             // result. Properties after it are not compared.
                             return Tools.Compare(property.GetValue(this) as System.Collections.ICollection, property.GetValue(obj) as System.Collections.ICollection);
                         }
-                        else if (property.GetValue(this).ToString() != property.GetValue(obj).ToString())
+                        else if (property.GetValue(this) == null || property.GetValue(obj) == null || property.GetValue(this).ToString() != property.GetValue(obj).ToString())
                             return -1;
                 }
             }
