@@ -61,7 +61,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         internal void Disconnect()
         {
-            foreach (AssaAlarmArea n in Areas)
+            foreach (AssaAlarmArea n in Areas ?? Enumerable.Empty<AssaAlarmArea>())
                 n.Disconnect();
 
             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.connected, false);
