@@ -226,13 +226,14 @@ namespace Calsavex.NIS.Common
                         // below then applies to the edited object.
                         newPerson = oldList.Find((person) => person.Id == editInfo.Person.Id);
                         var pair = new Tuple<AssaPerson, AssaPerson>(newPerson, editInfo.Person);
-                        updateList.Add(pair);
+                        if (newPerson != null)
+                            updateList.Add(pair);
                         newPerson = editInfo.Person;
                     }
 
                     // A picture action of Update leaves the picture as it is. Remove sets the
                     // empty blob, and any other action takes the supplied picture.
-                    if (editInfo.PictureAction != AssaEditPersonInfo.Action.Update)
+                    if (newPerson != null && editInfo.PictureAction != AssaEditPersonInfo.Action.Update)
                     {
                         if (editInfo.PictureAction == AssaEditPersonInfo.Action.Remove)
                             newPerson.PictureBlob = AssaPerson.EmptyBlob;
