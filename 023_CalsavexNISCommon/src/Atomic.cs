@@ -313,10 +313,11 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
-        /// This path does not coerce, so NaN or infinity passed here is stored as given.
+        /// This path coerces too, so NaN or infinity passed here is stored as its finite substitute.
         /// </summary>
         public override bool SetValue(double newValue, out double oldValue)
         {
+            newValue = CoerceValue(newValue);
             oldValue = Interlocked.Exchange(ref _value, newValue);
             return oldValue != newValue;
         }
