@@ -118,10 +118,17 @@ namespace Calsavex.NIS.Common
                         // Read-only mode keeps the configuration from changing while it is copied.
                         // It is turned off again whatever the result of saveBackup.
                         Kernel.Instance.SetReadOnlyMode(true);
-                        Kernel.Instance.AddLog(new AppLog(Logs.Enum.LogType.BackupStart, Log.GetTypeDescription(Logs.Enum.LogType.BackupStart)));
-                        string folderName = createUniqeBackupFolder();
-                        var ok = saveBackup(setting, progressReporter, folderName, out uniqeName);
-                        Kernel.Instance.SetReadOnlyMode(false);
+                        bool ok;
+                        try
+                        {
+                            Kernel.Instance.AddLog(new AppLog(Logs.Enum.LogType.BackupStart, Log.GetTypeDescription(Logs.Enum.LogType.BackupStart)));
+                            string folderName = createUniqeBackupFolder();
+                            ok = saveBackup(setting, progressReporter, folderName, out uniqeName);
+                        }
+                        finally
+                        {
+                            Kernel.Instance.SetReadOnlyMode(false);
+                        }
                         if (ok)
                             Kernel.Instance.AddLog(new AppLog(Logs.Enum.LogType.BackupEnded, Log.GetTypeDescription(Logs.Enum.LogType.BackupEnded)));
                         else
