@@ -37,9 +37,9 @@ namespace Calsavex.NIS.Common
         private bool firstDateTimeFormatTime = true;
 
         [NonSerialized]
-        private Thread askThread;
+        private volatile Thread askThread;
 
-        private bool AskForStates;
+        private volatile bool AskForStates;
 
         public BellarelCentral()
         {
@@ -165,8 +165,9 @@ namespace Calsavex.NIS.Common
             try
             {
                 // The loop runs until AskForStates is cleared by Disconnect, by a
-                // ServerDisconnected result or by UpdateConfiguration.
-                while (this.AskForStates)
+                // ServerDisconnected result or by UpdateConfiguration, or until a newer polling
+                // thread replaces this one.
+                while (this.AskForStates && this.askThread == Thread.CurrentThread)
                 {
                     List<BellarelDevice> list = AppObjects.Instance.GetSystemElemsOfType<BellarelDevice>(this.Id).ToList();
 
@@ -176,7 +177,7 @@ namespace Calsavex.NIS.Common
                         {
                             // The flag is checked again between devices, so clearing it stops the
                             // loop within about one device step instead of after a whole round.
-                            if (!this.AskForStates)
+                            if (!this.AskForStates || this.askThread != Thread.CurrentThread)
                             {
                                 break;
                             }
