@@ -138,7 +138,7 @@ namespace Calsavex.NIS.Common
         {
             var d = default(BellarelMXDevice);
 
-            if (n.Type == BellarelDeviceType.MX7000)
+            if (n.Type == BellarelDeviceType.MX5000)
                 d = new BellarelMX5000Device(DeviceId, n);
             else if (n.Type == BellarelDeviceType.MX7000)
                 d = new BellarelMX7000Device(DeviceId, n);
