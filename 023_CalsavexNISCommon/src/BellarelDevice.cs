@@ -428,10 +428,10 @@ namespace Calsavex.NIS.Common
                         {
                         Kernel.Instance.SetState(this, State.tamper, false);
                         }
-                    // Damage is cleared once either no sabotage or no critical trouble is still
+                    // Damage is cleared once neither a sabotage nor a critical trouble is still
                     // active. For example, if only one critical trouble remains and no sabotage is
-                    // active, damage is still cleared.
-                    if(!troubleCahe.ActiveTroubleType.Any(x => sabotages.Contains(x)) || !troubleCahe.ActiveTroubleType.Any(x => criticals.Contains(x)))
+                    // active, damage stays set.
+                    if(!troubleCahe.ActiveTroubleType.Any(x => sabotages.Contains(x)) && !troubleCahe.ActiveTroubleType.Any(x => criticals.Contains(x)))
                         {
                         if (HasActive(State.damage))
                             {
