@@ -64,15 +64,15 @@ namespace Calsavex.NIS.Common
 
         /// <summary>
         /// Sends the on/off command through the BellarelCentral found among the ancestors. If the
-        /// chain has no central, the walk throws because app becomes null before the null check.
+        /// chain has no central, no command is sent.
         /// </summary>
         private void SetOutputState(bool state)
         {
             AppObject app = null;
             app = AppObjects.Instance.GetAppObjectById(this.ParentId);
-            while (!(app is BellarelCentral))
+            while (app != null && !(app is BellarelCentral))
             {
-                app = AppObjects.Instance.GetAppObjectById((app as SystemElem).ParentId);
+                app = app is SystemElem se ? AppObjects.Instance.GetAppObjectById(se.ParentId) : null;
             }
             if (app != null)
             {

@@ -20,12 +20,11 @@ namespace Calsavex.NIS.Common
         internal override void DoCommand(Order order)
         {
             AppObject appObject = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(this.ParentId);
-            // Climbs parents until the server is reached; each step assumes the object found
-            // implements IKantechRestElement, and a missing ancestor makes the cast null and
-            // throws.
-            while (!(appObject is KantechRestServer))
+            // Climbs parents until the server is reached; if the chain ends without one, no
+            // command is sent.
+            while (appObject != null && !(appObject is KantechRestServer))
             {
-                appObject = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById((appObject as IKantechRestElement).ParentId);
+                appObject = appObject is IKantechRestElement ke ? SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(ke.ParentId) : null;
             }
             if (appObject is KantechRestServer)
             {

@@ -139,9 +139,9 @@ namespace Calsavex.NIS.Common
             // outside the four kinds below reach only the base.
             base.DoCommand(order);
             AppObject appObject = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(this.ParentId);
-            while (!(appObject is KantechRestServer))
+            while (appObject != null && !(appObject is KantechRestServer))
             {
-                appObject = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById((appObject as IKantechRestElement).ParentId);
+                appObject = appObject is IKantechRestElement ke ? SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(ke.ParentId) : null;
             }
             if (appObject is KantechRestServer)
             {
