@@ -127,11 +127,11 @@ namespace Calsavex.NIS.Common
         public int GetCalculatedStatus(OrderKind shuntKind)
         {
             byte[] intArraySensors = new byte[2];
-            // Shunting all inputs clears both bits, giving 0.
+            // Shunting all inputs sets both bits, giving 3.
             if (shuntKind == OrderKind.shuntAllInputs)
             {
-                intArraySensors[0] = 0;
-                intArraySensors[1] = 0;
+                intArraySensors[0] = 1;
+                intArraySensors[1] = 1;
             }
             else if (shuntKind == OrderKind.disableAlarmMonit)
             {
@@ -155,8 +155,8 @@ namespace Calsavex.NIS.Common
             }
             else
             {
-                intArraySensors[0] = 1;
-                intArraySensors[1] = 1;
+                intArraySensors[0] = 0;
+                intArraySensors[1] = 0;
             }
 
             var resFinal = GetFromLittleEndianToInt(intArraySensors);
@@ -208,13 +208,13 @@ namespace Calsavex.NIS.Common
             switch (order.Kind)
             {
                 case OrderKind.shuntinput:
-                    SetInputShuntState(ShuntMonitoringSource.ALARM | ShuntMonitoringSource.VIOLATION, ShuntMonitoringSource.NONE);
-                    break;
-                // Unshunting passes both sources as the shunted state, while shunting passes NONE.
-                // That is the reverse of the disable/enable pairs below, so the meaning of the
-                // state argument differs between these cases.
-                case OrderKind.unshuntinput:
                     SetInputShuntState(ShuntMonitoringSource.ALARM | ShuntMonitoringSource.VIOLATION, ShuntMonitoringSource.ALARM | ShuntMonitoringSource.VIOLATION);
+                    break;
+                // Shunting passes both sources as the shunted state, while unshunting passes NONE.
+                // That matches the disable/enable pairs below, so the meaning of the
+                // state argument is the same in every case.
+                case OrderKind.unshuntinput:
+                    SetInputShuntState(ShuntMonitoringSource.ALARM | ShuntMonitoringSource.VIOLATION, ShuntMonitoringSource.NONE);
                     break;
                 case OrderKind.disableAlarmMonit:
                     SetInputShuntState(ShuntMonitoringSource.ALARM, ShuntMonitoringSource.ALARM);
@@ -236,16 +236,15 @@ namespace Calsavex.NIS.Common
 
         /// <summary>
         /// Walks up the parent chain until a BellarelCentral is reached. If the chain ends without
-        /// one, app becomes null, and the cast and ParentId access throw before the null check
-        /// below is reached.
+        /// one, no command is sent.
         /// </summary>
         private void SetInputShuntState(ShuntMonitoringSource mask, ShuntMonitoringSource state)
         {
             AppObject app = null;
             app = AppObjects.Instance.GetAppObjectById(this.ParentId);
-            while(!(app is BellarelCentral))
+            while(app != null && !(app is BellarelCentral))
             {
-                app = AppObjects.Instance.GetAppObjectById((app as SystemElem).ParentId);
+                app = app is SystemElem se ? AppObjects.Instance.GetAppObjectById(se.ParentId) : null;
             }
             if (app != null)
             {
