@@ -19,10 +19,14 @@ namespace Calsavex.NIS.Common.CDG
             if (cmd == COMMAND.CONF_CDG || cmd == COMMAND.CONF_mCDG)
             {
                 // For CONF_CDG and CONF_mCDG the first byte is the detector count and is dropped,
-                // so the later offsets start at the element block. For CONF it stays 0, so the
-                // count check fails unless AvailableSensors is also 0.
+                // so the later offsets start at the element block. For CONF the panel's sensor
+                // count is used.
                 cfgCount = Data.ElementAt(0);
                 Data.RemoveRange(0, 1);
+            }
+            else if (cmd == COMMAND.CONF)
+            {
+                cfgCount = AvailableSensors;
             }
             else if (cmd != COMMAND.CONF)
             {
@@ -55,9 +59,7 @@ namespace Calsavex.NIS.Common.CDG
                 error = Translation.dictionary.Instance["Invalid detectors count"];
                 return null;
             }
-            // These settings overwrite the shared static layout values and are never set back in
-            // this class. After one mini parse, a later full parse in the same process still uses
-            // the mini sizes.
+            // These settings select the mini or full layout in the shared static layout values.
             if(AvailableSensors < 16)
             {
                 Q_PK = 3;
@@ -66,6 +68,16 @@ namespace Calsavex.NIS.Common.CDG
                 Q_Zone = Q_Zone_mCDG;
                 Q_Criterions = 4;
                 CONFIG_LEN = CONFIG_LEN_mCDG;
+            }
+            else
+            {
+                Q_PK = 4;
+                Q_LK = 4;
+                Q_LP = 0;
+                Q_Zone = Q_Zone_CDG;
+                Q_Criterions = 5;
+                if (CONFIG_LEN == CONFIG_LEN_mCDG)
+                    CONFIG_LEN = CONFIG_LEN_W_MODBUS;
             }
 
             int count = Data.ElementAt(0);
@@ -122,7 +134,7 @@ namespace Calsavex.NIS.Common.CDG
             config_count += Q_Zone;
             AssignElementToZones(ref cent);
             //Rozszerzona konfiguracja centrali
-            ExtraConfigFromByteArray(ref cent, Data.GetRange(config_count, 5));
+            ExtraConfigFromByteArray(ref cent, Data.GetRange(config_count, Math.Min(5, Data.Count - config_count)));
             // Fewer than 16 detectors marks the panel as a mini panel, which keeps only its first
             // input and output as the panel settings.
             cent.CentralSettings.mCDG = cfgCount < 16;
@@ -206,15 +218,14 @@ namespace Calsavex.NIS.Common.CDG
 
         private static void ZoneFromByteArray(ref CDGConfigCentralElement c, List<byte> list, int count)
         {
-            // Byte i gives the zone of element i+1, and 0 means no zone. A value above the running
-            // count raises count permanently, so later non-zero bytes go to that zone, not to
-            // their own value.
+            // Byte i gives the zone of element i+1, and 0 means no zone. Each non-zero byte sets
+            // count to its own value, which is the zone used.
             for (int i = 0; i < Q_Zone; i++)
             {
                 byte data = list.ElementAt(i);
                 if (data != 0)
                 {
-                    if (data > count)
+                    if (data != count)
                     {
                         count = data;
                     }
