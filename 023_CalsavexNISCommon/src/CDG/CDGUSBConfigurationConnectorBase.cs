@@ -32,6 +32,8 @@ namespace Calsavex.NIS.Common.CDG
 
         private SerialPort port;
 
+        private List<byte> rxPending = new List<byte>();
+
         private Thread receiveThread;
 
         /// <summary>
@@ -191,8 +193,8 @@ namespace Calsavex.NIS.Common.CDG
                         if (arrParser.Count < 3)
                         {
                             Logger?.Information("Data length is small than 3");
-                            // Not enough bytes to read the length yet. Bytes from this call are
-                            // discarded, because the buffer is local.
+                            // Not enough bytes to read the length yet. The caller keeps the bytes
+                            // for the next read.
                             return arr;
                         }
                         if (nFullLen == 0)
@@ -231,8 +233,8 @@ namespace Calsavex.NIS.Common.CDG
                             arrParser.Clear();
                             continue;
                         }
-                        // The frame is incomplete. This read returns empty, and the partial data
-                        // is not kept between calls.
+                        // The frame is incomplete. This read returns empty, and the caller keeps
+                        // the partial data for the next read.
                         return arr;
                     case COMM_STATUS.COMM_FULL:
                         arrParser.Clear();
@@ -319,6 +321,7 @@ namespace Calsavex.NIS.Common.CDG
                     ret_val = PACKET_STATUS.PS_ERROR;
                     return ret_val;
                 }
+                ret_val = PACKET_STATUS.PS_COLLECTING;
             }
             else
             {
@@ -340,8 +343,8 @@ namespace Calsavex.NIS.Common.CDG
             }
         }
         /// <summary>
-        /// Reads whatever bytes are buffered now. A frame split across two reads is lost, because
-        /// Parse keeps no state.
+        /// Reads whatever bytes are buffered now. Bytes of an incomplete frame are kept for the
+        /// next read.
         /// </summary>
         private bool Receive(ref List<byte> packetData, ref PACKET_STATUS ps, ref COMMAND cmdResp, ref int current)
         {
@@ -371,7 +374,12 @@ namespace Calsavex.NIS.Common.CDG
                 }
                 if (IsPortOpen)
                 {
-                    List<byte> arrParser = Parse(bytes);
+                    rxPending.AddRange(bytes);
+                    List<byte> arrParser = Parse(rxPending);
+                    if (arrParser.Count > 0)
+                    {
+                        rxPending.Clear();
+                    }
                     if (arrParser != null)
                     {
                         if (arrParser.Count > 0)
@@ -530,6 +538,7 @@ namespace Calsavex.NIS.Common.CDG
                 {
                     // Recorded before writing, so even a failed write changes what replies are
                     // checked against.
+                    rxPending.Clear();
                     MessageToSend = arr;
                     port.Write(arr, 0, arr.Length);
                     ret_val = true;
