@@ -318,11 +318,23 @@ namespace Calsavex.NIS.Common
                         troubleCahe.unsetTroubleOnServer(e.value);
                     }
                     // Если нет активных повреждений, снимаем тревогу
-                    if (!troubleCahe.IsActive() && HasActive(State.damage))
+                    if (!HasActiveDamage(alarmList) && HasActive(State.damage))
                         SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.damage, false);
                     break;
                 default: break;
             }
+        }
+        /// <summary>
+        /// Есть ли в кэше активные повреждения, не являющиеся тревогами
+        /// </summary>
+        private bool HasActiveDamage(List<string> alarmList)
+        {
+            if (!troubleCahe.IsActive())
+                return false;
+            return Enum.GetValues(typeof(CDGDamageType)).Cast<CDGDamageType>()
+                .Where(x => x != CDGDamageType.FirstAlarm && x != CDGDamageType.SecondAlarm && x != CDGDamageType.ThirdAlarm)
+                .Select(x => Translation.dictionary.Instance[EnumHelper.Description(x)])
+                .Any(x => !alarmList.Contains(x) && troubleCahe.IsActiveTrouble(x));
         }
         /// <summary>
         /// Обновение информации о датчиках в списке отказов
