@@ -307,8 +307,8 @@ namespace Calsavex.NIS.Common
 							}
 							troubleCahe.unsetTroubleOnServer(e.value);
 						}
-						// The damage state is cleared only after no trouble at all remains active.
-						if (!troubleCahe.IsActive() && HasActive(State.damage))
+						// The damage state is cleared once no trouble other than an alarm remains active.
+						if (!troubleCahe.GetPossibleTroubleTypes().Any(x => !alarms.Contains(x) && troubleCahe.IsActiveTrouble(x)) && HasActive(State.damage))
 							Kernel.Instance.SetState(this, State.damage, false);
 					}; break;
 			}
@@ -342,6 +342,7 @@ namespace Calsavex.NIS.Common
 			DtrEnable = false;
 			Com = comNb;
 			BaudRate = baudRate;
+			RSTimeout = 1;// seconds
 		}
 		#endregion
 
@@ -856,7 +857,7 @@ namespace Calsavex.NIS.Common
 		/// </summary>
 		private void AskForStates()
 		{
-			while (canAskForState)
+			while (canAskForState && AskStateThread == Thread.CurrentThread)
 			{
 				try
 				{
@@ -891,7 +892,10 @@ namespace Calsavex.NIS.Common
 						InsertModbusLogErr(Code, Translation.dictionary.Instance["Detectors"]);
 
 						if (!AskForCentralState(ref Code))
+						{
+							Disconnect();
 							break;
+						}
 						if (master == null)
 							break;
 						foreach (CDGSlaveRegistersToRead item in inputsRegisters)
@@ -912,7 +916,10 @@ namespace Calsavex.NIS.Common
 						InsertModbusLogErr(Code, Translation.dictionary.Instance["Inputs"]);
 
 						if (!AskForCentralState(ref Code))
+						{
+							Disconnect();
 							break;
+						}
 						if (master == null)
 							break;
 						foreach (CDGSlaveRegistersToRead item in OutputsRegisters)
