@@ -206,8 +206,8 @@ namespace Calsavex.NIS.Common
                 if (HasActive(State.on) != Tools.IntToBool(data) 
                     && Kernel.Instance.SetState(this, State.on, Tools.IntToBool(data)))
                 {                    
-                    // A nonzero value other than 1 sets on but is journaled as Off.
-                    LogType logType = data == 1 ? LogType.On : LogType.Off;                    
+                    // The journal entry follows the state that was just set.
+                    LogType logType = Tools.IntToBool(data) ? LogType.On : LogType.Off;                    
                     Kernel.Instance.AddLog(new DeviceLog(logType, this, Name, Log.GetTypeDescription(logType), System.DateTime.Now));
                 }
                 ret = true;
