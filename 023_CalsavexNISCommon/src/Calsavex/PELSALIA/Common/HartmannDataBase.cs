@@ -252,6 +252,8 @@ namespace Calsavex.NIS.Common
             // every successful connect.
             while (IsConnected) {  // если базу отключили выходим
                 DateTime dtNow = DateTime.Now;
+                List<EventHistory> brokenEvents;
+                lock (communicationBrokenEvents) {
 
                 // The loop walks backwards so that RemoveAt does not shift and skip the next
                 // entry.
@@ -263,11 +265,13 @@ namespace Calsavex.NIS.Common
                         communicationBrokenEvents.RemoveAt(i);
                     }
                 }
+                brokenEvents = communicationBrokenEvents.ToList();
+                }
 
                 foreach (Hartmann dev in keySystems) {
-                    if (dev.IsConnected) break;
+                    if (dev.IsConnected && !brokenEvents.Any(b => dev.DatabaseSystemID == b.HistorySystemID)) continue;
                     bool deviceConnected = true;
-                    foreach (EventHistory sd in communicationBrokenEvents) {
+                    foreach (EventHistory sd in brokenEvents) {
                         if (dev.DatabaseSystemID == sd.HistorySystemID) {
                             deviceConnected = false;
                             if (dev.IsConnected) {
@@ -437,7 +441,7 @@ namespace Calsavex.NIS.Common
                     // On first launch only the newest existing history id is kept, so events
                     // already in the table before connecting are never replayed; only rows with a
                     // higher id are processed.
-                    LastHistoryID = eventsA[eventsA.Length - 1].HistoryID;
+                    LastHistoryID = eventsA.Length > 0 ? eventsA.Max(x => x.HistoryID) : 0;
                 }
 
                 using (connection = new SqlConnection(connectionString))
@@ -504,7 +508,7 @@ namespace Calsavex.NIS.Common
                     {
                         // The event is kept so the monitor thread can tell that this cabinet has
                         // recently lost its link.
-                        communicationBrokenEvents.Add(eh);
+                        lock (communicationBrokenEvents) communicationBrokenEvents.Add(eh);
 
                         foreach (Hartmann ds in keySystems) {
                             if (ds.DatabaseSystemID == eh.HistorySystemID && ds.IsConnected) {
@@ -663,11 +667,11 @@ namespace Calsavex.NIS.Common
                     }
                 }
 
-                // The last row read becomes the new watermark. An empty batch keeps the old value,
+                // The highest id read becomes the new watermark. An empty batch keeps the old value,
                 // so the next notification reads again from the same point.
                 int i = events.Count;
                 if (i > 0) {
-                    LastHistoryID = events[i - 1].HistoryID;
+                    LastHistoryID = events.Max(x => x.HistoryID);
                 }
 
                 events.Clear();
@@ -775,8 +779,13 @@ namespace Calsavex.NIS.Common
         public HartmannPersonel getPersonel(Int64 userID)
         {
             // The first person with a matching databaseID is returned.
-            return SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(xxx => xxx is HartmannPersonel && (xxx as HartmannPersonel).databaseID == userID).
-                Select(xxx => xxx as HartmannPersonel).ToArray()[0];
+            HartmannPersonel found = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(xxx => xxx is HartmannPersonel && (xxx as HartmannPersonel).databaseID == userID).
+                Select(xxx => xxx as HartmannPersonel).FirstOrDefault();
+            if (found != null) return found;
+            HartmannPersonel unknown = new HartmannPersonel();
+            unknown.Id = 0;
+            unknown.Name = "";
+            return unknown;
         }
         // метод для очистки списка пользователей устройства
         public Boolean RemovePersonel( )
