@@ -175,7 +175,7 @@ namespace Calsavex.NIS.Common
             int res = 1024;
             // Blocks the calling thread for 1.5 s between Connect and sending the login.
             Thread.Sleep(1500);
-            StringBuilder s = new StringBuilder(256);
+            StringBuilder s = new StringBuilder(res);
             return SendData(command.Length, command, ref res, s);
         }
 
