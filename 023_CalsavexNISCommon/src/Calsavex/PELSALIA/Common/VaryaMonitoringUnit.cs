@@ -282,7 +282,7 @@ namespace Calsavex.NIS.Common
                                 else
                                 {
                                     SetElemState(this, State.synchronized, true, LogType.system_syncronize, Translation.dictionary.Instance["synchronized"], LogType.system_unsyncronize, Translation.dictionary.Instance["unsynchronized"]);
-                                    SetElemState(this, State.damage, false, LogType.event_damageson, Translation.dictionary.Instance["Damage"], LogType.event_damageson, Translation.dictionary.Instance["End of damage"]);
+                                    SetElemState(this, State.damage, false, LogType.event_damageson, Translation.dictionary.Instance["Damage"], LogType.event_damagesoff, Translation.dictionary.Instance["End of damage"]);
                                 }
                             }
                             // These conditions are applied on every reply, whatever the
