@@ -483,7 +483,7 @@ namespace Calsavex.NIS.Common
 
         void SetAllChildrenConnectionState(bool state)
         {
-            if (HasChildrens)
+            if (HasChildrens && ssm != null)
             {
                 List<CaltetoDoor> pDoors = GetGroupDoors().GetElementsOfType<CaltetoDoor>();
                 pDoors.AddRange(GetGroupLockers().GetElementsOfType<CaltetoLocker>());
