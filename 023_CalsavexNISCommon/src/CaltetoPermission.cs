@@ -103,7 +103,7 @@ namespace Calsavex.NIS.Common
             int periodHash = (this.Period != null && this.Period.Length > 1) ? this.Period[0].GetHashCode() ^ this.Period[1].GetHashCode() : 0;
             // Only fields that Equals also compares go into the hash, so equal permissions always
             // hash alike. ExtPermID is left out, which still keeps that rule.
-            return this.ExtUserID.GetHashCode() ^ this.TimezoneTableID.GetHashCode() ^ this.UsePeriod.GetHashCode() ^ periodHash;
+            return (this.ExtUserID != null ? this.ExtUserID.GetHashCode() : 0) ^ this.TimezoneTableID.GetHashCode() ^ this.UsePeriod.GetHashCode() ^ periodHash;
         }
 
         public override bool Equals(object obj)
@@ -128,12 +128,22 @@ namespace Calsavex.NIS.Common
                 this.ExtUserID != other.ExtUserID ||
                 this.TimezoneTableID != other.TimezoneTableID ||
                 this.UsePeriod != other.UsePeriod ||
-                this.Period[0] != other.Period[0] ||
-                this.Period[1] != other.Period[1])
+                !PeriodsEqual(this.Period, other.Period))
             {
                 isEqual = false;
             }
             return isEqual;
+        }
+
+        private static bool PeriodsEqual(DateTime[] a, DateTime[] b)
+        {
+            bool aSet = a != null && a.Length > 1;
+            bool bSet = b != null && b.Length > 1;
+            if (!aSet || !bSet)
+            {
+                return aSet == bSet;
+            }
+            return a[0] == b[0] && a[1] == b[1];
         }
 
         public static bool operator ==(CaltetoPermission sPerm1, CaltetoPermission sPerm2)
