@@ -346,7 +346,7 @@ namespace Calsavex.NIS.Common
             // Accepts either backslash or dash separators; for example, "2024\03\05" and
             // "2024-03-05" both become "2024\03\05". DateTime.MinValue becomes empty, and text
             // that cannot be parsed is returned unchanged.
-            if (DateTime.TryParse(date.Replace("\\", "-"), out DateTime result))
+            if (DateTime.TryParse(date?.Replace("\\", "-"), out DateTime result))
             {
                 if (result == DateTime.MinValue)
                     date = "";
