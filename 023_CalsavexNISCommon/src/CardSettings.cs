@@ -41,8 +41,8 @@ namespace Calsavex.NIS.Common
 
         public override int GetHashCode()
         {
-            // Both fields must be non-null, or GetHashCode throws.
-            return this.sNb.GetHashCode() ^ this.Name.GetHashCode();
+            // A null field contributes zero to the hash.
+            return (this.sNb == null ? 0 : this.sNb.GetHashCode()) ^ (this.Name == null ? 0 : this.Name.GetHashCode());
         }
 
         public override string ToString()
