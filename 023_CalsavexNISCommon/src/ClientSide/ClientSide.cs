@@ -462,6 +462,7 @@ namespace Calsavex.NIS.Common.ClientSide
             if (!Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "Panels\\"))
                 Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "Panels\\");
 
+            IdleTime.IdleTimeout -= IdleTime_IdleTimeout;
             IdleTime.IdleTimeout += IdleTime_IdleTimeout;
             Instance.IsScreenLocked = false;
             IdleTime.OperatorLoggedIn();
