@@ -221,10 +221,8 @@ namespace Calsavex.NIS.Common.ClientSide
             // returned.
             var variables = GetItems<NumericVariableBase>(MessageType.getVariables);
             var v = VariableCache.Instance.Variables;
-            // The cache and the panels are refreshed only when the number of variables differs
-            // from the cache. When the counts match, changed values are not pushed, even if the
-            // contents differ.
-            if (variables != null && v != null && variables.Count != v.Count())
+            // The cache and the panels are refreshed with every variable the server returned.
+            if (variables != null)
             {
                 foreach (var variable in variables)
                 {
