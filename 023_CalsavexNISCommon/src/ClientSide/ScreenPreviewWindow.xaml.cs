@@ -33,6 +33,7 @@ namespace Calsavex.NIS.Common.ClientSide
         {
             this.ScreenNumberText.Text = string.Format("{0}", monitorNb);
             this.Opacity = 1;
+            this.Show();
         }
 
 
