@@ -24,7 +24,7 @@ namespace Calsavex.NIS.Common.ClientSide
                 fileLength = fsSource.Length;
                 var memStream = new MemoryStream();
                 fsSource.CopyTo(memStream);
-                buffer = memStream.GetBuffer();
+                buffer = memStream.ToArray();
                 memStream.Close();
             }
         }
@@ -34,7 +34,7 @@ namespace Calsavex.NIS.Common.ClientSide
             {
                 pngImage.Save(memStream);
                 fileLength = memStream.Length;
-                buffer = memStream.GetBuffer();
+                buffer = memStream.ToArray();
             }
         }
         public void BufferFromMemoryStream(MemoryStream stream)
@@ -42,7 +42,7 @@ namespace Calsavex.NIS.Common.ClientSide
             using (stream)
             {
                 fileLength = stream.Length;
-                buffer = stream.GetBuffer();
+                buffer = stream.ToArray();
             }
         }
 
