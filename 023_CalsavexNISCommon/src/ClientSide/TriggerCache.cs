@@ -5,8 +5,8 @@ namespace Calsavex.NIS.Common.ClientSide
 
 	using DorsaTor.Essential;
 	/// <summary>
-	/// Process-wide cache of triggers keyed by id; every access that touches the dictionary except
-	/// GetNotExistedElements takes syncRoot.
+	/// Process-wide cache of triggers keyed by id; every access that touches the dictionary
+	/// takes syncRoot.
 	/// </summary>
 	public class TriggerCache
 	{
@@ -70,16 +70,19 @@ namespace Calsavex.NIS.Common.ClientSide
 		}
 
 		/// <summary>
-		/// Returns the cached ids that are not in the given list. This reads the dictionary without
-		/// taking syncRoot.
+		/// Returns the cached ids that are not in the given list. This reads the dictionary under
+		/// syncRoot.
 		/// </summary>
 		public List<long> GetNotExistedElements(List<long> list)
 		{
 			List<long> result = new List<long>();
 
-			result = (from x in this.cache
-					  where  !list.Contains(x.Key)
-					 select x.Key).ToList();
+			lock (this.syncRoot)
+			{
+				result = (from x in this.cache
+						  where  !list.Contains(x.Key)
+						 select x.Key).ToList();
+			}
 
 			return result;
 		}
