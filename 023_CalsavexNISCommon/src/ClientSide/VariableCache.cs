@@ -17,7 +17,7 @@ namespace Calsavex.NIS.Common.ClientSide
         private object syncRoot;
         private Dictionary<long, NumericVariableBase> cache;
 
-        public IEnumerable<NumericVariableBase> Variables { get { return cache.Values; } }
+        public IEnumerable<NumericVariableBase> Variables { get { lock (syncRoot) { return new List<NumericVariableBase>(cache.Values); } } }
 
         public NumericVariableBase GetVariable(long variableId)
         {
