@@ -17,9 +17,9 @@ namespace Calsavex.NIS.Common.Comunication
             var personId = (long) Target;
 
             // Find returns null when no person has this id, and the "as" cast yields null for a
-            // person that is not a CaltetoPerson; the next line reads person.CaltetoId.
+            // person that is not a CaltetoPerson; the next line reads person.CaltetoId only for a found person.
             var person = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Find(x => x.Id == personId) as CaltetoPerson;
-            var caltetoServer = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(person.CaltetoId) as Calteto;
+            var caltetoServer = person == null ? null : SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(person.CaltetoId) as Calteto;
             if (caltetoServer != null)
             {
                 var result = caltetoServer.UserCancelKey(person);
