@@ -19,8 +19,8 @@ namespace Calsavex.NIS.Common.Comunication
 
         /// <summary>
         /// Set membership depends only on CommandMessage.id, so Add fails when a ticket number is
-        /// already taken. The set is touched by request threads and by timer callbacks without a
-        /// lock.
+        /// already taken. The set is touched by request threads and by timer callbacks under a
+        /// lock on the set itself.
         /// </summary>
         private System.Collections.Generic.HashSet<CommandMessage> lcommandMessage =
             new HashSet<CommandMessage>();
@@ -57,7 +57,10 @@ namespace Calsavex.NIS.Common.Comunication
 
         public void remove(CommandMessage cm)
         {
-            lcommandMessage.Remove(cm);
+            lock (lcommandMessage)
+            {
+                lcommandMessage.Remove(cm);
+            }
         }
 
         /// <summary>
@@ -164,17 +167,20 @@ namespace Calsavex.NIS.Common.Comunication
                 // Takes the lowest free ticket from 1 to 9998, so 0 never names a command. Numbers
                 // are reused once a ticket expires. When all of them are in use, the loop ends
                 // with added still false.
-                for (int i = 1; i < 9999; i++)
+                lock (lcommandMessage)
                 {
-                    cm = new CommandMessage(i);
-                    if (lcommandMessage.Add(cm))
+                    for (int i = 1; i < 9999; i++)
                     {
-                        cm.command = command;
-                        // The handler is attached before start(), so the ticket's expiry always
-                        // removes it from the registry.
-                        cm.endWorking += new CommandMessage.EndWorkingHandler(temp_endWorking);
-                        added = true;
-                        break;
+                        cm = new CommandMessage(i);
+                        if (lcommandMessage.Add(cm))
+                        {
+                            cm.command = command;
+                            // The handler is attached before start(), so the ticket's expiry always
+                            // removes it from the registry.
+                            cm.endWorking += new CommandMessage.EndWorkingHandler(temp_endWorking);
+                            added = true;
+                            break;
+                        }
                     }
                 }
             }
@@ -210,7 +216,12 @@ namespace Calsavex.NIS.Common.Comunication
             if (sender is CommandMessage)
             {
                 CommandMessage cm = sender as CommandMessage;
-                if (!lcommandMessage.Remove(cm))
+                bool removed;
+                lock (lcommandMessage)
+                {
+                    removed = lcommandMessage.Remove(cm);
+                }
+                if (!removed)
                 {
                     Utilities.LogsTools.AddLogToFile("CommandMessages lcommandMessage.Remove not found");
                 }
@@ -223,7 +234,11 @@ namespace Calsavex.NIS.Common.Comunication
             // Ticket 0 is never handed out, so it is answered as notFound without a lookup.
             if (id != 0)
             {
-                CommandMessage cm = lcommandMessage.Where(xx => xx.id == id).FirstOrDefault();
+                CommandMessage cm;
+                lock (lcommandMessage)
+                {
+                    cm = lcommandMessage.Where(xx => xx.id == id).FirstOrDefault();
+                }
                 if (cm != null)
                 {
                     if (cm != null)
@@ -246,7 +261,11 @@ namespace Calsavex.NIS.Common.Comunication
             int id = msgTransfer.id;
             if (id != 0)
             {
-                CommandMessage cm = lcommandMessage.Where(xx => xx.id == id).FirstOrDefault();
+                CommandMessage cm;
+                lock (lcommandMessage)
+                {
+                    cm = lcommandMessage.Where(xx => xx.id == id).FirstOrDefault();
+                }
                 if (cm != null)
                 {
                     if (cm != null)
