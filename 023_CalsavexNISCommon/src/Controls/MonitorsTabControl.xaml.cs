@@ -471,6 +471,7 @@ namespace Calsavex.NIS.Common.Controls
         {
             // Raised for any ClientSide property change, not only for the lock state.
             OnPropertyChanged("IsScreenLocked");
+            OnPropertyChanged("LockTitle");
         }
     }
 }
