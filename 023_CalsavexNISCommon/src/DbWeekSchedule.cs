@@ -43,8 +43,8 @@ namespace Calsavex.NIS.Common{
                 case 2: return CheckCurrentDaySchedule(8, 10);
                 case 3: return CheckCurrentDaySchedule(11, 13);
                 case 4: return CheckCurrentDaySchedule(14, 16);
-                case 5: return CheckCurrentDaySchedule(17, 20);
-                case 6: return CheckCurrentDaySchedule(21, 23);
+                case 5: return CheckCurrentDaySchedule(17, 19);
+                case 6: return CheckCurrentDaySchedule(20, 22);
             }
             return false;
         }
@@ -75,6 +75,7 @@ namespace Calsavex.NIS.Common{
         {
             DateTime mytime = now;
             now = DateTime.Now;
+            result = false;
             foreach (var item in objects)
             {
                 if (Convert.ToInt64(item) != 0)
