@@ -15,7 +15,7 @@ namespace Calsavex.NIS.Common
         #region NoXmlIgnore
         public int DetectorNb { get; set; }
         /// <summary>
-        /// Null unless set or copied; GetParents reads Count, so null throws there.
+        /// Null unless set or copied; GetParents treats null as no partitions.
         /// </summary>
         public List<int> Partitions { get; set; }
 
@@ -75,7 +75,7 @@ namespace Calsavex.NIS.Common
           {
             return AppObject.s_emptyParents;
           }
-          else if (Partitions.Count == 0)
+          else if (Partitions == null || Partitions.Count == 0)
           {
             // No partitions assigned: the parent itself is the only parent.
             return new AppObject[] { server };
