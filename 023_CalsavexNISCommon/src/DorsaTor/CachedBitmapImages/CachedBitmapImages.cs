@@ -95,8 +95,7 @@ namespace DorsaTor.CachedBitmapImages
         }
 
         /// <summary>
-        /// Any load error is swallowed, leaving Image uninitialised and unfrozen instead of
-        /// throwing to the caller.
+        /// Any load error is passed on to the caller.
         /// </summary>
         protected override void FinishLoading()
         {
@@ -113,7 +112,9 @@ namespace DorsaTor.CachedBitmapImages
                 }
             }
             catch(Exception)
-            { }
+            {
+                throw;
+            }
         }
 
         internal static Size PixelSize(string filePath)
