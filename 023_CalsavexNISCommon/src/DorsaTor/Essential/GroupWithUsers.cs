@@ -378,10 +378,9 @@ namespace DorsaTor.Essential
             if (Type == UserType.Admin)
             {
                 PanelsIds.Clear();
-                // DevicesIds and CardTypes must be non-null here for administrators, or Clear
-                // throws.
+                // DevicesIds must be non-null here for administrators, or Clear throws.
                 DevicesIds.Clear();
-                CardTypes.Clear();
+                CardTypes = new List<CardSettings>();
             }
         }
         /// <summary>
