@@ -100,7 +100,7 @@ namespace DorsaTor.Essential
         public override bool CheckDate(DateTime dt)
         {
             bool check = false;
-            // Target date in the month of dt; rearming happens once dt moves to a different month
+            // Target date in the month of dt; rearming happens once dt falls on a different date
             // than that target.
             DateTime dtNow = this.RepeatDayOfMonth.DayOfMonth(dt);
             if (!this.IsDone)
@@ -115,7 +115,7 @@ namespace DorsaTor.Essential
             }
             else
             {
-                if (dt.Month != dtNow.Month)
+                if (dt.Date != dtNow.Date)
                 {
                     this.IsDone = false;
                 }
