@@ -40,6 +40,7 @@ namespace Calsavex.NIS.Common
     {
       lock (_syncRoot)
       {
+        while (_removeList.Remove(element)) { }
         _addList.Add(element);
         if (!_isRunning)
         {
