@@ -82,6 +82,7 @@ namespace Calsavex.NIS.Common.Essential.EF_XmlToDb
             _sem.Wait();
             try
             {
+                lock (syncRoot)
                 using (var layouts = new TorlarenAppDBContext<T>())
                 {
                     // Every existing row is marked for removal and the new list is added, and both
