@@ -47,13 +47,13 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Devices.Valbe
         {
             byte[] nextRes = null;
             int indexNextResponse = lenResponse;
-            if (lenAllResponse > lenResponse + 6)
+            if (lenAllResponse >= lenResponse + 6)
             {
-                while (response[indexNextResponse] == 0xA6 && lenAllResponse > indexNextResponse + lenResponse)
+                while (indexNextResponse < lenAllResponse && response[indexNextResponse] == 0xA6)
                 {
                     // A repeat is stepped over using its own length byte, which gives the same L +
                     // 5 size.
-                    if (IsTheSameResopnse(response, lenResponse, indexNextResponse))
+                    if (lenAllResponse >= indexNextResponse + lenResponse && IsTheSameResopnse(response, lenResponse, indexNextResponse))
                         indexNextResponse = indexNextResponse + response[2 + indexNextResponse] + 5;
                     else
                     {
