@@ -23,7 +23,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         public static void SetReaderState(IValbeBexController cont, int Nb, State state, bool value)
         {
             var reader = ValbeBexAppObjectsManager.GetElementsOfType<ValbeBexReader>(cont.Id).Where(x => x.Nb == Nb).FirstOrDefault();
+            if (reader == null)
+                return;
             var door = ValbeBexAppObjectsManager.GetElementsOfType<ValbeBexDoor>(cont.Id).Where(d => d.Id == reader.ParentId).FirstOrDefault();
+            if (door == null)
+                return;
 
             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(reader, state, value);
             // This is not awaited, so the method returns at once and the reset happens in the
