@@ -13,6 +13,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
     public class DSCNetworkStream: DSCStreamBase
     {
         private NetworkStream networkStream;
+        private List<byte> pendingFrame = new List<byte>();
+        private bool pendingPrefix = false;
+        private bool pendingSufix = false;
         public DSCNetworkStream(NetworkStream _networkStream)
         {
             networkStream = _networkStream;
@@ -20,17 +23,17 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
 
         /// <summary>
         /// Returns false as soon as no byte is buffered. A frame split across TCP segments
-        /// therefore fails, and its bytes read so far are lost. The caller is expected to retry.
+        /// therefore fails for now; its bytes read so far are kept and the frame is completed on a later call.
         /// </summary>
         public override bool readUntilEndFrame(out byte[] result)
         {
             lock (syncRoot)
             {
-                List<byte> list = new List<byte>();
+                List<byte> list = pendingFrame;
                 int readedByte = 0;
                 result = null;
-                bool isReadedPrefix = false;
-                bool isReadedSufix = false;
+                bool isReadedPrefix = pendingPrefix;
+                bool isReadedSufix = pendingSufix;
                 while (readedByte >= 0 && (isReadedPrefix == false || isReadedSufix == false))
                 {
                     try
@@ -66,10 +69,15 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
                     }
                     else
                     {
+                        pendingPrefix = isReadedPrefix;
+                        pendingSufix = isReadedSufix;
                         return false;
                     }
                 }
                 result = list.ToArray();
+                pendingFrame = new List<byte>();
+                pendingPrefix = false;
+                pendingSufix = false;
                 DisplayEngine.WriteLog($"^^^^^Readed msg {result.getStingValueFromArray()}");
                 DisplayEngine.WriteLog2($"r: {result.getStingValueFromArray()}");
                 return true;
