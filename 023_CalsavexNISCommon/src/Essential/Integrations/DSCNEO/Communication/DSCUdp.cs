@@ -75,6 +75,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
             if (!isWorking && System.Threading.Monitor.TryEnter(this))
 
             {
+                try
+                {
                 if (!isWorking)
                 {
                     UdpClient udpClient = new UdpClient(Port);
@@ -110,14 +112,18 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
 
                             isWorking = false;
                             udpClient = new UdpClient(Port);
+                            udpClient.Client.ReceiveTimeout = 5000;
+                            udpClient.Client.SendTimeout = 5000;
                         }
                     }
                     udpClient.Close();
                 }
-
-
+                }
+                finally
+                {
                 isWorking = false;
                 System.Threading.Monitor.Exit(this);
+                }
             }
         }
     }
