@@ -43,7 +43,14 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
                     this.ControlIfWorking();
                 }))
                 {
-                    Task.WaitAll(task, isWorkingTask);
+                    try
+                    {
+                        Task.WaitAll(task, isWorkingTask);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Utilities.LogsTools.AddLogToFile(ex.ToString());
+                    }
                 }
                 this.stream.CloseInterface();
             }

@@ -70,7 +70,14 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
                 }
             }))
             {
-                Task.WaitAll(taskUdp, task);
+                try
+                {
+                    Task.WaitAll(taskUdp, task);
+                }
+                catch (Exception ex)
+                {
+                    Utilities.LogsTools.AddLogToFile(ex.ToString());
+                }
             }
             // Teardown order: the panel is marked lost, the TCP stream is closed, this instance is
             // detached from both shared port listeners, and the UDP client is closed last.
