@@ -64,15 +64,22 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
         {
             status.ResetAll();
             this.AddCondition(PollingPort);
-            InitUdp();
-            using (Task readTask = Task.Factory.StartNew(() => { ReadAndWriteUntilIsWorking(); }))
-            using (Task controlTask = Task.Factory.StartNew(() => { ControlIfWorking(); }))
+            try
             {
-                Task.WaitAll(new Task[] { readTask, controlTask });
+                InitUdp();
+                using (Task readTask = Task.Factory.StartNew(() => { ReadAndWriteUntilIsWorking(); }))
+                using (Task controlTask = Task.Factory.StartNew(() => { ControlIfWorking(); }))
+                {
+                    Task.WaitAll(new Task[] { readTask, controlTask });
+                }
             }
-            client.Close();
-            dscNeo.SetLostConnection();
-            RemoveElement(this.PollingPort);
+            finally
+            {
+                if (client != null)
+                    client.Close();
+                dscNeo.SetLostConnection();
+                RemoveElement(this.PollingPort);
+            }
         }
 
         private void RemoveElement(int pollingPort)
