@@ -59,8 +59,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
                         break;
                     case "113"://SPRINKLER SUPR
                         #region
-                        // This case requires ZoneOrUserOrSensor, which only the 3-character and
-                        // 5-character layouts set. int.Parse also drops leading zeros, so "005"
+                        // This case requires ZoneOrUserOrSensor, which only the 3-, 5- and
+                        // 6-character layouts set. int.Parse also drops leading zeros, so "005"
                         // prints as zone 5.
                         int zoneId = int.Parse(ZoneOrUserOrSensor);
                         if (EventQualifier == Protocol.EventQualifier.NewEventOrOpening)
@@ -78,8 +78,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
                         break;
                     case "11A"://Fire------------------Fire
                         #region
-                        // This case needs both fields, so only the 5-character layout reaches the
-                        // branches below without throwing.
+                        // This case needs both fields, so only the 5- and 6-character layouts reach
+                        // the branches below without throwing.
                         int groupId = int.Parse(GroupNumber);
                         int zoneId1 = int.Parse(ZoneOrUserOrSensor);
                         // A zone of 0 means the alarm came from the keypad key rather than a zone,
@@ -384,7 +384,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
                         break;
                     case "1AA"://Medical alarm
                         #region
-                        // Both fields are parsed here, so this case needs the 5-character layout.
+                        // Both fields are parsed here, so this case needs the 5- or 6-character layout.
                         // A zone of 0 is reported as the keypad medical key for the group.
                         int groupId11 = int.Parse(GroupNumber);
                         int zoneId11 = int.Parse(ZoneOrUserOrSensor);
@@ -1182,7 +1182,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
                 // The number of characters left after the event code picks the layout. 0 means no
                 // fields, 2 means group only, 3 means zone only, 5 means group then zone, and 6
-                // means both fields are dropped. Any other length logs a message and returns null.
+                // means group then zone then the closing bracket. Any other length logs a message
+                // and returns null.
                 if (restOfMesage == 0)
                 {
                     // Both fields are null here, so any case in getDescription that calls
@@ -1213,9 +1214,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
                     // empty value.
                     return new CIDFormat(data, subscriberID, eventQualifier, eventCode, null, zoneOrUserOrSensor);
                 }
-                else if (restOfMesage == 5)
+                else if (restOfMesage == 5 || restOfMesage == 6)
                 {
-                    // Group Number
+                    // Group Number; a sixth character is the closing bracket.
                     string groupNumber = messageText.Substring(index, 2);
                     // The group is converted on its own before index moves on, so the zone
                     // Substring below starts two characters later. For example, "A1A05" splits
@@ -1226,15 +1227,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
                     string zoneOrUserOrSensor = messageText.Substring(index, 3);
                     // When this branch runs, both GroupNumber and ZoneOrUserOrSensor are set.
                     // Cases that parse both fields, such as "11A", "12A" and "1AA", need this
-                    // layout.
+                    // layout or the 6-character one.
                     zoneOrUserOrSensor = zoneOrUserOrSensor.Replace('A', '0');
                     return new CIDFormat(data, subscriberID, eventQualifier, eventCode, groupNumber, zoneOrUserOrSensor);
-                }
-                else if (restOfMesage == 6)
-                {//Almost every time.Clean message 'A'
-                    // This length keeps neither group nor zone even though six characters remain
-                    // after the event code. Descriptions built from it see null in both fields.
-                    return new CIDFormat(data, subscriberID, eventQualifier, eventCode, null, null);
                 }
                 else
                 {
