@@ -48,8 +48,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         {
             if (compare != null && compare.HighCmd == patern.HighCmd && compare.LowCmd == patern.LowCmd)
             {
-                // Only the pattern's Data length is walked, so compare.Data must be at least that
-                // long or indexing throws.
+                // Only the pattern's Data length is walked; a shorter compare.Data does not match.
+                if (compare.Data.Length < patern.Data.Length) return false;
                 for (int i = 0; i < patern.Data.Length; i++)
                 {
                     if (patern.Data[i] != compare.Data[i]) return false;
