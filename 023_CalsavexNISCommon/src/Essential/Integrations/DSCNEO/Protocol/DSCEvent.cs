@@ -306,7 +306,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
             new DSCEventCode(0x14527E, dictionary.Instance["Bell circuit trouble"], description: DscEventType.Damage),
             new DSCEventCode(0x15527E, dictionary.Instance["Bell circuit trouble restore"] , description: DscEventType.DamageRestored),
             new DSCEventCode(0x21528C, 0x2152AB ,dictionary.Instance["Phone number FTC"], description: DscEventType.Damage),
-            new DSCEventCode(0x066001, 0x066200, dictionary.Instance["Phone number FTC restore"] , description: DscEventType.DamageRestored),
+            new DSCEventCode(0x22528C, 0x2252AB, dictionary.Instance["Phone number FTC restore"] , description: DscEventType.DamageRestored),
 
             new DSCEventCode(0x145280, dictionary.Instance["Panel low battery trouble"], description: DscEventType.Damage),
             new DSCEventCode(0x155280, dictionary.Instance["Panel low battery restore"], description: DscEventType.DamageRestored),
@@ -321,7 +321,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
             new DSCEventCode(0x164C51, 0x164C54, dictionary.Instance["Alt. Comm. Receiver FTC"], description: DscEventType.Damage),
             new DSCEventCode(0x174C51, 0x174C54, dictionary.Instance["Alt. Comm. Receiver FTC restore"], description: DscEventType.DamageRestored),
             new DSCEventCode(0x164C56, dictionary.Instance["Alt. Comm. Fault"], description: DscEventType.Damage),
-            new DSCEventCode(0x174C56, dictionary.Instance["Alt. Comm. Fault restore"], description: DscEventType.Damage),
+            new DSCEventCode(0x174C56, dictionary.Instance["Alt. Comm. Fault restore"], description: DscEventType.DamageRestored),
             new DSCEventCode(0x164C58, dictionary.Instance["Alt. Comm. Radio/SIM failure"], description: DscEventType.Damage),
             new DSCEventCode(0x174C58, dictionary.Instance["Alt. Comm. Radio/SIM failure restore"], description: DscEventType.DamageRestored),
             new DSCEventCode(0x164C59, dictionary.Instance["Alt. Comm. GSM network fault"], description: DscEventType.Damage),
