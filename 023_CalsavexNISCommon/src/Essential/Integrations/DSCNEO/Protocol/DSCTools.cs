@@ -103,7 +103,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
             if (sessionKey != null && sessionKey.PcSessionKey!=null)
             {
-                var result = createEncryptedFrameFromPanel(readedFrame, sessionKey.PcSessionKey).frameDSCPanel;
+                var result = createEncryptedFrameFromPanel(readedFrame, sessionKey.PcSessionKey)?.frameDSCPanel;
                 DisplayEngine.WriteLog("read ACK request access response decrypted");
                 return result;
             }
@@ -3422,7 +3422,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
             if (frame1[12] == DSCTools.prefixFrame)
             {
-                byte[] onlyDataArray = new byte[data.Length - 14];
+                byte[] onlyDataArray = new byte[frame1.Length - 14];
                 Array.Copy(frame1, 13, onlyDataArray, 0, onlyDataArray.Length);
                 return onlyDataArray;
             }
@@ -4705,9 +4705,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
                         currentIndex = fromInt + count;
                         count++;
                         ZoneType zoneType = ZoneType.NullZone;
-                        if (Enum.IsDefined(typeof(ZoneType), (int) frame.Data[0]))
+                        if (Enum.IsDefined(typeof(ZoneType), (int) frame.Data[index + count - 1]))
                         {
-                            zoneType = (ZoneType) frame.Data[0];
+                            zoneType = (ZoneType) frame.Data[index + count - 1];
                         }
 
                         conf.UpdateType(currentIndex, zoneType);
