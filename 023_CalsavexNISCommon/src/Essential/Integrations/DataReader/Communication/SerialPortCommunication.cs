@@ -18,6 +18,18 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication
         private SerialPortConnectionWrapperWithEvents communication = null;
 
         /// <summary>
+        /// The stop bits the current wrapper was built with.
+        /// </summary>
+        [NonSerialized]
+        private StopBits communicationStopBit;
+
+        /// <summary>
+        /// The parity the current wrapper was built with.
+        /// </summary>
+        [NonSerialized]
+        private Parity communicationParity;
+
+        /// <summary>
         /// The baudrate.
         /// </summary>
         private int baudrate = 9600;
@@ -102,11 +114,12 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication
         /// <returns>Returns true if connection was successful, otherwise false.</returns>
         public override bool Connect(System.Action<byte[]> dataReceived, System.Action<Exception> errorReceived)
         {
-            // The wrapper is built once, so StopBit and Parity changed after the first Connect are
-            // not applied.
-            if (this.communication == null)
+            // The wrapper is rebuilt when StopBit or Parity differ from the ones it was built with.
+            if (this.communication == null || this.communicationStopBit != this.StopBit || this.communicationParity != this.Parity)
             {
                 this.communication = new SerialPortConnectionWrapperWithEvents("SerialPort.log", this.StopBit, this.Parity);
+                this.communicationStopBit = this.StopBit;
+                this.communicationParity = this.Parity;
             }
 
             // PortName and Baudrate are read on every Connect, so their changes apply on
