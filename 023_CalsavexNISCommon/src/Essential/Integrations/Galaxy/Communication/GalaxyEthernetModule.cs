@@ -113,7 +113,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Galaxy.Communication
                     var netStream = acceptedTcpClient.GetStream();
                     netStream.ReadTimeout = TimeOutEvent;
                     netStream.WriteTimeout = TimeOutEvent;
-                    var t = new Thread(() => readEventSeperate(netStream));
+                    var t = new Thread(() => { try { readEventSeperate(netStream); } finally { acceptedTcpClient.Close(); } });
                     t.Start();
                 }    
             }
