@@ -236,8 +236,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Galaxy.Communication
 
                 if (!isPasswordPacket(request))
                     log("Package timeout: " + System.Text.Encoding.UTF8.GetString(request) + " bytes: " + GalaxyTool.ConvertByteArrayToString(request), GalaxyLogType.detailed);
-                responses.Clear();
-                rawData = new byte[0];
+                lock (_responsesModificationLock)
+                {
+                    responses.Clear();
+                    rawData = new byte[0];
+                }
 
             }
             return new byte[0];
@@ -290,17 +293,20 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Galaxy.Communication
                                 bytesReaded = baseStream.Read(buffer, 0, 1500);
                                 byte[] value = new byte[bytesReaded];
                                 System.Buffer.BlockCopy(buffer, 0, value, 0, bytesReaded);
-                                rawData = GalaxyTool.ConcatenateArrays(rawData, value);
-                                // The panel asked for the password, so login is sent again from
-                                // the reader thread and any data in the buffer is processed.
-                                if (GalaxyProtocol.passwordRequest(rawData))
+                                lock (_responsesModificationLock)
                                 {
-                                    checkConnection(decryptedPassword);
-                                    ProcessData();
-                                }
+                                    rawData = GalaxyTool.ConcatenateArrays(rawData, value);
+                                    // The panel asked for the password, so login is sent again on
+                                    // a pool thread and any data in the buffer is processed.
+                                    if (GalaxyProtocol.passwordRequest(rawData))
+                                    {
+                                        ThreadPool.QueueUserWorkItem(_ => checkConnection(decryptedPassword));
+                                        ProcessData();
+                                    }
 
-                                if (rawData.Length > 2)
-                                    ProcessData();
+                                    if (rawData.Length > 2)
+                                        ProcessData();
+                                }
 
                             }
                         }
@@ -353,7 +359,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Galaxy.Communication
 
                 if (GalaxyProtocol.passwordRequest(rawData))
                 {
-                    checkConnection(decryptedPassword);
+                    ThreadPool.QueueUserWorkItem(_ => checkConnection(decryptedPassword));
                 }
 
                 // An unknown code or a bad checksum drops the whole buffer after skipping one
