@@ -308,6 +308,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch
         {
             try
             {
+                condition = true;
+                int rounds = 0;
                 int i2 = _udpSocketFactor.UdpSocket.SendTo(packet, _udpSocketFactor.IpEndPoint);
 
                 if (i2 == -1 || i2 != 28)
@@ -316,7 +318,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch
                     _udpSocketFactor.UdpSocket.Close();
                 }
                 System.Net.EndPoint endPoint = _udpSocketFactor.IpEndPoint;
-                while (condition)
+                while (condition && rounds < askIndex)
                 {
                     if (_udpSocketFactor.UdpSocket.Poll(10000, System.Net.Sockets.SelectMode.SelectRead))
                     {
@@ -334,12 +336,13 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch
                     }
                     System.Threading.Thread.Sleep(10);
                     i++;
+                    rounds++;
                     isStop = false;
                 }
 
                 isStop = true;
                 _udpSocketFactor.UdpSocket.Close();
-                return true;
+                return false;
             }
             catch
             {
