@@ -179,13 +179,13 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
 
             int startIndex = lenResponse;
 
-            if (lenAllResponse > lenResponse + 6)
+            if (lenAllResponse >= lenResponse + 5)
             {
-                // The loop needs room for a whole copy of the first frame and a 0xA6 lead byte; a
-                // shorter or differently started tail is dropped.
-                while (lenAllResponse > startIndex + lenResponse && response[startIndex] == 0xA6)
+                // A copy of the first frame is skipped only where a whole copy fits; any other tail
+                // that starts with 0xA6 is returned, and a differently started tail is dropped.
+                while (startIndex < lenAllResponse && response[startIndex] == 0xA6)
                 {
-                    if (IsTheSameResopnse(response, lenResponse, startIndex))
+                    if (lenAllResponse >= startIndex + lenResponse && IsTheSameResopnse(response, lenResponse, startIndex))
                     {
                         // Steps by the length of the repeated frame, read from its own size byte.
                         startIndex += response[Loc_SizeAns + startIndex] + 5;
