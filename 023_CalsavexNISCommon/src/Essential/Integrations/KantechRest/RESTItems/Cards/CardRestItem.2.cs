@@ -51,7 +51,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KantechRest.RESTItems.Cards
         {
             get
             {
-                return GetIntValue("CardDisplayFormat");
+                return GetIntValue(GetStringValue("CardDisplayFormat"));
             }
         }
 
