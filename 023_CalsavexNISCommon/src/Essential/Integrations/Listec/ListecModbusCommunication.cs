@@ -149,6 +149,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Listec
             catch (Exception ex)
             {
                 Utilities.LogsTools.AddErrorToFileWithInnerExceptions("Listec Modbus GetState", ex);
+                this.stateActive = false;
             }
         }
 
