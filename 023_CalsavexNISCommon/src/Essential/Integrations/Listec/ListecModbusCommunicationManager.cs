@@ -16,9 +16,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Listec
         private ListecModbusCommunication getElement(string port)
         {
             ListecModbusCommunication modbus = null;
-            // Locks on the instance while AddTCPDevice and RemoveTCPDevice hold the static
-            // syncRoot, so both locks are needed.
-            lock (this)
+            // Uses the same static syncRoot that guards every change to the list.
+            lock (syncRoot)
             {
                 foreach (ListecModbusCommunication m in this.activeModbusElements)
                 {
@@ -199,11 +198,12 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Listec
                     {
                         if (instance == null)
                         {
-                            instance = new ListecModbusCommunicationManager();
+                            ListecModbusCommunicationManager created = new ListecModbusCommunicationManager();
+                            // Runs under the lock only while instance is null, so the list is created
+                            // once.
+                            created.activeModbusElements = new List<ListecModbusCommunication>();
+                            instance = created;
                         }
-                        // Runs under the lock only while instance is null, so the list is created
-                        // once.
-                        instance.activeModbusElements = new List<ListecModbusCommunication>();
                     }
                 }
                 return instance;
