@@ -36,10 +36,10 @@ namespace Calsavex.NIS.Common.Essential.Integrations
                         {
                             if (instance == null)
                             {
-                                instance = new VideoViewStorage();
+                                VideoViewStorage loaded = new VideoViewStorage();
+                                loaded.LoadFromServer();
+                                instance = loaded;
                             }
-
-                            instance.LoadFromServer();
 
                         }
                         catch (Exception)
