@@ -1013,8 +1013,10 @@ namespace Calsavex.NIS.Common
                 // The read is repeated while the reply's second byte is 64 or the reply is empty,
                 // and it has no retry limit, so a panel that keeps answering that way holds this
                 // thread and the lock indefinitely.
-                while (response != null && response.Length > 1 && response[1] == 64 || response.Length == 0)
+                while (response != null && (response.Length > 1 && response[1] == 64 || response.Length == 0))
                     response = CommunicationModule.SendAndReadByMainChannel(command, 0);
+                if (response == null)
+                    return false;
                 GalaxyTool.printPackageDetails(response);
                 // The user number decoded from the reply must match the requested one; a mismatch
                 // stops the whole sync so that one user's data is never written onto another's
