@@ -278,12 +278,23 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
-        /// Returns the reference-based hash while Equals compares fields, so equal events can hash
-        /// differently; hashed collections will not treat them as duplicates.
+        /// Hashes the same fields that Equals compares, so equal events hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + option;
+                hash = hash * 31 + hour;
+                hash = hash * 31 + minute;
+                hash = hash * 31 + group;
+                hash = hash * 31 + (shortCode == null ? 0 : shortCode.GetHashCode());
+                hash = hash * 31 + zone;
+                hash = hash * 31 + user;
+                hash = hash * 31 + peripheralNumber;
+                return hash;
+            }
         }
 
         /// <summary>
