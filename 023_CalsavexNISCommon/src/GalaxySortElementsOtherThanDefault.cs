@@ -99,9 +99,9 @@ namespace Calsavex.NIS.Common
                 {
                     galaxyGroupAndDetectors.Add(dcmModule);
 
-                    // Readers are matched by partition number across the whole list, not by
-                    // parent, so panels sharing a partition number share readers.
-                    var dcmReaders = orginalAppobjectList.FindAll(z => z is GalaxyDCMReader).ToList();
+                    // Readers are matched by partition number across the whole list, limited to
+                    // those under the same panel as the module.
+                    var dcmReaders = orginalAppobjectList.FindAll(z => z is GalaxyDCMReader && IsUnderSameParent(z, dcmModule)).ToList();
                     var dcmReaderToDcmMoulde = dcmReaders.FindAll(dcmReader => (dcmReader as GalaxyDCMReader).PartitionNb == (dcmModule as GalaxyDCMModule).PartitionNb).ToList();
                     var orderedDcmReaderToDcmMoulde = dcmReaderToDcmMoulde.OrderBy(i => (i as GalaxyDCMReader).DcmModuleNb).ToList();
 
@@ -121,9 +121,9 @@ namespace Calsavex.NIS.Common
                 {
                     galaxyGroupAndDetectors.Add(group);
 
-                    // The same partition match applies to detectors; one under two panels with a
-                    // matching group appears twice.
-                    var detectors = orginalAppobjectList.FindAll(z => z is GalaxyDetector).ToList();
+                    // The same partition match applies to detectors, limited to those under the
+                    // same panel as the group.
+                    var detectors = orginalAppobjectList.FindAll(z => z is GalaxyDetector && IsUnderSameParent(z, group)).ToList();
                     var detectorsToGroup = detectors.FindAll(detector => (detector as GalaxyDetector).PartitionNb == (group as GalaxyGroup).PartitionNb).ToList();
                     var orderedDetectorsToGroup = detectorsToGroup.OrderBy(i => (i as GalaxyDetector).DetectorNb).ToList();
 
@@ -136,6 +136,22 @@ namespace Calsavex.NIS.Common
         private List<AppObject> FindChildren(AppObject parent)
         {
             return orginalAppobjectList.Where(appOb => appOb is SystemElem && (appOb as SystemElem).ParentId == parent.Id).ToList();
+        }
+
+        private bool IsUnderSameParent(AppObject item, AppObject sibling)
+        {
+            var parentId = (sibling as SystemElem).ParentId;
+            var current = item as SystemElem;
+            for (int i = 0; current != null && i <= orginalAppobjectList.Count; i++)
+            {
+                if (current.ParentId == parentId)
+                {
+                    return true;
+                }
+                var child = current;
+                current = orginalAppobjectList.Find(p => p.Id == child.ParentId) as SystemElem;
+            }
+            return false;
         }
     }
 }
