@@ -30,7 +30,7 @@ namespace Calsavex.NIS.Common.Helpers
                 {
                     ulong me = ulong.MaxValue;
                     ulong division= me / x;
-                    if(division >= 10)
+                    if(division < 10)
                     {
                         return dec17;
                     }
