@@ -92,7 +92,7 @@ namespace Calsavex.NIS.Common.Helpers
 						result = false;
 					}
 				}
-				else
+				else if (x is Polon6000ConventionalLine && y is Polon6000ConventionalLine)
 				{
 					Polon6000ConventionalLine obj5 = (Polon6000ConventionalLine)x;
 					Polon6000ConventionalLine polon6000ConventionalLine = (Polon6000ConventionalLine)y;
