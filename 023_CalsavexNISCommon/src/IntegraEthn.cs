@@ -1806,8 +1806,11 @@ namespace Calsavex.NIS.Common
                     // give 0x010302 = 66306.
                     ev.Idx = (buf[11] << 16) + (buf[12]) + (buf[13] << 8);
                     // Only two year bits are sent, counted from the start of the current four-year
-                    // block. In 2025 the base is 2024, so the bits 2 give 2026.
+                    // block; a year past the current one belongs to the previous block. In 2025 the
+                    // base is 2024, so the bits 2 give 2022.
                     ev.Year = DateTime.Now.Year - (DateTime.Now.Year % 4) + (buf[3] >> 6);
+                    if (ev.Year > DateTime.Now.Year)
+                        ev.Year -= 4;
                     ev.EventClass = buf[4] >> 5;
                     ev.Day = buf[4] & 0x1F;
                     ev.Month = buf[5] >> 4;
@@ -2344,7 +2347,8 @@ namespace Calsavex.NIS.Common
             {
                 for (int j = 0; j < 8; j++)
                 {
-                    IntegraOutput integraOutput = list.Where(ob => ob.Nb == ++outputNb).FirstOrDefault();
+                    outputNb++;
+                    IntegraOutput integraOutput = list.Where(ob => ob.Nb == outputNb).FirstOrDefault();
                     if (integraOutput != null)
                         Kernel.Instance.SetState(integraOutput, newState, (((buf[i + 3] >> j) & 0x1) == 1));
                 }
@@ -2361,7 +2365,8 @@ namespace Calsavex.NIS.Common
             {
                 for (int j = 0; j < 8; j++)
                 {
-                    IntegraDetector integraDetector = list.Where(ob => ob.DetectorNb == ++zoneNb).FirstOrDefault();
+                    zoneNb++;
+                    IntegraDetector integraDetector = list.Where(ob => ob.DetectorNb == zoneNb).FirstOrDefault();
                     if (integraDetector != null)
                     {
                         bool val = (((buf[i + 3] >> j) & 0x1) == 1);
@@ -2435,7 +2440,8 @@ namespace Calsavex.NIS.Common
             {
                 for (int j = 0; j < 8; j++)
                 {
-                    IntegraPartition integraPartition = list.Where(ob => ob.PartitionNb == ++partitionNb).FirstOrDefault();
+                    partitionNb++;
+                    IntegraPartition integraPartition = list.Where(ob => ob.PartitionNb == partitionNb).FirstOrDefault();
                     if (integraPartition != null)
                     {
                         bool val = (((buf[i + 3] >> j) & 0x1) == 1);
