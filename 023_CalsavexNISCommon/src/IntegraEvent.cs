@@ -300,12 +300,22 @@ namespace Calsavex.NIS.Common
             return descrpition + "\n" + Translation.Texts.IntegrationTime + ": " + integra.GetIntegraTime().ToString("HH:mm:ss");
         }
         /// <summary>
-        /// Always returns the local time at the moment of reading, not the Year, Month, Day, Hour
-        /// and Minute fields.
+        /// Returns the event time built from the Year, Month, Day, Hour and Minute fields. Fields
+        /// that form no valid date (for example month 0) give the local time at reading.
         /// </summary>
         public DateTime EvDateTime
         {
-            get { return DateTime.Now; }
+            get
+            {
+                try
+                {
+                    return new DateTime(Year, Month, Day, Hour, Minute, 0);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    return DateTime.Now;
+                }
+            }
         }
 
         /// <summary>
