@@ -243,7 +243,7 @@ namespace Calsavex.NIS.Common
                 return false;
             }
             // Success is read from the two characters at offset 10 of the reply frame.
-            return commandAnswer.Frame.Substring(10, 2) == "1";
+            return int.Parse(commandAnswer.Frame.Substring(10, 2), NumberStyles.HexNumber) == 1;
         }
 
         public JunsonPrivilegeParameters ReadPopedom(long privInd)
