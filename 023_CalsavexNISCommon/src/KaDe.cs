@@ -231,14 +231,15 @@ namespace Calsavex.NIS.Common
             }
            
 
-            // The timer is created once and then only switched on again, so reconnects do not add
-            // a second Elapsed handler.
+            // The timer is created once and each instance binds its handler once, so reconnects do
+            // not add a second Elapsed handler.
             if (connectTimer == null)
             {
                 connectTimer = new Timer();
                 connectTimer.Interval = 10000;
-                connectTimer.Elapsed += OnTimedEvent;
             }
+            connectTimer.Elapsed -= OnTimedEvent;
+            connectTimer.Elapsed += OnTimedEvent;
             connectTimer.Enabled = true;
 
             StartTimerForCheckingArmFromDatabase();
