@@ -49,8 +49,8 @@ namespace Calsavex.NIS.Common
 
         /// <summary>
         /// One request can be followed by several packets. Each is read with a 50 ms wait until
-        /// none is left. Only the last log is returned, so earlier ones in the same burst are not
-        /// added.
+        /// none is left. Earlier logs in the same burst are added here; only the last log is
+        /// returned.
         /// </summary>
         protected override Log GetNewEventOrAlarm(bool saveLatest = true)
         {
@@ -66,12 +66,14 @@ namespace Calsavex.NIS.Common
                     {
                         KaDeEventBase ev = new KaDeEvent(answer, 4, 0);
                         CheckIfNeedToSynchronizeTime(ev);
+                        if (res != null) SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(res);
                         res = GetEvent(ev);
                         if (saveLatest) LastEvent = ev;
                     }
                     else if (answer[3] == 0xb1)
                     {
                         KaDeAlarmBase alarm = new KaDeAlarm(answer, 4, 0);
+                        if (res != null) SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(res);
                         res = GetAlarm(alarm);
                         if (saveLatest) LastAlarm = alarm;
                     }
