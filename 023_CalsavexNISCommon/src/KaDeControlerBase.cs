@@ -811,9 +811,8 @@ namespace Calsavex.NIS.Common
                         int rez = 0;
                         List<byte> ansList = new List<byte>();
                         // Reads one byte at a time until the buffer ends with 0x45 0x0D and holds
-                        // at least three bytes; ReadByte returns -1 at end of stream and that byte
-                        // is skipped, so a peer that never sends the terminator keeps this loop
-                        // running under the lock.
+                        // at least three bytes; ReadByte returns -1 at end of stream, and then no
+                        // answer is returned.
                         while (ansList.Count <= 2 || (ansList[ansList.Count - 2] != 0x45 || ansList[ansList.Count - 1] != 0x0D))
                         {
                             if (networkStream != null)
@@ -822,6 +821,10 @@ namespace Calsavex.NIS.Common
                                 if (rez != -1)
                                 {
                                     ansList.Add((byte)rez);
+                                }
+                                else
+                                {
+                                    return null;
                                 }
                             }
                         }
@@ -947,8 +950,7 @@ namespace Calsavex.NIS.Common
 
         /// <summary>
         /// Keeps asking while a page returns exactly 10 alarms, which means more may follow. A bad
-        /// CRC or missing answer disconnects, and because evList is then unchanged the loop may
-        /// repeat if the previous page held 10.
+        /// CRC or missing answer disconnects and ends the paging.
         /// </summary>
         private void ReadAlarms(List<Log> currentEvents)
         {
@@ -969,6 +971,7 @@ namespace Calsavex.NIS.Common
                 else
                 {
                     Disconnect();
+                    evList.Clear();
                 }
 
                 Thread.Sleep(50);
@@ -1141,6 +1144,7 @@ namespace Calsavex.NIS.Common
                 else
                 {
                     Disconnect();
+                    evList.Clear();
                 }
 
                 Thread.Sleep(50);
