@@ -272,9 +272,8 @@ namespace Calsavex.NIS.Common
             List<KaDeExtensionRelayD> outputs = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAllChildrenForLogicalParentOfType<KaDeExtensionRelayD>(Id);
             if (outputs != null && outputs.Count > 0)
             {
-                // Loops to OutputNb, not to a count of extension relays. The RelayExtensionStates
-                // array must therefore hold at least OutputNb entries.
-                for (int i = 0; i < OutputNb; i++)
+                // Loops over every entry of the RelayExtensionStates array.
+                for (int i = 0; i < array.Length; i++)
                 {
                     KaDeExtensionRelayD output = outputs.FirstOrDefault(o => o.Nb == i + 1);
                     if (output != null)
@@ -634,7 +633,8 @@ namespace Calsavex.NIS.Common
                 if (myStreamNetworkForEvent != null && myStreamNetworkForEvent.CanRead)
                 {
                     // A read gets at most 0x138 bytes. The buffer keeps its full length even when
-                    // fewer bytes arrive, so the parser sees trailing zeros.
+                    // fewer bytes arrive, so the parser sees trailing zeros; a zero-byte read means
+                    // the panel closed the link.
                     int buffSize = myClientForEvent.ReceiveBufferSize;
                     if (buffSize > 0)
                     {
@@ -643,7 +643,12 @@ namespace Calsavex.NIS.Common
                             buffSize = 0x138;
                         }
                         byte[] buffer = new byte[buffSize];
-                        myStreamNetworkForEvent.Read(buffer, 0, buffSize);
+                        int read = myStreamNetworkForEvent.Read(buffer, 0, buffSize);
+                        if (read <= 0)
+                        {
+                            DisconnectController();
+                            return null;
+                        }
                         return buffer;
                     }
                 }
