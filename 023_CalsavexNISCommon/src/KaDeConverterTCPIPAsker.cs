@@ -345,7 +345,7 @@ namespace Calsavex.NIS.Common
                     (cont as KaDeControllerConverterTCPIP).cardOperation = operation;
                     cardNumber = cardParams.CardNumber;
 
-                    int employeeCode = int.Parse(cardParams.EmployeeId);
+                    employeeCode = int.Parse(cardParams.EmployeeId);
                     long cardNb = long.Parse(cardParams.CardNumber);
                     byte cardGroup = (byte)cardParams.CardAccessGroupId;
                     byte firstCard = (byte)((cardParams.FirstCard == true) ? 1 : 0);
@@ -418,7 +418,8 @@ namespace Calsavex.NIS.Common
 
                 // Puts every controller into monitoring mode once before polling starts, closing
                 // the socket after each one.
-                SendAndReadAswer(cont, KaDeProtocol.GetEnterMonitoringMode(AddressesList[i]), 2000, true);
+                if (cont != null)
+                    SendAndReadAswer(cont, KaDeProtocol.GetEnterMonitoringMode(AddressesList[i]), 2000, true);
             }
 
             while (ask)
