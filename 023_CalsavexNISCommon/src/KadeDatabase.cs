@@ -389,13 +389,13 @@ namespace Calsavex.NIS.Common
         /// C:\Kade\Database\x.mdb with id 26 gives C:\Kade\Photos\0000001A.jpg. An index of 0 or -1
         /// leaves no prefix, and callers then skip the controller photo.
         /// </summary>
-        private int IndexPath => databasePath.IndexOf("Database", StringComparison.CurrentCultureIgnoreCase);
+        private int IndexPath => databasePath?.IndexOf("Database", StringComparison.CurrentCultureIgnoreCase) ?? -1;
 
         /// <summary>
         /// This check is case-sensitive, unlike IndexPath. A path whose segment differs in case
         /// from "Database" gets the lower-case "photos\\" folder name.
         /// </summary>
-        private string Photos => (!databasePath.Contains("Database")) ? "photos\\" : "Photos\\";
+        private string Photos => (databasePath?.Contains("Database") != true) ? "photos\\" : "Photos\\";
 
         private string GetKadePhotoPath(int indexPath, string photos, string employeeId)
         {
