@@ -34,13 +34,15 @@ namespace Calsavex.NIS.Common
         public KantechRestACCard() { }
 
         /// <summary>
-        /// CardNb and ACId are not copied, and the extra fields are reset rather than taken from
-        /// the source.
+        /// The extra fields are reset rather than taken from the source.
         /// </summary>
         public KantechRestACCard(ACCard card)
         {
             Id = card.Id;
             Name = card.Name;
+            CardNb = card.CardNb;
+            ACId = card.ACId;
+            CardType = card.CardType;
             ACParentId = card.ACParentId;
             UpdateDateTime = card.UpdateDateTime;
             CanConvertHexDec = card.CanConvertHexDec;
