@@ -318,7 +318,7 @@ namespace Calsavex.NIS.Common
                     {
                         if (group.Type == UserType.Manager && group.CardTypes.Count == 0)
                         {
-                            group.CardTypes = cardTypesSave;
+                            group.CardTypes = Cloner.CloneObject<List<CardSettings>>(cardTypesSave);
                         }
                     }
                     DorsaTor.Essential.GroupsWithUsers.Instance.Save();
