@@ -163,6 +163,7 @@ namespace Calsavex.NIS.Common
                     cardParams.CardState = "2";
                     break;
                 case "PENDING":
+                case "SUSPEND":
                     cardParams.CardState = "3";
                     break;
                 case "EXPIRED":
@@ -202,6 +203,7 @@ namespace Calsavex.NIS.Common
                                 cardParams.CardState2[i] = "2";
                                 break;
                             case "PENDING":
+                            case "SUSPEND":
                                 cardParams.CardState2[i] = "3";
                                 break;
                             case "EXPIRED":
