@@ -531,8 +531,8 @@ namespace Calsavex.NIS.Common.Listec
                                     if (ls != null)
                                     {
                                         // A kept sensor is re-parented to the existing line with
-                                        // the same number, found across all centrals' lines.
-                                        ListecLine l = this.AppObjects.OfType<ListecLine>().Where(x => x.Nb == ls.LineNb).FirstOrDefault();
+                                        // the same number under the selected central.
+                                        ListecLine l = this.AppObjects.OfType<ListecLine>().Where(x => x.Nb == ls.LineNb && x.ParentId == SelectedElement.Id).FirstOrDefault();
                                         if (l != null)
                                         {
                                             ls.ParentId = l.Id;
