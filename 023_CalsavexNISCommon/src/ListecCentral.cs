@@ -1224,6 +1224,7 @@ namespace Calsavex.NIS.Common
                 size = 16;
             }
 
+            bool result = false;
             for (int i = 0; i < size; i++)
             {
                 IListecElement element = null;
@@ -1237,10 +1238,10 @@ namespace Calsavex.NIS.Common
                     {
                         InsertModbusLogErr(element as AppObject, code, type.ToString());
                     }
-                    return res;
+                    result |= res;
                 }
             }
-            return false;
+            return result;
 
         }
         /// <summary>
