@@ -435,11 +435,11 @@ namespace Calsavex.NIS.Common
                     SetMaxPreAlarm(sensorHasMaxPreAlarm);
                     SetAlgorithmPreAlarm(sensorHasAlgorithmalPreAlarm);
                     SetDamage(sensorHasDamage);
-                    // The damage list is derived from the raw register of this call, whatever the
-                    // command was. Each damage is set or cleared on the server according to its
-                    // own active flag.
+                    // The damage list is derived from the raw register of a status frame, live
+                    // or latched; temperature frames are skipped. Each damage is set or cleared
+                    // on the server according to its own active flag.
                     var listOfDamage = ListecTools.GetDamageDescription(data, this);
-                    if (listOfDamage != null)
+                    if (listOfDamage != null && !IsTemperatureData(command))
                     {
                         foreach (var damage in listOfDamage)
                         {
@@ -550,14 +550,18 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
-        /// Only the current list is walked. If newList is shorter, indexing it throws. Extra
-        /// trailing entries in newList are not compared.
+        /// A null newList or one of a different length counts as different. Otherwise the
+        /// entries are compared in order.
         /// </summary>
         private int CompareMeasure(List<MeasureSettings> newList)
         {
             var result = 0;
             if (MeasureSettings != null)
             {
+                if (newList == null || newList.Count != MeasureSettings.Count)
+                {
+                    return 1;
+                }
                 for (var i = 0; i < MeasureSettings.Count; i++)
                 {
                     if (MeasureSettings[i].CompareTo(newList[i]) != 0)
@@ -1087,7 +1091,7 @@ namespace Calsavex.NIS.Common
                     {
                         if (listecData.TemperatureType == ListecTemperatureType.LastMeasuredTemperature)
                         {
-                            if (MeasureSettingsInUse != null && TemperatureSettingsEnabled)
+                            if (MeasureSettingsInUse != null && TemperatureSettingsEnabled && MeasureSettingsInUse.Any(x => (x as ListecTemperatureSettings).Type == ListecTemperatureType.LastMeasuredTemperature && (x as ListecTemperatureSettings).IsAlternative == hasAlternative))
                             {
                                 if (MeasureSettingsInUse.Count > 0)
                                 {
@@ -1133,7 +1137,7 @@ namespace Calsavex.NIS.Common
                         }
                         if (listecData.TemperatureType == ListecTemperatureType.DifferenceTemperature)
                         {
-                            if (MeasureSettingsInUse != null && TemperatureSettingsEnabled)
+                            if (MeasureSettingsInUse != null && TemperatureSettingsEnabled && MeasureSettingsInUse.Any(x => (x as ListecTemperatureSettings).Type == ListecTemperatureType.DifferenceTemperature && (x as ListecTemperatureSettings).IsAlternative == hasAlternative))
                             {
                                 if (MeasureSettingsInUse.Count > 0)
                                 {
