@@ -54,8 +54,7 @@ namespace Calsavex.NIS.Common
         {
             get 
             {
-                // The final else returns AlternativeMaxOnly, not "normal", which is not registered
-                // in InitImages.
+                // The final else returns the plain "normal" image registered in InitImages.
                 if (IsMaxOnly && IsAlternative)
                 {
                     return ObtainImage("AlternativeMaxOnly");
@@ -70,7 +69,7 @@ namespace Calsavex.NIS.Common
                 }
                 else
                 {
-                    return ObtainImage("AlternativeMaxOnly");
+                    return ObtainImage("normal");
                 }
             }
         }
@@ -116,6 +115,7 @@ namespace Calsavex.NIS.Common
             bitmapEntries.Add("bypass");
             bitmapEntries.Add("damage");
             bitmapEntries.Add("noCom");
+            bitmapEntries.Add("normal");
             bitmapEntries.Add("preAlarm");
             bitmapEntries.Add("service");
         }
