@@ -93,7 +93,7 @@ namespace Calsavex.NIS.Common
 			if (HasActive(State.bypass) != !val)
 				if (SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.bypass, !val))
 				{
-					LogType logType = val ? LogType.ZoneDisabled : LogType.ZoneEnabled;
+					LogType logType = val ? LogType.ZoneEnabled : LogType.ZoneDisabled;
 					SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(new DeviceLog(logType, this, Name, Log.GetTypeDescription(logType), DateTime.Now));
 				}
 		}
@@ -313,11 +313,11 @@ namespace Calsavex.NIS.Common
 					this.SetAlgorithmPreAlarm(algPreAlarm);
 
 					this.SetDamage(damage);
-					// Trouble descriptions are derived from the register just received, whatever
-					// its tag. Each trouble is set or unset on the server to match its current
-					// flag.
+					// Trouble descriptions are derived from the status register just received;
+					// temperature registers are skipped. Each trouble is set or unset on the
+					// server to match its current flag.
 					var troubles = ListecTools.GetDamageDescription(data,this);
-					if (troubles != null)
+					if (troubles != null && !IsTemperatureData(command))
 					{
 						foreach (ListecCentralTroubleStatus trStat in troubles)
 						{
@@ -956,7 +956,7 @@ namespace Calsavex.NIS.Common
 					{
 						// set temperature alarms states
 
-						if (MeasureSettingsInUse != null && TemperatureSettingsEnabled)
+						if (MeasureSettingsInUse != null && TemperatureSettingsEnabled && MeasureSettingsInUse.Any(x => x is ListecTemperatureSettings m && m.Type == ListecTemperatureType.ZoneMeanTemperature && m.IsAlternative == alter))
 						{
 							if (MeasureSettingsInUse.Count > 0)
 							{
