@@ -68,9 +68,8 @@ namespace Calsavex.NIS.Common
                 }
                 else
                 {
-                    // With neither flag set, the AlternativeMaxOnly image is returned, because
-                    // "normal" is not registered here.
-                    return ObtainImage("AlternativeMaxOnly");
+                    // With neither flag set, the plain normal image is returned.
+                    return ObtainImage("normal");
                 }
             }
         }
@@ -115,6 +114,7 @@ namespace Calsavex.NIS.Common
             bitmapEntries.Add("bypass");
             bitmapEntries.Add("damage");
             bitmapEntries.Add("noCom");
+            bitmapEntries.Add("normal");
             bitmapEntries.Add("preAlarm");
             bitmapEntries.Add("service");
         }
