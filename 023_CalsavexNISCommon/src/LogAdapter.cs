@@ -157,9 +157,9 @@ namespace Calsavex.NIS.Common
         {
             get
             {
-                // AccessEvent makes IsDeviceLog true but is not a DeviceLog, so this cast throws
-                // for an access event.
-                if (IsDeviceLog)
+                // AccessEvent makes IsDeviceLog true but is not a DeviceLog, so an access event
+                // yields 0 here.
+                if (Log is DeviceLog)
                     return ((DeviceLog)Log).DevId;
                 return 0L;
             }
@@ -243,6 +243,7 @@ namespace Calsavex.NIS.Common
             {
                 // The backing field only detects changes; the value shown always comes from the
                 // Alarm itself.
+                isAlarmMuted = Log is Alarm && ((Alarm)Log).IsMuted;
                 if (SetProperty(ref isAlarmMuted, value, "IsAlarmMuted") && Log is Alarm)
                 {
                     ((Alarm)Log).IsMuted = value;
