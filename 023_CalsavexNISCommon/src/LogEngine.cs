@@ -319,10 +319,16 @@ namespace Calsavex.NIS.Common
 
                         logMutex.WaitOne();
                         additionalLogMutex.WaitOne();
-                        array = AddLogsFromFileNewVersionWithPacket(filename
-                            , lp.From, lp.To, lp.Filter, lp.TimeFilter, additionalInfofilename, stopIndex, locateXmlTagStart, lp.Category);
-                        logMutex.ReleaseMutex();
-                        additionalLogMutex.ReleaseMutex();
+                        try
+                        {
+                            array = AddLogsFromFileNewVersionWithPacket(filename
+                                , lp.From, lp.To, lp.Filter, lp.TimeFilter, additionalInfofilename, stopIndex, locateXmlTagStart, lp.Category);
+                        }
+                        finally
+                        {
+                            logMutex.ReleaseMutex();
+                            additionalLogMutex.ReleaseMutex();
+                        }
                     }
 
                 }
@@ -428,10 +434,15 @@ namespace Calsavex.NIS.Common
 
                 String filename = LogsTools.LogPath + alp.indexFileInfo.dayFile.ToString("yyyy_MM_dd") + ".xml";
                 String additionalInfofilename = LogsTools.LogPath + alp.indexFileInfo.dayFile.ToString("yyyy_MM_dd") + "_add.xml";
-                array = AddLogsFromFileNewVersionWithPacket(filename, alp.From, alp.To, alp.Filter, alp.TimeFilter, additionalInfofilename, alp.indexFileInfo.stopIndex, alp.indexFileInfo.startIndex, alp.Category);
-
-                logMutex.ReleaseMutex();
-                additionalLogMutex.ReleaseMutex();
+                try
+                {
+                    array = AddLogsFromFileNewVersionWithPacket(filename, alp.From, alp.To, alp.Filter, alp.TimeFilter, additionalInfofilename, alp.indexFileInfo.stopIndex, alp.indexFileInfo.startIndex, alp.Category);
+                }
+                finally
+                {
+                    logMutex.ReleaseMutex();
+                    additionalLogMutex.ReleaseMutex();
+                }
                 if (alp.indexFileInfo.startIndex > 0)
                 {
                     String tempFilename = LogsTools.LogPath + alp.indexFileInfo.dayFile.Date.ToString("yyyy_MM_dd") + ".xml";
@@ -583,7 +594,7 @@ namespace Calsavex.NIS.Common
 
                             // Links extra information by matching log Id from the _add.xml file of
                             // the same day.
-                            log.AdditionalInfo = addLogList.Find(addLog => addLog.LogId == log.Id);
+                            log.AdditionalInfo = addLogList.Find(addLog => addLog != null && addLog.LogId == log.Id);
                         }
 
                         // The buffer is reset after each entry, including ones that failed to
