@@ -150,6 +150,8 @@ namespace Calsavex.NIS.Common
                 if (!string.IsNullOrEmpty(this.Password))
                     DecryptedPassword = this.Password;
 
+                // A handle left open by a connection lost while polling is released first.
+                CloseConnection();
                 int iRet = MXIO_CS.MXEIO_E1K_Connect(System.Text.Encoding.UTF8.GetBytes(IP), (UInt16)Port, Timeout, hConnection, System.Text.Encoding.UTF8.GetBytes(DecryptedPassword));
                 CheckErr(iRet, "MXEIO_E1K_Connect");
                 if (iRet == 0)
@@ -195,8 +197,11 @@ namespace Calsavex.NIS.Common
                                                 }
                                             }
                                         }
-                                        else 
+                                        else
+                                        {
+                                            CloseConnection();
                                             return false;
+                                        }
                                     }
 
                                     // Marks every child active before the E1212 step below, which
@@ -243,7 +248,10 @@ namespace Calsavex.NIS.Common
                                             }
                                         }
                                         else
+                                        {
+                                            CloseConnection();
                                             return false;
+                                        }
                                     }
                                         
 
@@ -279,6 +287,7 @@ namespace Calsavex.NIS.Common
                                 break;
                         }
                     }
+                    CloseConnection();
                 }
             }
             catch (Exception e)
@@ -492,6 +501,15 @@ namespace Calsavex.NIS.Common
         #endregion
 
         #region private
+        private void CloseConnection()
+        {
+            lock (this)
+            {
+                if (hConnection[0] != 0)
+                    MXIO_CS.MXEIO_Disconnect(hConnection[0]);
+                hConnection[0] = 0;
+            }
+        }
         private void resetMoxaChildrenActiveValue()
         {
             foreach (AppObject ao in SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(this.Id))
@@ -621,6 +639,7 @@ namespace Calsavex.NIS.Common
             // stay connected once the link is closed.
             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState((AppObject)this, State.connected, false);
             SetAllChildrenDefaultState(false);
+            CloseConnection();
             return base.Disconnect();
         }
     }

@@ -77,6 +77,18 @@ public static class MXIO_CS
         return Init.MXIO_ERR_OK;
     }
 
+    /// <summary>
+    /// Closes the connection that the handle names.
+    /// </summary>
+    public static int MXEIO_Disconnect(int handle)
+    {
+        TcpClient client;
+        if (!s_connections.TryRemove(handle, out client))
+            return Init.MXIO_ERR_CONNECTION_HANDLE;
+        client.Close();
+        return Init.MXIO_ERR_OK;
+    }
+
     public static int MXIO_GetModuleType(int handle, byte slot, ushort[] moduleType)
     {
         return NotSupported(handle);
