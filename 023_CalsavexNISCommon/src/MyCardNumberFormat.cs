@@ -63,7 +63,7 @@ namespace Calsavex.NIS.Common
                     if (info.GetValue(this) is IComparable)
                     {
                         // Returns -1 on the first difference. A null property on this object skips
-                        // the IComparable and ICollection branches, and ToString then throws.
+                        // the IComparable and ICollection branches and is then checked against null.
                         if ((info.GetValue(this) as IComparable).CompareTo(info.GetValue(obj)) != 0)
                             return -1;
                     }
@@ -73,7 +73,7 @@ namespace Calsavex.NIS.Common
                         // properties after it are not compared.
                         return Tools.Compare(info.GetValue(this) as ICollection, info.GetValue(obj) as ICollection);
                     }
-                    else if (info.GetValue(this).ToString() != info.GetValue(obj).ToString())
+                    else if (info.GetValue(this) == null ? info.GetValue(obj) != null : (info.GetValue(obj) == null || info.GetValue(this).ToString() != info.GetValue(obj).ToString()))
                         return -1;
                 }
             }
@@ -192,11 +192,12 @@ namespace Calsavex.NIS.Common
                     }
                     else if (info.GetValue(this) is ICollection)
                     {
-                        // AdditionalCardFormats is the only collection property, so its comparison
-                        // returns immediately and any properties after it are not compared.
-                        return Tools.Compare(info.GetValue(this) as ICollection, info.GetValue(obj) as ICollection);
+                        // AdditionalCardFormats is the only collection property; a difference in it
+                        // returns -1 and the remaining properties are still compared.
+                        if (Tools.Compare(info.GetValue(this) as ICollection, info.GetValue(obj) as ICollection) != 0)
+                            return -1;
                     }
-                    else if (info.GetValue(this).ToString() != info.GetValue(obj).ToString())
+                    else if (info.GetValue(this) == null ? info.GetValue(obj) != null : (info.GetValue(obj) == null || info.GetValue(this).ToString() != info.GetValue(obj).ToString()))
                         return -1;
                 }
             }
