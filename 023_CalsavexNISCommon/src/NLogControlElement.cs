@@ -204,9 +204,8 @@ namespace Calsavex.NIS.Common
 			// Only the first newly selected filter is used; the list is rebuilt from scratch from
 			// the client's current logs.
 			MyFilter = e.AddedItems[0] as Filter;
-			// Nulling first makes Insert create a fresh collection, so rows from the previous
-			// filter are dropped.
-			logCollection = null;
+			// A fresh collection is created first, so rows from the previous filter are dropped.
+			logCollection = new ObservableCollection<ILogAdapter>();
 			
 			foreach (LogAdapter log in ClientSide.ClientSide.Instance.CurrentLogs.AsEnumerable)
 				TryAdd(log);
