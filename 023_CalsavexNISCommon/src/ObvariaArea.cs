@@ -271,7 +271,7 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
                             {
                                 SetElemState(this, State.sabotage, false,
                                                LogType.inputSabotage, Translation.dictionary.Instance["Sabotage"],
-                                               LogType.startSabotage, Translation.dictionary.Instance["End of sabotage"]);
+                                               LogType.endSabotage, Translation.dictionary.Instance["End of sabotage"]);
                             }
                             if (areaState.FLFIrTamper || areaState.FLFTamper)
                             {
