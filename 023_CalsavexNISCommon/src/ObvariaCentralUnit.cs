@@ -710,8 +710,12 @@ namespace Calsavex.NIS.Common
                 var desc = x.Name + " " + x.DeviceElementInformation;
                 var numberDetector = x.ObvariaDeviceId.ToString("D2");
                 // FirstOrDefault returns null when the detector has no FLAnn_state entry, and
-                // ao.Description then throws NullReferenceException.
+                // such a detector is skipped.
                 var ao = x.ObvariaSNMPData.Where(y => y.Description == string.Format("FLA{0}_state", numberDetector)).FirstOrDefault();
+                if (ao == null)
+                {
+                    return;
+                }
                 var result = SendMessage(GetVariableDeviceStateByPattern(ao.Description, x), desc);
                 if (result.HasError)
                 {
@@ -766,6 +770,10 @@ namespace Calsavex.NIS.Common
                         var desc = x.Name + " " + x.DeviceElementInformation;
                         var numberAreas = x.ObvariaDeviceId.ToString("D2");
                         var ao = x.ObvariaSNMPData.Where(y => y.Description == string.Format("area{0}_state", numberAreas)).FirstOrDefault();
+                        if (ao == null)
+                        {
+                            return;
+                        }
                         var result = SendMessage(GetVariableDeviceStateByPattern(ao.Description, x), desc);
                         if (result.HasError)
                         {
@@ -3008,7 +3016,7 @@ namespace Calsavex.NIS.Common
                 else
                 {
                     AddDevEvent(LogType.ObvariaFLERestored, IODeviceOid, oid, eventValue);
-                    SetCentralUnitState(State.fleError, eventValue, LogType.ObvariaFLEError);
+                    SetCentralUnitState(State.fleError, eventValue, LogType.ObvariaFLERestored);
                     foreach (var exp in Expanders)
                     {
                         SetExpanderState(exp, State.damage, eventValue, LogType.Damage_Restore);
@@ -3135,7 +3143,7 @@ namespace Calsavex.NIS.Common
                     if (HasExpanders() && HasActive(State.fleError))
                     {
                         AddDevEvent(LogType.ObvariaFLERestored, IODeviceOid, oid, 0);
-                        SetCentralUnitState(State.fleError, 0, LogType.ObvariaFLEError);
+                        SetCentralUnitState(State.fleError, 0, LogType.ObvariaFLERestored);
                         foreach (var exp in Expanders)
                         {
                             SetExpanderState(exp, State.damage, 0, LogType.Damage_Restore);
@@ -3164,13 +3172,13 @@ namespace Calsavex.NIS.Common
                 {
                     if (monitState.Unsynchronized)
                     {
-                        AddDevEvent(LogType.ObvariaTimeSynchronized, IODeviceOid, oid, 0);
+                        AddDevEvent(LogType.ObvariaTimeUnsynchronized, IODeviceOid, oid, 0);
                         SetMonitoringUnitState(monit, State.synchronized, 0, LogType.ObvariaTimeUnsynchronized);
                         SetMonitoringUnitDetectorsState(monit, State.synchronized, 0, LogType.ObvariaTimeUnsynchronized, false);
                     }
                     else
                     {
-                        if (monit.HasActive(State.synchronized))
+                        if (!monit.HasActive(State.synchronized))
                         {
                             AddDevEvent(LogType.ObvariaTimeSynchronized, IODeviceOid, oid, 1);
                             SetMonitoringUnitState(monit, State.synchronized, 1, LogType.ObvariaTimeSynchronized);
@@ -3185,7 +3193,7 @@ namespace Calsavex.NIS.Common
                     }
                     else
                     {
-                        if (monit.HasActive(State.synchronized))
+                        if (monit.HasActive(State.transmitionError))
                         {
                             AddDevEvent(LogType.ObvariaFLMRestored, IODeviceOid, oid, 0);
                             SetMonitoringUnitState(monit, State.transmitionError, 0, LogType.ObvariaFLMRestored);
@@ -3496,50 +3504,53 @@ namespace Calsavex.NIS.Common
 
             Console.WriteLine("TimestampNow: {0}", timestampNow);
             long sleep_time = 0;
-            if (heartbeatTimestamp == null)
+            lock (balanceLock)
             {
-                heartbeatTimestamp = new List<long>();
-            }
-            if (heartbeatTimestamp.Count == 0)
-            {
-
-                heartbeatTimestamp.Add(timestampNow);
-                return;
-            }
-            else if (heartbeatTimestamp.Count == 1)
-            {
-                heartbeatTimestamp.Add(timestampNow);
-                // Five times the first observed interval, in seconds. Two beats within the same
-                // second give 0, and the watchdog then fires on its first check.
-                sleep_time = (heartbeatTimestamp[1] - heartbeatTimestamp[0]) * 5;
-                AskStateHeartbeatTimeout = sleep_time;
-                Console.WriteLine("SleepTime: {0}", sleep_time);
-                BackgroundWorkerHeartBeats = new BackgroundWorker();
-                if (BackgroundWorkerHeartBeats.IsBusy)
+                if (heartbeatTimestamp == null)
                 {
-                    BackgroundWorkerHeartBeats.CancelAsync();
+                    heartbeatTimestamp = new List<long>();
                 }
-                BackgroundWorkerHeartBeats.DoWork += new DoWorkEventHandler(BackgroundWorkerHeartBeat_DoWork);
-                BackgroundWorkerHeartBeats.RunWorkerCompleted += new RunWorkerCompletedEventHandler(BackgroundWorkerHeartBeat_RunWorkerCompleted);
-                BackgroundWorkerHeartBeats.WorkerReportsProgress = false;
-                BackgroundWorkerHeartBeats.WorkerSupportsCancellation = true;
-                BackgroundWorkerHeartBeats.RunWorkerAsync();
-                return;
-            }
-            else if (heartbeatTimestamp.Count > 1)
-            {
-                heartbeatTimestamp.Add(timestampNow);
-            }
+                if (heartbeatTimestamp.Count == 0)
+                {
+
+                    heartbeatTimestamp.Add(timestampNow);
+                    return;
+                }
+                else if (heartbeatTimestamp.Count == 1)
+                {
+                    heartbeatTimestamp.Add(timestampNow);
+                    // Five times the first observed interval, in seconds. Two beats within the same
+                    // second give 0, and the watchdog then fires on its first check.
+                    sleep_time = (heartbeatTimestamp[1] - heartbeatTimestamp[0]) * 5;
+                    AskStateHeartbeatTimeout = sleep_time;
+                    Console.WriteLine("SleepTime: {0}", sleep_time);
+                    BackgroundWorkerHeartBeats = new BackgroundWorker();
+                    if (BackgroundWorkerHeartBeats.IsBusy)
+                    {
+                        BackgroundWorkerHeartBeats.CancelAsync();
+                    }
+                    BackgroundWorkerHeartBeats.DoWork += new DoWorkEventHandler(BackgroundWorkerHeartBeat_DoWork);
+                    BackgroundWorkerHeartBeats.RunWorkerCompleted += new RunWorkerCompletedEventHandler(BackgroundWorkerHeartBeat_RunWorkerCompleted);
+                    BackgroundWorkerHeartBeats.WorkerReportsProgress = false;
+                    BackgroundWorkerHeartBeats.WorkerSupportsCancellation = true;
+                    BackgroundWorkerHeartBeats.RunWorkerAsync();
+                    return;
+                }
+                else if (heartbeatTimestamp.Count > 1)
+                {
+                    heartbeatTimestamp.Add(timestampNow);
+                }
 
 
-            // Only one entry is dropped per call, so the list holds at most five timestamps. The
-            // watchdog compares against the oldest one that is kept.
-            if (heartbeatTimestamp.Count > 5)
-            {
-                heartbeatTimestamp.Remove(heartbeatTimestamp.First());
-            }
+                // Only one entry is dropped per call, so the list holds at most five timestamps. The
+                // watchdog compares against the oldest one that is kept.
+                if (heartbeatTimestamp.Count > 5)
+                {
+                    heartbeatTimestamp.Remove(heartbeatTimestamp.First());
+                }
 
-            Console.WriteLine("Ilość wpisów w tablicy Timestampu: {0}", heartbeatTimestamp.Count);
+                Console.WriteLine("Ilość wpisów w tablicy Timestampu: {0}", heartbeatTimestamp.Count);
+            }
 
         }
 
@@ -3558,20 +3569,33 @@ namespace Calsavex.NIS.Common
             while (IsConnected)
             {
                 long timestampNow = new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds();
-                // First() throws on an empty list. That happens if the timestamps were cleared
-                // while this loop keeps running for one more pass after its own CancelAsync.
-                if ((timestampNow - heartbeatTimestamp.First()) > AskStateHeartbeatTimeout)
+                // The timestamps are shared with the trap thread, so they are read under the lock.
+                // An empty list means the watchdog has nothing to compare and ends.
+                long oldestTimestamp;
+                lock (balanceLock)
+                {
+                    if (heartbeatTimestamp.Count == 0)
+                    {
+                        break;
+                    }
+                    oldestTimestamp = heartbeatTimestamp.First();
+                }
+                if ((timestampNow - oldestTimestamp) > AskStateHeartbeatTimeout)
                 {
                     Console.WriteLine("Sprawdz połączenie bo róznica wynosi ponad {0}", AskStateHeartbeatTimeout);
                     AskForStatesSingle();
-                    heartbeatTimestamp.Clear();
-                    // CancelAsync only sets CancellationPending. This loop checks IsConnected, not
-                    // the cancel flag, so the worker keeps looping while the unit is connected.
-                    BackgroundWorkerHeartBeats.CancelAsync();
+                    // CancelAsync only sets CancellationPending. The loop ends here, and the next
+                    // two heartbeats start a new worker.
+                    lock (balanceLock)
+                    {
+                        BackgroundWorkerHeartBeats.CancelAsync();
+                        heartbeatTimestamp.Clear();
+                    }
+                    break;
                 }
                 else
                 {
-                    Console.WriteLine("róznica wynosi {0}", timestampNow - heartbeatTimestamp.First());
+                    Console.WriteLine("róznica wynosi {0}", timestampNow - oldestTimestamp);
                 }
 
                 // Convert.ToInt32 on a long limit above int range throws OverflowException. The

@@ -2025,7 +2025,7 @@ new Order(OrderKind.voltage)
                 }
                 else {
                     AddDevEvent(LogType.FLEErrorRestored, IODeviceOid, oid, eventValue);
-                    SetCentralUnitState(State.fleError, eventValue, LogType.FLEError);
+                    SetCentralUnitState(State.fleError, eventValue, LogType.FLEErrorRestored);
                     foreach (var exp in Expanders) {
                         SetExpanderState(exp, State.damage, eventValue, LogType.EndOfDamage);
                     }
@@ -2127,7 +2127,7 @@ new Order(OrderKind.voltage)
                     if (HasExpanders()) {
                         if (HasActive(State.fleError)) {
                             AddDevEvent(LogType.FLEErrorRestored, IODeviceOid, oid, 0);
-                            SetCentralUnitState(State.fleError, 0, LogType.FLEError);
+                            SetCentralUnitState(State.fleError, 0, LogType.FLEErrorRestored);
                             foreach (var exp in Expanders) {
                                 SetExpanderState(exp, State.damage, 0, LogType.EndOfDamage);
                             }
@@ -2155,7 +2155,7 @@ new Order(OrderKind.voltage)
                         SetMonitoringUnitDetectorsState(m, State.synchronized, 0, LogType.unsynchronized, false);
                     }
                     else {
-                        if (m.HasActive(State.synchronized)) {
+                        if (!m.HasActive(State.synchronized)) {
                             AddDevEvent(LogType.synchronized, IODeviceOid, oid, 1);
                             SetMonitoringUnitState(m, State.synchronized, 1, LogType.synchronized);
                             SetMonitoringUnitDetectorsState(m, State.synchronized, 1, LogType.synchronized, false);
@@ -2168,7 +2168,7 @@ new Order(OrderKind.voltage)
                         SetMonitoringUnitDetectorsState(m, State.transmitionError, 1, LogType.FLMError, true);
                     }
                     else {
-                        if (m.HasActive(State.synchronized)) {
+                        if (m.HasActive(State.transmitionError)) {
                             AddDevEvent(LogType.FLMErrorRestored, IODeviceOid, oid, 0);
                             SetMonitoringUnitState(m, State.transmitionError, 0, LogType.FLMErrorRestored);
                             SetMonitoringUnitDetectorsState(m, State.transmitionError, 0, LogType.FLMErrorRestored, true);
