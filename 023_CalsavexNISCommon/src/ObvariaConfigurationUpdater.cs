@@ -45,6 +45,8 @@ namespace Calsavex.NIS.Common
             try
             {
                 var reg = DefaultObjectRegistry.Instance;
+                ObvariaJSONException = null;
+                ObvariaMIBException = null;
 
                 // NullValueHandling.Include and DefaultValueHandling.Include are set explicitly so
                 // that nulls and default values in the file are applied to the model as written.
