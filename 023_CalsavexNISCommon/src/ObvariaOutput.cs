@@ -259,7 +259,7 @@ namespace Calsavex.NIS.Common
             var desc = Name;
             try
             {
-                if (e.Response == null)
+                if (e.Response == null && e.Request.Description == String.Format("{0}{1}_out{2}_raw", ParentDeviceType, ParentDeviceNumber.ToString("D2"), Nb.ToString("D2")))
                 {
                     throw new Exception(dictionary.Instance["NoData"]);
                 }
