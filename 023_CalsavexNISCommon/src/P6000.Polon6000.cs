@@ -49,7 +49,7 @@ namespace Calsavex.NIS.Common
 		private List<Slave> slaveList = null;
 
 		/// <summary>
-		/// Raw register 0 of the panel, captured only while the alarm flag is set. SetCentralAlarm
+		/// Raw register 0 of the panel, captured on every central read. SetCentralAlarm
 		/// compares bits 1 to 4 of this value against lastCentralAlarmState to decide which alarm
 		/// logs to write.
 		/// </summary>
@@ -699,6 +699,7 @@ namespace Calsavex.NIS.Common
 						SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(new DeviceLog(LogType.testAlarmOff, this, Name, Translation.dictionary.Instance["End of test alarm"], DateTime.Now, true));
 					}
 				}
+				lastCentralAlarmState = actualCentraAlarmState;
 			}
 		}
 		/// <summary>
@@ -1888,6 +1889,10 @@ namespace Calsavex.NIS.Common
 					{
 						actualCentraAlarmState = (UInt16)data[0];
 						
+					}
+					else
+					{
+						actualCentraAlarmState = (UInt16)data[0];
 					}
 					if (centerState.AlarmCentralState)
 					{
