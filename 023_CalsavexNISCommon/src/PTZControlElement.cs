@@ -368,6 +368,8 @@ namespace Calsavex.NIS.Common
                     {
                         // Keeps the selector in step when the id is set from code or properties.
                         Basic.ComboBoxVideoDisplays.SelectedItem = DisplayElement;
+                        DisplayElement.VideoControlLoaded -= DisplayElement_VideoControlLoaded;
+                        DisplayElement.VideoControlLoaded += DisplayElement_VideoControlLoaded;
                         AttachDisplayElementEvents();
                     }
                 }
@@ -412,7 +414,10 @@ namespace Calsavex.NIS.Common
             // If the display's video control is not loaded yet, PTZ events are hooked once it
             // loads.
             if (DisplayElement != null)
+            {
+                DisplayElement.VideoControlLoaded -= DisplayElement_VideoControlLoaded;
                 DisplayElement.VideoControlLoaded += new EventHandler(DisplayElement_VideoControlLoaded);
+            }
             Basic.ComboBoxVideoDisplays.SelectionChanged += new SelectionChangedEventHandler(ComboboxVideoDisplays_SelectionChanged);
         }
 
@@ -428,7 +433,8 @@ namespace Calsavex.NIS.Common
         private void DetachDisplayElementEvents()
         {
             DisplayElement.VideoControlLoaded -= DisplayElement_VideoControlLoaded;
-            DisplayElement.VideoControl.MediaElement.PtzValueChanged -= DisplayElement_PtzValueChanged;
+            if (DisplayElement.VideoControl != null)
+                DisplayElement.VideoControl.MediaElement.PtzValueChanged -= DisplayElement_PtzValueChanged;
         }
 
         private void ComboboxVideoDisplays_SelectionChanged(object sender, SelectionChangedEventArgs e)
