@@ -47,8 +47,8 @@ namespace Calsavex.NIS.Common
         bool ignorRefresh;
         void slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // Any slider value change, including one caused by SetDuty during a refresh, marks the
-            // next refresh to be skipped.
+            // Any slider value change marks the next refresh to be skipped; Refresh clears the
+            // flag again after its own SetDuty.
             ignorRefresh = true;
             if (dutySlider.IsLabelUpdateNeeded )
             {
@@ -101,6 +101,7 @@ namespace Calsavex.NIS.Common
             if (!ignorRefresh || pwm is ISimulator) { //the ignorRefresh is for a situation when the server does not update the new value until the value is set again from the client
                 dutyLabel.SetValue(pwm.Duty);
                 dutySlider.SetDuty(pwm.Duty);
+                ignorRefresh = false;
             }
             else {
                 ignorRefresh = false;
