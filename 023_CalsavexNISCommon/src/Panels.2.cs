@@ -60,7 +60,10 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public Panel GetPanelBy(long id)
         {
-            return (LPanels.Where(panel => panel.Id == id)).FirstOrDefault();
+            lock (SyncRoot)
+            {
+                return (LPanels.Where(panel => panel.Id == id)).FirstOrDefault();
+            }
         }
 
         /// <summary>
@@ -107,17 +110,20 @@ namespace Calsavex.NIS.Common
         {
             List<Panel> changedPanels = new List<Panel>();
             bool anChanged = false;
-            foreach (var item in LPanels)
+            lock (SyncRoot)
             {
-                if (item.ChangeDeviceApperanceOnOtherPanel(pack))
+                foreach (var item in LPanels)
                 {
-                    changedPanels.Add(item);
-                    anChanged = true;
+                    if (item.ChangeDeviceApperanceOnOtherPanel(pack))
+                    {
+                        changedPanels.Add(item);
+                        anChanged = true;
+                    }
                 }
-            }
-            if (anChanged)
-            {
-                Save();
+                if (anChanged)
+                {
+                    Save();
+                }
             }
             return changedPanels;
         }
@@ -143,19 +149,22 @@ namespace Calsavex.NIS.Common
             return aIds;
         }
         /// <summary>
-        /// Unlike getVirtualZoneIdList this walks the list without taking SyncRoot. Returns the
-        /// first zone with the id, or null.
+        /// Like getVirtualZoneIdList this walks the list under SyncRoot. Returns the first zone
+        /// with the id, or null.
         /// </summary>
         public VirtualZone getVirtualZoneById(long id)
         {
-            foreach (var panel in _panelList)
+            lock (SyncRoot)
             {
-                var vzs = panel.GetElementsOfType<VirtualZone>();
-                foreach (VirtualZone vz in vzs)
+                foreach (var panel in _panelList)
                 {
-                    if (vz.Id == id)
-                        return vz;
+                    var vzs = panel.GetElementsOfType<VirtualZone>();
+                    foreach (VirtualZone vz in vzs)
+                    {
+                        if (vz.Id == id)
+                            return vz;
 
+                    }
                 }
             }
             return null;
@@ -211,7 +220,10 @@ namespace Calsavex.NIS.Common
             }
             // Panels whose ids are not in the group are left out; ids in the group that match no
             // panel are ignored.
-            return (LPanels.Where(x => group.PanelsIds.Contains(x.Id)).ToList());
+            lock (SyncRoot)
+            {
+                return (LPanels.Where(x => group.PanelsIds.Contains(x.Id)).ToList());
+            }
         }
         #endregion
     }
