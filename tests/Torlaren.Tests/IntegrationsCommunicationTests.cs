@@ -212,6 +212,20 @@ namespace Torlaren.Tests
             }
         }
 
+        [Fact]
+        public void KaDe_AShorterFrameAfterTheFirstIsKept()
+        {
+            var tail = new byte[] { 0xA6, 0xF0, 1, 0xCA, 0x45, 0x0D };
+            var buffer = new byte[] { 0xA6, 0xF0, 4, 0xB2, 1, 2, 3, 0x45, 0x0D }.Concat(tail).ToArray();
+            Assert.True(StaticToolsProtocol.CheckResponseRead(ref buffer, out var next));
+            Assert.Equal(9, buffer.Length);
+            Assert.Equal(tail, next);
+
+            buffer = new byte[] { 0xA6, 0xF0, 4, 0xB2, 1, 2, 3, 0x45, 0x0D }.Concat(tail).ToArray();
+            Assert.True(Calsavex.NIS.Common.Essential.Integrations.AccessControl.Devices.ValbeBex.ValbeBexStaticProtocol.CheckResponseRead(ref buffer, out next));
+            Assert.Equal(tail, next);
+        }
+
         /// <summary>Serves each request with the answer of the first route whose path matches.</summary>
         private static HttpListener HttpPeer(int port, Func<HttpListenerRequest, Tuple<int, string, string>> route)
         {
@@ -271,6 +285,8 @@ namespace Torlaren.Tests
                             + "<item><key><string>KTTYPE</string></key><value><SmartLinkDataValue><Value>5</Value></SmartLinkDataValue></value></item></LightComponentOfDoor></ArrayOfLightComponentOfDoor>");
                     case "/SmartService/LockDoor":
                         return Tuple.Create(200, xml, "<ServiceCommandResult><ResultCode>0</ResultCode><StatusMessage>Door " + r.QueryString["id"] + " locked</StatusMessage></ServiceCommandResult>");
+                    case "/SmartService/GetFriendlyErrorCodeText":
+                        return Tuple.Create(200, xml, "<FriendlyErrorCodeText><ErrorSmartlinkCode>Door in manual mode</ErrorSmartlinkCode></FriendlyErrorCodeText>");
                     case "/SmartService/EventsNoWaitAndStayAlive":
                         return Tuple.Create(200, xml, "<SmartLinkDataTable>" + Row("EVENTID", "84", "DESCRIPTION", "Access granted") + Row("NOTIFICATION", "1") + "</SmartLinkDataTable>");
                     default:
@@ -306,6 +322,9 @@ namespace Torlaren.Tests
                 var expired = kantech.LockDoor("S-2", 12);
                 Assert.True(expired.HasError);
                 Assert.Equal(4, expired.ErrorNumber);
+                var reason = kantech.GetFriendlyErrorText("S-1", 4);
+                Assert.False(reason.HasError, reason.ErrorMessage);
+                Assert.StartsWith("Door in manual mode", reason.ErrorMessage);
                 Assert.Contains("/SmartService/Login?userName=operator&password=secret", requests);
             }
             finally

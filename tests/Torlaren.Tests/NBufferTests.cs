@@ -24,6 +24,9 @@ namespace Torlaren.Tests
             int next = 0;
             Assert.Null(ring.GetFrame(0, ref next, true));
             Assert.Equal(5, next);
+            // Frame 1's slot now holds frame 5, which must not be served as frame 1.
+            Assert.Null(ring.GetFrame(1, ref next, true));
+            Assert.Equal(5, next);
 
             IDataItemSeen(ring.GetFrame(2, ref next, true), t0.AddSeconds(2));
             Assert.Equal(3, next);

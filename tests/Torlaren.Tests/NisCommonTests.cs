@@ -59,4 +59,84 @@ namespace Torlaren.Tests
             Assert.Equal(5, read[1]);
         }
     }
+
+    /// <summary>
+    /// Rules under the server's drivers: schedules, shunting, stored values, transferred files and event times.
+    /// </summary>
+    public class NisCommonRulesTests
+    {
+        [Fact]
+        public void AKaDeWeekScheduleReadsEachDaysOwnPeriodsAndAnEmptyDayIsInactive()
+        {
+            var now = DateTime.Now.TimeOfDay;
+            if (now < TimeSpan.FromMinutes(1) || now >= new TimeSpan(23, 58, 0))
+                return; // the period's bounds are exclusive
+            // The row as KadeDatabase reads it: WeekID, WeekName, then three periods a day.
+            var table = new System.Data.DataTable();
+            table.Columns.Add("WeekID", typeof(long));
+            table.Columns.Add("WeekName", typeof(string));
+            for (int column = 0; column < 21; column++)
+                table.Columns.Add("P" + column, typeof(int));
+            var values = new object[23];
+            values[0] = 1L;
+            values[1] = "week";
+            for (int column = 2; column < 23; column++)
+                values[column] = 0;
+            values[20] = BitConverter.ToInt32(new byte[] { 0, 0, 23, 59 }, 0); // day 6, 00:00 to 23:59
+            var schedule = new DbWeekSchedule(table.Rows.Add(values));
+
+            Assert.False(schedule.IsActive(5));
+            Assert.True(schedule.IsActive(6));
+            Assert.False(schedule.IsActive(0));
+        }
+
+        [Fact]
+        public void ShuntingAllBellarelInputsSetsBothDisableBitsAndUnshuntingClearsThem()
+        {
+            var sensor = new BellarelSensor();
+            Assert.Equal(3, sensor.GetCalculatedStatus(OrderKind.shuntAllInputs));
+            Assert.Equal(0, sensor.GetCalculatedStatus(OrderKind.unshuntAllInputs));
+        }
+
+        [Fact]
+        public void ANaNStoredInAnAtomicDoubleBecomesZero()
+        {
+            var value = new AtomicDouble();
+            value.SetValue(double.NaN, out _);
+            Assert.Equal(0d, value.Value);
+        }
+
+        [Fact]
+        public void ATransferredFileIsSavedWithExactlyItsBytes()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory, source = "transfer-source.bin", copy = "transfer-copy.bin";
+            var data = new byte[] { 1, 2, 3, 4, 5 };
+            File.WriteAllBytes(dir + source, data);
+            try
+            {
+                var file = new Calsavex.NIS.Common.ClientSide.TransferedFile();
+                file.BufferFromFile(dir + source);
+                Assert.True(file.SaveAs(copy));
+                Assert.Equal(data, File.ReadAllBytes(dir + copy));
+
+                var stream = new MemoryStream();
+                stream.Write(data, 0, data.Length);
+                file.BufferFromMemoryStream(stream);
+                Assert.True(file.SaveAs(copy));
+                Assert.Equal(data, File.ReadAllBytes(dir + copy));
+            }
+            finally
+            {
+                File.Delete(dir + source);
+                File.Delete(dir + copy);
+            }
+        }
+
+        [Fact]
+        public void AnIntegraEventIsStampedWithItsOwnTime()
+        {
+            var ev = new IntegraEvent { Year = 2024, Month = 3, Day = 5, Hour = 9, Minute = 30 };
+            Assert.Equal(new DateTime(2024, 3, 5, 9, 30, 0), ev.EvDateTime);
+        }
+    }
 }
