@@ -47,7 +47,7 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Returns 0 only when every listed field matches, and 1 otherwise, including for
         /// non-DscNeoPersonel objects. deviceId, AccessCode, AccessCodeAttributes and
-        /// IsCodeAssigned are not compared. Both PartitionAssignments arrays must be non-null.
+        /// IsCodeAssigned are not compared. Two null PartitionAssignments arrays count as equal.
         /// </summary>
         public int CompareTo(object obj)
         {
@@ -64,7 +64,9 @@ namespace Calsavex.NIS.Common
                         BellSquawk == personel.BellSquawk &&
                         OneTimeUse == personel.OneTimeUse &&
                         IsProximityTag == personel.IsProximityTag &&
-                        PartitionAssignments.SequenceEqual(personel.PartitionAssignments))
+                        (PartitionAssignments == null || personel.PartitionAssignments == null
+                            ? PartitionAssignments == personel.PartitionAssignments
+                            : PartitionAssignments.SequenceEqual(personel.PartitionAssignments)))
                     return 0;
             }
             return 1;

@@ -548,25 +548,24 @@ namespace Calsavex.NIS.Common
             {
                 Personnel compare = obj as Personnel;
                 // Fields are checked from the top down, so any mismatch falls through to return 1.
-                // compare.UserRights is checked for null, but this object's UserRights,
-                // UserPartitions and UserLocks are not, and a null in any of those on either side
-                // makes SequenceEqual throw.
+                // UserRights, UserPartitions and UserLocks count as equal when both are null,
+                // and as different when only one side is null.
                 if (Name == compare.Name)
                     if (number == compare.number)
                         if (cardNumber == compare.cardNumber)
-                            if (UserPartitions.SequenceEqual(compare.UserPartitions))
+                            if (SameBytes(UserPartitions, compare.UserPartitions))
                                 if (typePerson == compare.typePerson)
-                                    if (compare.UserRights != null && UserRights.SequenceEqual(compare.UserRights))
+                                    if (SameBytes(UserRights, compare.UserRights))
                                         if (getNewPassword() == compare.getNewPassword())
-                                            if (UserLocks.SequenceEqual(compare.UserLocks))
+                                            if (SameBytes(UserLocks, compare.UserLocks))
                                                 if (zoneIsolating == compare.zoneIsolating)
                                                     if (simpleUser == compare.simpleUser)
                                                         if (masterUser == compare.masterUser)
                                                         {
                                                             // Record types 2, 3 and 7 also compare time, and
-                                                            // type 10 also compares temptime. Whatever those
-                                                            // nested checks give, the unconditional return 0
-                                                            // after them still treats a time mismatch as equal.
+                                                            // type 10 also compares temptime. A mismatch in
+                                                            // those nested checks falls through and the
+                                                            // users compare as different.
                                                             if (typePerson == 2 || typePerson == 3 || typePerson == 7)
                                                             {
                                                                 if (time == compare.time)
@@ -580,10 +579,17 @@ namespace Calsavex.NIS.Common
                                                             }
                                                             else
                                                                 return 0;
-                                                            return 0;
+                                                            return 1;
                                                         }
             }
             return 1;
+        }
+
+        private static bool SameBytes(byte[] a, byte[] b)
+        {
+            if (a == null || b == null)
+                return a == b;
+            return a.SequenceEqual(b);
         }
     }
     #endregion
