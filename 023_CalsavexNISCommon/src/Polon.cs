@@ -46,7 +46,7 @@ namespace Calsavex.NIS.Common
         [NonSerialized]
         protected System.Text.ASCIIEncoding encoder = new System.Text.ASCIIEncoding();
         /// <summary>
-        /// Pending outgoing command packets. TryToSendCommand drains this queue under lock(this).
+        /// Pending outgoing command packets. TryToSendCommand drains this queue under lock(dual).
         /// </summary>
         [NonSerialized]
         protected Queue<PolonPacket> commandQueue = new Queue<PolonPacket>();
@@ -83,9 +83,9 @@ namespace Calsavex.NIS.Common
         [NonSerialized]
         private SerialDataReceivedEventHandler dataRecievedEv;
         /// <summary>
-        /// Serializes port access by CheckConnection, ReadPacket and SendControlChar. Monitor locks
-        /// are re-entrant, so SendControlChar can take this lock again from inside ReadPacket on
-        /// the same thread.
+        /// Serializes port access by CheckConnection, AskForStates, ReadPacket, SendControlChar and
+        /// TryToSendCommand. Monitor locks are re-entrant, so SendControlChar can take this lock
+        /// again from inside ReadPacket on the same thread.
         /// </summary>
         [NonSerialized]
         private object dual = new object();
@@ -159,7 +159,12 @@ namespace Calsavex.NIS.Common
                             // the state question is sent.
                             System.Threading.Thread.Sleep(500);
 
-                            AskForStates();
+                            if (dual == null)
+                                dual = new object();
+                            lock (dual)
+                            {
+                                AskForStates();
+                            }
 
                             firstStart = true;
 
@@ -702,7 +707,8 @@ namespace Calsavex.NIS.Common
 
             if(TransmissionCentral)
             {
-                if(polonState.Exists(a => a.DevId == ob.Id && a.Description == GetDamageDesc(55, packet.IONumber)) 
+                if((packet.ElemNb == 55 || packet.ElemNb == 56)
+                && polonState.Exists(a => a.DevId == ob.Id && a.Description == GetDamageDesc(55, packet.IONumber)) 
                 && polonState.Exists(a => a.DevId == ob.Id && a.Description == GetDamageDesc(56, packet.IONumber)))
                 {
                     SetPolon_CentralsInNetwork_Connected(ob.Id);
@@ -1433,11 +1439,11 @@ namespace Calsavex.NIS.Common
                     AddEvent(ob, packet);
 
                     // A first-level alarm from a detector (manual call points excluded) is also
-                    // raised on the panel, but only when this object's cached alarm value is unset
+                    // raised on the panel, but only when the panel's cached alarm value is unset
                     // (-1) or off (0). A panel that is already in alarm does not log again.
                     if (packet.EvKind == PolonEventStateType.firstAlarm1LevelOn && ob is FireDetector && !(ob is PolonROP))
                     {
-                        var alarmCachedStateValue = GetStateValue(State.alarm);
+                        var alarmCachedStateValue = central.GetStateValue(State.alarm);
                         if (alarmCachedStateValue == -1 || alarmCachedStateValue == 0)
                         {
                             AddPolonDeviceState(packet, central as AppObject, central);
@@ -2100,9 +2106,13 @@ namespace Calsavex.NIS.Common
 
             commandQueue.Enqueue(pp);
 
-            // lock(this) keeps two senders from draining the queue at the same time. The enqueue
-            // happens outside this lock.
-            lock (this)
+            if (dual == null)
+                dual = new object();
+
+            // lock(dual) keeps two senders from draining the queue at the same time, and keeps the
+            // poll probe and the receive handler off the port meanwhile. The enqueue happens
+            // outside this lock.
+            lock (dual)
             {
                 while (commandQueue.Count > 0)
                 {
