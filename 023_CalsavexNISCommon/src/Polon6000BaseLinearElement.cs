@@ -535,9 +535,11 @@ namespace Calsavex.NIS.Common {
                    if(IsConnected)
                    {
                         // Test is set before alarm because IsInTest decides whether the alarm is
-                        // logged as a test alarm or a fire alarm.
+                        // logged as a test alarm or a fire alarm. The end of an alarm follows the
+                        // test state from before this reading, so it matches its begin log.
+                        bool wasInTest = IsInTest;
                         SetElementStateAndLog(State.test, elementState.Test, LogType.testOn, Translation.dictionary.Instance["Test"], LogType.testOff, Log.GetTypeDescription(LogType.testOff));
-                        SetElementStateAndLog(State.alarm, elementState.Alarm, IsInTest ? LogType.testZoneAlarm : LogType.zoneAlarm, IsInTest ? Translation.dictionary.Instance["Test alarm"] : Translation.dictionary.Instance["Fire alarm"], IsInTest ? LogType.endOFTestZoneAlarm : LogType.endOfZoneAlarm, IsInTest ? Translation.dictionary.Instance["End of test alarm"] : Translation.dictionary.Instance["End of fire alarm"]);
+                        SetElementStateAndLog(State.alarm, elementState.Alarm, IsInTest ? LogType.testZoneAlarm : LogType.zoneAlarm, IsInTest ? Translation.dictionary.Instance["Test alarm"] : Translation.dictionary.Instance["Fire alarm"], wasInTest ? LogType.endOFTestZoneAlarm : LogType.endOfZoneAlarm, wasInTest ? Translation.dictionary.Instance["End of test alarm"] : Translation.dictionary.Instance["End of fire alarm"]);
                         SetElementStateAndLog(State.bypass, elementState.Bypass, LogType.deviceBypass, Translation.dictionary.Instance["Blocked"], LogType.endOfDeviceBypass, Translation.dictionary.Instance["Unblocked"]);
                         SetElementStateAndLog(State.on, elementState.On, LogType.trueOutputState, Translation.dictionary.Instance["Output on"], LogType.falseOutputState, Translation.dictionary.Instance["Output off"]);
 

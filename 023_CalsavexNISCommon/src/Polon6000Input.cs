@@ -284,13 +284,15 @@ namespace Calsavex.NIS.Common
                         String devOn = !String.IsNullOrEmpty(DeviceOnMessage) ? DeviceOnMessage : Translation.dictionary.Instance["Device on"];
                         String devDamaged = !String.IsNullOrEmpty(DeviceDamageMessage) ? DeviceDamageMessage : Translation.dictionary.Instance["Device damaged"];
                         // Test is applied before alarm because the alarm call reads IsInTest to
-                        // choose between test-alarm and fire-alarm log types and texts.
+                        // choose between test-alarm and fire-alarm log types and texts. The end of
+                        // an alarm follows the test state from before this reading.
+                        bool wasInTest = IsInTest;
                         SetElementStateAndLog(State.test, elemenetState.Test, LogType.SetTestState, Translation.dictionary.Instance["Test"],
                             LogType.RemoveTestState, Log.GetTypeDescription(LogType.RemoveTestState));
                         SetElementStateAndLog(State.alarm, elemenetState.Alarm, IsInTest ? LogType.SetTestAlarmState : LogType.AddFireAlarm,
                             IsInTest ? Translation.dictionary.Instance["Test alarm"] : Translation.dictionary.Instance["Fire alarm"],
-                            IsInTest ? LogType.RemoveTestAlarmState : LogType.RemoveFireAlarm,
-                            IsInTest ? Translation.dictionary.Instance["End of test alarm"] : Translation.dictionary.Instance["End of fire alarm"]);
+                            wasInTest ? LogType.RemoveTestAlarmState : LogType.RemoveFireAlarm,
+                            wasInTest ? Translation.dictionary.Instance["End of test alarm"] : Translation.dictionary.Instance["End of fire alarm"]);
                         SetElementStateAndLog(State.bypass, elemenetState.Bypass,
                             LogType.AddLineBypassing, Translation.dictionary.Instance["Blocked"],
                             LogType.RemoveLineBypassing, Translation.dictionary.Instance["Unblocked"]);

@@ -43,11 +43,13 @@ namespace Calsavex.NIS.Common
 
                     if (this.IsConnected)
                     {
+                        bool wasInTest = this.IsInTest;
                         this.SetElementStateAndLog(NIS.Common.State.bypass, elementState.Bypass, LogType.Bypass_State_Set, Res.Instance["Blocked"], LogType.Bypass_State_Removed, Res.Instance["Unblocked"]);
                         this.SetElementStateAndLog(NIS.Common.State.test, elementState.Test, LogType.Testing_Of_Device_Runned, Res.Instance["Test"], LogType.Testing_Of_Device_Stopped,Log.GetTypeDescription(LogType.Testing_Of_Device_Stopped));
                         // IsInTest is read after the test flag has just been applied, so an alarm
-                        // in the same read as test start is already logged as a test alarm.
-                        this.SetElementStateAndLog(NIS.Common.State.alarm, elementState.Alarm, this.IsInTest? LogType.Test_Alarm_Device_Occurred: LogType.Fire_Alarm_Device_Occurred, this.IsInTest?Res.Instance["Test alarm"] : Res.Instance["Fire alarm"], this.IsInTest ? LogType.Test_Alarm_Device_and_Reset : LogType.Fire_Alarm_Device_Reset, this.IsInTest ? Res.Instance["End of test alarm"] : Res.Instance["End of fire alarm"]);
+                        // in the same read as test start is already logged as a test alarm. The
+                        // end of an alarm follows the test state from before this read.
+                        this.SetElementStateAndLog(NIS.Common.State.alarm, elementState.Alarm, this.IsInTest? LogType.Test_Alarm_Device_Occurred: LogType.Fire_Alarm_Device_Occurred, this.IsInTest?Res.Instance["Test alarm"] : Res.Instance["Fire alarm"], wasInTest ? LogType.Test_Alarm_Device_and_Reset : LogType.Fire_Alarm_Device_Reset, wasInTest ? Res.Instance["End of test alarm"] : Res.Instance["End of fire alarm"]);
                    }
                 }
                 else if (regType == Torlaren.Integrations.Polon.Common.Polon6000RegisterType.ElementFault)
