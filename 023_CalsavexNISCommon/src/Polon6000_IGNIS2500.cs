@@ -252,9 +252,9 @@ namespace Calsavex.NIS.Common
                     {
                         outputName += " " + element.LineElementOutputs[i].Description;
                     }
-                    // The IO type is taken from the input at the same index, so each output relies
-                    // on an input existing at its position.
-                    newObjects.Add(new PolonOutputIGNIS2500_6000(outputName, polon6000Ignis2500Object.Nb, polon6000Ignis2500Object.Id, polon6000Ignis2500Object.LoopNb, nb_out, element.LineElementInputs[i].IOType, element.LineElementOutputs[i]));
+                    // The IO type is taken from the input at the same index; an output with no
+                    // input at its position gets the default IO type.
+                    newObjects.Add(new PolonOutputIGNIS2500_6000(outputName, polon6000Ignis2500Object.Nb, polon6000Ignis2500Object.Id, polon6000Ignis2500Object.LoopNb, nb_out, i < element.LineElementInputs?.Count ? element.LineElementInputs[i].IOType : default(PolonIOType), element.LineElementOutputs[i]));
                 }
             }
             return newObjects.ToArray();
