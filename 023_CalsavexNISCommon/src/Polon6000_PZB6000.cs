@@ -110,9 +110,9 @@ namespace Calsavex.NIS.Common
                     {
                         outputName += " " + element.LineElementOutputs[i].Description;
                     }
-                    // The IO type is read from the input at the same index as the output, so each
-                    // output depends on an input at that position.
-                    newObjects.Add(new PolonOutputPZB6000(outputName, polon6000PZB6000Object.Nb, polon6000PZB6000Object.Id, polon6000PZB6000Object.LoopNb, nb_out, element.LineElementInputs[i].IOType, element.LineElementOutputs[i]));
+                    // The IO type is read from the input at the same index as the output; an
+                    // output with no input at that position gets the default IO type.
+                    newObjects.Add(new PolonOutputPZB6000(outputName, polon6000PZB6000Object.Nb, polon6000PZB6000Object.Id, polon6000PZB6000Object.LoopNb, nb_out, i < element.LineElementInputs?.Count ? element.LineElementInputs[i].IOType : default(PolonIOType), element.LineElementOutputs[i]));
                 }
             }
             return newObjects.ToArray();
