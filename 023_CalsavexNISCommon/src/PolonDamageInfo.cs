@@ -5,11 +5,12 @@ namespace Calsavex.NIS.Common
     public class PolonDamageInfo : ITroubleStatus
     {
         /// <summary>
-        /// loopNb is accepted but not stored; LoopNb keeps its default value.
+        /// loopNb is stored in LoopNb for the loop comparison.
         /// </summary>
         public PolonDamageInfo(int elemNb, int centNb, long masterId, bool isDamageActive, string defaultDesc, int loopNb)
         {
             ElemNb = elemNb;
+            LoopNb = loopNb;
             this.centNb = centNb;
             this.masterId = masterId;
             IsDamageActive = isDamageActive;
@@ -20,7 +21,7 @@ namespace Calsavex.NIS.Common
         public int centNb { get; private set; }
         public long masterId { get; private set; }
         public bool IsDamageActive { get; private set; }
-        public bool LoopNb { get; private set; }
+        public int LoopNb { get; private set; }
         public string Description { get; private set; }
 
         /// <summary>
