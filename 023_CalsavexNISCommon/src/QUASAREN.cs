@@ -803,7 +803,7 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// The change check compares this object with the incoming one before base copies the
         /// values over. Proxy ports count only when the incoming object has the proxy enabled. The
-        /// IP is not compared here.
+        /// IP and the RTSP and playback ports are compared as well.
         /// </summary>
         internal override void CopyPropFromObject(AppObject ob)
         {
@@ -811,6 +811,14 @@ namespace Calsavex.NIS.Common
             if (ob is QUASAREN)
             {
                 if (this.Port != ((QUASAREN)ob).Port)
+                {
+                    changedCredentials = true;
+                }
+                else if (!Equals(this.IP, ((QUASAREN)ob).IP))
+                {
+                    changedCredentials = true;
+                }
+                else if (this.PortRtsp != ((QUASAREN)ob).PortRtsp || this.PortPlay != ((QUASAREN)ob).PortPlay)
                 {
                     changedCredentials = true;
                 }
