@@ -99,7 +99,7 @@ namespace Calsavex.NIS.Common
             {
                 bool b1 = SetClientTorlarenConnection();
                 // A server connection is attempted only after a client is accepted. If it fails,
-                // the accepted client is left unused.
+                // the accepted client is closed.
                 bool b2 = b1 && SetQUASARENConnection();
                 if (b1 && b2)
                 {
@@ -114,6 +114,10 @@ namespace Calsavex.NIS.Common
                     // that ends at once is still removed.
                     proxyTransfer.endWorking += ProxyStreams_endWorking;
                     proxyTransfer.StartExchangeData();
+                }
+                else if (b1)
+                {
+                    torlarenClient.Close();
                 }
                 System.Threading.Thread.Sleep(100);
             }
