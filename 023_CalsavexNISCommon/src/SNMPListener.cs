@@ -296,15 +296,17 @@ namespace Calsavex.NIS.Common
             return oldDevice.TrapPort == newDevice.TrapPort ? true : false;
         }
         /// <summary>
-        /// Only a change of trap port needs rebinding; the new port is joined only if leaving the
-        /// old one succeeded.
+        /// A change of trap port, agent IP or agent port needs rebinding; the new port is joined
+        /// only if leaving the old one succeeded.
         /// </summary>
         public void ChangeSNMPDeviceSettings(AppObject oldDevice, AppObject newDevice)
         {
             try
             {
                 if (!(oldDevice is ISNMPTrapReceivingDevice) || !(newDevice is ISNMPTrapReceivingDevice)) return;
-                if (IsTheSamePort((ISNMPTrapReceivingDevice)oldDevice, (ISNMPTrapReceivingDevice)newDevice)) return;
+                if (IsTheSamePort((ISNMPTrapReceivingDevice)oldDevice, (ISNMPTrapReceivingDevice)newDevice)
+                    && ((ISNMPTrapReceivingDevice)oldDevice).IP == ((ISNMPTrapReceivingDevice)newDevice).IP
+                    && ((ISNMPTrapReceivingDevice)oldDevice).AgentPort == ((ISNMPTrapReceivingDevice)newDevice).AgentPort) return;
                 if (RemoveDeviceFromListenerBinding(((ISNMPTrapReceivingDevice)oldDevice).TrapPort, (ISNMPTrapReceivingDevice)oldDevice))
                 {
                     AddDeviceToListenerBinding(((ISNMPTrapReceivingDevice)newDevice).TrapPort, (ISNMPTrapReceivingDevice)newDevice);
