@@ -1348,11 +1348,13 @@ namespace Calsavex.NIS.Common.Saik
             {
                 // Losing the login ends this thread for good. A new one is started only by the
                 // next successful ForceConnect.
-                if (loginResp == null) { break; }
+                var login = loginResp;
+                if (login == null) { break; }
                 // Events are requested from LastEventDate up to the local clock. The window only
                 // moves forward once an event has been processed, so an empty or failed poll asks
                 // for the same range again.
-                var resp = Communication.GetEvents(loginResp.Token, LastEventDate, DateTime.Now);
+                DateTime windowEnd = DateTime.Now;
+                var resp = Communication.GetEvents(login.Token, LastEventDate, windowEnd);
                 if (resp != null)
                 {
                     if (!resp.HasError)
@@ -1371,11 +1373,11 @@ namespace Calsavex.NIS.Common.Saik
                             {
                                 Console.WriteLine("event " + eventitem.ToString());
                                 AddEvent(eventitem);
-                                // The start of the window is set to the local time after each
-                                // event, not to the event's own timestamp. An event whose server
-                                // time is earlier than the local processing time of the one before
-                                // it is not requested again.
-                                LastEventDate = DateTime.Now;
+                                // The start of the window is set to the end of the requested
+                                // window after each event, not to the event's own timestamp, so
+                                // events that arrive during processing are fetched by the next
+                                // poll.
+                                LastEventDate = windowEnd;
                             }
                         }
                     }
@@ -3207,6 +3209,10 @@ namespace Calsavex.NIS.Common.Saik
                                 result = null;
                             }
                         }
+                        else
+                        {
+                            msg = Translation.dictionary.Instance["Error"];
+                        }
                         
                     }
                     else
@@ -3221,9 +3227,9 @@ namespace Calsavex.NIS.Common.Saik
             }
             catch (Exception ex)
             {
-                // An exception leaves msg empty and returns an empty list. ActualisePersonnel then
-                // reads that as "the server has no employees" and removes every local one that
-                // belongs to this server.
+                // An exception sets msg, so callers do not read the empty list as the server
+                // having no employees.
+                msg = Translation.dictionary.Instance["Error"];
                 LogsTools.AddErrorToFileWithInnerExceptions("SaikServer CardsFromAPI: " + ex.Message + " " + (ex.StackTrace != null ? ex.StackTrace : ""), ex);                
             }
             return result;
