@@ -58,9 +58,8 @@ namespace Calsavex.NIS.Common
         [System.Xml.Serialization.XmlIgnore]
         public string ShowStartDate
         {
-            // "hh" is the 12-hour clock with no AM/PM marker, so 09:00 and 21:00 both display as
-            // 09.
-            get { return this.StartDate.ToString("yyyy-MM-dd hh:mm:ss"); }
+            // "HH" is the 24-hour clock, so 09:00 and 21:00 display as 09 and 21.
+            get { return this.StartDate.ToString("yyyy-MM-dd HH:mm:ss"); }
         }
         [System.Xml.Serialization.XmlIgnore]
         public string ShowEndDate
@@ -70,7 +69,7 @@ namespace Calsavex.NIS.Common
                 // A null end date or DateTime.MinValue both count as open-ended and show as an
                 // empty string.
                 if (this.EndDate != null && this.EndDate.Value != default(DateTime))
-                    return this.EndDate.Value.ToString("yyyy-MM-dd hh:mm:ss");
+                    return this.EndDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
                 else
                     return "";
             }
