@@ -28,7 +28,8 @@ namespace Calsavex.NIS.Common
             // A non-null permission of another type differing only in base fields still returns 0,
             // because the type check guards the whole test.
             if (otherK != null)
-                if (base.CompareTo(other) == 1 || this.EmployeeExtId != otherK.EmployeeExtId || this.EmployeeId != otherK.EmployeeId)
+                if (base.CompareTo(other) == 1 || this.EmployeeExtId != otherK.EmployeeExtId || this.EmployeeId != otherK.EmployeeId
+                    || this.GroupId != otherK.GroupId || this.ExternallGroupId != otherK.ExternallGroupId)
                     return 1;
             return 0;
         }
