@@ -60,9 +60,9 @@ namespace Calsavex.NIS.Common
         /// <param name="interv">Интервал считая от времени tp и до tp + interv</param>      
         public void AddNewInterval(bool dow, DateTime tp, TimeSpan interv)
         {
-            // The range list is used directly, so it must already exist; the parameterless
-            // constructor leaves it null until ListRanges is read.
-            this.range.Add(new TimeRange(dow, tp, interv));
+            // The range list is reached through ListRanges, which creates it when the
+            // parameterless constructor left it null.
+            this.ListRanges.Add(new TimeRange(dow, tp, interv));
         }
     }
 
