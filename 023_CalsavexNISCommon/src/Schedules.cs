@@ -28,6 +28,7 @@ namespace Calsavex.NIS.Common
         {
             // Handlers must be attached before the polling thread starts, so the first activation
             // is reported.
+            UnHandleIsActiveChanged();
             HandleIsActiveChanged();
            StartCheckAktive();
         }
