@@ -1190,7 +1190,8 @@ namespace Calsavex.NIS.Common
                                 {
                                     number = 0;
                                 }
-                                number = Convert.ToUInt16(allTheStatementsAsStrings[i]);
+                                else
+                                    number = Convert.ToUInt16(allTheStatementsAsStrings[i]);
                                 lastNumber = number;
                                 switch (allTheStatementsAsStrings[i + 1])
                                 {
@@ -1366,13 +1367,14 @@ namespace Calsavex.NIS.Common
                                     {
                                         number = 0;
                                     }
-                                    number = Convert.ToUInt16(strings[i]);
+                                    else
+                                        number = Convert.ToUInt16(strings[i]);
                                     break;
                                 case 1:
                                     string name = strings[i];
                                     if (number != 0)
                                     {
-                                        SiemensPersonel p = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(xx => xx is SiemensPersonel && ((SiemensPersonel)xx).number == number).Select(xx => xx as SiemensPersonel).FirstOrDefault();
+                                        SiemensPersonel p = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(xx => xx is SiemensPersonel && ((SiemensPersonel)xx).deviceId == Id && ((SiemensPersonel)xx).number == number).Select(xx => xx as SiemensPersonel).FirstOrDefault();
                                         if (p!=null)
                                         {
                                             p.Name = name;
@@ -1428,7 +1430,8 @@ namespace Calsavex.NIS.Common
                                     {
                                         number = 0;
                                     }
-                                    number = Convert.ToUInt16(strings[i]);
+                                    else
+                                        number = Convert.ToUInt16(strings[i]);
                                     break;
                                 case 1:
                                     break;
@@ -1662,7 +1665,8 @@ namespace Calsavex.NIS.Common
                                     {
                                         number = 0;
                                     }
-                                    number = Convert.ToUInt16(strings[i]);
+                                    else
+                                        number = Convert.ToUInt16(strings[i]);
                                     break;
                                 case 1:
                                     break;
