@@ -116,7 +116,7 @@ namespace Calsavex.NIS.Common
                 sf.majorFunction == 0x01 &&
                 sf.minorFunction == 0x02 &&
                 sf.destination == destination &&
-                sf.sourceID == sf.sourceID)
+                sf.sourceID == source)
                 return true;
             return false;
         }
