@@ -22,6 +22,9 @@ namespace Calsavex.NIS.Common
         protected List<AppObject> listChildren = null;
         [NonSerialized]
         BinaryFormatter bf = null;
+        [NonSerialized]
+        [IgnoreDataMember]
+        object sendReadLock = null;
 
         public override LicenseOption getLicenseOption()
         {
@@ -318,7 +321,10 @@ namespace Calsavex.NIS.Common
             }
             if (listIdsSimTorlarenParent != null && listIdsSimTorlarenParent.Count > 0)
             {
-                SendMessage(new MessageSim(MessageTypeSim.setIdFromTorlaren, listIdsSimTorlarenParent));
+                lock (LazyInitializer.EnsureInitialized(ref sendReadLock))
+                {
+                    SendMessage(new MessageSim(MessageTypeSim.setIdFromTorlaren, listIdsSimTorlarenParent));
+                }
             }
             return list;
         }
@@ -335,9 +341,12 @@ namespace Calsavex.NIS.Common
             MessageSim rMsg = new MessageSim();
             if (myClient != null && myClient.Connected)
             {
-                if (SendMessage(msg))
+                lock (LazyInitializer.EnsureInitialized(ref sendReadLock))
                 {
-                    rMsg = ReadMessage();
+                    if (SendMessage(msg))
+                    {
+                        rMsg = ReadMessage();
+                    }
                 }
             }
             else
