@@ -40,12 +40,13 @@ namespace Calsavex.NIS.Common
 
         protected string SendRequest(string url, NetworkCredential user, int timeout = 1000)
         {
-            ServicePointManager.ServerCertificateValidationCallback -= ValidateRemoteCertificate;
-            ServicePointManager.ServerCertificateValidationCallback += ValidateRemoteCertificate;
             HttpWebResponse response = null;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+                // Only this request skips the check of the device's certificate; other HTTPS
+                // connections of the process keep the default validation.
+                request.ServerCertificateValidationCallback = ValidateRemoteCertificate;
                 request.Timeout = timeout;
                 if (user != null)
                 {
