@@ -230,7 +230,8 @@ namespace Calsavex.NIS.Common
         /// </summary>
         protected override void OnConfigurationHasChangedEvent(object sender, ConfigurationHasChangedEventArgs e)
         {
-            if (e.ChangesType.HasFlag(ConfigurationChangeTypeFlag.Added))
+            if (e.ChangesType.HasFlag(ConfigurationChangeTypeFlag.Added)
+                && texecomStatesUpdater != null && lastConnectionLogType == LogType.mConnected)
             {
                 SetAllChildren(true);
                 texecomStatesUpdater.Restart();
