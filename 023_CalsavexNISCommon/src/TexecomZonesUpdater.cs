@@ -34,13 +34,13 @@ namespace Calsavex.NIS.Common
 
         #region methods
         /// <summary>
-        /// Initialize runs on the calling thread before the worker is replaced, so derived state is
-        /// rebuilt before the new loop reads it.
+        /// Initialize runs on the calling thread after the old worker has ended and before the new
+        /// one starts, so derived state is rebuilt before the new loop reads it.
         /// </summary>
         internal void Restart()
         {
-            Initialize();
             StopUpdateWorkerThread();
+            Initialize();
             StartUpdateWorkerThread();
         }
         /////////////////////////////////////////////////////////////////////////////////////////////////
@@ -52,7 +52,10 @@ namespace Calsavex.NIS.Common
         private void StopUpdateWorkerThread()
         {
             if (updaterThread != null && updaterThread.IsAlive)
+            {
                 updaterThread.Abort();
+                updaterThread.Join();
+            }
         }
         /////////////////////////////////////////////////////////////////////////////////////////////////
         private void StartUpdateWorkerThread()
