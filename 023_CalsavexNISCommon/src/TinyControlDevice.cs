@@ -126,7 +126,7 @@ namespace Calsavex.NIS.Common
                     // answer or a restart.
                     if (connectAttempts == 5)
                     {
-                        AddLogAndSetDeviceState(LogType.DEVICE_DESCRIPTION_CHANGED, null);
+                        AddLogAndSetDeviceState(LogType.DEVICE_UNREACHABLE, null);
                         SetAllChildrenDefaultState(false);
                     }
                 }
