@@ -81,8 +81,7 @@ namespace Calsavex.NIS.Common
                     var c = 0;
                     foreach (var elem in this.statesToUndo)
                     {
-                        var e = (System.Collections.ICollection)elem;
-                        c = c + e.Count;
+                        c = c + System.Convert.ToInt32(typeof(T).GetProperty("Count").GetValue(elem, null));
                     }
 
                     return c;
