@@ -27,7 +27,7 @@ namespace Calsavex.NIS.Common
                 if (code.Value == StatusCode.phoneOff)
                 {
                     Kernel.Instance.SetState(this, State.connected, false);
-                    SetElemState(this, State.present, false, LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), dt);
+                    SetElemState(this, State.present, false, LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), dt);
                     SetElemState(this, State.busy, false, LogType.busyTrue, Log.GetTypeDescription(LogType.busyTrue), LogType.busyFalse, Log.GetTypeDescription(LogType.busyFalse), dt);
                     SetElemState(this, State.doNotDisturb, false, LogType.Do_not_disturb_true, Log.GetTypeDescription(LogType.Do_not_disturb_true), LogType.Do_not_disturb_false, Log.GetTypeDescription(LogType.Do_not_disturb_false), dt);
                     SetElemState(this, State.absent, false, LogType.absent_true, Log.GetTypeDescription(LogType.absent_true), LogType.absent_false, Log.GetTypeDescription(LogType.absent_false), dt);
@@ -43,7 +43,7 @@ namespace Calsavex.NIS.Common
                     // code that matches none of the listed values clears all seven flags while the
                     // phone stays connected.
                     Kernel.Instance.SetState(this, State.connected, true);
-                    SetElemState(this, State.present, code.Value == StatusCode.phonePresent, LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), dt);
+                    SetElemState(this, State.present, code.Value == StatusCode.phonePresent, LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), dt);
                     SetElemState(this, State.busy, code.Value == StatusCode.phoneBusy, LogType.busyTrue, Log.GetTypeDescription(LogType.busyTrue), LogType.busyFalse, Log.GetTypeDescription(LogType.busyFalse), dt);
                     SetElemState(this, State.doNotDisturb, code.Value == StatusCode.phoneDoNotDisturb, LogType.Do_not_disturb_true, Log.GetTypeDescription(LogType.Do_not_disturb_true), LogType.Do_not_disturb_false, Log.GetTypeDescription(LogType.Do_not_disturb_false), dt);
                     SetElemState(this, State.absent, code.Value == StatusCode.phoneAbsent, LogType.absent_true, Log.GetTypeDescription(LogType.absent_true), LogType.absent_false, Log.GetTypeDescription(LogType.absent_false), dt);
@@ -275,11 +275,11 @@ namespace Calsavex.NIS.Common
             // 402 sets absent and leaves present unchanged.
             if (code >= 200 && code <= 299)
             {
-                SetElemState(this, State.present, true, LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), dt);
+                SetElemState(this, State.present, true, LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), dt);
             }
             else if (code >= 405 && code <= 499)
             {
-                SetElemState(this, State.present, false, LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), dt);
+                SetElemState(this, State.present, false, LogType.userBecamePresent, Log.GetTypeDescription(LogType.userBecamePresent), LogType.userBecameAbsent, Log.GetTypeDescription(LogType.userBecameAbsent), dt);
             }
         }
 
