@@ -276,10 +276,9 @@ namespace Calsavex.NIS.Common
 				if (alarm != null)
 				{
 					DateTime t = DateTime.Now;
-					// The format string is case-sensitive: "YY" and "DD" are taken as literal
-					// characters rather than year and day fields, so parsing can fail and the
-					// generated date of the server message is then used instead.
-					if (!DateTime.TryParseExact(alarm.Time, "YY:MM:DD:hh:mm:ss", null, System.Globalization.DateTimeStyles.None, out t))
+					// The format string is case-sensitive; when parsing fails the generated date
+					// of the server message is used instead.
+					if (!DateTime.TryParseExact(alarm.Time, "yy:MM:dd:HH:mm:ss", null, System.Globalization.DateTimeStyles.None, out t))
 					{
 						t = r.MessageFromServer.GeneratedDate;
 					}
