@@ -42,21 +42,19 @@ namespace Calsavex.NIS.Common
             {
                 return false;
             }
-            // Only the first old entry is examined before returning, so later entries never affect
-            // the result.
+            // Every old entry must have an entry with the same key and an equal value in the new list.
             foreach (var old in Subscriptions)
             {
                 var newSubscr =
                     newActions.Where(x => x.Key == old.Key).FirstOrDefault();
                 if (newSubscr == null)
                 {
-                    return true;
+                    return false;
                 }
-                else
+                else if (old.CompareTo(newSubscr) != 0)
                 {
-                    // Returns true when this first entry differs, which is the inverse of the
-                    // other checks here.
-                    return old.CompareTo(newSubscr) != 0;
+                    // Any differing entry means the lists have changed.
+                    return false;
                 }
             }
 
