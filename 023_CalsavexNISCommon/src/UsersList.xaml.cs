@@ -91,13 +91,15 @@ namespace Calsavex.NIS.Common
         {
             double ItemHeight = 87.5;
 
-            // Until the generator reports ContainersGenerated, ContainerFromItem can return null.
-            // This check avoids that.
+            // ContainerFromItem returns null until containers are generated, and also for a row
+            // that virtualization has not realized; both keep the fallback height.
             if (NUserList.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated && NUserList.Items.Count > 0)
             {
                 // The first row's template root is assumed to be a Border. Items[0] is the first
                 // row after sorting and filtering.
-                ItemHeight = (VisualTreeHelper.GetChild((ListBoxItem)NUserList.ItemContainerGenerator.ContainerFromItem(NUserList.Items[0]), 0) as Border).ActualHeight;
+                ListBoxItem firstContainer = (ListBoxItem)NUserList.ItemContainerGenerator.ContainerFromItem(NUserList.Items[0]);
+                if (firstContainer != null)
+                    ItemHeight = (VisualTreeHelper.GetChild(firstContainer, 0) as Border).ActualHeight;
             }
 
             return ItemHeight;
