@@ -277,6 +277,10 @@ namespace Calsavex.NIS.Common
                 r = ControllerManager.Connect();
                 if (r == PP_RESULT.OK)
                 {
+                    ControllerManager.AlarmRaised -= _controllerManager_AlarmRaised;
+                    ControllerManager.EventRaised -= _controllerManager_EventRaised;
+                    ControllerManager.StateRaised -= _controllerManager_StateRaised;
+                    ControllerManager.ConnectionLost -= _controllerManager_ConnectionLost;
                     ControllerManager.AlarmRaised += _controllerManager_AlarmRaised;
                     ControllerManager.EventRaised += _controllerManager_EventRaised;
                     ControllerManager.StateRaised += _controllerManager_StateRaised;
@@ -338,8 +342,7 @@ namespace Calsavex.NIS.Common
         protected void _controllerManager_ConnectionLost(object sender, EventArgs e)
         {
             // Handlers are detached only when Disconnect reports true. A failed disconnect leaves
-            // them attached, so a later reconnect through IsControllerAvailable would subscribe a
-            // second time.
+            // them attached; IsControllerAvailable removes them before subscribing again.
             if (Disconnect())
             {
                 ControllerManager.AlarmRaised -= _controllerManager_AlarmRaised;
@@ -648,11 +651,7 @@ namespace Calsavex.NIS.Common
         /// <param name="elem">The elem.</param>
         public virtual void SendSettings(IValbeBexSettableElement elem)
         {
-            // The counter is local and starts at zero on every call, and SETUP runs only once per
-            // call, so it reaches at most 1. The threshold of 3 is therefore never reached here: a
-            // failed SETUP leaves IsDirty unchanged and writes no log.
-            const int nbThreeshold = 3;
-            int stepper = 0;
+            // A failed SETUP sets IsDirty and writes the failure log.
             if (elem is IValbeBexSettableController)
             {
                 IValbeBexSettableController _this = (elem as IValbeBexSettableController);
@@ -669,12 +668,8 @@ namespace Calsavex.NIS.Common
                     }
                     else
                     {
-                        stepper++;
-                        if (stepper == nbThreeshold)
-                        {
-                            IsDirty = true;
-                            Add(GetConfChangedLog(r));
-                        }
+                        IsDirty = true;
+                        Add(GetConfChangedLog(r));
                     }
                 }
             }
