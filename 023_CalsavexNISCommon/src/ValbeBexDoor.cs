@@ -110,13 +110,14 @@ namespace Calsavex.NIS.Common
             return base.SetState(state, val);
         }
         /// <summary>
-        /// Blocks a thread-pool thread for 5000 ms, then clears openByExitButton. It does this even
-        /// when the state that started it was accessGranted.
+        /// Blocks a thread-pool thread for 5000 ms, then clears openByExitButton and accessGranted,
+        /// whichever of the two started it.
         /// </summary>
         public virtual void ReturnAfter5Sec()
         {
             Thread.Sleep(5000);
             SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.openByExitButton, false);
+            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.accessGranted, false);
         }
 
 
