@@ -47,16 +47,16 @@ namespace Calsavex.NIS.Common
                     Active = comparisonResult != 0;
                     break;
                 case ValueComparison.Less:
-                    Active = comparisonResult == -1;
+                    Active = comparisonResult < 0;
                     break;
                 case ValueComparison.LessEqual:
-                    Active = comparisonResult != 1;
+                    Active = comparisonResult <= 0;
                     break;
                 case ValueComparison.Greater:
-                    Active = comparisonResult == 1;
+                    Active = comparisonResult > 0;
                     break;
                 case ValueComparison.GreaterEqual:
-                    Active = comparisonResult != -1;
+                    Active = comparisonResult >= 0;
                     break;
             }
         }
