@@ -924,8 +924,8 @@ namespace Calsavex.NIS.Common
                         if (item.OldVariable.Name != item.NewVariable.Name)
                         {
                             item.OldVariable.Name = item.NewVariable.Name;
-                            flagVariableCommandChanged = flagVariableCommandChanged || 
-                                ActionTriggers.Instance.UpdateVariableCommands(item.OldVariable);
+                            flagVariableCommandChanged = ActionTriggers.Instance.UpdateVariableCommands(item.OldVariable) ||
+                                flagVariableCommandChanged;
                         }
                         if (item.OldVariable.LoggingChange != item.NewVariable.LoggingChange)
                         {
@@ -980,8 +980,8 @@ namespace Calsavex.NIS.Common
                             // devices.
                             _deviceCounters.Remove(counter.DeviceId, counter.CounterId, counter.Id, true);
                         }
-                        flagVariableCommandChanged = flagVariableCommandChanged ||
-                            ActionTriggers.Instance.RemoveVariableCommands(item.Id);
+                        flagVariableCommandChanged = ActionTriggers.Instance.RemoveVariableCommands(item.Id) ||
+                            flagVariableCommandChanged;
                     }
                 }
                 if(flagVariableCommandChanged)
@@ -1023,6 +1023,7 @@ namespace Calsavex.NIS.Common
                 foreach (var item in counterList)
                 {
                     _deviceCounters.Add(item.DeviceId, new Counter(item.CounterId, item.CounterName, item.Value, item.Id));
+                    list.Add(item.DeviceId);
                 }
             }
             return list;
