@@ -38,6 +38,8 @@ namespace Calsavex.NIS.Common
 		public override bool LoadConfigurationFromFile(params string[] filename)
 		{
 			bool res = true;
+			VaryaJSONException = null;
+			VaryaMIBException = null;
 			try
 			{
 
