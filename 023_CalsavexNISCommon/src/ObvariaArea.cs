@@ -223,9 +223,9 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
                     if (respVar != null)
                     {
                         if (respVar.Data == null) throw new Exception(Translation.dictionary.Instance["NoData"]);
-                        // A non-Integer32 payload throws, so the catch block marks the area
-                        // disconnected.
-                        if (!(respVar.Data is Integer32))
+                        // A payload other than Integer32 or SNMP Null throws, so the catch
+                        // block marks the area disconnected.
+                        if (!(respVar.Data is Integer32) && !(respVar.Data is Null))
                         {
                             string typeName = Translation.dictionary.Instance["UnknownDataType"];
                             Type type = respVar.Data.GetType();
@@ -234,8 +234,7 @@ public class ObvariaArea : Partition, IObvariaElement, INotifyStateAndElement, I
                                         Translation.dictionary.Instance["Expected data type"] + ": Integer32 " +
                                         Translation.dictionary.Instance["Received data type"] + ": " + typeName);
                         }
-                        // The Null branch can never be taken because the Integer32 check above
-                        // already rejected it.
+                        // An SNMP Null counts as 0.
                         var areaState = new ObvariaAreaState((respVar.Data is Null) ? 0 : (respVar.Data as Integer32).ToInt32());
                         if (areaState != null)
                         {

@@ -201,8 +201,8 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Applies a polled response to this unit. It handles the unit state and general state
         /// OIDs, FLUnn_state and FLUnn_general_state where nn is CentralUnitId with two digits,
-        /// e.g. 3 gives "FLU03_state". Any failure, including missing data or a non-Integer32
-        /// value, marks the unit disconnected and is logged, not rethrown.
+        /// e.g. 3 gives "FLU03_state". Any failure, including missing data or a value other than
+        /// Integer32 or SNMP Null, marks the unit disconnected and is logged, not rethrown.
         /// </summary>
         public void RaiseStateChanged(ObvariaStateEvent e)
         {
@@ -228,7 +228,7 @@ namespace Calsavex.NIS.Common
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
                             }
 
-                            if (!(data.Data is Integer32))
+                            if (!(data.Data is Integer32) && !(data.Data is Null))
                             {
                                 string dataTypeString = Translation.dictionary.Instance["UnknownDataType"];
                                 Type dataType = data.Data.GetType();
@@ -240,8 +240,7 @@ namespace Calsavex.NIS.Common
                                 throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + dataTypeString);
                             }
 
-                            // A Null value would already have been rejected by the Integer32
-                            // check, so the 0 fallback is never reached.
+                            // An SNMP Null counts as 0.
                             var fluState = new ObvariaFLUState((data.Data is Null ? 0 : ((Integer32)data.Data).ToInt32()));
 
                             // fleError and flmError are evaluated only when such modules exist as
@@ -293,7 +292,7 @@ namespace Calsavex.NIS.Common
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
                             }
 
-                            if (!(data.Data is Integer32))
+                            if (!(data.Data is Integer32) && !(data.Data is Null))
                             {
                                 string dataTypeString = Translation.dictionary.Instance["UnknownDataType"];
                                 Type dataType = data.Data.GetType();
@@ -2453,7 +2452,7 @@ namespace Calsavex.NIS.Common
                                     throw new Exception(Translation.dictionary.Instance["NoData"]);
                                 }
 
-                                if (!(decResult.Data is Integer32))
+                                if (!(decResult.Data is Integer32) && !(decResult.Data is Null))
                                 {
                                     string dataTypeString = Translation.dictionary.Instance["UnknownDataType"];
                                     Type dataType = decResult.Data.GetType();
@@ -2538,7 +2537,7 @@ namespace Calsavex.NIS.Common
                                     throw new Exception(Translation.dictionary.Instance["NoData"]);
                                 }
 
-                                if (!(decResult.Data is Integer32))
+                                if (!(decResult.Data is Integer32) && !(decResult.Data is Null))
                                 {
                                     string dataTypeString = Translation.dictionary.Instance["UnknownDataType"];
                                     Type dataType = decResult.Data.GetType();

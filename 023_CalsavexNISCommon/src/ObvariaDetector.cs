@@ -221,8 +221,8 @@ namespace Calsavex.NIS.Common
 
         /// <summary>
         /// Handles the SNMP answer for this detector; responses for other objects are ignored. Any
-        /// exception, including a missing or non-Integer32 value, marks the detector disconnected
-        /// and is written to the error file.
+        /// exception, including a missing value or one other than Integer32 or SNMP Null, marks the
+        /// detector disconnected and is written to the error file.
         /// </summary>
         public void RaiseStateChanged(ObvariaStateEvent e)
         {
@@ -252,7 +252,7 @@ namespace Calsavex.NIS.Common
                             {
                                 throw new Exception(dictionary.Instance["NoData"]);
                             }
-                            if (!(val.Data is Integer32))
+                            if (!(val.Data is Integer32) && !(val.Data is Null))
                             {
                                 string dataType = dictionary.Instance["UnknownDataType"];
                                 Type valueType = val.Data.GetType();
@@ -262,8 +262,7 @@ namespace Calsavex.NIS.Common
                                 }
                                 throw new Exception(dictionary.Instance["UnexpectedDataType"] + ". " + dictionary.Instance["Expected data type"] + ": Integer32 " + dictionary.Instance["Received data type"] + ": " + dataType);
                             }
-                            // An SNMP Null is mapped to state 0; this branch is only reached for
-                            // Integer32 data, since other types were already rejected above.
+                            // An SNMP Null is mapped to state 0.
                             ObvariaFLAState container = new ObvariaFLAState(val.Data is Null ? 0 : ((Integer32)val.Data).ToInt32());
                             if (container != null)
                             {

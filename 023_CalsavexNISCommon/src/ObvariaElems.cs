@@ -156,9 +156,8 @@ namespace Calsavex.NIS.Common
                             {
                                 if (var.Data == null)
                                     throw new Exception(Translation.dictionary.Instance["NoData"]);
-                                if (!(var.Data is Integer32)) throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": " + "Integer32" + " " + Translation.dictionary.Instance["Received data type"] + ": " + var.Data.GetType().Name);
-                                // This line only runs after the Integer32 check above has passed,
-                                // so the Null branch never yields 0 here. The reading is the raw
+                                if (!(var.Data is Integer32) && !(var.Data is Null)) throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": " + "Integer32" + " " + Translation.dictionary.Instance["Received data type"] + ": " + var.Data.GetType().Name);
+                                // An SNMP Null reads as 0. Otherwise the reading is the raw
                                 // Integer32 value, logged in millivolts, for example 12450 becomes
                                 // "Voltage: 12450 mV".
                                 int data1 = var.Data is Null ? 0 : (var.Data as Integer32).ToInt32();
@@ -242,7 +241,7 @@ namespace Calsavex.NIS.Common
                         {
                             if (variable.Data == null)
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
-                            if (!(variable.Data is Integer32))
+                            if (!(variable.Data is Integer32) && !(variable.Data is Null))
                                 throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": " + "Integer32" + " " + Translation.dictionary.Instance["Received data type"] + ": " + variable.Data.GetType().Name);
                             ObvariaFLEState state = new ObvariaFLEState(variable.Data is Null ? 0 : (variable.Data as Integer32).ToInt32());
                             if (state != null)
@@ -331,7 +330,7 @@ namespace Calsavex.NIS.Common
                                     {
                                         if (variable.Data == null)
                                             throw new Exception(Translation.dictionary.Instance["NoData"]);
-                                        if (!(variable.Data is Integer32))
+                                        if (!(variable.Data is Integer32) && !(variable.Data is Null))
                                             throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": " + "Integer32" + " " + Translation.dictionary.Instance["Received data type"] + ": " + variable.Data.GetType().Name);
                                         result = new ObvariaFLEState(variable.Data is Null ? 0 : (variable.Data as Integer32).ToInt32());
                                     }
@@ -521,7 +520,7 @@ namespace Calsavex.NIS.Common
                         {
                             if (variable.Data == null)
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
-                            if (!(variable.Data is Integer32))
+                            if (!(variable.Data is Integer32) && !(variable.Data is Null))
                                 throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": " + "Integer32" + " " + Translation.dictionary.Instance["Received data type"] + ": " + variable.Data.GetType().Name);
                             int data = variable.Data is Null ? 0 : (variable.Data as Integer32).ToInt32();
                             SetInputState(data);
@@ -610,7 +609,7 @@ namespace Calsavex.NIS.Common
                                     {
                                         if (variable.Data == null)
                                             throw new Exception(Translation.dictionary.Instance["NoData"]);
-                                        if (!(variable.Data is Integer32))
+                                        if (!(variable.Data is Integer32) && !(variable.Data is Null))
                                             throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": " + "Integer32" + " " + Translation.dictionary.Instance["Received data type"] + ": " + variable.Data.GetType().Name);
                                         // The raw integer is returned as read. Negation is not
                                         // applied here.

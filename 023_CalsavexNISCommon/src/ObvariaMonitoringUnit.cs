@@ -217,7 +217,7 @@ namespace Calsavex.NIS.Common
                                     {
                                         throw new Exception(Translation.dictionary.Instance["NoData"]);
                                     }
-                                    else if (data.Data is Integer32 == false)
+                                    else if (data.Data is Integer32 == false && !(data.Data is Null))
                                     {
                                         string typeName = Translation.dictionary.Instance["UnknownDataType"];
                                         var type = data.Data.GetType();
@@ -564,7 +564,7 @@ namespace Calsavex.NIS.Common
                         {
                             throw new Exception(Translation.dictionary.Instance["NoData"]);
                         }
-                        else if (data.Data is Integer32 == false)
+                        else if (data.Data is Integer32 == false && !(data.Data is Null))
                         {
                             string typeName = Translation.dictionary.Instance["UnknownDataType"];
                             var type = data.Data.GetType();

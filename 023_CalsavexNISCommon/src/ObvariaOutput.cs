@@ -282,7 +282,7 @@ namespace Calsavex.NIS.Common
                             {
                                 throw new Exception(dictionary.Instance["NoData"]);
                             }
-                            if (!(res.Data is Integer32))
+                            if (!(res.Data is Integer32) && !(res.Data is Null))
                             {
                                 string type = dictionary.Instance["UnknownDataType"];
                                 Type dataType = res.Data.GetType();
@@ -290,8 +290,7 @@ namespace Calsavex.NIS.Common
                                 throw new Exception(dictionary.Instance["UnexpectedDataType"] + ". " + dictionary.Instance["Expected data type"] + ": Integer32 " +
                                     dictionary.Instance["Received data type"] + ": " + type);
                             }
-                            // The Null branch is never taken, because the Integer32 check above
-                            // has already thrown for any other type.
+                            // An SNMP Null counts as 0.
                             int val = (res.Data is Null) ? 0 : ((Integer32)res.Data).ToInt32();
                             SetOutputState(val);
                         }

@@ -213,7 +213,7 @@ namespace Calsavex.NIS.Common {
                         if (v.Data == null)
                             throw new Exception(Translation.dictionary.Instance["NoData"]);
 
-                        if (v.Data is Integer32 == false) {
+                        if (v.Data is Integer32 == false && !(v.Data is Null)) {
                             var dataType = Translation.dictionary.Instance["UnknownDataType"];
                             Type ms = v.Data.GetType();
                             if (ms != null)
@@ -224,8 +224,7 @@ namespace Calsavex.NIS.Common {
                                         Translation.dictionary.Instance["Received data type"] + ": " + dataType);
                         }
 
-                        // The Integer32 check above already rules out Null, so this branch only
-                        // ever takes the cast.
+                        // An SNMP Null counts as 0.
                         var flu = new ObvariaFLUState(v.Data is Null ? 0 : ((Integer32)v.Data).ToInt32());
 
                         // Module error flags are pushed to the unit and to every expander or FLM.
@@ -267,7 +266,7 @@ namespace Calsavex.NIS.Common {
                             if (v.Data == null)
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
 
-                            if (v.Data is Integer32 == false) {
+                            if (v.Data is Integer32 == false && !(v.Data is Null)) {
                                 var dataType = Translation.dictionary.Instance["UnknownDataType"];
                                 Type ms = v.Data.GetType();
                                 if (ms != null)
@@ -1592,7 +1591,7 @@ new Order(OrderKind.voltage)
                             if (v.Data == null)
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
 
-                            if (v.Data is Integer32 == false) {
+                            if (v.Data is Integer32 == false && !(v.Data is Null)) {
                                 var dataType = Translation.dictionary.Instance["UnknownDataType"];
                                 Type ms = v.Data.GetType();
                                 if (ms != null)
@@ -1663,7 +1662,7 @@ new Order(OrderKind.voltage)
                             if (v.Data == null)
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
 
-                            if (v.Data is Integer32 == false) {
+                            if (v.Data is Integer32 == false && !(v.Data is Null)) {
                                 var dataType = Translation.dictionary.Instance["UnknownDataType"];
                                 Type ms = v.Data.GetType();
                                 if (ms != null)

@@ -185,7 +185,7 @@ namespace Calsavex.NIS.Common
                             if(entry.Data == null)
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
 
-                            if(!(entry.Data is Integer32))
+                            if(!(entry.Data is Integer32) && !(entry.Data is Null))
                             {
                                 string typeStr = Translation.dictionary.Instance["UnknownDataType"];
                                 Type type = entry.Data.GetType();
@@ -195,8 +195,7 @@ namespace Calsavex.NIS.Common
                                 throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeStr);
                             }
 
-                            // This branch is reached only when Data is Integer32, so the Null test
-                            // is never true here.
+                            // An SNMP Null counts as 0.
                             ObvariaFLAState fla = new ObvariaFLAState(entry.Data is Null ? 0 : ((Integer32)entry.Data).ToInt32());
                             if (fla != null)
                             {

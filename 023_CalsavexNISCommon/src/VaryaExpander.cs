@@ -94,8 +94,9 @@ namespace Calsavex.NIS.Common
 
 		/// <summary>
 		/// Handles a pushed SNMP result. Only the "FLExx_state" object is acted on; any other
-		/// description is ignored. A missing response, null data or a non-Integer32 value throws,
-		/// and the catch below marks this expander and all its children disconnected.
+		/// description is ignored. A missing response, null data or a value other than Integer32
+		/// or SNMP Null throws, and the catch below marks this expander and all its children
+		/// disconnected.
 		/// </summary>
 		public void RaiseStateChanged(ObvariaStateEvent e)
 		{
@@ -124,7 +125,7 @@ namespace Calsavex.NIS.Common
 								{
 									throw new Exception(dictionary.Instance["NoData"]);
 								}
-								if (!(response.Data is Integer32))
+								if (!(response.Data is Integer32) && !(response.Data is Null))
 								{
 									string name = dictionary.Instance["UnknownDataType"];
 									Type t = response.Data.GetType();
@@ -134,8 +135,7 @@ namespace Calsavex.NIS.Common
 									}
 									throw new Exception(dictionary.Instance["UnexpectedDataType"] + ". " + dictionary.Instance["Expected data type"] + ": Integer32 " + dictionary.Instance["Received data type"] + ": " + name);
 								}
-								// The "is Null" branch can never be taken, because the Integer32
-								// check above already rejects every other type, Null included.
+								// An SNMP Null counts as 0.
 								int res = (response.Data is Null) ? 0 : ((Integer32)response.Data).ToInt32();
 
 								var state = new ObvariaFLEState(res);
@@ -232,7 +232,7 @@ namespace Calsavex.NIS.Common
 									{
 										throw new Exception(dictionary.Instance["NoData"]);
 									}
-									if (!(var.Data is Integer32))
+									if (!(var.Data is Integer32) && !(var.Data is Null))
 									{
 										string name = dictionary.Instance["UnknownDataType"];
 										Type t = var.Data.GetType();

@@ -156,7 +156,7 @@ namespace Calsavex.NIS.Common
 							{
 								throw new Exception(dictionary.Instance["NoData"]);
 							}
-							if (!(response.Data is Integer32))
+							if (!(response.Data is Integer32) && !(response.Data is Null))
 							{
 								string name = dictionary.Instance["UnknownDataType"];
 								Type t = response.Data.GetType();

@@ -143,7 +143,7 @@ namespace Calsavex.NIS.Common
                                         // disconnected, logs the error and returns null.
                                         throw new Exception(Translation.dictionary.Instance["NoData"]);
                                     }
-                                    if (!(v.Data is Integer32))
+                                    if (!(v.Data is Integer32) && !(v.Data is Null))
                                     {
                                         string receivedType = Translation.dictionary.Instance["UnknownDataType"];
                                         Type type = v.Data.GetType();
@@ -217,7 +217,7 @@ namespace Calsavex.NIS.Common
                             {
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
                             }
-                            if (!(v.Data is Integer32))
+                            if (!(v.Data is Integer32) && !(v.Data is Null))
                             {
                                 string receivedType = Translation.dictionary.Instance["UnknownDataType"];
                                 Type type = v.Data.GetType();
