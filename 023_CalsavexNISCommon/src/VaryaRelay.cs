@@ -119,7 +119,7 @@ namespace Calsavex.NIS.Common
                             {
                                 throw new Exception(Translation.dictionary.Instance["NoData"]);
                             }
-                            if (!(v.Data is Integer32))
+                            if (!(v.Data is Integer32) && !(v.Data is Null))
                             {
                                 string receivedType = Translation.dictionary.Instance["UnknownDataType"];
                                 Type type = v.Data.GetType();
@@ -204,7 +204,7 @@ namespace Calsavex.NIS.Common
                                     {
                                         throw new Exception(Translation.dictionary.Instance["NoData"]);
                                     }
-                                    if (!(v.Data is Integer32))
+                                    if (!(v.Data is Integer32) && !(v.Data is Null))
                                     {
                                         string receivedType = Translation.dictionary.Instance["UnknownDataType"];
                                         Type type = v.Data.GetType();
