@@ -41,8 +41,8 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
-        /// Runs until an exception leaves the loop; that exception is written to the file log and
-        /// the thread then ends.
+        /// Runs until Stop, after the queued logs are saved. An exception that leaves the loop is
+        /// written to the file log and also ends the thread.
         /// </summary>
         private void GetLogAndSafeToDataBase()
         {
@@ -62,8 +62,12 @@ namespace Calsavex.NIS.Common
                         if (cachce.Count >= maxAmountOfLogsToSave || IsTimeOut())
                             saveToDB(cachce);
                     }
-                    else if (cachce.Count > 0)
-                        saveToDB(cachce);
+                    else
+                    {
+                        if (cachce.Count > 0)
+                            saveToDB(cachce);
+                        flag = !token.IsCancellationRequested;
+                    }
                 }
             }
             catch (Exception ex)
@@ -98,17 +102,18 @@ namespace Calsavex.NIS.Common
                     }
                 }
                 // Cleared only after SaveChanges succeeds; on failure the batch stays queued and
-                // the exception reaches the loop's catch.
+                // is written again on the next save.
                 cachce.Clear();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw;
+                LogsTools.AddLogToFile("saveToDB " + ex.ToString());
             }
         }
 
         /// <summary>
-        /// Returns false both when the wait times out and after Stop cancels the token.
+        /// Returns false when the wait times out, and after Stop cancels the token once the queue
+        /// is empty.
         /// </summary>
         private bool GetLog(out Log log)
         {
@@ -119,7 +124,8 @@ namespace Calsavex.NIS.Common
             }
             catch (OperationCanceledException)
             {
-
+                if (bLogsCollection.TryTake(out log))
+                    return true;
             }
             log = null;
             return false;
