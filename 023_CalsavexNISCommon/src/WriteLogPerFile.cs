@@ -87,6 +87,8 @@ namespace Calsavex.NIS.Common
             }
             catch (OperationCanceledException)
             {
+                if (bc.TryTake(out log))
+                    return true;
             }
 
             return false;
