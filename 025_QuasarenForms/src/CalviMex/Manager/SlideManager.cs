@@ -68,7 +68,14 @@ namespace Quasaren.Forms.CalviMex.Manager
 					// New slides go in at index 0, so the last child is the oldest. Dropping it
 					// before the add keeps the count at Size.
 					if (sliderPanel.Controls.Count >= Size)
-						sliderPanel.Controls.RemoveAt(sliderPanel.Controls.Count - 1);
+					{
+						Control oldest = sliderPanel.Controls[sliderPanel.Controls.Count - 1];
+						sliderPanel.Controls.Remove(oldest);
+						foreach (Control child in oldest.Controls)
+							if (child is PictureBox && ((PictureBox)child).Image != null)
+								((PictureBox)child).Image.Dispose();
+						oldest.Dispose();
+					}
 
 					sliderPanel.Controls.Add(slide);
 					sliderPanel.Controls.SetChildIndex(slide, 0);
@@ -92,12 +99,10 @@ namespace Quasaren.Forms.CalviMex.Manager
 			{
 				// Convert Base64 String to byte[]
 				byte[] imageBytes = Convert.FromBase64String(base64String);
-				using (var ms = new MemoryStream(imageBytes, 0, imageBytes.Length))
-				{
-					// Convert byte[] to Image
-					Image image = Image.FromStream(ms, true);
-					return image;
-				}
+				// The stream stays open for the image's lifetime, as Image.FromStream requires.
+				var ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
+				// Convert byte[] to Image
+				return Image.FromStream(ms, true);
 			}
 			catch (Exception)
 			{
