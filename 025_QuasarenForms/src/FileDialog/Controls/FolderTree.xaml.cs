@@ -340,8 +340,11 @@ namespace Quasaren.Forms.FileDialog.Controls {
 
                     // A TreeViewItemEmpty child is the "not loaded yet" marker.
                     // TreeViewItem_Expanded replaces it with real folders on first open.
-                    if (!IsDirectoryEmpty(di.Name))
-                        item.Items.Add(new TreeViewItemEmpty() { Tag = "empty" });
+                    try {
+                        if (!IsDirectoryEmpty(di.Name))
+                            item.Items.Add(new TreeViewItemEmpty() { Tag = "empty" });
+                    } catch {
+                    }
                 } else {
                     item.ItemName = String.Format("{0} ({1}:)", di.DriveType, di.Name[0]);
                 }
@@ -516,7 +519,12 @@ namespace Quasaren.Forms.FileDialog.Controls {
             this.Dispatcher.BeginInvoke(
                     new Action(() => {
                         try {
-                            TreeViewItem_Expanded(this, new RoutedEventArgs());
+                            string currentFolder = FolderSelected;
+                            treeView.Items.Clear();
+                            foreach (TreeViewItem item in CreateDisksItems()) {
+                                treeView.Items.Add(item);
+                            }
+                            SelectFolder(currentFolder);
                         } catch (Exception) { }
                     })
             );
