@@ -145,6 +145,7 @@ namespace Quasaren.Forms.FileDialog
 		{
 			Utils.SetLocationAtMonitorCenter(this);
 			this.folderTree.RefreshContent();
+			this.DialogResult = false;
 			base.ShowDialog();
 			return DialogResult;
 		}
