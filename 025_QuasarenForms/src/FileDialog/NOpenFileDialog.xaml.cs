@@ -188,6 +188,7 @@ namespace Quasaren.Forms.FileDialog
 		{
 			Utils.SetLocationAtMonitorCenter(this);
 			btnLoad.IsEnabled = false;
+			DialogResult = false;
 			string tFileName = this.FileName;
 			this.fileBrowser.RefreshContent();
 			if (!string.IsNullOrEmpty(tFileName))
