@@ -56,7 +56,7 @@ namespace Quasaren.Forms.FileDialog
 						var info = new FileInfo(fileBrowser.FileName);
 						// A DefaultExt of "*.*" leaves the name as typed.
 						if (extFilter != ".*")
-							if ((string.IsNullOrEmpty(info.Extension) || info.Extension != extFilter) && AddExtension)
+							if ((string.IsNullOrEmpty(info.Extension) || info.Extension.TrimStart('.') != extFilter.TrimStart('.')) && AddExtension)
 							{
 								if (!string.IsNullOrEmpty(fileBrowser.DefaultExt))
 								{
@@ -254,6 +254,7 @@ namespace Quasaren.Forms.FileDialog
 			if (!string.IsNullOrEmpty(tFileName))
 				this.FileName = tFileName;
 
+			DialogResult = false;
 			base.ShowDialog();
 			return DialogResult;
 		}
