@@ -641,7 +641,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
         /// </summary>
         public CtrlNPictureExtended()
         {
-            InitializeComponent();
+            this.Size = new System.Drawing.Size(137, 43);
         }
 
         /// <summary>
