@@ -80,7 +80,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls.DataGrid
                     // origin (43,3).
                     Point CBOrigin = new Point(cellBounds.X + cellBounds.Width / 2 - 7, cellBounds.Y + cellBounds.Height / 2 - 7);
 
-                    if (Value)
+                    if (value is bool && (bool)value)
                         CheckBoxRenderer.DrawCheckBox(graphics, CBOrigin, CheckBoxState.CheckedDisabled);
                     else
                         CheckBoxRenderer.DrawCheckBox(graphics, CBOrigin, CheckBoxState.UncheckedDisabled);
@@ -98,7 +98,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls.DataGrid
             set
             {
                 // Repaints only when the value actually changes.
-                if ((bool)base.Value != value)
+                if (!(base.Value is bool) || (bool)base.Value != value)
                     lock (syncPaint)
                     {
                         base.Value = value;
