@@ -215,6 +215,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
                         line.samples.Dequeue();
                         line.samples.Enqueue(new Sample());
                     }
+                    line.UpdateArray();
                 }
 
                 if (EnableAverageLine)
@@ -226,9 +227,11 @@ namespace Quasaren.Forms.NBase_GUI.Controls
                             line.samples.Dequeue();
                             line.samples.Enqueue(new Sample());
                         }
+                        line.UpdateArray();
                     }
                 }
             }
+            Invalidate();
         }
 
         /// <summary>
@@ -258,10 +261,13 @@ namespace Quasaren.Forms.NBase_GUI.Controls
                 if (value > MaxValue && AutoMaxValue)
                     MaxValue = value;
 
-                // Dequeue on an empty Queue throws, so the line must already have been sized
-                // through OnSamplesChanged. One dequeue and one enqueue keep the length fixed, and
+                // Dequeue on an empty Queue throws, so an unsized line is sized through
+                // OnSamplesChanged first. One dequeue and one enqueue keep the length fixed, and
                 // the oldest sample drops off the left edge.
-                lines[chartIndex].samples.Dequeue();
+                if (lines[chartIndex].samples.Count == 0)
+                    OnSamplesChanged();
+                if (lines[chartIndex].samples.Count > 0)
+                    lines[chartIndex].samples.Dequeue();
                 lines[chartIndex].samples.Enqueue(new Sample(value, info, segment));
                 // UpdateArray must run before GetAverageLastItems, so the average includes the
                 // sample just added.
@@ -269,7 +275,10 @@ namespace Quasaren.Forms.NBase_GUI.Controls
 
                 if (EnableAverageLine)
                 {
-                    linesAverage[chartIndex].samples.Dequeue();
+                    if (linesAverage.Count <= chartIndex)
+                        OnEnableAverageLineChanged();
+                    if (linesAverage[chartIndex].samples.Count > 0)
+                        linesAverage[chartIndex].samples.Dequeue();
                     // This is the mean of the last five non-zero values, truncated to int.
                     // Example: 10, 0, 20, 30, 0 gives 60 / 3 = 20. Zero samples are skipped, so
                     // empty padding slots do not pull it down.
