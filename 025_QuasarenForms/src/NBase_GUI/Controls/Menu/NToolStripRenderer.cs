@@ -375,8 +375,9 @@ namespace Quasaren.Forms.NBase_GUI.Controls.Menu
                 using (Pen pen = new Pen(CalsavexPalette.BasePalette.GrayDark))
                 {
                     Rectangle rect = bounds;
-                    // Y is set to 0 because the Graphics is item-relative while the bounds passed
+                    // X and Y are set to 0 because the Graphics is item-relative while the bounds passed
                     // in from the renderer are in strip coordinates.
+                    rect.X = 0;
                     rect.Y = 0;
                     // The background is widened by 10 pixels each side so it covers the margins;
                     // the line is then inset 10 pixels from each end at mid-height, so a 100x6
