@@ -82,20 +82,22 @@ namespace Quasaren.Forms.NBase_GUI.Controls
                 }
                 else
                 {
-                    // Throws if the current cell's Value is null.
-                    dataObj.SetText(CurrentCell.Value.ToString());
+                    // A null or empty cell value yields an empty data object.
+                    string cellText = Convert.ToString(CurrentCell.Value);
+                    if (!string.IsNullOrEmpty(cellText))
+                        dataObj.SetText(cellText);
                 }
                 return dataObj;
             }
             return base.GetClipboardContent();
         }
         /// <summary>
-        /// Leaves out the base call, so CellFormatting handlers attached to this grid are never
+        /// Calls the base implementation, so CellFormatting handlers attached to this grid are
         /// raised.
         /// </summary>
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
         {
-
+            base.OnCellFormatting(e);
         }
         protected override void OnValidating(CancelEventArgs e)
         {
