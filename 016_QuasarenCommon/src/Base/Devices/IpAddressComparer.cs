@@ -6,11 +6,10 @@ namespace Quasaren.Common.Base.Devices
     public class IPAddressComparer : IPAddress, IComparable
     {
         /// <summary>
-        /// Copies the address through the Int64 Address property, so only IPv4 addresses can be
-        /// passed here.
+        /// Copies the address bytes, so both IPv4 and IPv6 addresses can be passed here.
         /// </summary>
         public IPAddressComparer(IPAddress address)
-            : base(address.Address)
+            : base(address.GetAddressBytes())
         {
         }
 

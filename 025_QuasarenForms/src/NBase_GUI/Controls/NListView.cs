@@ -234,7 +234,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls {
         /// </summary>
         /// <param name="address">The address.</param>
         public IPAddressComparer(IPAddress address)
-            : base(address.Address) {
+            : base(address.GetAddressBytes()) {
         }
 
         /// <summary>
