@@ -26,7 +26,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
             KeysConverter kc = new KeysConverter();
             string keyChar = kc.ConvertToString(e.KeyData);
             // Keys whose name contains none of the permitted characters never reach the mask.
-            if (keyChar.IndexOfAny(permittedDataKey) == -1)
+            if (keyChar.IndexOfAny(permittedDataKey) == -1 && e.KeyCode != Keys.Back)
                 e.SuppressKeyPress = true;
         }
 
@@ -47,7 +47,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
                     if (this.Text.Length >= (i * 4) + 3)
                         StringTable[i] = this.Text.Substring(i * 4, 3);
                     else
-                        StringTable[i] = this.Text.Substring(i * 4, this.Text.Length - (i * 4));
+                        StringTable[i] = this.Text.Length > i * 4 ? this.Text.Substring(i * 4, this.Text.Length - (i * 4)) : String.Empty;
                 }
             }
             else
