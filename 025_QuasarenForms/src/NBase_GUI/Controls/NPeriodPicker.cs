@@ -29,6 +29,11 @@ namespace Quasaren.Forms.NBase_GUI.Controls
         /// </summary>
         public void Initialize(DateTime DateFrom, DateTime DateTo)
         {
+            dpDataFrom.MinDate = DateTimePicker.MinimumDateTime;
+            dpDataFrom.MaxDate = DateTimePicker.MaximumDateTime;
+            dpDataTo.MinDate = DateTimePicker.MinimumDateTime;
+            dpDataTo.MaxDate = DateTimePicker.MaximumDateTime;
+
             dpDataFrom.Value = DateFrom;
             dpDataTo.Value = DateTo;
 
