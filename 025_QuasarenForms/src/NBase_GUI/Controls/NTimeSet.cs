@@ -36,6 +36,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
         int hour = 0;
         int minute = 0;
         int second = 0;
+        int widthWithSeconds = 0;
 
         /// <summary>
         /// Amount added or subtracted per arrow click while the hours part is selected.
@@ -77,8 +78,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
             get { return label_hours.Visible; }
             // Hiding the hours also hides the colon after them.
             set {  label_hours.Visible = value;
-                if (!label_hours.Visible)
-                    label_colon.Visible = false;
+                label_colon.Visible = value;
             }
             
         }
@@ -100,10 +100,17 @@ namespace Quasaren.Forms.NBase_GUI.Controls
                 label_seconds.Visible = value;
                 // Hiding the seconds also hides their colon and shrinks the control to its minimum
                 // width, 75 pixels as set in InitializeComponent.
-                if (!label_seconds.Visible)
+                if (!value)
                 {
                     label_colon1.Visible = false;
+                    if (this.Width > this.MinimumSize.Width)
+                        widthWithSeconds = this.Width;
                     this.Width = this.MinimumSize.Width;
+                }
+                else
+                {
+                    label_colon1.Visible = true;
+                    this.Width = Math.Max(this.Width, widthWithSeconds);
                 }
                     
             }
