@@ -446,6 +446,7 @@ namespace Quasaren.Forms.NBase_GUI.Forms
             {
 
                 // Starts the idle fade only in popup mode. A maximized image is never faded.
+                this.Opacity = maxOpacity;
                 timer1.Start();
             }
         }
@@ -541,7 +542,7 @@ namespace Quasaren.Forms.NBase_GUI.Forms
         {
             bool enabled = false;
 
-            // Once hidden, the Save item is never made visible again by this code. Disabling the
+            // The Save item is visible only while there is an image. Disabling the
             // whole menu keeps it from opening when there is no image.
             if (drawMyImage == null)
             {
@@ -549,6 +550,7 @@ namespace Quasaren.Forms.NBase_GUI.Forms
             }
             else
             {
+                nToolStripMenuItem_saveImage.Visible = true;
                 enabled = true;
             }
 
