@@ -148,9 +148,13 @@ namespace Quasaren.Forms.NBase_GUI.Forms
                 Control c = owner as Control;
                 if (c != null && c.InvokeRequired)
                 {
-                    // A caller on a non-UI thread is re-posted to the owner's thread. This call
-                    // returns at once, before the box is shown or answered.
-                    c.BeginInvoke(new ShowNMessageBoxDelegate(ShowNM), owner);
+                    // A caller on a non-UI thread is re-posted to the owner's thread. A box that
+                    // offers a choice is waited for, so its answer is returned; an OK box returns
+                    // at once, before it is shown.
+                    if (Buttons == NMessageBoxButtons.YesNoCancel || Buttons == NMessageBoxButtons.YesCancel || Buttons == NMessageBoxButtons.YesNo)
+                        c.Invoke(new ShowNMessageBoxDelegate(ShowNM), owner);
+                    else
+                        c.BeginInvoke(new ShowNMessageBoxDelegate(ShowNM), owner);
                 }
                 else
                 {
