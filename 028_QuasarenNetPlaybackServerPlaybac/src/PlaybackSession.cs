@@ -34,6 +34,7 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common
         private DateTime timeCreate = DateTime.Now;
         private long sendTotal = 0;
         private long recieveTotal = 0;
+        private int headerPos = 0;
 
         /// <summary>
         /// The receiver is bound to this session and the listener thread is started before the
@@ -114,11 +115,11 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common
 
         /// <summary>
         /// Consumes bytes only while data is already buffered; returns false without blocking when
-        /// the buffer empties before the full header, and a partial match is lost.
+        /// the buffer empties before the full header, and a partial match is kept for the next call.
         /// </summary>
         public bool GoToCalsavexHeader()
         {
-            int posHeader = 0;
+            int posHeader = headerPos;
             byte[] headerByte = new byte[1];
 
             while (networkStream.CanRead && networkStream.DataAvailable)
@@ -130,6 +131,7 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common
                     posHeader++;
                     if (posHeader == ConstInfo.NOVUSHEADER.Length)
                     {//заголовок найден
+                        headerPos = 0;
                         return true;
                     }
                 }
@@ -140,6 +142,7 @@ namespace Quasaren.Net.PlaybackServer.PlaybackServer_Common
                     posHeader = 0;
                 }
             }
+            headerPos = posHeader;
             return false; //заголовок не найден
         }
   
