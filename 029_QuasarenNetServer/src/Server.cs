@@ -207,7 +207,7 @@ namespace Quasaren.Net.Server
                     // Export sessions are left out of this list, so they are never picked for
                     // trimming.
                     List<IServerSession> sorted = GetSortedSessions();
-                    while (sesionsList.Count - MaxClientsCount > 0)
+                    while (sorted.Count - MaxClientsCount > 0)
                     {
                         // The last element of the sorted list is treated as the lowest priority
                         // session. The loop repeats until the count fits, e.g. 12 sessions with a
@@ -400,6 +400,7 @@ namespace Quasaren.Net.Server
                     if (iuser)
                     {
                         LogConnectionsLimitExceed(null);
+                        RemoveClient(client);
                         return;
                     }
                 }
