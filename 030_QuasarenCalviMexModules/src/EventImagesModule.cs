@@ -25,11 +25,28 @@ namespace Quasaren.CalviMex.Modules
 
         #region Properties
 
+        private static readonly object identifierLock = new object();
+        private static DateTime lastIdentifierTime;
+
         /// <summary>
-        /// Millisecond resolution only; two calls in the same millisecond yield the same name and
-        /// the later save overwrites the earlier file.
+        /// Millisecond resolution only; a call in an already used millisecond is moved to the next
+        /// free millisecond so each name stays distinct.
         /// </summary>
-        private static string GetUniqueImageIdentifier => DateTime.Now.ToString(formatStrings);
+        private static string GetUniqueImageIdentifier
+        {
+            get
+            {
+                lock (identifierLock)
+                {
+                    DateTime now = DateTime.Now;
+                    now = new DateTime(now.Ticks - now.Ticks % TimeSpan.TicksPerMillisecond, now.Kind);
+                    if (now <= lastIdentifierTime)
+                        now = lastIdentifierTime.AddMilliseconds(1);
+                    lastIdentifierTime = now;
+                    return now.ToString(formatStrings);
+                }
+            }
+        }
 
         public string Name { get => "Image Event Module"; set => throw new NotSupportedException(); }
 
@@ -96,7 +113,7 @@ namespace Quasaren.CalviMex.Modules
                             RaiseImageDelated(dateTime.TrimToDay(), fileName);
                         }
                         else
-                            break;
+                            continue;
                     }
                     catch (Exception)
                     {
