@@ -103,6 +103,7 @@ namespace DorteZa
                                     return null; // Idalje ceka neki novi full frame
                                 }
                             }
+                            if (df.IsFullFrame) UpdateStreamInfo(df);
                             lastVideoFrame = df;
                             return df;
                         }
