@@ -146,6 +146,7 @@ namespace DorteZa
                 _initializing = true;
                 TimeInit = time;
                 framesCount = 0;
+                nextFrame = null;
                 FirstVideoFrame = false;
                 taskInitialize.Refresh(time);
             }
@@ -178,7 +179,7 @@ namespace DorteZa
             {
                 DataFrame df = nextFrame;
                 nextFrame = null;
-                _sync.Release();
+                try { _sync.Release(); } catch (SemaphoreFullException) { }
                 return df;
             }
             return null;
