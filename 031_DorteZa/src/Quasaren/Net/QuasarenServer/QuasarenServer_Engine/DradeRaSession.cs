@@ -543,7 +543,10 @@ namespace Quasaren.Net.QuasarenServer.QuasarenServer_Engine
                         if (Root.QuasarenRtspServer.InjectExternalSession(new LiveSessionAdapter(stream, this)))
                             liveStreams[req.Path] = stream;
                         else
+                        {
                             stream.Close();
+                            return;
+                        }
                     }
                 }
                 else
