@@ -330,14 +330,14 @@ namespace Quasaren.FileSystem.Recorder
                         }
                         day.Hours[stamp.Hour].minuts[stamp.Minute].FileIndex = getIndex;
                         day.Hours[stamp.Hour].minuts[stamp.Minute].Position = getPosition;
-                        day.Hours[stamp.Hour].minuts[stamp.Minute].CountMotionDetection = countMotion;
-                        day.Hours[stamp.Hour].minuts[stamp.Minute].CountAlarm = countAlarm;
+                        day.Hours[stamp.Hour].minuts[stamp.Minute].CountMotionDetection = 0;
+                        day.Hours[stamp.Hour].minuts[stamp.Minute].CountAlarm = 0;
                         prewBeginMin = stamp.Minute;
                         prewBeginHour = stamp.Hour;
                     }
 
                     // This also runs for the first segment of a minute, right after the counts
-                    // were assigned, so that segment's counts end up added twice.
+                    // were reset, so every segment's counts are added once.
                     day.Hours[stamp.Hour].minuts[stamp.Minute].CountMotionDetection = day.Hours[stamp.Hour].minuts[stamp.Minute].CountMotionDetection + countMotion;
                     day.Hours[stamp.Hour].minuts[stamp.Minute].CountAlarm = day.Hours[stamp.Hour].minuts[stamp.Minute].CountAlarm + countAlarm;
 
