@@ -45,7 +45,7 @@ namespace Quasaren.FileSystem.Recorder
             }
             set
             {
-                seconds = value as SecInfoFrame[];
+                seconds = value as SecInfoFrame[] ?? (value == null ? null : Array.ConvertAll<ISecInfoFrame, SecInfoFrame>(value, s => s as SecInfoFrame));
             }
         }
         public DefaultStates GetStates
