@@ -432,12 +432,12 @@ namespace Quasaren.FileSystem.Recorder
         public DateTime GetBeginTimeFromFileHeader(string path)
         {
             raw.FileHeader.ReadFromFile(path);
-            return raw.FileHeader.EndTime;
+            return raw.FileHeader.BeginTime;
         }
         public DateTime GetEndTimeFromFileHeader(string path)
         {
             raw.FileHeader.ReadFromFile(path);
-            return raw.FileHeader.BeginTime;
+            return raw.FileHeader.EndTime;
         }
         public IDataItem GetNextFullVideo(DateTime minDateTime)
         {
