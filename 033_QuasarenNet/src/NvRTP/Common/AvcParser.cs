@@ -211,7 +211,7 @@ namespace Quasaren.Net.NvRTP.Common
 
 					if (frame_cropping_flag)
 					{
-						height -= (frame_crop_top_offset * 2) + (frame_crop_bottom_offset * 2);
+						height -= ((frame_crop_top_offset * 2) + (frame_crop_bottom_offset * 2)) * (2 - (frame_mbs_only_flag ? 1 : 0));
 					}
 					return height;
 				}
@@ -715,7 +715,6 @@ namespace Quasaren.Net.NvRTP.Common
 				{
 					if (this.sub_layer_profile_present_flag[i])
 					{
-						this.sub_layer_profile_present_flag[i] = bs.ReadBit();
 						this.sub_layer_profile_space[i] = Convert.ToByte(bs.ReadValue(2));
 						this.sub_layer_tier_flag[i] = bs.ReadBit();
 						this.sub_layer_profile_idc[i] = Convert.ToByte(bs.ReadValue(5));
