@@ -72,7 +72,7 @@ namespace Quasaren.Net.NvRTP.Common
 		public override string ToString()
 		{
 			if (Frame != null)
-				return string.Format("Codec: {3}, Timestamp: {0}, Complete: {1}", Frame.Timestamp, Frame.FrameComplete, codec);
+				return string.Format("Codec: {2}, Timestamp: {0}, Complete: {1}", Frame.Timestamp, Frame.FrameComplete, codec);
 			else
 				return base.ToString();
 		}
