@@ -118,10 +118,10 @@ namespace Quasaren.Net.NvRTP.Rtsp
                 var tmpValues = new List<string>();
                 try
                 {
-                    // Content containing '=' is split into every part. This includes the name
-                    // before it and any empty parts left by base64 padding. Content without '=' is
-                    // treated as one value.
-                    string[] values = Content.Split(new char[] { '=' });
+                    // Content is split at every '=' and ','. This gives the name before the '=',
+                    // each block, and empty parts left by base64 padding. Content with neither
+                    // character is treated as one value.
+                    string[] values = Content.Split(new char[] { '=', ',' });
 
                     if (values != null && values.Length > 1)
                     {
