@@ -166,7 +166,8 @@ namespace Quasaren.Net.NvRTP.Sdp
         public override string ToString()
         {
             // For a property, only the value follows "a=". Otherwise the form is key:value, then a
-            // space, then the list joined with ';'. Entries with an empty value are written as the
+            // space, then the list joined with ';'; a flag such as "sendonly", with an empty value
+            // and list, is written as the key alone. Entries with an empty value are written as the
             // key alone, so "rtpmap:96 H264/90000" writes back unchanged.
             StringBuilder ltmpString = new StringBuilder("a=");
 
@@ -176,7 +177,7 @@ namespace Quasaren.Net.NvRTP.Sdp
                 return ltmpString.ToString();
             }
 
-            ltmpString.AppendFormat("{0}:{1}", KeyValue.Key, KeyValue.Value);
+            ltmpString.AppendFormat(string.IsNullOrEmpty(KeyValue.Value) && KeyValueList.Count == 0 ? "{0}" : "{0}:{1}", KeyValue.Key, KeyValue.Value);
 
             if (KeyValueList.Count != 0)
             {
