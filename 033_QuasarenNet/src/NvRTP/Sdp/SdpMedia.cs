@@ -157,11 +157,7 @@ namespace Quasaren.Net.NvRTP.Sdp
 
             foreach (BaseField field in subList)
             {
-                if (FieldTypes.Attribute != field.FieldType) continue;
-
-                SdpAttribute lAtt = (SdpAttribute)field;
-
-                if (lAtt.KeyValue.Key == key)
+                if (FieldTypes.Attribute == field.FieldType && ((SdpAttribute)field).KeyValue.Key == key)
                 {
                     currentIndex++;
                     // Clone copies every sub-field only for Clear to drop them. The values from
