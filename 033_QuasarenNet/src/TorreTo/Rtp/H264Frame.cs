@@ -100,7 +100,7 @@ namespace Quasaren.Net.NvRTP.Rtp
 
             AddPacketToQueue(h264Packet);
 
-            if (p.Marker & lastFragPkt)
+            if (p.Marker && (bLastPacket || (NAL >= 24 && NAL <= 27)))
             {
                 FrameComplete = true;
             }
@@ -226,7 +226,7 @@ namespace Quasaren.Net.NvRTP.Rtp
 
                     int nalUnitSize = 0;
                     int nextStartIndex;
-                    if (!BitStream.FindBytes(buffer, idx, 512, AvcParser.NAL_INDICATOR, out nextStartIndex))
+                    if (!BitStream.FindBytes(buffer, idx, buffer.Length - idx, AvcParser.NAL_INDICATOR, out nextStartIndex))
                         nalUnitSize = buffer.Length - idx;
                     else
                         nalUnitSize = nextStartIndex - idx;
@@ -270,9 +270,9 @@ namespace Quasaren.Net.NvRTP.Rtp
                 {
                     rtp = new H264Packet();
 
-                    if (buffer.Length - idx <= PACKET_SIZE)
+                    if (nextNalIdx - idx <= PACKET_SIZE)
                     {
-                        length = buffer.Length - idx;
+                        length = nextNalIdx - idx;
                         fuIndicatorHeader[1] = (byte)(fuIndicatorHeader[1] & ~0x80);
                         fuIndicatorHeader[1] |= 0x40;
                     }

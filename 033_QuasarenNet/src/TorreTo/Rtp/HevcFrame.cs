@@ -274,7 +274,7 @@ namespace Quasaren.Net.NvRTP.Rtp
 
             AddPacketToQueue(hevcPacket);
 
-            if ((p.Marker & lastFragPkt) )
+            if (p.Marker && (lastFragPkt || NAL == 48))
             {
                 FrameComplete = true;
             }
@@ -399,7 +399,7 @@ namespace Quasaren.Net.NvRTP.Rtp
 
                     int nalUnitSize = 0;
                     int nextStartIndex;
-                    if (!BitStream.FindBytes(buffer, idx, 512, AvcParser.NAL_INDICATOR, out nextStartIndex))
+                    if (!BitStream.FindBytes(buffer, idx, buffer.Length - idx, AvcParser.NAL_INDICATOR, out nextStartIndex))
                         nalUnitSize = buffer.Length - idx;
                     else
                         nalUnitSize = nextStartIndex - idx;
@@ -442,9 +442,9 @@ namespace Quasaren.Net.NvRTP.Rtp
                 {
                     rtp = new HevcPacket();
 
-                    if (buffer.Length - idx <= PACKET_SIZE)
+                    if (nextNalIdx - idx <= PACKET_SIZE)
                     {
-                        length = buffer.Length - idx;
+                        length = nextNalIdx - idx;
                         fuIndicatorHeader[2] = (byte)(fuIndicatorHeader[2] & ~0x80);
                         fuIndicatorHeader[2] |= 0x40;
                     }
