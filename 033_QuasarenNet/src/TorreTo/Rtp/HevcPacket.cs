@@ -164,6 +164,8 @@ namespace Quasaren.Net.NvRTP.Rtp
                         }
 
                         lastPacket = lastFragPkt;
+                        bFirstPacket = firstPacket;
+                        bLastPacket = lastPacket;
 
                         break;
                     default:
