@@ -294,7 +294,7 @@ namespace Quasaren.Net.NvRTP.Rtp
             set
             {
                 data[3] = (byte)(value & 0xFF);
-                data[2] = (byte)((value >> 8) & 0x3F);
+                data[2] = (byte)((data[2] & 0xC0) | ((value >> 8) & 0x3F));
             }
         }
 
