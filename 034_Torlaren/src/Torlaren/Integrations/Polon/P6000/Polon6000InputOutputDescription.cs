@@ -16,17 +16,13 @@ namespace Torlaren.Integrations.Polon.P6000
         public static string StartExtinguishOnFirstZone = "Starting extinguish procedure on first zone";
         public static string DischargeOnFirstZone = "Discharge on first zone";
         public static string CountingDownDelayOnSecondZone = "Counting down delay on second zone";
-        /// <summary>
-        /// Several "second zone" entries repeat the first-zone text. Change the text here only
-        /// together with anything that matches on it.
-        /// </summary>
-        public static string AfterTimeOnSecondZone = "After time on first zone";
-        public static string StartExtinguishOnSecondZone = "Starting extinguish procedure on first zone";
-        public static string DischargeOnSecondZone = "Discharge on first zone";
+        public static string AfterTimeOnSecondZone = "After time on second zone";
+        public static string StartExtinguishOnSecondZone = "Starting extinguish procedure on second zone";
+        public static string DischargeOnSecondZone = "Discharge on second zone";
         public static string ManualControlFirstZone = "Manual control on first zone";
         public static string LockExtinguishFirstZone = "Lock extinguish on first zone";
         public static string ManualControlSecondZone = "Manual control on second zone";
-        public static string LockExtinguishSecondZone = "Lock extinguish on first zone";
+        public static string LockExtinguishSecondZone = "Lock extinguish on second zone";
         public static string TurningOffDelay = "Turning off delay";
         public static string TurningOnAccessLevel = "Turning on access level";
     }
