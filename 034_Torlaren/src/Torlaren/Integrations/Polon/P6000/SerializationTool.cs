@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -7,6 +8,8 @@ namespace Torlaren.Integrations.Polon.P6000
 {
     public class SerializationTool
     {
+        private static readonly ConcurrentDictionary<Tuple<Type, string>, XmlSerializer> Serializers =
+            new ConcurrentDictionary<Tuple<Type, string>, XmlSerializer>();
         /// <summary>
         /// Deserializes one XML node by using the node's own name as the root. A null node returns
         /// a default instance rather than null, so T needs a public parameterless constructor.
@@ -17,7 +20,8 @@ namespace Torlaren.Integrations.Polon.P6000
             {
                 string xmlString = node.OuterXml;
 
-                XmlSerializer serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(node.Name));
+                XmlSerializer serializer = Serializers.GetOrAdd(Tuple.Create(typeof(T), node.Name),
+                    key => new XmlSerializer(key.Item1, new XmlRootAttribute(key.Item2)));
                 // The declaration is prepended, so the serializer reads the string as UTF-8 XML.
                 StringReader stringReader = new StringReader("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + xmlString);
 
