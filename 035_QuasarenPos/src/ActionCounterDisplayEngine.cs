@@ -57,7 +57,7 @@ namespace Quasaren.Pos
 			{
 				// Cameras not found locally are skipped without error.
 				ICamera camera = CameraAndPos.FindaLocalCam(CameraId);
-				if (camera != null)
+				if (camera is IPos)
 				{
 					(camera as IPos).AddHeaderLine(new PosListView(TextToDisplay, PosssEngine.HeaderlineColor, identificationMark));
 				}
