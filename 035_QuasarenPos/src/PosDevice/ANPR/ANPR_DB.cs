@@ -41,13 +41,13 @@ namespace Quasaren.Pos.PosDevice.ANPR
 								   " where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
 				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET zone = '" + (int.Parse(aNPRData.ZoneIndex) + 1).ToString() +
 								   "' where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
-				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET direction = '" + aNPRData.CarDirection +
+				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET direction = '" + SqlText(Convert.ToString(aNPRData.CarDirection)) +
 								   "' where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
-				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET notes= '" + aNPRData.EtalonDescription +
+				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET notes= '" + SqlText(Convert.ToString(aNPRData.EtalonDescription)) +
 								   "' where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
 				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET passMode = " + aNPRData.passMode +
 								   " where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
-				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET access = '" + aNPRData.access +
+				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET access = '" + SqlText(Convert.ToString(aNPRData.access)) +
 								   "' where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
 
 				//aktualizacja danych w tabeli raw_line
@@ -59,7 +59,7 @@ namespace Quasaren.Pos.PosDevice.ANPR
 				aNPRData.mes = aNPRData.mes.Replace("State=Lost", "State=Detected");
 
 				//aktualizacja numbok
-				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET direction = '" + aNPRData.CarDirection +
+				Pos_engine.Instance.SQLBuffer.Add("UPDATE NumberOk SET direction = '" + SqlText(Convert.ToString(aNPRData.CarDirection)) +
 								   "' where runtimeId = '" + aNPRData.TimeStampInMilisecId + "'");
 				//aktualizacja raw_line
 				Pos_engine.Instance.SQLBuffer.Add("update raw_line set line = '" + SqlText(aNPRData.mes) +
