@@ -113,13 +113,13 @@ namespace Quasaren.Pos.PosDevice.Posnet
 
                         Cashier = tabs[4];
                     }
-                    // Package frames are read from field 4 here, but the parser labels field 2 of
+                    // Package frames are read from field 2 here, as the parser labels field 2 of
                     // the same frames as the cashier number. The two must be kept in step on
                     // purpose if either changes.
                     if (Posnet.GetFrameType(tmp.Line) == PosnetFrameType.PackageComplete || Posnet.GetFrameType(tmp.Line) == PosnetFrameType.PackageCancelation)
                     {
 
-                        Cashier = tabs[4];
+                        Cashier = tabs[2];
                     }
                     if (Posnet.GetFrameType(tmp.Line) == PosnetFrameType.CashierLogin || Posnet.GetFrameType(tmp.Line) == PosnetFrameType.CashierLogout)
                     {
