@@ -550,6 +550,8 @@ namespace Quasaren.Pos
                             ResposeFromServerPresent = false;
                         else
                             ResposeFromServerPresent = true;
+                        if (pas == null)
+                            return;
                         if (pas.PosList != null)
                             if (Root.IsClientMode)
                             {
@@ -735,6 +737,7 @@ namespace Quasaren.Pos
             ICamera icam = CameraAndPos.FindaLocalCam(id, IpAddress);
             Pos pos = StaticTools.FindPosByStreamId(pre.StreamId);
             Color color = Color.Yellow;
+            string anprText = "";
             if (pos != null)
             {
                 if (pos.PosType == pos.videoAnalyticsName)
@@ -752,7 +755,7 @@ namespace Quasaren.Pos
                 else if (pos.PosType == "NUMBER-OK" || pos.PosType == "ANPR-2")
                 {
                     pos.color = Color.Yellow;
-                    ANPRParser_ForClient(pre.Line, pos);
+                    anprText = ANPRParser_ForClient(pre.Line, pos);
                     color = pos.color;
                 }
                 else
@@ -760,7 +763,7 @@ namespace Quasaren.Pos
                 
             }
             List<string> responseList = new List<string>();
-            if (icam != null && pos != null)
+            if (icam is IPos && pos != null)
             {
                 if (pos.PosType == "POSNET" || pos.PosType == "Default")
                     ((IPos)icam).AddPosLine(new PosListView(Posnet.PosnetFrameParser(pre.Line), color));
@@ -772,7 +775,7 @@ namespace Quasaren.Pos
                 }
                 else if (pos.PosType == "NUMBER-OK" || pos.PosType == "ANPR-2")
                 {
-                    responseList = ANPRParser_ForClient(pre.Line, pos).Split('\n').ToList();
+                    responseList = anprText.Split('\n').ToList();
                     foreach (var response in responseList)
                         ((IPos)icam).AddPosLine(new PosListView(response, color));
                 }
