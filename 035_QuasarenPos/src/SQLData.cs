@@ -592,7 +592,7 @@ namespace Quasaren.Pos
         }
         public override string ToString()
         {
-            if (rec[0] != null && finder > -1)
+            if (rec != null && rec.Count > 0 && rec[0] != null && finder > -1)
                 return rec[0].Date.ToString() + " -> " + rec[finder].Line;
             else
                 return "empty";
@@ -732,8 +732,8 @@ namespace Quasaren.Pos
             total = "0";
             wplata = "0";
             reszta = "0";
-            kasa = "empty";
-            kasjer = "empty";
+            kasa = par_kasa;
+            kasjer = par_kasjer;
             anulow = false;
 
             nr_sys = "empty";
