@@ -23,6 +23,7 @@ namespace ZENRIREN.Core.Commands.Controller
 			get { 
 				// Each entry becomes one BCD byte, so values are expected in 0..99; 45 is sent as
 				// 0x45.
+				ScheduleArratConverted = new byte[ScheduleArray.Length];
 				for (int c = 0; c < ScheduleArray.Length; c++)
 				{
 					bytee = ValbeBexStaticTools.ToBcd(ScheduleArray[c], 1);
