@@ -22,6 +22,7 @@ namespace ZENRIREN.Core.Commands.Controller
 		{
 			get { 
 				// Each entry becomes one BCD byte, so values should fit 0..99.
+				ScheduleArratConverted = new byte[ScheduleArray.Length];
 				for (int c = 0; c < ScheduleArray.Length; c++)
 				{
 					bytee = ValbeBexStaticTools.ToBcd(ScheduleArray[c], 1);
