@@ -94,10 +94,14 @@ namespace ZENRIREN.Core.Internal
                 case CONT_TYPE.KS2012IP:
                     InputNb = 2;
                     OutputNb = 3;
+                    OutputExNb = 4;
+                    InputExNb = 4;
                     break;
                 case CONT_TYPE.KS2024IP:
                     InputNb = 4;
                     OutputNb = 5;
+                    OutputExNb = 4;
+                    InputExNb = 4;
                     break;
                 case CONT_TYPE.KZ2000MIP:
                     InputNb = 1;

@@ -87,10 +87,14 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
                 case StaticToolsProtocol.KaDeContType.KS2012IP:
                     InputNb = 2;
                     OutputNb = 3;
+                    OutputExNb = 4;
+                    InputExNb = 4;
                     break;
                 case StaticToolsProtocol.KaDeContType.KS2024IP:
                     InputNb = 4;
                     OutputNb = 5;
+                    OutputExNb = 4;
+                    InputExNb = 4;
                     break;
                 case StaticToolsProtocol.KaDeContType.KZ1018UIP:
                     InputNb = 1;
