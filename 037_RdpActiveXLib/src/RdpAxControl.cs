@@ -69,8 +69,8 @@ namespace RdpActiveXLib
             try
             {
                 this.rc.Server = this.ip;
-                this.rc.UserName = "";
-                this.rc.AdvancedSettings7.ClearTextPassword = "";
+                this.rc.UserName = this.login;
+                this.rc.AdvancedSettings7.ClearTextPassword = this.password;
                 // Scales the remote display to the control's size instead of cropping it.
                 this.rc.AdvancedSettings7.SmartSizing = true;
                 this.rc.Connect();
