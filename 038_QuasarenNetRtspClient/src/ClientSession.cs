@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Quasaren.Net.NvRTP.Common;
 using Quasaren.Net.NvRTP.Rtsp;
@@ -169,7 +170,6 @@ namespace Quasaren.Net.RtspClient
 
             sessionURL = this.remoteURL;
 
-            localEndpoint = new IPEndPoint(IPAddress.Parse(localAddress), localPort);
             requestList.Clear();
             authenticationHeader = null;
 
@@ -179,6 +179,7 @@ namespace Quasaren.Net.RtspClient
                 remoteEndpoint = new IPEndPoint(sessionURL.AddressIP, sessionURL.Port);
             try
             {
+                localEndpoint = new IPEndPoint(IPAddress.Parse(localAddress), localPort);
                 if (isTcpConnection)
                 {
                     tcpSocket = new TCPSocket(localEndpoint);
@@ -244,9 +245,9 @@ namespace Quasaren.Net.RtspClient
             // timeTo of 0 means an open range, e.g. "5-" plays from 5 s to the end; 5 and 10 give
             // "5-10".
             if (timeTo == 0)
-                header.Npt = String.Format("{0}-", timeFrom);
+                header.Npt = String.Format(CultureInfo.InvariantCulture, "{0}-", timeFrom);
             else
-                header.Npt = String.Format("{0}-{1}", timeFrom, timeTo);
+                header.Npt = String.Format(CultureInfo.InvariantCulture, "{0}-{1}", timeFrom, timeTo);
 
             msg.AddBaseHeader(header);
             AddAuthorization(msg);
