@@ -220,13 +220,11 @@ namespace Quasaren.Net.RtspClient
         /// </summary>
         protected void OnNewCompleteFrame(RtpFrame frame)
         {
-            if (CompleteFrameReady != null)
+            lock (frameBuffer)
             {
-                lock (frameBuffer)
-                {
-                    frameBuffer.Remove(frame.Timestamp);
+                frameBuffer.Remove(frame.Timestamp);
+                if (CompleteFrameReady != null)
                     CompleteFrameReady(frame);
-                }
             }
         }
 
@@ -339,17 +337,20 @@ namespace Quasaren.Net.RtspClient
         /// <param name="packet"></param>
         void ReceiveStreamRTCP(RtcpCompoundPacket packet)
         {
+            bool srUsed = false;
             foreach (RtcpPacket pack in packet.Packets)
                 if (pack.PacketType == RtcpPacketType.SR)
                 {
+                    if (srUsed)
+                        continue;
                     lock (lockRtcp)
                     {
                         lastSR = (RtcpSR)pack;
                         timeLastSR = DateTime.Now;
                     }
-                    // Only the first SR in a compound packet is used, and later packets in it are
-                    // not examined.
-                    break;
+                    // Only the first SR in a compound packet is used, and later SRs in it are
+                    // skipped.
+                    srUsed = true;
                 }
                 else if (pack.PacketType == RtcpPacketType.BYE)
                 {
