@@ -883,6 +883,7 @@ namespace Quasaren.Net.RtspClient
                             p.rtp = rtp;
                             p.rtcp = pp;
                             found = true;
+                            s.Close();
                             break;
                         }
                         rtp = pp;
