@@ -26,9 +26,9 @@ namespace Quasaren.Net.RtspServer.MsRtsp
             byte[] data = new byte[ObjectSize];
             byte[] gid = objectId.ToByteArray();
             Array.Copy(gid, data, gid.Length);
-            // This writes the objectSize field, not the ObjectSize override, so subclasses that
-            // only override the property write 0 here.
-            Array.Copy(BitConverter.GetBytes(objectSize), 0, data, 16, 8);
+            // This writes the ObjectSize property, so subclasses that only override the property
+            // write their own size here.
+            Array.Copy(BitConverter.GetBytes(ObjectSize), 0, data, 16, 8);
             return data;
         }
     }
