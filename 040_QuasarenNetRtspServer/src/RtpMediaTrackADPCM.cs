@@ -12,7 +12,7 @@ namespace Quasaren.Net.RtspServer
     {
         public RtpMediaTrackADPCM()
         {
-            this.payload = 5;
+            this.payload = (base.Frequency == 0x3e80) ? 6 : 5;
             this.mime = "DVI4";
         }
 
