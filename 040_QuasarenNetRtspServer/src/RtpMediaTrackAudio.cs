@@ -36,7 +36,7 @@ namespace Quasaren.Net.RtspServer
         protected override void OnRtpFrameCreated(RtpFrame frame)
         {
             base.OnRtpFrameCreated(frame);
-            uint num = (uint) ((frame.TimestampNet - DateTime.MinValue).TotalMilliseconds * Frequency / 1000.0);
+            uint num = unchecked((uint) (long) ((frame.TimestampNet - DateTime.MinValue).TotalMilliseconds * Frequency / 1000.0));
             frame.SetTimestamp(num);
         }
 

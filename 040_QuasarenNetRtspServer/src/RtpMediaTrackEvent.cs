@@ -50,7 +50,7 @@ namespace Quasaren.Net.RtspServer
         {
             base.OnRtpFrameCreated(frame);
             long ticks = (frame.TimestampNet - DateTime.MinValue).Ticks;
-            uint timestamp = (uint) ((ticks * (double) this.clock) / 10000000.0);
+            uint timestamp = unchecked((uint) (long) ((ticks * (double) this.clock) / 10000000.0));
             frame.SetTimestamp(timestamp);
         }
 

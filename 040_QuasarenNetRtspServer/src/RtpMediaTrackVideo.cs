@@ -22,7 +22,7 @@ namespace Quasaren.Net.RtspServer
 
             // The time since DateTime.MinValue is scaled to clock ticks. For example, 1000 ms at
             // 90000 gives 90000 ticks. This runs after the base handling.
-            rtpTimestamp = (UInt32)((frame.TimestampNet - DateTime.MinValue).TotalMilliseconds * clock / 1000.0);
+            rtpTimestamp = unchecked((UInt32)(long)((frame.TimestampNet - DateTime.MinValue).TotalMilliseconds * clock / 1000.0));
             frame.SetTimestamp(rtpTimestamp);
         }
     }
