@@ -85,7 +85,7 @@ namespace Calteto.CaltetoDB
             }
             if (!String.IsNullOrEmpty(FilterExpression))
             {
-                message += "<FilterExpression>" + FilterExpression + "</FilterExpression>";
+                message += "<FilterExpression>" + System.Security.SecurityElement.Escape(FilterExpression) + "</FilterExpression>";
             }
             // Both ID format values are always sent, 0 included.
             message += "<ShowDoorIDAs>" + ShowDoorIDAs.ToString() + "</ShowDoorIDAs>";
