@@ -320,7 +320,7 @@ namespace Calteto.Enums
         /// Door open stating the end of declaration
         /// </summary>
         [Description("End of office mode (keypad).")]
-        EndOfOfficeModeKeypad = 0x20,
+        EndOfOfficeModeKeypad = 0x30,
         /// <summary>
         /// Door open stating the start of the office
         /// mode
