@@ -1208,32 +1208,33 @@ namespace Bellarel.Comunication
             return Task.FromResult(res);
         }
         /// <summary>
-        /// Unlike the request methods, this returns the frame itself rather than a result object.
-        /// Errors are only logged, never passed back.
+        /// Unlike the request methods, this returns the reply frame itself rather than a result
+        /// object, or null when no reply arrives. Errors are only logged, never passed back.
         /// </summary>
         public RangeAlarmsFrame GetRangeAlarms(int device)
         {
             RangeAlarmsFrame frame = null;
+            RangeAlarmsFrame result = null;
 
             System.DateTime actdate = DateTime.Now;
             Task taskA = Task.Factory.StartNew(() =>
             {
                 try
                 {
-                    // frame first holds the request and is replaced by the reply once a matching
-                    // one arrives.
+                    // frame holds the request; result takes the reply once a matching one
+                    // arrives and stays null when none does.
                     frame = Builder.GetRangeAlarms(device);
                     if (frame != null)
                     {
                         if (AddMessageToSend(frame))
                         {
                             TCPFrameBase f = null;
-                            // Waits for this device's range-alarm reply with no time limit. The
-                            // loop ends only when a matching frame is taken or the connection
-                            // drops.
+                            // Waits up to 10000 ms for this device's range-alarm reply. The
+                            // loop ends when a matching frame is taken, the time runs out or the
+                            // connection drops.
                             while (f == null)
                             {
-                                if (!IsConnected)
+                                if (!IsConnected || BellarelHelper.IsTimeout(actdate, 10000, DateTime.Now))
                                 {
                                     break;
                                 }
@@ -1253,10 +1254,9 @@ namespace Bellarel.Comunication
                                             if (a.DeviceAddress == device)
                                             {
 
-                                                frame = a;
+                                                result = a;
                                                 // With f now set, the while condition fails and the
-                                                // loop exits, leaving frame holding the reply
-                                                // instead of the request.
+                                                // loop exits.
                                                 continue;
                                             }
                                         }
@@ -1298,7 +1298,7 @@ namespace Bellarel.Comunication
                     Logger?.Error("GetRangeAlarms error", new Common.BellarelExceptionDeviceEventArgs(device, ex, "Error in getting range alarms"));
             }
 
-            return frame;
+            return result;
         }
         /// <summary>
         /// GPS-path counterpart of GetRangeAlarms, with the same blocking and matching rules.
@@ -1306,6 +1306,7 @@ namespace Bellarel.Comunication
         public GraphPathAlarmsFrame GetGraphAlarms(int device)
         {
             GraphPathAlarmsFrame frame = null;
+            GraphPathAlarmsFrame result = null;
 
             System.DateTime actdate = DateTime.Now;
             Task taskA = Task.Factory.StartNew(() =>
@@ -1318,11 +1319,11 @@ namespace Bellarel.Comunication
                         if (AddMessageToSend(frame))
                         {
                             TCPFrameBase f = null;
-                            // Same rule as in GetRangeAlarms: no time limit; the loop ends on a
-                            // matching GPS-path reply or on disconnect.
+                            // Same rule as in GetRangeAlarms: the loop ends on a matching
+                            // GPS-path reply, after 10000 ms or on disconnect.
                             while (f == null)
                             {
-                                if (!IsConnected)
+                                if (!IsConnected || BellarelHelper.IsTimeout(actdate, 10000, DateTime.Now))
                                 {
                                     break;
                                 }
@@ -1338,9 +1339,9 @@ namespace Bellarel.Comunication
                                             if (a.DeviceAddress == device)
                                             {
 
-                                                // Replaces the request frame with the received
-                                                // reply; the non-null f then ends the loop.
-                                                frame = a;
+                                                // Keeps the received reply; the non-null f then
+                                                // ends the loop.
+                                                result = a;
                                                 continue;
                                             }
                                         }
@@ -1379,7 +1380,7 @@ namespace Bellarel.Comunication
                     Logger?.Error("GetRangeAlarms error", new Common.BellarelExceptionDeviceEventArgs(device, ex, "Error in getting range alarms"));
             }
 
-            return frame;
+            return result;
         }
         /// <summary>
         /// Same send pattern as the other requests; the outcome says only whether the frame was
@@ -1662,8 +1663,8 @@ namespace Bellarel.Comunication
                 ActualisationDeviceTypeFrame = null;
 
                 // The outer task sends a device-type request for -1 and then polls for the stored
-                // reply. It returns an empty list on timeout and null on disconnect, so the
-                // continuation can tell the two apart.
+                // reply. It returns null on timeout and on disconnect, so the continuation
+                // reports failure for both.
                 taskA = Task<List<BellarelDeviceNode>>.Factory.StartNew(() =>
                 {
                     GetDeviceType(-1);
@@ -1681,15 +1682,15 @@ namespace Bellarel.Comunication
                         }
 
                         // Example: if the method was entered at t=0, the poll gives up once 10000
-                        // ms have passed. It returns an empty list, which the continuation treats
-                        // as success with no devices.
+                        // ms have passed. It returns null, which the continuation treats as
+                        // failure.
                         if (BellarelHelper.IsTimeout(actdate, 10000, DateTime.Now))
                         {
                             ActualisationDeviceTypeFrame = null;
 
-                            // An empty list still passes the null check in the continuation.
-                            // _result then becomes true and AllElements comes back empty.
-                            return new List<BellarelDeviceNode>();
+                            // Null fails the check in the continuation, so _result stays
+                            // false and AllElements comes back empty.
+                            return null;
                         }
 
                         System.Threading.Thread.Sleep(10);
@@ -1720,7 +1721,7 @@ namespace Bellarel.Comunication
                         return null;
                     }
 
-                    // Null from the first task means a disconnect while polling; it reports false
+                    // Null from the first task means a disconnect or timeout while polling; it reports false
                     // without building nodes.
                     if (res.Result != null)
                     {
