@@ -145,6 +145,7 @@ namespace Bellarel.Comunication
         public DescriptionFrame GetDescription(int device, int point, BellarelDescriptionEnum type)
         {
             DescriptionFrame frame = null;
+            DescriptionFrame result = null;
             Task.Factory.StartNew(() =>
             {
                 try
@@ -158,7 +159,7 @@ namespace Bellarel.Comunication
                             TCPFrameBase tcpFrame = null;
                             while (tcpFrame == null)
                             {
-                                if (!IsConnected)
+                                if (!IsConnected || start.IsTimeout(client.ReceiveTimeout, DateTime.Now))
                                     break;
                                 if (ActualiseFrames.TryTake(out tcpFrame, 100))
                                 {
@@ -169,7 +170,7 @@ namespace Bellarel.Comunication
                                                 if (cf.PointNumber == point)
                                                     if(cf.DeviceAddress == device)
                                                     {
-                                                        frame = cf;
+                                                        result = cf;
                                                         continue;
                                                     }
 
@@ -189,7 +190,7 @@ namespace Bellarel.Comunication
                         Logger?.Error("GetDescription error", new BellarelExceptionDeviceEventArgs(device, ex));
                 }
             }).Wait();
-            return frame;
+            return result;
         }
         /// <summary>
         /// Send message to keep connection as live
@@ -428,6 +429,7 @@ namespace Bellarel.Comunication
                 if (IsConnected)
                 {
                     isClosing = false;
+                    receivedMessageDate = DateTime.Now;
                     InitWorker();
                     MessagesWorker.MessageReceived += MessagesWorker_MessageReceived;
 
