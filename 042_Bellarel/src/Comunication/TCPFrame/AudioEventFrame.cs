@@ -67,7 +67,7 @@ namespace Bellarel.Comunication.TCPFrame
                 }
                 if (DescriptionLength != null)
                 {
-                    byte[] DescArr = Data.GetPart(6 + FilePathLength.Value + 1, DescriptionLength.Value);
+                    byte[] DescArr = Data.GetPart(6 + FilePathLength.Value, DescriptionLength.Value);
                     if (DescArr != null)
                     {
                         List<byte> DescArrLists = new List<byte>();
