@@ -72,9 +72,8 @@ namespace Bellarel.Comunication.TCPFrame
             }
             if(DescriptionType.HasValue)
             {
-                // getLittleEndian is also used for the 2-byte address fields, so the type may not
-                // be encoded as one byte as DecodeData expects.
-                buff.AddRange(((int)DescriptionType.Value).getLittleEndian());
+                // The type is written as a single byte, as DecodeData expects.
+                buff.Add((byte)DescriptionType.Value);
             }
             return buff.ToArray();
         }
