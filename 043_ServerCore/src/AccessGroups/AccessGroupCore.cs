@@ -88,13 +88,13 @@ namespace Server.Core.AccessGroups
         public IEnumerable<IValbeBexAccessRight> AccessRights => Rights;
 
         /// <summary>
-        /// Order-sensitive: the same rights in a different order count as a change. A
-        /// ValbeBexAreaPermission passes the type test here, so the base-typed side can report
-        /// equal to an area permission with the same rights.
+        /// Order-sensitive: the same rights in a different order count as a change. Both sides
+        /// must be of the same concrete type, so a device permission never equals an area
+        /// permission.
         /// </summary>
         public override bool Equals(Permission other)
         {
-            if (!(other is ValbeBexPermission permission))
+            if (!(other is ValbeBexPermission permission) || permission.GetType() != GetType())
                 return false;
             if (Rights.Count != permission.Rights.Count)
                 return false;
@@ -198,12 +198,12 @@ namespace Server.Core.AccessGroups
         public IEnumerable<IAccessPermission> AccessPermissions => Permissions;
 
         /// <summary>
-        /// Category is not compared, so a change only in category is not detected as a change.
+        /// Category is compared, so a change only in category is detected as a change.
         /// Permissions are compared in order.
         /// </summary>
         public bool Equals(AccessGroupCore other)
         {
-            if (Id != other.Id || Name != other.Name || Permissions.Count != other.Permissions.Count)
+            if (Id != other.Id || Name != other.Name || Category != other.Category || Permissions.Count != other.Permissions.Count)
                 return false;
             for (var i = 0; i < Permissions.Count; i++)
             {
