@@ -348,11 +348,11 @@ namespace Server.Core.Communication
         /// </summary>
         void ActualiseKantechThread()
         {
-            myAppObject = AppObjects.Instance.Collection.Where(ao => ao is KantechServer).FirstOrDefault();
+            var kantechServer = AppObjects.Instance.Collection.Where(ao => ao is KantechServer).FirstOrDefault() as KantechServer;
 
-            if (myAppObject != null)
+            if (kantechServer != null)
             {
-                ((KantechServer)myAppObject).GetAllKantechElements(true);
+                kantechServer.GetAllKantechElements(true);
             }
 
             Connections.Instance.SendToAll(MessageType.KantechElementsUpdate, AppObjects.Instance.Collection);
@@ -369,11 +369,11 @@ namespace Server.Core.Communication
         /// </summary>
         void ActualiseKantechRestThread()
         {
-            myAppObject = AppObjects.Instance.Collection.Where(ao => ao is KantechRestServer).FirstOrDefault();
+            var kantechRestServer = AppObjects.Instance.Collection.Where(ao => ao is KantechRestServer).FirstOrDefault() as KantechRestServer;
 
-            if (myAppObject != null)
+            if (kantechRestServer != null)
             {
-                ((KantechRestServer)myAppObject).GetAllKantechElements(true);
+                kantechRestServer.GetAllKantechElements(true);
             }
 
             Connections.Instance.SendToAll(MessageType.KantechElementsUpdate, AppObjects.Instance.Collection);
