@@ -85,9 +85,9 @@ namespace Server.Core.ConfigurationUpdater
 
             if (_updaters.Count > 0)
             {
-                // After the sort the first entry holds the lowest release version, so the
-                // aggregate reports the oldest step's release.
-                ReleaseVersion = _updaters[0].ReleaseVersion;
+                // After the sort the last entry holds the highest release version, so the
+                // aggregate reports the newest step's release.
+                ReleaseVersion = _updaters[_updaters.Count - 1].ReleaseVersion;
             }
             else
             {
