@@ -21,6 +21,11 @@ namespace Server.Core.ConfigurationUpdater
         /// </summary>
         Filters filters = null;
 
+        /// <summary>
+        /// Filters whose virtual zone inclusion list was empty before the panel pass.
+        /// </summary>
+        HashSet<Filter> filtersWithoutZoneInclusions = new HashSet<Filter>();
+
         #region Constructors
 
         public FilterExcludedToIncludedElementsUpdater(string configuratonDirectory, string logDirectory)
@@ -135,6 +140,11 @@ namespace Server.Core.ConfigurationUpdater
                                 }
                             }
 
+                            if (item.IncludedVirtualZonesIds.Count == 0)
+                            {
+                                filtersWithoutZoneInclusions.Add(item);
+                            }
+
                             // Exclusions are cleared only after all inclusion lists are built,
                             // because building them reads the exclusions.
                             item.ExcludedDeviceIds?.Clear();
@@ -153,6 +163,14 @@ namespace Server.Core.ConfigurationUpdater
                         return false;
                     }
 
+                    foreach (Filter item in filters.LFilters)
+                    {
+                        if (item.Id > 0)
+                        {
+                            item.ExcludedVirtualZonesIds.Clear();
+                        }
+                    }
+
                     var result = filters.Save(ConfigurationDirectory);
                     if (!result)
                     {
@@ -163,8 +181,9 @@ namespace Server.Core.ConfigurationUpdater
             }
             catch (Exception ex)
             {
-                // Exceptions are logged but the step still returns true.
+                // Exceptions are logged and the step returns false.
                 Log("FilterExcludedToIncludedElementsUpdater " + ex.Message + (ex.StackTrace ?? ""));
+                return false;
             }
             return true;
         }
@@ -178,9 +197,9 @@ namespace Server.Core.ConfigurationUpdater
             {
                 if (item.Id > 0)
                 {
-                    // Once the first panel has added zones, the list is no longer empty, so zones
-                    // found on later panels are not added.
-                    if (item.IncludedVirtualZonesIds.Count == 0)
+                    // Zones are added from every panel for filters whose list was empty before
+                    // the panel pass.
+                    if (filtersWithoutZoneInclusions.Contains(item))
                     {
                         foreach (VirtualZone vZone in panel.GetElementsOfType<VirtualZone>())
                         {
@@ -190,9 +209,7 @@ namespace Server.Core.ConfigurationUpdater
                             }
                         }
                     }
-                    // Exclusions are cleared after the first panel, so later panels no longer see
-                    // them.
-                    item.ExcludedVirtualZonesIds.Clear();
+                    // Exclusions are cleared after all panels have been processed.
                 }
             }
         }
