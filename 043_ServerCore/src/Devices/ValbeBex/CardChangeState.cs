@@ -152,10 +152,11 @@ namespace Server.Core.Devices.ValbeBex
                 foreach (var removed in cardDetails.Removed)
                 {
                     if (Repositories.CardResources.Get(new ControllerResourceId(removed.Key, oldNewPair.Item2.Id)) is ValbeBexCardResource resource &&
-                        oldNewPair.Item2.GetCard<ValbeBexCardCore>() is ValbeBexCardCore newCard
+                        oldNewPair.Item1.GetCard<ValbeBexCardCore>() is ValbeBexCardCore oldCard
                     )
                     {
-                        resource.Number = newCard.Number;
+                        // The controller still holds the old number, so that is the one cleared.
+                        resource.Number = oldCard.Number;
                         resource.IsDirty = true;
                     }
                 }
@@ -169,9 +170,10 @@ namespace Server.Core.Devices.ValbeBex
                 }
 
                 ValbeBexCardCore oldNewCard = oldNewPair.Item1.GetCard<ValbeBexCardCore>();
-                // Any change to the card's own data flags every controller entry of that card,
-                // whatever happened to the group.
-                if (!oldNewPair.Item2.GetCard<ValbeBexCardCore>().Equals(oldNewCard))
+                ValbeBexCardCore newValbeBexCard = oldNewPair.Item2.GetCard<ValbeBexCardCore>();
+                // Any change to the card's own data, including gaining or losing the ValbeBex
+                // part, flags every controller entry of that card, whatever happened to the group.
+                if (newValbeBexCard == null ? oldNewCard != null : !newValbeBexCard.Equals(oldNewCard))
                 {
                     foreach (var resource in Repositories.CardResources.GetAll(r => r is ValbeBexCardResource && ((ValbeBexCardResource)r).CardId == oldNewPair.Item1.Id))
                     {
