@@ -176,6 +176,8 @@ namespace Server.Core.Devices.ValbeBex
         {
             var doors = GetElements<ValbeBexDoor>();
             var reader = GetElement<ValbeBexReader>(frame.POSITION);
+            if (reader == null)
+                return null;
             // The reader's ParentId is taken as the Id of the door it belongs to.
             foreach (var door in doors)
                 if (door.Id == reader.ParentId)
