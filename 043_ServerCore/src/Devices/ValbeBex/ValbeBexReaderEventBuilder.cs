@@ -269,9 +269,9 @@ namespace Server.Core.Devices.ValbeBex
                         long personId = GetPersonId(id);
                         var context = new PersonContext(Builder.Builder.Torlaren, new List<AppObject>() { Builder.Door, Reader }, false, personId, id, number, frame.CARD_NB);
                         log = CreateEvent(context, frame.DATE_TIME);
-                        // Frames are not cleared here. The kept card frame stays until the next
-                        // Clear.
-                        State = WaitState.None;
+                        // The kept card frame is consumed by this code, so the pending state is
+                        // cleared.
+                        Clear();
                     }
 
                 }
