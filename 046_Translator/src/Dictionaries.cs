@@ -41,6 +41,8 @@ namespace Translator
         {
             // English fills both columns, so the new key shows as untranslated in every language.
             var toAdd = new TranslationRow(key, engTranslation, engTranslation);
+            if (Current != dictionaries["EN"])
+                dictionaries["EN"].Refresh();
             dictionaries["EN"].Add(toAdd);
             dictionaries["EN"].Sort();
             ReloadAll();
@@ -48,6 +50,8 @@ namespace Translator
 
         internal void RemoveKey(int index)
         {
+            if (Current != dictionaries["EN"])
+                dictionaries["EN"].Refresh();
             dictionaries["EN"].RemoveAt(index);
             ReloadAll();
         }
