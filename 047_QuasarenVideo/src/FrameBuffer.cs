@@ -106,9 +106,8 @@ namespace Quasaren.Video
 					}
 				}
 				if (nb.Count == 0) lastItem = null;
-				// The lock object is swapped here. A thread that is already waiting on the old
-				// queue will then lock a different object than later callers.
-				buffer = nb;
+				// The kept frames go back into the same queue, so the lock object stays the same.
+				foreach (var item in nb) buffer.Enqueue(item);
 			}
 		}
 		/// <summary>
