@@ -1704,7 +1704,7 @@ namespace Quasaren.Devices.DradeRa
         protected virtual void UpdateStreams()
         {
 
-            if (channels.Count == 0)
+            if (Channels.Count == 0)
             {
                 foreach(var info in StreamListFromServer.StreamsInfo)
                 {
