@@ -93,7 +93,7 @@ namespace Quasaren.Pos.PosDevice
                     {
                         if (item.Contains("PlateCountry="))
                         {
-                            country = item.Replace("Country=", "");
+                            country = item.Replace("PlateCountry=", "");
                             mes += Convert.ToChar(5) + item;
                         }
                         else if (item.Contains("Country="))
@@ -256,7 +256,7 @@ namespace Quasaren.Pos.PosDevice
                     }
                     else if (item.Contains("PlateCountry="))
                     {
-                        country = item.Replace("Country=", "");
+                        country = item.Replace("PlateCountry=", "");
                         mes += Convert.ToChar(5) + item;
                     }
                     else if (item.Contains("Country="))
@@ -389,7 +389,12 @@ namespace Quasaren.Pos.PosDevice
 
         public override string ToString()
         {
-            return plate + "','" + country + "','" + TimeStampInMilisecId + "'," + database + "," + passMode + ",'" + access + "'," + PlateConfidenceInPercent.ToString().Replace(",", ".") + ",'" + (int.Parse(ZoneIndex) + 1).ToString() + "','" + EtalonDescription + "','" + (int.Parse(ChannelIndex) + 1).ToString() + "','" + CarDirection;
+            return SqlText(plate) + "','" + SqlText(country) + "','" + TimeStampInMilisecId + "'," + database + "," + passMode + ",'" + SqlText(access) + "'," + PlateConfidenceInPercent.ToString().Replace(",", ".") + ",'" + (int.Parse(ZoneIndex) + 1).ToString() + "','" + SqlText(EtalonDescription) + "','" + (int.Parse(ChannelIndex) + 1).ToString() + "','" + SqlText(CarDirection);
+        }
+
+        private static string SqlText(string value)
+        {
+            return value?.Replace("'", "''");
         }
 
     }
