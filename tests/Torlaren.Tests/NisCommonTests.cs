@@ -66,6 +66,14 @@ namespace Torlaren.Tests
     public class NisCommonRulesTests
     {
         [Fact]
+        public void AnIntegraUserWithAChangedTimeComparesAsChangedAndUnsetArraysAsEqual()
+        {
+            var stored = new Personnel { Name = "Anna", number = 3, typePerson = 2, time = 5 };
+            Assert.Equal(0, stored.CompareTo(new Personnel { Name = "Anna", number = 3, typePerson = 2, time = 5 }));
+            Assert.Equal(1, stored.CompareTo(new Personnel { Name = "Anna", number = 3, typePerson = 2, time = 6 }));
+        }
+
+        [Fact]
         public void AKaDeWeekScheduleReadsEachDaysOwnPeriodsAndAnEmptyDayIsInactive()
         {
             var now = DateTime.Now.TimeOfDay;

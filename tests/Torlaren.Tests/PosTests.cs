@@ -63,6 +63,7 @@ namespace Torlaren.Tests
             Assert.Equal(Posnet.PosnetFrameType.Unsuported, Posnet.GetFrameType("x\t1"));
             Assert.Equal((Posnet.PosnetFrameType)99, Posnet.GetFrameType("99\t1"));
             Assert.Equal("9\tbad", Posnet.PosnetFrameParser("9\tbad"));
+            Assert.Equal("7", Posnet.GetCashier(new List<Receipt_line_and_date> { new Receipt_line_and_date("4\t1250\t7") }));
         }
 
         [Fact]
@@ -88,6 +89,7 @@ namespace Torlaren.Tests
             Assert.Equal(NumberOkDirection.In, anpr.nod);
             Assert.Equal("4", anpr.database);
             Assert.Equal("Kowalski", anpr.EtalonDescription);
+            Assert.Equal("PL", new ANPR_message(message.Replace("Country=PL", "PlateCountry=PL"), 0).country);
 
             var other = new ANPR_message(message.Replace("ChannelIndex=0", "ChannelIndex=1"), 0);
             Assert.Equal(NumberOkFrameType.None, other.FrameType);

@@ -95,6 +95,8 @@ namespace Torlaren.Tests
             Assert.Equal(new byte[] { 7, 8 }, read[3].data);
             Assert.Equal(T0.AddMilliseconds(1040), reader.LastStamp);
             Assert.EndsWith("Data1.ndat", reader.ActiveFileName);
+            Assert.Equal(T0.AddMilliseconds(1000), reader.GetBeginTimeFromFileHeader(Path.Combine(dir, "Data1.ndat")));
+            Assert.Equal(T0.AddMilliseconds(1040), reader.GetEndTimeFromFileHeader(Path.Combine(dir, "Data1.ndat")));
         }
 
         [Fact]

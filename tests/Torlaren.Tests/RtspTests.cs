@@ -202,6 +202,30 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void AnH264FrameEndingInASingleNalPacketIsComplete()
+        {
+            var frame = new H264Frame();
+            frame.AddPacket(new RtpPacket { SequenceNumber = 1, Marker = true, DataPointer = new byte[] { 0x41, 0x9A, 1, 2, 3 } });
+            Assert.True(frame.FrameComplete);
+        }
+
+        [Fact]
+        public void APlayRangeIsWrittenWithAPointUnderACommaCulture()
+        {
+            var saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
+            try
+            {
+                var range = (HFRange)new ClientSession().CreatePlay(1.5, 12.25).FindHeader(HeaderFieldTypes.Range);
+                Assert.Equal("1.5-12.25", range.Npt);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
+        }
+
+        [Fact]
         public void CompoundRtcpReadsEachPacketWithinItsOwnLength()
         {
             // A sender report cut to its SSRC, then a receiver report with one block.
