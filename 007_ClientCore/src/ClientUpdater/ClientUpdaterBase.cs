@@ -70,8 +70,7 @@ namespace Client.Core.ClientUpdater
         {
             List<string> updateFilesNames = updaterConnection.ObtainUpdateFilesNames(folderOnServer);
             string serVersion = ClientSide.Instance.ServerVersion;
-            var name = updateFilesNames.FirstOrDefault(x => IsPlainFileName(x) && x.Contains(serVersion));
-            return name;
+            return updateFilesNames.FirstOrDefault(x => IsPlainFileName(x) && x.Contains(serVersion));
         }
 
         private static bool IsPlainFileName(string name)

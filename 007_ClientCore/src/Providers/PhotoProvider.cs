@@ -19,8 +19,7 @@ namespace Client.Core.Providers
             var path = GetPhotoPath(person);
             if (!person.HasPhoto) return false;
             if (File.Exists(path) && File.GetLastWriteTimeUtc(path) == person.PhotoTime) return true;
-            var res = _provider.TryDownloadFile(path, $"Photos\\{person.PhotoName}", out var time);
-            if (!res) return false;
+            if (!_provider.TryDownloadFile(path, $"Photos\\{person.PhotoName}", out var time)) return false;
             return time == person.PhotoTime;
         }
         

@@ -32,8 +32,7 @@ namespace Utilities.StaticClasses
         {
             if (byteArray != null)
             {
-                string decimalString = string.Join(seperator, byteArray);
-                return decimalString;
+                return string.Join(seperator, byteArray);
             }
             return string.Empty;
         }
@@ -43,8 +42,7 @@ namespace Utilities.StaticClasses
             {
                 // BitConverter.ToString gives uppercase pairs joined by "-", such as "0A-FF". The
                 // dashes are then swapped for the separator.
-                string hexString = BitConverter.ToString(byteArray).Replace("-", seperator);
-                return hexString;
+                return BitConverter.ToString(byteArray).Replace("-", seperator);
             }
             return string.Empty;
         }

@@ -48,8 +48,7 @@ namespace Utilities.WPF
 					presenter = GetVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(row);
 				}
 
-				var cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex( column );
-				return cell;
+				return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex( column );
 			}
 
 			return null;

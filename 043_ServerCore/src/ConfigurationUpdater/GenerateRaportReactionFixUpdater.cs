@@ -5,9 +5,6 @@ using DorsaTor.Essential;
 
 namespace Server.Core.ConfigurationUpdater
 {
-    /// <summary>
-    /// Task #11382
-    /// </summary>
     internal class GenerateRaportReactionFixUpdater : ConfigurationUpdaterBase
     {
         public GenerateRaportReactionFixUpdater(string configurationDirectory, string logDirectory) : base(configurationDirectory, logDirectory, new Version("1.13.31"))

@@ -6,9 +6,6 @@ using DorsaTor.Essential;
 
 namespace Server.Core.ConfigurationUpdater
 {
-    /// <summary>
-    /// Task #11382
-    /// </summary>
     internal class GenerateRaportReactionUpdater : ConfigurationUpdaterBase
     {
         public GenerateRaportReactionUpdater(string configurationDirectory, string logDirectory) : base(configurationDirectory, logDirectory, new Version("1.12.0.5"))

@@ -38,19 +38,19 @@ namespace Server.Core.ConfigurationUpdater
                 }
                 // Each person is removed before its converted copy is added, so a person is never
                 // held twice.
-                foreach (Person ke in kantechPersons)
+                foreach (Person kantechPerson in kantechPersons)
                 {
-                    persons.RemovePerson(ke);
-                    KantechRestPerson restKantech = new KantechRestPerson(ke);
+                    persons.RemovePerson(kantechPerson);
+                    KantechRestPerson restKantech = new KantechRestPerson(kantechPerson);
                     persons.AddPerson(restKantech);
                 }
-                var result = appobjects.Save(ConfigurationDirectory);
-                var result2 = persons.Save(ConfigurationDirectory);
-                if (!result) Log("KantechRestPersonUpdater: Saving appobjects FAILED");
-                if (!result2) Log("KantechRestPersonUpdater: Saving persons FAILED");
+                var appObjectsSaved = appobjects.Save(ConfigurationDirectory);
+                var personsSaved = persons.Save(ConfigurationDirectory);
+                if (!appObjectsSaved) Log("KantechRestPersonUpdater: Saving appobjects FAILED");
+                if (!personsSaved) Log("KantechRestPersonUpdater: Saving persons FAILED");
                 // Only the persons save decides the result; a failed appobjects save is just
                 // logged.
-                return result2;
+                return personsSaved;
             }
             return false;
         }

@@ -28,10 +28,10 @@ namespace Server.Core.ConfigurationUpdater
                     (element as DeviceElement).LOrders = null;
                 if (element is CentralElement)
                 {
-                    var e2 = element as CentralElement;
-                    if (e2._AppObject is Galaxy)
+                    var centralElement = element as CentralElement;
+                    if (centralElement._AppObject is Galaxy)
                     {
-                        Galaxy galaxy = e2._AppObject as Galaxy;
+                        Galaxy galaxy = centralElement._AppObject as Galaxy;
                         // Duplicate entries in a galaxy's user mask are dropped and order is kept;
                         // a null mask is left as it is.
                         if (galaxy.UserMask != null)

@@ -4,9 +4,6 @@ using Calsavex.NIS.Common;
 
 namespace Server.Core.ConfigurationUpdater
 {
-    /// <summary>
-    /// #9729 
-    /// </summary>
     public class Polon6000ModbusUpdater : ConfigurationUpdaterBase
     {
         public Polon6000ModbusUpdater(string configuratonDirectory, string logDirectory) : base(configuratonDirectory, logDirectory, new Version(1, 12, 33, 0))

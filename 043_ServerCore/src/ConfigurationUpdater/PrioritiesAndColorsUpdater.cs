@@ -5,9 +5,6 @@ using Calsavex.NIS.Common;
 
 namespace Server.Core.ConfigurationUpdater
 {
-    /// <summary>
-    /// #9249
-    /// </summary>
     internal class PrioritiesAndColorsUpdater : ConfigurationUpdaterBase
     {
         public PrioritiesAndColorsUpdater(string configuratonDirectory, string logDirectory) : base(configuratonDirectory, logDirectory, new Version(1, 10, 0, 10))

@@ -6,7 +6,7 @@ using Calsavex.NIS.Common;
 namespace Server.Core.ConfigurationUpdater
 {
     /// <summary>
-    /// Task #9024 Sortowanie paska wykonawczego. Nadanie nowych numerów (indeksów) po sobie dla danego typu elementów na panelu 
+    /// Sortowanie paska wykonawczego. Nadanie nowych numerów (indeksów) po sobie dla danego typu elementów na panelu 
     /// </summary>
     internal class SequenceNumberUpdater : PanelsUpdaterBase
     {

@@ -4,7 +4,6 @@ using Calsavex.NIS.Common;
 namespace Server.Core.ConfigurationUpdater
 {
     /// <summary>
-    /// #9745 
     /// Zonom LayerNb zostaje wstawiona wartość -1.
     /// </summary>
     internal class ZonesLayerNbUpdater : PanelsUpdaterBase

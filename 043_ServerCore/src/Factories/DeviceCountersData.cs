@@ -101,10 +101,10 @@ namespace Server.Core.Factories
             (TCounterDevice, CounterResult) result = Get(deviceId);
             if(result.Item2 == CounterResult.OK)
             {
-                (ICounter<TCounter>, CounterResult) result1;
-                result1.Item2 = result.Item1.Counters.TryGetValue(counterId, out var iCounter) ? CounterResult.OK : CounterResult.UnknownCounter;
-                result1.Item1 = iCounter;
-                return result1;
+                (ICounter<TCounter>, CounterResult) counterResult;
+                counterResult.Item2 = result.Item1.Counters.TryGetValue(counterId, out var iCounter) ? CounterResult.OK : CounterResult.UnknownCounter;
+                counterResult.Item1 = iCounter;
+                return counterResult;
             }
             else
                 return (null, result.Item2);

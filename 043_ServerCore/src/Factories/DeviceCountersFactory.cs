@@ -166,9 +166,8 @@ namespace Server.Core.Factories
 		private void LoadDefaultCounters()
 		{
 			var counterVariables = _variables.Items.OfType<CounterVariable>();
-			var hasAny = counterVariables.Count() > 0;
 
-			if (hasAny)
+			if (counterVariables.Count() > 0)
 			{
 				foreach (var variable in counterVariables)
 				{

@@ -64,8 +64,7 @@ namespace Quasaren.Forms.NBase_GUI.Controls
             string pattern = @"^(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)$";
             System.Text.RegularExpressions.Regex regex = new
              System.Text.RegularExpressions.Regex(pattern);
-            bool isValid = regex.IsMatch(this.Text);
-            return isValid;
+            return regex.IsMatch(this.Text);
         }
 
         private bool CanAddComas()

@@ -673,14 +673,14 @@ namespace Quasaren.Forms.NBase_GUI.Forms
         {
             // Each 150 ms tick lowers opacity by 150 / 10000 = 0.015. From 0.7 that hides the
             // window after about 47 ticks, roughly 7 seconds.
-            double aa = Opacity - timer1.Interval / 10000.0;
-            if (aa < 0)
+            double newOpacity = Opacity - timer1.Interval / 10000.0;
+            if (newOpacity < 0)
             {
                 timer1.Stop();
                 Hide();
             }
             else
-                Opacity = aa;
+                Opacity = newOpacity;
         }
 
         private void btnDown_Click(object sender, EventArgs e)

@@ -235,7 +235,7 @@ namespace Server.Core.Devices.ValbeBex
                 IndexProviderBuilder indexProviderBuilder = new IndexProviderBuilder();
                 // Keeps -1 and 20000 out of the pool so they are never handed out as card indexes.
                 indexProviderBuilder.AddUsed(-1);
-                indexProviderBuilder.AddUsed(20000);
+                indexProviderBuilder.AddUsed(ValbeBexCardResource.Maximum);
 
                 foreach (ValbeBexCardResource resource in group)
                 {

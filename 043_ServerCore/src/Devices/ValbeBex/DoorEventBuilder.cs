@@ -138,8 +138,7 @@ namespace Server.Core.Devices.ValbeBex
 				return false;
 			}
 
-			var result = builder.Add(frame);
-			return result;
+			return builder.Add(frame);
 		}
 
 		private void OnAccessResolved(AccessEventArgs e)
@@ -155,8 +154,7 @@ namespace Server.Core.Devices.ValbeBex
 				return false;
 			}
 
-			var result = builder.Add(frame);
-			return result;
+			return builder.Add(frame);
 		}
 
 		private bool ProcessDoorCode(IValbeBexResponseFrameEvent frame)

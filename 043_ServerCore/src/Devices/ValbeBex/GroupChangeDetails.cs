@@ -46,16 +46,16 @@ namespace Server.Core.Devices.ValbeBex
                 // by element for the Equals check.
                 var possiblyChanged = current.Intersect(prev, s_rightComparer).OrderBy(r => r.ControllerId).ThenBy(r => r.ReaderId);
                 var currentChanged = prev.Intersect(current, s_rightComparer).OrderBy(r => r.ControllerId).ThenBy(r => r.ReaderId);
-                var pce = possiblyChanged.GetEnumerator();
-                var ccr = currentChanged.GetEnumerator();
+                var possiblyChangedEnum = possiblyChanged.GetEnumerator();
+                var currentChangedEnum = currentChanged.GetEnumerator();
                 var trueChanged = new List<ValbeBexAccessRightCore>();
                 // Stops at the shorter sequence; a right is counted changed when full Equals fails
                 // although the comparer matched it.
-                while (pce.MoveNext() && ccr.MoveNext())
+                while (possiblyChangedEnum.MoveNext() && currentChangedEnum.MoveNext())
                 {
-                    if (!ccr.Current.Equals(pce.Current))
+                    if (!currentChangedEnum.Current.Equals(possiblyChangedEnum.Current))
                     {
-                        trueChanged.Add(pce.Current);
+                        trueChanged.Add(possiblyChangedEnum.Current);
                     }
                 }
                 var removedGroups = removed.GroupBy(r => r.ControllerId);

@@ -214,7 +214,7 @@ namespace Server.Core.Devices.ValbeBex
                 indexProviderBuilder.AddUsed(NeverWeekScheduleIndex);
                 indexProviderBuilder.AddUsed(AlwaysWeekScheduleIndex);
                 // 200 is marked used so it is never handed out as a group slot.
-                indexProviderBuilder.AddUsed(200);
+                indexProviderBuilder.AddUsed(ValbeBexGroupResource.Maximum);
 
                 foreach (var resource in group)
                 {
@@ -385,7 +385,7 @@ namespace Server.Core.Devices.ValbeBex
                 indexProviderBuilder.AddUsed(NeverWeekScheduleIndex);
                 indexProviderBuilder.AddUsed(AlwaysWeekScheduleIndex);
                 // 184 is marked used so it is never handed out as a week schedule slot.
-                indexProviderBuilder.AddUsed(184);
+                indexProviderBuilder.AddUsed(ValbeBexWeekScheduleResource.Maximum);
 
                 foreach (var resource in group)
                 {
@@ -546,7 +546,7 @@ namespace Server.Core.Devices.ValbeBex
             {
                 var indexProviderBuilder = new IndexProviderBuilder();
                 indexProviderBuilder.AddUsed(-1);
-                indexProviderBuilder.AddUsed(64);
+                indexProviderBuilder.AddUsed(ValbeBexHolidayScheduleResource.Maximum);
 
                 foreach (var resource in group)
                 {

@@ -116,14 +116,12 @@ namespace Server.Core.Devices.ValbeBex
                 }
 
                 var empty = new List<AccessGroupCore>();
-                var grpargs = new RepositoryChangedEventArgs<AccessGroupCore>(changes, empty, empty);
-                return grpargs;
+                return new RepositoryChangedEventArgs<AccessGroupCore>(changes, empty, empty);
             }
             else
             {
                 var empty = new List<AccessGroupCore>();
-                var grpargs = new RepositoryChangedEventArgs<AccessGroupCore>(new List<Tuple<AccessGroupCore, AccessGroupCore>>(), empty, empty);
-                return grpargs;
+                return new RepositoryChangedEventArgs<AccessGroupCore>(new List<Tuple<AccessGroupCore, AccessGroupCore>>(), empty, empty);
             }
         }
 

@@ -449,7 +449,7 @@ namespace Server.Core.Devices.ValbeBex
             CompositeCardCore card = Builder.Builder.FindCardByNumber(frame.CARD_NB);
             if (card == null)
             {
-                context = new PersonContext(Builder.Builder.Torlaren, new List<AppObject>() { Builder.Door, Reader }, !isGranted, 0, 0, (long)frame.CARD_NB, 0);
+                context = new PersonContext(Builder.Builder.Torlaren, new List<AppObject>() { Builder.Door, Reader }, !isGranted, 0, 0, frame.CARD_NB, 0);
             }
             else
             {
@@ -473,7 +473,7 @@ namespace Server.Core.Devices.ValbeBex
             CompositeCardCore card = Builder.Builder.FindCardByNumber(frame.CARD_NB);
             if (card == null)
             {
-                context = new PersonContext(Builder.Builder.Torlaren, new List<AppObject>() { Builder.Door, Reader }, !isGranted, 0, 0, 0, (long)frame.CARD_NB);
+                context = new PersonContext(Builder.Builder.Torlaren, new List<AppObject>() { Builder.Door, Reader }, !isGranted, 0, 0, 0, frame.CARD_NB);
             }
             else
             {

@@ -61,18 +61,18 @@ namespace Calsavex.NIS.Common
 		/// Uses the module type enum's name text and number, so that text must match the type codes
 		/// in the switch below.
 		/// </summary>
-		public static Config6000ElemModbus CreateModbusForCentralModule(setupSystemModule xx)
+		public static Config6000ElemModbus CreateModbusForCentralModule(setupSystemModule module)
 		{
-			return CreateModbusForCentralModule(xx.type.ToString(), (int)xx.nr);
+			return CreateModbusForCentralModule(module.type.ToString(), (int)module.nr);
 
 		}
 
 		/// <summary>
 		/// Convert.ToInt32 on an int module number only widens it; the same switch then applies.
 		/// </summary>
-		public static Config6000ElemModbus XMLCreateModbusForCentralModule(XmlPolonModule xx)
+		public static Config6000ElemModbus XMLCreateModbusForCentralModule(XmlPolonModule module)
 		{
-			return CreateModbusForCentralModule(xx.ModuleType, Convert.ToInt32(xx.ModuleNumber));
+			return CreateModbusForCentralModule(module.ModuleType, Convert.ToInt32(module.ModuleNumber));
 		}
 		public static Config6000ElemModbus CreateModbusForCentralModule(string moduleType, int nb)
 		{
@@ -91,43 +91,43 @@ namespace Calsavex.NIS.Common
 			//блоки исполнительные 45312-46336
 			//масштабные коэф 4096-5120 
 
-			ushort nbSlave = 0;
+			ushort register = 0;
 			// Each type has a base register plus number minus 1, for example type 65 number 3
 			// gives 16642. A type not listed leaves the register at 0.
 			switch (moduleType)
 			{
 				//нулевые регистры - масштабный коэфициент
-				case "16": nbSlave = (ushort)(4096 + nb - 1); break;
-				case "17": nbSlave = (ushort)(4352 + nb - 1); break;
-				case "18": nbSlave = (ushort)(4608 + nb - 1); break;
+				case "16": register = (ushort)(4096 + nb - 1); break;
+				case "17": register = (ushort)(4352 + nb - 1); break;
+				case "18": register = (ushort)(4608 + nb - 1); break;
 
 				//регистры зоны - 16384-17408
-				case "64": nbSlave = (ushort)(16384 + nb - 1); break;
-				case "65": nbSlave = (ushort)(16640 + nb - 1); break;
+				case "64": register = (ushort)(16384 + nb - 1); break;
+				case "65": register = (ushort)(16640 + nb - 1); break;
 
 				//регистры выходов - 20224-22272
-				case "79": nbSlave = (ushort)(20224 + nb - 1); break;
-				case "80": nbSlave = (ushort)(20480 + nb - 1); break;
-				case "81": nbSlave = (ushort)(20736 + nb - 1); break;
-				case "82": nbSlave = (ushort)(20992 + nb - 1); break;
-				case "83": nbSlave = (ushort)(21248 + nb - 1); break;
+				case "79": register = (ushort)(20224 + nb - 1); break;
+				case "80": register = (ushort)(20480 + nb - 1); break;
+				case "81": register = (ushort)(20736 + nb - 1); break;
+				case "82": register = (ushort)(20992 + nb - 1); break;
+				case "83": register = (ushort)(21248 + nb - 1); break;
 
 				//регистры входов 32768-33792
-				case "128": nbSlave = (ushort)(32768 + nb - 1); break;
+				case "128": register = (ushort)(32768 + nb - 1); break;
 
 				//регистр массива входов
-				case "177": nbSlave = (ushort)(45312 + nb - 1); break;
+				case "177": register = (ushort)(45312 + nb - 1); break;
 
 				//регистры блоков цент. сигнализации - 18432-19456
-				case "74": nbSlave = (ushort)(18944 + nb - 1); break;
-				case "75": nbSlave = (ushort)(18432 + nb - 1); break;
+				case "74": register = (ushort)(18944 + nb - 1); break;
+				case "75": register = (ushort)(18432 + nb - 1); break;
 
 
 			}
 
 			// State and damage share one register for central modules.
-			ReturnObj.RegisterAddress = nbSlave;
-			ReturnObj.DamageRegisterAddress = nbSlave;
+			ReturnObj.RegisterAddress = register;
+			ReturnObj.DamageRegisterAddress = register;
 			return ReturnObj;
 		}
 		/// <summary>
@@ -179,25 +179,25 @@ namespace Calsavex.NIS.Common
 			if (slaveUnitNumber == 12)
 				ReturnObj = new Config6000ElemModbus()
 				{
-					SlaveUnitId = (byte)slaveUnitNumber
+					SlaveUnitId = slaveUnitNumber
 						,
 					ExtendSlaveUnitId = (byte)(slaveUnitNumber + 14),
-					RegisterAddress = (ushort)((outputId) - ((((byte)slaveUnitNumber - 11) * 32000))),
-					DamageRegisterAddress = (ushort)((32768) + (outputId) - ((((byte)slaveUnitNumber - 11) * 32000))),
-					BlockRegisterAddress = (ushort)((outputId) - ((((byte)slaveUnitNumber - 11) * 32000))),
-					TestRegisterAddress = (ushort)((32768) + (outputId) - ((((byte)slaveUnitNumber - 11) * 32000))),
+					RegisterAddress = (ushort)((outputId) - (((slaveUnitNumber - 11) * 32000))),
+					DamageRegisterAddress = (ushort)((32768) + (outputId) - (((slaveUnitNumber - 11) * 32000))),
+					BlockRegisterAddress = (ushort)((outputId) - (((slaveUnitNumber - 11) * 32000))),
+					TestRegisterAddress = (ushort)((32768) + (outputId) - (((slaveUnitNumber - 11) * 32000))),
 				};
 			else
 			{
 				ReturnObj = new Config6000ElemModbus()
 				{
-					SlaveUnitId = (byte)slaveUnitNumber
+					SlaveUnitId = slaveUnitNumber
 						,
 					ExtendSlaveUnitId = (byte)(slaveUnitNumber + 14),
-					RegisterAddress = (ushort)((outputId) - ((((byte)slaveUnitNumber - 11) * 32001))),
-					DamageRegisterAddress = (ushort)((32768) + (outputId) - ((((byte)slaveUnitNumber - 11) * 32001))),
-					BlockRegisterAddress = (ushort)((outputId) - ((((byte)slaveUnitNumber - 11) * 32001))),
-					TestRegisterAddress = (ushort)((32768) + (outputId) - ((((byte)slaveUnitNumber - 11) * 32001))),
+					RegisterAddress = (ushort)((outputId) - (((slaveUnitNumber - 11) * 32001))),
+					DamageRegisterAddress = (ushort)((32768) + (outputId) - (((slaveUnitNumber - 11) * 32001))),
+					BlockRegisterAddress = (ushort)((outputId) - (((slaveUnitNumber - 11) * 32001))),
+					TestRegisterAddress = (ushort)((32768) + (outputId) - (((slaveUnitNumber - 11) * 32001))),
 				};
 			}
 			return ReturnObj;
@@ -256,23 +256,23 @@ namespace Calsavex.NIS.Common
 			if (slaveUnitNumber == 14)
 				ReturnObj = new Config6000ElemModbus()
 				{
-					SlaveUnitId = (byte)(slaveUnitNumber),
-					RegisterAddress = (ushort)((inputId) - ((((byte)slaveUnitNumber - 13) * 32000))),
-					DamageRegisterAddress = (ushort)((32768) + (inputId) - ((((byte)slaveUnitNumber - 13) * 32000))),
+					SlaveUnitId = slaveUnitNumber,
+					RegisterAddress = (ushort)((inputId) - (((slaveUnitNumber - 13) * 32000))),
+					DamageRegisterAddress = (ushort)((32768) + (inputId) - (((slaveUnitNumber - 13) * 32000))),
 					ExtendSlaveUnitId = (byte)(slaveUnitNumber + 14),
-					BlockRegisterAddress = (ushort)((inputId) - ((((byte)slaveUnitNumber - 13) * 32000))),
-					TestRegisterAddress = (ushort)((32768) + (inputId) - ((((byte)slaveUnitNumber - 13) * 32000))),
+					BlockRegisterAddress = (ushort)((inputId) - (((slaveUnitNumber - 13) * 32000))),
+					TestRegisterAddress = (ushort)((32768) + (inputId) - (((slaveUnitNumber - 13) * 32000))),
 				};
 			else
 			{
 				ReturnObj = new Config6000ElemModbus()
 				{
-					SlaveUnitId = (byte)(slaveUnitNumber),
-					RegisterAddress = (ushort)((inputId) - ((((byte)slaveUnitNumber - 13) * 32001))),
-					DamageRegisterAddress = (ushort)((32768) + (inputId) - ((((byte)slaveUnitNumber - 13) * 32001))),
+					SlaveUnitId = slaveUnitNumber,
+					RegisterAddress = (ushort)((inputId) - (((slaveUnitNumber - 13) * 32001))),
+					DamageRegisterAddress = (ushort)((32768) + (inputId) - (((slaveUnitNumber - 13) * 32001))),
 					ExtendSlaveUnitId = (byte)(slaveUnitNumber + 14),
-					BlockRegisterAddress = (ushort)((inputId) - ((((byte)slaveUnitNumber - 13) * 32001))),
-					TestRegisterAddress = (ushort)((32768) + (inputId) - ((((byte)slaveUnitNumber - 13) * 32001))),
+					BlockRegisterAddress = (ushort)((inputId) - (((slaveUnitNumber - 13) * 32001))),
+					TestRegisterAddress = (ushort)((32768) + (inputId) - (((slaveUnitNumber - 13) * 32001))),
 				};
 			}
 			return ReturnObj;
