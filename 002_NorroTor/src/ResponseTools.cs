@@ -55,8 +55,7 @@ public class ResponseTools
         if (data.Length >= 36)
         {
             var idBytes = new[] { data[34], data[35] };
-            var id = _tools.ConverterBytesToUShort(idBytes);
-            return id;
+            return _tools.ConverterBytesToUShort(idBytes);
         }
 
         return -1;

@@ -503,20 +503,20 @@ namespace CalreVan
         /// <returns></returns>
         private ICipherAlgorithm SetEncryption(IAlgorithmPacket algPacket)
 		{
-			ICipherAlgorithm ica2 = null;
+			ICipherAlgorithm cipher = null;
 			// Only AES gets a real cipher. Every other encryption type gets OAPNullAlgorithm,
 			// which UseEncryption reports as false.
 			if (algPacket.EncryptionType == OAPEncryptionType.AES)
 			{
 				// For AES, the packet must also implement ISymetricAlgorithmPacket, or this cast
 				// throws.
-				ica2 = new OAPAESAlgorithm((ISymetricAlgorithmPacket)(object)algPacket);
+				cipher = new OAPAESAlgorithm((ISymetricAlgorithmPacket)algPacket);
 			}
 			else
 			{
-				ica2 = new OAPNullAlgorithm();
+				cipher = new OAPNullAlgorithm();
 			}
-			return ica2;
+			return cipher;
 		}
 		/// <summary>
 		/// Raise OnConnectClient event

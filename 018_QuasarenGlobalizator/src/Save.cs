@@ -55,14 +55,12 @@ namespace Quasaren.Globalizator
                 // Get the stored language prefix from the file
                 if (File.Exists(FileSelectPath))
                 {
-                    string langPrefix = File.ReadAllText(FileSelectPath).TrimEnd('\r', '\n');
-                    return langPrefix;
+                    return File.ReadAllText(FileSelectPath).TrimEnd('\r', '\n');
                 }
                 else if (File.Exists(Old_fileSelectPath))
                 {
                     // Old location
-                    string langPrefix = File.ReadAllText(Old_fileSelectPath).TrimEnd('\r', '\n');
-                    return langPrefix;
+                    return File.ReadAllText(Old_fileSelectPath).TrimEnd('\r', '\n');
                 }
                 else
                 {

@@ -597,8 +597,7 @@ namespace Quasaren.Pos
                     if (StreamId != null)
                         foreach (long _id in StreamId)
                         {
-                            int ID = (int)_id;
-                            ic = Root.BaseQuasarenRoot.Devices.GetCameraById(ID);//* dodajemy kamre z listy
+                            ic = Root.BaseQuasarenRoot.Devices.GetCameraById((int)_id);//* dodajemy kamre z listy
                             if (ic is IPos)
                                 ipos.Add((IPos)ic);
                         }
@@ -719,8 +718,7 @@ namespace Quasaren.Pos
                     if (StreamId != null)
                         foreach (long _id in StreamId)
                         {
-                            int ID = (int)_id;
-                            ic = Root.BaseQuasarenRoot.Devices.GetCameraById(ID);
+                            ic = Root.BaseQuasarenRoot.Devices.GetCameraById((int)_id);
                             if (ic is IPos)
                                 ipos.Add((IPos)ic);
                         }
@@ -808,8 +806,7 @@ namespace Quasaren.Pos
             if (StreamId != null)
                 foreach (long _id in StreamId)
                 {
-                    int ID = (int)_id;
-                    ic = Root.BaseQuasarenRoot.Devices.GetCameraById(ID);
+                    ic = Root.BaseQuasarenRoot.Devices.GetCameraById((int)_id);
                     if (ic is IPos)
                         ipos.Add((IPos)ic);
                 }
@@ -1435,8 +1432,7 @@ namespace Quasaren.Pos
                 if (streamId?.Count > 0)
                     foreach (long _streamid in StreamId)
                     {
-                        int temp = (int)_streamid;
-                        ptFiltered.StreamId = temp;
+                        ptFiltered.StreamId = (int)_streamid;
                         if (Pos_engine.Instance.PTSQUEUE != null)
                             Pos_engine.Instance.PTSQUEUE.Add(ptFiltered);
                     }
@@ -1931,8 +1927,7 @@ namespace Quasaren.Pos
             if (StreamId != null)
                 foreach (long _id in StreamId)
                 {
-                    int ID = (int)_id;
-                    ic = Root.BaseQuasarenRoot.Devices.GetCameraById(ID);
+                    ic = Root.BaseQuasarenRoot.Devices.GetCameraById((int)_id);
                     if (ic is IPos)
                     {
                         for (int i = 0; i < 50; i++)

@@ -20,8 +20,7 @@ namespace Quasaren.Pos
             if (text.Contains('*')) text = text.Replace("*", "%"); else text = "%" + text + "%";
             // Single quotes are doubled so a quote typed by the user stays literal inside the SQL
             // string literal.
-            string output = " and ( upper(" + param_name + ") like '" + text.ToUpper().Replace("'", "''") + "' ) ";
-            return output;
+            return " and ( upper(" + param_name + ") like '" + text.ToUpper().Replace("'", "''") + "' ) ";
         }
         public static string SkladniatorNapisowy(string param_name, string text) {
             if (string.IsNullOrEmpty(text)) {

@@ -327,14 +327,12 @@ namespace Quasaren.Pos
 
         public DataSet Searching(string text)
         {
-            DataSet ds = pdb.AskCommand(text);
-            return ds;
+            return pdb.AskCommand(text);
         }
 
         public DataSet SearchingByDate(string text, DateTime from, DateTime to)
         {
-            DataSet ds = pdb.AskCommandByDate(text, from, to);
-            return ds;
+            return pdb.AskCommandByDate(text, from, to);
         }
 
         public void PosTextSenderQueueAdd(PosTextStream ptsBlank)

@@ -682,8 +682,7 @@ namespace Quasaren.Pos
         {
             if (posText.Count > index)
             {
-                Receipt_line_and_date pos = new Receipt_line_and_date(posText[index].Line, posText[index].Date);
-                return pos;
+                return new Receipt_line_and_date(posText[index].Line, posText[index].Date);
             }
             else
                 return new Receipt_line_and_date("", DateTime.MinValue);

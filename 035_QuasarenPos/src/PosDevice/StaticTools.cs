@@ -199,8 +199,7 @@ namespace Quasaren.Pos.PosDevice
         {
             try
             {
-                string convertedValue = (Convert.ToDouble(str) / 100).ToString();
-                return convertedValue;
+                return (Convert.ToDouble(str) / 100).ToString();
             }
             catch { }
             return null;

@@ -44,8 +44,7 @@ namespace IntegrationsCommunication.Modbus.Communication
             // Set before reading so the adapter logs under this call's logger.
             this.communicationAdapter.Logger = Logger;
            
-            var r = this.CreateModbusMessage(ReadRequestResponse(Logger),Logger);
-            return r;
+            return this.CreateModbusMessage(ReadRequestResponse(Logger),Logger);
         }
 
         internal override byte[] BuildModbusFrame(IModbusMessage message, IModbusLogger Logger)

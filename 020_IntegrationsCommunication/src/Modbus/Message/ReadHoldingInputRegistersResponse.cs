@@ -43,7 +43,7 @@ namespace IntegrationsCommunication.Modbus.Message
         /// </summary>
         protected override void InitializeFromCommunicationFrame(byte[] frame)
         {
-            ByteCount = (byte)frame[2];
+            ByteCount = frame[2];
 
             PointsNumber = (ushort)(frame[2] / 2);
             date = new RegisterCollection(SequenceUtility.Slice(frame, 3, ByteCount).ToArray());

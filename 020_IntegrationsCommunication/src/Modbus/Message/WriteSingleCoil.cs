@@ -32,7 +32,7 @@ namespace IntegrationsCommunication.Modbus.Message
 			StartAddress = startAddress;
 			// 0xFF00 encodes ON and 0 encodes OFF; these are the only two values this constructor
 			// writes.
-			this.date = new RegisterCollection(new ushort[] { BinaryState ? (ushort)0xFF00 : (ushort)0 });
+			this.date = new RegisterCollection(new ushort[] { BinaryState ? ModbusConst.CoilOn : ModbusConst.CoilOff });
 		}
 
 		/// <summary>

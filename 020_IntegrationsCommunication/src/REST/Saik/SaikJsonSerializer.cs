@@ -66,8 +66,7 @@ namespace IntegrationsCommunication.REST.Saik
 
                     _serializer.Serialize(jsonTextWriter, obj);
 
-                    var result = stringWriter.ToString();
-                    return result;
+                    return stringWriter.ToString();
                 }
             }
         }

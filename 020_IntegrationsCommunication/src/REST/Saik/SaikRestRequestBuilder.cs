@@ -93,9 +93,9 @@ namespace IntegrationsCommunication.REST.Saik
 				
         }
         
-        public RestRequest DelPersonGroupsRequest(string token, int v)
+        public RestRequest DelPersonGroupsRequest(string token, int groupId)
         {
-            return MakeRequest("v1/tab/employees-groups/"+v, Method.DELETE,token );
+            return MakeRequest("v1/tab/employees-groups/"+groupId, Method.DELETE,token );
 				
         }
         

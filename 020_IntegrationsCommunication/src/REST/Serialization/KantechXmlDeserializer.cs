@@ -128,7 +128,7 @@ namespace IntegrationsCommunication.REST.Serialization
                     serializer.UnknownElement += Elem;
                     serializer.UnknownNode += node;
                     serializer.UnreferencedObject += unrefferenced;
-                    var t = (T)serializer.Deserialize((XmlReader)xmlTextReader);
+                    var t = (T)serializer.Deserialize(xmlTextReader);
                     if (xml.Contains("<Card>"))
                     {
                         Console.WriteLine("Deserializer card " + stopwatch.ElapsedMilliseconds.ToString());

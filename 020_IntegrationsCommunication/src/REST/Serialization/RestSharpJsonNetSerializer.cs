@@ -56,8 +56,7 @@ namespace IntegrationsCommunication.REST.Serialization
 
                     _serializer.Serialize(jsonTextWriter, obj);
 
-                    var result = stringWriter.ToString();
-                    return result;
+                    return stringWriter.ToString();
                 }
             }
         }

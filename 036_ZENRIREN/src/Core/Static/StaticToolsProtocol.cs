@@ -17,11 +17,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
             result[1] = 0x0D;
             // The controller number takes the upper seven bits and the low bit flags a read, e.g.
             // contNb 3 with readByte true gives 0x07; numbers above 127 lose their top bit.
-            result[2] = (byte)(((contNb << 1) & 0xFE) | (readByte ? 0x01 : 0x00));
+            result[Loc_Address] = (byte)(((contNb << 1) & 0xFE) | (readByte ? 0x01 : 0x00));
             // The size byte counts the command and checksum besides the data, so 4 data bytes give
             // 6; data longer than 253 bytes wraps this byte.
-            result[3] = (byte)(2 + data.Length);
-            result[4] = command;
+            result[Loc_Size] = (byte)(2 + data.Length);
+            result[Loc_Command] = command;
 
             for (int i = 0; i < data.Length; i++)
             {
@@ -44,9 +44,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
         private static byte GetChkFor(byte[] result)
         {
             byte chk = 0x00;
-            for (int i = 4; i < result.Length - 3; i++)
+            for (int i = Loc_Command; i < result.Length - 3; i++)
             {
-                chk += (byte)(result[i]);
+                chk += result[i];
             }
 
             return chk;
@@ -91,9 +91,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
                 for (int i = 0; i < len; i++)
                 {
                     aux[i] = (byte)(value % 10);
-                    value = (int)(value / 10);
+                    value = value / 10;
                     aux[i] |= (byte)((value % 10) << 4);
-                    value = (int)(value / 10);
+                    value = value / 10;
                 }
             }
             else
@@ -315,10 +315,6 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe
             KS1024RS = 65604,
             KZ2000UIP = 66117,
             KZ2000MIP = 66118,
-            /// <summary>
-            /// No code for it is in the tree: 0x10145 follows the codes above (0x01 series byte of
-            /// the 10xx models, 0x45 of a KZ UIP model), a value of its own.
-            /// </summary>
             KZ1018UIP = 65861
         }
 

@@ -105,8 +105,8 @@ namespace Bellarel.Comunication.TCPFrame
         private byte[] EncodeHeader()
         {
             List<byte> l = new List<byte>();
-            l.Add(0xe0);
-            l.Add(0x31);
+            l.Add(BellarelHelper.MessageByteFirst);
+            l.Add(BellarelHelper.MessageByteSecond);
             // An empty or missing body still gives length 1, written explicitly as 01 00.
             if (Data == null || (Data != null && Data.Length == 0))
             {
