@@ -117,10 +117,10 @@ namespace Calsavex.NIS.Client
                 {
                     return false;
                 }
-                var count = UniteServers.Count() > 0;
-                if (!count)
+                var anyUnite = UniteServers.Count() > 0;
+                if (!anyUnite)
                 { SelectedUniteId = -1; }
-                return count;
+                return anyUnite;
 
             }
         }
@@ -133,11 +133,11 @@ namespace Calsavex.NIS.Client
             {
                 if (MainObject != null)
                 {
-                    var u = AppObjects.OfType<UniteServer>().ToList();
-                    if (u != null)
-                        foreach (var v in u)
+                    var servers = AppObjects.OfType<UniteServer>().ToList();
+                    if (servers != null)
+                        foreach (var server in servers)
                         {
-                            UniteServers.Add(v);
+                            UniteServers.Add(server);
                         }
                 }
             }
@@ -162,12 +162,12 @@ namespace Calsavex.NIS.Client
         {
             try
             {
-                var ff = RuleResult.Valid;
+                var result = RuleResult.Valid;
                 if (string.IsNullOrEmpty(Password))
                 {
-                    ff = new RuleResult(Translation.dictionary.Instance["Password must be not empty"]);
+                    result = new RuleResult(Translation.dictionary.Instance["Password must be not empty"]);
                 }
-                return ff;
+                return result;
             }
             catch (Exception ex)
             {
@@ -179,10 +179,10 @@ namespace Calsavex.NIS.Client
         {
             try
             {
-                var ff = RuleResult.Valid;
+                var result = RuleResult.Valid;
                 if (string.IsNullOrEmpty(Login))
                 {
-                    ff = new RuleResult(Translation.dictionary.Instance["Login must be not empty"]);
+                    result = new RuleResult(Translation.dictionary.Instance["Login must be not empty"]);
                 }
                 // When editing, another AscomNismServer with the same login counts as a duplicate;
                 // the device being edited is excluded by Id.
@@ -190,11 +190,11 @@ namespace Calsavex.NIS.Client
                     if (AppObjects.Where(x => x is AscomNismServer && x.Id != MainObject.Id &&
                     ((AscomNismServer)x).Login == Login).FirstOrDefault() as SystemIP != null)
                     {
-                        ff = new RuleResult(Translation.dictionary.Instance["Device with this credentials alredy exists"]);
+                        result = new RuleResult(Translation.dictionary.Instance["Device with this credentials alredy exists"]);
                     }
-                if (ff != null)
+                if (result != null)
                 {
-                    return ff;
+                    return result;
                 }
                 return ValidateDeviceCredentials();
             }
@@ -210,11 +210,11 @@ namespace Calsavex.NIS.Client
             {
                 // Non-numeric text and out-of-range numbers get the same message. For example,
                 // "abc" and "70000" both fail, while "0" and "65535" pass.
-                if (!int.TryParse(Port, out int x1))
+                if (!int.TryParse(Port, out int portNumber))
                 {
                     return new RuleResult(Translation.dictionary.Instance["Port number must be between 0 and 65535"]);
                 }
-                if (x1 < 0 || x1 > 65535)
+                if (portNumber < 0 || portNumber > 65535)
                 {
                     return new RuleResult(Translation.dictionary.Instance["Port number must be between 0 and 65535"]);
                 }
@@ -237,20 +237,20 @@ namespace Calsavex.NIS.Client
         {
             if (AppObjects != null)
             {
-                SystemIP ss;
+                SystemIP existing;
                 if (MainObject == null)
                 {
-                    ss = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == IpAddress &&
+                    existing = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == IpAddress &&
                     ((SystemIP)x).Port == Convert.ToInt32(Port)).FirstOrDefault() as SystemIP;
                 }
                 else
                 {
                     // The device being edited is excluded so that saving it unchanged does not
                     // match itself.
-                    ss = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == IpAddress &&
+                    existing = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == IpAddress &&
                     ((SystemIP)x).Port == Convert.ToInt32(Port) && x.Id != MainObject.Id).FirstOrDefault() as SystemIP;
                 }
-                if (ss != null)
+                if (existing != null)
                 {
                     return new RuleResult(Translation.dictionary.Instance["Device with this credentials alredy exists"]);
                 }
@@ -280,16 +280,16 @@ namespace Calsavex.NIS.Client
                 // when its port differs.
                 if (AppObjects != null)
                 {
-                    SystemIP ss;
+                    SystemIP existing;
                     if (MainObject == null)
                     {
-                        ss = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip).Select(a => a as SystemIP).FirstOrDefault();
+                        existing = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip).Select(a => a as SystemIP).FirstOrDefault();
                     }
                     else
                     {
-                        ss = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as SystemIP).FirstOrDefault();
+                        existing = AppObjects.Where(x => x is SystemIP && ((SystemIP)x).IP == _ip && x.Id != MainObject.Id).Select(a => a as SystemIP).FirstOrDefault();
                     }
-                    if (ss != null)
+                    if (existing != null)
                     {
                         return new RuleResult(Translation.dictionary.Instance["Device with this credentials alredy exists"]);
                     }

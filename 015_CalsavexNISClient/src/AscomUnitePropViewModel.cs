@@ -403,9 +403,9 @@ namespace Calsavex.NIS.Client
 
                 // The subscription port must differ from Port. If Port does not parse, this
                 // comparison is skipped and only the range check applies.
-                int port2 = 0;
-                conversion = Int32.TryParse(Port, out port2);
-                if (conversion && port2 == port)
+                int communicationPort = 0;
+                conversion = Int32.TryParse(Port, out communicationPort);
+                if (conversion && communicationPort == port)
                     return new RuleResult($"{Translation.dictionary.Instance["Subscription port must be different than communication port"]}");
 
                 result = RuleResult.Valid;
@@ -632,7 +632,7 @@ namespace Calsavex.NIS.Client
         /// </summary>
         public override T GetNewAppObject<T>()
         {
-            var server = (UniteServer)(object)MainObject;
+            var server = (UniteServer)MainObject;
             server.Name = Name;
             server.IP = IpAddress;
             server.Port = Convert.ToInt32(Port);

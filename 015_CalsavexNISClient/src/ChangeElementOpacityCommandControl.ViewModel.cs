@@ -74,17 +74,17 @@ namespace Calsavex.NIS.Client
         }
         public bool IsPanelEmpty()
         {
-            bool f = true;
+            bool isEmpty = true;
             if (this.selectedPanel != null)
-                f = false;
-            return f;
+                isEmpty = false;
+            return isEmpty;
         }
         public bool IsElementEmpty()
         {
-            bool f = true;
+            bool isEmpty = true;
             if (this.selectedElement != null)
-                f = false;
-            return f;
+                isEmpty = false;
+            return isEmpty;
         }
         #endregion
         #region Bindings

@@ -295,9 +295,9 @@ namespace Calsavex.NIS.Client
             {
                 IsLoading = true;
                 RefreshValidationError();
-                FilterWindowViewModel filter1 = new FilterWindowViewModel(new Filter(), this.token, this.persons, this.compositePersons, this.users, this.variableList, this.panelsList, this.virtualZoneCompositionList);
-                this.AddItem(filter1);
-                this.SelectedFilter = filter1;
+                FilterWindowViewModel newFilter = new FilterWindowViewModel(new Filter(), this.token, this.persons, this.compositePersons, this.users, this.variableList, this.panelsList, this.virtualZoneCompositionList);
+                this.AddItem(newFilter);
+                this.SelectedFilter = newFilter;
                 IsLoading = false;
                 RefreshValidationError();
             }

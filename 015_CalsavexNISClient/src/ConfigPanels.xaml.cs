@@ -101,10 +101,10 @@ namespace Calsavex.NIS.Client
             return true;
         }
 
-        private void SendPanelExecute(object obj1)
+        private void SendPanelExecute(object obj)
         {
             int iMon = 0;
-            if (obj1 is Panel)
+            if (obj is Panel)
             {
                 ScreensWindow ws1 = new ScreensWindow();
                 Show.ControlInWindow(ws1);
@@ -114,7 +114,7 @@ namespace Calsavex.NIS.Client
                 {
                     return;
                 }
-                Visualization.Instance.OpenPanelOnMonitor((obj1 as Panel).Id, TargetPanelMode.OpenInPanels, iMon, null);
+                Visualization.Instance.OpenPanelOnMonitor((obj as Panel).Id, TargetPanelMode.OpenInPanels, iMon, null);
             }
         }
 
@@ -347,8 +347,7 @@ namespace Calsavex.NIS.Client
             }
             else
             {
-                string str = fileName;
-                file.BufferFromFile(str);
+                file.BufferFromFile(fileName);
             }
             return file;
         }
@@ -573,8 +572,7 @@ namespace Calsavex.NIS.Client
             // A dash offset of 1.5 shifts the red dashes against the blue ones (offset 0), so both
             // colours stay visible where the two rectangles share an edge.
             var myMockPen = new Pen(Brushes.Red, 1.0) { DashStyle = new DashStyle(new double[] { 3.0, 6.0 }, 1.5) };
-            GeometryDrawing gdDev = new GeometryDrawing(Brushes.Transparent, myMockPen, new RectangleGeometry(rectAlarmView));
-            return gdDev;
+            return new GeometryDrawing(Brushes.Transparent, myMockPen, new RectangleGeometry(rectAlarmView));
         }
         /// <param name="width"></param>
         /// <param name="height"></param>

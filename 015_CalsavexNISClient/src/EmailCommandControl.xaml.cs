@@ -168,16 +168,16 @@ namespace Calsavex.NIS.Client
         
         public bool check_If_List_Contains_at_least_one_mail()
         {
-            bool test = false;
+            bool containsMail = false;
             if (lEmailes.Count() > 0)
             {
-                test = true;
+                containsMail = true;
             }
             else
             {
-                test = false;
+                containsMail = false;
             }
-            return test;
+            return containsMail;
         }
 
         /// <summary>
@@ -186,42 +186,42 @@ namespace Calsavex.NIS.Client
         /// </summary>
         public bool IsSubjectEmpty()
         {
-            bool test = true;
+            bool isEmpty = true;
             if(!String.IsNullOrWhiteSpace(nTextBoxSubject.Value))
             {
-                test = false;
+                isEmpty = false;
             }
-            return test;
+            return isEmpty;
         }
 
         public bool IsSerwerEmpty()
         {
-            bool test = true;
+            bool isEmpty = true;
             if (!String.IsNullOrWhiteSpace(nTextBoxSMTP.Value))
             {
-                test = false;
+                isEmpty = false;
             }
-            return test;
+            return isEmpty;
         }
 
         public bool IsLoginEmpty()
         {
-            bool test = true;
+            bool isEmpty = true;
             if (!String.IsNullOrWhiteSpace(nTextBoxLogin.Value))
             {
-                test = false;
+                isEmpty = false;
             }
-            return test;
+            return isEmpty;
         }
 
         public bool IsPasswordEmpty()
         {
-            bool test = true;
+            bool isEmpty = true;
             if (!String.IsNullOrWhiteSpace(nTextBoxPassword.Value))
             {
-                test = false;
+                isEmpty = false;
             }
-            return test;
+            return isEmpty;
         }
     }
 

@@ -102,15 +102,15 @@ namespace Calsavex.NIS.Client
 
         private bool SorrtingPerson(object ob)
         {
-            Log xxx = (ob as LogAdapter)?.Log;
+            Log rowLog = (ob as LogAdapter)?.Log;
 
             // Empty card text matches everything. Otherwise only ACLog rows can match, by a
             // case-insensitive substring of either the person name or the card number.
             if (string.IsNullOrEmpty(EventsSearchingControl.SelectedCardInfoText)) return true;
 
-            if (xxx is ACLog)
+            if (rowLog is ACLog)
             {
-                ACLog log = (ACLog) xxx;
+                ACLog log = (ACLog) rowLog;
                 return log.PersonName.IndexOf(EventsSearchingControl.SelectedCardInfoText, StringComparison.OrdinalIgnoreCase) >= 0 || log.CardNumber.IndexOf(EventsSearchingControl.SelectedCardInfoText, StringComparison.OrdinalIgnoreCase) >= 0;
             }
 
@@ -120,13 +120,13 @@ namespace Calsavex.NIS.Client
 
         private bool SorrtingCategory(object ob)
         {
-            Log xxx = (ob as LogAdapter)?.Log;
+            Log rowLog = (ob as LogAdapter)?.Log;
 
             if (string.IsNullOrEmpty(EventsSearchingControl.SelectedCategoryText)) return true;
 
-            if (xxx != null)
+            if (rowLog != null)
             {
-                return xxx.Category.IndexOf(EventsSearchingControl.SelectedCategoryText, StringComparison.OrdinalIgnoreCase) >= 0;
+                return rowLog.Category.IndexOf(EventsSearchingControl.SelectedCategoryText, StringComparison.OrdinalIgnoreCase) >= 0;
             }
 
             return false;
@@ -257,13 +257,13 @@ namespace Calsavex.NIS.Client
 
         private void ChooseOwnCategory(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            LogCategory xx = getCategoryFromCBControl();
+            LogCategory selectedCategory = getCategoryFromCBControl();
             // A changed choice clears any validation message, including a "was deleted" one. Index
             // 0 or -1 leaves the field null.
-            if (xx != category) Validations("");
+            if (selectedCategory != category) Validations("");
             if (cbCategories.SelectedIndex > 0)
             {
-                category = xx;
+                category = selectedCategory;
             }
             else
             {
@@ -320,11 +320,11 @@ namespace Calsavex.NIS.Client
 
         private void ChooseOwnFilter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            Filter xx = getFilterFromCBControl();
-            if (xx != filter) Validations("");
+            Filter selectedFilter = getFilterFromCBControl();
+            if (selectedFilter != filter) Validations("");
             if (cbFilterEventAndDevices.SelectedIndex > 0)
             {
-                filter = xx;
+                filter = selectedFilter;
             }
             else
             {
@@ -333,15 +333,15 @@ namespace Calsavex.NIS.Client
         }
         private void ChooseOwnTimeFilter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            SetTimeFilter xx = getTimeFilterFromCBControl();
-            if (xx != timeFilter) Validations("");
+            SetTimeFilter selectedTimeFilter = getTimeFilterFromCBControl();
+            if (selectedTimeFilter != timeFilter) Validations("");
             // A saved time filter disables the pickers. The range is then computed from the filter
             // when Search is clicked.
             if (cbTimeFilter.SelectedIndex > 0)
             {
                 timeControlFrom.IsEnabled = false;
                 timeControlTo.IsEnabled = false;
-                timeFilter = xx;
+                timeFilter = selectedTimeFilter;
             }
             else
             {
@@ -499,10 +499,10 @@ namespace Calsavex.NIS.Client
                 over = MessagesSender.Instance.GetLogs(searchTimeFilter, TimeFrom, TimeTo, searchFilter, (over as AdditionalLogsPacketShort).indexFileInfo, searchCategory);
                 if (over != null)
                 {
-                    List<Log> list2 = over.logs;
-                    if (list2 != null)
+                    List<Log> nextLogs = over.logs;
+                    if (nextLogs != null)
                     {
-                        foreach (Log log in list2)
+                        foreach (Log log in nextLogs)
                         {
                             if (logList.Count >= ClientSide.Instance._maxLogLimit && !NoLimit)
                             {

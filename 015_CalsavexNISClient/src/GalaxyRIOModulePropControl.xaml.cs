@@ -74,7 +74,7 @@ namespace Calsavex.NIS.Client
         {
             get
             {
-                if (devices.Cast<AppObject>().Where(ob => ob is GalaxyRioModule && ((GalaxyRioModule)ob).ParentId == rio.ParentId && ((GalaxyRioModule)ob).MagistralNb == (int)rio.MagistralNb &&  ((GalaxyRioModule)ob).RioId == (int)rio.RioId).Any())
+                if (devices.Cast<AppObject>().Where(ob => ob is GalaxyRioModule && ((GalaxyRioModule)ob).ParentId == rio.ParentId && ((GalaxyRioModule)ob).MagistralNb == rio.MagistralNb &&  ((GalaxyRioModule)ob).RioId == rio.RioId).Any())
                 {
                     MessageWindow.Show(Translation.dictionary.Instance["Element with that address already exists"], System.Windows.MessageBoxButton.OK, MessageWindowType.Error);
                     return null;

@@ -28,7 +28,7 @@ namespace Calsavex.NIS.Client
         public long SystemID { get; set; }
         public List<KaDeControllerDetails> listCont { get; set; }
         bool isExpanderExpanded;
-        bool flag = true;
+        bool keepAsking = true;
         List<Common.AppObject> LAppObs;
         Thread t;
 
@@ -83,14 +83,14 @@ namespace Calsavex.NIS.Client
                     t = new Thread(() => askStateOfCommand(commandId));
                     t.IsBackground = true;
                     t.Start();
-                    flag = true;
+                    keepAsking = true;
                 }
             }
         }
         private int commandId { get; set; }
         private void askStateOfCommand(int id)
         {
-            while (flag)
+            while (keepAsking)
             {
                 MessageTransfer messageTransfer = MessagesSender.Instance.AskCommandState(id);
                 if (messageTransfer != null && messageTransfer != null && messageTransfer.id == id)
@@ -98,11 +98,11 @@ namespace Calsavex.NIS.Client
                     if (messageTransfer.commandResult == CommandResult.Sent || messageTransfer.commandResult == CommandResult.InQueue || messageTransfer.commandResult == CommandResult.InProgress)
                     {
                         Thread.Sleep(100);
-                        flag = true;
+                        keepAsking = true;
                     }
                     else if (messageTransfer.commandResult == CommandResult.Success)
                     {
-                        flag = false;
+                        keepAsking = false;
                         if (messageTransfer.commandType == CommandType.SearchKadeControllerOnLAN)
                         {
                             var list = messageTransfer.result;
@@ -117,13 +117,13 @@ namespace Calsavex.NIS.Client
                     }
                     else
                     {
-                        flag = false;
+                        keepAsking = false;
                     }
 
                 }
                 else
                 {
-                    flag = false;
+                    keepAsking = false;
                 }
             }
         }

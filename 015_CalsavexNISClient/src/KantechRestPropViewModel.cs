@@ -222,8 +222,7 @@ namespace Calsavex.NIS.Client
             {
                 // Writes through to MainObject only when the value actually changed and a server
                 // exists. A new server receives the values in CreateCentral instead.
-                bool flag = SetProperty(ref _login, value);
-                if (flag && MainObject != null)
+                if (SetProperty(ref _login, value) && MainObject != null)
                     MainObject.Login = value;
             }
         }
@@ -235,8 +234,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref timeout, value);
-                if (flag && MainObject != null)
+                if (SetProperty(ref timeout, value) && MainObject != null)
                     MainObject.Timeout = value;
             }
         }
@@ -248,9 +246,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref _pass, value);
-
-                if (flag && MainObject != null)
+                if (SetProperty(ref _pass, value) && MainObject != null)
                     MainObject.DecryptedPassword = value;
             }
         }
@@ -262,8 +258,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref _ipAddress, value);
-                if (flag && MainObject != null)
+                if (SetProperty(ref _ipAddress, value) && MainObject != null)
                     MainObject.IP = value;
             }
         }
@@ -275,8 +270,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref _protocol, value);
-                if (flag && MainObject != null)
+                if (SetProperty(ref _protocol, value) && MainObject != null)
                     MainObject.Protocol = value;
             }
         }
@@ -293,8 +287,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref _port, value);
-                if (flag && MainObject != null && int.TryParse(value, out int nPort))
+                if (SetProperty(ref _port, value) && MainObject != null && int.TryParse(value, out int nPort))
                     MainObject.Port = nPort;
             }
         }
@@ -306,8 +299,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref _statePeriod, value);
-                if (flag && MainObject != null)
+                if (SetProperty(ref _statePeriod, value) && MainObject != null)
                     MainObject.AskPeriod = Convert.ToInt32(value);
             }
         }
@@ -319,8 +311,7 @@ namespace Calsavex.NIS.Client
             }
             set
             {
-                bool flag = SetProperty(ref _eventPeriod, value);
-                if (flag && MainObject != null)
+                if (SetProperty(ref _eventPeriod, value) && MainObject != null)
                     MainObject.AskEventPeriod = Convert.ToInt32(value);
             }
         }

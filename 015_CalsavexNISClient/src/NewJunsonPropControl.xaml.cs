@@ -41,11 +41,10 @@ namespace Calsavex.NIS.Client
             get
             {
                 List<AppObject> newDevices = new List<AppObject>();
-                // Cast to object so this is a plain reference check; with no server the list comes
-                // back empty, never null.
-                if ((object)junsonPropControl.Server != null)
+                // With no server the list comes back empty, never null.
+                if (junsonPropControl.Server != null)
                 {
-                    newDevices.Add((AppObject)junsonPropControl.Server);
+                    newDevices.Add(junsonPropControl.Server);
                 }
 
                 return newDevices;

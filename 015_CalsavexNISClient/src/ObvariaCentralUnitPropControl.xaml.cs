@@ -30,7 +30,7 @@ namespace Calsavex.NIS.Client
                 List<AppObject> tReturn = new List<AppObject>();
                 // Each read builds a new device from the current inputs and returns it as a
                 // one-item list.
-                tReturn.Add((AppObject)this.viewModel.GetNewAppObject<ObvariaCentralUnit>());
+                tReturn.Add(this.viewModel.GetNewAppObject<ObvariaCentralUnit>());
                 return tReturn;
             }
         }

@@ -591,8 +591,8 @@ namespace Calsavex.NIS.Client
         RuleResult ValidateAccessCode()
         {
             RuleResult result = RuleResult.Valid;
-            int num = 0;
-            if (!Int32.TryParse(_accessCode, out num))
+            int accessCodeNumber = 0;
+            if (!Int32.TryParse(_accessCode, out accessCodeNumber))
             {
                 result = new RuleResult(dictionary.Instance["Enter the correct access code number"]);
             }

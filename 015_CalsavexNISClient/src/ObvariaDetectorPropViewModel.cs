@@ -254,22 +254,22 @@ namespace Calsavex.NIS.Client
         /// </summary>
         public override T GetNewAppObject<T>()
         {
-            ObvariaDetector exp = (ObvariaDetector)MainObject;
+            ObvariaDetector detector = (ObvariaDetector)MainObject;
 
-            exp.DetectorNb = DetectorNb;
-            exp.DetectorType = DetectorType;
-            exp.MonitoringUnitNumber = MonitoringUnitNumber;
-            exp.SectorId = SectorId;
-            exp.PartitionNb = AreaNb;
-            exp.Bypass = Bypass;
-            exp.Name = Name;
-            exp.ParentDeviceNumber = ParentDeviceNumber;
-            exp.ParentDeviceType = ParentDeviceType;
-            exp.ParentDeviceType = ParentDeviceType;
-            exp.IsIgnoreAlarm = isIgnoreFromAlarm;
-            exp.levelAlarm = AlarmBlockLevel;
+            detector.DetectorNb = DetectorNb;
+            detector.DetectorType = DetectorType;
+            detector.MonitoringUnitNumber = MonitoringUnitNumber;
+            detector.SectorId = SectorId;
+            detector.PartitionNb = AreaNb;
+            detector.Bypass = Bypass;
+            detector.Name = Name;
+            detector.ParentDeviceNumber = ParentDeviceNumber;
+            detector.ParentDeviceType = ParentDeviceType;
+            detector.ParentDeviceType = ParentDeviceType;
+            detector.IsIgnoreAlarm = isIgnoreFromAlarm;
+            detector.levelAlarm = AlarmBlockLevel;
 
-            return exp as T;
+            return detector as T;
         }
 
         /// <summary>

@@ -173,33 +173,33 @@ namespace Calsavex.NIS.Client
         {
             if (base.MainObject is ObvariaInput)
             {
-                ObvariaInput obj = (ObvariaInput)(object)base.MainObject;
-                obj.AreaNumber = AreaNumber;
-                obj.EventNumber = EventNumber;
-                obj.Nb = Number;
-                obj.Negation = Negation;
-                obj.Name = Name;
-                return obj as T;
+                ObvariaInput obvariaInput = (ObvariaInput)base.MainObject;
+                obvariaInput.AreaNumber = AreaNumber;
+                obvariaInput.EventNumber = EventNumber;
+                obvariaInput.Nb = Number;
+                obvariaInput.Negation = Negation;
+                obvariaInput.Name = Name;
+                return obvariaInput as T;
             }
             if (base.MainObject is ObvariaOutput)
             {
-                ObvariaOutput obj2 = (ObvariaOutput)(object)base.MainObject;
-                obj2.AreaNumber = AreaNumber;
-                obj2.EventNumber = EventNumber;
-                obj2.Nb = Number;
-                obj2.Negation = Negation;
-                obj2.Name = Name;
-                return obj2 as T;
+                ObvariaOutput obvariaOutput = (ObvariaOutput)base.MainObject;
+                obvariaOutput.AreaNumber = AreaNumber;
+                obvariaOutput.EventNumber = EventNumber;
+                obvariaOutput.Nb = Number;
+                obvariaOutput.Negation = Negation;
+                obvariaOutput.Name = Name;
+                return obvariaOutput as T;
             }
             if (base.MainObject is ObvariaRelay)
             {
-                ObvariaRelay obj3 = (ObvariaRelay)(object)base.MainObject;
-                obj3.AreaNumber = AreaNumber;
-                obj3.EventNumber = EventNumber;
-                obj3.Nb = Number;
-                obj3.Negation = Negation;
-                obj3.Name = Name;
-                return obj3 as T;
+                ObvariaRelay obvariaRelay = (ObvariaRelay)base.MainObject;
+                obvariaRelay.AreaNumber = AreaNumber;
+                obvariaRelay.EventNumber = EventNumber;
+                obvariaRelay.Nb = Number;
+                obvariaRelay.Negation = Negation;
+                obvariaRelay.Name = Name;
+                return obvariaRelay as T;
             }
             return base.MainObject as T;
         }

@@ -115,8 +115,7 @@ namespace Calsavex.NIS.Client
             {
                 if (AllSet)
                 {
-                    bool valid = validateAddressIP(nTextBoxIP.Value);
-                    if (!valid)
+                    if (!validateAddressIP(nTextBoxIP.Value))
                         return null;
                     // Only a server that was never assigned is built fresh. Otherwise the edits go
                     // into the existing object, so callers get the same reference back.

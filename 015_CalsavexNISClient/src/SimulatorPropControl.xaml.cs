@@ -175,8 +175,7 @@ namespace Calsavex.NIS.Client
 
         private List<AppObject> GetDeafultChildren()
         {
-            var deaultChildren = new List<AppObject>();
-            return deaultChildren;
+            return new List<AppObject>();
         }
         #endregion
 

@@ -123,7 +123,7 @@ namespace Calsavex.NIS.Client
             foreach (var item in appObjects)
             {
                 // Only lines whose ParentId matches this panel count as taken.
-                if (item is VAlertLine && ((VAlertLine)(item as VAlertLine)).ParentId == VAlert.Id)
+                if (item is VAlertLine && (item as VAlertLine).ParentId == VAlert.Id)
                 {
                     VAlertLine.Add(item as VAlertLine);
                 }

@@ -162,7 +162,7 @@ namespace Calsavex.NIS.Client
             SensorLine2 = new List<VAlertSensor>();
             foreach (var item in appObjects)
             {
-                if (item is VAlertLine && ((VAlertLine)(item as VAlertLine)).ParentId == VAlert.Id)
+                if (item is VAlertLine && (item as VAlertLine).ParentId == VAlert.Id)
                 {
                     VAlertLine.Add(item as VAlertLine);
                 }
@@ -193,11 +193,11 @@ namespace Calsavex.NIS.Client
                 {
                     if (item is VAlertSensor)
                     {
-                        if (((VAlertSensor)(item as VAlertSensor)).ParentId == idlines1)
+                        if ((item as VAlertSensor).ParentId == idlines1)
                         {
                             SensorLine1.Add(item as VAlertSensor);
                         }
-                        if (((VAlertSensor)(item as VAlertSensor)).ParentId == idlines2)
+                        if ((item as VAlertSensor).ParentId == idlines2)
                         {
                             SensorLine2.Add(item as VAlertSensor);
                         }

@@ -924,9 +924,9 @@ namespace Calsavex.NIS.Client.ActionTriggers {
             foreach (AppObject appObject in appObjects) {
                 if (appObject != null) {
                     //State
-                    IEnumerable<State> states2 = appObject.PossibleStates;
-                    if (states2 != null) {
-                        foreach (State state in states2) {
+                    IEnumerable<State> possibleStates = appObject.PossibleStates;
+                    if (possibleStates != null) {
+                        foreach (State state in possibleStates) {
                             if (!stateDictionary.ContainsKey(state)) {
                                 stateDictionary.Add(state, Translation.dictionary.Instance[state.ToString()]);
                             }

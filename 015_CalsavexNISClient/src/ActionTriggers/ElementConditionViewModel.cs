@@ -203,9 +203,9 @@ namespace Calsavex.NIS.Client.ActionTriggers
                 }
                 _treeView.Filter = AppObjectAdapter.GetTreeNodeViewFilter<AppObjectAdapter>(FilterNode);
 
-                foreach (var obj2 in _treeView.Source.Values)
+                foreach (var adapter in _treeView.Source.Values)
                 {
-                    obj2.CanCheck = true;
+                    adapter.CanCheck = true;
                 }
 
                 foreach (var node in _treeView.Source)

@@ -34,7 +34,7 @@ namespace Calsavex.NIS.Client.TimeFilters
             RowSelectHour.SelectionChanged += RowSelectHour_SelectionChanged;
             RowSelectHour.Resources["ScheduleItemWidth"] = HourItemWidth;
             // 24 hour items of HourItemWidth each.
-            fakeContent.Width = 24 * 28;
+            fakeContent.Width = 24 * HourItemWidth;
         }
         #endregion
 
@@ -210,10 +210,10 @@ namespace Calsavex.NIS.Client.TimeFilters
                 // fakeContent's width follows the row width, 28 per hour or 28*15 per hour. Other
                 // precisions leave it unchanged.
                 case 1:
-                    fakeContent.Width = 24 * 28 * 15;
+                    fakeContent.Width = 24 * ZoomedHourItemWidth;
                     break;
                 case 15:
-                    fakeContent.Width = 24 * 28;
+                    fakeContent.Width = 24 * HourItemWidth;
                     break;
                 default:
                     break;
