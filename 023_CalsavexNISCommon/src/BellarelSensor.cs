@@ -111,7 +111,6 @@ namespace Calsavex.NIS.Common
             {
                 for (int i = 0; i <= array.Length - 1; i++)
                 {
-                    var test = array[i];
                     res |= array[i] << multiplier;
                     multiplier++;
                 }

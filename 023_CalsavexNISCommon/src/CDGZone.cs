@@ -190,7 +190,7 @@ namespace Calsavex.NIS.Common
                         {
                             Kernel.Instance.SetState(this, State.alarmProgram, true);
                            
-                            Kernel.Instance.AddLog(new Alarm(LogType.AlarmZone, this, Name, Log.GetTypeDescription(LogType.AlarmZone), DateTime.Now, (string)null));
+                            Kernel.Instance.AddLog(new Alarm(LogType.AlarmZone, this, Name, Log.GetTypeDescription(LogType.AlarmZone), DateTime.Now, null));
                         }
                     }
                 }

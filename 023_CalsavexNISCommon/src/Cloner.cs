@@ -28,7 +28,7 @@ namespace Calsavex.NIS.Common
                     var objSer = new XmlSerializer(typeof(T));
                     objSer.Serialize(memoryStream, objClone);
                     memoryStream.Position = 0;
-                    return (T)(object)objSer.Deserialize(memoryStream);
+                    return (T)objSer.Deserialize(memoryStream);
                 }
             }
             catch (Exception e)

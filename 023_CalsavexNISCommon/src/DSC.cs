@@ -1102,7 +1102,7 @@ namespace Calsavex.NIS.Common
                 {
                     // The cast back to byte keeps only the low eight bits, so the sum wraps. For
                     // example, 0x91 + 0x31 = 0xC2, while 0xC2 + 0x50 = 0x112 becomes 0x12.
-                    checkSum = (byte)((int)checkSum + (int)p[i]);
+                    checkSum = (byte)(checkSum + p[i]);
                 }
 
                 // PadLeft keeps the result at exactly two characters for sums below 0x10, so 0x0A
@@ -1130,24 +1130,24 @@ namespace Calsavex.NIS.Common
             byte[] command = new byte[3 + (data != null ? data.Length : 0) + 2 + 2];
 
             int i = 0;
-            // jj holds the running checksum of the frame.
-            byte jj = 0;
+            // checkSum holds the running checksum of the frame.
+            byte checkSum = 0;
             for (; i < 3; ++i)
             {
                 command[i] = codeCommandNumber[i];
                 // The checksum is built with the same wrap-around byte sum that CheckCRC uses,
                 // over the command digits and the data.
-                jj = (byte)((int)jj + (int)codeCommandNumber[i]);
+                checkSum = (byte)(checkSum + codeCommandNumber[i]);
             }
             if (data != null)
                 foreach (byte b in data)
                 {
                     command[i++] = b;
-                    jj = (byte)((int)jj + (int)b);
+                    checkSum = (byte)(checkSum + b);
                 }
 
 
-            byte[] CRCBytes = encoder.GetBytes(jj.ToString("X").PadLeft(2, '0'));
+            byte[] CRCBytes = encoder.GetBytes(checkSum.ToString("X").PadLeft(2, '0'));
             command[i++] = CRCBytes[0];
             command[i++] = CRCBytes[1];
             command[i++] = 0x0D;

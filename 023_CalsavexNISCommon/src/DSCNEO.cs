@@ -102,11 +102,11 @@ namespace Calsavex.NIS.Common
                     // "device doesn't respond".
                     if (result != null && result.Result != null && result.Result.Count == 1)
                     {
-                        DisarmResult resulttt = DSCTools.checkDisarmingResult(result.Result[0]);
+                        DisarmResult disarmResult = DSCTools.checkDisarmingResult(result.Result[0]);
                         responseFromDevice = true;
-                        if (resulttt != DisarmResult.success)
+                        if (disarmResult != DisarmResult.success)
                         {
-                            Kernel.Instance.AddLog(new DeviceLog(LogType.disarmProgramError, this, this.Name, dictionary.Instance[resulttt.ToString()], DateTime.Now));
+                            Kernel.Instance.AddLog(new DeviceLog(LogType.disarmProgramError, this, this.Name, dictionary.Instance[disarmResult.ToString()], DateTime.Now));
                         }
                     }
                 }
@@ -158,11 +158,11 @@ namespace Calsavex.NIS.Common
                     BlockResult result = dscCom.SendCmdSetUserBlockBefore(checker.checkOnce, DSCTools.AllArmControl(DecryptedUserCode));
                     if (result != null && result.Result != null && result.Result.Count == 1)
                     {
-                        ArmResult resulttt = DSCTools.checkArmingResult(result.Result[0]);
+                        ArmResult armResult = DSCTools.checkArmingResult(result.Result[0]);
                         responseFromDevice = true;
-                        if (resulttt != ArmResult.success)
+                        if (armResult != ArmResult.success)
                         {
-                            Kernel.Instance.AddLog(new DeviceLog(LogType.armProgramError, this, this.Name, dictionary.Instance[resulttt.ToString()], DateTime.Now));
+                            Kernel.Instance.AddLog(new DeviceLog(LogType.armProgramError, this, this.Name, dictionary.Instance[armResult.ToString()], DateTime.Now));
                         }
                     }
                 }
@@ -1058,25 +1058,25 @@ namespace Calsavex.NIS.Common
                         // with partition 0 only the zone gets the alarm.
                         if (dscEvent.Partition != 0)
                         {
-                            AppObject obj1 = getZone(dscEvent.Number);
-                            if (obj1 != null)
+                            AppObject zone = getZone(dscEvent.Number);
+                            if (zone != null)
                             {
                                 // unknownLog is set in several branches but never read afterwards.
                                 unknownLog = true;
                                 if (eventType == LogType.foundAlarmInZone)
                                 {
-                                    Kernel.Instance.SetState(obj1, State.alarmProgram, true);
-                                    Kernel.Instance.AddLog(new Alarm(eventType, obj1, obj1.Name, labelName, DateTime.Now, null));
-                                    AppObject obj2 = getPartition(dscEvent.Partition);
-                                    if (obj2 != null)
+                                    Kernel.Instance.SetState(zone, State.alarmProgram, true);
+                                    Kernel.Instance.AddLog(new Alarm(eventType, zone, zone.Name, labelName, DateTime.Now, null));
+                                    AppObject partition = getPartition(dscEvent.Partition);
+                                    if (partition != null)
                                     {
-                                        Kernel.Instance.SetState(obj2, State.alarmProgram, true);
-                                        Kernel.Instance.AddLog(new Alarm(eventType, obj2, obj2.Name, labelName, DateTime.Now, null));
+                                        Kernel.Instance.SetState(partition, State.alarmProgram, true);
+                                        Kernel.Instance.AddLog(new Alarm(eventType, partition, partition.Name, labelName, DateTime.Now, null));
                                     }
                                 }
                                 else
                                 {
-                                    Kernel.Instance.AddLog(new DeviceLog(eventType, obj1, obj1.Name, labelName, DateTime.Now));
+                                    Kernel.Instance.AddLog(new DeviceLog(eventType, zone, zone.Name, labelName, DateTime.Now));
                                 }
                             }
                         }
@@ -1363,10 +1363,10 @@ namespace Calsavex.NIS.Common
                     if (result != null && result.Result != null && result.Result.Count == 1)
                     {
                         responseFromDevice = true;
-                        DisarmResult resulttt = DSCTools.checkDisarmingResult(result.Result[0]);
-                        if (resulttt != DisarmResult.success)
+                        DisarmResult disarmResult = DSCTools.checkDisarmingResult(result.Result[0]);
+                        if (disarmResult != DisarmResult.success)
                         {
-                            getPartitionLog(idx, LogType.disarmProgramError, dictionary.Instance[resulttt.ToString()]);
+                            getPartitionLog(idx, LogType.disarmProgramError, dictionary.Instance[disarmResult.ToString()]);
                         }
                     }
                 }

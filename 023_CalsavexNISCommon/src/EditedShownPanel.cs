@@ -1117,7 +1117,7 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Creates net from elements drawings and adds it to oppacity mask of background origin image.
         /// </summary>
-        public DrawingBrush CreateBackgroundTileUsingGeometry(int netStep = 10)
+        public DrawingBrush CreateBackgroundTileUsingGeometry(int netStep = NETSTEP)
         {
             var originalImageSource = ShownPanel.BackgroundImageSource;
             DrawingBrush result = new DrawingBrush();

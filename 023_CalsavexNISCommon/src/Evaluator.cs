@@ -125,7 +125,7 @@ namespace Calsavex.NIS.Common
 				}
 				else if (current is IOperator)
 				{
-					IOperator @operator = (IOperator)((object)current);
+					IOperator @operator = (IOperator)current;
 					if (stack.Count < @operator.Operands)
 					{
 						result = default(TResult);
@@ -133,8 +133,7 @@ namespace Calsavex.NIS.Common
 						return false;
 					}
 					operands = Evaluator<TToken, TResult>.GetOperands(stack, @operator.Operands, operands);
-					TResult item = @operator.Calculate(operands);
-					stack.Push(item);
+					stack.Push(@operator.Calculate(operands));
 				}
 				tokenIndex++;
 			}
@@ -174,8 +173,8 @@ namespace Calsavex.NIS.Common
 		}
 		private static void ProcessOperator(TToken token, int tokenIndex, Stack<Entry> tokenStack, List<int> indexes, List<TToken> postfixExpression)
 		{
-			IOperator @operator = (IOperator)((object)token);
-			while (tokenStack.Count > 0 && tokenStack.Peek().Token is IOperator && ((@operator.IsLeftAssociative && @operator.Precedence <= ((IOperator)((object)tokenStack.Peek().Token)).Precedence) || (!@operator.IsLeftAssociative && @operator.Precedence < ((IOperator)((object)tokenStack.Peek().Token)).Precedence)))
+			IOperator @operator = (IOperator)token;
+			while (tokenStack.Count > 0 && tokenStack.Peek().Token is IOperator && ((@operator.IsLeftAssociative && @operator.Precedence <= ((IOperator)tokenStack.Peek().Token).Precedence) || (!@operator.IsLeftAssociative && @operator.Precedence < ((IOperator)tokenStack.Peek().Token).Precedence)))
 			{
 				Entry entry = tokenStack.Pop();
 				postfixExpression.Add(entry.Token);
@@ -185,7 +184,7 @@ namespace Calsavex.NIS.Common
 		}
 		private static ErrorType ProcessBracket(TToken token, int tokenIndex, Stack<Entry> tokenStack, List<int> indexes, List<TToken> postfixExpression, ref int bracketLevel, int maxBracketLevel)
 		{
-			if (((IBracket)((object)token)).IsOpening)
+			if (((IBracket)token).IsOpening)
 			{
 				bracketLevel++;
 				if (bracketLevel > maxBracketLevel)
@@ -196,7 +195,7 @@ namespace Calsavex.NIS.Common
 				return ErrorType.Success;
 			}
 			bracketLevel--;
-			while (tokenStack.Count > 0 && (!(tokenStack.Peek().Token is IBracket) || !((IBracket)((object)tokenStack.Peek().Token)).IsOpening))
+			while (tokenStack.Count > 0 && (!(tokenStack.Peek().Token is IBracket) || !((IBracket)tokenStack.Peek().Token).IsOpening))
 			{
 				Entry entry = tokenStack.Pop();
 				indexes.Add(entry.Index);

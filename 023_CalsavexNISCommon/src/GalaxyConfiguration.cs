@@ -157,26 +157,24 @@ namespace Calsavex.NIS.Common
                                         // Converts the panel zone address into the 1-based
                                         // detector index used by the application; -1 means no
                                         // match and the row is ignored.
-                                        int xx = findNumberForZone(newGalaxy, number);
+                                        int zoneNumber = findNumberForZone(newGalaxy, number);
 
 
-                                        if (xx > 0)
+                                        if (zoneNumber > 0)
                                         {
-                                            int zoneNumber = xx;
                                             // Column 10 is the group the zone belongs to; it
                                             // overwrites PartitionNb on existing detectors.
-                                            int number1 = Convert.ToInt32(line[10]);
+                                            int groupNumber = Convert.ToInt32(line[10]);
                                             GalaxyDetector zone = appObjects.Where(xxx => xxx is GalaxyDetector && (xxx as GalaxyDetector).ParentId == selectedObject.Id && (xxx as GalaxyDetector).DetectorNb == (zoneNumber)).Select(xxx => xxx as GalaxyDetector).FirstOrDefault();
 
                                             if (zone == null)
                                             {
-                                                int lelelelle = zoneNumber;
                                                 // New detectors are created only if this model
                                                 // accepts the index; existing ones are updated
                                                 // without this check.
-                                                if (newGalaxy.GalaxyInfoSystem.InputValidation(lelelelle, newGalaxy))
+                                                if (newGalaxy.GalaxyInfoSystem.InputValidation(zoneNumber, newGalaxy))
                                                 {
-                                                    GalaxyDetector newZone = new GalaxyDetector(Translation.dictionary.Instance["Detector"] + " " + line[1], selectedObject.Id, lelelelle, number1);
+                                                    GalaxyDetector newZone = new GalaxyDetector(Translation.dictionary.Instance["Detector"] + " " + line[1], selectedObject.Id, zoneNumber, groupNumber);
                                                     tempelems.Add(newZone);
                                                     appObjects.Add(newZone);
 
@@ -189,7 +187,7 @@ namespace Calsavex.NIS.Common
                                             }
                                             else
                                             {
-                                                zone.PartitionNb = number1;
+                                                zone.PartitionNb = groupNumber;
 
                                                 tempelems.Add(zone);
 

@@ -617,11 +617,11 @@ namespace Calsavex.NIS.Common
         public static bool checkIfGroupIsSet(byte[] data, int number)
         {
           //enum movement
-          int tmp = number - 1;
+          int index = number - 1;
           // A number of 0 or less gives a negative index, which this test does not catch.
-          if (tmp < data.Length)
+          if (index < data.Length)
           {
-              return (data[tmp] == 0x31);
+              return (data[index] == 0x31);
           }
 
           LogsTools.AddLogToFile("Galaxy Protocol, check if group is set: index out of range!");
@@ -630,11 +630,11 @@ namespace Calsavex.NIS.Common
 
         public static bool checkIfGroupIsPartSet(byte[] data, int number)
         {
-            int tmp = number - 1;
-            if (tmp < data.Length)
+            int index = number - 1;
+            if (index < data.Length)
             {
                 // ASCII '2' (0x32) means part set.
-                return (data[tmp] == 0x32);
+                return (data[index] == 0x32);
             }
 
             LogsTools.AddLogToFile("Galaxy Protocol, check if group is part set: index out of range!");
@@ -644,11 +644,11 @@ namespace Calsavex.NIS.Common
         public static bool checkIfStateIsSet(byte[] data, int number)
         {
             //enum movement
-            int tmp = (number - 1)/8;
+            int byteIndex = (number - 1)/8;
             int offset = (number - 1)%8;
-            if (tmp < data.Length)
+            if (byteIndex < data.Length)
             {
-                return data[tmp].IsBitSet(offset);
+                return data[byteIndex].IsBitSet(offset);
             }
             LogsTools.AddLogToFile("Galaxy Protocol, check if state is set: index out of range!");
 
@@ -751,21 +751,21 @@ namespace Calsavex.NIS.Common
                     // Recompiles the same pattern from its text. Only the first match is used.
                     MatchCollection matchCollection = Regex.Matches(data, regex0.ToString());
 
-                    int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                    int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                    int temp3 = 0;
+                    int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                    int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                    int group = 0;
                     // Group 6 (ri) is optional. When it is absent the value is an empty string,
-                    // TryParse fails and temp3 stays 0.
-                    Int32.TryParse(matchCollection[0].Groups[6].Value, out temp3);
-                    string temp4 = matchCollection[0].Groups[8].Value;
-                    int temp5 = Convert.ToInt32(matchCollection[0].Groups[9].Value);
+                    // TryParse fails and group stays 0.
+                    Int32.TryParse(matchCollection[0].Groups[6].Value, out group);
+                    string shortCode = matchCollection[0].Groups[8].Value;
+                    int zone = Convert.ToInt32(matchCollection[0].Groups[9].Value);
                 
-                    return new GalaxyEvent(temp1, temp2, temp3, temp4, temp5);
+                    return new GalaxyEvent(hour, minute, group, shortCode, zone);
                 }
-                catch (Exception t)
+                catch (Exception ex)
                 {
                 
-                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + t.ToString() + " " + data);
+                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ex.ToString() + " " + data);
                     // A conversion failure is logged and rethrown from regex0 to regex4. regex5
                     // returns an empty event instead, and regex6 to regex9 have no handler.
                     throw;
@@ -779,15 +779,15 @@ namespace Calsavex.NIS.Common
                 try
                 {
                     MatchCollection matchCollection = Regex.Matches(data, regex1.ToString());
-                    string temp4 = matchCollection[0].Groups[2].Value;
-                    int temp5 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                    string shortCode = matchCollection[0].Groups[2].Value;
+                    int zone = Convert.ToInt32(matchCollection[0].Groups[3].Value);
                 
-                    return new GalaxyEvent(temp4,temp5);
+                    return new GalaxyEvent(shortCode,zone);
 
                 }
-                catch (Exception ggg)
+                catch (Exception ex)
                 {
-                    LogsTools.AddLogToFile("Galaxyprotocol, regex2 does not pass to data " + ggg.ToString() + " " + data);
+                    LogsTools.AddLogToFile("Galaxyprotocol, regex2 does not pass to data " + ex.ToString() + " " + data);
                     throw;
                 }
              
@@ -797,18 +797,18 @@ namespace Calsavex.NIS.Common
                 try
                 {
                     MatchCollection matchCollection = Regex.Matches(data, regex2.ToString());
-                    int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                    int temp2= Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                    int temp3 = 0;
-                    Int32.TryParse(matchCollection[0].Groups[6].Value, out temp3);
-                    int temp7 = Convert.ToInt32(matchCollection[0].Groups[8].Value);
-                    int temp8 = Convert.ToInt32(matchCollection[0].Groups[10].Value);
-                    string temp4 = matchCollection[0].Groups[12].Value;
-                    return new GalaxyEvent(temp1, temp2, temp3, temp7, temp8, temp4);
+                    int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                    int minute= Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                    int group = 0;
+                    Int32.TryParse(matchCollection[0].Groups[6].Value, out group);
+                    int id = Convert.ToInt32(matchCollection[0].Groups[8].Value);
+                    int peripheral = Convert.ToInt32(matchCollection[0].Groups[10].Value);
+                    string shortCode = matchCollection[0].Groups[12].Value;
+                    return new GalaxyEvent(hour, minute, group, id, peripheral, shortCode);
                 }
-                catch (Exception gggsssvvv)
+                catch (Exception ex)
                 {
-                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + gggsssvvv.ToString() + " " + data);
+                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ex.ToString() + " " + data);
                     throw;
                 }
             }
@@ -818,13 +818,13 @@ namespace Calsavex.NIS.Common
                 try
                 {
                     MatchCollection matchCollection = Regex.Matches(data, regex3.ToString());
-                    string temp4 = matchCollection[0].Groups[2].Value;
-                    int temp5 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                    return new GalaxyEvent(temp5, temp4);
+                    string shortCode = matchCollection[0].Groups[2].Value;
+                    int userId = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                    return new GalaxyEvent(userId, shortCode);
                 }
-                catch (Exception ggg)
+                catch (Exception ex)
                 {
-                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ggg.ToString() + " " + data);
+                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ex.ToString() + " " + data);
                     throw;
                 }
                
@@ -834,15 +834,15 @@ namespace Calsavex.NIS.Common
                 try
                 {
                     MatchCollection matchCollection = Regex.Matches(data, regex4.ToString());
-                    int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                    int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                    int temp7 = Convert.ToInt32(matchCollection[0].Groups[8].Value);
-                    string temp4 = matchCollection[0].Groups[10].Value;
-                    return new GalaxyEvent(temp1, temp2, temp7, temp4, true);
+                    int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                    int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                    int peripheral = Convert.ToInt32(matchCollection[0].Groups[8].Value);
+                    string shortCode = matchCollection[0].Groups[10].Value;
+                    return new GalaxyEvent(hour, minute, peripheral, shortCode, true);
                 }
-                catch (Exception ggg)
+                catch (Exception ex)
                 {
-                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ggg.ToString() + " " + data);
+                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ex.ToString() + " " + data);
                     throw;
                 }
             
@@ -853,17 +853,17 @@ namespace Calsavex.NIS.Common
                 try
                 {
                     MatchCollection matchCollection = Regex.Matches(data, regex5.ToString());
-                    int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                    int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                    int temp3 = 0;
-                    Int32.TryParse(matchCollection[0].Groups[6].Value, out temp3);
-                    string temp4 = matchCollection[0].Groups[8].Value;
-                    return new GalaxyEvent(temp1, temp2, temp3, temp4);
+                    int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                    int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                    int group = 0;
+                    Int32.TryParse(matchCollection[0].Groups[6].Value, out group);
+                    string shortCode = matchCollection[0].Groups[8].Value;
+                    return new GalaxyEvent(hour, minute, group, shortCode);
 
                 }
-                catch (Exception ggg)
+                catch (Exception ex)
                 {
-                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ggg.ToString() + " " + data);
+                    LogsTools.AddLogToFile("Galaxyprotocol, regex1 does not pass to data " + ex.ToString() + " " + data);
                     // option = 0 marks an event that could not be parsed. The same value is
                     // returned when no pattern matches.
                     return new GalaxyEvent() {option = 0};
@@ -873,44 +873,44 @@ namespace Calsavex.NIS.Common
             if (regex6.IsMatch(data))
             {
                 MatchCollection matchCollection = Regex.Matches(data, regex6.ToString());
-                int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                int temp7 = Convert.ToInt32(matchCollection[0].Groups[8].Value);
+                int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                int id = Convert.ToInt32(matchCollection[0].Groups[8].Value);
                 // In this pattern group 6 is the pi value and group 8 is the id value, so they go
                 // in the opposite order from regex2.
-                int temp8 = Convert.ToInt32(matchCollection[0].Groups[6].Value);
-                string temp4 = matchCollection[0].Groups[10].Value;
-                return new GalaxyEvent(temp1, temp2, 0, temp7,temp8, temp4);
+                int peripheral = Convert.ToInt32(matchCollection[0].Groups[6].Value);
+                string shortCode = matchCollection[0].Groups[10].Value;
+                return new GalaxyEvent(hour, minute, 0, id,peripheral, shortCode);
             }
             if (regex7.IsMatch(data))
             {
                 MatchCollection matchCollection = Regex.Matches(data, regex7.ToString());
-                int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                int temp7 = Convert.ToInt32(matchCollection[0].Groups[6].Value);
-                string temp4 = matchCollection[0].Groups[8].Value;
-                return new GalaxyEvent(temp1, temp2, temp7, temp4,true);
+                int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                int peripheral = Convert.ToInt32(matchCollection[0].Groups[6].Value);
+                string shortCode = matchCollection[0].Groups[8].Value;
+                return new GalaxyEvent(hour, minute, peripheral, shortCode,true);
             }
             if (regex8.IsMatch(data))
             {
                 MatchCollection matchCollection = Regex.Matches(data, regex8.ToString());
-                int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                int temp7 = Convert.ToInt32(matchCollection[0].Groups[6].Value);
-                int temp8 = Convert.ToInt32(matchCollection[0].Groups[8].Value);
-                string  temp4 = matchCollection[0].Groups[10].Value;
-                return new GalaxyEvent(temp1, temp2, temp7,temp8, temp4, true);
+                int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                int group = Convert.ToInt32(matchCollection[0].Groups[6].Value);
+                int user = Convert.ToInt32(matchCollection[0].Groups[8].Value);
+                string  shortCode = matchCollection[0].Groups[10].Value;
+                return new GalaxyEvent(hour, minute, group,user, shortCode, true);
             }
             if (regex9.IsMatch(data))
             {
                 MatchCollection matchCollection = Regex.Matches(data, regex9.ToString());
-                int temp1 = Convert.ToInt32(matchCollection[0].Groups[3].Value);
-                int temp2 = Convert.ToInt32(matchCollection[0].Groups[4].Value);
-                int temp7 = Convert.ToInt32(matchCollection[0].Groups[6].Value);
-                int temp8 = Convert.ToInt32(matchCollection[0].Groups[8].Value);
-                int temp9 = Convert.ToInt32(matchCollection[0].Groups[10].Value);
-                string temp4 = matchCollection[0].Groups[12].Value;
-                return new GalaxyEvent(temp1, temp2, temp7, temp8, temp9,temp4);
+                int hour = Convert.ToInt32(matchCollection[0].Groups[3].Value);
+                int minute = Convert.ToInt32(matchCollection[0].Groups[4].Value);
+                int group = Convert.ToInt32(matchCollection[0].Groups[6].Value);
+                int id = Convert.ToInt32(matchCollection[0].Groups[8].Value);
+                int peripheral = Convert.ToInt32(matchCollection[0].Groups[10].Value);
+                string shortCode = matchCollection[0].Groups[12].Value;
+                return new GalaxyEvent(hour, minute, group, id, peripheral,shortCode);
             }
 
             LogsTools.AddLogToFile("GalaxyEvent, checkIfIsValidAnyRegExp nothing pass to " + data);
@@ -947,22 +947,22 @@ namespace Calsavex.NIS.Common
         private static int getGalaxyBitOrderForsw3_8On(int number)
         {
             //enum movement
-          int tmp = number - 1;
-            // Numbers 1 to 16 map to the same position. Numbers 17 to 520 are shifted up by 8 (tmp
+          int index = number - 1;
+            // Numbers 1 to 16 map to the same position. Numbers 17 to 520 are shifted up by 8 (index
             // + 9 = number + 8). Anything else is logged and gives 0.
-            if (tmp >= 0 && tmp <= 15)
+            if (index >= 0 && index <= 15)
             {
                 //1001 - 1004 + 11 - 18 + 1-4
-                return tmp + 1;
+                return index + 1;
             }
-          else if (tmp >= 16 && tmp < 520)
+          else if (index >= 16 && index < 520)
             {
                 //100-107 + 200-207 + 300-307 + 400-407
-                return tmp + 9;
+                return index + 9;
             }
             else
             {
-                LogsTools.AddLogToFile("BLAD" + tmp);
+                LogsTools.AddLogToFile("BLAD" + index);
 
                 return 0;
             }
@@ -971,20 +971,20 @@ namespace Calsavex.NIS.Common
         private static int getGalaxyBitOrderForsw3_8Off(int number)
         {
             //enum movement
-            int tmp = number - 1;
-          if (tmp >= 0 && tmp <= 15)
+            int index = number - 1;
+          if (index >= 0 && index <= 15)
             {
                 
-                return tmp + 1;
+                return index + 1;
             }
-          else if (tmp >= 16 && tmp < 520)
+          else if (index >= 16 && index < 520)
             {
                 //100-107 + 200-207 + 300-307 + 400-407
-                return tmp + 17;
+                return index + 17;
             }
             else
             {
-                LogsTools.AddLogToFile("BLAD" + tmp);
+                LogsTools.AddLogToFile("BLAD" + index);
                 return 0;
             }
         }
@@ -1806,29 +1806,29 @@ namespace Calsavex.NIS.Common
                     }
                     if (indexs.Count == 1)
                     {
-                        int tmp = indexs[0] + 8;
-                        if (data.Length > tmp)
+                        int codeLengthIndex = indexs[0] + 8;
+                        if (data.Length > codeLengthIndex)
                         {
-                            indexs.Add(tmp); // dlugosc kodu
+                            indexs.Add(codeLengthIndex); // dlugosc kodu
 
                             // The card length byte sits after the code, whose length byte counts
                             // itself. For example, a code length byte of 5 at position 13 puts the
                             // card length byte at 19.
-                            int tmp2 = data[tmp] + tmp + 1;
-                            if (data.Length > tmp2)
+                            int cardLengthIndex = data[codeLengthIndex] + codeLengthIndex + 1;
+                            if (data.Length > cardLengthIndex)
                             {
-                                indexs.Add(tmp2);// dlugosc karty
-                                // Here the name's length byte also counts itself, so tmp3 is the
-                                // last name byte.
-                                int tmp3 = data[tmp2] + tmp2;
+                                indexs.Add(cardLengthIndex);// dlugosc karty
+                                // Here the name's length byte also counts itself, so nameEndIndex is
+                                // the last name byte.
+                                int nameEndIndex = data[cardLengthIndex] + cardLengthIndex;
                                 // The positions must strictly increase and leave 13 more bytes
                                 // after the name, otherwise null is returned.
                                 if ((6 < indexs[1]) && (indexs[0] < indexs[1])
                                     && (indexs[1] < indexs[2])
-                                    && (indexs[2] < tmp3)
-                                    && (data.Length > tmp3 + 13))
+                                    && (indexs[2] < nameEndIndex)
+                                    && (data.Length > nameEndIndex + 13))
                                 {
-                                    indexs.Add(tmp3);//dlugosc nazwy
+                                    indexs.Add(nameEndIndex);//dlugosc nazwy
                                     return indexs.ToArray();
                                 }
                             }

@@ -216,7 +216,7 @@ namespace Calsavex.NIS.Common
             // exist.
             if (result != null && result.Length >= (30 + 34))
             {
-                int i1 = 1;
+                int userNumber = 1;
                 // This starts at 1 so the progress divisor is never zero and the report stays
                 // below 100 until the end. With 4 users the reports are 20, 40, 60 and 80.
                 int numberOfPersons = 1;
@@ -227,8 +227,8 @@ namespace Calsavex.NIS.Common
                 }
                 for (int i = 0; i < 30; i++)
                 {
-                    // Characters are visited from index 7 down to 0, and i1 advances on every
-                    // position, so slot numbers run from 1 to 240 in visiting order.
+                    // Characters are visited from index 7 down to 0, and userNumber advances on
+                    // every position, so slot numbers run from 1 to 240 in visiting order.
                     string tmp = result[i + 34].DecToBinary();
                     for (int j = 7; j >= 0; j--)
                     {
@@ -241,7 +241,7 @@ namespace Calsavex.NIS.Common
                                 numberOfCurrentPerson += 1;
                                 Personnel person = null;
 
-                                person = ReadPersonnelr(i1, oldPersons);
+                                person = ReadPersonnelr(userNumber, oldPersons);
 
                                 if (person != null)
                                 {
@@ -258,7 +258,7 @@ namespace Calsavex.NIS.Common
                                 if (progressReporter != null)
                                     progressReporter((numberOfCurrentPerson * 100) / numberOfPersons);
                             }
-                            i1 += 1;
+                            userNumber += 1;
                         }
                         else
                         {
@@ -769,15 +769,15 @@ namespace Calsavex.NIS.Common
         {
             if (result != null && result.Length > (30 + 4) && result[2] == 0xE2)
             {
-                int i1 = 1;
+                int userNumber = 1;
                 for (int i = 0; i < 30; i++)
                 {
                     string tmp = result[i + 4].DecToBinary();
                     for (int j = 7; j >= 0; j--)
                     {
                         if (tmp[j] != '1')
-                            return i1;
-                        i1++;
+                            return userNumber;
+                        userNumber++;
                     }
                 }
             }

@@ -1267,10 +1267,10 @@ namespace Calsavex.NIS.Common
             // The server itself is added to the list, so it can be matched and does not end up in
             // removed.
             curKantech.Add(this);
-            string errr = "";
+            string message = "";
             var timer = new Stopwatch();
             timer.Start();
-            if (new KantechRestConfigurationUpdater(updated, null, Id, this, false).Update(ref updatePic, ref errr))
+            if (new KantechRestConfigurationUpdater(updated, null, Id, this, false).Update(ref updatePic, ref message))
             {
                 System.Console.WriteLine("AFTER Update from smartlink " + timer.ElapsedMilliseconds);
                 timer.Restart();
@@ -3068,8 +3068,8 @@ namespace Calsavex.NIS.Common
             foreach (var p in persons)
             {
                 // Persons are matched by local Id. An unknown Id is treated as a new card.
-                var ppp = oldPersons.OfType<KantechRestPerson>().ToList().Find(x => x.Id == p.Id);
-                if (ppp != null)
+                var oldPerson = oldPersons.OfType<KantechRestPerson>().ToList().Find(x => x.Id == p.Id);
+                if (oldPerson != null)
                 {
                     if (p.Changed == KantechRestPersonModified.MODIFIED)
                     {
