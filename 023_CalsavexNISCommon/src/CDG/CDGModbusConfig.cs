@@ -17,11 +17,11 @@ namespace Calsavex.NIS.Common.CDG
             Value = val;
             isModbusEnable = (Value & 0x01) == 0x01;
             EraseEvents = (Value & 0x02) == 0x02;
-            int val1 = (Value >> 2);
-            if (val1 == 0)
+            int address = (Value >> 2);
+            if (address == 0)
                 SlaveAddr = 0x40;
             else
-                SlaveAddr = (byte)val1;
+                SlaveAddr = (byte)address;
         }
 
     }

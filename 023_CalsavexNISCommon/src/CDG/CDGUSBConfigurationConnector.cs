@@ -29,8 +29,8 @@ namespace Calsavex.NIS.Common.CDG
             {
                 if (!IsPortOpen)
                 {
-                    this.Logger?.Information(string.Format("Configuration Port {0} is not open  ", (object)this.PortName));
-                    return (TimeResponse)null;
+                    this.Logger?.Information(string.Format("Configuration Port {0} is not open  ", this.PortName));
+                    return null;
                 }
                 // Always true at this point, since the closed case already returned.
                 if (IsPortOpen)
@@ -56,8 +56,8 @@ namespace Calsavex.NIS.Common.CDG
             {
                 if (!IsPortOpen)
                 {
-                    this.Logger?.Information(string.Format("Configuration Port {0} is not open  ", (object)this.PortName));
-                    return (TimeResponse)null;
+                    this.Logger?.Information(string.Format("Configuration Port {0} is not open  ", this.PortName));
+                    return null;
                 }
                 if (IsPortOpen)
                 {
@@ -79,8 +79,8 @@ namespace Calsavex.NIS.Common.CDG
             {
                 if (!IsPortOpen)
                 {
-                    Logger?.Information(string.Format("Configuration Port {0} is not open  ", (object)PortName));
-                    return (CDGConfigurationResponse)null;
+                    Logger?.Information(string.Format("Configuration Port {0} is not open  ", PortName));
+                    return null;
                 }
                 if (IsPortOpen)
                 {

@@ -146,7 +146,7 @@ namespace Calsavex.NIS.Common.CDG
                 }
             }
             Logger?.Information("End operation" + Environment.NewLine);
-            return (T)(object)response;
+            return (T)response;
         }
 
         public StateResponse SendForRequestState()
@@ -181,7 +181,7 @@ namespace Calsavex.NIS.Common.CDG
                     case COMM_STATUS.COMM_EMPTY:
                         // Leaves the STX byte in place so offsets 1 and 2 still index the length
                         // bytes.
-                        if ((long)arrParser.ElementAt<byte>(0) == this.STX)
+                        if (arrParser.ElementAt<byte>(0) == this.STX)
                         {
                             status = COMM_STATUS.COMM_BUSY;
                             nFullLen = 0;
@@ -261,7 +261,7 @@ namespace Calsavex.NIS.Common.CDG
             List<byte> tempBytes = new List<byte>();
             List<byte> tempError = new List<byte>();
             int temp = 0;
-            int num2 = 0;
+            int total = 0;
             // Reads index 1 before the Count check below, so a payload shorter than 2 bytes throws
             // here instead of returning PS_ERROR.
             temp = data.ElementAt<byte>(1);
@@ -270,8 +270,8 @@ namespace Calsavex.NIS.Common.CDG
                 // The expected frame index is read from offset 6 of the last sent frame.
                 reqNbr = FrameList.ElementAt<byte>(6);
                 COMMAND tag = (COMMAND)FrameList.ElementAt<byte>(4);
-                num2 = data.ElementAt<byte>(0);
-                Logger?.Information("Requested Command " + tag.ToString() + " Received number: " + temp.ToString() + " Requested number " + reqNbr.ToString() + " total " + num2.ToString());
+                total = data.ElementAt<byte>(0);
+                Logger?.Information("Requested Command " + tag.ToString() + " Received number: " + temp.ToString() + " Requested number " + reqNbr.ToString() + " total " + total.ToString());
                 if (data.Count < 2 || cmd == COMMAND.CMD_COMMAND_ERROR)
                 {
                     return PACKET_STATUS.PS_ERROR;
@@ -283,14 +283,14 @@ namespace Calsavex.NIS.Common.CDG
                 }
                 if (temp == reqNbr)
                 {
-                    tempError.Add((byte)num2);
+                    tempError.Add((byte)total);
                     // Requests frame index + 1 of the same total. For example, total 3 and index 0
                     // ask for frame 1.
                     tempError.Add((byte)++temp);
                     byte err = 0;
                     CDGFrameArrayBuilder.PrepareFrameData(tag, tempError, ref tempBytes, ref err);
                     // No follow-up is sent after the last frame or for ACK-type replies.
-                    if (temp < num2 && cmd != COMMAND.ACK && cmd != COMMAND.ACK_ZONE_TIME)
+                    if (temp < total && cmd != COMMAND.ACK && cmd != COMMAND.ACK_ZONE_TIME)
                     {
                         Logger?.Information("Command " + cmd.ToString() + " send for next frame");
                         if (!Send(tempBytes.ToArray()))

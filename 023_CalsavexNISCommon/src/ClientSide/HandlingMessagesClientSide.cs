@@ -214,7 +214,6 @@ namespace Calsavex.NIS.Common.ClientSide
         {
             if (obj.Value is not null)
             {
-                var ccc = (bool)obj.Value;
                 ClientMethods.SetStateControlsIfDevicesWindowVisible.Invoke((bool)obj.Value);
             }
         }

@@ -64,10 +64,10 @@ namespace Calsavex.NIS.Common.ClientSide
 		/// </summary>
 		public void AddSortField(SortField f)
 		{
-			SortField ff = (from x in PropertiesToSort where x.Property == f.Property && x.Direction == f.Direction
+			SortField existing = (from x in PropertiesToSort where x.Property == f.Property && x.Direction == f.Direction
 						   select x).FirstOrDefault();
 
-			if (ff == null)
+			if (existing == null)
 			{
 				PropertiesToSort.Add(f);				
 			}
@@ -90,20 +90,20 @@ namespace Calsavex.NIS.Common.ClientSide
 				{
 					ObjX = X;
 					ObjY = Y;
-					MemberInfo[] X1 =
+					MemberInfo[] xMembers =
 						 ObjX.GetType().GetMember(f.Property, MemberTypes.Field |
 												   MemberTypes.Property, MemberBindingFlags);
-					MemberInfo[] Y1 =
+					MemberInfo[] yMembers =
 						 ObjY.GetType().GetMember(f.Property, MemberTypes.Field |
 												   MemberTypes.Property, MemberBindingFlags);
-					if (X1 == null)
+					if (xMembers == null)
 					{
 						result = 0;
 						this.Logger?.Information("Member X of property: " + f.Property + " is null");
 
 						break;
 					}
-					if (Y1 == null)
+					if (yMembers == null)
 					{
 						result = 0;
 						this.Logger?.Information("Member Y of property: " + f.Property + " is null");
@@ -113,12 +113,12 @@ namespace Calsavex.NIS.Common.ClientSide
 					
 					// A name that matches no member on either object is skipped, and the next
 					// field is tried.
-					if (X1.Length != 0 && Y1.Length != 0)
+					if (xMembers.Length != 0 && yMembers.Length != 0)
 					{
-						ObjX = (X1[0].MemberType == MemberTypes.Property ?
-								((PropertyInfo)X1[0]).GetValue(ObjX,null) : ((FieldInfo)X1[0]).GetValue(ObjX));
-						ObjY = (Y1[0].MemberType == MemberTypes.Property ?
-								((PropertyInfo)Y1[0]).GetValue(ObjY,null) : ((FieldInfo)Y1[0]).GetValue(ObjY));
+						ObjX = (xMembers[0].MemberType == MemberTypes.Property ?
+								((PropertyInfo)xMembers[0]).GetValue(ObjX,null) : ((FieldInfo)xMembers[0]).GetValue(ObjX));
+						ObjY = (yMembers[0].MemberType == MemberTypes.Property ?
+								((PropertyInfo)yMembers[0]).GetValue(ObjY,null) : ((FieldInfo)yMembers[0]).GetValue(ObjY));
 
 						IComparable icY = ObjY as IComparable;
 						IComparable icX = ObjX as IComparable;
@@ -158,11 +158,11 @@ namespace Calsavex.NIS.Common.ClientSide
 					}
 					else
 					{
-						if (X1 != null)
+						if (xMembers != null)
 						{
 							this.Logger?.Information("member X length is 0, property: " + f.Property);
 						}
-						if (Y1 != null)
+						if (yMembers != null)
 						{
 							this.Logger?.Information("member Y length is 0, property: " + f.Property);
 						}

@@ -26,7 +26,7 @@ namespace Calsavex.NIS.Common.ClientSide
                 NumericVariableBase result;
                 if (cache.TryGetValue(variableId, out result))
                     return result;
-                if ((FillCache() == true) && !cache.TryGetValue(variableId, out result))
+                if (FillCache() && !cache.TryGetValue(variableId, out result))
                     cache.Add(variableId, null);
                 return result;
             }

@@ -237,7 +237,7 @@ namespace Calsavex.NIS.Common.Comunication
                 CommandMessage cm;
                 lock (lcommandMessage)
                 {
-                    cm = lcommandMessage.Where(xx => xx.id == id).FirstOrDefault();
+                    cm = lcommandMessage.Where(message => message.id == id).FirstOrDefault();
                 }
                 if (cm != null)
                 {
@@ -264,7 +264,7 @@ namespace Calsavex.NIS.Common.Comunication
                 CommandMessage cm;
                 lock (lcommandMessage)
                 {
-                    cm = lcommandMessage.Where(xx => xx.id == id).FirstOrDefault();
+                    cm = lcommandMessage.Where(message => message.id == id).FirstOrDefault();
                 }
                 if (cm != null)
                 {

@@ -2,7 +2,7 @@ namespace Calsavex.NIS.Common.Comunication
 {
     public class KantechRestPersonelRefresh : CommandBase
     {
-        public KantechRestPersonelRefresh(long targetId) : base((object)targetId)
+        public KantechRestPersonelRefresh(long targetId) : base(targetId)
         {
             // This personnel refresh reports under the kantechRestRefreshCards type, the same type
             // RefreshCardsNew implies.

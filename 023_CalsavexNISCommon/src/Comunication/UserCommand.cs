@@ -88,7 +88,7 @@ namespace Calsavex.NIS.Common.Comunication
                     // The list is taken from the shared Persons store after UpdateAllUser returns,
                     // so it reflects what the refresh just wrote; only DscNeoPersonel entries
                     // whose deviceId matches this panel are kept.
-                    List<DscNeoPersonel> lp = Persons.Instance.LPersons.Where(xx => xx is DscNeoPersonel && xx != null && (xx as DscNeoPersonel).deviceId == device.Id).Select(xx => xx as DscNeoPersonel).ToList();
+                    List<DscNeoPersonel> lp = Persons.Instance.LPersons.Where(person => person is DscNeoPersonel && person != null && (person as DscNeoPersonel).deviceId == device.Id).Select(person => person as DscNeoPersonel).ToList();
                     StatusMessage.result = lp;
                 }
             }
@@ -193,7 +193,7 @@ namespace Calsavex.NIS.Common.Comunication
                     // Result layout is fixed by position: [0] the device's GalaxyPersonel list,
                     // [1] the manager code, [2] the engineer code. The client reads it by index,
                     // so the order must not change.
-                    StatusMessage.result = new object[] { Persons.Instance.LPersons.Where(xx => xx is GalaxyPersonel && xx != null && (xx as GalaxyPersonel).deviceId == device.Id).Select(xx => xx as GalaxyPersonel).ToList(), ((Galaxy)Target).getManagerCode(), ((Galaxy)Target).getEngineerCode() };
+                    StatusMessage.result = new object[] { Persons.Instance.LPersons.Where(person => person is GalaxyPersonel && person != null && (person as GalaxyPersonel).deviceId == device.Id).Select(person => person as GalaxyPersonel).ToList(), ((Galaxy)Target).getManagerCode(), ((Galaxy)Target).getEngineerCode() };
                 }
             }
             else

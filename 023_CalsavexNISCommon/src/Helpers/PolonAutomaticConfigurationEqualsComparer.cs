@@ -40,9 +40,9 @@ namespace Calsavex.NIS.Common.Helpers
 			}
 			else if (x is Polon6000CentralModule && y is Polon6000CentralModule)
 			{
-				Polon6000CentralModule obj = (Polon6000CentralModule)x;
-				Polon6000CentralModule polon6000CentralModule = (Polon6000CentralModule)y;
-				if (obj.Nb == polon6000CentralModule.Nb && obj.DeviceType == polon6000CentralModule.DeviceType && obj.Name == polon6000CentralModule.Name)
+				Polon6000CentralModule xModule = (Polon6000CentralModule)x;
+				Polon6000CentralModule yModule = (Polon6000CentralModule)y;
+				if (xModule.Nb == yModule.Nb && xModule.DeviceType == yModule.DeviceType && xModule.Name == yModule.Name)
 				{
 					result = true;
 				}
@@ -53,9 +53,9 @@ namespace Calsavex.NIS.Common.Helpers
 			}
 			else if (x is Polon6000Input && y is Polon6000Input)
 			{
-				Polon6000Input obj2 = (Polon6000Input)x;
-				Polon6000Input polon6000Input = (Polon6000Input)y;
-				if (obj2.Nb == polon6000Input.Nb && obj2.InpNb == polon6000Input.InpNb && obj2.LoopNb == polon6000Input.LoopNb && obj2.IOType == polon6000Input.IOType && polon6000Input.MaxNb == obj2.MaxNb && obj2.DeviceType == polon6000Input.DeviceType && obj2.ZoneNb == polon6000Input.ZoneNb && obj2.Name == polon6000Input.Name)
+				Polon6000Input xInput = (Polon6000Input)x;
+				Polon6000Input yInput = (Polon6000Input)y;
+				if (xInput.Nb == yInput.Nb && xInput.InpNb == yInput.InpNb && xInput.LoopNb == yInput.LoopNb && xInput.IOType == yInput.IOType && yInput.MaxNb == xInput.MaxNb && xInput.DeviceType == yInput.DeviceType && xInput.ZoneNb == yInput.ZoneNb && xInput.Name == yInput.Name)
 				{
 					result = true;
 				}
@@ -66,9 +66,9 @@ namespace Calsavex.NIS.Common.Helpers
 			}
 			else if (x is Polon6000Output && y is Polon6000Output)
 			{
-				Polon6000Output obj3 = (Polon6000Output)x;
-				Polon6000Output polon6000Output = (Polon6000Output)y;
-				if (obj3.Nb == polon6000Output.Nb && obj3.OutNb == polon6000Output.OutNb && obj3.LoopNb == polon6000Output.LoopNb && obj3.IOType == polon6000Output.IOType && obj3.MaxNb == polon6000Output.MaxNb && obj3.DeviceType == polon6000Output.DeviceType && obj3.Name == polon6000Output.Name)
+				Polon6000Output xOutput = (Polon6000Output)x;
+				Polon6000Output yOutput = (Polon6000Output)y;
+				if (xOutput.Nb == yOutput.Nb && xOutput.OutNb == yOutput.OutNb && xOutput.LoopNb == yOutput.LoopNb && xOutput.IOType == yOutput.IOType && xOutput.MaxNb == yOutput.MaxNb && xOutput.DeviceType == yOutput.DeviceType && xOutput.Name == yOutput.Name)
 				{
 					result = true;
 				}
@@ -81,9 +81,9 @@ namespace Calsavex.NIS.Common.Helpers
 			{
 				if (x is Polon6000AddressedLine && y is Polon6000AddressedLine)
 				{
-					Polon6000AddressedLine obj4 = (Polon6000AddressedLine)x;
-					Polon6000AddressedLine polon6000AddressedLine = (Polon6000AddressedLine)y;
-					if (obj4.DeviceType == polon6000AddressedLine.DeviceType && obj4.Nb == polon6000AddressedLine.Nb && obj4.ModuleNumber == polon6000AddressedLine.ModuleNumber && obj4.AddressedLineTypeNumber == polon6000AddressedLine.AddressedLineTypeNumber && obj4.replaceDetection == polon6000AddressedLine.replaceDetection && obj4.LineNumber == polon6000AddressedLine.LineNumber && obj4.Name == polon6000AddressedLine.Name)
+					Polon6000AddressedLine xLine = (Polon6000AddressedLine)x;
+					Polon6000AddressedLine yLine = (Polon6000AddressedLine)y;
+					if (xLine.DeviceType == yLine.DeviceType && xLine.Nb == yLine.Nb && xLine.ModuleNumber == yLine.ModuleNumber && xLine.AddressedLineTypeNumber == yLine.AddressedLineTypeNumber && xLine.replaceDetection == yLine.replaceDetection && xLine.LineNumber == yLine.LineNumber && xLine.Name == yLine.Name)
 					{
 						result = true;
 					}
@@ -94,9 +94,9 @@ namespace Calsavex.NIS.Common.Helpers
 				}
 				else if (x is Polon6000ConventionalLine && y is Polon6000ConventionalLine)
 				{
-					Polon6000ConventionalLine obj5 = (Polon6000ConventionalLine)x;
-					Polon6000ConventionalLine polon6000ConventionalLine = (Polon6000ConventionalLine)y;
-					if (obj5.DeviceType == polon6000ConventionalLine.DeviceType && obj5.Nb == polon6000ConventionalLine.Nb && obj5.ModuleNumber == polon6000ConventionalLine.ModuleNumber && obj5.IsActive == polon6000ConventionalLine.IsActive && obj5.IsPrereset == polon6000ConventionalLine.IsPrereset && obj5.LineNumber == polon6000ConventionalLine.LineNumber && obj5.Name == polon6000ConventionalLine.Name)
+					Polon6000ConventionalLine xLine = (Polon6000ConventionalLine)x;
+					Polon6000ConventionalLine yLine = (Polon6000ConventionalLine)y;
+					if (xLine.DeviceType == yLine.DeviceType && xLine.Nb == yLine.Nb && xLine.ModuleNumber == yLine.ModuleNumber && xLine.IsActive == yLine.IsActive && xLine.IsPrereset == yLine.IsPrereset && xLine.LineNumber == yLine.LineNumber && xLine.Name == yLine.Name)
 					{
 						result = true;
 					}
@@ -108,9 +108,9 @@ namespace Calsavex.NIS.Common.Helpers
 			}
 			else if (x is Polon6000BaseLinearElement && y is Polon6000BaseLinearElement)
 			{
-				Polon6000BaseLinearElement obj6 = (Polon6000BaseLinearElement)x;
-				Polon6000BaseLinearElement polon6000BaseLinearElement = (Polon6000BaseLinearElement)y;
-				if (obj6.Nb == polon6000BaseLinearElement.Nb && polon6000BaseLinearElement.LoopNb == obj6.LoopNb && obj6.DeviceType == polon6000BaseLinearElement.DeviceType && obj6.Name == polon6000BaseLinearElement.Name)
+				Polon6000BaseLinearElement xElement = (Polon6000BaseLinearElement)x;
+				Polon6000BaseLinearElement yElement = (Polon6000BaseLinearElement)y;
+				if (xElement.Nb == yElement.Nb && yElement.LoopNb == xElement.LoopNb && xElement.DeviceType == yElement.DeviceType && xElement.Name == yElement.Name)
 				{
 					result = true;
 				}
@@ -121,9 +121,9 @@ namespace Calsavex.NIS.Common.Helpers
 			}
 			else if (x is Polon6000 && y is Polon6000)
 			{
-				Polon6000 obj7 = (Polon6000)x;
-				Polon6000 polon = (Polon6000)y;
-				if (obj7.IP == polon.IP && obj7.Port == polon.Port)
+				Polon6000 xPolon = (Polon6000)x;
+				Polon6000 yPolon = (Polon6000)y;
+				if (xPolon.IP == yPolon.IP && xPolon.Port == yPolon.Port)
 				{
 					result = true;
 				}

@@ -38,12 +38,11 @@ namespace Calsavex.NIS.Common.HolidaySchedules
 			Holidays = new List<IHolidaySchedule>();
 			// Only ValbeBex holiday schedules are copied, and each into a new date list; other
 			// kinds are dropped.
-			foreach (IHolidaySchedule holidaySchedule2 in scheduleComposite.HolidaySchedules)
+			foreach (IHolidaySchedule holidaySchedule in scheduleComposite.HolidaySchedules)
 			{
-				if (holidaySchedule2 is IValbeBexHolidayScheduleToken)
+				if (holidaySchedule is IValbeBexHolidayScheduleToken)
 				{
-					IHolidaySchedule holidaySchedule = new ValbeBexHolidaySchedule((IValbeBexHolidayScheduleToken)(object)holidaySchedule2);
-					Holidays.Add(holidaySchedule);
+					Holidays.Add(new ValbeBexHolidaySchedule((IValbeBexHolidayScheduleToken)holidaySchedule));
 				}
 			}
 		}
@@ -60,7 +59,7 @@ namespace Calsavex.NIS.Common.HolidaySchedules
 					return false;
 				}
 				return true;
-			}).Select((IHolidaySchedule s) => (T)(object)s).FirstOrDefault();
+			}).Select((IHolidaySchedule s) => (T)s).FirstOrDefault();
 		}
 	}
 }

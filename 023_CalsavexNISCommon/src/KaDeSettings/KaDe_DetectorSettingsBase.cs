@@ -8,10 +8,8 @@ namespace KaDeSettings
 
         public KaDe_DetectorSettingsBase(KaDeDetectorBase input)
         {
-            // The input is read as a Detector, and only its DetectorNb is copied.
-            var tmp = (Calsavex.NIS.Common.Detector)input;
-
-            this.DetectorNb = tmp.DetectorNb;
+            // Only the input's DetectorNb is copied.
+            this.DetectorNb = input.DetectorNb;
         }
     }
 }

@@ -389,9 +389,9 @@ namespace Calsavex.NIS.Common.Saik
                 // state.
                 return this.IsConnected;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                LogsTools.AddErrorToFileWithInnerExceptions("SaikDevice SetElementState error:", ex2);
+                LogsTools.AddErrorToFileWithInnerExceptions("SaikDevice SetElementState error:", ex);
             }
             return false;
         }

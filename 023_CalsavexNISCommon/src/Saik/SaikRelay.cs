@@ -313,9 +313,9 @@ namespace Calsavex.NIS.Common.Saik
                 // connection state.
                 return this.IsConnected;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                LogsTools.AddErrorToFileWithInnerExceptions("SaikRelay SetElementState error:", ex2);                
+                LogsTools.AddErrorToFileWithInnerExceptions("SaikRelay SetElementState error:", ex);                
             }
             return false;
         }

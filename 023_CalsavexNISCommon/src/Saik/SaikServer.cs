@@ -2092,8 +2092,7 @@ namespace Calsavex.NIS.Common.Saik
                     {
                         SaikJsonPersonIdentifier ident = new SaikJsonPersonIdentifier();
                         ident.DateFrom = card.DateFrom.ToString("yyyy-MM-dd HH:mm:ss");
-                        var asd = card.DateTo == null ? "" : (card.DateTo.Value == new DateTime() ? "" : card.DateTo.Value.ToString("yyyy-MM-dd HH:mm:ss"));
-                        ident.DateTo = asd;
+                        ident.DateTo = card.DateTo == null ? "" : (card.DateTo.Value == new DateTime() ? "" : card.DateTo.Value.ToString("yyyy-MM-dd HH:mm:ss"));
                         ident.Code = card.CardNb;
                         // Card identifiers are numbered 100 plus the card's ordinal, so ordinal 3
                         // becomes 103. UpdateAcCard reverses this with % 100. The 100–199 band is
@@ -2808,8 +2807,8 @@ namespace Calsavex.NIS.Common.Saik
             // Only persons that belong to this server are matched, so the same employee id on
             // another server is ignored.
             return Persons.Instance.LPersons
-                    .Where(xx => (xx is SaikEmployeePerson) && xx != null && (xx as SaikEmployeePerson).DeviceId == Id && (xx as SaikEmployeePerson).EmployeeId == cardId)
-                    .Select(xx => xx as SaikEmployeePerson).FirstOrDefault();
+                    .Where(person => (person is SaikEmployeePerson) && person != null && (person as SaikEmployeePerson).DeviceId == Id && (person as SaikEmployeePerson).EmployeeId == cardId)
+                    .Select(person => person as SaikEmployeePerson).FirstOrDefault();
         }
 
         private void UpdateAssignedKey(SaikPermissionKey found, SaikJsonPersonAssignedKey key)

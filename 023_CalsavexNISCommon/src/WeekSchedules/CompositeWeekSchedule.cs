@@ -44,12 +44,11 @@ namespace Calsavex.NIS.Common.WeekSchedules
 			Schedules = new List<IWeekSchedule>();
 			// Only ValbeBex schedules are copied; any other kind in the source is dropped. The
 			// copy shares the source WeekSpan object.
-			foreach (IWeekSchedule weekSchedule2 in composite.WeekSchedules)
+			foreach (IWeekSchedule weekSchedule in composite.WeekSchedules)
 			{
-				if (weekSchedule2 is IValbeBexWeekScheduleToken)
+				if (weekSchedule is IValbeBexWeekScheduleToken)
 				{
-					IWeekSchedule weekSchedule = new ValbeBexWeekSchedule((IValbeBexWeekScheduleToken)(object)weekSchedule2);
-					Schedules.Add(weekSchedule);
+					Schedules.Add(new ValbeBexWeekSchedule((IValbeBexWeekScheduleToken)weekSchedule));
 				}
 			}
 		}
@@ -60,7 +59,7 @@ namespace Calsavex.NIS.Common.WeekSchedules
 		/// </summary>
 		public T GetWeekSchedule<T>() where T : IWeekSchedule
 		{
-			return Schedules.Where((weekSchedule) => weekSchedule is T).Select((weekSchedule) => (T)(object)weekSchedule).FirstOrDefault();
+			return Schedules.Where((weekSchedule) => weekSchedule is T).Select((weekSchedule) => (T)weekSchedule).FirstOrDefault();
 		}
 
 		/// <summary>

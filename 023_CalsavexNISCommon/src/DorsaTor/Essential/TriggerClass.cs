@@ -440,10 +440,9 @@ namespace DorsaTor.Essential
             { 
                 // Setting from a TimeSpan drops seconds, and days go into Days while hours stay
                 // below 24.
-                TimeSpan value2 = value; 
-                Days = value2.Days; 
-                Hours = value2.Hours; 
-                Minutes = value2.Minutes; 
+                Days = value.Days; 
+                Hours = value.Hours; 
+                Minutes = value.Minutes; 
                 OnPropertyChanged("TimeSpan"); 
             } 
         }

@@ -103,8 +103,8 @@ namespace Calsavex.NIS.Common
 		{
 			get
 			{
-                return SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(xx=> xx is HartmannPersonel && (xx as HartmannPersonel).deviceId ==this.Id).
-					Select(xx=> xx as HartmannPersonel).ToList();
+                return SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(person=> person is HartmannPersonel && (person as HartmannPersonel).deviceId ==this.Id).
+					Select(person=> person as HartmannPersonel).ToList();
 			}
 		}
         public List<EventHistory> communicationBrokenEvents = new List<EventHistory>();
@@ -779,8 +779,8 @@ namespace Calsavex.NIS.Common
         public HartmannPersonel getPersonel(Int64 userID)
         {
             // The first person with a matching databaseID is returned.
-            HartmannPersonel found = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(xxx => xxx is HartmannPersonel && (xxx as HartmannPersonel).databaseID == userID).
-                Select(xxx => xxx as HartmannPersonel).FirstOrDefault();
+            HartmannPersonel found = SingletonBase<Persons, ManagerLoader<Persons>>.Instance.LPersons.Where(person => person is HartmannPersonel && (person as HartmannPersonel).databaseID == userID).
+                Select(person => person as HartmannPersonel).FirstOrDefault();
             if (found != null) return found;
             HartmannPersonel unknown = new HartmannPersonel();
             unknown.Id = 0;

@@ -30,23 +30,23 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Polon
         /// </summary>
         private PolonDamageInfo getOppositeElement(PolonDamageInfo status)
         {
-            PolonDamageInfo tresult = null;
+            PolonDamageInfo result = null;
             foreach (var itStatus in active)
             {
-                if (tresult == null)
+                if (result == null)
                 {
-                    var pit = itStatus as PolonDamageInfo;
-                    if (pit != null)
+                    var damageInfo = itStatus as PolonDamageInfo;
+                    if (damageInfo != null)
                     {
 
-                        if (pit.IsCorrespondentOpposite(status))
+                        if (damageInfo.IsCorrespondentOpposite(status))
                         {
-                            tresult = pit;
+                            result = damageInfo;
                         }
                     }
                 }
             }
-            return tresult;
+            return result;
         }
     }
 }

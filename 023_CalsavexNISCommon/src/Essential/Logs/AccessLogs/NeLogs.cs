@@ -23,7 +23,7 @@ namespace Calsavex.NIS.Common.Essential.Logs.AccessLogs
         public AccessLog(Int64 deviceId, bool isDenied):base()
         {
             DeviceId = deviceId;
-            LType = isDenied == true ? LogType.strPersonAccessLogDenied : LogType.strPersonAccessLogGranted;
+            LType = isDenied ? LogType.strPersonAccessLogDenied : LogType.strPersonAccessLogGranted;
         }
 
         public Int64 DeviceId { get; set; }

@@ -54,11 +54,11 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
             var input = new ConverterControlToDoorsState(stateFrame.ControllerElementStates, cont.DoorCount);
             for (int i = 0; i < cont.DoorCount; i++)
             {
-                var patriElement = ValbeBexAppObjectsManager.SpecificElement<ValbeBexDoor>(i + 1, cont.Id);
-                if (patriElement != null)
+                var door = ValbeBexAppObjectsManager.SpecificElement<ValbeBexDoor>(i + 1, cont.Id);
+                if (door != null)
                 {
                     foreach (var state in input[i])
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(patriElement, state.Key, state.Value);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(door, state.Key, state.Value);
                 }
             }
         }
@@ -69,15 +69,15 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         /// </summary>
         public static void SetOutputsStateFromArray(IValbeBexsResponseFrameState stateFrame, IValbeBexController cont)
         {
-            byte[] array = stateFrame.ControllerElementStates.RelayStates;
-            var GetElements = ValbeBexAppObjectsManager.SpecificElements<ValbeBexOutput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexOutput)).ToList();
-            if (array != null && GetElements != null)
+            byte[] relayStates = stateFrame.ControllerElementStates.RelayStates;
+            var outputs = ValbeBexAppObjectsManager.SpecificElements<ValbeBexOutput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexOutput)).ToList();
+            if (relayStates != null && outputs != null)
             {
                 for (int i = 0; i < cont.OutputCount; i++)
                 {
-                    ValbeBexOutput myOut = GetElements.FirstOrDefault(o => o.Nb == i + 1);
+                    ValbeBexOutput myOut = outputs.FirstOrDefault(o => o.Nb == i + 1);
                     if (myOut != null)
-                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(myOut, State.on, array[i] != 0);
+                        SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(myOut, State.on, relayStates[i] != 0);
                 }
             }
         }
@@ -90,12 +90,12 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         {
             byte[] inputState = stateFrame.ControllerElementStates.InputPinStates;
             byte[] inputArmed = stateFrame.ControllerElementStates.IsInputArmed;
-            var GetElements = ValbeBexAppObjectsManager.SpecificElements<ValbeBexInput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexInput)).ToList();
-            if (GetElements != null && inputState != null)
+            var inputs = ValbeBexAppObjectsManager.SpecificElements<ValbeBexInput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexInput)).ToList();
+            if (inputs != null && inputState != null)
             {
                 for (int i = 0; i < cont.InputCount; i++)
                 {
-                    ValbeBexInput input = GetElements.FirstOrDefault(x => x.Nb == i + 1);
+                    ValbeBexInput input = inputs.FirstOrDefault(x => x.Nb == i + 1);
                     if (input != null)
                     {
                         SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(input, State.closed, inputState[i] != 0);
@@ -111,12 +111,12 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         public static void SetExOutputsStateFromArray(IValbeBexsResponseFrameState stateFrame, IValbeBexController cont)
         {
             byte[] exOutputState = stateFrame.ControllerElementStates.RelayExtensionStates;
-            var GetelemOutput = ValbeBexAppObjectsManager.SpecificElements<ValbeBexExtensionOutput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexExtensionOutput)).ToList();
-            if (GetelemOutput != null && exOutputState != null)
+            var outputs = ValbeBexAppObjectsManager.SpecificElements<ValbeBexExtensionOutput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexExtensionOutput)).ToList();
+            if (outputs != null && exOutputState != null)
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    ValbeBexExtensionOutput output = GetelemOutput.FirstOrDefault(x => x.Nb == i + 1);
+                    ValbeBexExtensionOutput output = outputs.FirstOrDefault(x => x.Nb == i + 1);
                     if (output != null)
                         SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(output, State.on, exOutputState[i] != 0);
                 }
@@ -129,12 +129,12 @@ namespace Calsavex.NIS.Common.Essential.Integrations.AccessControl.Helpers
         {
             byte[] exInputState = stateFrame.ControllerElementStates.InputPinExtensionStates;
             byte[] exInputArmed = stateFrame.ControllerElementStates.IsExtensionInputArmed;
-            var GetelemInput = ValbeBexAppObjectsManager.SpecificElements<ValbeBexExtensionInput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexExtensionInput)).ToList();
-            if (GetelemInput != null && exInputState != null)
+            var inputs = ValbeBexAppObjectsManager.SpecificElements<ValbeBexExtensionInput>(cont.Id).Where(elem => elem.GetType() == typeof(ValbeBexExtensionInput)).ToList();
+            if (inputs != null && exInputState != null)
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    ValbeBexExtensionInput exInput = GetelemInput.FirstOrDefault(x => x.Nb == i + 1);
+                    ValbeBexExtensionInput exInput = inputs.FirstOrDefault(x => x.Nb == i + 1);
                     if (exInput != null)
                     {
                         SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(exInput, State.closed, exInputState[i] != 0);

@@ -180,7 +180,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Communication
         {
             // A panel-initiated open session restarts the handshake: both sequence counters and
             // the session key are reset before the unencrypted ACK is sent.
-            if (DSCTools.checkIfFrameIsOpenSessionInitiatedByPanel(frame) == true)
+            if (DSCTools.checkIfFrameIsOpenSessionInitiatedByPanel(frame))
             {
                 status.GetOpenSession();
                 this.panelSync.ResetSequnce();

@@ -4193,8 +4193,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
             };
 
 
-            var finalFrameData = frameData;
-            return sendCustomCmd(0x07, 0x4A, true, finalFrameData);
+            return sendCustomCmd(0x07, 0x4A, true, frameData);
         }
         public static FrameDSCPc[] sendSingleBypassZonesEncapsulatedWrite(int partitionNumber, int zoneNumber, string userCode)
         {
@@ -4447,8 +4446,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
         public static byte[] sendPositiveResposneTest(byte seq, byte rseq, byte appSeq)
         {
-            var result = createFrame(seq, rseq, 0x05, 0x02, new byte[1], false, appSeq);
-            return result;
+            return createFrame(seq, rseq, 0x05, 0x02, new byte[1], false, appSeq);
         }
 
         public RequestAccessHelper getRequestAccessHelperFromPanelFrame(byte[] data)

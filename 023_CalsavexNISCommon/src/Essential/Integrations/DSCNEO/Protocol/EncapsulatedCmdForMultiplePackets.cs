@@ -32,7 +32,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
                     byte[] message = new byte[lenght - 2];
                     System.Array.Copy(bytesToFollow, i, message, 0, message.Length);
-                    i = i + ((int)message.Length);
+                    i = i + message.Length;
 
                     byte? appSeq = null;
                     if (HighCmd == 5 && LowCmd == 2 || HighCmd == 6 && LowCmd == 10 || (HighCmd == 6 && LowCmd == 14))// zmiany stanu i zona przywrócona

@@ -73,7 +73,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
         ZoneDefinition getOrCreateZoneDefinition(int zoneNumber)
         {
-            ZoneDefinition zone = Zones.Where(xx => xx.Number == zoneNumber).FirstOrDefault();
+            ZoneDefinition zone = Zones.Where(definition => definition.Number == zoneNumber).FirstOrDefault();
             if (zone == null)
             {
                 zone = new ZoneDefinition() { Number = zoneNumber };
@@ -84,7 +84,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
         UserConfiguration getOrCreateUser(int userNumber)
         {
-            UserConfiguration user = Users.Where(xx => xx.Number == userNumber).FirstOrDefault();
+            UserConfiguration user = Users.Where(configuration => configuration.Number == userNumber).FirstOrDefault();
             if (user == null)
             {
                 user = new UserConfiguration() { Number = userNumber };
@@ -95,7 +95,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
 
         PartitionConfiguration getOrCreatePartitionDefinition(int partitionNumber)
         {
-            PartitionConfiguration partition = Partitions.Where(xx => xx.Number == partitionNumber).FirstOrDefault();
+            PartitionConfiguration partition = Partitions.Where(configuration => configuration.Number == partitionNumber).FirstOrDefault();
             if (partition == null)
             {
                 partition = new PartitionConfiguration() { Number = partitionNumber };

@@ -18,7 +18,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         /// </summary>
         public void AddOrUpdateName(int number, string name)
         {
-            var item = List.Where(xx => xx.Number == number).FirstOrDefault();
+            var item = List.Where(entry => entry.Number == number).FirstOrDefault();
             if (item != null)
             {
                 item.Name = name.Trim();
@@ -34,7 +34,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DSCNEO.Protocol
         /// </summary>
         public void UpdateType(int number, ZoneType type)
         {
-            var item = List.Where(xx => xx.Number == number).FirstOrDefault();
+            var item = List.Where(entry => entry.Number == number).FirstOrDefault();
             if (item != null)
             {
                 item.Type = type;

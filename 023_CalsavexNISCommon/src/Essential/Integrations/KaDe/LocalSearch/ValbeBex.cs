@@ -260,10 +260,10 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch
             {
                 lock (_sync)
                 {
-                    int i2 = _udpSocketFactor.UdpSocket.SendTo(KaDeProtocol.GetSearchControllerPacket(), _udpSocketFactor.IpEndPoint);
+                    int bytesSent = _udpSocketFactor.UdpSocket.SendTo(KaDeProtocol.GetSearchControllerPacket(), _udpSocketFactor.IpEndPoint);
 
                     // A search packet sends 8 bytes; a short send stops the loop before it starts.
-                    if (i2 == -1 || i2 != 8)
+                    if (bytesSent == -1 || bytesSent != 8)
                     {
                         condition = false;
                         _udpSocketFactor.UdpSocket.Close();
@@ -310,9 +310,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.KaDe.LocalSearch
             {
                 condition = true;
                 int rounds = 0;
-                int i2 = _udpSocketFactor.UdpSocket.SendTo(packet, _udpSocketFactor.IpEndPoint);
+                int bytesSent = _udpSocketFactor.UdpSocket.SendTo(packet, _udpSocketFactor.IpEndPoint);
 
-                if (i2 == -1 || i2 != 28)
+                if (bytesSent == -1 || bytesSent != 28)
                 {
                     condition = false;
                     _udpSocketFactor.UdpSocket.Close();

@@ -81,9 +81,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Listec.ProtocolInfo
 
         public static BaseTroubleCache GenerateTroubleCache(IListecElementTrouble device)
         {
-            string[] base1 = generatePossibleFaultDescription(device).ToArray();
+            string[] descriptions = generatePossibleFaultDescription(device).ToArray();
             // The cache only knows the descriptions declared for this device.
-            return new DeclaredTroubleCache(device.Id, base1);
+            return new DeclaredTroubleCache(device.Id, descriptions);
         }
 
         private static string[] generatePossibleFaultDescription(IListecElementTrouble device)
