@@ -507,16 +507,14 @@ namespace Calsavex.NIS.Client
 						appObject = ClientSide.Instance.CurrentAppObjects.Where((AppObject x) => x.Id == systemElem.ParentId).FirstOrDefault<AppObject>();
 					}
 					while (!(appObject is Polon) && appObject != null && !(appObject is Polon6000));
-					Polon6000 polonRetVal;
 					if (appObject is Polon6000)
 					{
-						polonRetVal = (Polon6000)appObject;
+						result = (Polon6000)appObject;
 					}
 					else
 					{
-						polonRetVal = null;
+						result = null;
 					}
-					result = polonRetVal;
 				}
 			}
 			return result;
@@ -549,10 +547,10 @@ namespace Calsavex.NIS.Client
 				children.Add(child);
 				// The resolved list is passed down, so the whole walk searches one list even when
 				// the caller passed null.
-				List<AppObject> emitficationObjects = GlobalMethods.FindAllChildren(child, objectList);
-				if (emitficationObjects.Any<AppObject>())
+				List<AppObject> descendants = GlobalMethods.FindAllChildren(child, objectList);
+				if (descendants.Any<AppObject>())
 				{
-					children.AddRange(emitficationObjects);
+					children.AddRange(descendants);
 				}
 			}
 			return children;
@@ -879,11 +877,11 @@ namespace Calsavex.NIS.Client
 		/// </summary>
 		private static List<AppObject> CreateStateForLegend(AppObject ob)
 		{
-			AppObject items = GlobalMethods.CloneAppObjectWithoutState(ob);
+			AppObject statelessCopy = GlobalMethods.CloneAppObjectWithoutState(ob);
 			List<AppObject> list = new List<AppObject>();
-			foreach (List<State> pstates in items.GetPossiblePairState())
+			foreach (List<State> pstates in statelessCopy.GetPossiblePairState())
 			{
-				AppObject clone = Cloner.CloneBinary<AppObject>(items);
+				AppObject clone = Cloner.CloneBinary<AppObject>(statelessCopy);
 				if (clone != null)
 				{
 					foreach (State state in pstates)
@@ -931,9 +929,9 @@ namespace Calsavex.NIS.Client
 		}
 
 		/// <summary>
-		/// Each button is 150 wide. temp_width collects the total so the caller can size the panel.
+		/// Each button is 150 wide. totalWidth collects the total so the caller can size the panel.
 		/// </summary>
-		private static Button GetButtonForPopup(string name, RoutedEventHandler handler, ref double temp_width, bool isEnabled = true)
+		private static Button GetButtonForPopup(string name, RoutedEventHandler handler, ref double totalWidth, bool isEnabled = true)
 		{
 			Button btn = new Button();
 			btn.IsEnabled = isEnabled;
@@ -941,7 +939,7 @@ namespace Calsavex.NIS.Client
 			btn.Padding = new Thickness(0.0);
 			btn.Height = 65.0;
 			btn.Width = 150.0;
-			temp_width += btn.Width;
+			totalWidth += btn.Width;
 			btn.Content = new TextBlock
 			{
 				Text = name,
@@ -1040,9 +1038,9 @@ namespace Calsavex.NIS.Client
 						return;
 					}
 				}
-				foreach (DeviceLog device in damages)
+				foreach (DeviceLog damage in damages)
 				{
-					ClientSide.Instance.Send(MessageType.DamageCommit, new LogCommitPacket(device, output), PriorityQueue.Priority);
+					ClientSide.Instance.Send(MessageType.DamageCommit, new LogCommitPacket(damage, output), PriorityQueue.Priority);
 				}
 			}
 		}

@@ -77,8 +77,7 @@ namespace Calsavex.NIS.Client
 
         public override string ToString()
         {
-            string str = null;
-            return str;
+            return null;
         }
 
         public ItemDescription Clone()

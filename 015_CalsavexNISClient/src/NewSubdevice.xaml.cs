@@ -677,12 +677,12 @@ namespace Calsavex.NIS.Client
                 }
                 else if(selectedObject is ListecCentral)
                 {
-                    ListecCentral mossad = selectedObject as ListecCentral;
+                    ListecCentral listecCentral = selectedObject as ListecCentral;
                     // The name is the central's name, a hyphen and the translated word for line.
                     // For a central named C1 and an English dictionary this gives "C1-Line".
                     ListecLine linePlate = new ListecLine(selectedObject.Name+"-"+Translation.Texts.Line, 1, selectedObject.Id);
                     linePlate.Cable= Translation.Texts.Default;
-                    selectedDeviceControl = new ListecLinePropControl(linePlate, appObjects, mossad, true);
+                    selectedDeviceControl = new ListecLinePropControl(linePlate, appObjects, listecCentral, true);
                 }
             }
             if (selectedValue == sVAlertSensor)

@@ -247,10 +247,10 @@ namespace Calsavex.NIS.Client
 
         private void FireHasBeenClosedEvent()
         {
-            var asc = this.HasBeenClosed;
-            if (asc != null)
+            var handler = this.HasBeenClosed;
+            if (handler != null)
             {
-                asc(this, this.MonitorNb);
+                handler(this, this.MonitorNb);
             }
         }
 

@@ -148,7 +148,7 @@ namespace Calsavex.NIS.Client
 		/// </summary>
 		private void AddElements6000FromZone(setupSystemZone setupZone, long zoneId)
 		{
-			int zoneNb = (int)setupZone.nr;
+			int zoneNb = setupZone.nr;
 			int id;
 			List<Config6000Elem> configElemList = setupSystem.GetConfig6000ElemFromZone(zoneNb);
 

@@ -127,8 +127,8 @@ namespace Calsavex.NIS.Client
                                     quasaren.PortRtsp, quasaren.PortPlay, 560, quasaren.Id, false);
                             else
                                 DeviceManager.Instance.AddDradeRa(ClientSide.Instance.ServerIP.ToString(), quasaren.Login,
-                                    quasaren.DecryptedPassword, (int) quasaren.QUASARENProxy, (int) quasaren.RtspProxy,
-                                    (int) quasaren.PlayProxy, 560, quasaren.Id, false);
+                                    quasaren.DecryptedPassword, quasaren.QUASARENProxy, quasaren.RtspProxy,
+                                    quasaren.PlayProxy, 560, quasaren.Id, false);
                         }
                         if (quasaren != null)
                         {
@@ -173,8 +173,8 @@ namespace Calsavex.NIS.Client
                         DeviceManager.Instance.AddDradeRa(quasaren.IP, quasaren.Login, quasaren.DecryptedPassword, quasaren.Port, quasaren.PortRtsp, quasaren.PortPlay, 560, quasaren.Id, false);
                     else
                         DeviceManager.Instance.AddDradeRa(ClientSide.Instance.ServerIP.ToString(), quasaren.Login,
-                            quasaren.DecryptedPassword, (int)quasaren.QUASARENProxy, (int)quasaren.RtspProxy,
-                            (int)quasaren.PlayProxy, 560, quasaren.Id, false);
+                            quasaren.DecryptedPassword, quasaren.QUASARENProxy, quasaren.RtspProxy,
+                            quasaren.PlayProxy, 560, quasaren.Id, false);
                 }
                 else
                 {
@@ -215,12 +215,12 @@ namespace Calsavex.NIS.Client
                         bool needReconnect = false;
                         if (device.RtspPort != quasaren.RtspProxy)
                         {
-                            device.RtspPort = (int)quasaren.RtspProxy;
+                            device.RtspPort = quasaren.RtspProxy;
                             needReconnect = true;
                         }
                         if (device.QuasarenPort != quasaren.QUASARENProxy)
                         {
-                            device.QuasarenPort = (int)quasaren.QUASARENProxy;
+                            device.QuasarenPort = quasaren.QUASARENProxy;
                             needReconnect = true;
                         }
                         if (device.Login != quasaren.Login)
@@ -233,7 +233,7 @@ namespace Calsavex.NIS.Client
                             device.Password = quasaren.DecryptedPassword;
                             needReconnect = true;
                         }
-                        device.QuasarenPlaybackPort = (int)quasaren.PlayProxy;
+                        device.QuasarenPlaybackPort = quasaren.PlayProxy;
                         if (needReconnect)
                             DeviceIP.AsyncReconnect(device);
                     }

@@ -1478,49 +1478,47 @@ namespace Calsavex.NIS.Client
         /// </summary>
         private void DisplayStatus6000(string sZoneName, int loop, int nb, int type)
         {
-            // The cast to object makes this a plain reference comparison, so any == operator
-            // defined on the label type is bypassed.
-            if ((object) wslStatus != null)
+            if (wslStatus != null)
             {
                 // The labels are set inside the delegate handed to the dispatcher, not directly on
                 // the calling thread. Only parameter values are captured.
                 Tools.DispatcherBeginInvoke(
-                    (Action) (() =>
+                    () =>
                     {
                         switch (type)
                         {
                             case 0:
-                                wslStatus.temp2.Content = (object)
-                                    (Translation.dictionary.Instance["Line"] + ":   " + loop.ToString());
-                                wslStatus.temp3.Content = (object)
-                                    (Translation.dictionary.Instance["Element number"] + ":   " + nb.ToString());
-                                wslStatus.temp4.Content = (object) "";
+                                wslStatus.temp2.Content =
+                                    Translation.dictionary.Instance["Line"] + ":   " + loop.ToString();
+                                wslStatus.temp3.Content =
+                                    Translation.dictionary.Instance["Element number"] + ":   " + nb.ToString();
+                                wslStatus.temp4.Content = "";
                                 break;
                             case 1:
-                                wslStatus.temp2.Content = (object) sZoneName;
-                                wslStatus.temp3.Content = (object) "";
-                                wslStatus.temp4.Content = (object) "";
+                                wslStatus.temp2.Content = sZoneName;
+                                wslStatus.temp3.Content = "";
+                                wslStatus.temp4.Content = "";
                                 break;
                             case 2:
-                                wslStatus.temp2.Content = (object) "";
-                                wslStatus.temp3.Content = (object) "";
-                                wslStatus.temp4.Content = (object) "";
+                                wslStatus.temp2.Content = "";
+                                wslStatus.temp3.Content = "";
+                                wslStatus.temp4.Content = "";
                                 break;
                             case 3:
                                 wslStatus.temp2.Content =
-                                    (object) (Translation.dictionary.Instance["Zone"] + ": " + sZoneName);
+                                    Translation.dictionary.Instance["Zone"] + ": " + sZoneName;
                                 wslStatus.temp3.Content =
-                                    (object) (Translation.dictionary.Instance["Line"] + ":   " + loop.ToString());
-                                wslStatus.temp4.Content = (object) (Translation.dictionary.Instance["Element number"] +
-                                                                    ":   " + nb.ToString());
+                                    Translation.dictionary.Instance["Line"] + ":   " + loop.ToString();
+                                wslStatus.temp4.Content = Translation.dictionary.Instance["Element number"] +
+                                                           ":   " + nb.ToString();
                                 break;
                             case 4:
-                                wslStatus.temp2.Content = (object) ("Slave: " + nb.ToString());
-                                wslStatus.temp3.Content = (object) "";
-                                wslStatus.temp4.Content = (object) "";
+                                wslStatus.temp2.Content = "Slave: " + nb.ToString();
+                                wslStatus.temp3.Content = "";
+                                wslStatus.temp4.Content = "";
                                 break;
                         }
-                    }), DispatcherPriority.Normal);
+                    }, DispatcherPriority.Normal);
             }
         }
 

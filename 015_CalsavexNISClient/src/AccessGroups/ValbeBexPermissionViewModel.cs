@@ -301,8 +301,7 @@ namespace Calsavex.NIS.Client.AccessGroups
                 }
             }
 
-            var node = new TreeNode<ValbeBexPermissionComponent>(new ValbeBexPermissionComponent(reader, schedules, appliedSchedule, holidaySchedules, appliedCalendar, IsEditable));
-            return node;
+            return new TreeNode<ValbeBexPermissionComponent>(new ValbeBexPermissionComponent(reader, schedules, appliedSchedule, holidaySchedules, appliedCalendar, IsEditable));
         }
 
         private TreeNode<ValbeBexPermissionComponent> CreateDoorNode(AppObject door, List<CompositeWeekSchedule> schedules, List<CompositeHolidaySchedule> holidaySchedules, List<TreeNode<ValbeBexPermissionComponent>> readerNodes, IEnumerable<AppObject> elements)

@@ -24,7 +24,7 @@ namespace Calsavex.NIS.Client.Controls
         /// </summary>
         public static DependencyProperty SelectedValueProperty = DependencyProperty.Register(
             "SelectedValue", typeof(object), typeof(EnumComboBox),
-            new FrameworkPropertyMetadata((object)null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public object SelectedValue
         {

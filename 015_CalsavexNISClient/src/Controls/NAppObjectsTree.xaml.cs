@@ -859,8 +859,7 @@ public partial class NAppObjectsTree : UserControl, IAppObjectsTree
 
     public List<AppObject> UncheckedAppObjectsRecurency()
     {
-        var uncheckedItems = new List<AppObject>();
-        return uncheckedItems;
+        return new List<AppObject>();
     }
 
     /// <summary>

@@ -285,8 +285,8 @@ namespace Calsavex.NIS.Client.Permissions
                             progres = msgTransfer.progress + " %";
                         }
 
-                        StatusLabel.Dispatcher.Invoke(() =>((System.Windows.Controls.ContentControl)this.StatusLabel).Content = Translation.dictionary.Instance["Working"] + " " + progres);
-                        AlertLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.AlertLabel).Content = "");
+                        StatusLabel.Dispatcher.Invoke(() =>this.StatusLabel.Content = Translation.dictionary.Instance["Working"] + " " + progres);
+                        AlertLabel.Dispatcher.Invoke(() => this.AlertLabel.Content = "");
                         // Each status query is followed by a 500 ms pause.
                         System.Threading.Thread.Sleep(500);
                     }
@@ -332,23 +332,23 @@ namespace Calsavex.NIS.Client.Permissions
                                 }
 
                             }
-                            StatusLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.StatusLabel).Content = Translation.dictionary.Instance["Complete"]);
-                            AlertLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.AlertLabel).Content = "");
+                            StatusLabel.Dispatcher.Invoke(() => this.StatusLabel.Content = Translation.dictionary.Instance["Complete"]);
+                            AlertLabel.Dispatcher.Invoke(() => this.AlertLabel.Content = "");
                         }
                         // On failure the result carries the message shown in AlertLabel. Any other
                         // final result ends polling without changing the labels.
                         if (msgTransfer.commandResult == CommandResult.Failed)
                         {
-                            StatusLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.StatusLabel).Content = "");
-                            AlertLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.AlertLabel).Content = (string)msgTransfer.result);
+                            StatusLabel.Dispatcher.Invoke(() => this.StatusLabel.Content = "");
+                            AlertLabel.Dispatcher.Invoke(() => this.AlertLabel.Content = (string)msgTransfer.result);
                         }
                         end = true;
                     }
                 }
                 else
                 {
-                    AlertLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.AlertLabel).Content = Translation.dictionary.Instance["Communication error"]);
-                    StatusLabel.Dispatcher.Invoke(() => ((System.Windows.Controls.ContentControl)this.StatusLabel).Content = "");
+                    AlertLabel.Dispatcher.Invoke(() => this.AlertLabel.Content = Translation.dictionary.Instance["Communication error"]);
+                    StatusLabel.Dispatcher.Invoke(() => this.StatusLabel.Content = "");
                     end = true;
                 }
             }

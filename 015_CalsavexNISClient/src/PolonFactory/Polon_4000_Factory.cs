@@ -1408,9 +1408,9 @@ namespace Calsavex.NIS.Client.PolonFactory
         /// <param name="outputList"></param>
         private void AddSAW3006(long parentId, int loopNb, int nb, string name, List<int> outputList)
         {
-            PolonSAW3006_4000 saw6006 = new PolonSAW3006_4000(name, nb, parentId, loopNb);
-            newPolonAppObjects.Add(saw6006);
-            newPolonAppObjects.AddRange(saw6006.GenerateIO(saw6006, new List<int>(), outputList));
+            PolonSAW3006_4000 saw3006 = new PolonSAW3006_4000(name, nb, parentId, loopNb);
+            newPolonAppObjects.Add(saw3006);
+            newPolonAppObjects.AddRange(saw3006.GenerateIO(saw3006, new List<int>(), outputList));
         }
 
         /// <summary>
@@ -1646,14 +1646,14 @@ namespace Calsavex.NIS.Client.PolonFactory
         /// <param name="newListAppObjects"></param>
         private void ActualizePolonLinearElements(ref List<AppObject> oldListAppObjects, ref List<AppObject> newListAppObjects)
         {
-            List<AppObject> oldLinearsList = oldListAppObjects.Where(appOb => appOb is PolonLinearElement && ((SystemElem)(PolonLinearElement)appOb).ParentId == copySelectedObject.Id).ToList();
-            List<AppObject> newLinearsList = newListAppObjects.Where(newAppOb => newAppOb is PolonLinearElement && ((SystemElem)(PolonLinearElement)newAppOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> oldLinearsList = oldListAppObjects.Where(appOb => appOb is PolonLinearElement && ((PolonLinearElement)appOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> newLinearsList = newListAppObjects.Where(newAppOb => newAppOb is PolonLinearElement && ((PolonLinearElement)newAppOb).ParentId == copySelectedObject.Id).ToList();
             for (int i = 0; i < oldLinearsList.Count; i++)
             {
                 // The match key is the same runtime type, LoopNb and Nb. On a match, the old
                 // object stays in the list and only its children are reconciled, so its Id is
                 // kept. Without a match, it is removed along with its direct children.
-                AppObject newLinear = newListAppObjects.Where(linear => linear is PolonLinearElement && ((SystemElem)(PolonLinearElement)linear).ParentId == copySelectedObject.Id
+                AppObject newLinear = newListAppObjects.Where(linear => linear is PolonLinearElement && ((PolonLinearElement)linear).ParentId == copySelectedObject.Id
                             && linear.GetType() == oldLinearsList[i].GetType() && (linear as PolonLinearElement).LoopNb == (oldLinearsList[i] as PolonLinearElement).LoopNb
                             && (linear as PolonLinearElement).Nb == (oldLinearsList[i] as PolonLinearElement).Nb).FirstOrDefault();
                 if (newLinear != null)
@@ -1767,14 +1767,14 @@ namespace Calsavex.NIS.Client.PolonFactory
         /// <param name="newListAppObjects"></param>
         private void ActualizePolonControlInput(ref List<AppObject> oldListAppObjects, ref List<AppObject> newListAppObjects)
         {
-            List<AppObject> oldControlInputs = oldListAppObjects.Where(appOb => appOb is PolonInputControl && ((SystemElem)(PolonInputControl)appOb).ParentId == copySelectedObject.Id).ToList();
-            List<AppObject> newControlInputs = newListAppObjects.Where(newAppOb => newAppOb is PolonInputControl && ((SystemElem)(PolonInputControl)newAppOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> oldControlInputs = oldListAppObjects.Where(appOb => appOb is PolonInputControl && ((PolonInputControl)appOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> newControlInputs = newListAppObjects.Where(newAppOb => newAppOb is PolonInputControl && ((PolonInputControl)newAppOb).ParentId == copySelectedObject.Id).ToList();
 
             for (int i = 0; i < oldControlInputs.Count; i++)
             {
                 // Control inputs match on LoopNb. The old object is kept and the new one dropped, an
                 // old one with no match is removed, and new ones left over are appended.
-                AppObject elementAlreadyExists = newListAppObjects.Where(input => input is PolonInputControl && ((SystemElem)(PolonInputControl)input).ParentId == copySelectedObject.Id && (input as PolonInputControl).LoopNb == (oldControlInputs[i] as PolonInputControl).LoopNb).FirstOrDefault();
+                AppObject elementAlreadyExists = newListAppObjects.Where(input => input is PolonInputControl && ((PolonInputControl)input).ParentId == copySelectedObject.Id && (input as PolonInputControl).LoopNb == (oldControlInputs[i] as PolonInputControl).LoopNb).FirstOrDefault();
                 if (elementAlreadyExists != null)
                 {
                     newControlInputs.Remove(elementAlreadyExists);
@@ -1800,14 +1800,14 @@ namespace Calsavex.NIS.Client.PolonFactory
         /// <param name="newListAppObjects"></param>
         private void ActualizePolonRelayOutputs(ref List<AppObject> oldListAppObjects, ref List<AppObject> newListAppObjects)
         {
-            List<AppObject> oldRelayOutputs = oldListAppObjects.Where(appOb => appOb is PolonCentralOutputRelay && ((SystemElem)(PolonCentralOutputRelay)appOb).ParentId == copySelectedObject.Id).ToList();
-            List<AppObject> newRelayOutputs = newListAppObjects.Where(newAppOb => newAppOb is PolonCentralOutputRelay && ((SystemElem)(PolonCentralOutputRelay)newAppOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> oldRelayOutputs = oldListAppObjects.Where(appOb => appOb is PolonCentralOutputRelay && ((PolonCentralOutputRelay)appOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> newRelayOutputs = newListAppObjects.Where(newAppOb => newAppOb is PolonCentralOutputRelay && ((PolonCentralOutputRelay)newAppOb).ParentId == copySelectedObject.Id).ToList();
             
             for (int i = 0; i < oldRelayOutputs.Count; i++)
             {
                 // Relay outputs match on LoopNb, with the same keep, remove and append rule as
                 // control inputs.
-                AppObject elementAlreadyExists = newListAppObjects.Where(output => output is PolonCentralOutputRelay && ((SystemElem)(PolonCentralOutputRelay)output).ParentId == copySelectedObject.Id && (output as PolonCentralOutputRelay).LoopNb == (oldRelayOutputs[i] as PolonCentralOutputRelay).LoopNb).FirstOrDefault();
+                AppObject elementAlreadyExists = newListAppObjects.Where(output => output is PolonCentralOutputRelay && ((PolonCentralOutputRelay)output).ParentId == copySelectedObject.Id && (output as PolonCentralOutputRelay).LoopNb == (oldRelayOutputs[i] as PolonCentralOutputRelay).LoopNb).FirstOrDefault();
                 if (elementAlreadyExists != null)
                 {                    
                     newRelayOutputs.Remove(elementAlreadyExists);
@@ -1833,14 +1833,14 @@ namespace Calsavex.NIS.Client.PolonFactory
         /// <param name="newListAppObjects"></param>
         private void ActualizePolonPotentialOutputs(ref List<AppObject> oldListAppObjects, ref List<AppObject> newListAppObjects)
         {
-            List<AppObject> oldPotentialOutputs = oldListAppObjects.Where(appOb => appOb is PolonCentralOutputPotential && ((SystemElem)(PolonCentralOutputPotential)appOb).ParentId == copySelectedObject.Id).ToList();
-            List<AppObject> newPotentialOutputs = newListAppObjects.Where(newAppOb => newAppOb is PolonCentralOutputPotential && ((SystemElem)(PolonCentralOutputPotential)newAppOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> oldPotentialOutputs = oldListAppObjects.Where(appOb => appOb is PolonCentralOutputPotential && ((PolonCentralOutputPotential)appOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> newPotentialOutputs = newListAppObjects.Where(newAppOb => newAppOb is PolonCentralOutputPotential && ((PolonCentralOutputPotential)newAppOb).ParentId == copySelectedObject.Id).ToList();
 
             for (int i = 0; i < oldPotentialOutputs.Count; i++)
             {
                 AppObject elementAlreadyExists = null;
                 // Potential outputs match on LoopNb, with the same keep, remove and append rule.
-                elementAlreadyExists = newListAppObjects.Where(output => output is PolonCentralOutputPotential && ((SystemElem)(PolonCentralOutputPotential)output).ParentId == copySelectedObject.Id && (output as PolonCentralOutputPotential).LoopNb == (oldPotentialOutputs[i] as PolonCentralOutputPotential).LoopNb).FirstOrDefault();
+                elementAlreadyExists = newListAppObjects.Where(output => output is PolonCentralOutputPotential && ((PolonCentralOutputPotential)output).ParentId == copySelectedObject.Id && (output as PolonCentralOutputPotential).LoopNb == (oldPotentialOutputs[i] as PolonCentralOutputPotential).LoopNb).FirstOrDefault();
 
                 if (elementAlreadyExists != null)
                 {
@@ -1867,13 +1867,13 @@ namespace Calsavex.NIS.Client.PolonFactory
         /// <param name="newListAppObjects"></param>
         private void ActualizePolonTSR(ref List<AppObject> oldListAppObjects, ref List<AppObject> newListAppObjects)
         {
-            List<AppObject> oldTSRList = oldListAppObjects.Where(appOb => appOb is PolonTSR && ((SystemElem)(PolonTSR)appOb).ParentId == copySelectedObject.Id).ToList();
-            List<AppObject> newTSRList = newListAppObjects.Where(newAppOb => newAppOb is PolonTSR && ((SystemElem)(PolonTSR)newAppOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> oldTSRList = oldListAppObjects.Where(appOb => appOb is PolonTSR && ((PolonTSR)appOb).ParentId == copySelectedObject.Id).ToList();
+            List<AppObject> newTSRList = newListAppObjects.Where(newAppOb => newAppOb is PolonTSR && ((PolonTSR)newAppOb).ParentId == copySelectedObject.Id).ToList();
 
             for (int i = 0; i < oldTSRList.Count; i++)
             {
                 // TSR objects match on Nb, with the same keep, remove and append rule.
-                AppObject alreadyExists = newListAppObjects.Where(tsr => tsr is PolonTSR && ((SystemElem)(PolonTSR)tsr).ParentId == copySelectedObject.Id && (tsr as PolonTSR).Nb == (oldTSRList[i] as PolonTSR).Nb).FirstOrDefault();
+                AppObject alreadyExists = newListAppObjects.Where(tsr => tsr is PolonTSR && ((PolonTSR)tsr).ParentId == copySelectedObject.Id && (tsr as PolonTSR).Nb == (oldTSRList[i] as PolonTSR).Nb).FirstOrDefault();
                 if (alreadyExists != null)
                 {
                     newTSRList.Remove(alreadyExists);

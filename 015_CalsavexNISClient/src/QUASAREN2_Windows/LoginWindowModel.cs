@@ -27,7 +27,7 @@ namespace Calsavex.NIS.Client.QUASAREN2_Windows
             ObservableCollection<ServerElement> obj;
             int localHostOnly = 1;
             ServerElement _servers = null;
-            obj = (ObservableCollection<ServerElement>)Common.Loader.Load<ObservableCollection<ServerElement>>("Config\\LocalServerList.xml", null);
+            obj = Common.Loader.Load<ObservableCollection<ServerElement>>("Config\\LocalServerList.xml", null);
             if (obj != null && obj.Count > 0)
             {
                 _servers = obj[0];

@@ -53,7 +53,7 @@ namespace Calsavex.NIS.Client.Res
                 }
                 else
                 {
-                    ((CheckBox)ob).IsChecked = fields.HasFlag((EnumLogField)((CheckBox)check).Tag);
+                    ((CheckBox)ob).IsChecked = fields.HasFlag((EnumLogField)check.Tag);
                 }
             }
         }
