@@ -14,7 +14,6 @@ using System.Threading;
 using Calsavex.NIS.Common.Comunication;
 using Translation;
 using System.Reflection.Emit;
-using MessageType = System.Windows.MessageBoxImage;
 
 namespace Calsavex.NIS.Client
 {
@@ -62,7 +61,7 @@ namespace Calsavex.NIS.Client
             // The outdated-configuration warning only appears while the lock system is online.
             if (!_caltetoOffline && !(newCalteto.IsConfigActual))
             {
-                MessageWindow.Show(Translation.dictionary.Instance["OutdatedConfiguration"] + ".\n" + Translation.dictionary.Instance["Update recommended"]+".", MessageBoxButton.OK, MessageType.Warning);
+                MessageWindow.Show(Translation.dictionary.Instance["OutdatedConfiguration"] + ".\n" + Translation.dictionary.Instance["Update recommended"]+".", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
 
             RefreshCommand.RaiseCanExecuteChanged();
@@ -185,7 +184,7 @@ namespace Calsavex.NIS.Client
                 }
                 else
                 {
-                    MessageWindow.Show("CALTETO " + result, dictionary.Instance["Error"], MessageBoxButton.OK, MessageType.Error);
+                    MessageWindow.Show("CALTETO " + result, dictionary.Instance["Error"], MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
@@ -340,7 +339,7 @@ namespace Calsavex.NIS.Client
                                 string message = msgTransfer.result as string;
                                 Application.Current.Dispatcher.Invoke(new Action(() =>
                                     {
-                                        MessageWindow.Show("CALTETO " + message, dictionary.Instance["Error"], MessageBoxButton.OK, MessageType.Error);
+                                        MessageWindow.Show("CALTETO " + message, dictionary.Instance["Error"], MessageBoxButton.OK, MessageBoxImage.Error);
                                     }));
                             }
                         }
@@ -349,7 +348,7 @@ namespace Calsavex.NIS.Client
                             string message = msgTransfer.result as string;
                             Application.Current.Dispatcher.Invoke(new Action(() =>
                                 {
-                                    MessageWindow.Show(message, MessageBoxButton.OK, MessageType.Error);
+                                    MessageWindow.Show(message, MessageBoxButton.OK, MessageBoxImage.Error);
                                 }));
                         }
 
@@ -363,7 +362,7 @@ namespace Calsavex.NIS.Client
                     isComplete = true;
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
-                            MessageWindow.Show(dictionary.Instance["Communication error"], MessageBoxButton.OK, MessageType.Error);
+                            MessageWindow.Show(dictionary.Instance["Communication error"], MessageBoxButton.OK, MessageBoxImage.Error);
                         }));
                 }
 

@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using MessageType = System.Windows.MessageBoxImage;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
 {
@@ -440,7 +439,7 @@ namespace Calsavex.NIS.Client.Permissions.Saik.GroupsAndTimezones
                 OnCommandEnd();
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    MessageWindow.Show(Translation.dictionary.Instance["Communication error"], MessageBoxButton.OK, MessageType.Error);
+                    MessageWindow.Show(Translation.dictionary.Instance["Communication error"], MessageBoxButton.OK, MessageBoxImage.Error);
                 }));
             }
             SaveEnabled = CanManageEmployees;

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System2 = System;
 
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions

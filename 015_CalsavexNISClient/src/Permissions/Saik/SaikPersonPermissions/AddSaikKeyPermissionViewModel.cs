@@ -4,7 +4,6 @@ using Calsavex.NIS.Common.Saik;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System2 = System;
 
 namespace Calsavex.NIS.Client.Permissions.Saik.SaikPersonPermissions
 {
