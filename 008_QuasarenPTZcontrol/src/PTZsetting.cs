@@ -32,8 +32,7 @@ namespace Quasaren.PTZcontrol
         {
             get
             {
-                PTZmode temp = ptzmode;
-                return temp;
+                return ptzmode;
             }
             set
             {
@@ -45,8 +44,7 @@ namespace Quasaren.PTZcontrol
         {
             get
             {
-                PTZsending temp = ptzsending;
-                return temp;
+                return ptzsending;
             }
             set
             {

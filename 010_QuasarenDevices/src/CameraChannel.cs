@@ -800,9 +800,7 @@ namespace Quasaren.Devices
 
                 protected override bool CheckCondition()
                 {
-                    bool ret;
-                    ret = camera.Thermal[elementNumber].IsEventContinues;
-                    return ret;
+                    return camera.Thermal[elementNumber].IsEventContinues;
                 }
 
                 protected override bool externalConditionMode
@@ -950,9 +948,7 @@ namespace Quasaren.Devices
 
                     protected override bool CheckCondition()
                     {
-                        bool ret;
-                        ret = camera.Thermal[thermalAnalyticIndex].IsEventContinuesWithArea(areasIndex);
-                        return ret;
+                        return camera.Thermal[thermalAnalyticIndex].IsEventContinuesWithArea(areasIndex);
                     }
 
                     protected override bool externalConditionMode
@@ -1445,10 +1441,10 @@ namespace Quasaren.Devices
                 // The command time is stored before the packet is built, so even failed commands
                 // update it.
                 varCameraChannel.timestampLastPtzCommand = ts;
-                byte[] array = varCameraChannel.ptzPacketMaker.Packet((byte)varCameraChannel.ptzProtocol, PtzId, X, Y, Z, (byte)functionMain, (byte)function, param);
-                if (array != null)
+                byte[] packet = varCameraChannel.ptzPacketMaker.Packet((byte)varCameraChannel.ptzProtocol, PtzId, X, Y, Z, (byte)functionMain, (byte)function, param);
+                if (packet != null)
                 {
-                    if (SendPtzData(array) == ReturnCode.Ok)
+                    if (SendPtzData(packet) == ReturnCode.Ok)
                         return ReturnCode.Ok;
                 }
                 return ReturnCode.GeneralError;

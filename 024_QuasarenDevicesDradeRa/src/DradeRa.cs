@@ -639,8 +639,7 @@ namespace Quasaren.Devices.DradeRa
 
         public override ReturnCode InitDevice()
         {
-            ReturnCode ret = ReturnCode.Unknown;
-            return ret;
+            return ReturnCode.Unknown;
 
         }
 
@@ -1290,14 +1289,14 @@ namespace Quasaren.Devices.DradeRa
 			if (cam != null)
 			{
 				string status = ((List<string>)cmd.ParameterValue)[0];
-				var cpl0 = (ICameraPTZ)cam.StreamMain;
-				cpl0.StatusPTZ = status;
-				if (cpl0.PtzLastTimeStamp < DateTime.Now.AddSeconds((-Quasaren.Common.Static.Version.PtzIdleTime)))
-					cpl0.PtzLastTimeStamp = DateTime.Now;
-				var cpl1 = (ICameraPTZ)cam.StreamDivision;
-				cpl1.StatusPTZ = status;
-				if (cpl1.PtzLastTimeStamp < DateTime.Now.AddSeconds((-Quasaren.Common.Static.Version.PtzIdleTime)))
-					cpl1.PtzLastTimeStamp = DateTime.Now;
+				var mainStreamPtz = (ICameraPTZ)cam.StreamMain;
+				mainStreamPtz.StatusPTZ = status;
+				if (mainStreamPtz.PtzLastTimeStamp < DateTime.Now.AddSeconds((-Quasaren.Common.Static.Version.PtzIdleTime)))
+					mainStreamPtz.PtzLastTimeStamp = DateTime.Now;
+				var divisionStreamPtz = (ICameraPTZ)cam.StreamDivision;
+				divisionStreamPtz.StatusPTZ = status;
+				if (divisionStreamPtz.PtzLastTimeStamp < DateTime.Now.AddSeconds((-Quasaren.Common.Static.Version.PtzIdleTime)))
+					divisionStreamPtz.PtzLastTimeStamp = DateTime.Now;
 			}
 		}
 
@@ -2429,8 +2428,7 @@ namespace Quasaren.Devices.DradeRa
             }
             protected override bool CheckCondition()
             {
-                bool ret = false;
-                return ret;
+                return false;
             }
             #region IInputRelayElement Members
 

@@ -157,7 +157,7 @@ namespace Quasaren.Net.Server
             // A value of zero or less disables the connection age limit below; the keep-alive
             // limit always applies.
             int time = Root.Firewall.GetBreakConnectionAfter();
-            int time2 = Root.Firewall.GetKeepAliveConnection();
+            int keepAliveTime = Root.Firewall.GetKeepAliveConnection();
 
             // Sessions are only collected in this loop and removed afterwards, because
             // RemoveSession changes the list being walked.
@@ -168,7 +168,7 @@ namespace Quasaren.Net.Server
                 IServerSession ss = sessions[i];
                 // Keep-alive check. With a limit of 30 seconds and the last frame received at
                 // 12:00:00, the session becomes due for removal after 12:00:30.
-                if (ss.LastRecivingFrame.AddSeconds(time2) < DateTime.Now)
+                if (ss.LastRecivingFrame.AddSeconds(keepAliveTime) < DateTime.Now)
                 {
                     sessionToRemove.Add(ss);
                 }

@@ -93,7 +93,7 @@ namespace Quasaren.CalviMex.Modules
             // With StorageTimeInDay = 7, files named before now minus 7 days (trimmed to the
             // minute) are removed.
             DateTime expiredTime = DateTime.Now.AddDays( -settings.StorageTimeInDay);
-            bool flag = false;
+            bool deleted = false;
 
             try
             {
@@ -109,7 +109,7 @@ namespace Quasaren.CalviMex.Modules
                         if (dateTime < expiredTime.TrimToMinute())
                         {
                             File.Delete(path);
-                            flag = true;
+                            deleted = true;
                             RaiseImageDelated(dateTime.TrimToDay(), fileName);
                         }
                         else
@@ -123,7 +123,7 @@ namespace Quasaren.CalviMex.Modules
             catch (Exception)
             {
             }
-            return flag;
+            return deleted;
         }
 
         public VideoDetectionEventArgs[] VideoDetectionEvent

@@ -40,8 +40,7 @@ namespace Quasaren.FileSystem.Recorder
         {
             get
             {
-                ISecInfoFrame[] retval = seconds;
-                return retval;
+                return seconds;
             }
             set
             {

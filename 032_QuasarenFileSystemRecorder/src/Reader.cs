@@ -273,7 +273,7 @@ namespace Quasaren.FileSystem.Recorder
         {
             if (raw.OpenFile(file))
             {
-                raw.SetPosition(100);
+                raw.SetPosition(RawReader.FILE_HEADER_LENGHT);
                 return true;
             }
             else return false;
@@ -473,7 +473,7 @@ namespace Quasaren.FileSystem.Recorder
                             prevLenght = rawFrame.Header.GetDataLenght;
                             lastStamp = dt;
                             item = rawFrame.Data;
-                            return (int)prevLenght;
+                            return prevLenght;
                         }
                         if (raw.FrameHeader.IsEndFile())
                         {
@@ -572,7 +572,7 @@ namespace Quasaren.FileSystem.Recorder
                     if (raw.IsOpen)
                     {
                         rawFrame = raw.GetPrevFullVideoFrame(false, timeMax);
-                        if (rawFrame == null && raw.Position < 100)
+                        if (rawFrame == null && raw.Position < RawReader.FILE_HEADER_LENGHT)
                         {
                             SetBackStream();
                             raw.GoToLastHeaderFrame();
@@ -593,15 +593,15 @@ namespace Quasaren.FileSystem.Recorder
         public int GetPrevFrame(ref IDataItem item, DateTime timeMax)
         {
             RawFrame rawFrame = GetPrevRawFrame(timeMax);
-            IDataItem item2 = null;
+            IDataItem frameData = null;
             if (rawFrame != null)
-                item2 = rawFrame.Data;
-            if (item2 != null)
+                frameData = rawFrame.Data;
+            if (frameData != null)
             {
-                item = item2;
+                item = frameData;
                 prevLenght = item.Size;
                 lastStamp = item.DataTimeStamp;
-                return (int)prevLenght;
+                return prevLenght;
             }
             else
                 return -1;

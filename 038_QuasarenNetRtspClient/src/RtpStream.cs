@@ -312,13 +312,13 @@ namespace Quasaren.Net.RtspClient
             // Extends the 16-bit RTP sequence number across wraparound, so 65535 followed by 0
             // becomes 65536 and the loss arithmetic below stays monotonic.
             pckTmp.SequenceNumber = extSeq.GetNextSequenceNumber((ushort)pckTmp.SequenceNumber);
-            lastSeq = (uint)pckTmp.SequenceNumber;
+            lastSeq = pckTmp.SequenceNumber;
             rtpPacketReceived++;
             rtpPacketReceivedInterval++;
 
             if (!isFirstPAcketReceived)
             {
-                startExtSeq = (uint)pckTmp.SequenceNumber;
+                startExtSeq = pckTmp.SequenceNumber;
                 isFirstPAcketReceived = true;
             }
             // The counters above were already updated, so a packet with an empty payload still
@@ -418,7 +418,7 @@ namespace Quasaren.Net.RtspClient
                     // Takes the middle 32 bits of the 64-bit NTP time, the low 16 bits of the
                     // integer part and the high 16 bits of the fraction. Integer 0x0001ABCD with
                     // fraction 0x12345678 gives 0xABCD1234.
-                    rep.LastSRTimestamp = (uint)((lastSR.NtpTimestampIntegerPart << 16) | (lastSR.NtpTimestampFractionPart >> 16));
+                    rep.LastSRTimestamp = (lastSR.NtpTimestampIntegerPart << 16) | (lastSR.NtpTimestampFractionPart >> 16);
                     rep.DelayLastSR = 0;
                     rep.CumulativePacketLost = 0U;
 

@@ -264,7 +264,7 @@ namespace Quasaren.Devices
                 if (device != null)
                 {
                     // Cloned so the camera path does not overwrite the device's own address.
-                    AddressIP address = (AddressIP)device.Address.Clone();
+                    AddressIP address = device.Address.Clone();
                     address.Path = Path;
                     return string.Format("{0}", address.ToStringNoTypeUrl());
                 }

@@ -156,17 +156,17 @@ namespace Quasaren.Net.RtspServer
         {
             SdpMessage message = new SdpMessage();
             message.Fields.Add(new SdpVersion());
-            SdpOrigin item = new SdpOrigin {
+            SdpOrigin origin = new SdpOrigin {
                 SessionID = "1",
                 Version = "2"
             };
-            message.Fields.Add(item);
-            SdpSession session1 = new SdpSession {
+            message.Fields.Add(origin);
+            SdpSession session = new SdpSession {
                 Name = "Quasaren media presetation"
             };
-            message.Fields.Add(session1);
-            SdpTime time1 = new SdpTime();
-            message.Fields.Add(time1);
+            message.Fields.Add(session);
+            SdpTime time = new SdpTime();
+            message.Fields.Add(time);
             // With no track list, the description carries only the session-level fields.
             if (this.Tracks != null)
             {

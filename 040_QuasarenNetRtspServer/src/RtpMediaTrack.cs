@@ -111,15 +111,15 @@ namespace Quasaren.Net.RtspServer
         /// </summary>
         protected virtual SdpMedia CreateSdpMedia()
         {
-            SdpMedia media1 = new SdpMedia {
+            SdpMedia media = new SdpMedia {
                 Media = this.streamType,
                 Port = "0",
                 Transport = "RTP/AVP",
             };
-            media1.MediaFormats.Add(this.payload.ToString());
-            SdpConnection item = new SdpConnection();
-            media1.SubFields.Add(item);
-            return media1;
+            media.MediaFormats.Add(this.payload.ToString());
+            SdpConnection connection = new SdpConnection();
+            media.SubFields.Add(connection);
+            return media;
         }
 
         protected abstract RtpFrame CreateFrame(byte[] data);
@@ -175,14 +175,14 @@ namespace Quasaren.Net.RtspServer
             // streaming rather than construction.
             if(this.frameId < 1)
                 this.timeCreate = DateTime.Now;
-            RtpPacketizedFrame item = new RtpPacketizedFrame(isKeyFrame,frameId++);
+            RtpPacketizedFrame packetizedFrame = new RtpPacketizedFrame(isKeyFrame,frameId++);
             // Sequence numbers continue across frames and start at 0, so packets of one frame are
             // consecutive and never restart per frame.
             while((p = frame.GetNextPacket()) != null)
             {
                 p.SequenceNumber = this.UpdateSquenceNumber();
                 p.PayloadType = this.payload;
-                item.Packets.Add(p);
+                packetizedFrame.Packets.Add(p);
             }
                 // If no frame was added within the timeout, the buffered packets are stale and are
                 // dropped before the new frame goes in.
@@ -190,7 +190,7 @@ namespace Quasaren.Net.RtspServer
                 {
                     this.Packets.Clear();
                 }
-                this.Packets.AddFrame(item);
+                this.Packets.AddFrame(packetizedFrame);
             
             return true;
         }
@@ -211,34 +211,34 @@ namespace Quasaren.Net.RtspServer
                 // The stream clock advances by the average frame interval, not by wall time, which
                 // gives evenly spaced timestamps. Example: 25 fps gives 40 ms per frame.
                 this.fpsAverage.AddValue(this.fps.Update());
-                double num = 1000.0;
+                double frameInterval = 1000.0;
                 double totalMilliseconds = (DateTime.Now - this.timeStart).TotalMilliseconds;
                 // Before any rate is known the interval stays at 1000 ms and the stream clock does
                 // not move.
                 if (this.fpsAverage.Result > 0.0)
                 {
-                    num = 1000.0 / this.fpsAverage.Result;
-                    this.timeStream = this.timeStream.AddMilliseconds(num);
+                    frameInterval = 1000.0 / this.fpsAverage.Result;
+                    this.timeStream = this.timeStream.AddMilliseconds(frameInterval);
                 }
                 // Drift is wall time since start minus stream time. Past two intervals (80 ms at
                 // 25 fps) the clock is nudged a quarter interval (10 ms) toward wall time.
-                double num3 = totalMilliseconds - (this.timeStream - DateTime.MinValue).TotalMilliseconds;
-                if (Math.Abs(num3) > (2.0 * num))
+                double drift = totalMilliseconds - (this.timeStream - DateTime.MinValue).TotalMilliseconds;
+                if (Math.Abs(drift) > (2.0 * frameInterval))
                 {
                     // A drift over 5 s restarts timing: both clocks go back to their initial value
                     // and the next frame sets a new start.
-                    if (Math.Abs(num3) > 5000.0)
+                    if (Math.Abs(drift) > 5000.0)
                     {
                         this.timeStream = DateTime.MinValue;
                         this.timeStart = DateTime.MinValue;
                     }
-                    else if (num3 > 0.0)
+                    else if (drift > 0.0)
                     {
-                        this.timeStream = this.timeStream.AddMilliseconds(num / 4.0);
+                        this.timeStream = this.timeStream.AddMilliseconds(frameInterval / 4.0);
                     }
                     else
                     {
-                        this.timeStream = this.timeStream.AddMilliseconds(-num / 4.0);
+                        this.timeStream = this.timeStream.AddMilliseconds(-frameInterval / 4.0);
                     }
                 }
                 // Two frames must not share a timestamp, so a repeat is pushed 1 ms forward.

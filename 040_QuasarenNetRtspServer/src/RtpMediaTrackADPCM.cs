@@ -25,18 +25,18 @@ namespace Quasaren.Net.RtspServer
 
         protected override SdpMedia CreateSdpMedia()
         {
-            SdpMedia local1 = base.CreateSdpMedia();
-            SdpAttribute attribute1 = new SdpAttribute {
+            SdpMedia media = base.CreateSdpMedia();
+            SdpAttribute attribute = new SdpAttribute {
                 KeyValue = { Key = "rtpmap", Value = this.payload.ToString() }
             };
             // The rtpmap value is mime/rate/channels, for example "DVI4/8000/1".
-            attribute1.KeyValueList.Add(new AttributeKeyValue(this.mime + "/" + base.Frequency.ToString() + "/1", null));
-            local1.SubFields.Add(attribute1);
-            attribute1 = new SdpAttribute();
-            attribute1.KeyValue.Key = "control";
-            attribute1.KeyValue.Value = this.Name;
-            local1.SubFields.Add(attribute1);
-            return local1;
+            attribute.KeyValueList.Add(new AttributeKeyValue(this.mime + "/" + base.Frequency.ToString() + "/1", null));
+            media.SubFields.Add(attribute);
+            attribute = new SdpAttribute();
+            attribute.KeyValue.Key = "control";
+            attribute.KeyValue.Value = this.Name;
+            media.SubFields.Add(attribute);
+            return media;
         }
 
         /// <summary>

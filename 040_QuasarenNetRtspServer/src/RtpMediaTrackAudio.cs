@@ -36,8 +36,8 @@ namespace Quasaren.Net.RtspServer
         protected override void OnRtpFrameCreated(RtpFrame frame)
         {
             base.OnRtpFrameCreated(frame);
-            uint num = unchecked((uint) (long) ((frame.TimestampNet - DateTime.MinValue).TotalMilliseconds * Frequency / 1000.0));
-            frame.SetTimestamp(num);
+            uint timestamp = unchecked((uint) (long) ((frame.TimestampNet - DateTime.MinValue).TotalMilliseconds * Frequency / 1000.0));
+            frame.SetTimestamp(timestamp);
         }
 
         public int Bits
@@ -48,9 +48,9 @@ namespace Quasaren.Net.RtspServer
             }
             set
             {
-                bool flag = this.bits != value;
+                bool changed = this.bits != value;
                 this.bits = value;
-                if (flag)
+                if (changed)
                 {
                     this.OnBitsChanged();
                 }
@@ -65,9 +65,9 @@ namespace Quasaren.Net.RtspServer
             }
             set
             {
-                bool flag = this.frequency != value;
+                bool changed = this.frequency != value;
                 this.frequency = value;
-                if (flag)
+                if (changed)
                 {
                     this.OnFrequencyChanged();
                 }

@@ -25,15 +25,15 @@ namespace Quasaren.Net.RtspServer
         /// </summary>
         private bool ClearConfig()
         {
-            SdpAttribute attribute1 = base.MediaDescription.FindAttribute("fmtp");
-            if (attribute1 == null)
+            SdpAttribute attribute = base.MediaDescription.FindAttribute("fmtp");
+            if (attribute == null)
             {
                 return false;
             }
-            AttributeKeyValue value1 = attribute1.FindKeyValue("profile-level-id");
-            value1.Value = "";
-            value1 = attribute1.FindKeyValue("sprop-parameter-sets");
-            value1.Value = "";
+            AttributeKeyValue keyValue = attribute.FindKeyValue("profile-level-id");
+            keyValue.Value = "";
+            keyValue = attribute.FindKeyValue("sprop-parameter-sets");
+            keyValue.Value = "";
             return true;
         }
 
@@ -43,40 +43,40 @@ namespace Quasaren.Net.RtspServer
         /// </summary>
         public bool SetConfigAttribute(byte[] config)
         {
-            SdpAttribute attribute1 = base.MediaDescription.FindAttribute("fmtp");
-            if (attribute1 == null)
+            SdpAttribute attribute = base.MediaDescription.FindAttribute("fmtp");
+            if (attribute == null)
             {
                 return false;
             }
             // Each parameter set is tried with two marker variants, and the second is used only
             // when the first is not found.
-            byte[] buffer = this.GetNalValue(H264Frame.NAL_SPS, config);
-            if (buffer == null)
+            byte[] sps = this.GetNalValue(H264Frame.NAL_SPS, config);
+            if (sps == null)
             {
-                buffer = this.GetNalValue(H264Frame.NAL_SPS1, config);
+                sps = this.GetNalValue(H264Frame.NAL_SPS1, config);
             }
-            if (buffer == null)
+            if (sps == null)
             {
                 return false;
             }
-            byte[] buffer2 = this.GetNalValue(H264Frame.NAL_PPS, config);
-            if (buffer2 == null)
+            byte[] pps = this.GetNalValue(H264Frame.NAL_PPS, config);
+            if (pps == null)
             {
-                buffer2 = this.GetNalValue(H264Frame.NAL_PPS1, config);
+                pps = this.GetNalValue(H264Frame.NAL_PPS1, config);
             }
-            if (buffer2 == null)
+            if (pps == null)
             {
                 return false;
             }
             // profile-level-id is the hex of the three bytes after the first byte of the SPS
             // slice. Example: a slice 67 42 00 1E gives "42001E".
             byte[] dst = new byte[3];
-            Array.Copy(buffer, 1, dst, 0, 3);
-            AttributeKeyValue value1 = attribute1.FindKeyValue("profile-level-id");
-            value1.Value = HexString.BytesToHexString(dst);
-            value1 = attribute1.FindKeyValue("sprop-parameter-sets");
+            Array.Copy(sps, 1, dst, 0, 3);
+            AttributeKeyValue keyValue = attribute.FindKeyValue("profile-level-id");
+            keyValue.Value = HexString.BytesToHexString(dst);
+            keyValue = attribute.FindKeyValue("sprop-parameter-sets");
             // sprop-parameter-sets is "base64(SPS),base64(PPS)", in that order.
-            value1.Value = string.Format("{0},{1}", Convert.ToBase64String(buffer), Convert.ToBase64String(buffer2));
+            keyValue.Value = string.Format("{0},{1}", Convert.ToBase64String(sps), Convert.ToBase64String(pps));
             return true;
         }
 
@@ -115,33 +115,33 @@ namespace Quasaren.Net.RtspServer
 
         protected override RtpFrame CreateFrame(byte[] data)
         {
-            H264Frame frame1 = new H264Frame();
-            frame1.CreatePackets(data);
-            return frame1;
+            H264Frame frame = new H264Frame();
+            frame.CreatePackets(data);
+            return frame;
         }
 
         protected override SdpMedia CreateSdpMedia()
         {
-            SdpMedia local1 = base.CreateSdpMedia();
-            SdpAttribute attribute1 = new SdpAttribute {
+            SdpMedia media = base.CreateSdpMedia();
+            SdpAttribute attribute = new SdpAttribute {
                 KeyValue = { Key = "rtpmap", Value = this.payload.ToString() }
             };
-            attribute1.KeyValueList.Add(new AttributeKeyValue(this.mime + "/" + this.clock.ToString(), null));
-            local1.SubFields.Add(attribute1);
-            attribute1 = new SdpAttribute();
-            attribute1.KeyValue.Key = "fmtp";
-            attribute1.KeyValue.Value = this.payload.ToString();
+            attribute.KeyValueList.Add(new AttributeKeyValue(this.mime + "/" + this.clock.ToString(), null));
+            media.SubFields.Add(attribute);
+            attribute = new SdpAttribute();
+            attribute.KeyValue.Key = "fmtp";
+            attribute.KeyValue.Value = this.payload.ToString();
             // Empty placeholders that SetConfigAttribute fills later; a rebuild of the description
             // empties them again.
-            attribute1.KeyValueList.Add(new AttributeKeyValue("profile-level-id", ""));
-            attribute1.KeyValueList.Add(new AttributeKeyValue("packetization-mode", "1"));
-            attribute1.KeyValueList.Add(new AttributeKeyValue("sprop-parameter-sets", ""));
-            local1.SubFields.Add(attribute1);
-            attribute1 = new SdpAttribute();
-            attribute1.KeyValue.Key = "control";
-            attribute1.KeyValue.Value = this.Name;
-            local1.SubFields.Add(attribute1);
-            return local1;
+            attribute.KeyValueList.Add(new AttributeKeyValue("profile-level-id", ""));
+            attribute.KeyValueList.Add(new AttributeKeyValue("packetization-mode", "1"));
+            attribute.KeyValueList.Add(new AttributeKeyValue("sprop-parameter-sets", ""));
+            media.SubFields.Add(attribute);
+            attribute = new SdpAttribute();
+            attribute.KeyValue.Key = "control";
+            attribute.KeyValue.Value = this.Name;
+            media.SubFields.Add(attribute);
+            return media;
         }
 
         public override Codec Codec

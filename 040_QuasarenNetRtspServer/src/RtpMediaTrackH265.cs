@@ -24,15 +24,15 @@ namespace Quasaren.Net.RtspServer
         /// </summary>
         private bool ClearConfig()
         {
-            SdpAttribute attribute1 = base.MediaDescription.FindAttribute("fmtp");
-            if (attribute1 == null)
+            SdpAttribute attribute = base.MediaDescription.FindAttribute("fmtp");
+            if (attribute == null)
             {
                 return false;
             }
-            AttributeKeyValue value1 = attribute1.FindKeyValue("profile-level-id");
-            value1.Value = "";
-            value1 = attribute1.FindKeyValue("sprop-parameter-sets");
-            value1.Value = "";
+            AttributeKeyValue keyValue = attribute.FindKeyValue("profile-level-id");
+            keyValue.Value = "";
+            keyValue = attribute.FindKeyValue("sprop-parameter-sets");
+            keyValue.Value = "";
             return true;
         }
 
@@ -42,8 +42,8 @@ namespace Quasaren.Net.RtspServer
         /// </summary>
         public bool SetConfigAttribute(byte[] config)
         {
-            SdpAttribute attribute1 = base.MediaDescription.FindAttribute("fmtp");
-            if (attribute1 == null)
+            SdpAttribute attribute = base.MediaDescription.FindAttribute("fmtp");
+            if (attribute == null)
             {
                 return false;
             }
@@ -59,14 +59,14 @@ namespace Quasaren.Net.RtspServer
                 return false;
             }
             byte[] dst = new byte[3];
-            AttributeKeyValue value1 = attribute1.FindKeyValue("profile-level-id");
-            value1.Value = HexString.BytesToHexString(dst);
-            value1 = attribute1.FindKeyValue("sprop-parameter-sets");
+            AttributeKeyValue keyValue = attribute.FindKeyValue("profile-level-id");
+            keyValue.Value = HexString.BytesToHexString(dst);
+            keyValue = attribute.FindKeyValue("sprop-parameter-sets");
             // The order is SPS, then PPS, then VPS when present: "sps,pps[,vps]".
-            value1.Value = string.Format("{0},{1}", Convert.ToBase64String(sps), Convert.ToBase64String(pps));
+            keyValue.Value = string.Format("{0},{1}", Convert.ToBase64String(sps), Convert.ToBase64String(pps));
             if (vps != null)
             {
-                value1.Value = value1.Value + "," + Convert.ToBase64String(vps);
+                keyValue.Value = keyValue.Value + "," + Convert.ToBase64String(vps);
             }
             return true;
         }
@@ -83,33 +83,33 @@ namespace Quasaren.Net.RtspServer
 
         protected override RtpFrame CreateFrame(byte[] data)
         {
-            HevcFrame frame1 = new HevcFrame();
-            frame1.CreatePackets(data);
-            return frame1;
+            HevcFrame frame = new HevcFrame();
+            frame.CreatePackets(data);
+            return frame;
         }
 
         protected override SdpMedia CreateSdpMedia()
         {
-            SdpMedia local1 = base.CreateSdpMedia();
-            SdpAttribute attribute1 = new SdpAttribute {
+            SdpMedia media = base.CreateSdpMedia();
+            SdpAttribute attribute = new SdpAttribute {
                 KeyValue = { Key = "rtpmap", Value = this.payload.ToString() }
             };
-            attribute1.KeyValueList.Add(new AttributeKeyValue(this.mime + "/" + this.clock.ToString(), null));
-            local1.SubFields.Add(attribute1);
-            attribute1 = new SdpAttribute();
-            attribute1.KeyValue.Key = "fmtp";
-            attribute1.KeyValue.Value = this.payload.ToString();
+            attribute.KeyValueList.Add(new AttributeKeyValue(this.mime + "/" + this.clock.ToString(), null));
+            media.SubFields.Add(attribute);
+            attribute = new SdpAttribute();
+            attribute.KeyValue.Key = "fmtp";
+            attribute.KeyValue.Value = this.payload.ToString();
             // Empty placeholders filled by SetConfigAttribute; a rebuild of the description
             // empties them again.
-            attribute1.KeyValueList.Add(new AttributeKeyValue("profile-level-id", ""));
-            attribute1.KeyValueList.Add(new AttributeKeyValue("packetization-mode", "1"));
-            attribute1.KeyValueList.Add(new AttributeKeyValue("sprop-parameter-sets", ""));
-            local1.SubFields.Add(attribute1);
-            attribute1 = new SdpAttribute();
-            attribute1.KeyValue.Key = "control";
-            attribute1.KeyValue.Value = this.Name;
-            local1.SubFields.Add(attribute1);
-            return local1;
+            attribute.KeyValueList.Add(new AttributeKeyValue("profile-level-id", ""));
+            attribute.KeyValueList.Add(new AttributeKeyValue("packetization-mode", "1"));
+            attribute.KeyValueList.Add(new AttributeKeyValue("sprop-parameter-sets", ""));
+            media.SubFields.Add(attribute);
+            attribute = new SdpAttribute();
+            attribute.KeyValue.Key = "control";
+            attribute.KeyValue.Value = this.Name;
+            media.SubFields.Add(attribute);
+            return media;
         }
 
         public override Codec Codec

@@ -21,22 +21,22 @@ namespace Quasaren.Net.RtspServer
 
         protected override RtpFrame CreateFrame(byte[] data)
         {
-            MjpegFrame frame1 = new MjpegFrame();
-            frame1.CreatePackets(data);
-            return frame1;
+            MjpegFrame frame = new MjpegFrame();
+            frame.CreatePackets(data);
+            return frame;
         }
 
         protected override SdpMedia CreateSdpMedia()
         {
-            SdpMedia local1 = base.CreateSdpMedia();
-            SdpAttribute attribute1 = new SdpAttribute {
+            SdpMedia media = base.CreateSdpMedia();
+            SdpAttribute attribute = new SdpAttribute {
                 KeyValue = { 
                     Key = "control",
                     Value = this.Name 
                 }
             };
-            local1.SubFields.Add(attribute1);
-            return local1;
+            media.SubFields.Add(attribute);
+            return media;
         }
 
         public override Codec Codec

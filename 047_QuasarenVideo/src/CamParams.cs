@@ -523,9 +523,9 @@ namespace Quasaren.Video
             DateTime lastMove = DateTime.Now;
             DateTime now;
 
-            double xx = 0;
-            double yy = 0;
-            double zz = 0;
+            double speedX = 0;
+            double speedY = 0;
+            double speedZ = 0;
             // With no input, each speed falls by 8 times its own size per second. At 10 ms per
             // pass, a speed of 1.0 becomes 0.92 and then about 0.846, so the view slows smoothly.
             int stopping = 8;   // velocity decrease/sec
@@ -542,23 +542,23 @@ namespace Quasaren.Video
                     // A non-zero input replaces the speed directly; only a zero input lets the
                     // previous speed run down.
                     if (lx != 0)
-                        xx = lx;
+                        speedX = lx;
                     else
-                        xx = CalculateStop(xx, stopping, ms);
+                        speedX = CalculateStop(speedX, stopping, ms);
 
                     if (ly != 0)
-                        yy = ly;
+                        speedY = ly;
                     else
-                        yy = CalculateStop(yy, stopping, ms);
+                        speedY = CalculateStop(speedY, stopping, ms);
 
                     if (lz != 0)
-                        zz = lz;
+                        speedZ = lz;
                     else
-                        zz = CalculateStop(zz, stopping, ms);
+                        speedZ = CalculateStop(speedZ, stopping, ms);
 
-                    rotate = CalculateRotateAngle(xx, ms);
-                    tilt = CalculateTiltAngle(yy, ms);
-                    zoom = CalculateZoomStep(zz, ms);
+                    rotate = CalculateRotateAngle(speedX, ms);
+                    tilt = CalculateTiltAngle(speedY, ms);
+                    zoom = CalculateZoomStep(speedZ, ms);
 
                     // Stop when lastPtzCommand > 10 sec.
                     if (lastPtzCommand.AddSeconds(10) < DateTime.Now)

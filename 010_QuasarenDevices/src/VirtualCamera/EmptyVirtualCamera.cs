@@ -138,7 +138,7 @@ namespace Quasaren.Devices.VirtualCamera
             else return null;
         }
 
-        public ECameraState State => (ECameraState)0;
+        public ECameraState State => ECameraState.Unknown;
         public ReturnCode InitCamera()
         {
             return (ReturnCode)(-1);

@@ -19,12 +19,10 @@ namespace Quasaren.Common.CtrlsProperty
             private UITypeEditor editor;
             public override object GetEditor(Type editorBaseType)
             {
-                bool flag = editorBaseType == typeof(UITypeEditor);
                 object result;
-                if (flag)
+                if (editorBaseType == typeof(UITypeEditor))
                 {
-                    bool flag2 = this.editor == null;
-                    if (flag2)
+                    if (this.editor == null)
                     {
                         // The editor is built once per descriptor and bound to the tab's current
                         // target; if the tab later switches to another AddressIP, this cached
@@ -113,15 +111,13 @@ namespace Quasaren.Common.CtrlsProperty
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object component, Attribute[] attrs)
         {
             AddressIP addressIP = component as AddressIP;
-            bool flag = addressIP == null;
             PropertyDescriptorCollection result;
-            if (flag)
+            if (addressIP == null)
             {
                 // A component that is not an AddressIP falls back to its own converter's
                 // properties, so the tab still shows something for other objects.
                 TypeConverter converter = TypeDescriptor.GetConverter(component);
-                bool flag2 = converter != null;
-                if (flag2)
+                if (converter != null)
                 {
                     result = converter.GetProperties(context, component, attrs);
                 }

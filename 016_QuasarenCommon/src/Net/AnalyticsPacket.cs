@@ -207,7 +207,7 @@ namespace Quasaren.Common.Net
         public Atype CalviMexAType;
 
         public VideoAnalyticDetectionEventCleanerCalviMex(Quasaren.Common.Base.Motion.Atype type)
-            : base((AnalysisType)(-1))
+            : base(AnalysisType.Unknown)
         {
             CalviMexAType = type;
             this.AnalysisType = Quasaren.Common.Base.Motion.Analytics.GetVideoAnalysisType(type);

@@ -48,8 +48,8 @@ namespace Quasaren.Common.Base.Config
             int res = 0;
             if (obj is Codec)
             {
-                var obj2 = (ValueDescObj) obj;
-                res = Name.CompareTo(obj2.Name);
+                var other = (ValueDescObj) obj;
+                res = Name.CompareTo(other.Name);
             }
 
             return res;

@@ -68,8 +68,8 @@ namespace Quasaren.Common.Base.Config
             int res = 0;
             if (obj is ValueDescObj)
             {
-                var obj2 = (ValueDescObj) obj;
-                res = Name.CompareTo(obj2.Name);
+                var other = (ValueDescObj) obj;
+                res = Name.CompareTo(other.Name);
             }
 
             return res;

@@ -21,10 +21,10 @@ namespace Quasaren.Common.Base.Config
             // equal, otherwise -1, and any other object gives -1.
             if (obj is ValueInt)
             {
-                var obj2 = (ValueInt) obj;
-                if (Val > obj2.Val)
+                var other = (ValueInt) obj;
+                if (Val > other.Val)
                     return 1;
-                if (Val < obj2.Val)
+                if (Val < other.Val)
                     return -1;
                 return 0;
             }

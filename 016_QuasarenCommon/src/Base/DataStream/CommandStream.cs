@@ -151,7 +151,7 @@ namespace Quasaren.Common.Base.DataStream
             int reads = 0;
             do
             {
-                reads += StreamSource.Read(buff, reads, (int)(count - reads));
+                reads += StreamSource.Read(buff, reads, count - reads);
 
                 if (reads < 1)
                     return; //nessun dato letto

@@ -333,7 +333,7 @@ namespace Quasaren.Common.Base.LogSystem
         public void SaveDataBaseConfigFile()
         {            
             // The name "dbconfig" and binary format match DBSettings.Name and DBSettings.Format.
-            SaveClass.Save("dbconfig", (object)DbSettings, SerializationMethod.Binary, false);
+            SaveClass.Save("dbconfig", DbSettings, SerializationMethod.Binary, false);
         }
 
         #region IConfigurationSave Members

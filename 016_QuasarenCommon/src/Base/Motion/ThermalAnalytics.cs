@@ -129,8 +129,7 @@ namespace Quasaren.Common.Base.Motion
 		{
 			get
 			{
-				bool ret = Timestamp != DateTime.MinValue;
-				return ret;
+				return Timestamp != DateTime.MinValue;
 			}
 		}
 

@@ -107,7 +107,7 @@ namespace Quasaren.Common.Base.Recorder
         public bool IsSecondExist(int i)
         {
             
-            return CheckState((int)i, DefaultStates.Empty);
+            return CheckState(i, DefaultStates.Empty);
         }
         /// <summary>
         /// Check state of second
@@ -116,7 +116,7 @@ namespace Quasaren.Common.Base.Recorder
         /// <returns>state of second</returns>
         public bool IsPanic(int sec)
         {
-            return CheckState((int)sec, DefaultStates.Panic);
+            return CheckState(sec, DefaultStates.Panic);
         }
         /// <summary>
         /// Check state of second
@@ -125,7 +125,7 @@ namespace Quasaren.Common.Base.Recorder
         /// <returns>state of second</returns>
         public bool IsMotion(int sec)
         {
-            return CheckState((int)sec, DefaultStates.MotionDetect);
+            return CheckState(sec, DefaultStates.MotionDetect);
         }
         /// <summary>
         /// Check state of second
@@ -134,7 +134,7 @@ namespace Quasaren.Common.Base.Recorder
         /// <returns>state of second</returns>
         public bool IsThermalDetected(int sec)
         {
-            return CheckState((int)sec, DefaultStates.ThermalDetected);
+            return CheckState(sec, DefaultStates.ThermalDetected);
         }
         /// <summary>
         /// Check state of second
@@ -143,7 +143,7 @@ namespace Quasaren.Common.Base.Recorder
         /// <returns>state of second</returns>
         public bool IsAnalyticDetected(int sec)
         {
-            return CheckState((int)sec, DefaultStates.AnalyticDetected);
+            return CheckState(sec, DefaultStates.AnalyticDetected);
         }
         /// <summary>
         /// Check state of second
@@ -152,7 +152,7 @@ namespace Quasaren.Common.Base.Recorder
         /// <returns>state of second</returns>
         public bool IsAlarm(int sec)
         {
-            return CheckState((int)sec, DefaultStates.Alarm);
+            return CheckState(sec, DefaultStates.Alarm);
         }
         public bool IsComunicate(int sec)
         {

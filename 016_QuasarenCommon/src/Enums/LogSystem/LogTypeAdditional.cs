@@ -301,8 +301,7 @@ namespace Quasaren.Common.Enums.LogSystem
                 {
                     if (listLogs.Cast<LogType>().Where(l => l == lt).Count() == 0) listLogs.Add(lt);
                 }
-                List<LogType> sortedList = listLogs;
-                return sortedList;
+                return listLogs;
             }
         }
     }

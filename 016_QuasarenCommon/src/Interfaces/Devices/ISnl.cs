@@ -80,7 +80,7 @@ namespace Quasaren.Common.Interfaces.Devices
         string SecToHourMin(string sec);
         string HourMinToSec(string time);
         string TimerTypeAndName(string type, string value);
-        void IdleRun(int p1, string p2, int num);
+        void IdleRun(int functionNumber, string itemName, int timeDelay);
         void IdleOn();
         void IdleOff();
         List<Tour> Tours { get; set; }

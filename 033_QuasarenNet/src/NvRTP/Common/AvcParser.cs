@@ -25,7 +25,7 @@ namespace Quasaren.Net.NvRTP.Common
 			// M counts the zero bits before the first 1 bit. It starts at -1 because the loop also
 			// counts the terminating 1 bit.
 			int M = -1;
-			int INFO = (int)0;
+			int INFO = 0;
 
 			bool bDone = false;
 			int codeNum = 0;
@@ -56,7 +56,7 @@ namespace Quasaren.Net.NvRTP.Common
 			}
 			catch (Exception)
 			{
-				result = (int)0;
+				result = 0;
 				return false;
 			}
 

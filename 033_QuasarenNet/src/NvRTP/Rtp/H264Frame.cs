@@ -332,7 +332,7 @@ namespace Quasaren.Net.NvRTP.Rtp
             byte NalType = 0;
             NalType = (byte)(data[idx] & 0x1f);
 
-            if (NalType == 7) // SPS
+            if (NalType == TYPE_SPS) // SPS
             {
                 AvcParser.H264_SPS sps = AvcParser.H264_SPS.FromBinary(data, idx + 1);
                 if (sps != null)

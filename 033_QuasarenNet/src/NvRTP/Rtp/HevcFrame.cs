@@ -37,7 +37,7 @@ namespace Quasaren.Net.NvRTP.Rtp
 
         public static bool IsFullFrame(byte[] data)
         {
-            int index = AvcParser.FindNalIndex(NAL_SPS << 1, data, 0x7E, 512);
+            int index = AvcParser.FindNalIndex(NAL_SPS << 1, data, NAL_MASK, 512);
             if (index < 0)
                 return false;
 
@@ -149,7 +149,7 @@ namespace Quasaren.Net.NvRTP.Rtp
         //NAL##  1 Singel NAL | 2 -48 Agg Packet | 28, 49: Frag Unit
         public override void AddPacket(RtpPacket p)
         {
-            byte NAL = (byte)((p.DataPointer[0] & 0x7E) >> 1);
+            byte NAL = (byte)((p.DataPointer[0] & NAL_MASK) >> 1);
 
             uint dataHeaderSize = 0;
             bool saveThisPacket = false;
@@ -412,7 +412,7 @@ namespace Quasaren.Net.NvRTP.Rtp
                     }
                     else if (nalUnitSize > 0)
                     {
-                        NalType = (byte)((buffer[idx] & 0x7E) >> 1); // total nal header are 12 bits where bit 1 is TempID and bit 2-6 are type
+                        NalType = (byte)((buffer[idx] & NAL_MASK) >> 1); // total nal header are 12 bits where bit 1 is TempID and bit 2-6 are type
 
                         // its a full packet
                         if (nalUnitSize <= PACKET_SIZE + 2)
@@ -433,7 +433,7 @@ namespace Quasaren.Net.NvRTP.Rtp
                             FU_Header1 = buffer[idx++];
                             FU_Header2 = buffer[idx++];
                             NalTempID = buffer[idx];
-                            NalType = (byte)((FU_Header1 & 0x7E) >> 1);
+                            NalType = (byte)((FU_Header1 & NAL_MASK) >> 1);
                             bFirstFUPacket = true;
                         }
                     }

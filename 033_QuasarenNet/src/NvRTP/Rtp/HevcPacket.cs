@@ -123,7 +123,7 @@ namespace Quasaren.Net.NvRTP.Rtp
                             byte nal_unit_type = (byte)((packet.DataPointer[2] & 0x3F));
                             byte[] nalHdr = new byte[2];
                             nalHdr[0] = (byte)((packet.DataPointer[0] & 0x81) | (nal_unit_type << 1));
-                            nalHdr[1] = (byte)(packet.DataPointer[1]);
+                            nalHdr[1] = packet.DataPointer[1];
 
                             if (expectDONFields)
                             {
