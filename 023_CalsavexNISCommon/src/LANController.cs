@@ -45,31 +45,31 @@ namespace Calsavex.NIS.Common
             XElement xElement = XElement.Parse(answer);
 
             //Обновляем состояние выходов
-            int value1;
-            bool value2;
-            double value3;
+            int rawState;
+            bool state;
+            double level;
 
             for(int i = 0; i < 6; i++)
             {
-                value1 = int.Parse(xElement.Element("out" + i.ToString()).Value);
+                rawState = int.Parse(xElement.Element("out" + i.ToString()).Value);
                 // As with sockets, a reported 1 is stored as off.
-                value2 = value1 == 1 ? false : true;
-                SetOutputState(i, value2);
+                state = rawState == 1 ? false : true;
+                SetOutputState(i, state);
             }
 
             //Обновляем состояние входов
             for (int i = 0; i < 4; i++)
             {
                 // An input reported "up" is stored as false; any other text as true.
-                value2 = xElement.Element("di" + i.ToString()).Value == "up" ? false : true;
-                SetInputState(i, value2);
+                state = xElement.Element("di" + i.ToString()).Value == "up" ? false : true;
+                SetInputState(i, state);
             }
 
             //Обновляем состояние аналоговых входов
             for (int i = 2; i < 15; i++)
             {
-                value3 = double.Parse(xElement.Element("ia" + i.ToString()).Value);
-                SetAnalogInputValue(i-2, value3);
+                level = double.Parse(xElement.Element("ia" + i.ToString()).Value);
+                SetAnalogInputValue(i-2, level);
             }
 
             //Обновляем состояние ШИМа и частоты
@@ -81,20 +81,20 @@ namespace Calsavex.NIS.Common
             {
                 if (i == 0)
                 {
-                    value1 = int.Parse(xElement.Element("pwm").Value);
-                    value3 = double.Parse(xElement.Element("duty").Value);
+                    rawState = int.Parse(xElement.Element("pwm").Value);
+                    level = double.Parse(xElement.Element("duty").Value);
                 }
                 else
                 {
-                    value1 = int.Parse(xElement.Element("pwm" + i.ToString()).Value);
-                    value3 = double.Parse(xElement.Element("duty" + i.ToString()).Value);
+                    rawState = int.Parse(xElement.Element("pwm" + i.ToString()).Value);
+                    level = double.Parse(xElement.Element("duty" + i.ToString()).Value);
                 }
 
                 // Unlike outputs, PWM state is not inverted: 1 means on.
-                value2 = value1 == 1 ? true : false;
+                state = rawState == 1 ? true : false;
 
-                SetPWMOutputState(i, value2);
-                SetPWMDutyValue(i, value3);
+                SetPWMOutputState(i, state);
+                SetPWMDutyValue(i, level);
             }
         }
 

@@ -40,8 +40,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public override bool SetStateInSim(State state, int val)
         {
-            bool resultBase = base.SetState(state, val);
-            return resultBase;
+            return base.SetState(state, val);
 
 
         }

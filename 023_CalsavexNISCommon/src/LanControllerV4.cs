@@ -443,25 +443,25 @@ namespace Calsavex.NIS.Common
         #region Communication
         protected bool DeviceIsAnswering()
         {
-            string text = "";
-            string text2 = "";
+            string staticData = "";
+            string dynamicData = "";
             Thread.Sleep(300);
             if (IsHttps == 0)
             {
-                text = GetDataStatic("outConfig&dsConfig");
+                staticData = GetDataStatic("outConfig&dsConfig");
                 Thread.Sleep(300);
-                text2 = GetDataDynamic("iAValues&i2cValues&iDValues&pwmValues&outValues&iDValues&dsValues&boardValues&powerValues");
+                dynamicData = GetDataDynamic("iAValues&i2cValues&iDValues&pwmValues&outValues&iDValues&dsValues&boardValues&powerValues");
             }
             else if (IsHttps == 1)
             {
-                text = GetDataStaticHttps("outConfig&dsConfig");
+                staticData = GetDataStaticHttps("outConfig&dsConfig");
                 Thread.Sleep(300);
-                text2 = GetDataDynamicHttps("iAValues&i2cValues&iDValues&pwmValues&outValues&iDValues&dsValues&boardValues&powerValues");
+                dynamicData = GetDataDynamicHttps("iAValues&i2cValues&iDValues&pwmValues&outValues&iDValues&dsValues&boardValues&powerValues");
             }
-            if (!ifPermanentConnection && !string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text2))
+            if (!ifPermanentConnection && !string.IsNullOrEmpty(staticData) && !string.IsNullOrEmpty(dynamicData))
             {
-                UpdateStaticData(text);
-                UpdateDynamicData(text2);
+                UpdateStaticData(staticData);
+                UpdateDynamicData(dynamicData);
                 return true;
             }
             return false;
@@ -499,8 +499,8 @@ namespace Calsavex.NIS.Common
             {
                 if (item.Key.Contains("Reset"))
                 {
-                    int num = int.Parse(item.Value);
-                    RefreshResetTime(resetname, num);
+                    int resetTime = int.Parse(item.Value);
+                    RefreshResetTime(resetname, resetTime);
                     resetname++;
                 }
                 if (item.Key.Contains("Offset"))
@@ -517,14 +517,14 @@ namespace Calsavex.NIS.Common
                 }
                 if (item.Key.Contains("outStartOnTime"))
                 {
-                    int num2 = int.Parse(item.Value);
-                    StartOnTime(timername, num2);
+                    int startOnTime = int.Parse(item.Value);
+                    StartOnTime(timername, startOnTime);
                     timername++;
                 }
                 if (item.Key.Contains("SaveState"))
                 {
-                    int num3 = int.Parse(item.Value);
-                    SetKeepStateValue(statename, num3);
+                    int keepState = int.Parse(item.Value);
+                    SetKeepStateValue(statename, keepState);
                     statename++;
                 }
             }

@@ -323,11 +323,11 @@ namespace Calsavex.NIS.Common
         #region Private properties
         [XmlIgnore]
         [System.Runtime.Serialization.IgnoreDataMember]
-        private ValueLabel MyLabel => this.MyControl.valueLabel as ValueLabel;
+        private ValueLabel MyLabel => this.MyControl.valueLabel;
 
         [XmlIgnore]
         [System.Runtime.Serialization.IgnoreDataMember]
-        private IndicatorCircle IndicatorCircle => this.MyControl.indicatorCircle as IndicatorCircle;
+        private IndicatorCircle IndicatorCircle => this.MyControl.indicatorCircle;
 
         [XmlIgnore]
         [System.Runtime.Serialization.IgnoreDataMember]

@@ -119,7 +119,7 @@ namespace Calsavex.NIS.Common
                     }
                     // The offset is stored as the run's base address. Element numbers are later
                     // recovered as StartAddress minus base plus 1.
-                    list.Add(new ListecSlaveRegistersToRead(tag, (byte)SlaveAddress, (ushort)start, (byte)size, offset));
+                    list.Add(new ListecSlaveRegistersToRead(tag, SlaveAddress, start, size, offset));
                     // Stops once the current run reaches the highest key. Without this the outer
                     // for-loop has no other exit.
                     if ((start + size - 1) >= (keyList.Max() + offset)) break;
@@ -249,41 +249,41 @@ namespace Calsavex.NIS.Common
             {
                 // Line and IO registers are read singly. Their base address equals the start, so
                 // the element offset computed from them is 0.
-                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister3.Command, (byte)this.SlaveAddress, (ushort)lineRegister3.StartRegisterAddress, 1, lineRegister3.StartRegisterAddress));
+                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister3.Command, this.SlaveAddress, lineRegister3.StartRegisterAddress, 1, lineRegister3.StartRegisterAddress));
             }
             var lineRegister4 = GetCommandByTag(ListecCommandTag.LED_4_STATUS);
             if (lineRegister4 != null)
             {
-                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister4.Command, (byte)this.SlaveAddress, (ushort)lineRegister4.StartRegisterAddress, 1, lineRegister4.StartRegisterAddress));
+                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister4.Command, this.SlaveAddress, lineRegister4.StartRegisterAddress, 1, lineRegister4.StartRegisterAddress));
             }
             var lineRegister5 = GetCommandByTag(ListecCommandTag.LED_5_STATUS);
             if (lineRegister5 != null)
             {
-                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister5.Command, (byte)this.SlaveAddress, (ushort)lineRegister5.StartRegisterAddress, 1, lineRegister5.StartRegisterAddress));
+                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister5.Command, this.SlaveAddress, lineRegister5.StartRegisterAddress, 1, lineRegister5.StartRegisterAddress));
             }var lineRegister6 = GetCommandByTag(ListecCommandTag.LED_6_STATUS);
             if (lineRegister6 != null)
             {
-                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister6.Command, (byte)this.SlaveAddress, (ushort)lineRegister6.StartRegisterAddress, 1, lineRegister6.StartRegisterAddress));
+                lineStates.Add(new ListecSlaveRegistersToRead(lineRegister6.Command, this.SlaveAddress, lineRegister6.StartRegisterAddress, 1, lineRegister6.StartRegisterAddress));
             }
             var reg = GetCommandByTag(ListecCommandTag.DIGITAL_INPUT_STATUS);
             if (reg != null)
             {
-                inputStates.Add(new ListecSlaveRegistersToRead(reg.Command, (byte)this.SlaveAddress, (ushort)reg.StartRegisterAddress, 1, reg.StartRegisterAddress));
+                inputStates.Add(new ListecSlaveRegistersToRead(reg.Command, this.SlaveAddress, reg.StartRegisterAddress, 1, reg.StartRegisterAddress));
             }
             var regI = GetCommandByTag(ListecCommandTag.DIGITAL_INPUT_STATUS_LATCHED);
             if (regI != null)
             {
-                inputStates.Add(new ListecSlaveRegistersToRead(regI.Command, (byte)this.SlaveAddress, (ushort)regI.StartRegisterAddress, 1, regI.StartRegisterAddress));
+                inputStates.Add(new ListecSlaveRegistersToRead(regI.Command, this.SlaveAddress, regI.StartRegisterAddress, 1, regI.StartRegisterAddress));
             }
             var reg2 = GetCommandByTag(ListecCommandTag.RELAY_MAINBOARD_STATUS);
             if (reg2 != null)
             {
-                relayMainBoardStates.Add(new ListecSlaveRegistersToRead(reg2.Command, (byte)this.SlaveAddress, (ushort)reg2.StartRegisterAddress, 1, reg2.StartRegisterAddress));
+                relayMainBoardStates.Add(new ListecSlaveRegistersToRead(reg2.Command, this.SlaveAddress, reg2.StartRegisterAddress, 1, reg2.StartRegisterAddress));
             }
             var reg3 = GetCommandByTag(ListecCommandTag.RELAY_RELAYBOARD_STATUS);
             if (reg3 != null)
             {
-                relayStates.Add(new ListecSlaveRegistersToRead(reg3.Command, (byte)this.SlaveAddress, (ushort)reg3.StartRegisterAddress, 1, reg3.StartRegisterAddress));
+                relayStates.Add(new ListecSlaveRegistersToRead(reg3.Command, this.SlaveAddress, reg3.StartRegisterAddress, 1, reg3.StartRegisterAddress));
             }
 
             Logger?.Information(string.Format("Sensors registers build {0} ", string.Join(" | ", sensorStates)));
@@ -1195,8 +1195,7 @@ namespace Calsavex.NIS.Common
         private IListecElement FindElement(int number, ListecElementType type)
         {
             var list = GetCurrentListecElements(Id);
-            var res = list.OfType<IListecElement>().Where(x => x.Nb == number && x.ElemType == type).FirstOrDefault();
-            return res;
+            return list.OfType<IListecElement>().Where(x => x.Nb == number && x.ElemType == type).FirstOrDefault();
         }
         /// <summary>
         /// Sets the read element state as disconnect
@@ -1571,12 +1570,12 @@ namespace Calsavex.NIS.Common
         {
             bool res = false;
             CommunicationModbusExceptionCode code = CommunicationModbusExceptionCode.ModbusTransactionSucceeded;
-            var st1 = GetDeviceVariant(ref code);
+            var deviceVariant = GetDeviceVariant(ref code);
             if (code != CommunicationModbusExceptionCode.ModbusTransactionSucceeded)
             {
                 return false;
             }
-            if (st1 != null && st1.Value == (int)Type)
+            if (deviceVariant != null && deviceVariant.Value == (int)Type)
             {
                 res = true;
             }

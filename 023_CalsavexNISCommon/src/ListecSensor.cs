@@ -162,10 +162,10 @@ namespace Calsavex.NIS.Common
                             builder.AppendFormat("{0}, ", dictionary.Instance[state]);
                         }
                     }
-                    var num = builder.Length;
-                    if (num > 1)
+                    var length = builder.Length;
+                    if (length > 1)
                     {
-                        builder.Remove(num - 2, 2);
+                        builder.Remove(length - 2, 2);
                     }
                     return builder.ToString();
                 }

@@ -115,8 +115,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public void Init()
         {
-            bool f = LCategories.Any(x => x is SystemLogCategory);
-            if (!f)
+            if (!LCategories.Any(x => x is SystemLogCategory))
             {
                 LCategories.AddRange(SystemCategories);
             }
@@ -215,8 +214,7 @@ namespace Calsavex.NIS.Common
 
         private SystemLogCategory AddSystemCategory(SystemCategoryType type) 
         {
-            SystemLogCategory item = new SystemLogCategory(type, this.GetSystemCategoryName(type), GetSystemCategoryId(type));
-            return item;
+            return new SystemLogCategory(type, this.GetSystemCategoryName(type), GetSystemCategoryId(type));
         }
 
         public List<LogCategory> GetCategoriesByLogType(LogType l)

@@ -637,7 +637,7 @@ namespace Calsavex.NIS.Common
         {
             // Children are marked disconnected before the base disconnect, so their states do not
             // stay connected once the link is closed.
-            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState((AppObject)this, State.connected, false);
+            SingletonBase<Kernel, Kernel.KernelFactory>.Instance.SetState(this, State.connected, false);
             SetAllChildrenDefaultState(false);
             CloseConnection();
             return base.Disconnect();

@@ -27,7 +27,7 @@ namespace Calsavex.NIS.Common
         {
             // Default height is 30 units relative to the standard height, with width about 3.33
             // times that, roughly 100 by 30.
-            originalScaleY = (double)30 / (double)Calsavex.NIS.Common.ClientSide.Visualization.DEFAULT_HEIGHT;
+            originalScaleY = (double)30 / Calsavex.NIS.Common.ClientSide.Visualization.DEFAULT_HEIGHT;
             relativeWidthToHeight = 3.3333333333333335;
         }
 

@@ -2158,7 +2158,7 @@ namespace Calsavex.NIS.Common
 
                 foreach (var detectorId in area.AllAreaDetectors)
                 {
-                    var det = GetDetectorByID(detectorId) as ObvariaDetector;
+                    var det = GetDetectorByID(detectorId);
                     areaDetList.Add(det);
                 }
                 // Re-polls every detector in the area. The list can hold nulls when an id no
@@ -2192,7 +2192,7 @@ namespace Calsavex.NIS.Common
 
                         foreach (var detectorId in area1.AllAreaDetectors)
                         {
-                            var det = GetDetectorByID(detectorId) as ObvariaDetector;
+                            var det = GetDetectorByID(detectorId);
                             areaDetList.Add(det);
                         }
 

@@ -160,8 +160,8 @@ namespace Calsavex.NIS.Common
                                 // An SNMP Null reads as 0. Otherwise the reading is the raw
                                 // Integer32 value, logged in millivolts, for example 12450 becomes
                                 // "Voltage: 12450 mV".
-                                int data1 = var.Data is Null ? 0 : (var.Data as Integer32).ToInt32();
-                                string message = String.Format(Translation.dictionary.Instance["Voltage"] + ": {0} mV", data1);
+                                int voltage = var.Data is Null ? 0 : (var.Data as Integer32).ToInt32();
+                                string message = String.Format(Translation.dictionary.Instance["Voltage"] + ": {0} mV", voltage);
                                 DeviceLog log = new DeviceLog(LogType.voltage, this, Name, message, System.DateTime.Now, true);
                                 SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(log);
                             }

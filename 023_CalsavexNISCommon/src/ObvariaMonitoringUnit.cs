@@ -229,7 +229,7 @@ namespace Calsavex.NIS.Common
                                         throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeName);
                                     }
 
-                                    result = new ObvariaFLMState(((data.Data is Null) ? (int)0 : ((Integer32)data.Data).ToInt32()));
+                                    result = new ObvariaFLMState(((data.Data is Null) ? 0 : ((Integer32)data.Data).ToInt32()));
                                 }
                             }
                         }
@@ -336,7 +336,7 @@ namespace Calsavex.NIS.Common
             {
                 // Takes the first SNMP entry named FLMnn_voltage; with none, an invalid-command
                 // log is written instead of a request.
-                var oid = ObvariaSNMPData.Where(x => x.Description == string.Format("FLM{0}_voltage", MonitoringUnitId.ToString("D2"))).FirstOrDefault() as ObvariaOID;
+                var oid = ObvariaSNMPData.Where(x => x.Description == string.Format("FLM{0}_voltage", MonitoringUnitId.ToString("D2"))).FirstOrDefault();
                 if (oid != null)
                 {
                     AppObject parent = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(this.ParentId);
@@ -576,7 +576,7 @@ namespace Calsavex.NIS.Common
                             throw new Exception(Translation.dictionary.Instance["UnexpectedDataType"] + ". " + Translation.dictionary.Instance["Expected data type"] + ": Integer32 " + Translation.dictionary.Instance["Received data type"] + ": " + typeName);
                         }
 
-                        var result = new ObvariaFLMState(((data.Data is Null) ? (int)0 : ((Integer32)data.Data).ToInt32()));
+                        var result = new ObvariaFLMState(((data.Data is Null) ? 0 : ((Integer32)data.Data).ToInt32()));
                         if (result != null)
                         {
                             // Blocked synchronization also marks the unit unsynchronized and

@@ -9,8 +9,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         public static bool HasAnyPinRequiredOrder(AppObject ao)
         {
-            var r = ao.PossibleOrders.Any((x) => x is PinRequiredOrder);
-            return  r;
+            return ao.PossibleOrders.Any((x) => x is PinRequiredOrder);
         }
     }
 }

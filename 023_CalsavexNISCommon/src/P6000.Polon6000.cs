@@ -215,10 +215,10 @@ namespace Calsavex.NIS.Common
 				if (master != null)
 				{
 					IntegrationsCommunication.Modbus.Message.IModbusMessage readMessage;
-					IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorCode = (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0;
+					IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorCode = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 					readMessage = master.ReadInputRegisters(1, 0, 1, ref errorCode);
 
-					if (errorCode != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+					if (errorCode != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 					{
 						if (readMessage != null)
 						{
@@ -258,9 +258,9 @@ namespace Calsavex.NIS.Common
 			bool result = false;
 			try
 			{
-				IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode exceptionErrorCode = 0;
+				IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode exceptionErrorCode = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 				ReadInputRegisters(1, 4, 5, 0, SlaveTypes.Central, ref exceptionErrorCode);
-				result = exceptionErrorCode == (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0;
+				result = exceptionErrorCode == IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 				if (result)
 				{
 					LogsTools.AddLogToFile("Modbus permissions available", Name);
@@ -556,7 +556,7 @@ namespace Calsavex.NIS.Common
 				LogsTools.AddErrorToFileWithInnerExceptions("Polon6000 ReadInputRegisters ", ex);
 				LogsTools.AddErrorToFileWithInnerExceptions("Polon6000 ReadInputRegisters ", ex, Name);
 			}
-			if (errorCode != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+			if (errorCode != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 			{
 				LogsTools.AddLogToFile(string.Format("Read error Slave:{0} register:{1} count:{2} slave type:{3} register type:{4} error:{5}", slaveAddress, startAddress, numberOfPoints, slaveType, regType, errorCode.ToString()), Name);
 			}
@@ -609,18 +609,18 @@ namespace Calsavex.NIS.Common
 
 				ushort[] response = ReadInputRegisters(1, startAdress, numberOfPoints, 0, SlaveTypes.Central, ref code);
 
-				result = code == 0;
+				result = code == IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 
 				if (result)
 				{
 					if (response != null)
 					{
-						var response1 = new int[response.Length];
+						var registerValues = new int[response.Length];
 						for (var i = 0; i < response.Length; i++)
 						{
-							response1[i] = Convert.ToInt32(response[i]);
+							registerValues[i] = Convert.ToInt32(response[i]);
 						}
-						if (!SetDataOnElement(response1, 0))
+						if (!SetDataOnElement(registerValues, 0))
 						{
 							result = false;
 							SetConnectionOnNode(false);
@@ -807,7 +807,7 @@ namespace Calsavex.NIS.Common
 			UInt16[] secondPart = ReadInputRegisters((byte)(s.SlaveUnitId + 1), s.StartAddress, s.RegistersNb, s.RegisterType, s.SlaveType, ref code);
 
 
-			if (code != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+			if (code != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 				return res;
 			else
 			{
@@ -955,7 +955,7 @@ namespace Calsavex.NIS.Common
 
 							if (canAskForState == false) break;
 
-							IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorCode = 0;
+							IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorCode = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 							if (slaveItem.SlaveUnitId == 1)
 							{
 								if (master == null || canAskForState == false)
@@ -986,10 +986,10 @@ namespace Calsavex.NIS.Common
 												if (master == null || canAskForState == false || IsConnected == false)
 													break;
 												
-												errorCode = 0;
+												errorCode = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 
 												var resp = ReadInputRegisters((byte)item.SlaveUnitId, item.StartAddress, item.RegistersNb, item.RegisterType, item.SlaveType, ref errorCode);
-												if (errorCode == 0)
+												if (errorCode == IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 												{
 													// Module damage needs the second read from the next
 													// unit id before anything can be applied. If that
@@ -998,7 +998,7 @@ namespace Calsavex.NIS.Common
 													if (slaveItem.RegisterType == Torlaren.Integrations.Polon.Common.Polon6000RegisterType.damage && slaveItem.SlaveType == SlaveTypes.Modules)
 													{
 														var response = ReadAllModuleDamageRegister(resp, item, ref errorCode);
-														if (errorCode == 0)
+														if (errorCode == IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 														{
 															SetDamageOnPolon6000Module(response, item);
 														}else
@@ -1455,9 +1455,9 @@ namespace Calsavex.NIS.Common
 		{
 			if (master != null)
 			{
-				IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+				IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 				master.WriteSingleCoil(1, 1, true, ref errorMessage);
-				if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+				if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 				{
 					LogsTools.AddLogToFile(string.Format("Write Coil Erase error Slave:{0} register:{1} value:{2} error:{3}", 1, 1, true, errorMessage), Name);
 				}
@@ -1543,9 +1543,9 @@ namespace Calsavex.NIS.Common
 						packet.ErrorMessage = Translation.dictionary.Instance["Modbus is not initialized"];
 						return packet;
 					}
-					IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+					IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 					master.WriteSingleCoil(1, 2, true, ref errorMessage);
-					if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+					if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 					{
 						LogsTools.AddLogToFile(string.Format("Write Coil AskForConfiguration error Slave:{0} register:{1} value:{2} error:{3}", 1, 2, true, errorMessage), Name);
 					}
@@ -1553,7 +1553,7 @@ namespace Calsavex.NIS.Common
 					{
 						LogsTools.AddLogToFile(string.Format("Write Coil AskForConfiguration Slave:{0} register:{1} value:{2} ", 1, 2, true), Name);
 					}
-					if (errorMessage == (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+					if (errorMessage == IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 					{
 						var uri = "ftp://" + IP + "//cfg//";
 						var credential = new NetworkCredential("download", "cfg");
@@ -1625,9 +1625,9 @@ namespace Calsavex.NIS.Common
 						packet.ErrorMessage = Translation.dictionary.Instance["Modbus is not initialized"];
 						return packet;
 					}
-					IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+					IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 					master.WriteSingleCoil(1, 2, true, ref errorMessage);
-					if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+					if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 					{
 						LogsTools.AddLogToFile(string.Format("Write Coil DownloadConfiguration error Slave:{0} register:{1} value:{2} error:{3}", 1, 2, true, errorMessage), Name);
 					}
@@ -1635,7 +1635,7 @@ namespace Calsavex.NIS.Common
 					{
 						LogsTools.AddLogToFile(string.Format("Write Coil DownloadConfiguration Slave:{0} register:{1} value:{2} ", 1, 2, true), Name);
 					}
-					if (errorMessage == (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+					if (errorMessage == IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 					{
 						var uri = "ftp://" + IP + "//cfg//";
 						var credential = new NetworkCredential("download", "cfg");
@@ -1727,9 +1727,9 @@ namespace Calsavex.NIS.Common
 		{
 			if (master != null)
 			{
-				IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+				IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 				master.WriteSingleCoil(1, 0, true, ref errorMessage);
-				if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+				if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 				{
 					LogsTools.AddLogToFile(string.Format("Write Coil Commit error Slave:{0} register:{1} value:{2} error:{3}", 1, 0, true, errorMessage), Name);
 				}
@@ -1747,9 +1747,9 @@ namespace Calsavex.NIS.Common
 		/// </summary>
 		public void Block(byte slaveAdress, UInt16 startAdress)
 		{
-			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 			master.WriteSingleRegister(slaveAdress, startAdress, IntegrationsCommunication.ModbusMaster.BlockVal, ref errorMessage);
-			if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+			if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 			{
 				LogsTools.AddLogToFile(string.Format("Write Coil block error Slave:{0} register:{1} value:{2} error:{3}", slaveAdress, startAdress, true, errorMessage), Name);
 			}
@@ -1761,9 +1761,9 @@ namespace Calsavex.NIS.Common
 
 		public void Unblock(byte slaveAdress, UInt16 startAdress)
 		{
-			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 			master.WriteSingleRegister(slaveAdress, startAdress, IntegrationsCommunication.ModbusMaster.UnblockVal, ref errorMessage);
-			if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+			if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 			{
 				LogsTools.AddLogToFile(string.Format("Write Coil unblock error Slave:{0} register:{1} value:{2} error:{3}", slaveAdress, startAdress, true, errorMessage), Name);
 			}
@@ -1775,9 +1775,9 @@ namespace Calsavex.NIS.Common
 
 		public void TestOn(byte slaveAdress, UInt16 startAdress)
 		{
-			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 			master.WriteSingleRegister(slaveAdress, startAdress, IntegrationsCommunication.ModbusMaster.TestOn, ref errorMessage);
-			if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+			if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 			{
 				LogsTools.AddLogToFile(string.Format("Write Coil testOn error Slave:{0} register:{1} value:{2} error:{3}", slaveAdress, startAdress, true, errorMessage), Name);
 			}
@@ -1789,9 +1789,9 @@ namespace Calsavex.NIS.Common
 
 		public void TestOff(byte slaveAdress, UInt16 startAdress)
 		{
-			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = 0;
+			IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode errorMessage = IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError;
 			master.WriteSingleRegister(slaveAdress, startAdress, IntegrationsCommunication.ModbusMaster.TestOff, ref errorMessage);
-			if (errorMessage != (IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode)0)
+			if (errorMessage != IntegrationsCommunication.Modbus.CommunicationModbusExceptionCode.NoError)
 			{
 				LogsTools.AddLogToFile(string.Format("Write Coil testOff error Slave:{0} register:{1} value:{2} error:{3}", slaveAdress, startAdress, true, errorMessage), Name);
 			}

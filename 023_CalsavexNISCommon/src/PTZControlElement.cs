@@ -135,7 +135,7 @@ namespace Calsavex.NIS.Common
         protected override void SetDefaultScale()
         {
             // Default design height is 560 units, scaled against the visualization default height.
-            this.originalScaleY = 560 / (double)ClientSide.Visualization.DEFAULT_HEIGHT;
+            this.originalScaleY = 560 / ClientSide.Visualization.DEFAULT_HEIGHT;
             this.relativeWidthToHeight = scaleJoystick;
         }
 
@@ -693,7 +693,7 @@ namespace Calsavex.NIS.Common
             // Commands go through the display element; with no display selected the click does
             // nothing.
             if (DisplayElement != null)
-                DisplayElement.PTZCommand((PTZAdvancedOrderType)order, nb);
+                DisplayElement.PTZCommand(order, nb);
         }
         #endregion
     }

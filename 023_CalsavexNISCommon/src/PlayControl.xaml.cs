@@ -27,7 +27,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         enum PlayerActOperation { PlayingForward, PlayingBackward, Pause, Stop, NextFrame, BackFrame }
         public PlayElement MyCurrentPlayElement = null;
-        public PlayElement CurrentPlayElement { set { MyCurrentPlayElement = value as PlayElement; } }
+        public PlayElement CurrentPlayElement { set { MyCurrentPlayElement = value; } }
         ECameraState state = Quasaren.Common.Enums.Devices.ECameraState.NotAvaible;
         TimeSpan visibleBegining;
         TimeSpan visibleEnd;

@@ -1067,8 +1067,8 @@ namespace Calsavex.NIS.Common
 
         private void SetPolon_CentralsInNetwork_Disconnected(long TransCentralNr)
         {
-            var childCentral2 = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetPolonCentralsInNetwork(this.MasterId, TransCentralNr); // TransCentralNr - Id central
-            foreach (Polon cent in childCentral2)
+            var centralsInNetwork = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetPolonCentralsInNetwork(this.MasterId, TransCentralNr); // TransCentralNr - Id central
+            foreach (Polon cent in centralsInNetwork)
             {
                 cent.SetCentral_Disconnected();
             }
@@ -1076,8 +1076,8 @@ namespace Calsavex.NIS.Common
 
         private void SetPolon_CentralsInNetwork_Connected(long TransCentralNr)
         {
-            var childCentral2 = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetPolonCentralsInNetwork(this.MasterId, TransCentralNr); // TransCentralNr - Id central
-            foreach (Polon cent in childCentral2)
+            var centralsInNetwork = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetPolonCentralsInNetwork(this.MasterId, TransCentralNr); // TransCentralNr - Id central
+            foreach (Polon cent in centralsInNetwork)
             {
                 cent.SetCentral_Conected();
             }
@@ -1099,9 +1099,9 @@ namespace Calsavex.NIS.Common
         /// </summary>
         private void SetAllChildrenInNetworkGroup(bool value)
         {
-            var childCentral2 = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetPolonCentralsInNetwork(this.MasterId, this.Id);
-            DiagnosticLogTools.Instance.AddLog(Utilities.Enums.LogSectionType.PolonProtocol, Utilities.Enums.LogsType.Information, $"Centrals in network count: {childCentral2.Count()}");
-            foreach (Calsavex.NIS.Common.Polon central in childCentral2)
+            var centralsInNetwork = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetPolonCentralsInNetwork(this.MasterId, this.Id);
+            DiagnosticLogTools.Instance.AddLog(Utilities.Enums.LogSectionType.PolonProtocol, Utilities.Enums.LogsType.Information, $"Centrals in network count: {centralsInNetwork.Count()}");
+            foreach (Calsavex.NIS.Common.Polon central in centralsInNetwork)
             {
                 if (central != null && !central.TransmissionCentral)
                 {
@@ -1195,7 +1195,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         private void SetAlarmInZone(AppObject ob)
         {
-            AppObject parentOb = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(((SystemElem)((object)ob)).ParentId);
+            AppObject parentOb = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(((SystemElem)ob).ParentId);
             if (parentOb != null && parentOb is PolonZone)
             {
                 if(!ob.HasActive(State.test))
@@ -1234,7 +1234,7 @@ namespace Calsavex.NIS.Common
         /// </summary>
         private void ResetAlarmInZone(AppObject ob)
         {
-            AppObject parentOb = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(((SystemElem)((object)ob)).ParentId);
+            AppObject parentOb = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(((SystemElem)ob).ParentId);
             if (parentOb != null && parentOb is PolonZone)
             {
                 List<AppObject> inputsEWKUCS6000List = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAllChildrenForParentId((parentOb as PolonZone).ParentId).Cast<AppObject>().Where(euiz => euiz is PolonInputEWK && (euiz as PolonInputEWK).Name.Contains(parentOb.Name) || euiz is PolonInputUCS6000 && (euiz as PolonInputUCS6000).ZoneNb == (parentOb as PolonZone).Nb).ToList();
@@ -1446,7 +1446,7 @@ namespace Calsavex.NIS.Common
                         var alarmCachedStateValue = central.GetStateValue(State.alarm);
                         if (alarmCachedStateValue == -1 || alarmCachedStateValue == 0)
                         {
-                            AddPolonDeviceState(packet, central as AppObject, central);
+                            AddPolonDeviceState(packet, central, central);
                             AddEvent(central, packet);
                         }
                     }

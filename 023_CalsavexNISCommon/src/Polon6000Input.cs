@@ -631,7 +631,7 @@ namespace Calsavex.NIS.Common
             get
             {
                 if (_testStates == null)
-                    _testStates = new Torlaren.Integrations.Polon.Common.ElementTestState((UInt16)0);
+                    _testStates = new Torlaren.Integrations.Polon.Common.ElementTestState(0);
                 return _testStates;
             }
             set
@@ -647,7 +647,7 @@ namespace Calsavex.NIS.Common
             get
             {
                 if (_blockStates == null)
-                    _blockStates = new Torlaren.Integrations.Polon.Common.ElementBlockState((UInt16)0);
+                    _blockStates = new Torlaren.Integrations.Polon.Common.ElementBlockState(0);
                 return _blockStates;
             }
             set

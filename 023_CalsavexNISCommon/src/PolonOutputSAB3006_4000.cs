@@ -211,8 +211,8 @@ namespace Calsavex.NIS.Common
                 {
                     // Only one hop is followed. If the linked panel is not itself a transmission
                     // panel, the packet is still handed to it.
-                    long polonId2 = myCentral.TransmisionId;
-                    myCentral = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(polonId2) as Polon;
+                    long transmissionCentralId = myCentral.TransmisionId;
+                    myCentral = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectById(transmissionCentralId) as Polon;
                     if (myCentral != null)
                     {
                         DiagnosticLogTools.Instance.AddLog(LogSectionType.degub, LogsType.diagnostic,

@@ -192,7 +192,7 @@ namespace Calsavex.NIS.Common
                 p.EvKind =(PolonEventStateType) Convert.ToInt32(msg.Substring(22, 2), 16);
                 p.ZoneNb = Convert.ToInt32(msg.Substring(24, 4), 16);
                 p.AdditionalDesc = msg.Substring(28, msg.Length - 28).Replace("\0", String.Empty);
-                if ((int)p.EvKind == 210) Console.WriteLine("second fire alarm " + p.ToString()); 
+                if (p.EvKind == PolonEventStateType.SecondLevelFireAlarm) Console.WriteLine("second fire alarm " + p.ToString()); 
                 if (p.EvKind == PolonEventStateType.FireEventNoAppartment) Console.WriteLine("fire alarm " + p.ToString());
                 if (p.EvKind == PolonEventStateType.EndOfFireEvent) Console.WriteLine("koniec alarmu " + p.ToString());
                 DiagnosticLogTools.Instance.AddLog(LogSectionType.Polon, LogsType.Diagnostic, "StringMessageToPolonPackage: polon packet was created succesfully");

@@ -97,11 +97,11 @@ namespace Calsavex.NIS.Common
         {
             while (listen)
             {
-                bool b1 = SetClientTorlarenConnection();
+                bool clientAccepted = SetClientTorlarenConnection();
                 // A server connection is attempted only after a client is accepted. If it fails,
                 // the accepted client is closed.
-                bool b2 = b1 && SetQUASARENConnection();
-                if (b1 && b2)
+                bool quasarenConnected = clientAccepted && SetQUASARENConnection();
+                if (clientAccepted && quasarenConnected)
                 {
                     // Connections are passed through fields, so this loop must finish with them
                     // before it accepts the next client.
@@ -115,7 +115,7 @@ namespace Calsavex.NIS.Common
                     proxyTransfer.endWorking += ProxyStreams_endWorking;
                     proxyTransfer.StartExchangeData();
                 }
-                else if (b1)
+                else if (clientAccepted)
                 {
                     torlarenClient.Close();
                 }

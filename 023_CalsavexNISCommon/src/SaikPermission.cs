@@ -187,12 +187,11 @@ namespace Calsavex.NIS.Common
             if (obj != null)
                 if (obj != null)
                 {
-                    SaikPermission tmpc = obj as SaikPermission;
-                    if (this.Id != tmpc.Id ||
-                        this.TableId != tmpc.TableId ||
-                        this.Priority != tmpc.Priority ||
-                        this.StartDate != tmpc.StartDate ||
-                        this.EndDate != tmpc.EndDate)
+                    if (this.Id != obj.Id ||
+                        this.TableId != obj.TableId ||
+                        this.Priority != obj.Priority ||
+                        this.StartDate != obj.StartDate ||
+                        this.EndDate != obj.EndDate)
                         result = 1;
                 }
 

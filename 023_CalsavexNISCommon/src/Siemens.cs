@@ -62,7 +62,7 @@ namespace Calsavex.NIS.Common
         public Siemens(string name, int port, uint panelId, uint sourceId, int passwordLength) : base(name)
         {
             this.port = port;
-            this.panelId = (uint)panelId;
+            this.panelId = panelId;
             this.rcdId = sourceId;
             this.passwordLenght = passwordLength;
         }

@@ -415,8 +415,7 @@ namespace Calsavex.NIS.Common
                 myStreamNetwork.Close();
             }
             KernelFactory.Instance.SetState(this, State.connected, false);
-            bool ret = base.Disconnect();
-            return ret;
+            return base.Disconnect();
         }
 
         public override bool SetState(State state, int val)

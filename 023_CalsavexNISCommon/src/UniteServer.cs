@@ -808,9 +808,9 @@ namespace Calsavex.NIS.Common
         {
             foreach (var element in AllPhoneElements)
             {
-                var element1 = AppObjects.Instance.GetAppObjectById(element.Value.Id);
-                if (element1 != null)
-                    element1.SetConnectedState(condition);
+                var appObject = AppObjects.Instance.GetAppObjectById(element.Value.Id);
+                if (appObject != null)
+                    appObject.SetConnectedState(condition);
             }
         }
         private IAlgorithmPacket SetAlgorithm()

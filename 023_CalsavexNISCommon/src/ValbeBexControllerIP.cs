@@ -80,7 +80,7 @@ namespace Calsavex.NIS.Common
                     break;
             }
             // Runs after the switch because it reads the ControllerType just assigned.
-            PossibleDoorCount = ValbeBexStaticTools.GetDoorPossibleCount((ZENRIREN.Entities.Enums.CONTROLLER_TYPE)ControllerType);
+            PossibleDoorCount = ValbeBexStaticTools.GetDoorPossibleCount(ControllerType);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Calsavex.NIS.Common
                     ControllerType = ZENRIREN.Entities.Enums.CONTROLLER_TYPE.INKBOARD_ETH;
                     break;
             }
-            PossibleDoorCount = ValbeBexStaticTools.GetDoorPossibleCount((ZENRIREN.Entities.Enums.CONTROLLER_TYPE)ControllerType);
+            PossibleDoorCount = ValbeBexStaticTools.GetDoorPossibleCount(ControllerType);
         }
 
         #region IAccessController Members

@@ -397,7 +397,7 @@ namespace Calsavex.NIS.Common
 
 					if (sector == null)
 					{
-						sector = new VaryaSector(VaryaSectorGroupItem.Id, (VaryaJSONSector)item);
+						sector = new VaryaSector(VaryaSectorGroupItem.Id, item);
 
 						sector.VaryaElement = ObvariaElementType.SectorManual;
 						sector.VaryaDeviceId = item.SectorId;

@@ -1043,8 +1043,7 @@ namespace Calsavex.NIS.Common
 
         private double CalculateRotationAngle(Point center, Point destination, double initialAngle)
         {
-            double result = CalculateAngle(destination, center) - initialAngle;
-            return result;
+            return CalculateAngle(destination, center) - initialAngle;
         }
 
         private void CalculateNodesAfterRotation(double angle)

@@ -77,7 +77,7 @@ namespace Calsavex.NIS.Common
                 {
                     LogsTools.AddErrorToFileWithInnerExceptions("Colour convertor: ", exc);
                 }
-                return Color.FromRgb((byte)(0), (byte)(0), (byte)(0));
+                return Color.FromRgb(0, 0, 0);
 
             }
             set
@@ -101,7 +101,7 @@ namespace Calsavex.NIS.Common
                 {
                     LogsTools.AddErrorToFileWithInnerExceptions("Colour convertor: ", exc);
                 }
-                return Color.FromRgb((byte)(0), (byte)(0), (byte)(0));
+                return Color.FromRgb(0, 0, 0);
             }
             set
             {

@@ -50,8 +50,8 @@ namespace Calsavex.NIS.Common
             Queue<Log> cachce = new Queue<Log>();
             try
             {
-                bool flag = true;
-                while (flag)
+                bool running = true;
+                while (running)
                 {
                     Log newLog;
                     if (GetLog(out newLog))
@@ -66,7 +66,7 @@ namespace Calsavex.NIS.Common
                     {
                         if (cachce.Count > 0)
                             saveToDB(cachce);
-                        flag = !token.IsCancellationRequested;
+                        running = !token.IsCancellationRequested;
                     }
                 }
             }
@@ -78,10 +78,10 @@ namespace Calsavex.NIS.Common
 
         private bool IsTimeOut()
         {
-            bool r = stopwatch.ElapsedMilliseconds > timeOutToWaitForSave;
-            if (r) 
+            bool timedOut = stopwatch.ElapsedMilliseconds > timeOutToWaitForSave;
+            if (timedOut) 
                 Console.WriteLine("ok");
-            return r;
+            return timedOut;
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Calsavex.NIS.Common
 
         private void GetLogAndSafeToFile()
         {
-            bool flag = true;
+            bool running = true;
             // The file is opened in append mode with shared read and write, so it can be read
             // while it is being written and a reopened writer for the same day adds to it.
             using (FileStream fs = System.IO.File.Open(LogsTools.LogPath + keyDate.ToString("yyyy_MM_dd") + ".xml", FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
@@ -51,7 +51,7 @@ namespace Calsavex.NIS.Common
                 {
                     // Ends only when GetLog returns false, which happens only after Stop; Take
                     // otherwise blocks indefinitely.
-                    while (flag)
+                    while (running)
                     {
                         Log log;
                         if (GetLog(out log))
@@ -59,7 +59,7 @@ namespace Calsavex.NIS.Common
                             SaveToFile(log, file);
                         }
                         else
-                            flag = false;
+                            running = false;
                     }
                 }
             }
