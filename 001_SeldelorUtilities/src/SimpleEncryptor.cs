@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
 
@@ -105,7 +106,18 @@ namespace Seldelor.Utilities
             Rijndael.Mode = CipherMode.ECB;
             Rijndael.BlockSize = 256;
             Rijndael.Padding = PaddingMode.Zeros;
-            BinaryFormatter = new BinaryFormatter();
+            BinaryFormatter = new BinaryFormatter { Binder = new StringOnlyBinder() };
+        }
+
+        /// <summary>
+        /// only strings are encrypted here, and a string is read without a type lookup, so every named type is refused
+        /// </summary>
+        private sealed class StringOnlyBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                throw new SerializationException("Type not allowed: " + typeName);
+            }
         }
     }
 }

@@ -120,6 +120,9 @@ namespace Torlaren.Tests
             var text = Seldelor.Utilities.SimpleEncryptor.EncryptToString("secret");
             Assert.NotEqual("secret", text);
             Assert.Equal("secret", Seldelor.Utilities.SimpleEncryptor.DecryptFromString(text));
+            // Only strings are stored this way: an object of a named type is not read back.
+            var list = Seldelor.Utilities.SimpleEncryptor.EncryptToString(new List<int> { 1 });
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Seldelor.Utilities.SimpleEncryptor.DecryptFromString<List<int>>(list));
             Assert.Equal(42, Seldelor.Utilities.Security.SimpleEncryptor.DecryptNumeric(Seldelor.Utilities.Security.SimpleEncryptor.EncryptNumeric(42)));
             // Values whose encrypted form wraps past int.MaxValue decode too.
             Assert.Equal(200000000, Seldelor.Utilities.SimpleEncryptor.DecryptNumeric(Seldelor.Utilities.SimpleEncryptor.EncryptNumeric(200000000)));
