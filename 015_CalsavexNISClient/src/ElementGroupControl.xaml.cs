@@ -43,7 +43,7 @@ namespace Calsavex.NIS.Client
                 {
                     if (this.element == null)
                     {
-                        element = new ElementGroup(nTextBoxName.Value, element.ParentId);
+                        element = new ElementGroup(nTextBoxName.Value, 0);
                     }
                     else
                     {
