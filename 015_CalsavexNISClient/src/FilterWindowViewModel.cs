@@ -950,6 +950,10 @@ namespace Calsavex.NIS.Client
         {
             Check(deviceAdapters, true);
 			Filter.IncludedDeviceIds.Clear();
+			foreach (var item in deviceAdapters)
+			{
+				Filter.IncludedDeviceIds.Add(item.Element.Id);
+			}
             SetFilter();
             RecreateLogTypes();
         }
@@ -958,10 +962,6 @@ namespace Calsavex.NIS.Client
         {
 			Check(deviceAdapters, false);
 			Filter.IncludedDeviceIds.Clear();
-			foreach (var item in deviceAdapters)
-			{
-				Filter.IncludedDeviceIds.Add(item.Element.Id);
-			}
 			SetFilter();
             RecreateLogTypes();
         }
