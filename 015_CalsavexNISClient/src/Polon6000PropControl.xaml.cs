@@ -47,8 +47,8 @@ namespace Calsavex.NIS.Client
             if (viewModel != null)
             {
                 viewModel.InitData();
+                hasError = !viewModel.HasErrors;
             }
-            hasError = !viewModel.HasErrors;
         }
 
         public Polon6000PropControl(Polon6000 polon, List<AppObject> appObjects, ConfigDevices config)
