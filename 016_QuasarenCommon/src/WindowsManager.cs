@@ -27,9 +27,7 @@ namespace Quasaren.Common
         }
         public void ShowScreenshotsViewer()
         {
-            // The field is read before the create delegate runs, so a form created by this call is
-            // not shown until the next Show call.
-            TryShowForm(screenshotsViewerForm, CreateFormScreenshotsViewer);
+            TryShowForm(ref screenshotsViewerForm, CreateFormScreenshotsViewer);
         }
 
         private Form recordingsInfoForm;
@@ -41,7 +39,7 @@ namespace Quasaren.Common
         }
         public void ShowRecordingsInfo()
         {
-            TryShowForm(recordingsInfoForm, CreateFormRecordingsInfo);
+            TryShowForm(ref recordingsInfoForm, CreateFormRecordingsInfo);
         }
 
         private Form mapViewer;
@@ -53,7 +51,7 @@ namespace Quasaren.Common
         }
         public void ShowMapViewer()
         {
-            TryShowForm(mapViewer, CreateFormMapViewer);
+            TryShowForm(ref mapViewer, CreateFormMapViewer);
         }
         private Form mapEditForm;
         public CreateFormDelegate CreateFormMapEdit;
@@ -64,7 +62,7 @@ namespace Quasaren.Common
         }
         public void ShowMapEditor()
         {
-            TryShowForm(mapEditForm, CreateFormMapEdit);
+            TryShowForm(ref mapEditForm, CreateFormMapEdit);
         }
 
         private Form playbackServerDiagnosticForm;
@@ -76,7 +74,7 @@ namespace Quasaren.Common
         }
         public void ShowPlaybackServerDiagnostic()
         {
-            TryShowForm(playbackServerDiagnosticForm, CreateFormPlaybackServerDiagnostic);
+            TryShowForm(ref playbackServerDiagnosticForm, CreateFormPlaybackServerDiagnostic);
         }
 
         private Form rtspDiagnosticForm;
@@ -88,7 +86,7 @@ namespace Quasaren.Common
         }
         public void ShowRtspDiagnostic()
         {
-            TryShowForm(rtspDiagnosticForm, CreateFormRtspDiagnostic);
+            TryShowForm(ref rtspDiagnosticForm, CreateFormRtspDiagnostic);
         }
         
         private Form quasarenServerDiagnosticForm;
@@ -100,7 +98,7 @@ namespace Quasaren.Common
         }
         public void ShowQuasarenServerDiagnostic()
         {
-            TryShowForm(quasarenServerDiagnosticForm, CreateFormQuasarenServerDiagnostic);
+            TryShowForm(ref quasarenServerDiagnosticForm, CreateFormQuasarenServerDiagnostic);
         }
 
         private Form rtspServerForm;
@@ -112,7 +110,7 @@ namespace Quasaren.Common
         }
         public void ShowRtspServer()
         {
-            TryShowForm(rtspServerForm, CreateFormRtspServer);
+            TryShowForm(ref rtspServerForm, CreateFormRtspServer);
         }
 
         private Form recorderForm;
@@ -124,7 +122,7 @@ namespace Quasaren.Common
         }
         public void ShowRecorder()
         {
-            TryShowForm(recorderForm, CreateFormRecorder);
+            TryShowForm(ref recorderForm, CreateFormRecorder);
         }
 
         private Form configForm;
@@ -136,7 +134,7 @@ namespace Quasaren.Common
         }
         public void ShowConfiguration()
         {
-            TryShowForm(configForm, CreateFormConfiguration);
+            TryShowForm(ref configForm, CreateFormConfiguration);
         }
 
         private Form deviceListForm;
@@ -151,7 +149,7 @@ namespace Quasaren.Common
         }
         public void ShowDevices()
         {
-            TryShowForm(deviceListForm, CreateFormDevices);
+            TryShowForm(ref deviceListForm, CreateFormDevices);
         }
 
         private Form devicesGroupsListForm;
@@ -166,7 +164,7 @@ namespace Quasaren.Common
         }
         public void ShowDevicesGroups()
         {
-            TryShowForm(devicesGroupsListForm, CreateStreamsGroupsForm);
+            TryShowForm(ref devicesGroupsListForm, CreateStreamsGroupsForm);
         }
 
         public CreateFormDelegate CreateImageEventsForm;
@@ -181,9 +179,7 @@ namespace Quasaren.Common
         }
         public void ShowImageEventsForm()
         {
-            // This passes the property, so a disposed form arrives here as null and the create
-            // delegate runs again.
-            TryShowForm(ImageEventsForm, CreateImageEventsForm);
+            TryShowForm(ref imageEventsForm, CreateImageEventsForm);
         }
 
         private Form playerForm;
@@ -209,7 +205,7 @@ namespace Quasaren.Common
         public void ShowPlayer()
         {
             // Brings the player back from the auto-hide strip so it stays open while in use.
-            TryShowForm(playerForm, CreateFormPlayer);
+            TryShowForm(ref playerForm, CreateFormPlayer);
             if (PlayerForm != null)
             {
                 // Queued on the form's thread so it runs after the show has finished. Any failure,
@@ -271,7 +267,7 @@ namespace Quasaren.Common
         }
         public void ShowVideo1()
         {
-            TryShowForm(video1Form, CreateFormVideo1);
+            TryShowForm(ref video1Form, CreateFormVideo1);
         }
         public IVideoForm Video1
         {
@@ -307,7 +303,7 @@ namespace Quasaren.Common
 
         public void ShowVideo2()
         {
-            TryShowForm(video2Form, CreateFormVideo2);
+            TryShowForm(ref video2Form, CreateFormVideo2);
         }
 
         private Form video3Form;
@@ -319,7 +315,7 @@ namespace Quasaren.Common
         }
         public void ShowVideo3()
         {
-            TryShowForm(video3Form, CreateFormVideo3);
+            TryShowForm(ref video3Form, CreateFormVideo3);
         }
         public IVideoForm Video3
         {
@@ -335,7 +331,7 @@ namespace Quasaren.Common
         }
         public void ShowVideo4()
         {
-            TryShowForm(video4Form, CreateFormVideo4);
+            TryShowForm(ref video4Form, CreateFormVideo4);
         }
         public IVideoForm Video4
         {
@@ -351,7 +347,7 @@ namespace Quasaren.Common
         }
         public void ShowVideo5()
         {
-            TryShowForm(video5Form, CreateFormVideo5);
+            TryShowForm(ref video5Form, CreateFormVideo5);
         }
         public IVideoForm Video5
         {
@@ -367,7 +363,7 @@ namespace Quasaren.Common
         }
         public void ShowVideo6()
         {
-            TryShowForm(video6Form, CreateFormVideo6);
+            TryShowForm(ref video6Form, CreateFormVideo6);
         }
         public IVideoForm Video6
         {
@@ -388,7 +384,7 @@ namespace Quasaren.Common
         
         public void ShowVideoController()
         {
-            TryShowForm(videoControllerForm, CreateFormVideoController);
+            TryShowForm(ref videoControllerForm, CreateFormVideoController);
         }
 
         /// <summary>
@@ -407,7 +403,7 @@ namespace Quasaren.Common
         }
         public void ShowPTZ()
         {
-            TryShowForm(formPTZ, CreateFormPTZ);
+            TryShowForm(ref formPTZ, CreateFormPTZ);
         }
 
         private Form formPOS;
@@ -419,7 +415,7 @@ namespace Quasaren.Common
         }
         public void ShowPOS()
         {
-            TryShowForm(formPOS, CreateFormPOS);
+            TryShowForm(ref formPOS, CreateFormPOS);
         }
 
        
@@ -432,7 +428,7 @@ namespace Quasaren.Common
         }
         public void ShowPOSCFG()
         {
-            TryShowForm(formPOSCFG, CreateFormPOSCFG);
+            TryShowForm(ref formPOSCFG, CreateFormPOSCFG);
         }
 
         
@@ -448,7 +444,7 @@ namespace Quasaren.Common
 
         public void ShowDiagnostic()
         {
-            TryShowForm(diagForm, CreateFormDiagnostic);
+            TryShowForm(ref diagForm, CreateFormDiagnostic);
         }
 
         private Form digitalIOForm;
@@ -462,7 +458,7 @@ namespace Quasaren.Common
 
         public void ShowDigitalIO()
         {
-            TryShowForm(digitalIOForm, CreateFormIO);
+            TryShowForm(ref digitalIOForm, CreateFormIO);
         }
 
         private Form formServersConf;
@@ -475,7 +471,7 @@ namespace Quasaren.Common
 
         public void ShowServersConfiguration()
         {
-            TryShowForm(formServersConf, CreateFormServersConfig);
+            TryShowForm(ref formServersConf, CreateFormServersConfig);
         }
 
         private Form formLogs;
@@ -488,7 +484,7 @@ namespace Quasaren.Common
 
         public void ShowLogs()
         {
-            TryShowForm(formLogs, CreateFormLogs);
+            TryShowForm(ref formLogs, CreateFormLogs);
         }
 
         private Form inputOuputForm;
@@ -500,7 +496,7 @@ namespace Quasaren.Common
         }
         public void ShowInputOutputConfiguration()
         {
-            TryShowForm(inputOuputForm, CreateFormInputOutputConfig);
+            TryShowForm(ref inputOuputForm, CreateFormInputOutputConfig);
         }
 
         private Form currentLogsForm;
@@ -512,7 +508,7 @@ namespace Quasaren.Common
         }
         public void ShowCurrentLogs()
         {
-            TryShowForm(currentLogsForm, CreateFormCurrentLog);
+            TryShowForm(ref currentLogsForm, CreateFormCurrentLog);
         }
 
 
@@ -530,7 +526,7 @@ namespace Quasaren.Common
 
         public void ShowAviExport()
         {
-            TryShowForm(aviExportForm, CreateFormAviExport);
+            TryShowForm(ref aviExportForm, CreateFormAviExport);
         }
 
         private Form datExportForm;
@@ -547,7 +543,7 @@ namespace Quasaren.Common
 
         public void ShowDatExport()
         {
-            TryShowForm(datExportForm, CreateFormDatExport);
+            TryShowForm(ref datExportForm, CreateFormDatExport);
         }
 
         private Form recordExportForm;
@@ -564,7 +560,7 @@ namespace Quasaren.Common
 
         public void ShowRecordExport()
         {
-            TryShowForm(recordExportForm, CreateFormRecordExport);
+            TryShowForm(ref recordExportForm, CreateFormRecordExport);
         }
 
 
@@ -585,7 +581,7 @@ namespace Quasaren.Common
         /// The delegate must assign the form through its property setter and return true. A false
         /// return stops the show.
         /// </summary>
-        private void TryShowForm(Form form, CreateFormDelegate createFunction)
+        private void TryShowForm(ref Form form, CreateFormDelegate createFunction)
         {
             if (form == null || form.IsDisposed)
             {
@@ -597,8 +593,7 @@ namespace Quasaren.Common
                 else
                     return;
             }
-            // The local parameter still holds the value from before creation, so this shows only a
-            // form that already existed.
+            // The form is passed by ref, so a form created just now through the setter is shown too.
             if (form != null && !(form.IsDisposed))
             {
                 ShowFormSafe(form);

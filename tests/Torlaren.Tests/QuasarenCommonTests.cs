@@ -3,6 +3,9 @@ using System.Drawing;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Quasaren.Common;
 using Quasaren.Common.Base;
 using Quasaren.Common.Base.DataStream;
 using Quasaren.Common.Base.Devices;
@@ -124,6 +127,38 @@ namespace Torlaren.Tests
             run.IsMotion = false;
             run.FrameDateTime = new DateTime(2024, 3, 12, 14, 0, 0);
             Assert.True(schedule.Record(run, false));
+        }
+
+        [Fact]
+        public void CommandStreamReadReturnsWhenThePeerClosesMidway()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var peer = new TcpClient())
+            {
+                peer.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (TcpClient server = listener.AcceptTcpClient())
+                using (var stream = new CommandStream(server.GetStream()))
+                {
+                    listener.Stop();
+                    peer.GetStream().Write(new byte[] { 1, 2, 3 }, 0, 3);
+                    peer.Close();
+                    var read = Task.Run(() => stream.Read(new byte[10], 0, 10));
+                    Assert.True(read.Wait(5000), "Read did not return after the peer closed");
+                }
+            }
+        }
+
+        [Fact]
+        public void WindowsManagerShowsAWindowCreatedByTheSameCall()
+        {
+            using (var manager = new WindowsManager())
+            {
+                manager.CreateFormLogs = () => { manager.LogForm = new Form(); return true; };
+                manager.ShowLogs();
+                Assert.True(manager.LogForm.Visible);
+                manager.LogForm.Dispose();
+            }
         }
 
         [Fact]

@@ -148,14 +148,15 @@ namespace Quasaren.Common.Base.DataStream
         {
             int pos = UpdateBufferSize(count);
 
-            int reads = 0;
+            int reads = 0, read;
             do
             {
-                reads += StreamSource.Read(buff, reads, count - reads);
+                read = StreamSource.Read(buff, reads, count - reads);
 
-                if (reads < 1)
+                if (read < 1)
                     return; //nessun dato letto
 
+                reads += read;
             } while (reads < count);
 
             //inserisce i dati letti nella memoria stream
