@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace Calsavex.NIS.Common
 {
@@ -17,6 +19,28 @@ namespace Calsavex.NIS.Common
         {
             Type = type;
             Value = value;
+        }
+    }
+
+    /// <summary>
+    /// restricts binary deserialization to the types of the simulator messages
+    /// </summary>
+    public sealed class MessageSimBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName, false);
+            if (type != null && IsAllowed(type)) return type;
+            throw new SerializationException("Type not allowed: " + typeName);
+        }
+
+        // the messages hold their own types, lists and arrays of them, strings, numbers and ids
+        private static bool IsAllowed(Type type)
+        {
+            if (type.IsArray) return IsAllowed(type.GetElementType());
+            if (type.IsGenericType)
+                return type.GetGenericTypeDefinition() == typeof(List<>) && IsAllowed(type.GetGenericArguments()[0]);
+            return type.IsPrimitive || type == typeof(string) || type == typeof(Guid) || type.Assembly == typeof(MessageSim).Assembly;
         }
     }
 }

@@ -335,7 +335,7 @@ namespace Calsavex.NIS.Common
         {
             if (bf == null)
             {
-                bf = new BinaryFormatter();
+                bf = new BinaryFormatter { Binder = new MessageSimBinder() };
             }
 
             MessageSim rMsg = new MessageSim();

@@ -113,7 +113,7 @@ namespace Calsavex.NIS.Simulator
 
         private void Serve(TcpClient client)
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new MessageSimBinder() };
             bool accepted = false;
             using (client)
             {

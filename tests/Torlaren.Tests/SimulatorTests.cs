@@ -92,6 +92,19 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void MessageCarryingATypeOffTheListIsRefused()
+        {
+            // The simulator answers a plain message, refuses one holding a Version and lets the server go.
+            var server = Connect("KD");
+            Assert.NotNull(server.Send(new MessageSim(MessageTypeSim.setActualId, null)));
+            Assert.Null(server.Send(new MessageSim(MessageTypeSim.setActualId, new Version(1, 0))));
+
+            // The server refuses a list holding an element of a type from outside the simulator messages.
+            DeviceSims.Instance.AddDeviceSim(new OtherElement { Id = ++s_lastId, ParentId = _panel.Id });
+            Assert.Null(Connect("KD").Send(new MessageSim(MessageTypeSim.getList, new TypeSimulator(5, "KD"))));
+        }
+
+        [Fact]
         public void SavedPanelsComeBackWithTheirElementsAndLanguage()
         {
             var folder = Path.Combine(Path.GetTempPath(), "simulator-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
@@ -135,6 +148,11 @@ namespace Torlaren.Tests
             public bool Open() => Connect();
 
             public MessageSim Send(MessageSim message) => SendAndRead(message);
+        }
+
+        [Serializable]
+        private class OtherElement : SystemElem
+        {
         }
     }
 }
