@@ -175,6 +175,9 @@ namespace Torlaren.Tests
             Assert.Null(server.CaltetoDBUserDelete(read));
             Assert.Empty(server.GetCaltetoUsers());
             Assert.StartsWith("Calteto Error Code: 4,", server.CaltetoDBUserDelete(read));
+
+            Assert.Null(server.CaltetoDBUserInsert(new CaltetoDBUser { ExtUserID = "U2", LastName = "Smith & <Sons>" }));
+            Assert.Equal("Smith & <Sons>", (string)host.GetUser("U2").Element("LastName"));
         }
 
         [Fact]

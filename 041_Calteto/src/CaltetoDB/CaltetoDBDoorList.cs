@@ -145,10 +145,10 @@ namespace Calteto.CaltetoDB
         {
             string message = requestCall;
             // A null or empty start ID drops the tag so the listing starts at the first door; the
-            // value is concatenated without escaping.
+            // value is concatenated XML-escaped.
             if (!string.IsNullOrEmpty(StartigFromDoorID))
             {
-                message += "<StartingFromExtDoorID>" + StartigFromDoorID + "</StartingFromExtDoorID>";
+                message += "<StartingFromExtDoorID>" + System.Security.SecurityElement.Escape(StartigFromDoorID) + "</StartingFromExtDoorID>";
             }
             // MaxCount is always written, even when it is 0.
             message += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>" + requestCallRest;

@@ -131,11 +131,11 @@ namespace Calteto.CaltetoDB
         {
             string message = requestCall;
             // The start tag is left out when the ID is null or empty, so the first page starts
-            // from the beginning. The value is concatenated raw, so characters such as < or & in
-            // it would break the request XML.
+            // from the beginning. The value is XML-escaped, so characters such as < or & in it
+            // cannot break the request XML.
             if (!string.IsNullOrEmpty(StartigFromFunctionID))
             {
-                message += "<StartingFromFunctionID>" + StartigFromFunctionID + "</StartingFromFunctionID>";
+                message += "<StartingFromFunctionID>" + System.Security.SecurityElement.Escape(StartigFromFunctionID) + "</StartingFromFunctionID>";
             }
             // MaxCount is always sent, even when it is 0, and the rest of the parameters must
             // follow it before the closing tags.

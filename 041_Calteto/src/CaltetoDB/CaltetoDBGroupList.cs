@@ -70,7 +70,7 @@ namespace Calteto.CaltetoDB
             string message = requestCall;
             // The first page has no start ID; later pages resume from the ID set by the caller.
             if (!string.IsNullOrEmpty(StartingFromExtGroupID))
-                message += "<StartingFromExtGroupID>" + StartingFromExtGroupID + "</StartingFromExtGroupID>";
+                message += "<StartingFromExtGroupID>" + System.Security.SecurityElement.Escape(StartingFromExtGroupID) + "</StartingFromExtGroupID>";
 
             message += "<MaxCount>" + MaxCount + "</MaxCount>";
             message += requestCallRest;

@@ -109,10 +109,10 @@ namespace Calteto.CaltetoDB
         {
             string message = requestCall;
             // With no start ID, the start tag is left out and the listing begins at the first
-            // room. The ID is inserted unescaped.
+            // room. The ID is inserted XML-escaped.
             if (!string.IsNullOrEmpty(StartigFromDoorID))
             {
-                message += "<StartingFromExtDoorID>" + StartigFromDoorID + "</StartingFromExtDoorID>";
+                message += "<StartingFromExtDoorID>" + System.Security.SecurityElement.Escape(StartigFromDoorID) + "</StartingFromExtDoorID>";
             }
             message += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>" + requestCallRest;
 

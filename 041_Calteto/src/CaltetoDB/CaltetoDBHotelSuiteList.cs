@@ -102,11 +102,10 @@ namespace Calteto.CaltetoDB
         public override string GetRequestXML()
         {
             string message = requestCall;
-            // The start tag is omitted for a null or empty ID; the value is written without
-            // escaping.
+            // The start tag is omitted for a null or empty ID; the value is written XML-escaped.
             if (!string.IsNullOrEmpty(StartigFromDoorID))
             {
-                message += "<StartingFromExtDoorID>" + StartigFromDoorID + "</StartingFromExtDoorID>";
+                message += "<StartingFromExtDoorID>" + System.Security.SecurityElement.Escape(StartigFromDoorID) + "</StartingFromExtDoorID>";
             }
             message += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>" + requestCallRest;
 

@@ -129,10 +129,10 @@ namespace Calteto.CaltetoDB
         {
             string message = requestCall;
             // Without a start ID, the tag is dropped and reading starts from the beginning. The ID
-            // is concatenated without escaping.
+            // is concatenated XML-escaped.
             if (!string.IsNullOrEmpty(StartigFromLocationID))
             {
-                message += "<StartingFromLocationID>" + StartigFromLocationID + "</StartingFromLocationID>";
+                message += "<StartingFromLocationID>" + System.Security.SecurityElement.Escape(StartigFromLocationID) + "</StartingFromLocationID>";
             }
             message += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>" + requestCallRest;
 

@@ -118,10 +118,10 @@ namespace Calteto.CaltetoDB
         {
             string message = requestCall;
             // A null or empty start ID omits the tag so the first page is returned; the value is
-            // not escaped.
+            // XML-escaped.
             if (!string.IsNullOrEmpty(StartigFromDoorID))
             {
-                message += "<StartingFromExtDoorID>" + StartigFromDoorID + "</StartingFromExtDoorID>";
+                message += "<StartingFromExtDoorID>" + System.Security.SecurityElement.Escape(StartigFromDoorID) + "</StartingFromExtDoorID>";
             }
             message += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>" + requestCallRest;
 

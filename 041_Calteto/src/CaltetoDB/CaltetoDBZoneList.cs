@@ -131,11 +131,10 @@ namespace Calteto.CaltetoDB
         public override string GetRequestXML()
         {
             string message = requestCall;
-            // The start tag is left out for a null or empty ID; the value is inserted without
-            // escaping.
+            // The start tag is left out for a null or empty ID; the value is inserted XML-escaped.
             if (!string.IsNullOrEmpty(StartigFromZoneID))
             {
-                message += "<StartingFromExtZoneID>" + StartigFromZoneID + "</StartingFromExtZoneID>";
+                message += "<StartingFromExtZoneID>" + System.Security.SecurityElement.Escape(StartigFromZoneID) + "</StartingFromExtZoneID>";
             }
             message += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>" + requestCallRest;
 

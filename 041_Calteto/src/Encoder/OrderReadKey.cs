@@ -119,7 +119,7 @@ namespace Calteto.Encoder
             string res = "";
             res = "<Params>";
             if (!String.IsNullOrEmpty(EncoderID))
-                 res += "<EncoderID>" + EncoderID + "</EncoderID>";
+                 res += "<EncoderID>" + System.Security.SecurityElement.Escape(EncoderID) + "</EncoderID>";
             if (Timeout > 0)
                 res += "<Timeout>" + Timeout + "</Timeout>";
             if (ReturnROMCode)

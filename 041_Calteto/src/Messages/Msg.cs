@@ -162,7 +162,7 @@ namespace Calteto.Messages
                             var attrib = item.GetCustomAttribute(typeof(XmlArrayItemAttribute), false) as XmlArrayItemAttribute;
                             foreach (var l in list)
                             {
-                                listXML += XmlElem(attrib.ElementName, l);
+                                listXML += XmlElem(attrib.ElementName, System.Security.SecurityElement.Escape(l));
                             }
                             if (listXML != "")
                                 myObjectInXml += XmlElem(xmlName, listXML);
@@ -216,7 +216,7 @@ namespace Calteto.Messages
                     // isNull is false for them.
                     if ((newValue != OldValue) || (null == myOldObject))
                     {
-                        myObjectInXml += XmlElem(xmlName, newValue, isNull);
+                        myObjectInXml += XmlElem(xmlName, System.Security.SecurityElement.Escape(newValue), isNull);
                     }
                 }
                 // Return the XML
@@ -229,7 +229,8 @@ namespace Calteto.Messages
         }
         /// <summary>
         /// Empty or null value: returns "" unless setNull, in which case it returns "&lt;elem
-        /// /&gt;". The value is inserted as given, without escaping.
+        /// /&gt;". The value is inserted as given, without escaping; callers escape plain text
+        /// values before passing them, since the value may also be XML already built.
         /// </summary>
         public string XmlElem(string elem, string value, bool setNull = false)
         {

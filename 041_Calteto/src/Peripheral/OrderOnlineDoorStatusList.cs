@@ -76,7 +76,7 @@ namespace Calteto.Peripheral
 				
 				requestParams += "<ExtDoorIDList>";
 				foreach (string doorID in ExtDoorIDList){
-					requestParams += "<ExtDoorID>" + doorID + "</ExtDoorID>";
+					requestParams += "<ExtDoorID>" + System.Security.SecurityElement.Escape(doorID) + "</ExtDoorID>";
 				}	
 				requestParams += "</ExtDoorIDList>";
 			}

@@ -98,7 +98,7 @@ namespace Calteto.Peripheral
 				
 				requestParams += "<ExtDoorIDList>";
 				foreach (string doorID in ExtDoorIDList){
-					requestParams += "<ExtDoorID>" + doorID + "</ExtDoorID>";
+					requestParams += "<ExtDoorID>" + System.Security.SecurityElement.Escape(doorID) + "</ExtDoorID>";
 				}	
 				requestParams += "</ExtDoorIDList>";
 			}
@@ -108,7 +108,7 @@ namespace Calteto.Peripheral
 				
 				requestParams += "<DoorNameList>";
 				foreach (string doorName in DoorNameList){
-					requestParams += "<DoorID>" + doorName + "</DoorID>";
+					requestParams += "<DoorID>" + System.Security.SecurityElement.Escape(doorName) + "</DoorID>";
 				}	
 				requestParams += "</DoorNameList>";
 			}

@@ -92,7 +92,7 @@ namespace Calteto.CaltetoDB.Calendars
 			requestParams += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>";
 			// With no starting ID the server begins from the first calendar.
 			if (StartingFromCalendarID != null && StartingFromCalendarID != ""){
-				requestParams += "<StartingFromCalendarID>" + StartingFromCalendarID + "</StartingFromCalendarID>";
+				requestParams += "<StartingFromCalendarID>" + System.Security.SecurityElement.Escape(StartingFromCalendarID) + "</StartingFromCalendarID>";
 			}	
 			requestParams += requestCallRest;
 			

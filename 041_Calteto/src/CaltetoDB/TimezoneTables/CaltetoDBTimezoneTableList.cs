@@ -105,7 +105,7 @@ namespace Calteto.CaltetoDB.TimezoneTables
 			// MaxCount is always sent, 0 when unset.
 			requestParams += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>";
 			if (StartingFromTimezoneTableID != null && StartingFromTimezoneTableID != ""){
-				requestParams += "<StartingFromTimezoneTableID>" + StartingFromTimezoneTableID + "</StartingFromTimezoneTableID>";
+				requestParams += "<StartingFromTimezoneTableID>" + System.Security.SecurityElement.Escape(StartingFromTimezoneTableID) + "</StartingFromTimezoneTableID>";
 			}	
 			requestParams += requestCallRest;
 			

@@ -247,7 +247,7 @@ namespace Calteto.CaltetoDB.Users
 			
 			// Without a starting ID the server begins from the first user.
 			if (StartingFromExtUserID != null && StartingFromExtUserID != ""){
-				requestParams += "<StartingFromExtUserID>" + StartingFromExtUserID + "</StartingFromExtUserID>";
+				requestParams += "<StartingFromExtUserID>" + System.Security.SecurityElement.Escape(StartingFromExtUserID) + "</StartingFromExtUserID>";
 			}			
 			// MaxCount is always sent, including 0 when it was never set.
 			requestParams += "<MaxCount>" + MaxCount.ToString() + "</MaxCount>";

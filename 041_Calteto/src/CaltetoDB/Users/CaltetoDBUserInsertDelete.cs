@@ -124,7 +124,7 @@ namespace Calteto.CaltetoDB.Users
         {
             string message = requestCall;
             // The only parameter the delete sends is the user's external ID.
-            message += XmlElem("ExtUserID", ExtUserID);
+            message += XmlElem("ExtUserID", System.Security.SecurityElement.Escape(ExtUserID));
             message += requestCallRest;
 
             return CreateMessage(message);

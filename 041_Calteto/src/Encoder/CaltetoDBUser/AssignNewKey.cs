@@ -61,9 +61,9 @@ namespace Calteto.Encoder.CaltetoDBUser
         {
             string requestxml = requestCall;
             // ExtUserID is always sent, even when empty. The other fields are optional.
-            requestxml += "<ExtUserID>" + ExtUserID + "</ExtUserID>";
+            requestxml += "<ExtUserID>" + System.Security.SecurityElement.Escape(ExtUserID) + "</ExtUserID>";
             if (!String.IsNullOrEmpty(EncoderID))
-                requestxml += "<EncoderID>" + EncoderID + "</EncoderID>";
+                requestxml += "<EncoderID>" + System.Security.SecurityElement.Escape(EncoderID) + "</EncoderID>";
             if (Timeout > 0)
                 requestxml += "<Timeout>" + Timeout + "</Timeout>";
             // ReturnROMCode is an int here; any positive value is sent as given.

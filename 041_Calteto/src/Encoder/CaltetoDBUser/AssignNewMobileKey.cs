@@ -45,7 +45,7 @@ namespace Calteto.Encoder.CaltetoDBUser
         {
             string requestxml = requestCall;
             // The only parameter; it is sent even when empty.
-            requestxml += "<ExtUserID>" + ExtUserID + "</ExtUserID>";
+            requestxml += "<ExtUserID>" + System.Security.SecurityElement.Escape(ExtUserID) + "</ExtUserID>";
             requestxml += requestCallRest;
             return CreateMessage(requestxml);
         }

@@ -46,7 +46,7 @@ namespace Calteto.Encoder.CaltetoDBUser
             string requestxml = requestCall;
             // The only parameter, and the request carries no encoder ID, timeout or ROM-code
             // options.
-            requestxml += "<ExtUserID>" + ExtUserID + "</ExtUserID>";
+            requestxml += "<ExtUserID>" + System.Security.SecurityElement.Escape(ExtUserID) + "</ExtUserID>";
             requestxml += requestCallRest;
             return CreateMessage(requestxml);
         }

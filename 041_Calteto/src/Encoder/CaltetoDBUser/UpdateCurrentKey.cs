@@ -62,9 +62,9 @@ namespace Calteto.Encoder.CaltetoDBUser
             string requestxml = requestCall;
             // ExtUserID is mandatory and always written. EncoderID, Timeout and ReturnROMCode are
             // dropped when empty or not positive.
-            requestxml += "<ExtUserID>" + ExtUserID + "</ExtUserID>";
+            requestxml += "<ExtUserID>" + System.Security.SecurityElement.Escape(ExtUserID) + "</ExtUserID>";
             if (!String.IsNullOrEmpty(EncoderID))
-                requestxml += "<EncoderID>" + EncoderID + "</EncoderID>";
+                requestxml += "<EncoderID>" + System.Security.SecurityElement.Escape(EncoderID) + "</EncoderID>";
             if (Timeout > 0)
                 requestxml += "<Timeout>" + Timeout + "</Timeout>";
             if (ReturnROMCode > 0)
