@@ -155,6 +155,21 @@ namespace Torlaren.Tests
             return thread;
         }
 
+        private sealed class Link : IntegrationsCommunication.SerialPortBase.SerialPortConnectionBase
+        {
+            public Link() : base("SerialLink", StopBits.One) { }
+        }
+
+        [Fact]
+        public void SerialLink_MovesToAnotherPortWhileOpen()
+        {
+            var link = new Link();
+            Assert.True(link.SetConnection(dir + "/a", 19200));
+            Assert.True(link.SetConnection(dir + "/b", 19200));
+            Assert.Equal(dir + "/b", link.PortName);
+            link.CloseConnection();
+        }
+
         [Fact]
         public void Texecom_LoginThenZoneQueryAndZoneStatus()
         {

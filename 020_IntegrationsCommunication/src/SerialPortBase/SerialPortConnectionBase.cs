@@ -32,9 +32,9 @@ namespace IntegrationsCommunication.SerialPortBase
         {
             if (serialport.PortName != portName || serialport.BaudRate != baudRate)
             {
+                CloseConnection();
                 serialport.PortName = portName;
                 serialport.BaudRate = baudRate;
-                CloseConnection();
             }
             if (!IsOpen)
             {
