@@ -116,5 +116,9 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader
         public long SenderAppObjectId { get; set; }
         public DateTime CreatedTimeStamp { get; set; }
         public string Content { get; set; }
+        /// <summary>
+        /// Index just past the package's text in the data it was built from.
+        /// </summary>
+        public int End { get; set; }
     }
 }

@@ -131,8 +131,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication
                 catch
                 {
                     // A failed accept, including the one caused by stopping the listener, ends the
-                    // worker thread with this exception.
-                    throw;
+                    // worker thread quietly.
+                    return;
                 }
 
                 if (this.client != null)

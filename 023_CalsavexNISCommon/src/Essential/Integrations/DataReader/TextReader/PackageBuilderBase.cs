@@ -58,7 +58,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader
                 {
                     var content = data.Substring(indexOfStartSeparator + _startSeparator.Length,
                         indexOfStopSeparator - (indexOfStartSeparator + _startSeparator.Length));
-                    return new ReaderPackage() { SenderAppObjectId = objectId, Content = content, CreatedTimeStamp = DateTime.Now };
+                    return new ReaderPackage() { SenderAppObjectId = objectId, Content = content, CreatedTimeStamp = DateTime.Now, End = indexOfStopSeparator + _stopSeparator.Length };
                 }
             }
             return null;
@@ -95,7 +95,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader
             if (data.Contains(_separator))
             {
                 var all = data.Split(new string[] { _separator }, StringSplitOptions.None);
-                return new ReaderPackage() { SenderAppObjectId = objectId, Content = all[0], CreatedTimeStamp = DateTime.Now };
+                return new ReaderPackage() { SenderAppObjectId = objectId, Content = all[0], CreatedTimeStamp = DateTime.Now, End = data.IndexOf(_separator, StringComparison.Ordinal) + _separator.Length };
             }
             return null;
         }

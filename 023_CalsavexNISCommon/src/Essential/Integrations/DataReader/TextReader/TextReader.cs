@@ -80,11 +80,13 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.TextReader
             // The package is tagged with this reader's Id, not the id argument.
             stringBuilder.Append(Encoding.UTF8.GetString(data));
             var dataPackage = _packageBuilder.TryBuildPackage(stringBuilder.ToString(), this.Id);
-            if (dataPackage != null)
+            while (dataPackage != null)
             {
                 SingletonBase<Kernel, Kernel.KernelFactory>.Instance.AddLog(new DeviceLog(Logs.Enum.LogType.DeviceInformationPackageReceived, this, Name, dataPackage.Content, DateTime.Now));
-                // Any text after the package is dropped along with the rest of the buffer.
-                stringBuilder.Clear();
+                // Only the text up to the package's end is dropped; any text after it is kept for the
+                // next package. A package that ends at 0 (empty separator) drops the whole buffer.
+                stringBuilder.Remove(0, dataPackage.End > 0 ? dataPackage.End : stringBuilder.Length);
+                dataPackage = stringBuilder.Length > 0 ? _packageBuilder.TryBuildPackage(stringBuilder.ToString(), this.Id) : null;
             }
             // Caps unmatched input at 5000 characters so the buffer cannot grow without end.
             if (stringBuilder.Length > 5000)
