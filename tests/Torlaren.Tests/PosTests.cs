@@ -75,6 +75,38 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void ANumberOkResponseSplitAcrossSegmentsIsReadWhole()
+        {
+            var reader = new TcpListener(IPAddress.Loopback, 7700);
+            reader.Start();
+            try
+            {
+                Type type = typeof(Pos).Assembly.GetType("Quasaren.Pos.PosDevice.ANPR_NumberOK");
+                object anpr = Activator.CreateInstance(type, new LanPort { _IpAddress = "127.0.0.1" });
+                using (TcpClient connection = reader.AcceptTcpClient())
+                {
+                    byte[] text = Encoding.UTF8.GetBytes("ChannelIndex=0\u0005Text=WX12345");
+                    byte[] packet = new byte[8 + text.Length];
+                    BitConverter.GetBytes(1).CopyTo(packet, 0);
+                    BitConverter.GetBytes(text.Length).CopyTo(packet, 4);
+                    text.CopyTo(packet, 8);
+                    NetworkStream stream = connection.GetStream();
+                    stream.Write(packet, 0, 20);
+                    var rest = new Thread(() => { Thread.Sleep(300); stream.Write(packet, 20, packet.Length - 20); });
+                    rest.Start();
+                    Assert.True((bool)type.GetMethod("ReadIsGood").Invoke(anpr, null));
+                    rest.Join();
+                    Assert.EndsWith("Text=WX12345", (string)type.GetProperty("LastDataResponse").GetValue(anpr));
+                }
+                type.GetMethod("Close", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(anpr, null);
+            }
+            finally
+            {
+                reader.Stop();
+            }
+        }
+
+        [Fact]
         public void NumberOkMessagesGiveThePlateItsStateListAndDirection()
         {
             char sep = (char)5;

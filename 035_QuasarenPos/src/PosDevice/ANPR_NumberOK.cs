@@ -49,10 +49,12 @@ namespace Quasaren.Pos.PosDevice
 
         public Boolean ReadIsGood()
         {
-            // A single Read returns whatever has arrived so far, so a response split across
-            // packets is only partly captured.
+            // The response starts with the same 8-byte header, whose len counts the bytes after
+            // it, so reads go on until the header and all those bytes have arrived.
             this.data = new Byte[9999999];
-            Int32 bytes = stream.Read(data, 0, data.Length);
+            Int32 bytes = ReadFully(0, 8);
+            if (bytes == 8)
+                bytes += ReadFully(8, BitConverter.ToInt32(data, 4));
 
             if (bytes > 0)
             {
@@ -60,6 +62,19 @@ namespace Quasaren.Pos.PosDevice
                 return true;
             }
             else return false;
+        }
+
+        /// <summary>
+        /// Reads into data from offset until count bytes are stored or the reader closes the
+        /// connection; returns the number stored.
+        /// </summary>
+        private Int32 ReadFully(Int32 offset, Int32 count)
+        {
+            Int32 stored = 0;
+            Int32 bytes;
+            while (stored < count && (bytes = stream.Read(data, offset + stored, count - stored)) > 0)
+                stored += bytes;
+            return stored;
         }
 
         private String ExtractString(Int32 bytes)
