@@ -103,6 +103,29 @@ namespace Torlaren.Tests
         }
 
         /// <summary>
+        /// The Ascom messaging server's location import as ConfigDevices runs it: two rooms that
+        /// each hold a bed of the same name keep a bed each. The server is made as the client
+        /// receives it, deserialized without its constructor, whose state manager needs the
+        /// server's logger.
+        /// </summary>
+        [Fact]
+        public void TheAscomLocationImportKeepsSameNamedBedsUnderTheirOwnRooms()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ascom-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(file, "<Locations name=\"Ward\"><room name=\"R1\"><bed name=\"1\"/></room><room name=\"R2\"><bed name=\"1\"/></room></Locations>");
+            var server = (AscomNismServer)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AscomNismServer));
+            server.Id = 1;
+            var configuration = new Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM.AscomNismConfiguration();
+
+            Assert.True(configuration.LoadConfigurationFromFile(file));
+            Assert.True(configuration.updateConfiguration(new List<AppObject> { server }, server, (text, percent) => { }));
+            File.Delete(file);
+
+            var rooms = configuration.AppObjects.OfType<AscomNismRoom>().Select(x => x.Id);
+            Assert.Equal(rooms, configuration.AppObjects.OfType<AscomNismBed>().Select(x => x.ParentId));
+        }
+
+        /// <summary>
         /// The Galaxy import from an exported folder as ConfigDevices runs it for a selected panel
         /// whose groups its editor made: group names are taken over, and detectors, outputs,
         /// keypads, door modules and readers are created under the panel from the rows of the

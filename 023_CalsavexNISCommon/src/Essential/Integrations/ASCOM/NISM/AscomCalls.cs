@@ -52,14 +52,14 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
         
 
         /// <summary>
-        /// Matches an existing building by LocationName only, so two buildings with the same name
-        /// anywhere in the tree resolve to one object and the parent is not rechecked. The Add
-        /// methods below follow the same rule for their own types.
+        /// Matches an existing building by LocationName under the same parent, so same-named
+        /// buildings under different parents stay separate objects. The Add methods below follow
+        /// the same rule for their own types.
         /// </summary>
         private AscomNismBuilding AddBuilding(List<AppObject> appObjectsList,AscomNismXmlLocation xmlLoc, 
             long parent)
         {
-            AscomNismBuilding ob = appObjectsList.Where(x => x is AscomNismBuilding && ((AscomNismBuilding)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismBuilding).FirstOrDefault();
+            AscomNismBuilding ob = appObjectsList.Where(x => x is AscomNismBuilding && ((AscomNismBuilding)x).LocationName == xmlLoc.Name && ((AscomNismBuilding)x).ParentId == parent).Select(a => a as AscomNismBuilding).FirstOrDefault();
 
             if (ob == null)
             {
@@ -80,7 +80,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
         private AscomNismFloor AddFloor(List<AppObject> appObjectsList,AscomNismXmlLocation xmlLoc, 
             long parent)
         {
-            AscomNismFloor ob = appObjectsList.Where(x => x is AscomNismFloor && ((AscomNismFloor)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismFloor).FirstOrDefault();;
+            AscomNismFloor ob = appObjectsList.Where(x => x is AscomNismFloor && ((AscomNismFloor)x).LocationName == xmlLoc.Name && ((AscomNismFloor)x).ParentId == parent).Select(a => a as AscomNismFloor).FirstOrDefault();;
 
             if (ob == null)
             {
@@ -103,7 +103,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
         private AscomNismLocation AddOther(List<AppObject> appObjectsList,AscomNismXmlLocation xmlLoc, 
             long parent)
         {
-            AscomNismLocation ob = appObjectsList.Where(x => x is AscomNismLocation && ((AscomNismLocation)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismLocation).FirstOrDefault();;
+            AscomNismLocation ob = appObjectsList.Where(x => x is AscomNismLocation && ((AscomNismLocation)x).LocationName == xmlLoc.Name && ((AscomNismLocation)x).ParentId == parent).Select(a => a as AscomNismLocation).FirstOrDefault();;
 
             if (ob == null)
             {
@@ -122,7 +122,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
         private AscomNismToilet AddToilet(List<AppObject> appObjectsList,AscomNismXmlLocation xmlLoc, 
             long parent)
         {
-            AscomNismToilet ob = appObjectsList.Where(x => x is AscomNismToilet && ((AscomNismToilet)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismToilet).FirstOrDefault();;
+            AscomNismToilet ob = appObjectsList.Where(x => x is AscomNismToilet && ((AscomNismToilet)x).LocationName == xmlLoc.Name && ((AscomNismToilet)x).ParentId == parent).Select(a => a as AscomNismToilet).FirstOrDefault();;
 
             if (ob == null)
             {
@@ -140,7 +140,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
 
         private AscomNismBed AddBed(List<AppObject> appObjectsList,AscomNismXmlLocation xmlLoc, long parent)
         {
-            AscomNismBed ob = appObjectsList.Where(x => x is AscomNismBed && ((AscomNismBed)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismBed).FirstOrDefault();;
+            AscomNismBed ob = appObjectsList.Where(x => x is AscomNismBed && ((AscomNismBed)x).LocationName == xmlLoc.Name && ((AscomNismBed)x).ParentId == parent).Select(a => a as AscomNismBed).FirstOrDefault();;
 
             if (ob == null)
             {
@@ -158,7 +158,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
 
         private AscomNismRoom AddRoom(List<AppObject> appObjectsList, AscomNismXmlLocation xmlLoc, long parent)
         {
-            AscomNismRoom ob = appObjectsList.Where(x => x is AscomNismRoom && ((AscomNismRoom)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismRoom).FirstOrDefault(); ;
+            AscomNismRoom ob = appObjectsList.Where(x => x is AscomNismRoom && ((AscomNismRoom)x).LocationName == xmlLoc.Name && ((AscomNismRoom)x).ParentId == parent).Select(a => a as AscomNismRoom).FirstOrDefault(); ;
 
             if (ob == null)
             {
@@ -177,7 +177,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.ASCOM.NISM
         private AscomNismCorridor AddCorridor(List<AppObject> appObjectsList,AscomNismXmlLocation xmlLoc, 
             long parent)
         {
-            AscomNismCorridor ob = appObjectsList.Where(x => x is AscomNismCorridor && ((AscomNismCorridor)x).LocationName == xmlLoc.Name).Select(a => a as AscomNismCorridor).FirstOrDefault();;
+            AscomNismCorridor ob = appObjectsList.Where(x => x is AscomNismCorridor && ((AscomNismCorridor)x).LocationName == xmlLoc.Name && ((AscomNismCorridor)x).ParentId == parent).Select(a => a as AscomNismCorridor).FirstOrDefault();;
 
             if (ob == null)
             {
