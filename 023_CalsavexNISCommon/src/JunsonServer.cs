@@ -55,23 +55,12 @@ namespace Calsavex.NIS.Common
         {
             lock (dual)
             {
-                var junsons = new List<JunsonController>() { new JunsonController(57305, "192.168.20.101", 60000) };
+                var junsons = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(Id).Where(ob => ob is JunsonController).Cast<JunsonController>().ToList();
                 foreach (var rt in junsons)
                 {
-                    // The server is marked connected as soon as one controller connects; the
-                    // commands below run even when it does not.
+                    // The server is marked connected as soon as one controller connects.
                     if (rt.Connect())
                         Kernel.Instance.SetState(this, State.connected, true);
-
-                    rt.OpenDoor(1);
-                    rt.SearchController();
-                    rt.ReadCardRecord(0);
-                    rt.ReadStatus(1, 1, 1, 0);
-                    rt.ClearPopedom();
-                    rt.SetPrivilege(1, rt.PrivilegeString(13723952, 1, "2015-11-30", "2015-12-09", 123456));
-                    rt.SetPrivilege(2, rt.PrivilegeString(20507788, 1, "2015-11-30", "2015-12-09", 123456));
-                    rt.ReadPopedom(1);
-                    rt.ReadPopedom(2);
                 }
                 return true;
             }

@@ -29,8 +29,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Junson
         {
             WComm_Operate wComm = new WComm_Operate();
             string strFrame = wComm.CreateBstrCommand(controllerSerialNumber, command + wComm.NumToStrHex(recInd, len));
-            return new CommandAnswer(wComm.ErrCode,
-                        wComm.udp_comm(strFrame, ipAddress, port));
+            string answer = wComm.udp_comm(strFrame, ipAddress, port);
+            return new CommandAnswer(wComm.ErrCode, answer);
         }
         /// <summary>
         /// Same as the index form, but the privilege text is appended unchanged after the index.
@@ -39,8 +39,8 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Junson
         {
             WComm_Operate wComm = new WComm_Operate();
             string strFrame = wComm.CreateBstrCommand(controllerSerialNumber, command + wComm.NumToStrHex(privInd, len)+privilege);
-            return new CommandAnswer(wComm.ErrCode,
-                        wComm.udp_comm(strFrame, ipAddress, port));
+            string answer = wComm.udp_comm(strFrame, ipAddress, port);
+            return new CommandAnswer(wComm.ErrCode, answer);
         }
         /// <summary>
         /// For commands with no extra fields.
@@ -49,13 +49,13 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Junson
         {
             WComm_Operate wComm = new WComm_Operate();
             string strFrame = wComm.CreateBstrCommand(controllerSerialNumber, command);
-            return new CommandAnswer(wComm.ErrCode,
-                        wComm.udp_comm(strFrame, ipAddress, port));
+            string answer = wComm.udp_comm(strFrame, ipAddress, port);
+            return new CommandAnswer(wComm.ErrCode, answer);
         }
     }
 
     /// <summary>
-    /// ErrCode from framing together with the reply frame text returned by udp_comm.
+    /// ErrCode after the exchange together with the reply frame text returned by udp_comm.
     /// </summary>
     public class CommandAnswer
     {
