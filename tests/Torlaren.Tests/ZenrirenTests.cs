@@ -339,5 +339,20 @@ namespace Torlaren.Tests
             Assert.Empty(device.Cards);
             Assert.Empty(device.WeekSchedules);
         }
+
+        [Fact]
+        public void TheProgramCardFunctionCommandIsSentWithItsOwnCommandByte()
+        {
+            // Both commands are internal: they are made as ValbeBexManager makes them, with address 1.
+            byte[] Frame(string name)
+            {
+                var type = typeof(ValbeBexManager).Assembly.GetType("ZENRIREN.Core.Commands.Controller." + name);
+                var command = Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public,
+                    null, new object[] { 1, YES_NO.YES, false, 0xFFFF }, null);
+                return (byte[])type.GetProperty("Frame").GetValue(command);
+            }
+
+            Assert.Equal(Frame("SET_PROGRAM_CARD"), Frame("SET_ENABLE_PROGR_CARD_FUNC"));
+        }
     }
 }

@@ -8,10 +8,10 @@ namespace ZENRIREN.Core.Commands.Controller
 	internal sealed class SET_ENABLE_PROGR_CARD_FUNC : VALBEBEX_COMMAND_FRAME_BASE
 	{
 		/// <summary>
-		/// Uses the ADJUST_TIME command byte and a fixed leading 2, the same data layout as
-		/// SET_PROGRAM_CARD.
+		/// Uses the SET_ENABLE_PROGRAM_CARD_FUNCTION command byte and a fixed leading 2, the same
+		/// data layout as SET_PROGRAM_CARD.
 		/// </summary>
-		protected override VALBEBEX_COMMAND_BYTE Command => VALBEBEX_COMMAND_BYTE.ADJUST_TIME;
+		protected override VALBEBEX_COMMAND_BYTE Command => VALBEBEX_COMMAND_BYTE.SET_ENABLE_PROGRAM_CARD_FUNCTION;
 		internal YES_NO YES_NO { get; private set; }
 
 		/// <summary>
