@@ -232,7 +232,7 @@ namespace Calsavex.NIS.Common
         }
 
         /// <summary>
-        /// Returns true only when at least one file was absent locally, which tells LoadBitmaps to
+        /// Returns true only when at least one absent file was written, which tells LoadBitmaps to
         /// try again.
         /// </summary>
         private bool TryToGetBitmapsFromServer(string directory)
@@ -257,16 +257,16 @@ namespace Calsavex.NIS.Common
                         {
                             continue;
                         }
-                        // Existing files are never overwritten; an entry whose Image is null still
-                        // counts as new and triggers a retry.
+                        // Existing files are never overwritten; only a file actually written
+                        // triggers a retry.
                         if (!File.Exists(filePath))
                         {
                             var img = item.Image;
                             if (img != null)
                             {
                                 img.Save(filePath);
+                                requestBitmapsTryAgain = true;
                             }
-                            requestBitmapsTryAgain = true;
                         }
                     }
                 }
