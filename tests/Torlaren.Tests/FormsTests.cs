@@ -86,5 +86,12 @@ namespace Torlaren.Tests
             Assert.Equal(DialogResult.OK,
                 ShowAndClick(() => NMessageBox.ShowF((IWin32Window)null, "Done"), "btnYes"));
         }
+
+        [Fact]
+        public void AnalyticsDetectedResourceLoadsItsOwnImage()
+        {
+            var resources = typeof(NTextBoxIP).Assembly.GetType("Quasaren.Forms.NBase_GUI.Properties.Resources");
+            Assert.NotNull(resources.GetProperty("analyticsDetected", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+        }
     }
 }

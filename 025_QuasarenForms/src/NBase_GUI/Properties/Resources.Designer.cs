@@ -65,7 +65,7 @@ namespace Quasaren.Forms.NBase_GUI.Properties {
         /// </summary>
         internal static global::System.Drawing.Bitmap analyticsDetected {
             get {
-                object obj = ResourceManager.GetObject("glosnik_normal", resourceCulture);
+                object obj = ResourceManager.GetObject("analyticsDetected", resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
