@@ -55,8 +55,8 @@ namespace Calsavex.NIS.Common
                 // the same order.
                 var posLogTypes = new List<LogType>()
                     {
+                        LogType.prealarmSmoke,
                         LogType.Polon6000PreFireAlarmTemeprature,
-                        LogType.Polon6000PreFireAlarmHeat,
                         LogType.Polon6000SensorMaskedOut,
                         LogType.Polon6000SensorMaskedIn,
                         LogType.Polon6000ManualAlarm

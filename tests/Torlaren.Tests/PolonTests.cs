@@ -101,5 +101,25 @@ namespace Torlaren.Tests
 
             Assert.False(new ElementState(65535).ElementExist);
         }
+
+        [Fact]
+        public void CentralStateDecodesAShortRegisterBlock()
+        {
+            var state = new CentralState(new int[] { 0, 1, 0, 0, 4 });
+            Assert.True(state.Alarm);
+            Assert.False(state.Committing);
+        }
+
+        [Fact]
+        public void RegisterInputReportsTheWorkingState()
+        {
+            Assert.True(new RegisterInputInformation(1).CentralState);
+        }
+
+        [Fact]
+        public void FireDetectorOffersTheSmokePreAlarmLog()
+        {
+            Assert.Contains(Logs.Enum.LogType.prealarmSmoke, new Polon6000FireDetector().PossibleLogTypes);
+        }
     }
 }

@@ -96,7 +96,7 @@ namespace Torlaren.Integrations.Polon.Common
         {
             elementExist = !(register[0] == 65535);
                 
-            centralState = ((register[0] & (ushort)0) == (ushort)1);        // 0 = working
+            centralState = ((register[0] & (ushort)1) == (ushort)1);        // 0 = working
             // True whenever bit 1 or bit 2 is set: 0x0004 alone gives true, while 0x0001 gives
             // false.
             alarmCentralState = ((register[0] & (ushort)6) == (ushort)6 || (register[0] & (ushort)7) == (ushort)7 || (register[0] & (ushort)2) == (ushort)2 || (register[0] & (ushort)3) == (ushort)3 || (register[0] & (ushort)4) == (ushort)4 || (register[0] & (ushort)5) == (ushort)5);
@@ -107,10 +107,9 @@ namespace Torlaren.Integrations.Polon.Common
             stateDamage = ((register[1] & (ushort)2) == (ushort)2);
             stateOn = ((register[1] & (ushort)128) == (ushort)128);     //step register, ON = 0
 
-            // The extended block reads indices 4 through 8, each with its own mask, so any array
-            // longer than four must hold at least nine registers. With four or fewer, these flags
-            // stay false.
-            if (register.Length > 4)
+            // The extended block reads indices 4 through 8, each with its own mask, so it is
+            // decoded only when all nine registers are there. With fewer, these flags stay false.
+            if (register.Length > 8)
             {
                 committing = ((register[4] & (ushort)4) == (ushort)4);        // 2 = Commit LED
                 erasing = ((register[5] & (ushort)8) == (ushort)8);        // 3 = erased LED
@@ -129,14 +128,14 @@ namespace Torlaren.Integrations.Polon.Common
         {
             elementExist = !(register[0] == 65535);
 
-            centralState = ((register[0] & (ushort)0) == (ushort)1);        // 0 = working
+            centralState = ((register[0] & (ushort)1) == (ushort)1);        // 0 = working
             alarmCentralState = ((register[0] & (ushort)6) == (ushort)6 || (register[0] & (ushort)7) == (ushort)7 || (register[0] & (ushort)2) == (ushort)2 || (register[0] & (ushort)3) == (ushort)3 || (register[0] & (ushort)4) == (ushort)4 || (register[0] & (ushort)5) == (ushort)5);
 
             stateAlarm = ((register[1] & (ushort)1) == (ushort)1);
             stateDamage = ((register[1] & (ushort)2) == (ushort)2);
             stateOn = ((register[1] & (ushort)128) == (ushort)128);     //step register, ON = 0
 
-            if (register.Length > 4)
+            if (register.Length > 8)
             {
                 committing = ((register[4] & (ushort)4) == (ushort)4);        // 2 = Commit LED
                 erasing = ((register[5] & (ushort)8) == (ushort)8);        // 3 = erased LED

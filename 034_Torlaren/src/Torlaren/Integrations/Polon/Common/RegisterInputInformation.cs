@@ -75,7 +75,7 @@ namespace Torlaren.Integrations.Polon.Common
             // True only when bits 1 and 2 are both set, so 0x0006 and 0x000E give true, while
             // 0x0002 or 0x0004 alone give false.
             alarmCentralState = ((register & (ushort)6) == (ushort)6 || (register & (ushort)7) == (ushort)7);
-            centralState = ((register & (ushort)0) == (ushort)1);
+            centralState = ((register & (ushort)1) == (ushort)1);
             // Bits 0 to 4 are read as independent LED flags, so one register can report blocking,
             // testing, commit, erase and FTP at the same time.
             blocking = ((register & (ushort)1) == (ushort)1);
