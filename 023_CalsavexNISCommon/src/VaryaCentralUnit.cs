@@ -1550,7 +1550,7 @@ new Order(OrderKind.voltage)
 
         #region ActionHelpers
         /// <summary>
-        /// Reads one FLU state OID with the same retry rules as the poll methods. Returns null on a
+        /// Reads the FLU general state OID with the same retry rules as the poll methods. Returns null on a
         /// non-network SNMP error or a bad payload, and rethrows socket and timeout errors to the
         /// caller.
         /// </summary>
@@ -1558,7 +1558,7 @@ new Order(OrderKind.voltage)
             ObvariaFLUGeneralState state = new ObvariaFLUGeneralState();
             try {
                 string desc = "";
-                var requestVariables = GetVariableDeviceStateByPattern(string.Format("FLU{0}_state", CentralUnitId.ToString("D2")), this);
+                var requestVariables = GetVariableDeviceStateByPattern(string.Format("FLU{0}_general_state", CentralUnitId.ToString("D2")), this);
                 var attemp = 0;
                 while (attemp < VaryaHelper.MaxAttempts) {
                     SNMPResponse response = SendMessage(requestVariables, desc);
