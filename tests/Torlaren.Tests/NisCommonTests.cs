@@ -146,5 +146,31 @@ namespace Torlaren.Tests
             var ev = new IntegraEvent { Year = 2024, Month = 3, Day = 5, Hour = 9, Minute = 30 };
             Assert.Equal(new DateTime(2024, 3, 5, 9, 30, 0), ev.EvDateTime);
         }
+
+        private class GatedSource : Calsavex.NIS.Common.Repositories.SynchronizedRepository<int, string>, Calsavex.NIS.Common.Helpers.IIdReader<int, string>
+        {
+            public readonly System.Threading.ManualResetEvent Entered = new System.Threading.ManualResetEvent(false), Release = new System.Threading.ManualResetEvent(false);
+            private int _reads;
+            public int ReadId(string item) => item.Length;
+            protected override IEnumerable<string> GetAllCore()
+            {
+                if (System.Threading.Interlocked.Increment(ref _reads) == 1) { Entered.Set(); Release.WaitOne(5000); }
+                return new[] { "a" };
+            }
+            protected override bool TrySetCore(IEnumerable<string> items) => true;
+        }
+
+        [Fact]
+        public void ARepositoryReadWhileAnotherThreadFirstLoadsItSeesTheSourceItems()
+        {
+            var source = new GatedSource();
+            var repo = new Calsavex.NIS.Common.Repositories.ConcurrentRepository<int, string>(source, source);
+            var first = System.Threading.Tasks.Task.Run(() => repo.Get(1));
+            Assert.True(source.Entered.WaitOne(5000));
+            var second = repo.Get(1);
+            source.Release.Set();
+            Assert.Equal("a", second);
+            Assert.Equal("a", first.Result);
+        }
     }
 }

@@ -36,18 +36,18 @@ namespace Calsavex.NIS.Common.Repositories
                     return _dictionary;
 
                 var created = new ConcurrentDictionary<TId, TItem>();
-                // Exactly one dictionary is published. A thread that loses the exchange returns
-                // the winner's instance, and only the winner fills it from the source.
-                var existing = Interlocked.CompareExchange(ref _dictionary, created, null);
-                if (existing != null)
-                    return existing;
-
                 foreach (var item in ((IReadOnlyRepository<TId, TItem>)_source).GetAll())
                 {
                     var id = _reader.ReadId(item);
                     // Duplicate ids from the source keep the first item.
                     created.TryAdd(id, item);
                 }
+
+                // Exactly one dictionary is published, and only once it is filled. A thread that
+                // loses the exchange returns the winner's instance.
+                var existing = Interlocked.CompareExchange(ref _dictionary, created, null);
+                if (existing != null)
+                    return existing;
 
                 return created;
             }
