@@ -930,7 +930,7 @@ namespace Calsavex.NIS.Common
                 sb.Append(string.Format("https://{0}:{1}@", Login, DecryptedPassword));
             }
             sb.Append(string.Format("{0}:{1}", IP, Port));
-            sb.Append(string.Format("/api/v1/save/?pwm=pwm{0}", nb, state ? 0 : 1));
+            sb.Append(string.Format("/api/v1/save/?pwm{0}={1}", nb, state ? 1 : 0));
             SendRequest(sb.ToString(), new NetworkCredential(Login, DecryptedPassword));
         }
 

@@ -147,6 +147,19 @@ namespace Torlaren.Tests
             Assert.Equal(new DateTime(2024, 3, 5, 9, 30, 0), ev.EvDateTime);
         }
 
+        [Fact]
+        public void ALanControllerSendsThePwmStateItIsAskedFor()
+        {
+            var device = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            device.Start();
+            var controller = new LanControllerV4("LK", "127.0.0.1", ((System.Net.IPEndPoint)device.LocalEndpoint).Port, "admin", "admin");
+            var sent = System.Threading.Tasks.Task.Run(() => controller.SetPWMOutputOnDevice(2, true));
+            using (var connection = device.AcceptTcpClient())
+                Assert.StartsWith("GET /api/v1/save/?pwm2=1 ", new StreamReader(connection.GetStream()).ReadLine());
+            sent.Wait();
+            device.Stop();
+        }
+
         private class GatedSource : Calsavex.NIS.Common.Repositories.SynchronizedRepository<int, string>, Calsavex.NIS.Common.Helpers.IIdReader<int, string>
         {
             public readonly System.Threading.ManualResetEvent Entered = new System.Threading.ManualResetEvent(false), Release = new System.Threading.ManualResetEvent(false);
