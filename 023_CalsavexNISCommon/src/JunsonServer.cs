@@ -55,7 +55,7 @@ namespace Calsavex.NIS.Common
         {
             lock (dual)
             {
-                var junsons = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(Id).Where(ob => ob is JunsonController).Cast<JunsonController>().ToList();
+                var junsons = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(Id).OfType<JunsonController>().ToList();
                 foreach (var rt in junsons)
                 {
                     // The server is marked connected as soon as one controller connects.
