@@ -21,7 +21,7 @@ namespace Calsavex.NIS.Common
             {
                 SerialPort serialport = new SerialPort();
                 // This error text is returned unchanged when the port fails to open. Once the
-                // writes finish, the result becomes empty whatever the modem replied.
+                // writes finish, the result is the modem's reply if it reports an error, else empty.
                 string result = Translation.dictionary.Instance["GSM modem com error"];
                 // Strips every whitespace character from the number.
                 phone = Regex.Replace(phone, @"\s", "");
@@ -44,12 +44,12 @@ namespace Calsavex.NIS.Common
                         // Character 26 (Ctrl-Z) ends the PDU input that AT+CMGS waits for.
                         serialport.WriteLine(pdu + "" + (char)26);
 
-                        // Gives the modem three seconds to answer. The answer is read but not
-                        // inspected.
+                        // Gives the modem three seconds to answer. An error answer is returned as
+                        // the result.
                         System.Threading.Thread.Sleep(3000);
 
-                        Read(serialport);
-                        result = string.Empty;
+                        string reply = Read(serialport);
+                        result = reply.Contains("ERROR") ? reply.Trim() : string.Empty;
                     }
                     finally
                     {

@@ -368,7 +368,7 @@ namespace Calsavex.NIS.Common
                     ms.Seek(0, SeekOrigin.Begin);
                     Byte[] M = ms.GetBuffer();
 
-                    myStreamNetwork.Write(M, 0, M.Length);
+                    myStreamNetwork.Write(M, 0, (int)ms.Length);
                     myStreamNetwork.Flush();
                     ret = true;
                 }
@@ -387,18 +387,20 @@ namespace Calsavex.NIS.Common
             {
                 if (myStreamNetwork != null && myStreamNetwork.CanRead)
                 {
-                    int readBufferSize = myClient.ReceiveBufferSize;
-                    Byte[] stream = new Byte[readBufferSize];
-                    myStreamNetwork.Read(stream, 0, readBufferSize);
-                    MemoryStream ms = new MemoryStream(stream);
-                    ms.Seek(0, SeekOrigin.Begin);
-                    object retMsg = bf.Deserialize(ms);
+                    // The formatter reads exactly one whole message from the stream, however it
+                    // arrives.
+                    object retMsg = bf.Deserialize(myStreamNetwork);
                     return retMsg as MessageSim;
                 }
             }
             catch (Exception ex)
             {
-                // nie robiæ nic bo czêsto wychodzi b³¹d nullReferencje przy wy³¹czonej kascy.
+                // The rest of a message that could not be read would spoil the next read, so the
+                // link is closed and the next send finds it disconnected.
+                if (myClient != null)
+                {
+                    myClient.Close();
+                }
             }
             return null;
         }

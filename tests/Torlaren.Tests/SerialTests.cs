@@ -101,6 +101,30 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void ATModem_AnErrorReplyToTheSendCommandIsReturned()
+        {
+            // The modem opens "COM" + number, which off Windows is a path from the current folder.
+            int number = 90000 + new Random().Next(10000);
+            Process.Start("ln", $"-s {dir}/a COM{number}").WaitForExit();
+            try
+            {
+                var sent = System.Threading.Tasks.Task.Run(() => Calsavex.NIS.Common.ATModem.SendSMS("600 100 200", "Test", number, Calsavex.NIS.Common.Baudrate.BR_19200, ""));
+                using (var modem = DeviceEnd())
+                {
+                    // Waits for the Ctrl-Z that ends the message.
+                    for (int b = 0; b != 26 && b != -1; b = modem.ReadByte()) { }
+                    var reply = Encoding.ASCII.GetBytes("\r\n+CMS ERROR: 500\r\n");
+                    modem.Write(reply, 0, reply.Length);
+                    Assert.Equal("+CMS ERROR: 500", sent.Result);
+                }
+            }
+            finally
+            {
+                File.Delete("COM" + number);
+            }
+        }
+
+        [Fact]
         public void Modbus_AsciiReadsAndWritesTheSlave()
         {
             using (var slave = new ModbusSlave(7))

@@ -105,6 +105,37 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void AnAnswerArrivingInPiecesIsReadWholeAndTheNextRequestArrivesClean()
+        {
+            // A stand-in panel that reads each request straight from the stream and sends its answer in two pieces.
+            var panel = new TcpListener(IPAddress.Loopback, 0);
+            panel.Start();
+            var served = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var client = panel.AcceptTcpClient())
+                {
+                    var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new MessageSimBinder() };
+                    for (int i = 0; i < 2; i++)
+                    {
+                        formatter.Deserialize(client.GetStream());
+                        var answer = new MemoryStream();
+                        formatter.Serialize(answer, new MessageSim(MessageTypeSim.checkType, true));
+                        client.GetStream().Write(answer.ToArray(), 0, 20);
+                        System.Threading.Thread.Sleep(200);
+                        client.GetStream().Write(answer.ToArray(), 20, (int)answer.Length - 20);
+                    }
+                }
+            });
+
+            var server = new ServerDevice(((IPEndPoint)panel.LocalEndpoint).Port, "KD");
+            server.Open();
+            Assert.True(server.IsConnected);
+            Assert.Equal(true, server.Send(new MessageSim(MessageTypeSim.checkType, null))?.Value);
+            served.Wait();
+            panel.Stop();
+        }
+
+        [Fact]
         public void SavedPanelsComeBackWithTheirElementsAndLanguage()
         {
             var folder = Path.Combine(Path.GetTempPath(), "simulator-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;

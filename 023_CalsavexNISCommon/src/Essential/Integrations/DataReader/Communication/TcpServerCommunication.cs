@@ -144,7 +144,23 @@ namespace Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication
                     this.clientStream = this.client.GetStream();
                     while (this.isWorking)
                     {
-                        int i = this.clientStream.Read(bytes, 0, bytes.Length);
+                        int i;
+                        try
+                        {
+                            i = this.clientStream.Read(bytes, 0, bytes.Length);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A reset by the client goes to the error handler and the loop goes
+                            // back to accepting; a read ended by Disconnect is not reported.
+                            if (this.isWorking && this.ErrorReceived != null)
+                            {
+                                this.ErrorReceived(ex);
+                            }
+
+                            break;
+                        }
+
                         // Zero bytes read means the client closed the connection; the loop then
                         // goes back to accepting.
                         if (i == 0)
