@@ -126,7 +126,7 @@ namespace Calsavex.NIS.Common
         {
             if (SaveWaitHandler != null)
             {
-                SaveWaitHandler.Set();
+                SaveWaitHandler.Reset();
             }
         }
 
@@ -134,7 +134,7 @@ namespace Calsavex.NIS.Common
         {
             if (SaveWaitHandler != null)
             {
-                SaveWaitHandler.Reset();
+                SaveWaitHandler.Set();
             }
         }
 

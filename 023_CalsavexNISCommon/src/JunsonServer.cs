@@ -56,13 +56,17 @@ namespace Calsavex.NIS.Common
             lock (dual)
             {
                 var junsons = SingletonBase<AppObjects, ManagerLoader<AppObjects>>.Instance.GetAppObjectsForParentId(Id).OfType<JunsonController>().ToList();
+                bool connected = false;
                 foreach (var rt in junsons)
                 {
                     // The server is marked connected as soon as one controller connects.
                     if (rt.Connect())
+                    {
                         Kernel.Instance.SetState(this, State.connected, true);
+                        connected = true;
+                    }
                 }
-                return true;
+                return connected;
             }
         }
 

@@ -685,7 +685,7 @@ namespace Calsavex.NIS.Common
         private void AskForEvents()
         {
             SaveException(null, "Info", "start asking for events", true);
-            while (eventAsk)
+            while (eventAsk && askEvThread == Thread.CurrentThread)
             {
                 try
                 {
@@ -1695,7 +1695,7 @@ namespace Calsavex.NIS.Common
         void AskForStates()
         {
             SaveException(null, "Info", "start asking for states", true);
-            while (ask)
+            while (ask && askThread == Thread.CurrentThread)
             {
                 try
                 {

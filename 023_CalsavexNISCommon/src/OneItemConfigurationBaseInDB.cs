@@ -91,13 +91,13 @@ namespace Calsavex.NIS.Common
         public void Block()
         {
             if (this.SaveWaitHandler != null)
-                this.SaveWaitHandler.Set();
+                this.SaveWaitHandler.Reset();
         }
 
         public void Unblock()
         {
             if (this.SaveWaitHandler != null)
-                this.SaveWaitHandler.Reset();
+                this.SaveWaitHandler.Set();
         }
     }
 }

@@ -160,6 +160,40 @@ namespace Torlaren.Tests
             device.Stop();
         }
 
+        [Fact]
+        public void ATcpServerReaderReportsAClientsResetAndTakesTheNextClient()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var data = new System.Collections.Concurrent.BlockingCollection<byte[]>();
+            var errors = new System.Collections.Concurrent.BlockingCollection<Exception>();
+            var reader = new Calsavex.NIS.Common.Essential.Integrations.DataReader.Communication.TcpServerCommunication { Port = port };
+            Assert.True(reader.Connect(data.Add, errors.Add));
+            try
+            {
+                // A zero linger makes the close a reset.
+                using (var client = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp) { LingerState = new System.Net.Sockets.LingerOption(true, 0) })
+                {
+                    client.Connect(System.Net.IPAddress.Loopback, port);
+                    client.Send(new byte[] { 1 });
+                    Assert.True(data.TryTake(out _, 5000));
+                }
+                Assert.True(errors.TryTake(out _, 5000));
+                using (var next = new System.Net.Sockets.TcpClient("127.0.0.1", port))
+                {
+                    next.GetStream().Write(new byte[] { 2 }, 0, 1);
+                    Assert.True(data.TryTake(out var bytes, 5000));
+                    Assert.Equal(new byte[] { 2 }, bytes);
+                }
+            }
+            finally
+            {
+                reader.Disconnect();
+            }
+        }
+
         private class GatedSource : Calsavex.NIS.Common.Repositories.SynchronizedRepository<int, string>, Calsavex.NIS.Common.Helpers.IIdReader<int, string>
         {
             public readonly System.Threading.ManualResetEvent Entered = new System.Threading.ManualResetEvent(false), Release = new System.Threading.ManualResetEvent(false);
@@ -184,6 +218,41 @@ namespace Torlaren.Tests
             source.Release.Set();
             Assert.Equal("a", second);
             Assert.Equal("a", first.Result);
+        }
+
+        private class ConnectingJunsonServer : JunsonServer
+        {
+            public bool TryConnect() => Connect();
+        }
+
+        [Fact]
+        public void AJunsonServerWhoseControllersDoNotConnectReportsTheConnectFailed()
+        {
+            Assert.False(new ConnectingJunsonServer().TryConnect());
+        }
+
+        [Fact]
+        public void AKantechServerReconnectedWhileItsPollersSleepKeepsOnlyTheNewPollers()
+        {
+            var server = new KantechRestServer { AskPeriod = 100, AskEventPeriod = 100 };
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var old = new List<System.Threading.Thread>();
+            foreach (var start in new[] { "StartAskingProcedure", "StartAskingForEventsProcedure" })
+                typeof(KantechRestServer).GetMethod(start, flags).Invoke(server, null);
+            foreach (var thread in new[] { "askThread", "askEvThread" })
+                old.Add((System.Threading.Thread)typeof(KantechRestServer).GetField(thread, flags).GetValue(server));
+            // The reconnect sets both loop flags true again before the old pollers wake.
+            foreach (var start in new[] { "StartAskingProcedure", "StartAskingForEventsProcedure" })
+                typeof(KantechRestServer).GetMethod(start, flags).Invoke(server, null);
+            try
+            {
+                Assert.All(old, thread => Assert.True(thread.Join(5000)));
+            }
+            finally
+            {
+                typeof(KantechRestServer).GetField("ask", flags).SetValue(server, false);
+                typeof(KantechRestServer).GetField("eventAsk", flags).SetValue(server, false);
+            }
         }
     }
 }
