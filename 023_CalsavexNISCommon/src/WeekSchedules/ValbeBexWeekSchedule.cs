@@ -56,14 +56,11 @@ namespace Calsavex.NIS.Common.WeekSchedules
 		public bool Contains(DateTime time)
 		{
 			// The time of day becomes a zero-length span, so a match means it lies inside some
-			// span on any day; the weekday is not checked here.
+			// span of its own weekday (index 0 is Monday, DayOfWeek counts from Sunday).
 			var hourMinutes = new HourMinuteSpan(new HourMinute(time), new HourMinute(time));
-			foreach (var dayWeek in WeekSpan.Spans)
+			foreach (var hourMinute in WeekSpan.Spans[((int)time.DayOfWeek + 6) % 7].Spans)
 			{
-				foreach (var hourMinute in dayWeek.Spans)
-				{
-					if (hourMinute.Contains(hourMinutes)) return true;
-				}
+				if (hourMinute.Contains(hourMinutes)) return true;
 			}
 
 			return false;

@@ -49,17 +49,14 @@ namespace Server.Core.WeekSchedules
         
         public override bool Contains(DateTime time)
         {
-            // The time is reduced to a zero-length span at its hour and minute. Only the time of
-            // day is matched, because the loop checks the spans of every day.
+            // The time is reduced to a zero-length span at its hour and minute and matched against
+            // the spans of its own weekday (index 0 is Monday, DayOfWeek counts from Sunday).
             var target = new HourMinuteSpan(new HourMinute(time), new HourMinute(time));
-            foreach (var days in WeekSpan.Spans)
+            foreach (var span in WeekSpan.Spans[((int)time.DayOfWeek + 6) % 7].Spans)
             {
-                foreach (var span in days.Spans)
+                if (span.Contains(target))
                 {
-                    if (span.Contains(target))
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
             return false;
