@@ -237,10 +237,14 @@ namespace Server.Core.Devices.ValbeBex
                 }
             }
 
-            // Each group is written back with its original as the expected value for TryUpdate.
-            foreach (var changed in resultDict)
+            // Each group is written back with its original as the expected value for TryUpdate. A
+            // group changed by another writer meanwhile is not stored, so it is not reported.
+            foreach (var changed in resultDict.ToList())
             {
-                Repositories.AccessGroups.TryUpdate(changed.Key, changed.Value.Item2, changed.Value.Item1);
+                if (!Repositories.AccessGroups.TryUpdate(changed.Key, changed.Value.Item2, changed.Value.Item1))
+                {
+                    resultDict.Remove(changed.Key);
+                }
             }
 
             // The incoming group changes come first, followed by the groups rewritten here; Added

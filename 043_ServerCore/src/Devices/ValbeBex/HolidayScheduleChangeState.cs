@@ -111,8 +111,10 @@ namespace Server.Core.Devices.ValbeBex
                 var changes = new List<Tuple<AccessGroupCore, AccessGroupCore>>();
                 while (oldGroupsEnum.MoveNext() && newGroupsEnum.MoveNext())
                 {
-                    Repositories.AccessGroups.TryUpdate(oldGroupsEnum.Current.Id, newGroupsEnum.Current, oldGroupsEnum.Current);
-                    changes.Add(Tuple.Create(oldGroupsEnum.Current, newGroupsEnum.Current));
+                    if (Repositories.AccessGroups.TryUpdate(oldGroupsEnum.Current.Id, newGroupsEnum.Current, oldGroupsEnum.Current))
+                    {
+                        changes.Add(Tuple.Create(oldGroupsEnum.Current, newGroupsEnum.Current));
+                    }
                 }
 
                 var empty = new List<AccessGroupCore>();

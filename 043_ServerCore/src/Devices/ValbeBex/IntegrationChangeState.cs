@@ -58,10 +58,14 @@ namespace Server.Core.Devices.ValbeBex
             ProcessAdded(Change.Added, noAccessGroup.Item2, fullAccessGroup.Item2);
 
             // Each update passes the untouched original as the expected current value alongside
-            // the edited clone.
-            foreach (var o in replaced)
+            // the edited clone. A group changed by another writer meanwhile is not stored, so it
+            // is not passed on as replaced.
+            foreach (var o in replaced.ToList())
             {
-                Repositories.AccessGroups.TryUpdate(o.Key, o.Value.Item2, o.Value.Item1);
+                if (!Repositories.AccessGroups.TryUpdate(o.Key, o.Value.Item2, o.Value.Item1))
+                {
+                    replaced.Remove(o.Key);
+                }
             }
 
             var replacedArgs = new RepositoryChangedEventArgs<AccessGroupCore>(replaced.Values, RepositoryChangedEventArgs<AccessGroupCore>.None.Added, RepositoryChangedEventArgs<AccessGroupCore>.None.Removed);

@@ -135,8 +135,10 @@ namespace Server.Core.Devices.ValbeBex
 
                 while (oldEnumerator.MoveNext() && newEnumerator.MoveNext())
                 {
-                    this.Repositories.AccessGroups.TryUpdate(oldEnumerator.Current.Id, newEnumerator.Current, oldEnumerator.Current);
-                    changed.Add(Tuple.Create(oldEnumerator.Current, newEnumerator.Current));
+                    if (this.Repositories.AccessGroups.TryUpdate(oldEnumerator.Current.Id, newEnumerator.Current, oldEnumerator.Current))
+                    {
+                        changed.Add(Tuple.Create(oldEnumerator.Current, newEnumerator.Current));
+                    }
                 }
 
                 var empty = new List<AccessGroupCore>();
