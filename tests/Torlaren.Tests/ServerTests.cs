@@ -10,9 +10,13 @@ using Calsavex.NIS.Common.ClientSide;
 using DorsaTor.Essential;
 using User = DorsaTor.Essential.User;
 using Seldelor.Utilities.Date;
+using Server.Core.AccessGroups;
+using Server.Core.AccessGroups.Repositories;
 using Server.Core.Cards;
 using Server.Core.Cards.Repositories;
 using Server.Core.Communication;
+using Server.Core.Devices.ValbeBex;
+using Server.Core.Repositories;
 using Server.Core.WeekSchedules;
 using Server.Core.WeekSchedules.Repositories;
 using Utilities.Communication;
@@ -119,6 +123,36 @@ namespace Torlaren.Tests
             Assert.Equal(4321, sent.Code);
             Assert.True(sent.GetCard<IValbeBexCard>().CanExpire);
             Assert.Equal(307, sent.GroupId);
+        }
+
+        [Fact]
+        public void WeekScheduleMatchesItsHoursOnlyOnTheirWeekday()
+        {
+            var core = new ValbeBexWeekScheduleCore();
+            core.WeekSpan[6][0] = new HourMinuteSpan(new HourMinute(8, 0), new HourMinute(16, 30));
+            var common = new Calsavex.NIS.Common.WeekSchedules.ValbeBexWeekSchedule(core);
+
+            // 2024-01-07 is a Sunday (index 6), 2024-01-08 a Monday.
+            Assert.True(core.Contains(new DateTime(2024, 1, 7, 12, 15, 0)));
+            Assert.False(core.Contains(new DateTime(2024, 1, 8, 12, 15, 0)));
+            Assert.True(common.Contains(new DateTime(2024, 1, 7, 12, 15, 0)));
+            Assert.False(common.Contains(new DateTime(2024, 1, 8, 12, 15, 0)));
+        }
+
+        [Fact]
+        public void GroupStoredMeanwhileByAnotherWriterIsNotPassedOnAsUpdated()
+        {
+            var groups = new AccessGroupRepository(_config);
+            var fullAccess = new AccessGroupCore { Id = 307, Name = "Full access" };
+            groups.TrySet(new[] { new AccessGroupCore { Id = 306, Name = "No access" }, fullAccess });
+            var repositories = new RepositoryGroup(null, null, null, null, null, null, groups, null, null, null, null);
+            // Another writer stores its own group 306 while the step walks the added objects.
+            var added = new[] { 0 }.Select(_ => { groups.TrySet(new[] { new AccessGroupCore { Id = 306, Name = "Edited" }, fullAccess }); return (AppObject)null; });
+            var context = new ChangeContext(new IntegrationChangeState(repositories, new RepositoryChangedEventArgs<AppObject>(new Tuple<AppObject, AppObject>[0], added, new AppObject[0])));
+
+            Assert.True(context.Process());
+            Assert.Equal(new[] { 307L }, ((AreaChangeState)context.State).GroupChange.Changed.Select(c => c.Item2.Id));
+            Assert.Equal("Edited", groups.Get(306L).Name);
         }
     }
 }
@@ -359,6 +393,20 @@ namespace Torlaren.Tests
 
             Assert.Equal(Directory.GetFiles(Folder).Select(Path.GetFileName).OrderBy(n => n), names.OrderBy(n => n));
             Assert.Equal(content, File.ReadAllBytes(_downloaded));
+        }
+
+        [Fact]
+        public void DownloadEndingOnAnErrorStatusFails()
+        {
+            Directory.CreateDirectory(Folder);
+            ServerLoginTests.StartListeners();
+            var type = typeof(ClientUpdaterBase).Assembly.GetType("Client.Core.ClientUpdater.UpdaterConnection");
+            var connection = Activator.CreateInstance(type, BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { IPAddress.Loopback }, null);
+
+            // The server answers notExists, not the last part: ClientUpdaterBase must not run the file.
+            var error = Assert.Throws<TargetInvocationException>(() => type.GetMethod("DownloadFile", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(connection, new object[] { "Update", _name, _downloaded }));
+            Assert.IsType<IOException>(error.InnerException);
         }
     }
 

@@ -34,6 +34,7 @@ namespace Client.Core.ClientUpdater
             transferReqest.filePath = folderOnServer;
             Message message = new Message(MessageType.PartFileTransfer, transferReqest);
             Message messageReceived = SendAndReadUnecrypted(message);
+            bool completed = false;
 
             while (messageReceived != null)
             {
@@ -54,6 +55,7 @@ namespace Client.Core.ClientUpdater
                 }
                 if (transfer.status == FileTransferStatus.Last)
                 {
+                    completed = true;
                     break;
                 }
                 transferReqest.filePart++;
@@ -61,6 +63,8 @@ namespace Client.Core.ClientUpdater
                 messageReceived = SendAndReadUnecrypted(message);
             }
             CloseTcpStream();
+            if (!completed)
+                throw new System.IO.IOException("Update download of " + fileName + " ended before its last part");
         }
 
         protected override void Disconnect()
