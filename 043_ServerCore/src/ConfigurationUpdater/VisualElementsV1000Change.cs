@@ -69,8 +69,8 @@ namespace Server.Core.ConfigurationUpdater
                     devElementsIdToRemove.Add(element.Id);
                 }
             }
-            panel.LVisulaElements.AddRange(v1000Inputs);
             panel.LVisulaElements.RemoveAll(x=> devElementsIdToRemove.Contains(x.Id));
+            panel.LVisulaElements.AddRange(v1000Inputs);
         }
     }
 }
