@@ -370,6 +370,7 @@ namespace Calteto
                     // Only the first load replaces DoorList directly; on later loads the caller
                     // passes the result to EqualSetDoorList.
                     DoorList = doorsList;
+                    isFirstList = false;
                 }
             }
 

@@ -115,6 +115,19 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void ReloadedDoorListHandedBackKeepsItsDoors()
+        {
+            AddDoor("D1");
+            var configurations = new BlockingCollection<CaltetoConfiguration>();
+            Connect().IsConfigurationChanged += (s, e) => configurations.Add(e.CaltetoConf);
+            Assert.True(server.Connect());
+            Next(configurations);
+
+            Assert.True(server.EqualSetDoorList(server.GetCaltetoConfiguration().Doors));
+            Assert.Equal(new[] { "D1" }, server.DoorList.Select(d => d.Id));
+        }
+
+        [Fact]
         public void AuditTrailIsReadFromTheLastEventOnwards()
         {
             AddDoor("D1");
