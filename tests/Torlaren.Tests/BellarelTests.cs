@@ -259,5 +259,28 @@ namespace Torlaren.Tests
                 HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void PrivateKeyOfADsaCertificateIsNoNewRsaKey()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "bellarel-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (var manager = new ManagerStandIn(Nodes(), true))
+            {
+                var files = manager.ExportClientCredentials(folder);
+                var get = typeof(PrivateKeyCryptoProvider).GetMethod("GetAlgorithmProvider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                Assert.Null(get.Invoke(new PrivateKeyCryptoProvider(null), new object[] { "1.2.840.10040.4.1", files.KeyFile }));
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void LM1000Location_PositionBitsAreNoAlarmOrTamper()
+        {
+            // 7 m, no alarm or tamper.
+            var location = new LM1000Location((int)DevicesTypes.LM1000, new byte[] { 0x07, 0x00 });
+            typeof(LocationItem).GetMethod("DecodeLocation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(location, null);
+            Assert.True(location.HeadPosition == 7 && !location.IsAlarm && !location.IsTamper);
+        }
     }
 }

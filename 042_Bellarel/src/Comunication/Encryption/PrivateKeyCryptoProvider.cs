@@ -32,17 +32,15 @@ namespace Bellarel.Comunication.Encryption
             // rethrown, so callers must check the result.
             AsymmetricAlgorithm keyObj = null;
             try {
-                // Only the RSA identifier loads the key file. The DSA and EC identifiers are never
-                // compared here.
+                // Only the RSA identifier loads the key file. Any other key cannot be read here, so
+                // it fails like a key file that cannot be loaded.
                 if (algKey == RSA)
                 {
                     keyObj = RSAPKCS8Provider.GetProviderFromPrivateKey(keyFile);
                 }
                 else
                 {
-                    // Any other identifier gets a fresh RSA provider with its own generated key.
-                    // The key file is not read in that case.
-                    keyObj = new System.Security.Cryptography.RSACryptoServiceProvider();
+                    throw new CryptographicException("Only an RSA private key can be loaded, not " + algKey);
                 }
             }catch(Exception ex){
                 Logger?.Error("AlgorithmProvider error", new BellarelExceptionEventArgs(ex, ""));

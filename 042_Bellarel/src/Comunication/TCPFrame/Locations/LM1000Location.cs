@@ -8,8 +8,8 @@ using Bellarel.Interfaces;
 namespace Bellarel.Comunication.TCPFrame.Locations
 {
     /// <summary>
-    /// A two-byte location value. The low 14 bits are the head position, and bits 0 and 1 are also
-    /// read as alarm and tamper.
+    /// A two-byte location value. The low 14 bits are the head position, bit 14 is alarm and bit 15
+    /// is tamper.
     /// </summary>
     public class LM1000Location : LocationItem
     {
@@ -56,9 +56,7 @@ namespace Bellarel.Comunication.TCPFrame.Locations
         {
             get
             {
-                // Bit 0 also belongs to the position, so the alarm flag depends on the position's
-                // parity.
-                return ByteExtensions.IsBitSetInt(Value, (0));
+                return ByteExtensions.IsBitSetInt(Value, (14));
             }
         }
 
@@ -69,7 +67,7 @@ namespace Bellarel.Comunication.TCPFrame.Locations
         {
             get
             {
-                return ByteExtensions.IsBitSetInt(Value, (1));
+                return ByteExtensions.IsBitSetInt(Value, (15));
             }
         }
 
