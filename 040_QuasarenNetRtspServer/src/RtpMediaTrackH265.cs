@@ -5,6 +5,7 @@ namespace Quasaren.Net.RtspServer
     using Quasaren.Net.NvRTP.Rtp;
     using Quasaren.Net.NvRTP.Sdp;
     using System;
+    using System.Collections.Generic;
 
     /// <summary>
     /// H.265 video on dynamic payload 99 with a 90000 Hz clock.
@@ -58,7 +59,18 @@ namespace Quasaren.Net.RtspServer
             {
                 return false;
             }
-            byte[] dst = new byte[3];
+            // profile-level-id is the hex of general_profile_idc, general_tier_flag and
+            // general_level_idc, read from the SPS with its emulation prevention bytes (03 after
+            // 00 00) skipped. Example: Main profile, Main tier, level 3.1 gives "01005D".
+            List<byte> rbsp = new List<byte>();
+            for (int i = 0; i < sps.Length; i++)
+            {
+                if (i < 2 || sps[i] != 3 || sps[i - 1] != 0 || sps[i - 2] != 0)
+                {
+                    rbsp.Add(sps[i]);
+                }
+            }
+            byte[] dst = new byte[] { (byte)(rbsp[3] & 0x1F), (byte)((rbsp[3] >> 5) & 1), rbsp[14] };
             AttributeKeyValue keyValue = attribute.FindKeyValue("profile-level-id");
             keyValue.Value = HexString.BytesToHexString(dst);
             keyValue = attribute.FindKeyValue("sprop-parameter-sets");

@@ -239,5 +239,22 @@ namespace Torlaren.Tests
             Assert.Equal(0u, sr.NtpTimestampIntegerPart);
             Assert.Equal(0x22u, Assert.IsType<RtcpRR>(packets[1]).SSRC);
         }
+
+        [Fact]
+        public void AnH265TrackOffersTheProfileAndLevelOfItsSps()
+        {
+            // Main profile, Main tier, level 3.1 (0x5D) behind emulation prevention bytes.
+            byte[] config = { 0, 0, 0, 1, 0x42, 0x01, 0x01, 0x01, 0x60, 0, 0, 3, 0, 0x90, 0, 0, 3, 0, 0, 3, 0, 0x5D, 0xA0, 0x02, 0x80, 0x80, 0x2D, 0x16,
+                0, 0, 0, 1, 0x44, 0x01, 0xC1, 0x72, 0xB4, 0x62, 0x40 };
+            var track = (RtpMediaTrackH265)RtpMediaTrack.CreateMediaTrack(Codec.H265);
+            Assert.True(track.SetConfigAttribute(config));
+            Assert.Equal("01005D", track.MediaDescription.FindAttribute("fmtp").FindKeyValue("profile-level-id").Value.ToUpperInvariant());
+        }
+
+        [Fact]
+        public void AnNtpTimeCarriesItsMillisecondsAsAFractionOfASecond()
+        {
+            Assert.Equal(0x180000000UL, NtpTime.GetNtpTime(NtpTime.TimeZero.AddMilliseconds(1500)));
+        }
     }
 }

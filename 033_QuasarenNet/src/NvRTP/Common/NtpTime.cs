@@ -6,14 +6,14 @@ namespace Quasaren.Net.NvRTP.Common
 	{
 		/// <summary>
 		/// The high 32 bits hold whole seconds since 1900. The low 32 bits hold the millisecond
-		/// part, 0 to 999. Example: 1.5 s gives 0x1000001F4.
+		/// part as a fraction of 2^32. Example: 1.5 s gives 0x180000000.
 		/// </summary>
 		public static ulong GetNtpTime(System.DateTime time)
 		{
 			TimeSpan ts = (time - TimeZero);
 			ulong retVal = (ulong)ts.TotalSeconds;
 			retVal <<= 32;
-			retVal |= (uint)ts.Milliseconds;
+			retVal |= (uint)(((ulong)ts.Milliseconds << 32) / 1000);
 			return retVal;
 		}
 		public static uint GetNtpSeconds(System.DateTime time)
