@@ -34,8 +34,8 @@ namespace Calsavex.NIS.Client
         public VideoWindow(Stream s)
             : this()
         {
-            OnStreamParentChanged();
             parent = MessagesSender.Instance.GetAppObject(s.ParentId);
+            OnStreamParentChanged();
             Camera = s;
             var camera = DeviceManager.Instance.GetCamera(parent.Id, Camera.Path);
             
@@ -54,11 +54,11 @@ namespace Calsavex.NIS.Client
         {
             txtUserEntry2.Text = ss.Name;
             
-            OnStreamParentChanged();
             var streamObject = MessagesSender.Instance.GetAppObject(ss.parentStreamID);
             if (streamObject != null)
             {
                 parent = MessagesSender.Instance.GetAppObject((streamObject as Stream).ParentId);
+                OnStreamParentChanged();
                 Camera = streamObject as Stream;
                 var camera = DeviceManager.Instance.GetCamera(parent.Id, Camera.Path);
             
