@@ -63,6 +63,15 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void PelcoDDeletesAPresetAndClosesTheIrisWithTheirOwnOpcodes()
+        {
+            // Pelco-D command 2 0x05 is clear preset; command 1 0x04 is iris close, 0x02 iris open.
+            Assert.Equal(new byte[] { 0xFF, 1, 0x00, 0x05, 0x00, 5, 0x0B }, Packet(PTZprotocolType.PELCOd, 1, 0, 0, 0, (PTZcameraFunction)0x33, param: 5));
+            Assert.Equal(new byte[] { 0xFF, 1, 0x04, 0x00, 0x00, 0, 0x05 }, Packet(PTZprotocolType.PELCOd, 1, 0, 0, 0, PTZcameraFunction.IrisClose));
+            Assert.Equal(new byte[] { 0xFF, 1, 0x02, 0x00, 0x00, 0, 0x03 }, Packet(PTZprotocolType.PELCOd, 1, 0, 0, 0, PTZcameraFunction.IrisOpen));
+        }
+
+        [Fact]
         public void CynixRequestNamesTheChannelAndTheMove()
         {
             DeviceType dt = default(DeviceType);

@@ -107,17 +107,17 @@ namespace Quasaren.PTZcontrol.Protocol
 						}
 						break;
 					}
-				case 0x10: // Zoom in
+				case 0x10: // Iris Close
 					{
-						command1 = 0x02;
+						command1 = 0x04;
 						command2 = 0x00;
 						command3 = 0x00;
 						command4 = 0x00;
 						break;
 					}
-				case 0x11: // Zoom out
+				case 0x11: // Iris Open
 					{
-						command1 = 0x04;
+						command1 = 0x02;
 						command2 = 0x00;
 						command3 = 0x00;
 						command4 = 0x00;
@@ -171,7 +171,7 @@ namespace Quasaren.PTZcontrol.Protocol
 						if (param[0] <= 240 && param[0] > 0)	// 1 ~ 240
 						{
 							command1 = 0x00;					// 0000 0000
-							command2 = 0x23;					// 0010 0011
+							command2 = 0x05;					// 0000 0101
 							command3 = 0x00;
 							command4 = Convert.ToByte(param[0]);					// Preset Num
 						}
