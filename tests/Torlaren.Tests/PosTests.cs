@@ -67,6 +67,17 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void PosnetSaleAfterAnEmptyLineKeepsItsDiscount()
+        {
+            var pos = new Pos(true);
+            pos.receipt = new List<Receipt_line_and_date> { new Receipt_line_and_date("30\t1"), new Receipt_line_and_date("\n"),
+                new Receipt_line_and_date("0\t5900\t0\tMleko\t1000\t349\t349"), new Receipt_line_and_date("50\t0\t0\t1\tP\t150"), new Receipt_line_and_date("2\t349\t349\t17\t3") };
+            PosnetDbManager.WritePosnetToDB(pos.receipt, 4711, pos);
+            var sql = (IEnumerable<string>)typeof(Pos_engine).GetField("SQLBuffer").GetValue(Pos_engine.Instance);
+            Assert.Contains(sql, s => s.Contains("(4711,5900,'Mleko'") && s.Contains(",1.5,'P',"));
+        }
+
+        [Fact]
         public void TextConditionsMatchAnyOfTheirEntriesIgnoringCase()
         {
             Assert.True("Mleko 2%".IsSourcMatchTextCondition("chleb;MLEKO"));

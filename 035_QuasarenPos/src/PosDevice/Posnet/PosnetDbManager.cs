@@ -230,8 +230,8 @@ namespace Quasaren.Pos.PosDevice.Posnet
 								}
 							}
 							catch { }
-							_nr_wiersza++;
 						}
+						_nr_wiersza++;
 					}
 				}
 				catch { }
