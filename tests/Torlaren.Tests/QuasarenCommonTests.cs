@@ -145,6 +145,9 @@ namespace Torlaren.Tests
                     peer.Close();
                     var read = Task.Run(() => stream.Read(new byte[10], 0, 10));
                     Assert.True(read.Wait(5000), "Read did not return after the peer closed");
+                    // A load cut short by the close gives no bytes, not a buffer of stale ones.
+                    Assert.Equal(0, read.Result);
+                    Assert.Equal(-1, stream.ReadByte());
                 }
             }
         }

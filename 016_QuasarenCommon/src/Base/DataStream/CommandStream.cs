@@ -89,7 +89,7 @@ namespace Quasaren.Common.Base.DataStream
                 //loadbuffer
                 LoadBuffer(1);
             }
-            return base.ReadByte();
+            return Position < DataLength ? base.ReadByte() : -1;
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -104,7 +104,7 @@ namespace Quasaren.Common.Base.DataStream
                 LoadBuffer(missing_data);
             }
 
-            return base.Read(buffer, offset, count);
+            return base.Read(buffer, offset, (int)Math.Min(count, DataLength - Position));
         }
 
         public override void WriteByte(byte value)
