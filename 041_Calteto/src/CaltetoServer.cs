@@ -309,7 +309,8 @@ namespace Calteto
         private List<CaltetoDBDoor> GetCaltetoDoors()
         {
             var doorList = new CaltetoDBDoorList();
-            // Page size per request; pages continue until the server reports EOF.
+            // Page size per request; pages continue until the server reports EOF or a request
+            // cannot be sent.
             doorList.MaxCount = 1024;
 
             while (!doorList.EOF)
@@ -323,7 +324,7 @@ namespace Calteto
                     doorList.StartigFromDoorID = doorList.ListCaltetoDBDoor[lastIndex].ExtDoorID;
                     doorList.ListCaltetoDBDoor.RemoveAt(lastIndex);
                 }
-                SendAndRead(doorList);
+                if (!SendAndRead(doorList)) break;
             }
             return doorList.ListCaltetoDBDoor;         
         }
@@ -528,7 +529,7 @@ namespace Calteto
                     zones.StartigFromZoneID = zones.ListOfZone[lastIndex].ExtZoneID;
                     zones.ListOfZone.RemoveAt(lastIndex);
                 }
-                SendAndRead(zones);
+                if (!SendAndRead(zones)) break;
             }
             return zones.ListOfZone;
         }
@@ -549,7 +550,7 @@ namespace Calteto
                     locations.StartigFromLocationID = locations.ListOfLocations[lastIndex].LocationID.ToString();
                     locations.ListOfLocations.RemoveAt(lastIndex);
                 }
-                SendAndRead(locations);
+                if (!SendAndRead(locations)) break;
             }
             return locations.ListOfLocations;
         }
@@ -567,7 +568,7 @@ namespace Calteto
                     functions.StartigFromFunctionID = functions.ListOfFunctions[lastIndex].FunctionID.ToString();
                     functions.ListOfFunctions.RemoveAt(lastIndex);
                 }
-                SendAndRead(functions);
+                if (!SendAndRead(functions)) break;
             }
             return functions.ListOfFunctions;
         }
@@ -587,7 +588,7 @@ namespace Calteto
                     lockers.StartigFromDoorID = lockers.ListOfLocker[lastIndex].ExtDoorID;
                     lockers.ListOfLocker.RemoveAt(lastIndex);
                 }
-                SendAndRead(lockers);
+                if (!SendAndRead(lockers)) break;
             }
             return lockers.ListOfLocker;
         }
@@ -605,7 +606,7 @@ namespace Calteto
                     hotelRooms.StartigFromDoorID = hotelRooms.ListOfHotelRoom[lastIndex].ExtDoorID;
                     hotelRooms.ListOfHotelRoom.RemoveAt(lastIndex);
                 }
-                SendAndRead(hotelRooms);
+                if (!SendAndRead(hotelRooms)) break;
             }
             return hotelRooms.ListOfHotelRoom;
         }
@@ -623,7 +624,7 @@ namespace Calteto
                     hotelSuits.StartigFromDoorID = hotelSuits.ListOfHotelSuite[lastIndex].ExtDoorID;
                     hotelSuits.ListOfHotelSuite.RemoveAt(lastIndex);
                 }
-                SendAndRead(hotelSuits);
+                if (!SendAndRead(hotelSuits)) break;
             }
             return hotelSuits.ListOfHotelSuite;
         }
@@ -679,7 +680,7 @@ namespace Calteto
                     caltetoUserList.StartingFromExtUserID = caltetoUserList.ListCaltetoDBUser[lastIndex].ExtUserID;
                     caltetoUserList.ListCaltetoDBUser.RemoveAt(lastIndex);
                 }
-                SendAndRead(caltetoUserList);
+                if (!SendAndRead(caltetoUserList)) break;
             }
             return caltetoUserList.ListCaltetoDBUser;
         }
@@ -703,7 +704,7 @@ namespace Calteto
                     groupList.StartingFromExtGroupID = groupList.ListCaltetoDBGroup[lastIndex].ExtGroupID.ToString();
                     groupList.ListCaltetoDBGroup.RemoveAt(lastIndex);
                 }
-                SendAndRead(groupList);
+                if (!SendAndRead(groupList)) break;
             }
             return groupList.ListCaltetoDBGroup;
         }        
@@ -724,7 +725,7 @@ namespace Calteto
                     calendarList.StartingFromCalendarID = calendarList.ListCaltetoDBCalendar[lastIndex].CalendarID.ToString();
                     calendarList.ListCaltetoDBCalendar.RemoveAt(lastIndex);
                 }
-                SendAndRead(calendarList);
+                if (!SendAndRead(calendarList)) break;
             }
             return calendarList.ListCaltetoDBCalendar;
         }
@@ -742,7 +743,7 @@ namespace Calteto
                     timezoneTableList.StartingFromTimezoneTableID = timezoneTableList.ListCaltetoDBTimezoneTable[lastIndex].TimezoneTableID.ToString();
                     timezoneTableList.ListCaltetoDBTimezoneTable.RemoveAt(lastIndex);
                 }
-                SendAndRead(timezoneTableList);
+                if (!SendAndRead(timezoneTableList)) break;
             }
             return timezoneTableList.ListCaltetoDBTimezoneTable;
         }

@@ -128,6 +128,15 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void ConfigurationReadWithTheLinkDownEndsEmpty()
+        {
+            var read = System.Threading.Tasks.Task.Run(() => Connect().GetCaltetoConfiguration());
+
+            Assert.True(read.Wait(5000), "the paged reads never ended");
+            Assert.Empty(read.Result.Doors);
+        }
+
+        [Fact]
         public void AuditTrailIsReadFromTheLastEventOnwards()
         {
             AddDoor("D1");
