@@ -205,6 +205,17 @@ namespace Torlaren.Tests
         }
 
         [Fact]
+        public void Shunt_TwoByteAddressAndSensorAbove255AreDecoded()
+        {
+            Assert.True(WaitFor(() => s.Client.CheckIfDeviceExists(3)));
+            while (s.Frames.TryTake(out _)) { }
+
+            s.Manager.Send((int)MessageType.NM_MT_SHUNT, new byte[] { 0x2c, 0x01, 0x01, 0x02, 3, 1 });
+            var shunt = s.Next<ShuntFrame>();
+            Assert.True(shunt.DeviceAddress == 300 && shunt.SensorAlarmNumber == 513 && shunt.IsAlarmDisable);
+        }
+
+        [Fact]
         public void ConnectionLoss_IsReported()
         {
             using (var own = new BellarelSession(Nodes(), false, null))

@@ -49,8 +49,8 @@ namespace Bellarel.Comunication.TCPFrame
         public ShuntFrame(byte[] arr, IBellarelLogger l) : base(arr, l, MessageType.NM_MT_SHUNT) {}
         protected override void DecodeData()
         {
-            DeviceAddress = (byte)Convert.ToByte(Data.GetPart(0, 2).GetFromLittleEndianToInt());
-            SensorAlarmNumber = (byte)Convert.ToByte(Data.GetPart(2, 2).GetFromLittleEndianToInt());
+            DeviceAddress = Data.GetPart(0, 2).GetFromLittleEndianToInt();
+            SensorAlarmNumber = Data.GetPart(2, 2).GetFromLittleEndianToInt();
             ShuntMask = (byte)Convert.ToByte(Data.GetPart(4, 1).GetFromLittleEndianToInt());
             ShuntState = (byte)Convert.ToByte(Data.GetPart(5, 1).GetFromLittleEndianToInt());
         }
