@@ -6,6 +6,7 @@ using ZENRIREN.Core.Communication;
 using ZENRIREN.Core.Enums;
 using Server.Core.AccessHolders;
 using Server.Core.Cards;
+using Server.Core.WeekSchedules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -150,7 +151,7 @@ namespace Server.Core.Devices.ValbeBex
                         log = new OperatorPersonContext(Builder.Builder.Torlaren, new List<AppObject>() { Builder.Door, Reader }, false, personId, id, number, code, Operator.Id);
                         Clear();
                     }
-                    else if (CanCardAndCodeOpenNow())
+                    else if (CanCardAndCodeOpenNow(Builder.GetDoorSchedule(), Frames.Last().DATE_TIME))
                     {
                         long number = GetCardNumber();
                         long code = GetCode();
@@ -186,7 +187,7 @@ namespace Server.Core.Devices.ValbeBex
                 {
                     log = CreateEventFromCard(frame, false);
                 }
-                else if (CanCardOpenNow())
+                else if (CanCardOpenNow(schedule, frame.DATE_TIME))
                 {
                     // The frame is kept and the timer armed with RemoteTimeout. Without a
                     // confirming relay frame before it expires, OnTimeout logs a denial.
@@ -202,7 +203,7 @@ namespace Server.Core.Devices.ValbeBex
                         log = CreateEventFromCard(frame, true);
                     }
                 }
-                else if(CanCardAndCodeOpenNow())
+                else if(CanCardAndCodeOpenNow(schedule, frame.DATE_TIME))
                 {
                     Frames.Add(frame);
                     State = WaitState.Code;
@@ -237,7 +238,7 @@ namespace Server.Core.Devices.ValbeBex
                     log = CreateEvent(context, frame.DATE_TIME);
                     Clear();
                 }
-                else if (CanCodeOpenNow())
+                else if (CanCodeOpenNow(schedule, frame.DATE_TIME))
                 {
                     if (frame.REMOTE_REQUEST)
                     {
@@ -254,7 +255,7 @@ namespace Server.Core.Devices.ValbeBex
                         log = CreateEvent(context, frame.DATE_TIME);
                     }
                 }
-                else if (CanCardAndCodeOpenNow())
+                else if (CanCardAndCodeOpenNow(schedule, frame.DATE_TIME))
                 {
                     if (frame.REMOTE_REQUEST)
                     {
@@ -339,21 +340,23 @@ namespace Server.Core.Devices.ValbeBex
         }
 
         /// <summary>
-        /// True if either the controlled-time mode or the uncontrolled-time mode allows opening by
-        /// card, whichever of the two is in effect.
+        /// True if the mode in effect at the given time allows opening by card: the controlled-time
+        /// mode while the door's schedule covers that time, the uncontrolled-time mode otherwise.
         /// </summary>
-        private bool CanCardOpenNow()
+        private bool CanCardOpenNow(ValbeBexWeekScheduleCore schedule, DateTime time)
         {
-            return Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_CARD ||
-                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_ALL ||
+            return schedule.Contains(time) ?
+                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_CARD ||
+                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_ALL :
                    Reader.AutModeUnControltime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_UNCONTROLLED_TIME.BY_CARD ||
                    Reader.AutModeUnControltime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_UNCONTROLLED_TIME.BY_ALL;
         }
 
-        private bool CanCodeOpenNow()
+        private bool CanCodeOpenNow(ValbeBexWeekScheduleCore schedule, DateTime time)
         {
-            return Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_CODE ||
-                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_ALL ||
+            return schedule.Contains(time) ?
+                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_CODE ||
+                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_ALL :
                    Reader.AutModeUnControltime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_UNCONTROLLED_TIME.BY_CODE ||
                    Reader.AutModeUnControltime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_UNCONTROLLED_TIME.BY_ALL;
         }
@@ -361,9 +364,10 @@ namespace Server.Core.Devices.ValbeBex
         /// <summary>
         /// In card-and-code mode both factors are required, so a single frame only starts a wait.
         /// </summary>
-        private bool CanCardAndCodeOpenNow()
+        private bool CanCardAndCodeOpenNow(ValbeBexWeekScheduleCore schedule, DateTime time)
         {
-            return Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_CARD_OR_CODE ||
+            return schedule.Contains(time) ?
+                   Reader.AutModeControlTime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_CONTROLLED_TIME.BY_CARD_OR_CODE :
                    Reader.AutModeUnControltime == ZENRIREN.Entities.Enums.AUTHENTICATION_MODE_OF_UNCONTROLLED_TIME.BY_CARD_OR_CODE;
         }
 
