@@ -115,10 +115,8 @@ namespace Calsavex.NIS.Common
                     {
                         if (junson.Connect())
                         {
-                            // The server state is set only when it already reports connected, so a
-                            // controller that reconnects does not mark a disconnected server
-                            // connected.
-                            if (this.IsConnected)
+                            // A controller that reconnects marks a disconnected server connected.
+                            if (!this.IsConnected)
                             {
                                 Kernel.Instance.SetState(this, State.connected, true);
                             }

@@ -2320,11 +2320,12 @@ namespace Calsavex.NIS.Common
             myCardFormat = Loader.Load<MyKantechRestCardNumberPINFormat>(null);
             
             var person = GetPersonByCardId((long)CardId);
-            if (CardsFromSmartService().Where(x => x.CardId == CardId).FirstOrDefault() != null)
+            var cards = CardsFromSmartService();
+            if (cards != null && cards.Where(x => x.CardId == CardId).FirstOrDefault() != null)
             {
                 CheckAndCard((int)CardId, true);
             }
-            else
+            else if (cards != null)
             {
                 if (person != null)
                 {
@@ -2337,8 +2338,7 @@ namespace Calsavex.NIS.Common
         /// <summary>
         /// Full sync: persons whose cards are gone are removed, every gateway card is upserted, and
         /// the result is saved. info is then filled with persons, access groups, card types and the
-        /// operator. A failed card fetch gives an empty list, which removes every person of this
-        /// server.
+        /// operator. A failed card fetch gives no list, which removes no person of this server.
         /// </summary>
         public void ActualisePersonnel(bool update, ref KantechRestPersonnelInfo info)
         {
@@ -2349,7 +2349,7 @@ namespace Calsavex.NIS.Common
             List<Person> removedPers = new List<Person>();
             foreach (Person p in oldPersons)
             {
-                if (!cards.Any(x => p.IsMyCard(Id, x.CardId)))
+                if (cards != null && !cards.Any(x => p.IsMyCard(Id, x.CardId)))
                 {
                     removedPers.Add(p);
                 }
@@ -2402,12 +2402,13 @@ namespace Calsavex.NIS.Common
 
         private List<CardRestItem> CardsFromSmartService()
         {
-            List<CardRestItem> cards = new List<CardRestItem>();
+            List<CardRestItem> cards = null;
             try
             {
                 var cardTable = GetCardsFromSmartlink();
                 if (cardTable != null)
                 {
+                    cards = new List<CardRestItem>();
                     foreach (SmartLinkDataRow row in cardTable)
                     {
                         cards.Add(new CardRestItem(row));
@@ -2417,6 +2418,7 @@ namespace Calsavex.NIS.Common
             catch (Exception ex)
             {
                 LogsTools.AddErrorToFileWithInnerExceptions("KantechRestServer CardsFromSmartService: " + ex.Message + " " + ((ex.StackTrace != null) ? ex.StackTrace : ""), ex);
+                cards = null;
             }
             return cards;
         }

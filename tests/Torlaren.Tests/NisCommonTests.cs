@@ -231,6 +231,63 @@ namespace Torlaren.Tests
             Assert.False(new ConnectingJunsonServer().TryConnect());
         }
 
+        private class UpJunsonController : JunsonController
+        {
+            public override bool Connect() => true;
+        }
+
+        [Fact]
+        public void AJunsonServerIsMarkedConnectedWhenItsTimerReconnectsAController()
+        {
+            var server = new JunsonServer { Id = 900301 };
+            var controller = new UpJunsonController { Id = 900302, ParentId = server.Id };
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var connections = Kernel.Instance.Connections;
+            Kernel.Instance.Connections = Server.Core.Communication.Connections.Instance;
+            AppObjects.Instance.AddAppObject(controller);
+            try
+            {
+                typeof(JunsonServer).GetMethod("OnTimedEvent", flags).Invoke(server, new object[] { null, null });
+                Assert.True(server.IsConnected);
+            }
+            finally
+            {
+                ((System.Timers.Timer)typeof(JunsonServer).GetField("connectTimer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Enabled = false;
+                ((System.Collections.Concurrent.ConcurrentDictionary<long, AppObject>)typeof(AppObjects).GetField("concurrentDictionaryAppObjects", flags).GetValue(AppObjects.Instance)).TryRemove(controller.Id, out _);
+                Kernel.Instance.Connections = connections;
+            }
+        }
+
+        [Fact]
+        public void AKantechRestServerWhoseCardListCannotBeReadKeepsItsPersons()
+        {
+            var file = Loader.GetFileName(typeof(Persons));
+            var saved = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            var server = new KantechRestServer { Id = 900303 };
+            var person = new KantechRestPerson { DeviceId = server.Id };
+            Persons.Instance.AddPerson(person);
+            try
+            {
+                var info = new KantechRestPersonnelInfo();
+                server.ActualisePersonnel(true, ref info);
+                Assert.Contains(person, Persons.Instance.LPersons);
+            }
+            finally
+            {
+                Persons.Instance.RemovePerson(person);
+                if (saved == null) File.Delete(file); else File.WriteAllBytes(file, saved);
+            }
+        }
+
+        [Fact]
+        public void AListecSerialLineThatCannotOpenIsNotHandedBack()
+        {
+            var manager = typeof(ListecCentral).Assembly.GetType("Calsavex.NIS.Common.Essential.Integrations.Listec.ListecModbusCommunicationManager");
+            var args = new object[] { new ListecConnectionParams(ListecModbusConnectionType.RTU) { Com = 97 }, (byte)1, null, null };
+            manager.GetMethod("AddSerialDevice").Invoke(manager.GetProperty("Instance").GetValue(null), args);
+            Assert.Null(args[2]);
+        }
+
         [Fact]
         public void AKantechServerReconnectedWhileItsPollersSleepKeepsOnlyTheNewPollers()
         {

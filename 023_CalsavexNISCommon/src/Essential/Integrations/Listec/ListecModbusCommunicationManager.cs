@@ -153,6 +153,7 @@ namespace Calsavex.NIS.Common.Essential.Integrations.Listec
                             log.Information("Cannot init communication ");
                         }
                         modbusPort.Disconnect();
+                        modbusPort = null;
                         if (log != null)
                         {
                             log.Information("modbus disconnected ");
