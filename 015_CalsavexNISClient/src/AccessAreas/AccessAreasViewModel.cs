@@ -302,7 +302,10 @@ namespace Calsavex.NIS.Client.AccessAreas
 			// The whole list is written, so areas no longer in Areas are not part of what is
 			// saved.
 			var areas = Areas.Select(a => a.Area).ToList();
-			_torlaren.AccessAreas.TrySet(areas);
+			if (!_torlaren.AccessAreas.TrySet(areas))
+			{
+				System.Windows.MessageBox.Show(dictionary.Instance["Operation failed."]);
+			}
 		}
 
 		private void Cancel(object parameter)

@@ -203,7 +203,10 @@ namespace Calsavex.NIS.Client.AccessGroups
         {
             var accessGroups = Groups.Select(g => g.Group).ToList();
 
-            Torlaren.AccessGroups.TrySet(accessGroups);
+            if (!Torlaren.AccessGroups.TrySet(accessGroups))
+            {
+                System.Windows.MessageBox.Show(Translation.dictionary.Instance["Operation failed."]);
+            }
 
             foreach (var vm in Groups)
             {

@@ -313,8 +313,11 @@ namespace Calsavex.NIS.Client.AccessHolders
             var cards = GetCards();
             var personsToUploadPhoto = _persons.Where(p => p.PhotoChanged);
             UploadPhotos(personsToUploadPhoto);
-            _torlaren.AccessHolders.TrySet(persons);
-            _torlaren.Cards.TrySet(cards);
+            // | rather than ||, so the cards are stored even when the holders are refused.
+            if (!_torlaren.AccessHolders.TrySet(persons) | !_torlaren.Cards.TrySet(cards))
+            {
+                System.Windows.MessageBox.Show(dictionary.Instance["Operation failed."]);
+            }
         }
 
         /// <summary>

@@ -181,7 +181,10 @@ namespace Calsavex.NIS.Client.CardFormats
         {
             // The whole list is handed over in one call, not just the selected item.
             var dataCardFormats = CardFormats.Select(dcf => dcf.Composite).ToList();
-            _torlaren.CardFormats.TrySet(dataCardFormats);
+            if (!_torlaren.CardFormats.TrySet(dataCardFormats))
+            {
+                System.Windows.MessageBox.Show(Translation.dictionary.Instance["Operation failed."]);
+            }
         }
 
         /// <summary>

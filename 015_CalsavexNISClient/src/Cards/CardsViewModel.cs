@@ -240,7 +240,10 @@ namespace Calsavex.NIS.Client.Cards
 		private void Save(object parameter)
 		{
 			IEnumerable<CompositeCard> cards = GetCards();
-			_torlaren.Cards.TrySet(cards);
+			if (!_torlaren.Cards.TrySet(cards))
+			{
+				System.Windows.MessageBox.Show(dictionary.Instance["Operation failed."], dictionary.Instance["Cards"]);
+			}
 		}
 
 		/// <summary>

@@ -155,7 +155,10 @@ namespace Calsavex.NIS.Client.HolidaySchedules
                 schedule.ApplyChanges();
             }
             var updated = HolidaySchedules.Select(s => s.Composite).ToList();
-            _torlaren.HolidaySchedules.TrySet(updated);
+            if (!_torlaren.HolidaySchedules.TrySet(updated))
+            {
+                System.Windows.MessageBox.Show(Translation.dictionary.Instance["Operation failed."]);
+            }
         }
 
 

@@ -156,7 +156,10 @@ namespace Calsavex.NIS.Client.WeekSchedules
             }
 
             var schedules = Schedules.Select(s => s.Composite).ToList();
-            _torlaren.WeekSchedules.TrySet(schedules);
+            if (!_torlaren.WeekSchedules.TrySet(schedules))
+            {
+                System.Windows.MessageBox.Show(dictionary.Instance["Operation failed."]);
+            }
         }
 
         /// <summary>
