@@ -375,10 +375,12 @@ namespace Calsavex.NIS.Client
             {
                 if (SelectedVariable != null)
                 {
+                    // The shown value still holds the old correction, so it is taken off the base.
+                    var oldCorrection = Variables.FirstOrDefault(v => v.Id == SelectedCounterCorrectionId);
                     // Stored before the lookup, because the lookup reads the id back through the
                     // getter.
                     SelectedVariable.CounterCorrectionId = value;
-                    var regularCounter = CounterValue;
+                    var regularCounter = CounterValue - (oldCorrection?.LongValue ?? 0);
                     long corectionValue = 0;
                     var correctionVariable = Variables.FirstOrDefault(v => v.Id == SelectedCounterCorrectionId);
                     if (correctionVariable != null)

@@ -524,7 +524,7 @@ namespace Calsavex.NIS.Client
         {
             devices = ClientSide.Instance.CurrentAppObjects;
             deviceAdapters = new List<DeviceAdapter>();
-            if (IsNew)
+            if (IsNew && devices != null)
             {
                 Filter.IncludedDeviceIds.AddRange(devices.Select(x => x.Id));
             }

@@ -122,6 +122,18 @@ namespace Torlaren.Tests
             Assert.Equal(29, ((Seldelor.Utilities.Date.MonthDay)day.GetProperty("Date").GetValue(holiday)).Day);
         }
 
+        [Fact]
+        public void ASaikCardIsValidOnItsEndDay()
+        {
+            Type editor = Client.GetType("Calsavex.NIS.Client.Permissions.Saik.SaikPersonCardViewModel", true);
+            object viewModel = Activator.CreateInstance(editor, null, 1L, "server");
+            Call(viewModel, "Load");
+            editor.GetProperty("StartDate").SetValue(viewModel, DateTime.Now.AddDays(-1));
+            editor.GetProperty("UseEndDate").SetValue(viewModel, true);
+            editor.GetProperty("EndDate").SetValue(viewModel, DateTime.Now.Date);
+            Assert.Equal("VALID", ((Tuple<string, string>)editor.GetProperty("CardState").GetValue(viewModel)).Item1);
+        }
+
         private static IEnumerable<string> Offered(object dialog)
         {
             var items = (IEnumerable)dialog.GetType().GetProperty("Items").GetValue(dialog);

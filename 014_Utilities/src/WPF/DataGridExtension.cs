@@ -7,9 +7,10 @@ namespace Utilities.WPF
 	{
 		public static void InSelectedRowStartEditingCell( this DataGrid grid, int columnIndex )
 		{
-			// With no selected row SelectedIndex is -1, which yields no row and a null cell, so
-			// Focus throws.
+			// With no selected row SelectedIndex is -1 and there is nothing to edit.
 			var selectedRow = grid.SelectedIndex;
+			if( selectedRow < 0 )
+				return;
 			var cell = grid.GetCell( selectedRow , columnIndex );
 			cell.Focus();
 			grid.BeginEdit();

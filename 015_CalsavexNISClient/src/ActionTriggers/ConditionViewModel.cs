@@ -149,6 +149,7 @@ namespace Calsavex.NIS.Client.ActionTriggers
             return new List<Tuple<TriggerType, string>> {
                 new Tuple<TriggerType, string>(TriggerType.Log, Translation.dictionary.Instance ["Occurrence of an event device"]),
                 new Tuple<TriggerType, string>(TriggerType.LogApp, Translation.dictionary.Instance["Occurrence of an event application"]),
+                new Tuple<TriggerType, string>(TriggerType.LogCategory, Translation.dictionary.Instance["Log category"]),
                 new Tuple<TriggerType, string>(TriggerType.State, Translation.dictionary.Instance["Device state change"]),
                 new Tuple<TriggerType, string>(TriggerType.Schedule, Translation.dictionary.Instance["Schedule event"]),
                 new Tuple<TriggerType, string>(TriggerType.IdleTimeout, Translation.dictionary.Instance["Occurrence of an Idle"]),

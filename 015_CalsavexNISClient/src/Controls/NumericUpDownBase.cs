@@ -168,7 +168,7 @@ namespace Calsavex.NIS.Client.Controls
 
         protected virtual T OnCoerceIncrement(T baseValue)
         {
-            return ClipValue(baseValue, Minimum, Maximum);
+            return baseValue;
         }
 
         protected virtual void OnIncrementChanged(T oldValue, T newValue)

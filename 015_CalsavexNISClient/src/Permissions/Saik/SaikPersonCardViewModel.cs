@@ -362,9 +362,9 @@ namespace Calsavex.NIS.Client.Permissions.Saik
 
 		private void SetStateByDate()
 		{
-			// Dates are compared with the current time, not today's date. A start date of today
-			// therefore counts as started once midnight has passed.
-			var today = DateTime.Now;
+			// Dates are compared by calendar day, so a card is valid on its start day and
+			// expires only after its end day.
+			var today = DateTime.Now.Date;
 			if (UseEndDate)
 			{
 
